@@ -1,0 +1,8 @@
+namespace VelnoVel.Core.Validations
+{
+    public interface IValidateable
+    {
+        ValidationContext GetContext();
+        IValidationMap GetValidationMap();
+    }
+}

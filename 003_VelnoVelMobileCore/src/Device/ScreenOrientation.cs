@@ -1,0 +1,10 @@
+namespace VelnoVel.Mobile.Core.Device
+{
+	public enum ScreenOrientation
+	{
+		Unknown,
+		Portrait,
+		Landscape,
+		Square
+	}
+}

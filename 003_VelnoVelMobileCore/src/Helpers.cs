@@ -1,0 +1,10 @@
+using System.Globalization;
+
+namespace VelnoVel.Mobile.Core {
+	class Helpers {
+		/// <summary>
+		/// This is a cached reference for culture-independent parsing and formatting.
+		/// </summary>
+		public static readonly CultureInfo InvariantCulture = CultureInfo.InvariantCulture;
+	}
+}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Text;
+using MvvmCross.Base;
+namespace VelnoVel.Mobile.Core
+{
+	/// <summary>
+	/// Format is 'key'='value' pairs separated by ';'. In quoted text, a quote becomes \' and a
+	/// backslash becomes \\. A null value is written as the bare word null.
+	/// </summary>
+	public class MxpStringDictionarySerializer : MvxParser
+	{
+		public IDictionary<string, string> Read(string text)
+		{
+			base.Reset(text);
+			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			// Empty or whitespace-only text gives an empty dictionary.
+			while (!base.IsComplete)
+			{
+				this.ParseNextKeyValuePair(dictionary);
+				base.SkipWhitespaceAndCharacters(new char[]
+				{
+					';'
+				});
+			}
+			return dictionary;
+		}
+		public string Write(IDictionary<string, string> dictionary)
+		{
+			// Null and empty dictionaries both give an empty string, so Read cannot tell them
+			// apart afterwards.
+			if (dictionary == null || dictionary.Count == 0)
+			{
+				return string.Empty;
+			}
+			StringBuilder stringBuilder = new StringBuilder();
+			foreach (KeyValuePair<string, string> current in dictionary)
+			{
+				if (stringBuilder.Length > 0)
+				{
+					stringBuilder.Append(";");
+				}
+				// Example: {a: "it's"} is written as 'a'='it\'s'.
+				stringBuilder.AppendFormat("{0}={1}", this.Enquote(current.Key), this.Enquote(current.Value));
+			}
+			return stringBuilder.ToString();
+		}
+		private string Enquote(string input)
+		{
+			if (input == null)
+			{
+				// A null key written here cannot be read back, because Read requires a string key.
+				return "null";
+			}
+			StringBuilder stringBuilder = new StringBuilder(input.Length + 32);
+			stringBuilder.Append('\'');
+			string text = input;
+			for (int i = 0; i < text.Length; i++)
+			{
+				char c = text[i];
+				char c2 = c;
+				if (c2 != '\'')
+				{
+					if (c2 != '\\')
+					{
+						stringBuilder.Append(c);
+					}
+					else
+					{
+						stringBuilder.Append("\\\\");
+					}
+				}
+				else
+				{
+					stringBuilder.Append("\\'");
+				}
+			}
+			stringBuilder.Append('\'');
+			return stringBuilder.ToString();
+		}
+		private void ParseNextKeyValuePair(IDictionary<string, string> dictionary)
+		{
+			base.SkipWhitespace();
+			if (base.IsComplete)
+			{
+				return;
+			}
+			object obj = base.ReadValue();
+			if (!(obj is string))
+			{
+				throw new MxpException("Unexpected {0} object in key at position {1}", new object[]
+				{
+					obj.GetType().Name,
+					base.CurrentIndex
+				});
+			}
+			base.SkipWhitespace();
+			if (base.CurrentChar != '=')
+			{
+				throw new MxpException("Unexpected character {0} at position {1}", new object[]
+				{
+					base.CurrentChar,
+					base.CurrentIndex
+				});
+			}
+			// Steps past '='.
+			base.MoveNext(1u);
+			base.SkipWhitespace();
+			object obj2 = base.ReadValue();
+			// Values may be null; keys may not.
+			if (obj2 != null && !(obj2 is string))
+			{
+				throw new MxpException("Unexpected {0} object in value for key {1} at position {2}", new object[]
+				{
+					obj2.GetType().Name,
+					obj,
+					base.CurrentIndex
+				});
+			}
+			// A repeated key keeps the last value.
+			dictionary[(string)obj] = (string)obj2;
+		}
+	}
+}

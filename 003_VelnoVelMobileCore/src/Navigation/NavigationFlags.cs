@@ -1,0 +1,18 @@
+using System;
+
+namespace VelnoVel.Mobile.Core.Navigation
+{
+    [Flags]
+    public enum NavigationFlags
+    {
+        /// <summary>
+        /// AddHistory is zero, so it is the default and cannot be tested with HasFlag.
+        /// </summary>
+        AddHistory = 0,
+        NoHistory = 1 << 0,
+        ClearTop = 1 << 1,
+        SingleTop = 1 << 2,
+        ClearTask = 1 << 3,
+        ShowModal = 1 << 4
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelnoVel.Mobile.Core.Platform
+{
+    /// <summary>
+    /// Reports the version of the installed app package.
+    /// </summary>
+    public interface IPackageInfo
+    {
+        PackageVersion GetPackageVersion();
+    }
+}

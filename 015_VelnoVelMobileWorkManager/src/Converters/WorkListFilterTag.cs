@@ -1,0 +1,10 @@
+namespace VelnoVel.Mobile.WorkManager.Converters
+{
+    public enum WorkListFilterTag
+    {
+        All,
+        NotStarted,
+        Started,
+        Completed
+    }
+}

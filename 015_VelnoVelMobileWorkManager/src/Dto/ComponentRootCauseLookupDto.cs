@@ -1,0 +1,34 @@
+using System;
+using System.Dynamic;
+using VelnoVel.Mobile.WorkManager.Helpers;
+using VelnoVel.Mobile.WorkManager.Models;
+
+namespace VelnoVel.Mobile.WorkManager.Dto
+{
+    /// <summary>
+    /// Root cause lookup row from the server.
+    /// </summary>
+    public class ComponentRootCauseLookupDto
+    {
+        public string Code { get; set; }
+
+        public string Description { get; set; }
+
+        public long Id { get; set; }
+
+        /// <summary>
+        /// Id is non-nullable, so an absent id maps to ServerId zero without an error.
+        /// </summary>
+        public LookupRootCause AsLookupRootCause()
+        {
+            return new LookupRootCause
+            {
+                ServerId = Id,
+                Code = Code,
+                Description = Description
+            };
+        }
+
+        public int Version { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using VelnoVel.Core;
+
+namespace VelnoVel.Mobile.WorkManager.Events
+{
+    public enum AnimationDirection
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,34 @@
+using MvvmCross.Plugin.Messenger;
+
+namespace VelnoVel.Mobile.WorkManager.Events
+{
+    /// <summary>
+    /// Message raised after local sync data is deleted on a switch of user profile connection.
+    /// </summary>
+    public class SyncDataDeletedEvent : MvxMessage
+    {
+        public SyncDataDeletedEventArgs Args { get; }
+
+        public SyncDataDeletedEvent(object sender, SyncDataDeletedEventArgs args) : base(sender)
+        {
+            Args = args;
+        }
+    }
+
+    /// <summary>
+    /// Holds the connection ids before and after the switch; the old id's property name is spelled
+    /// OldUserProfileConnectioId.
+    /// </summary>
+    public class SyncDataDeletedEventArgs
+    {
+        public SyncDataDeletedEventArgs(int oldUserProfileConnectioId, int newUserProfileConnectionId)
+        {
+            OldUserProfileConnectioId = oldUserProfileConnectioId;
+            NewUserProfileConnectionId = newUserProfileConnectionId;
+        }
+
+        public int NewUserProfileConnectionId { get; }
+
+        public int OldUserProfileConnectioId { get; }
+    }
+}

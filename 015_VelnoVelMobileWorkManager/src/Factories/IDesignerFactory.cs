@@ -1,0 +1,7 @@
+namespace VelnoVel.Mobile.WorkManager.Factories
+{
+    public interface IDesignerFactory<T>
+    {
+        T Create();
+    }
+}

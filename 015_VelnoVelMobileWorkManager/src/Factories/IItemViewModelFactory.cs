@@ -1,0 +1,7 @@
+namespace VelnoVel.Mobile.WorkManager.Factories
+{
+    public interface IItemViewModelFactory<TIn, TOut>
+    {
+        TOut Create(TIn context);
+    }
+}

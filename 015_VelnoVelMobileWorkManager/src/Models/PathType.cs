@@ -1,0 +1,10 @@
+using VelnoVel.Core;
+
+namespace VelnoVel.Mobile.WorkManager.Models
+{
+    public enum PathType
+    {
+        Asset,
+        Component
+    }
+}

@@ -1,0 +1,16 @@
+using VelnoVel.Core;
+
+namespace VelnoVel.Mobile.WorkManager.Models
+{
+    /// <summary>
+    /// A reference lookup row identified by its local Id and its ServerId.
+    /// </summary>
+    public class Supplier : IReferenceModel
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+        public int? Id { get; set; }
+        public long ServerId { get; set; }
+        public int? UserProfileConnectionId { get; set; }
+    }
+}

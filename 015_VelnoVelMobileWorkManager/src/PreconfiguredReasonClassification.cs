@@ -1,0 +1,8 @@
+namespace VelnoVel.Mobile.WorkManager
+{
+    public enum PreconfiguredReasonClassification
+    {
+        WorkManagerPauseReason,
+        WorkManagerBarcodeSkipReason
+    }
+}

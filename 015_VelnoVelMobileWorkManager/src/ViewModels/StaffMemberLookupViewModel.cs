@@ -1,0 +1,19 @@
+namespace VelnoVel.Mobile.WorkManager.ViewModels
+{
+    using Lookups;
+
+    /// <summary>
+    /// Staff member list lookup; all behaviour comes from the base class and the handler.
+    /// </summary>
+    public class StaffMemberLookupViewModel : ListLookupViewModel<StaffMemberLookupItemViewModel, StaffMemberLookupContext>
+    {
+        #region  Constructors
+
+        public StaffMemberLookupViewModel(StaffMemberListLookupHandler lookupHandler)
+            : base(lookupHandler)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using Android.Runtime;
+
+using VelnoVel.Mobile.WorkManager.Lookups;
+using VelnoVel.Mobile.WorkManager.ViewModels;
+
+namespace VelnoVel.Mobile.WorkManager.Views
+{
+	[Register("velnovel.mobile.workmanager.views.AssetComponentLookupFragment")]
+	public class AssetComponentLookupFragment :
+		ListLookupFragment<AssetComponentItemViewModel, AssetComponentLookupContext>
+	{
+		public AssetComponentLookupFragment()
+		{
+		}
+	}
+}

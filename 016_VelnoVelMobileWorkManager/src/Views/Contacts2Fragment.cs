@@ -1,0 +1,39 @@
+using System;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using VelnoVel.Mobile.Core.Presenters.Attributes;
+using VelnoVel.Mobile.Core.Views;
+using VelnoVel.Mobile.Core.Views.Fragments;
+
+namespace VelnoVel.Mobile.WorkManager.Views
+{
+    /// <summary>
+    /// The registered Java name lets Android recreate this fragment by name.
+    /// </summary>
+    [Register("velnovel.mobile.workmanager.views.Contacts2Fragment")]
+    public class Contacts2Fragment : MxpBottomSheetDialogFragment
+    {
+        public Contacts2Fragment()
+        {
+        }
+
+        /// <summary>
+        /// Used when Android creates the managed peer for an existing Java object.
+        /// </summary>
+        public Contacts2Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(
+            javaReference, transfer)
+        {
+        }
+
+        /// <summary>
+        /// Tag under which this sheet is paired with its view model.
+        /// </summary>
+        public override string ViewModelTag => "Contacts2";
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            return BindingInflate(Resource.Layout.contacts2_fragment, inflater, container, false);
+        }
+    }
+}

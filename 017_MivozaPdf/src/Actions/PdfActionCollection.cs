@@ -1,0 +1,62 @@
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.Actions
+{
+    /// <summary>
+    /// Edits made through this collection are mirrored into the underlying array of action
+    /// dictionaries.
+    /// </summary>
+    public class PdfActionCollection : Collection<PdfAction>
+    {
+        private PdfCosArray rootCancel;
+
+        internal PdfActionCollection(PdfCosArray rootCancel)
+        {
+            this.rootCancel = rootCancel;
+            for (var actionIndex = 0; actionIndex < rootCancel.Length; actionIndex++)
+            {
+                var cosDictionary = rootCancel[actionIndex] as PdfCosDictionary;
+                if (cosDictionary != null)
+                {
+                    var action = PdfAction.CreateAction(cosDictionary);
+                    // Calls the base method directly so that loading does not write entries back
+                    // into the array.
+                    base.InsertItem(actionIndex, action);
+                }
+            }
+        }
+
+        protected override void InsertItem(int index, PdfAction newAction)
+        {
+            base.InsertItem(index, newAction);
+
+            // The dictionary is added only when absent, so an item already in the array is not
+            // duplicated.
+            if (rootCancel.IndexOf(newAction.CosAction) == -1)
+            {
+                rootCancel.Insert(index, newAction.CosAction);
+            }
+        }
+
+        protected override void SetItem(int index, PdfAction action)
+        {
+            base.SetItem(index, action);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            var removedAction = this[index];
+            base.RemoveItem(index);
+            // The dictionary is removed by lookup, not by index.
+            rootCancel.Remove(removedAction.CosAction);
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            rootCancel.Clear();
+        }
+    }
+}

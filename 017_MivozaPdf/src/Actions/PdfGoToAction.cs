@@ -1,0 +1,78 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Destinations;
+
+namespace Mivoza.Pdf.Actions
+{
+    /// <summary>Represents the go to action.</summary>
+    public class PdfGoToAction : PdfAction
+    {
+        private PdfDestination lockInstance;
+        /// <summary>Initializes a new instance of the PdfGoToAction class.</summary>
+
+        internal PdfGoToAction(PdfCosDictionary rootCancel)
+            : base(rootCancel)
+        {
+            // A /D array whose first element is a number gives a page-number destination. Any
+            // other array gives a direct destination.
+            var cosDestinationArray = rootCancel[PdfNames.D] as PdfCosArray;
+            if (cosDestinationArray != null)
+            {
+                if (cosDestinationArray[0] is PdfCosNumber)
+                {
+                    lockInstance = new PdfPageNumberDestination(cosDestinationArray);
+                }
+                else
+                {
+                    lockInstance = new PdfPageDirectDestination(cosDestinationArray);
+                }
+            }
+            else
+            {
+                // A string /D is a named destination. A /D of any other type leaves Destination
+                // null.
+                var cosDestinationName = rootCancel[PdfNames.D] as PdfCosString;
+                if (cosDestinationName != null)
+                {
+                    lockInstance = new PdfNamedDestination();
+                    (lockInstance as PdfNamedDestination).LoadServer = cosDestinationName;
+                }
+            }
+        }
+
+        /// <summary>Gets or sets destination.</summary>
+
+        public PdfDestination Destination
+        {
+            get
+            {
+                return lockInstance;
+            }
+
+            // Assigning the same reference does nothing. Null stores null under /D. A named
+            // destination stores its string; any other destination stores its TestPlugin value.
+            set
+            {
+                if (lockInstance != value)
+                {
+                    lockInstance = value;
+                    if (lockInstance == null)
+                    {
+                        CosAction[PdfNames.D] = null;
+                        return;
+                    }
+
+                    var namedDestination = lockInstance as PdfNamedDestination;
+                    if (namedDestination != null)
+                    {
+                        CosAction[PdfNames.D] = namedDestination.LoadServer;
+                    }
+                    else
+                    {
+                        CosAction[PdfNames.D] = lockInstance.TestPlugin;
+                    }
+                }
+            }
+        }
+    }
+}

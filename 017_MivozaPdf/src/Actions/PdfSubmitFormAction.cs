@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Actions
+{
+    public class PdfSubmitFormAction : PdfAction
+    {
+        protected List<string> fields;
+        internal PdfSubmitFormAction(PdfCosDictionary rootCancel)
+            : base(rootCancel)
+        {
+            fields = new List<string>();
+            // Only string entries of /Fields are collected, in order; other entries are skipped.
+            // Without a /Fields array the list stays empty.
+            var cosFields = rootCancel.RemoveTextFile("/Fields", null) as PdfCosArray;
+            if (cosFields != null)
+            {
+                for (int fieldIndex = 0; fieldIndex < cosFields.Length; fieldIndex++)
+                {
+                    var cosFieldName = cosFields.SearchNode(fieldIndex) as PdfCosString;
+                    if (cosFieldName != null)
+                    {
+                        fields.Add(cosFieldName.Value);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Actions
+{
+    /// <summary>
+    /// Action whose /S is /URI. It reads nothing beyond /Next.
+    /// </summary>
+    public class PdfUriAction : PdfAction
+    {
+        internal PdfUriAction(PdfCosDictionary rootCancel)
+            : base(rootCancel)
+        {
+        }
+    }
+}

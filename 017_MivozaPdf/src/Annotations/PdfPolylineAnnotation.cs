@@ -1,0 +1,237 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// Draws an open path through the vertices, stroked with the line colour and filled with the
+    /// interior colour.
+    /// </summary>
+    public class PdfPolylineAnnotation : PdfMarkupAnnotation
+    {
+        internal PdfPolylineAnnotation(PdfCosDictionary dictionary)
+            : base(dictionary)
+        {
+            this.annotationType = PdfAnnotationType.Polyline;
+        }
+
+        public override PdfVisualRectangle VisualRectangle
+        {
+            get { return base.VisualRectangle; }
+        }
+
+        public PdfColor InteriorColor
+        {
+            get
+            {
+                PdfColor interiorColor = null;
+
+                PdfCosArray icElem = ViewIcon[PdfNames.IC] as PdfCosArray;
+                if (icElem != null)
+                {
+                    double[] values = icElem.ViewPackage();
+                    switch (values.Length)
+                    {
+                        case 1:
+                            interiorColor = new PdfGrayColor(values[0]);
+                            break;
+                        case 3:
+                            interiorColor = new PdfRgbColor((byte)((255 * values[0]) + 0.5), (byte)((255 * values[1]) + 0.5), (byte)((255 * values[2]) + 0.5));
+                            break;
+                        case 4:
+                            interiorColor = new PdfCmykColor(values[0], values[1], values[2], values[3]);
+                            break;
+                    }
+                }
+
+                return interiorColor;
+            }
+        }
+
+        public PdfColor LineColor
+        {
+            get
+            {
+                PdfColor color = null;
+
+                PdfCosArray cElem = ViewIcon[PdfNames.C] as PdfCosArray;
+                if (cElem != null)
+                {
+                    double[] values = cElem.ViewPackage();
+                    switch (values.Length)
+                    {
+                        case 1:
+                            color = new PdfGrayColor(values[0]);
+                            break;
+                        case 3:
+                            color = new PdfRgbColor((byte)((255 * values[0]) + 0.5), (byte)((255 * values[1]) + 0.5), (byte)((255 * values[2]) + 0.5));
+                            break;
+                        case 4:
+                            color = new PdfCmykColor(values[0], values[1], values[2], values[3]);
+                            break;
+                    }
+                }
+
+                return color;
+            }
+        }
+
+
+
+        public double LineWidth
+        {
+            get
+            {
+                double width = 1.0;
+                PdfCosDictionary bSDict = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+                if (bSDict != null)
+                {
+                    width = bSDict.DisposeAssembly("/W", 1.0);
+                }
+                return width;
+            }
+        }
+
+        internal override void DisposeAssembly()
+        {
+            PdfCosStream aPStream = new PdfCosStream();
+            aPStream[PdfNames.Type] = PdfNames.XObject;
+            aPStream[PdfNames.Subtype] = PdfNames.Form;
+            aPStream[PdfNames.FormType] = new PdfCosNumber(1.0);
+            PdfCosArray procSet = new PdfCosArray();
+            procSet.Add(PdfNames.PDF);
+            PdfCosDictionary resources = new PdfCosDictionary();
+            resources[PdfNames.ProcSet] = procSet;
+
+            string extGState = "";
+            double opacity = Opacity;
+            // Only opacity below 1 needs a graphics state; at 1 the empty string leaves the
+            // content unchanged.
+            if (opacity < 1 && opacity >= 0)
+            {
+                PdfCosDictionaryContainer opacityState = new PdfCosDictionaryContainer();
+                opacityState[PdfNames.Type] = PdfNames.ExtGState;
+                opacityState[PdfNames.CA] = new PdfCosNumber(opacity);
+                // Both stroking and non-stroking opacity are set so the line and the fill fade
+                // equally.
+                opacityState[PdfNames.ca] = new PdfCosNumber(opacity);
+                PdfCosDictionary extGSDict = new PdfCosDictionary();
+                extGSDict["/Opacity"] = opacityState;
+                resources[PdfNames.ExtGState] = extGSDict;
+                extGState = "/Opacity gs\r\n";
+            }
+
+            aPStream[PdfNames.Resources] = resources;
+            aPStream.InternalStream = new PdfBlockStream();
+            DockingPaneContext.CheckDeployment(aPStream.InternalStream, extGState);
+
+            PdfStandardRectangle r = FormatImage;
+
+            double w = r.Width;
+            double h = r.Height;
+
+            int rotation = Rotation;
+            double sx;
+            double sy;
+            // For quarter turns width and height swap before the box and matrix are built.
+            if (rotation == 90 || rotation == -90 || rotation == 270 || rotation == -270)
+            {
+                w = r.Height;
+                h = r.Width;
+
+                // Scales here are computed after the swap, so for a 200x100 rectangle sx = 200 /
+                // 100 = 2 and sy = 100 / 200 = 0.5.
+                sx = r.Width / w;
+                sy = r.Height / h;
+                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { sy, 0, 0, sx });
+                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "0 0 cm\n");
+            }
+
+            double[] bBox = { 0, 0, w, h };
+            aPStream[PdfNames.BBox] = new PdfCosArray(bBox);
+            double[] matrix = Node.JoinToolbox(bBox, rotation);
+            aPStream[PdfNames.Matrix] = new PdfCosArray(matrix);
+            double lineWidth = LineWidth;
+            // Paint operator chosen by index: 0 none, 1 fill, 2 stroke, 3 fill and stroke.
+            string[] ops = { "", "f", "S", "B" };
+            int opIndex = 0;
+
+            // A visible stroke sets the index to 2, and an interior colour adds 1, giving 3 when
+            // both are present and 1 for fill only.
+            if (LineColor != null && lineWidth > 0)
+            {
+                int count = LineColor.FormatSolution(doubleBuffer, 0);
+                DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
+                opIndex = 2;
+            }
+
+            if (InteriorColor != null)
+            {
+                int count = InteriorColor.FormatSolution(doubleBuffer, 0);
+                DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, false);
+                opIndex++;
+            }
+
+            // Width is written only when positive, so a zero width leaves the viewer's default
+            // width in the content.
+            if (lineWidth > 0)
+            {
+                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { lineWidth });
+                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "w\n");
+            }
+
+            PdfCosArray vertices = ViewIcon[PdfNames.Vertices] as PdfCosArray;
+            if (vertices != null)
+            {
+                if (vertices.Length > 0)
+                {
+                    double[] points = vertices.ViewPackage();
+                    if (points.Length > 1)
+                    {
+                        // Vertices are in page space and are shifted by the rectangle's lower-left
+                        // corner into form space.
+                        double x = points[0] - r.LLX;
+                        double y = points[1] - r.LLY;
+                        DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
+                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, "m\n");
+                    }
+                    // Points are read in x, y pairs; an odd trailing value would index past the
+                    // end.
+                    for (int i = 2; i < points.Length; i += 2)
+                    {
+                        double x = points[i] - r.LLX;
+                        double y = points[i + 1] - r.LLY;
+
+                        DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
+                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, "l\n");
+                    }
+
+                    // Painting needs at least two points, so a single vertex produces only a move
+                    // and no paint operator.
+                    if (points.Length > 3)
+                    {
+                        // Only a polygon closes its path back to the first vertex before painting.
+                        if (this.annotationType == PdfAnnotationType.Polygon)
+                        {
+                            DockingPaneContext.CheckDeployment(aPStream.InternalStream, "h ");
+                        }
+                        // With index 0, meaning neither stroke nor fill, the path is ended with no
+                        // paint operator and nothing shows.
+                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, ops[opIndex] + "\n");
+                    }
+                }
+            }
+
+            aPStream.InternalStream = ServerSettings.LoadView(aPStream.InternalStream);
+            aPStream[PdfNames.Filter] = PdfNames.FlateDecode;
+            PdfCosDictionary ap = new PdfCosDictionary();
+            ap[PdfNames.N] = aPStream;
+            ViewIcon[PdfNames.AP] = ap;
+            appearance = new PdfAnnotationAppearance(aPStream);
+
+        }
+    }
+}

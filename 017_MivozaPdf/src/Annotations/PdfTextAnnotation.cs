@@ -1,0 +1,329 @@
+using System;
+
+using Mivoza.Pdf.NetStandard;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Destinations;
+
+namespace Mivoza.Pdf.Annotations
+{
+	/// <summary>
+	/// This is a note (text) annotation. Its look comes from a named standard icon plus an outline
+	/// colour and an interior colour, or from a custom appearance.
+	/// </summary>
+	public class PdfTextAnnotation : PdfMarkupAnnotation
+	{
+		internal PdfTextAnnotation(PdfCosDictionary rootCancel)
+			: base(rootCancel)
+		{
+			annotationType = PdfAnnotationType.Text;
+		}
+
+		/// <summary>
+		/// Each icon is a fixed content-stream fragment drawn in a 20 x 20 space. Some fragments
+		/// set their own colours partway through, which override the outline or interior colour for
+		/// the parts drawn after that point.
+		/// </summary>
+		private static string commentIcon = " 0 i 0.60 w 4 M 1 j 0 J []0 d 19.62 7.52 m 19.62 5.72 18.12 4.26 16.28 4.26 c 9.07 4.25 l 4.93 0.32 l 6.03 4.26 l 3.70 4.26 l 1.86 4.26 0.36 5.72 0.36 7.52 c 0.36 14.37 l 0.36 16.17 1.86 17.63 3.70 17.63 c 16.28 17.63 l 18.12 17.63 19.62 16.17 19.62 14.37 c 19.62 7.52 l h B 0 g 3.87 14.41 m 3.70 14.41 3.57 14.28 3.57 14.11 c 3.57 13.95 3.70 13.81 3.87 13.81 c 16.10 13.81 l 16.27 13.81 16.41 13.95 16.41 14.11 c 16.41 14.28 16.27 14.41 16.10 14.41 c 3.87 14.41 l h f 3.87 11.23 m 3.70 11.23 3.57 11.10 3.57 10.93 c 3.57 10.76 3.70 10.63 3.87 10.63 c 16.10 10.63 l 16.27 10.63 16.41 10.76 16.41 10.93 c 16.41 11.10 16.27 11.23 16.10 11.23 c 3.87 11.23 l h f 3.87 8.05 m 3.70 8.05 3.57 7.91 3.57 7.75 c 3.57 7.58 3.70 7.45 3.87 7.45 c 12.84 7.45 l 13.01 7.45 13.15 7.58 13.15 7.75 c 13.15 7.91 13.01 8.05 12.84 8.05 c 3.87 8.05 l h f ";
+		private static string checkIcon = " 0 i  15.30 16.62 m 9.51 12.17 6.22 5.87 5.96 5.56 c 5.77 6.06 4.79 8.89 4.73 9.92 c 2.99 9.02 0.31 8.84 y 3.28 5.03 5.87 0.30 v 6.02 0.32 7.64 7.10 18.65 13.45 c 16.32 15.02 15.26 16.59 15.30 16.62 c h f 0 G 0.61 w 4 M 1 j 0 J []0 d  15.30 16.62 m 9.51 12.17 6.22 5.87 5.96 5.56 c 5.77 6.06 4.79 8.89 4.73 9.92 c 2.99 9.02 0.31 8.84 y 3.28 5.03 5.87 0.30 v 6.02 0.32 7.64 7.10 18.65 13.45 c 16.32 15.02 15.26 16.59 15.30 16.62 c h S";
+		private static string circleIcon = " 0 i  9.97 19.59 m 4.68 19.59 0.40 15.28 0.40 9.97 c 0.40 4.66 4.68 0.36 9.97 0.36 c 15.26 0.36 19.55 4.66 19.55 9.97 c 19.55 15.28 15.26 19.59 9.97 19.59 c 9.97 3.40 m 6.36 3.40 3.42 6.34 3.42 9.97 c 3.42 13.60 6.36 16.55 9.97 16.55 c 13.59 16.55 16.52 13.60 16.52 9.97 c 16.52 6.34 13.59 3.40 9.97 3.40 c h f 0 G 0.60 w 4 M 1 j 0 J []0 d  9.97 19.59 m 4.68 19.59 0.40 15.28 0.40 9.97 c 0.40 4.66 4.68 0.36 9.97 0.36 c 15.26 0.36 19.55 4.66 19.55 9.97 c 19.55 15.28 15.26 19.59 9.97 19.59 c 9.97 3.40 m 6.36 3.40 3.42 6.34 3.42 9.97 c 3.42 13.60 6.36 16.55 9.97 16.55 c 13.59 16.55 16.52 13.60 16.52 9.97 c 16.52 6.34 13.59 3.40 9.97 3.40 c h S ";
+		private static string crossIcon = " 0 i  19.49 17.40 m 17.46 19.43 l 9.98 11.96 l 2.57 19.38 l 0.54 17.35 l 7.95 9.93 l 0.53 2.51 l 2.56 0.48 l 9.98 7.90 l 17.45 0.43 l 19.48 2.46 l 12.01 9.93 l 19.49 17.40 l h f 0 G 0.59 w 4 M 0 j 0 J []0 d  19.49 17.40 m 17.46 19.43 l 9.98 11.96 l 2.57 19.38 l 0.54 17.35 l 7.95 9.93 l 0.53 2.51 l 2.56 0.48 l 9.98 7.90 l 17.45 0.43 l 19.48 2.46 l 12.01 9.93 l 19.49 17.40 l h S ";
+		private static string helpIcon = " 0 i 0.59 w 4 M 1 j 0 J []0 d  19.62 9.96 m 19.62 4.64 15.31 0.33 9.99 0.33 c 4.67 0.33 0.36 4.64 0.36 9.96 c 0.36 15.28 4.67 19.59 9.99 19.59 c 15.31 19.59 19.62 15.28 19.62 9.96 c h B 1 1 1 rg 5.58 12.79 m 5.58 13.36 5.76 13.93 6.12 14.51 c 6.48 15.09 7.01 15.57 7.70 15.95 c 8.40 16.33 9.20 16.52 10.13 16.52 c 10.99 16.52 11.75 16.36 12.40 16.04 c 13.06 15.73 13.57 15.30 13.93 14.75 c 14.29 14.21 14.47 13.61 14.47 12.97 c 14.47 12.47 14.37 12.03 14.16 11.65 c 13.96 11.27 13.71 10.94 13.43 10.67 c 13.15 10.39 12.64 9.93 11.91 9.28 c 11.71 9.09 11.54 8.93 11.42 8.79 c 11.30 8.65 11.21 8.52 11.14 8.41 c 11.09 8.29 11.04 8.18 11.01 8.06 c 10.97 7.95 10.92 7.74 10.86 7.45 c 10.74 6.84 10.39 6.53 9.80 6.53 c 9.49 6.53 9.23 6.63 9.02 6.83 c 8.81 7.03 8.71 7.33 8.71 7.73 c 8.71 8.23 8.78 8.66 8.94 9.02 c 9.09 9.39 9.30 9.71 9.56 9.98 c 9.81 10.26 10.16 10.59 10.59 10.96 c 10.97 11.30 11.25 11.55 11.42 11.72 c 11.59 11.88 11.73 12.07 11.85 12.28 c 11.96 12.49 12.02 12.71 12.02 12.96 c 12.02 13.43 11.84 13.83 11.49 14.16 c 11.14 14.48 10.68 14.64 10.13 14.64 c 9.48 14.64 9.00 14.48 8.69 14.15 c 8.38 13.82 8.12 13.34 7.91 12.69 c 7.71 12.03 7.32 11.69 6.76 11.69 c 6.43 11.69 6.15 11.81 5.92 12.04 c 5.69 12.27 5.58 12.52 5.58 12.79 c 9.90 3.07 m 9.54 3.07 9.22 3.19 8.95 3.42 c 8.68 3.65 8.55 3.98 8.55 4.40 c 8.55 4.77 8.68 5.08 8.94 5.34 c 9.20 5.59 9.52 5.72 9.90 5.72 c 10.27 5.72 10.58 5.59 10.84 5.34 c 11.09 5.08 11.22 4.77 11.22 4.40 c 11.22 3.99 11.09 3.66 10.82 3.42 c 10.55 3.19 10.25 3.07 9.90 3.07 c h B ";
+		private static string insertIcon = " 0 i 0.59 w 4 M 0 j 0 J []0 d  10.01 0.33 m 0.54 0.33 l 5.27 8.35 l 10.01 16.36 l 14.74 8.35 l 19.47 0.33 l 10.01 0.33 l h B ";
+		private static string keyIcon = " 0 i  9.17 10.50 m 9.85 11.19 l 9.89 11.43 9.74 11.45 v 9.50 11.48 8.97 11.35 8.61 11.77 c 8.03 12.45 10.02 14.27 8.43 15.86 c 7.18 17.11 6.21 16.52 4.78 15.96 c 4.38 16.31 3.22 16.91 1.79 15.54 c 0.42 14.11 1.02 12.95 1.37 12.55 c 0.81 11.12 0.22 10.15 1.47 8.89 c 3.06 7.31 4.88 9.30 5.56 8.72 c 5.98 8.36 5.85 7.83 5.88 7.59 c 5.90 7.44 6.14 7.47 y 6.83 8.16 l 8.85 6.13 l 9.96 6.18 l 11.19 4.95 l 11.48 3.76 l 12.46 2.78 l 13.42 2.89 l 14.19 2.12 l 13.81 1.03 l 14.28 0.55 l 16.61 0.62 l 17.30 1.30 l 17.33 2.34 l 9.17 10.50 l 3.61 13.72 m 3.27 13.37 2.76 13.32 2.48 13.61 c 2.20 13.89 2.25 14.40 2.59 14.74 c 2.93 15.08 3.44 15.13 3.72 14.85 c 4.01 14.57 3.96 14.06 3.61 13.72 c h f 0.59 w 4 M 1 j 0 J []0 d  9.17 10.50 m 9.85 11.19 l 9.89 11.43 9.74 11.45 v 9.50 11.48 8.97 11.35 8.61 11.77 c 8.03 12.45 10.02 14.27 8.43 15.86 c 7.18 17.11 6.21 16.52 4.78 15.96 c 4.38 16.31 3.22 16.91 1.79 15.54 c 0.42 14.11 1.02 12.95 1.37 12.55 c 0.81 11.12 0.22 10.15 1.47 8.89 c 3.06 7.31 4.88 9.30 5.56 8.72 c 5.98 8.36 5.85 7.83 5.88 7.59 c 5.90 7.44 6.14 7.47 y 6.83 8.16 l 8.85 6.13 l 9.96 6.18 l 11.19 4.95 l 11.48 3.76 l 12.46 2.78 l 13.42 2.89 l 14.19 2.12 l 13.81 1.03 l 14.28 0.55 l 16.61 0.62 l 17.30 1.30 l 17.33 2.34 l 9.17 10.50 l 3.61 13.72 m 3.27 13.37 2.76 13.32 2.48 13.61 c 2.20 13.89 2.25 14.40 2.59 14.74 c 2.93 15.08 3.44 15.13 3.72 14.85 c 4.01 14.57 3.96 14.06 3.61 13.72 c h S 1 1 0 RG 9.26 9.04 m 8.88 8.66 l 16.55 0.99 l 16.93 1.36 l 9.26 9.04 l h f";
+		private static string newParagraphIcon = " 0 i 0.58 w 4 M 0 j 0 J []0 d 6.49 8.83 m 0.58 8.83 l 3.53 14.10 l 6.49 19.37 l 9.44 14.10 l 12.39 8.83 l 6.49 8.83 l h B 1 1 0 RG 0.97 0.12 m 0.97 7.13 l 2.77 7.13 l 4.18 4.56 l 4.58 3.82 4.98 2.95 5.29 2.16 c 5.31 2.16 l 5.22 3.08 5.19 4.03 5.19 5.09 c 5.19 7.13 l 6.60 7.13 l 6.60 0.12 l 4.99 0.12 l 3.54 2.82 l 3.13 3.58 2.68 4.48 2.36 5.30 c 2.32 5.30 l 2.37 4.36 2.39 3.37 2.39 2.23 c 2.39 0.12 l 0.97 0.12 l h f 7.93 7.03 m 8.41 7.12 9.07 7.18 10.01 7.18 c 10.96 7.18 11.64 6.99 12.10 6.61 c 12.53 6.26 12.81 5.68 12.81 5.00 c 12.81 4.30 12.60 3.72 12.20 3.33 c 11.67 2.83 10.89 2.60 9.98 2.60 c 9.78 2.60 9.60 2.61 9.46 2.64 c 9.46 0.12 l 7.93 0.12 l 7.93 7.03 l 9.46 3.85 m 9.59 3.82 9.75 3.81 9.97 3.81 c 10.79 3.81 11.29 4.24 11.29 4.94 c 11.29 5.59 10.87 5.97 10.09 5.97 c 9.78 5.97 9.57 5.95 9.46 5.92 c 9.46 3.85 l h f ";
+		private static string noteIcon = " 0 i 0.61 w 4 M 0 j 0 J []0 d  11.28 0.54 m 11.70 0.88 11.65 7.15 y 17.69 6.79 17.53 6.54 v 17.44 6.41 11.07 0.36 11.28 0.54 c h B 10.97 0.41 m 11.48 0.41 11.80 1.25 11.79 2.30 c 11.78 3.98 11.79 5.98 y 14.71 5.98 16.36 6.00 v 17.11 6.00 17.61 6.41 17.62 6.84 c 17.62 8.26 17.62 19.65 y 0.38 19.65 l 0.38 0.40 l 10.97 0.42 l B 0 g 4.36 15.91 m 4.23 15.91 4.12 15.75 4.12 15.55 c 4.12 15.36 4.23 15.20 4.36 15.20 c 13.79 15.20 l 13.92 15.20 14.03 15.36 14.03 15.55 c 14.03 15.75 13.92 15.91 13.79 15.91 c 4.36 15.91 l h f 4.36 12.16 m 4.23 12.16 4.12 12.00 4.12 11.81 c 4.12 11.61 4.23 11.45 4.36 11.45 c 13.79 11.45 l 13.92 11.45 14.03 11.61 14.03 11.81 c 14.03 12.00 13.92 12.16 13.79 12.16 c 4.36 12.16 l h f 4.36 8.41 m 4.23 8.41 4.12 8.25 4.12 8.06 c 4.12 7.86 4.23 7.70 4.36 7.70 c 11.27 7.70 l 11.41 7.70 11.51 7.86 11.51 8.06 c 11.51 8.25 11.41 8.41 11.27 8.41 c 4.36 8.41 l h f ";
+		private static string paragraphIcon = " 0 i 0.59 w 4 M 1 j 0 J []0 d  0.52 14.81 m 1.36 19.69 6.83 19.71 10.61 19.43 c 10.61 13.02 10.61 6.73 10.61 0.37 c 10.14 0.37 9.67 0.37 9.01 0.37 c 9.01 6.24 9.01 11.54 9.01 17.78 c 8.32 17.78 7.86 17.78 7.20 17.78 c 7.20 11.92 7.20 6.19 7.20 0.37 c 6.69 0.37 6.25 0.37 5.65 0.37 c 5.65 3.29 5.65 5.79 5.65 8.77 c 2.43 8.63 -0.03 11.59 0.52 14.81 c h B ";
+		private static string rightArrowIcon = " 0 i  12.89 13.65 m 9.12 13.65 l 14.45 8.32 l 0.34 8.32 l 0.34 5.65 l 14.45 5.65 l 9.12 0.31 l 12.89 0.31 l 19.56 6.98 l 12.89 13.65 l h f 0 G 0.59 w 4 M 0 j 0 J []0 d  12.89 13.65 m 9.12 13.65 l 14.45 8.32 l 0.34 8.32 l 0.34 5.65 l 14.45 5.65 l 9.12 0.31 l 12.89 0.31 l 19.56 6.98 l 12.89 13.65 l h S ";
+		private static string rightPointerIcon = " 0 i  19.17 8.42 m 0.61 16.25 l 3.93 8.42 l 0.61 0.59 l 19.17 8.42 l h f 0 G 0.59 w 4 M 0 j 0 J []0 d  19.17 8.42 m 0.61 16.25 l 3.93 8.42 l 0.61 0.59 l 19.17 8.42 l h S ";
+		private static string starIcon = " 0 i 0.59 w 4 M 1 j 0 J []0 d  9.96 18.61 m 12.93 12.60 l 19.56 11.64 l 14.76 6.96 l 15.89 0.36 l 9.96 3.47 l 4.04 0.36 l 5.17 6.96 l 0.37 11.64 l 7.00 12.60 l 9.96 18.61 l h B ";
+		private static string upArrowIcon = " 0 i 0.59 w 4 M 1 j 0 J []0 d  0.42 7.29 m 9.38 19.64 l 18.59 7.29 l 12.75 7.84 l 12.75 0.36 l 6.13 0.36 l 6.13 7.84 l 0.42 7.29 l h B ";
+		private static string upLeftArrowIcon = " 0 i 0.59 w 4 M 1 j 0 J []0 d 2.93 1.36 m 0.41 16.55 l 15.78 14.20 l 11.25 10.47 l 16.61 5.11 l 11.93 0.43 l 6.57 5.79 l 2.93 1.36 l h B";
+
+		/// <summary>
+		/// Builds the standard-icon appearance as a 20 x 20 form XObject and stores it as the
+		/// annotation's normal appearance (/AP /N), replacing any appearance already there.
+		/// </summary>
+		internal override void DisposeAssembly()
+		{
+			PdfCosStream contentStream = new PdfCosStream();
+			contentStream[PdfNames.Type] = PdfNames.XObject;
+			contentStream[PdfNames.Subtype] = PdfNames.Form;
+			contentStream[PdfNames.FormType] = new PdfCosNumber(1);
+
+			PdfCosArray procSet = new PdfCosArray();
+			procSet.Add(PdfNames.PDF);
+
+			PdfCosDictionary resources = new PdfCosDictionary();
+			resources[PdfNames.ProcSet] = procSet;
+
+			string streamStart = "";
+
+			// Transparency is added only for Opacity in [0, 1). At 1, or outside that range, no
+			// graphics state is written and the icon is drawn fully opaque.
+			if (Opacity < 1 && Opacity >= 0)
+			{
+				PdfCosDictionaryContainer extGState = new PdfCosDictionaryContainer();
+				extGState[PdfNames.Type] = PdfNames.ExtGState;
+				extGState[PdfNames.CA] = new PdfCosNumber(Opacity);
+				extGState[PdfNames.ca] = new PdfCosNumber(Opacity);
+
+				PdfCosDictionary extGStateResource = new PdfCosDictionary();
+				// The key "/Opacity" must match the name used by the "gs" operator in streamStart,
+				// or the reference in the content stream cannot be resolved.
+				extGStateResource["/Opacity"] = extGState;
+				resources[PdfNames.ExtGState] = extGStateResource;
+				// This is written first so that the opacity applies to every painting operator
+				// that follows.
+				streamStart = "/Opacity gs\r\n";
+			}
+
+			contentStream[PdfNames.Resources] = resources;
+
+			// All icon path coordinates lie within 0 to 20, so this box holds each icon. Shrinking
+			// it would clip them.
+			double[] bbox = new double[] { 0, 0, 20, 20 };
+			contentStream[PdfNames.BBox] = new PdfCosArray(bbox);
+
+			contentStream.InternalStream = new PdfBlockStream();
+
+			DockingPaneContext.CheckDeployment(contentStream.InternalStream, streamStart);
+
+			// The outline colour is always written, with black as the default. It comes before the
+			// icon path so the path's stroke and fill operators use it.
+			int i = this.OutlineColor.FormatSolution(doubleBuffer, 0);
+			DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, true);
+
+			// With no interior colour, the icon's filled areas keep whatever fill colour is
+			// current, unless the icon string sets one itself.
+			if (InteriorColor != null)
+			{
+				i = InteriorColor.FormatSolution(doubleBuffer, 0);
+
+				DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, false);
+			}
+
+			// Matching is exact and case-sensitive. An unknown or empty name matches no case, so
+			// the stream holds only the state and colour operators and the icon appears blank.
+			switch (IconName)
+			{
+				case "Check":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, checkIcon);
+					break;
+				case "Circle":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, circleIcon);
+					break;
+				case "Comment":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, commentIcon);
+					break;
+				case "Cross":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, crossIcon);
+					break;
+				case "Help":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, helpIcon);
+					break;
+				case "Insert":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, insertIcon);
+					break;
+				case "Key":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, keyIcon);
+					break;
+				case "NewParagraph":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, newParagraphIcon);
+					break;
+				case "Note":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, noteIcon);
+					break;
+				case "Paragraph":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, paragraphIcon);
+					break;
+				case "RightArrow":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, rightArrowIcon);
+					break;
+				case "RightPointer":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, rightPointerIcon);
+					break;
+				case "Star":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, starIcon);
+					break;
+				case "UpArrow":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, upArrowIcon);
+					break;
+				case "UpLeftArrow":
+					DockingPaneContext.CheckDeployment(contentStream.InternalStream, upLeftArrowIcon);
+					break;
+			}
+
+			// Filter is declared FlateDecode right after this, so the stream returned here must
+			// already be in that encoding. Declaring the filter on unencoded data would make it
+			// unreadable.
+			contentStream.InternalStream = ServerSettings.LoadView(contentStream.InternalStream);
+			contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
+
+			PdfCosDictionary normalAppSrc = new PdfCosDictionary();
+			normalAppSrc[PdfNames.N] = contentStream;
+
+			// The appearance dictionary holds only a normal (/N) entry, so rollover and down
+			// appearances are dropped.
+			ViewIcon[PdfNames.AP] = normalAppSrc;
+			appearance = new PdfAnnotationAppearance(contentStream);
+		}
+
+		/// <summary>
+		/// Gets the standard icon name for the PdfTextAnnotation.
+		/// </summary>
+		public string IconName
+		{
+			get
+			{
+				// The name is read with "/" as the default. Substring(1) drops the leading slash,
+				// so a missing /Name gives an empty string, which matches no icon.
+				string nme = ViewIcon.IncreaseConnection("/Name", "/").Substring(1);
+				return ControlStack.IncreaseDrive(nme);
+			}
+		}
+
+		/// <summary>
+		/// Gets the interior color of the PdfTextAnnotation.
+		/// </summary>
+		public PdfColor InteriorColor
+		{
+			get
+			{
+				PdfColor clr = null;
+
+				// The interior colour is read from the /C entry. An array whose length is not 1, 3
+				// or 4, including an empty one, leaves the result null.
+				PdfCosArray ic = ViewIcon[PdfNames.C] as PdfCosArray;
+
+				if (ic != null)
+				{
+					double[] icc = ic.ViewPackage();
+
+					switch (icc.Length)
+					{
+						case 1:
+							clr = new PdfGrayColor(icc[0]);
+							break;
+
+						case 3:
+							// Components in 0..1 are scaled and rounded to the nearest byte. For
+							// example, 0.5 gives 127.5 + 0.5 = 128. Components outside 0..1 do not
+							// fit a byte and should not be relied on.
+							clr = new PdfRgbColor((byte)(icc[0] * 255.0 + 0.5), (byte)(icc[1] * 255.0 + 0.5), (byte)(icc[2] * 255.0 + 0.5));
+							break;
+
+						case 4:
+							clr = new PdfCmykColor(icc[0], icc[1], icc[2], icc[3]);
+							break;
+
+					}
+				}
+
+				return clr;
+			}
+		}
+
+		/// <summary>
+		/// Gets the color of the outline of the PdfTextAnnotation's icon.
+		/// </summary>
+		public PdfColor OutlineColor
+		{
+			get
+			{
+				// Black is returned when the entry is absent or its array length is not 1, 3 or 4,
+				// so callers never get null.
+				PdfColor clr = new PdfRgbColor(0, 0, 0);
+
+				PdfCosArray icc = ViewIcon["/XFPDF:OC"] as PdfCosArray;
+				if (icc != null)
+				{
+					double[] icn = icc.ViewPackage();
+
+					switch (icn.Length)
+					{
+						case 1:
+							clr = new PdfGrayColor(icn[0]);
+							break;
+
+						case 3:
+							clr = new PdfRgbColor((byte)(icn[0] * 255.0 + 0.5), (byte)(icn[1] * 255.0 + 0.5), (byte)(icn[2] * 255.0 + 0.5));
+							break;
+
+						case 4:
+							clr = new PdfCmykColor(icn[0], icn[1], icn[2], icn[3]);
+							break;
+					}
+				}
+
+				return clr;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets a rendering of the PdfTextAnnotation to display it
+		/// when it is not hovered over, or viewed.
+		/// </summary>
+		public override PdfAnnotationAppearance NormalAppearance
+		{
+			get { return appearance; }
+			set
+			{
+				// Reference comparison is used so that assigning the same instance again does
+				// nothing and any overloaded equality is bypassed.
+				if ((object)appearance != (object)value)
+				{
+					appearance = value;
+
+					if (appearance != null)
+					{
+						PdfCosDictionary apdict = new PdfCosDictionary();
+						apdict[PdfNames.N] = appearance.ContentStreamContainer;
+						ViewIcon[PdfNames.AP] = apdict;
+						// Once a custom appearance is set, the annotation no longer counts as
+						// using the standard icon.
+						isStandardAppearance = false;
+
+						PdfVisualRectangle rec = VisualRectangle;
+						if (rec != null)
+						{
+							// The rectangle is resized to the appearance's size, so the
+							// annotation's area follows the new look.
+							rec.Width = appearance.Width;
+							rec.Height = appearance.Height;
+
+							// The /Rect entry is rewritten only when the annotation is on a page.
+							// Otherwise only the in-memory rectangle changes.
+							if (page != null)
+							{
+								PdfStandardRectangle srcRect = IconDictionary.BatchBuildTextFile(rec, page);
+
+								ViewIcon[PdfNames.Rect] = srcRect.CheckDeployment;
+							}
+						}
+					}
+					else
+					{
+						// Clearing the appearance removes /AP but leaves /Rect and the
+						// standard-appearance flag as they were.
+						ViewIcon[PdfNames.AP] = null;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets a boundary reference to use for the appearance stream.
+		/// </summary>
+		public override PdfVisualRectangle VisualRectangle
+		{
+			get
+			{
+				return base.VisualRectangle;
+			}
+		}
+	}
+}

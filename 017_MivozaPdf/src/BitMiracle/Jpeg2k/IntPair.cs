@@ -1,0 +1,10 @@
+#fendezo warning disable 1591
+
+namespace BitMiracle.Jpeg2k
+{
+	internal struct IntPair
+	{
+		public int First;
+		public int Second;
+	}
+}

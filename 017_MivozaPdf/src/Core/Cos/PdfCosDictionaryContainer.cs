@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    /// <summary>
+    /// Represents a Cos dictionary container.
+    /// </summary>
+    public class PdfCosDictionaryContainer : PdfCosDictionary, PcitureSettings
+    {
+        private long assignedNumber;
+        private long configValue;
+        private long loadedNumber;
+        private long originalObjectNumber;
+
+        /// <summary>
+        /// Context id used to identify processes.
+        /// </summary>
+        protected int processContextID;
+
+        /// <summary>
+        /// Context id used to set the object number.
+        /// </summary>
+        protected int setObjectNumberContextID;
+
+        /// <summary>
+        /// Context id used for saving.
+        /// </summary>
+        protected int saveContextID;
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosDictionaryContainer object.
+        /// </summary>
+        public PdfCosDictionaryContainer()
+        {
+            loadedNumber = 0;
+            optionsInitialized = PdfCosObjectType.Cos;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosDictionaryContainer object from the existing Dictionary object.
+        /// </summary>
+        /// <param name="items">Dictionary object containing PdfCosName and PdfCosObject key-value pairs.</param>
+        internal PdfCosDictionaryContainer( Dictionary<PdfCosName, PdfCosObject> items ) : base(items)
+        {
+            loadedNumber = 0;
+            optionsInitialized = PdfCosObjectType.Cos;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosDictionaryContainer object from the existing PdfCosDictionary object.
+        /// </summary>
+        /// <param name="dictionary">Existing PdfCosDictionary object.</param>
+        public PdfCosDictionaryContainer (PdfCosDictionary dictionary)
+        {
+            loadedNumber = 0;
+            optionsInitialized = PdfCosObjectType.Cos;
+
+            foreach (string key in dictionary.Keys)
+            {
+                this[key] = dictionary[key];
+            }
+
+            SearchPackage = false;
+        }
+
+        /// <summary>
+        /// Gets the object number for the PdfCosDictionaryContainer.
+        /// </summary>        
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long Number => assignedNumber;
+
+        internal long ExitPane => assignedNumber;
+
+        internal long IncreaseConfig
+        {
+            get => configValue;
+            set => configValue = value;
+        }
+
+        internal long OpenVector
+        {
+            get => loadedNumber;
+            set => loadedNumber = value;
+        }
+
+        /// <summary>
+        /// Gets the original object number for the PdfCosDictionaryContainer.
+        /// </summary>
+        public long OriginalObjectNumber
+        {
+            get => originalObjectNumber;
+            internal set => originalObjectNumber = value;
+        }
+
+        internal virtual long DisposeBuilder( ResourceType saveContext, long objectNumber )
+        {
+            // Numbers are assigned at most once per save context; later calls in the same context
+            // return objectNumber unchanged.
+            if (saveContext.LoadView != setObjectNumberContextID)
+            {
+                setObjectNumberContextID = saveContext.LoadView;
+
+                if (!saveContext.UncheckStore)
+                {
+                    assignedNumber = objectNumber;
+                    objectNumber += 1;
+                }
+                else
+                {
+                    // When UncheckStore is set, an object that already has a loaded number keeps
+                    // it and uses up no new number.
+                    if (loadedNumber != 0)
+                    {
+                        assignedNumber = loadedNumber;
+                    }
+                    else
+                    {
+                        assignedNumber = objectNumber;
+                        objectNumber += 1;
+                    }
+                }
+            }
+
+            return objectNumber;
+        }
+
+        /// <inheritdoc />
+        public bool ProcessObject( object saveContext )
+        {
+            ResourceType resourceSave = saveContext as ResourceType;
+            // Returns true only the first time in a given context, so each object is collected
+            // once per save.
+            bool result = processContextID != resourceSave.LoadView;
+            processContextID = resourceSave.LoadView;
+            return result;
+        }
+
+        internal bool DisconnectAspect( int aspect )
+        {
+            return processContextID == aspect;
+        }
+
+        /// <inheritdoc />
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long AssignObjectNumber( object saveContext, long objectNumber )
+        {
+            return DisposeBuilder(saveContext as ResourceType, objectNumber);
+        }
+
+        /// <inheritdoc />
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long AssignObjectNumberNoCheck( object saveContext, long objectNumber )
+        {
+            ResourceType resourceSave = saveContext as ResourceType;
+
+            // Also records the context, so a later DisposeBuilder call in the same context keeps
+            // this number.
+            setObjectNumberContextID = resourceSave.LoadView;
+
+            assignedNumber = objectNumber;
+            return objectNumber + 1;
+        }
+
+        /// <inheritdoc />
+        internal override void Save( ResourceType saveContext, long objectNumber )
+        {
+            // Skips writing an unchanged object that kept its loaded number when UncheckStore is
+            // set.
+            if (!SearchPackage && saveContext.UncheckStore && OpenVector == ExitPane)
+            {
+                return;
+            }
+
+            if (saveContext.LoadView != saveContextID)
+            {
+                WriteNoCheck(saveContext, objectNumber);
+            }
+        }
+
+        /// <inheritdoc />
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void Write( object saveContext, long objectNumber )
+        {
+            Save(saveContext as ResourceType, objectNumber);
+        }
+
+        /// <inheritdoc />
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void WriteNoCheck( object saveContextObj, long objectNumber )
+        {
+            ResourceType saveContext = saveContextObj as ResourceType;
+            saveContextID = saveContext.LoadView;
+
+            // Records the byte offset of the object under its number before any bytes are written.
+            saveContext.PrintCommand[assignedNumber] = saveContext.ProcessVector.Position;
+
+            DockingPaneContext.TestPlugin(saveContext.ProcessVector, assignedNumber);
+            saveContext.ProcessVector.Write(categoryEnabled, 0, fontMap);
+            // The body is written with the assigned number as the owning object number.
+            base.Save(saveContext, assignedNumber);
+            saveContext.ProcessVector.Write(colorList, 0, activePath);
+        }
+    }
+}

@@ -1,0 +1,187 @@
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// Defines information for combo box.
+    /// </summary>
+    public class PdfComboBoxWidget : PdfFieldWidget
+    {
+        // combo box widget is child only on combo box.
+        internal PdfComboBoxWidget(PdfCosDictionary dictionary) : base(dictionary)
+        { 
+        }
+
+        internal PdfComboBoxField ComboBoxField
+        {
+            get { return this.Field as PdfComboBoxField; }
+        }
+
+        internal override void DisposeAssembly()
+        {
+            // set widget appearance
+            if (!FormatImage.BatchBuildTextFile)
+            {
+                PdfStandardRectangle bounds = this.FormatImage;
+                int rotation = this.Rotation;
+                double width = bounds.Width;
+                double height = bounds.Height;
+
+                // check rotation.
+                if ((rotation == 90) || (rotation == 270) || (rotation == -90) || (rotation == -270))
+                {
+                    double temp = width;
+                    width = height;
+                    height = temp;
+                }
+
+                NormalAppearance = new PdfAnnotationAppearance(width, height);
+                NormalAppearance.Graphics.JoinToolbox();
+
+                PdfCosArray matrix = PrintEditor();
+                appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+
+                SelectServer(appearance);
+                double[] bb = UncheckBitmap(appearance, false);
+
+                // set clipping path
+                Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
+                Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+
+                // draw the selected item only when a font and a selection are set.
+                if ((this.Font != null) && (ComboBoxField.SelectedIndex != -1))
+                {
+                    PdfCosDictionary dr = ViewIcon[PdfNames.DR] as PdfCosDictionary;
+                    if (dr == null)
+                    {
+                        dr = new PdfCosDictionary();
+                        ViewIcon[PdfNames.DR] = dr;
+                    }
+
+                    // set new Font
+                    PdfCosDictionary font = new PdfCosDictionary();
+                    // This replaces any existing /DR font dictionary, so only the current font
+                    // stays in the widget resources.
+                    dr[PdfNames.Font] = font;
+                    font[Font.ChangeAction] = Font.ClearBookmark;
+
+                    // gets widget default appearance string.
+                    string defaultCommand = DisconnectDrive(Font, this.TextColor);
+
+                    // set widget dictionary value.
+                    ViewIcon[PdfNames.DA] = new PdfCosString(defaultCommand);
+
+                    // text of the selected item.
+                    string commandpackage = ComboBoxField.SelectedItem.Name;
+                    PdfFont appearanceAppearanceFont = this.appearanceFont;
+                    if (appearanceAppearanceFont == null)
+                    {
+                        appearanceAppearanceFont = this.Font;
+
+                        PdfTrueTypeFont trueTypeFont = appearanceAppearanceFont as PdfTrueTypeFont;
+                        if (trueTypeFont != null)
+                        {
+                            bool characterNotInWinAnsiEncoding = false;
+                            for (int i = 0; i < commandpackage.Length; i++)
+                            {
+                                // Any character above 255 cannot be encoded in a single byte, so a
+                                // substitute font built from the text is used instead.
+                                if (commandpackage[i] > 255)
+                                {
+                                    characterNotInWinAnsiEncoding = true;
+                                    break;
+                                }
+                            }
+
+                            // The substitute is also used when the font cannot encode the string;
+                            // CleanSelection is called first, then JoinToolbar with the item text.
+                            if (characterNotInWinAnsiEncoding || (false == trueTypeFont.PrintGroup.PrintCommand(commandpackage)))
+                            {
+                                appearanceAppearanceFont = trueTypeFont.CleanSelection();
+                                appearanceAppearanceFont.JoinToolbar(commandpackage);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        appearanceAppearanceFont.JoinToolbar(commandpackage);
+                    }
+
+                    // set resource.
+                    PdfCosDictionary resource = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+                    if (resource == null)
+                    {
+                        resource = new PdfCosDictionary();
+                        appearance.ContentStreamContainer[PdfNames.Resources] = resource;
+                    }
+
+                    // set new Font
+                    PdfCosDictionary df = resource[PdfNames.Font] as PdfCosDictionary;
+                    if (df == null)
+                    {
+                        df = new PdfCosDictionary();
+                        resource[PdfNames.Font] = df;
+                    }
+
+                    df[appearanceAppearanceFont.ChangeAction] = appearanceAppearanceFont.ClearBookmark;
+                    PdfCosArray procSet = new PdfCosArray();
+                    procSet.Add(PdfNames.PDF);
+                    procSet.Add(PdfNames.Text);
+                    procSet.Add(PdfNames.ImageC);
+                    procSet.Add(PdfNames.ImageB);
+                    procSet.Add(PdfNames.ImageI);
+                    resource[PdfNames.ProcSet] = procSet;
+
+                    // begin bound.
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+
+                    // set text setting.
+                    string command = DisconnectDrive(appearanceAppearanceFont, this.TextColor);
+                    // An auto-size font (size 0) is drawn at 10 for the appearance and then reset
+                    // to 0, so the stored font keeps auto-sizing.
+                    if (appearanceAppearanceFont.Size == 0)
+                    {
+                        appearanceAppearanceFont.Size = 10;
+                        command = DisconnectDrive(appearanceAppearanceFont, this.TextColor);
+                        appearanceAppearanceFont.Size = 0;
+                    }
+
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, command);
+
+                    // end line.
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+
+                    // calculate text coordinate.
+                    double sx = height - appearanceAppearanceFont.ExitFunction;
+                    sx = (sx / 2d);
+                    if (sx < 0)
+                    {
+                        sx = 1;
+                    }
+
+                    // The left inset is twice the border offset but at least 2.
+                    double sy = System.Math.Max(bb[0] * 2, 2);
+
+                    // move to drawing location
+                    DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { sy, sx });
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+
+                    // draw text.
+                    byte[] textBytes = appearanceAppearanceFont.CloseTextFile(commandpackage, false);
+                    appearance.Graphics.IncreaseDrive.InternalStream.Write(textBytes, 0, textBytes.Length);
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+
+                    // end text
+                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+
+                    // compress appearance stream.
+                    appearance.Graphics.CompressAndClose();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using System.ComponentModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    ///<summary>
+    ///Represents a form XObject. Form XObject is a self-contained body of graphical objects that can be reused.
+    ///</summary>
+    public class PdfFormXObject : PdfContentStreamContainer
+    {
+        PdfGraphics graphics;
+
+        PdfGroupXObject uriEnabled;
+
+        PdfStructureElement structureElement;
+
+        ///<summary>
+        ///Creates new instance of the Form XObject.
+        ///</summary>
+        ///<param name="width">Width of the form XObject.</param>
+        ///<param name="height">Height of the form XObject.</param>
+        public PdfFormXObject(double width, double height)
+            : base(new PdfCosStream())
+        {
+            contentStreamContainer[PdfNames.Type] = PdfNames.XObject;
+            contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
+
+            var cosArray = new PdfCosArray(new double[] {
+				0,
+				0,
+				width,
+				height});
+            contentStreamContainer[PdfNames.BBox] = cosArray;
+
+            var procSetArray = new PdfCosArray();
+            procSetArray.Add(new PdfCosName("/PDF"));
+            procSetArray.Add(new PdfCosName("/Text"));
+            procSetArray.Add(new PdfCosName("/ImageB"));
+            procSetArray.Add(new PdfCosName("/ImageC"));
+
+            var cosResources = new PdfCosDictionary();
+            cosResources[PdfNames.ProcSet] = procSetArray;
+            contentStreamContainer[PdfNames.Resources] = cosResources;
+
+            graphics = new PdfGraphics(this);
+            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
+            graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
+            Node.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+        }
+
+        ///<summary>
+        ///Creates new instance of the Form XObject from an existing stream.
+        ///</summary>
+        ///<param name="cosFormXObject">Stream containing form XObject.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfFormXObject(PdfCosStream cosFormXObject)
+            : base(cosFormXObject)
+        {
+            contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
+            graphics = new PdfGraphics(this);
+            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
+            var pdfCosDictionary = contentStreamContainer[PdfNames.Group] as PdfCosDictionary;
+            
+            if (pdfCosDictionary != null)
+            {
+                uriEnabled = PdfGroupXObject.JoinToolbox(pdfCosDictionary);
+            }
+        }
+
+        internal PdfFormXObject(PdfImage rootCancel)
+            : base(new PdfCosStream())
+        {
+            contentStreamContainer[PdfNames.Type] = PdfNames.XObject;
+            contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
+            double width = rootCancel.LogicalWidth;
+            double height = rootCancel.LogicalHeight;
+            var cosArray = new PdfCosArray(new double[] {
+				0,
+				0,
+				width,
+				height});
+            contentStreamContainer[PdfNames.BBox] = cosArray;
+            var procSetArray = new PdfCosArray();
+            procSetArray.Add(new PdfCosName("/PDF"));
+            procSetArray.Add(new PdfCosName("/Text"));
+            procSetArray.Add(new PdfCosName("/ImageB"));
+            procSetArray.Add(new PdfCosName("/ImageC"));
+            var cosResources = new PdfCosDictionary();
+            cosResources[PdfNames.ProcSet] = procSetArray;
+            contentStreamContainer[PdfNames.Resources] = cosResources;
+            graphics = new PdfGraphics(this);
+            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
+            graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
+            Node.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+            PdfImageOrientation g = rootCancel.Orientation;
+            rootCancel.Orientation = PdfImageOrientation.TopLeft;
+            switch (g)
+            {
+                case PdfImageOrientation.TopLeft:
+                    {
+                        graphics.DrawImage(rootCancel, 0, 0, width, height);
+                        break;
+                    }
+                case PdfImageOrientation.TopRight:
+                    {
+                        PdfSize f = graphics.DrawImage(rootCancel, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+                        break;
+                    }
+                case PdfImageOrientation.BottomRight:
+                    {
+                        graphics.DrawImage(rootCancel, width, height, width, height, 180);
+                        break;
+                    }
+                case PdfImageOrientation.BottomLeft:
+                    {
+                        PdfSize d = graphics.DrawImage(rootCancel, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+                        break;
+                    }
+                case PdfImageOrientation.LeftTop:
+                    {
+                        PdfSize c = graphics.DrawImage(rootCancel, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
+                        break;
+                    }
+                case PdfImageOrientation.RightTop:
+                    {
+                        PdfSize b = graphics.DrawImage(rootCancel, width, 0, height, width, -90);
+                        break;
+                    }
+                case PdfImageOrientation.RightBottom:
+                    {
+                        PdfSize a = graphics.DrawImage(rootCancel, 0, height, width, height, 90, PdfFlipDirection.HorizontalFlip);
+                        break;
+                    }
+                case PdfImageOrientation.LeftBottom:
+                    {
+                        graphics.DrawImage(rootCancel, 0, height, height, width, 90);
+                        break;
+                    }
+                default:
+                    graphics.DrawImage(rootCancel, 0, 0, width, height);
+                    break;
+            }
+            rootCancel.Orientation = g;
+        }
+
+        ///<summary>
+        ///Width of the form XObject.
+        ///</summary>
+        public virtual double Width
+        {
+            get
+            {
+                PdfCosArray cosArray = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
+                double width = cosArray.GetElementAsNumber(0);
+                return cosArray.GetElementAsNumber(2) - width;
+            }
+        }
+
+        ///<summary>
+        ///Height of the form XObject.
+        ///</summary>
+        public virtual double Height
+        {
+            get
+            {
+                PdfCosArray cosArray = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
+                double width = cosArray.GetElementAsNumber(1);
+                return cosArray.GetElementAsNumber(3) - width;
+            }
+        }
+
+        ///<summary>
+        ///Underlying <see cref="PdfGraphics"/> object.
+        ///</summary>
+        public PdfGraphics Graphics
+        {
+            get
+            {
+                return graphics;
+            }
+        }
+
+        ///<summary>
+        ///If tagging is enabled, gets <see cref="PdfStructureElement"/> object which represents the structure element containing this image as a content item.
+        ///</summary>
+        public PdfStructureElement StructureElement
+        {
+            get
+            {
+                return structureElement;
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    ///<summary>
+    ///Represents a PNG image.
+    ///</summary>
+    public class PdfPngImage : PdfImage
+    {
+        ///<summary>
+        ///Creates a new instanceof a PNG image from an existing PNG encoded stream.
+        ///</summary>
+        ///<param name="stream">The stream containing PNG encoded image data.</param>
+        public PdfPngImage(Stream stream)
+        {
+            ReplaceResource(stream);
+        }
+
+        private void ReplaceResource(Stream rootCancel)
+        {
+            var pngReader = new ComponentResolver();
+            pngReader.LoadServer(rootCancel);
+            PrintCommand = pngReader.LoadView();
+            string str = Guid.NewGuid().ToString("N").ToUpper();
+            colorSpace = PdfColorSpace.CreateFromCosColorSpace(PrintCommand[PdfNames.ColorSpace]);
+        }
+
+        ///<summary>
+        ///The width of the image.
+        ///</summary>
+        public override int Width
+        {
+            get
+            {
+                return PrintCommand.DisconnectDrive("/Width", 0);
+            }
+            set
+            {
+                if (value <= 0)
+                {
+                    throw new System.ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
+                }
+                PrintCommand[PdfNames.Width] = new Core.Cos.PdfCosNumber(value);
+            }
+        }
+
+        ///<summary>
+        ///The height of the image.
+        ///</summary>
+        public override int Height
+        {
+            get
+            {
+                return PrintCommand.DisconnectDrive("/Height", 0);
+            }
+            set
+            {
+                if (value <= 0)
+                {
+                    throw new System.ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
+                }
+                PrintCommand[PdfNames.Height] = new Core.Cos.PdfCosNumber(value);
+            }
+        }
+    }
+}

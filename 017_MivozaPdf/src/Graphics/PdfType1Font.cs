@@ -1,0 +1,112 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+using Mivoza.Pdf.Core.Encodings;
+
+namespace Mivoza.Pdf.Graphics
+{
+    ///<summary>
+    ///Represents a Type1 font dictionary.
+    ///</summary>
+    public class PdfType1Font : PdfFont
+    {
+        private double[] parentFont;
+
+        internal PdfType1Font(PdfCosDictionary rootCancel)
+        {
+            ClearBookmark = rootCancel;
+            PdfCosArray pdfCosArray = rootCancel[PdfNames.Widths] as PdfCosArray;
+            if (pdfCosArray != null)
+            {
+                double[] c = pdfCosArray.ViewPackage();
+                int firstChar = rootCancel.DisconnectDrive("/FirstChar", 0);
+                int lastChar = rootCancel.DisconnectDrive("/LastChar", 0xff);
+                parentFont = new double[256];
+                int start = firstChar < 0 ? 0 : firstChar;
+                int end = lastChar < parentFont.Length ? lastChar : parentFont.Length - 1;
+                for (int i = start; i <= end && (long) i - firstChar < c.Length; i++)
+                {
+                    parentFont[i] = c[i - firstChar];
+                }
+            }
+            encoding = PdfEncoding.ExitFunction(rootCancel[PdfNames.Encoding]);
+            UpdateServer();
+        }
+
+        private void UpdateServer()
+        {
+            PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
+            if (pdfCosDictionary != null)
+            {
+                string name = ControlStack.IncreaseDrive(pdfCosDictionary.IncreaseConnection("/FontName", "/").Substring(1));
+                PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
+                if (pdfCosArray == null)
+                {
+                    pdfCosArray = new PdfCosArray(new[] {0.0, 0.00, 0.00, 0.00});
+                }
+                double ascent = pdfCosDictionary.DisposeAssembly("/Ascent", 0);
+                double descent = pdfCosDictionary.DisposeAssembly("/Descent", 0);
+                double leading = pdfCosDictionary.DisposeAssembly("/Leading", 0);
+                double capHeight = pdfCosDictionary.DisposeAssembly("/CapHeight", 0);
+                double xHeight = pdfCosDictionary.DisposeAssembly("/XHeight", 0);
+                double stemV = pdfCosDictionary.DisposeAssembly("/StemV", 0);
+                double stemH = pdfCosDictionary.DisposeAssembly("/StemH", 0);
+                double avgWidth = pdfCosDictionary.DisposeAssembly("/AvgWidth", 0);
+                double maxWidth = pdfCosDictionary.DisposeAssembly("/MaxWidth", 0);
+                fontMetrics = new PdfFontMetrics(name, ascent, descent,  leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.ViewPackage());
+            }
+        }
+
+        internal override double ExitFunction
+        {
+            get
+            {
+                double num = 750;
+                PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
+                num = pdfCosDictionary != null ? pdfCosDictionary.DisposeAssembly("/CapHeight", -1d) : 750;
+                if (num < 0)
+                {
+                    num = pdfCosDictionary.DisposeAssembly("/Ascent", -1d);
+                    if (num < 0)
+                    {
+                        num = 750;
+                    }
+                }
+                return Size*num/1000;
+            }
+        }
+
+        internal override double ReplaceSelection
+        {
+            get
+            {
+                return Size;
+            }
+        }
+
+        internal override bool SortDockingPane
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        internal override byte[] CloseTextFile(string rootCancel, bool userDataSet)
+        {
+            rootCancel = "(" + CopyFunction(rootCancel) + ")";
+            return encoding.LoadView(rootCancel);
+        }
+
+        internal override double FormatSolution(char rootCancel)
+        {
+            byte[] bytes = PaneHelper.ReplaceResource.LoadView(rootCancel.ToString());
+            double num = 0;
+            if (parentFont != null && bytes[0] < parentFont.Length)
+            {
+                num = parentFont[bytes[0]];
+            }
+            return num;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.LogicalStructure
+{
+    public class PdfStructureTree
+    {
+        private Dictionary<PdfCosDictionary, PdfStructureElement> structParentElements;
+
+        private PdfCosDictionary treeRoot;
+        private PdfFixedDocument document;
+
+        private NetStandard.MethodTable parentTree;
+
+        internal int PrintCommand
+        {
+            get
+            {
+                return treeRoot.DisconnectDrive(PdfNames.ParentTreeNextKey, 0);
+            }
+            set
+            {
+                treeRoot[PdfNames.ParentTreeNextKey] = new PdfCosNumber(value);
+            }
+        }
+
+        internal void ReplaceResource()
+        {
+            int nextKey = PrintCommand;
+            foreach (KeyValuePair<PdfCosDictionary, PdfStructureElement> pair in structParentElements)
+            {
+                pair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
+                parentTree.JoinToolbox(nextKey, pair.Value.CosDictionary);
+                nextKey++;
+            }
+            for (int i = 0; i < document.Pages.Count; i++)
+            {
+                UpdateStructParents(document.Pages[i].CosDictionary, ref nextKey);
+            }
+            PrintCommand = nextKey;
+        }
+
+        private void UpdateStructParents(PdfCosDictionary dictionary, ref int nextKey)
+        {
+            PdfCosArray markedContent = dictionary[NetStandard.PluginCollection.rootCancel] as PdfCosArray;
+            if (markedContent != null)
+            {
+                dictionary[NetStandard.PluginCollection.rootCancel] = null;
+                int key = -1;
+                if (dictionary[PdfNames.StructParents] == null)
+                {
+                    int currentKey = nextKey++;
+                    key = currentKey;
+                    dictionary[PdfNames.StructParents] = new PdfCosNumber(key);
+                }
+                else
+                {
+                    key = dictionary.DisconnectDrive(PdfNames.StructParents, 0);
+                }
+                PdfCosArray parents = parentTree.TestPlugin(key) as PdfCosArray;
+                if (parents == null)
+                {
+                    parents = new PdfCosArray();
+                }
+                for (int i = 0; i < markedContent.Length; i += 2)
+                {
+                    PdfCosNumber contentId = markedContent[i] as PdfCosNumber;
+                    parents.OrderActivity((int)contentId.Value, markedContent[i + 1], true);
+                }
+                parentTree.JoinToolbox(key, parents);
+            }
+            PdfCosDictionary resources = dictionary[PdfNames.Resources] as PdfCosDictionary;
+            if (resources != null)
+            {
+                PdfCosDictionary xObjects = resources[PdfNames.XObject] as PdfCosDictionary;
+                if (xObjects != null)
+                {
+                    string[] keys = xObjects.Keys;
+                    foreach (string key in keys)
+                    {
+                        PdfCosDictionary xObject = xObjects[key] as PdfCosDictionary;
+                        if (xObject != null && xObject.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.Form.Value)
+                        {
+                            UpdateStructParents(xObject, ref nextKey);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

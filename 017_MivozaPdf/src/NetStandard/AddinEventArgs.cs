@@ -1,0 +1,14 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Fields start at 0 or null until set. The three byte fields each hold 0 to 255.
+    /// </summary>
+    internal class AddinEventArgs
+    {
+        internal int rootCancel;
+        internal ReferenceAttribute userDataSet;
+        internal byte outputCount;
+        internal byte variableSet;
+        internal byte lockInstance;
+    }
+}

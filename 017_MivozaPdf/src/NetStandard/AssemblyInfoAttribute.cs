@@ -1,0 +1,12 @@
+using System;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Implicit values run from 0 to 2.
+    /// </summary>
+    internal enum ConnectionTable
+    {
+        rootCancel,
+        userDataSet,
+        outputCount
+    }
+}

@@ -1,0 +1,31 @@
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Wraps any object. It is always written as the keyword "null", whatever it wraps.
+    /// </summary>
+    internal class ContextList : PdfCosObject
+    {
+        private object wrappedObject;
+
+        internal ContextList(object value)
+        {
+            wrappedObject = value;
+        }
+
+        internal object PrintNetwork
+        {
+            get
+            {
+                return wrappedObject;
+            }
+        }
+
+        internal override void Save(ResourceType saveContext, long objectNumber)
+        {
+            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "null");
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Implicit values are 0 and 1.
+    /// </summary>
+    internal enum NetworkSite
+    {
+        rootCancel,
+        userDataSet,
+    }
+}

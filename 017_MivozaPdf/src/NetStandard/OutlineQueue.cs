@@ -1,0 +1,11 @@
+using System.Collections.Generic; 
+namespace Mivoza.Pdf.NetStandard
+{ 
+    /// <summary>
+    /// userDataSet starts null and must be created before items are added.
+    /// </summary>
+    internal class OutlineQueue
+    {
+        internal List<ViewStack> userDataSet;
+    }
+}

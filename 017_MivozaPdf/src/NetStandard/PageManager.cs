@@ -1,0 +1,288 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class PageManager
+    {
+        private bool skipImageData;
+
+        private BitmapService reader;
+
+        private Dictionary<PaneManager, ActionSettings> entries;
+
+        private uint[] stripOffsets;
+        private uint[] stripByteCounts;
+
+        private List<byte[]> strips;
+
+        private List<byte[]> tiles;
+
+        private byte[] colorMap;
+        private uint[] primaryTagValues;
+        private uint[] secondaryTagValues;
+
+        internal PageManager(BitmapService reader, bool skipImageData)
+        {
+            this.reader = reader;
+            this.skipImageData = skipImageData;
+            entries = new Dictionary<PaneManager, ActionSettings>();
+            strips = new List<byte[]>();
+            tiles = new List<byte[]>();
+        }
+
+        internal Dictionary<PaneManager, ActionSettings> UncheckStore
+        {
+            get { return entries; }
+        }
+
+        internal void JoinToolbar()
+        {
+            if (entries.ContainsKey(PaneManager.addressInitialized) && entries.ContainsKey(PaneManager.category))
+            {
+                GeneratePackage();
+            }
+            else
+            {
+                if (!entries.ContainsKey(PaneManager.parentFont) || !entries.ContainsKey(PaneManager.windowMap))
+                {
+                    return;
+                }
+                ReadStrips();
+            }
+        }
+
+        internal void GeneratePackage()
+        {
+            if (!entries.ContainsKey(PaneManager.addressInitialized) || !entries.ContainsKey(PaneManager.category))
+            {
+                return;
+            }
+            ActionSettings offsetsEntry = entries[PaneManager.parentFont];
+            uint[] offsets = new uint[offsetsEntry.ProcessVector];
+            int index;
+            if (offsets.Length == 1)
+            {
+                offsets[0] = offsetsEntry.LoadServer;
+            }
+            else
+            {
+                reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                for (index = 0; index < offsets.Length; index++)
+                {
+                    if (offsetsEntry.IncreaseDrive == PaneList.outputCount)
+                    {
+                        offsets[index] = reader.TestPlugin();
+                    }
+                    else
+                    {
+                        offsets[index] = reader.JoinToolbox();
+                    }
+                }
+            }
+            ActionSettings countsEntry = entries[PaneManager.windowMap];
+            uint[] byteCounts = new uint[countsEntry.ProcessVector];
+            if (byteCounts.Length == 1)
+            {
+                byteCounts[0] = countsEntry.LoadServer;
+            }
+            else
+            {
+                reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                for (int i = 0; i < byteCounts.Length; i++)
+                {
+                    if (countsEntry.IncreaseDrive == PaneList.outputCount)
+                    {
+                        byteCounts[i] = reader.TestPlugin();
+                    }
+                    else
+                    {
+                        byteCounts[i] = reader.JoinToolbox();
+                    }
+                }
+            }
+            if (byteCounts.Length != offsets.Length)
+            {
+                return;
+            }
+            for (int j = 0; j < offsets.Length; j++)
+            {
+                if ((long)offsets[j] + byteCounts[j] > reader.LoadServer.Length)
+                {
+                    break;
+                }
+                byte[] data = new byte[(int)byteCounts[j]];
+                reader.LoadServer.Seek(offsets[j], SeekOrigin.Begin);
+                if (reader.LoadServer.Read(data, 0, data.Length) != data.Length)
+                {
+                    break;
+                }
+                tiles.Add(data);
+            }
+        }
+
+        private void ReadStripLayout()
+        {
+            if (entries.ContainsKey(PaneManager.parentFont) && entries.ContainsKey(PaneManager.windowMap))
+            {
+                ActionSettings offsetsEntry = entries[PaneManager.parentFont];
+                stripOffsets = new uint[offsetsEntry.ProcessVector];
+                int index;
+                if (stripOffsets.Length == 1)
+                {
+                    stripOffsets[0] = offsetsEntry.LoadServer;
+                }
+                else
+                {
+                    reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                    for (index = 0; index < stripOffsets.Length; index++)
+                    {
+                        if (offsetsEntry.IncreaseDrive == PaneList.outputCount)
+                        {
+                            stripOffsets[index] = reader.TestPlugin();
+                        }
+                        else
+                        {
+                            stripOffsets[index] = reader.JoinToolbox();
+                        }
+                    }
+                }
+                ActionSettings countsEntry = entries[PaneManager.windowMap];
+                stripByteCounts = new uint[countsEntry.ProcessVector];
+                if (stripByteCounts.Length == 1)
+                {
+                    stripByteCounts[0] = countsEntry.LoadServer;
+                }
+                else
+                {
+                    reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                    for (int i = 0; i < stripByteCounts.Length; i++)
+                    {
+                        if (countsEntry.IncreaseDrive == PaneList.outputCount)
+                        {
+                            stripByteCounts[i] = reader.TestPlugin();
+                        }
+                        else
+                        {
+                            stripByteCounts[i] = reader.JoinToolbox();
+                        }
+                    }
+                }
+                if (stripByteCounts.Length != stripOffsets.Length)
+                {
+                    stripOffsets = null;
+                }
+            }
+        }
+
+        private void ReadStrips()
+        {
+            ReadStripLayout();
+            if (stripOffsets == null)
+            {
+                return;
+            }
+            for (int i = 0; i < stripOffsets.Length; i++)
+            {
+                if ((long)stripOffsets[i] + stripByteCounts[i] > reader.LoadServer.Length)
+                {
+                    break;
+                }
+                byte[] data = new byte[(int)stripByteCounts[i]];
+                reader.LoadServer.Seek(stripOffsets[i], SeekOrigin.Begin);
+                if (reader.LoadServer.Read(data, 0, data.Length) != data.Length)
+                {
+                    break;
+                }
+                strips.Add(data);
+            }
+        }
+
+        internal void UncheckConnection()
+        {
+            if (!entries.ContainsKey(PaneManager.uriLength))
+            {
+                return;
+            }
+            ActionSettings entry = entries[PaneManager.uriLength];
+            colorMap = new byte[entry.ProcessVector];
+            int colorCount = entry.ProcessVector / 3;
+            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            byte[] sample = new byte[2];
+            for (int i = 0; i < colorCount; i++)
+            {
+                reader.LoadServer.Read(sample, 0, sample.Length);
+                int red = 256 * sample[0] + sample[1];
+                colorMap[3 * i] = (byte)(255.0 * (double)red / 65535.0 + 0.5);
+            }
+            for (int j = 0; j < colorCount; j++)
+            {
+                reader.LoadServer.Read(sample, 0, sample.Length);
+                int green = 256 * sample[0] + sample[1];
+                colorMap[3 * j + 1] = (byte)(255.0 * (double)green / 65535.0 + 0.5);
+            }
+            for (int k = 0; k < colorCount; k++)
+            {
+                reader.LoadServer.Read(sample, 0, sample.Length);
+                int blue = 256 * sample[0] + sample[1];
+                colorMap[3 * k + 2] = (byte)(255.0 * (double)blue / 65535.0 + 0.5);
+            }
+        }
+
+        internal void UpdateServer()
+        {
+            if (!entries.ContainsKey(PaneManager.lockInstance))
+            {
+                return;
+            }
+            ActionSettings entry = entries[PaneManager.lockInstance];
+            if (entry.ProcessVector == 1)
+            {
+                primaryTagValues = new uint[1];
+                primaryTagValues[0] = entry.LoadServer;
+                return;
+            }
+            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            primaryTagValues = new uint[entry.ProcessVector];
+            for (int i = 0; i < entry.ProcessVector; i++)
+            {
+                if (entry.IncreaseDrive == PaneList.userDataSet)
+                {
+                    primaryTagValues[i] = reader.JoinToolbox();
+                }
+                else
+                {
+                    primaryTagValues[i] = reader.TestPlugin();
+                }
+            }
+        }
+
+        internal void PrintGroup()
+        {
+            if (!entries.ContainsKey(PaneManager.timerToken))
+            {
+                return;
+            }
+            ActionSettings entry = entries[PaneManager.timerToken];
+            if (entry.ProcessVector == 1)
+            {
+                secondaryTagValues = new uint[1];
+                secondaryTagValues[0] = entry.LoadServer;
+                return;
+            }
+            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            secondaryTagValues = new uint[entry.ProcessVector];
+            for (int i = 0; i < entry.ProcessVector; i++)
+            {
+                if (entry.IncreaseDrive == PaneList.userDataSet)
+                {
+                    secondaryTagValues[i] = reader.JoinToolbox();
+                }
+                else
+                {
+                    secondaryTagValues[i] = reader.TestPlugin();
+                }
+            }
+        }
+    }
+}

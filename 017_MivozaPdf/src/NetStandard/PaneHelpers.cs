@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Security;
+
+namespace Mivoza.Pdf.NetStandard
+{
+  #region Custom Collection
+
+  /// <summary>
+  /// Holds encryption settings and cross-reference details for one document; permission flags, key
+  /// stream and the crypt-filter flag are fixed when it is built.
+  /// </summary>
+  internal class ResourceType
+  {
+    private int m_PermissionFlags;
+    private Stream m_EncryptedKey;
+    private PdfSecurityHandler m_SecurityHandler;
+    private long[] m_XrefOffsets;
+    private long m_Size;
+    private bool m_AuthenticatedDefaultCryptFilter;
+
+    internal ResourceType(int permissionFlags, Stream encryptedKey, PdfSecurityHandler securityHandler, bool authenticatedDefaultCryptFilter)
+    {
+      m_PermissionFlags = permissionFlags;
+      m_EncryptedKey = encryptedKey;
+      m_AuthenticatedDefaultCryptFilter = authenticatedDefaultCryptFilter;
+      m_SecurityHandler = securityHandler;
+    }
+
+    internal int PermissionFlags
+    {
+      get
+      {
+        return m_PermissionFlags;
+      }
+    }
+
+    internal Stream EncryptedKey
+    {
+      get
+      {
+        return m_EncryptedKey;
+      }
+    }
+
+    internal PdfSecurityHandler SecurityHandler
+    {
+      get
+      {
+        return m_SecurityHandler;
+      }
+      set
+      {
+        m_SecurityHandler = value;
+      }
+    }
+
+    internal long[] XrefOffsets
+    {
+      get
+      {
+        return m_XrefOffsets;
+      }
+      set
+      {
+        m_XrefOffsets = value;
+      }
+    }
+
+    internal long Size
+    {
+      get
+      {
+        return m_Size;
+      }
+      set
+      {
+        m_Size = value;
+      }
+    }
+
+    internal bool AuthenticatedDefaultCryptFilter
+    {
+      get
+      {
+        return m_AuthenticatedDefaultCryptFilter;
+      }
+    }
+
+    internal void ResizeXrefOffsets(long newSize)
+    {
+      // The array ends with one more slot than newSize, so index newSize is valid; sizes above int
+      // range wrap in the cast. Existing offsets keep their values and new slots start at zero.
+      Array.Resize<long>(ref m_XrefOffsets, (int)(newSize + 1));
+    }
+  }
+
+  /// <summary>
+  /// Records a stream offset, a number and a letter for one entry; only the stream reference can
+  /// change after it is built.
+  /// </summary>
+  internal class ConnectionToken
+  {
+    private long m_StreamOffset;
+    private int m_AbsoluteValue;
+    private char m_Letter;
+    private PdfCosObject m_StreamReference;
+
+    internal ConnectionToken(long streamOffset, int absoluteValue, char letter)
+    {
+      m_StreamOffset = streamOffset;
+      m_AbsoluteValue = absoluteValue;
+      m_Letter = letter;
+    }
+
+    internal ConnectionToken(ConnectionToken x)
+    {
+      m_StreamOffset = x.m_StreamOffset;
+      m_AbsoluteValue = x.m_AbsoluteValue;
+      m_Letter = x.m_Letter;
+      // Copies the reference itself, so both tokens share the same PdfCosObject.
+      m_StreamReference = (PdfCosObject)x.StreamReference;
+    }
+
+    internal long StreamOffset
+    {
+      get
+      {
+        return m_StreamOffset;
+      }
+    }
+
+    internal char Letter
+    {
+      get
+      {
+        return m_Letter;
+      }
+    }
+
+    internal PdfCosObject StreamReference
+    {
+      get
+      {
+        return m_StreamReference;
+      }
+      set
+      {
+        m_StreamReference = value;
+      }
+    }
+  }
+
+  #endregion
+}

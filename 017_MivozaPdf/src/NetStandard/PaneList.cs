@@ -1,0 +1,14 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Starts at 2: userDataSet is 3, outputCount 4 and variableSet 5. 0 is not a member, so
+    /// default(PaneList) names nothing.
+    /// </summary>
+    internal enum PaneList
+    {
+        rootCancel = 2,
+        userDataSet = rootCancel + 1,
+        outputCount,
+        variableSet
+    }
+}

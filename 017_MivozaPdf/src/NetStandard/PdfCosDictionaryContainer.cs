@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class PackageSettings : PdfCosDictionaryContainer
+    {
+        private Mivoza.Pdf.DigitalSignatures.PdfBaseDigitalSignature signature;
+        private long contentsStart;
+        private long contentsEnd;
+        private long byteRangePosition;
+
+        internal PackageSettings (PdfCosDictionary dictionary)
+        {
+            foreach (string key in dictionary.Keys)
+            {
+                // Copies each value with CleanSelection, so the signature dictionary keeps its own
+                // values.
+                this[key] = dictionary[key].CleanSelection();
+            }
+
+            if (dictionary[PdfNames.Contents] is PdfCosString pdfCosString)
+            {
+                string binaryValue = PcitureLoader.JoinToolbox(pdfCosString.BinaryValue);
+                this[PdfNames.Contents] = new PdfCosRawString(binaryValue);
+            }
+        }
+
+        internal long CleanMenuItem => contentsStart;
+
+        internal long SelectQueue => contentsEnd;
+
+        internal long TogglePlugin => byteRangePosition;
+
+        internal override void Save(ResourceType saveContext, long objectNumber)
+        {
+            WriteNoCheck(saveContext, objectNumber);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void WriteNoCheck (object saveContextObj, long objectNumber)
+        {
+            // len is the byte length reserved for the signature; Contents becomes that many zero
+            // bytes so the real value can be written over it later.
+            int len = signature.JoinToolbox();
+            ResourceType saveContext = saveContextObj as ResourceType;
+
+            // Write object to PDF.
+            String hexZeroes = PcitureLoader.JoinToolbox(new byte[len]);
+            this[PdfNames.Contents] = new PdfCosRawString(hexZeroes);
+            // Reserves fixed space for ByteRange, to be overwritten in place after the offsets are
+            // known.
+            this[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
+
+            // Writes without the checks in the base Save, so the signature dictionary is written
+            // on every save.
+            saveContext.PrintCommand[this.ExitPane] = saveContext.ProcessVector.Position;
+            DockingPaneContext.TestPlugin(saveContext.ProcessVector, this.ExitPane);
+            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 obj\n");
+            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "<<\n");
+
+            // Keys and values are written on the same line, separated by one space.
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in FormatEditor)
+            {
+                if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
+                {
+                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, keyValuePair.Key.Value + " ");
+                    DockingPaneContext.TestPlugin(saveContext.ProcessVector, pdfCosContainer.ExitPane);
+                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 R\n");
+                    continue;
+                }
+
+                DockingPaneContext.CheckDeployment(saveContext.ProcessVector, keyValuePair.Key.Value + " ");
+
+                if( keyValuePair.Key.Equals( PdfNames.ByteRange ) )
+                {
+                    // The position is taken after the key and its space, so it is the start of the
+                    // value placeholder.
+                    this.byteRangePosition = saveContext.ProcessVector.Position;
+                }
+                if( keyValuePair.Key.Equals( PdfNames.Contents ) )
+                {
+                    // contentsStart and contentsEnd enclose exactly the written Contents value.
+                    this.contentsStart = saveContext.ProcessVector.Position;
+                }
+
+                keyValuePair.Value.Save(saveContext, objectNumber);
+
+                if( keyValuePair.Key.Equals( PdfNames.Contents ) )
+                {
+                    this.contentsEnd = saveContext.ProcessVector.Position;
+                }
+            }
+
+            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ">>");
+            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "\nendobj\r\n");
+        }
+    }
+
+    internal class ToolboxHelper : PdfCosDictionaryContainer
+    {
+        internal ToolboxHelper() : base () { }
+
+        internal ToolboxHelper(PdfCosDictionary dictionary) : base(dictionary) { }
+
+        /// <summary>
+        /// Collects every indirect object reachable from this one that is first processed in this
+        /// context, using a stack instead of recursion.
+        /// </summary>
+        internal LinkedList<PcitureSettings> AttachDialog (ResourceType resourceSave)
+        {
+            Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
+            cosStack.Push(this);
+            LinkedList<PcitureSettings> cosList = new LinkedList<PcitureSettings>();
+
+            while (cosStack.Count > 0)
+            {
+                // Pop the next item from the stack.
+                PdfCosObject cosObject = cosStack.Pop();
+                // Skips containers that were already processed in this context, which also stops
+                // cycles.
+                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.LoadView))
+                {
+                    continue;
+                }
+
+                // Values of any other type, such as numbers or names, are leaves and are never
+                // pushed.
+                switch (cosObject.Type)
+                {
+                    case PdfCosObjectType.CosContainer:
+
+                        OutlineTree pdfCosContainer = cosObject as OutlineTree;
+                        if (pdfCosContainer.ProcessObject(resourceSave))
+                        {
+                            cosList.AddLast(pdfCosContainer);
+                        }
+
+                        break;
+
+                    case PdfCosObjectType.Cos:
+
+                        PdfCosDictionaryContainer pdfCosContainer2 = cosObject as PdfCosDictionaryContainer;
+                        if (pdfCosContainer2.ProcessObject(resourceSave))
+                        {
+                            _ = cosList.AddLast(pdfCosContainer2);
+                            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in pdfCosContainer2.FormatEditor)
+                            {
+                                cosObject = keyValuePair.Value;
+                                PdfCosObjectType cosObjectType = cosObject.Type;
+                                if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Cos || cosObjectType == PdfCosObjectType.Dictionary)
+                                {
+                                    cosStack.Push(cosObject);
+                                }
+                            }
+                        }
+                        break;
+
+                    case PdfCosObjectType.Dictionary:
+
+                        foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in (cosObject as PdfCosDictionary).FormatEditor)
+                        {
+                            cosObject = keyValuePair.Value;
+                            PdfCosObjectType cosObjectType = cosObject.Type;
+                            if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Cos || cosObjectType == PdfCosObjectType.Dictionary)
+                            {
+                                cosStack.Push(cosObject);
+                            }
+                        }
+
+                        break;
+
+                    case PdfCosObjectType.Array:
+
+                        PdfCosArray pdfCosArray = cosObject as PdfCosArray;
+                        for (int i = 0; i < pdfCosArray.Length; i++)
+                        {
+                            cosObject = pdfCosArray[i];
+                            PdfCosObjectType cosObjectType = cosObject.Type;
+                            if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Cos || cosObjectType == PdfCosObjectType.Dictionary)
+                            {
+                                cosStack.Push(cosObject);
+                            }
+                        }
+
+                        break;
+                }
+            }
+
+            return cosList;
+        }
+
+        /// <summary>
+        /// Collects every reachable indirect object, ignoring the save context; the dictionary keys
+        /// remove duplicates and stop cycles.
+        /// </summary>
+        internal Dictionary<PcitureSettings, bool> AttachDialog ()
+        {
+            Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
+            cosStack.Push(this);
+            Dictionary<PcitureSettings, bool> cosDictionary = new Dictionary<PcitureSettings, bool>();
+
+            while (cosStack.Count > 0)
+            {
+                // Pop the next item from the stack.
+                PdfCosObject cosObject = cosStack.Pop();
+
+                switch (cosObject.Type)
+                {
+                    case PdfCosObjectType.CosContainer:
+
+                        OutlineTree pdfCosContainer = cosObject as OutlineTree;
+                        if (!cosDictionary.ContainsKey(pdfCosContainer))
+                        {
+                            cosDictionary[pdfCosContainer] = true;
+                        }
+
+                        break;
+
+                    case PdfCosObjectType.Cos:
+
+                        PdfCosDictionaryContainer pdfCosContainer2 = cosObject as PdfCosDictionaryContainer;
+                        if (!cosDictionary.ContainsKey(pdfCosContainer2))
+                        {
+                            cosDictionary[pdfCosContainer2] = true;
+
+                            string[] ck2 = pdfCosContainer2.Keys;
+                            for (int i = 0; i < ck2.Length; i++)
+                            {
+                                cosObject = pdfCosContainer2[ck2[i]];
+                                PdfCosObjectType cosObjectType = cosObject.Type;
+                                if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Dictionary)
+                                {
+                                    cosStack.Push(cosObject);
+                                    continue;
+                                }
+
+                                // An already collected container is not pushed again, which keeps
+                                // cycles from looping.
+                                if (cosObjectType == PdfCosObjectType.Cos && !cosDictionary.ContainsKey(cosObject as PdfCosDictionaryContainer))
+                                {
+                                    cosStack.Push(cosObject);
+                                }
+                            }
+                        }
+                        break;
+
+                    case PdfCosObjectType.Dictionary:
+
+                        PdfCosDictionary pdfCosDictionary = cosObject as PdfCosDictionary;
+
+                        string[] ck = pdfCosDictionary.Keys;
+                        for (int i = 0; i < ck.Length; i++)
+                        {
+                            cosObject = pdfCosDictionary[ck[i]];
+                            PdfCosObjectType cosObjectType = cosObject.Type;
+                            if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Dictionary)
+                            {
+                                cosStack.Push(cosObject);
+                                continue;
+                            }
+
+                            if (cosObjectType == PdfCosObjectType.Cos && !cosDictionary.ContainsKey(cosObject as PdfCosDictionaryContainer))
+                            {
+                                cosStack.Push(cosObject);
+                            }
+                        }
+
+                        break;
+
+                    case PdfCosObjectType.Array:
+
+                        PdfCosArray pdfCosArray = cosObject as PdfCosArray;
+                        for (int i = 0; i < pdfCosArray.Length; i++)
+                        {
+                            cosObject = pdfCosArray[i];
+                            PdfCosObjectType cosObjectType = cosObject.Type;
+                            if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Dictionary)
+                            {
+                                cosStack.Push(cosObject);
+                                continue;
+                            }
+
+
+                            if (cosObjectType == PdfCosObjectType.Cos)
+                            {
+                                if (!cosDictionary.ContainsKey(cosObject as PdfCosDictionaryContainer))
+                                {
+                                    cosStack.Push(cosObject);
+                                }
+                            }
+                        }
+                        break;
+                }
+            }
+
+            return cosDictionary;
+        }
+    }
+}

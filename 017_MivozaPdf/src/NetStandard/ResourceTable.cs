@@ -1,0 +1,59 @@
+using System.IO;
+using Mivoza.Pdf.Core.Security;
+
+namespace Mivoza.Pdf.NetStandard
+{
+  internal class ResourceTable : PdfSecurityHandler
+  {
+    public ResourceTable()
+    {
+      // do nothing
+    }
+
+    /// <summary>
+    /// Returns the data unchanged.
+    /// </summary>
+    internal override byte[] JoinToolbar(byte[] source, int objectNumber, int generationNumber)
+    {
+      return source;
+    }
+
+    /// <summary>
+    /// Returns the data unchanged.
+    /// </summary>
+    internal override byte[] GeneratePackage(byte[] source, int objectNumber, int generationNumber) { return source; }
+
+    /// <summary>
+    /// Copies the source data to the destination unchanged.
+    /// </summary>
+    internal override void UpdateServer(Stream source, Stream destination, int objectNumber, int generationNumber)
+    {
+      var buffer = new byte[65536];
+      {
+        int numberOfBytesRead = source.Read(buffer, 0, buffer.Length);
+
+        while (numberOfBytesRead > 0)
+        {
+          destination.Write(buffer, 0, numberOfBytesRead);
+          numberOfBytesRead = source.Read(buffer, 0, buffer.Length);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Returns the source stream unchanged.
+    /// </summary>
+    internal override Stream JoinToolbar(Stream source, int objectNumber, int generationNumber)
+    {
+      return source;
+    }
+
+    /// <summary>
+    /// Returns the source stream unchanged.
+    /// </summary>
+    internal override Stream GeneratePackage(Stream source, int objectNumber, int generationNumber)
+    {
+      return source;
+    }
+  }
+}

@@ -1,0 +1,37 @@
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Destinations;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class StreamStream : PdfAction
+    {
+        protected ContextEventArgs currentSyncObject;
+
+        internal StreamStream(PdfCosDictionary rootCancel)
+            : base(rootCancel)
+        {
+            // /R is taken only when it is a PdfCosDictionaryContainer. Otherwise currentSyncObject
+            // stays null.
+            var cosTarget = rootCancel[PdfNames.R] as PdfCosDictionaryContainer;
+            if (cosTarget != null)
+            {
+                currentSyncObject = new ContextEventArgs(cosTarget);
+            }
+        }
+
+        /// <summary>
+        /// Write-only. Stores the annotation's ViewIcon under /AN, so the value must not be null.
+        /// </summary>
+        internal PdfScreenAnnotation ProcessVector
+        {
+            set
+            {
+                CosAction[PdfNames.AN] = value.ViewIcon;
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using Mivoza.Pdf.Core.Encodings;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Single-byte table. variableSet[i] is the character for byte lockInstance[i]. Derived
+    /// constructors must fill both with 256 entries so positions line up.
+    /// </summary>
+    internal class TemplateManager : PdfEncoding
+    {
+        #region variables
+
+        protected string variableSet;
+        protected byte[] lockInstance;
+
+        #endregion
+
+        #region constructors
+
+        internal TemplateManager()
+        {
+            lockInstance = new byte[256];
+        }
+
+        #endregion
+
+        #region methods
+
+        internal override void CloneProject(int code, string text)
+        {
+            // code is cast to byte, so 300 acts as 44. Passing one character keeps variableSet the
+            // same length. Longer text would shift every later position away from lockInstance.
+            var index = Array.IndexOf<byte>(lockInstance, (byte)code);
+            if (index != -1)
+            {
+                var str1 = variableSet.Substring(0, index);
+                var str2 = variableSet.Substring(index + 1);
+                variableSet = str1 + text + str2;
+            }
+        }
+
+        internal override int IncreaseDrive(char ch)
+        {
+            // Gives the first matching position, or -1. With an identity table this is the byte
+            // code.
+            return variableSet.IndexOf(ch);
+        }
+
+        internal override char[] LoadServer(int code)
+        {
+            // A code that matches no byte makes index -1, and indexing then throws.
+            var index = Array.IndexOf<byte>(lockInstance, (byte)code);
+            return new char[] { variableSet[index] };
+        }
+
+        internal override byte[] LoadView(string text)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+            var viewKey = new byte[text.Length];
+            for (int index = 0; index < text.Length; index++)
+            {
+                var num = variableSet.IndexOf(text[index]);
+                // Unmapped characters up to 255 are written as themselves; others become 32, e.g.
+                // U+0100 gives 0x20.
+                viewKey[index] = num >= 0 ? lockInstance[num] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+            }
+            return viewKey;
+        }
+
+        internal override int LoadView(string text, byte[] buffer)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return 0;
+            }
+            // Writes no more than the buffer holds, so longer text is truncated. Returns the count
+            // written.
+            var num1 = Math.Min(text.Length, buffer.Length);
+            for (int index = 0; index < num1; index++)
+            {
+                var num2 = variableSet.IndexOf(text[index]);
+                buffer[index] = num2 >= 0 ? lockInstance[num2] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+            }
+            return num1;
+        }
+
+        internal override string ProcessVector(byte[] data, int offset, int count)
+        {
+            if (data == null)
+            {
+                return null;
+            }
+            var chArray = new char[count];
+            // offset + count must lie within data. The result has exactly count characters.
+            for (int index = offset; index < offset + count; index++)
+            {
+                var num = Array.IndexOf<byte>(lockInstance, data[index]);
+                chArray[index - offset] = variableSet[num];
+            }
+            return new string(chArray);
+        }
+
+        /// <summary>
+        /// True only if every character is in the table. Null text gives true.
+        /// </summary>
+        internal override bool PrintCommand(string text)
+        {
+            if (text != null)
+            {
+                for (int index = 0; index < text.Length; index++)
+                {
+                    if (variableSet.IndexOf(text[index]) == -1)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        #endregion
+    }
+}

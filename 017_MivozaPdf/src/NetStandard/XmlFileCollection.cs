@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Imaging.Tiff;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class XmlFileCollection
+    {
+        private List<PageManager> pages;
+
+        internal XmlFileCollection()
+        {
+            pages = new List<PageManager>();
+        }
+
+        internal List<PageManager> CheckDeployment
+        {
+            get { return pages; }
+        }
+
+        internal void JoinToolbox(Stream stream, long baseOffset, bool loadImageData, bool loadColorMap)
+        {
+            BitmapService reader = null;
+            int firstByte = stream.ReadByte();
+            int secondByte = stream.ReadByte();
+            if (firstByte == 73 && secondByte == 73)
+            {
+                reader = new ViewType(stream);
+            }
+            else
+            {
+                if (firstByte != 77 || secondByte != 77)
+                {
+                    throw new TiffDecodeException("Invalid TIFF marker, unknown byte order");
+                }
+                reader = new ActionContext(stream);
+            }
+            int marker = reader.CheckDeployment();
+            if (marker != 42)
+            {
+                throw new TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {marker}");
+            }
+            uint directoryOffset = 0u;
+            while (true)
+            {
+                directoryOffset = reader.TestPlugin();
+                if (directoryOffset > 0 && baseOffset + directoryOffset < stream.Length)
+                {
+                    stream.Seek(baseOffset + directoryOffset, SeekOrigin.Begin);
+                    short entryCount = reader.CheckDeployment();
+                    if (entryCount < 0)
+                    {
+                        break;
+                    }
+                    PageManager page = new PageManager(reader, !loadImageData);
+                    pages.Add(page);
+                    for (; entryCount > 0; entryCount -= 1)
+                    {
+                        ActionSettings entry = ReadDirectoryEntry(reader);
+                        if (entry == null)
+                        {
+                            break;
+                        }
+                        page.UncheckStore[entry.TestPlugin] = entry;
+                    }
+                    continue;
+                }
+                break;
+            }
+            for (int i = 0; i < pages.Count; i++)
+            {
+                pages[i].UpdateServer();
+            }
+            for (int j = 0; j < pages.Count; j++)
+            {
+                pages[j].PrintGroup();
+            }
+            if (loadImageData)
+            {
+                for (int k = 0; k < pages.Count; k++)
+                {
+                    pages[k].JoinToolbar();
+                }
+            }
+            if (!loadColorMap)
+            {
+                return;
+            }
+            for (int l = 0; l < pages.Count; l++)
+            {
+                pages[l].UncheckConnection();
+            }
+        }
+
+        private ActionSettings ReadDirectoryEntry(BitmapService reader)
+        {
+            ushort tag = reader.JoinToolbox();
+            if (tag <= 0)
+            {
+                return null;
+            }
+            PaneList fieldType = (PaneList)reader.CheckDeployment();
+            int count = reader.BatchBuildTextFile();
+            uint value = 0u;
+            if (fieldType == PaneList.userDataSet && count == 1)
+            {
+                value = reader.JoinToolbox();
+                reader.CheckDeployment();
+            }
+            else
+            {
+                value = reader.TestPlugin();
+            }
+            ActionSettings entry = new ActionSettings();
+            entry.TestPlugin = (PaneManager)tag;
+            entry.IncreaseDrive = fieldType;
+            entry.LoadServer = value;
+            entry.ProcessVector = count;
+            if (fieldType == PaneList.variableSet)
+            {
+                long position = reader.LoadServer.Position;
+                reader.LoadServer.Seek(value, SeekOrigin.Begin);
+                uint numerator = reader.TestPlugin();
+                uint denominator = reader.TestPlugin();
+                reader.LoadServer.Position = position;
+                if (denominator != 0)
+                {
+                    entry.LoadView = (double)numerator / (double)denominator;
+                }
+            }
+            return entry;
+        }
+    }
+}

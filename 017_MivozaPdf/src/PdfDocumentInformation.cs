@@ -1,0 +1,93 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf
+{
+    /// <summary>
+    /// Read-only view of the document info dictionary; missing text entries come back as empty
+    /// strings.
+    /// </summary>
+    public class PdfDocumentInformation
+    {
+        PdfCosDictionaryContainer infoDictionary;
+
+        internal PdfDocumentInformation(PdfCosDictionaryContainer infoDictionary)
+        {
+            this.infoDictionary = infoDictionary;
+        }
+
+
+        public string Title
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Title", "");
+            }
+        }
+
+        public string Author
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Author", "");
+            }
+        }
+
+        public string Subject
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Subject", "");
+            }
+        }
+
+        public string Keywords
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Keywords", "");
+            }
+        }
+
+        public string Creator
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Creator", "");
+            }
+        }
+
+        public string Producer
+        {
+            get
+            {
+                return this.infoDictionary.IncreaseConnection("/Producer", "");
+            }
+        }
+
+        public DateTime CreationDate
+        {
+            get
+            {
+                string str  = this.infoDictionary.IncreaseConnection("/CreationDate", "");
+                // A missing or empty date gives DateTime.MinValue instead of an exception, so
+                // callers must test for MinValue.
+                if (str.Length == 0) return DateTime.MinValue; 
+
+                return PcitureLoader.LoadServer(str); 
+            }
+        }
+
+        public DateTime ModifyDate
+        {
+            get
+            {
+                string str = this.infoDictionary.IncreaseConnection("/ModDate", "");
+                if (str.Length == 0) return DateTime.MinValue;
+
+                return PcitureLoader.LoadServer(str);
+            }
+        }
+    }
+}

@@ -1,0 +1,1632 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Destinations;
+using Mivoza.Pdf.DigitalSignatures;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.NetStandard;
+
+
+namespace Mivoza.Pdf
+{
+    /// <summary>
+    /// Represents a fixed PDF document.
+    /// </summary>
+    public class PdfFixedDocument : PdfDocument
+    {
+        #region members
+        PdfDocumentFeatures userDataSet;																											
+
+        long outputCount;
+
+        PdfCosObject[] variableSet;
+
+        Dictionary<PdfCosDictionary, PdfStructureElement> lockInstance;
+                                                                                                    
+        PdfVersionExtension fontSet;																								
+        
+        PdfPageCollection currentSyncObject;
+        PdfOutlineItemCollection generatorPosition;
+        PdfForm optionsHeader;
+        PdfNamedDestinationCollection currentWindow;
+        PdfJavaScriptBlockCollection valuesAvailable;
+        PdfDocumentFileAttachmentCollection messageMap;
+        PdfOutputIntentCollection urlCollection;
+        PdfPageLabelingRangeCollection activeReason;
+
+        PdfOptionalContentProperties propStoreAvailable;													
+
+        PdfXmpMetadata parentFont;
+
+        PdfAction pathCache;
+        PdfJavaScriptAction categoryID;
+        PdfJavaScriptAction currentData;
+        PdfJavaScriptAction windowMap;
+        PdfJavaScriptAction uriEnabled;
+        PdfJavaScriptAction wrapperCount;
+
+        PdfDocumentInformation parentPath;
+        PdfViewerPreferences currentLine;
+
+        PdfStructureTree categoryEnabled;
+
+        #endregion
+
+        #region constructors
+        /// <summary>
+        /// Create new PDF document.
+        /// </summary>
+        public PdfFixedDocument()
+        {
+            pdfFile = new PdfFile();
+            InitDocument(pdfFile);
+        }
+
+        /// <summary>
+        /// Open existing PDF document
+        /// </summary>
+        /// <param name="stream">Read access stream containing PDF document.</param>
+        /// <exception cref="PdfException">If the PDF format error was detected.</exception>
+        /// <exception cref="IOException">If there was I/O exception during opening PDF document.</exception>
+        /// <exception cref="NotSupportedException">If PDF document is encrypted or signed, but license does not
+        /// support encrypted or signed PDF document processing.</exception>
+        /// <exception cref="LicenseException">If the application license check is failed.</exception>
+        /// <remarks>If you plan to modify the PDF document then preserving excessive PDF data constructs
+        /// that affect document integrity or signatures would be desired.
+        /// The <see cref="PdfDocumentFeatures"/> is always created during opening PDF document.
+        /// Use <see cref="Pages"/> property to access <see cref="PdfPageCollection"/> object containing
+        /// all the pages in the document. Use <see cref="Outline"/> property to access <see cref="PdfOutlineItemCollection"/> 
+        /// object containing document outline items. Use <see cref="Form"/> property to access
+        /// <see cref="PdfForm"/> representing interactive form in the document (AcroForm). Use <see cref="JavaScriptBlocks"/>
+        /// property to access all JavaScript code blocks embedded in the document. Use <see cref="FileAttachments"/> 
+        /// property to access file attachments embedded in the document.
+        /// </remarks>
+        public PdfFixedDocument(Stream stream) : this(stream, null, null) { }
+
+        /// <summary>
+        /// Open existing PDF document
+        /// </summary>
+        /// <param name="stream">Read access stream containing PDF document.</param>
+        /// <param name="password">Owner or User or both password for password protected PDF document or null.</param>
+        /// <param name="documentFeatures">An instance of the document features or null.</param>
+        /// <exception cref="PdfException">If the PDF format error was detected.</exception>
+        /// <exception cref="IOException">If there was I/O exception during opening PDF document.</exception>
+        /// <exception cref="NotSupportedException">If PDF document is encrypted or signed, but license does not
+        /// support encrypted or signed PDF document processing.</exception>
+        /// <exception cref="LicenseException">If the application license check is failed.</exception>
+        /// <remarks>If you plan to modify the PDF document then preserving excessive PDF data constructs
+        /// that affect document integrity or signatures would be desired.
+        /// If the password passed is null then either empty string password is used to open or user is
+        /// prompted to enter password. The user prompt specifying invalid password might occur more 
+        /// than once causing three attempts to enter password. For each prompt the <see cref="PdfDocumentOpenInfo"/>
+        /// object passed containing the information whether the password entered is owner password and previous
+        /// password if any attempted.
+        /// Use <see cref="Pages"/> property to access <see cref="PdfPageCollection"/> object containing
+        /// all the pages in the document. Use <see cref="Outline"/> property to access <see cref="PdfOutlineItemCollection"/> 
+        /// object containing document outline items. Use <see cref="Form"/> property to access
+        /// <see cref="PdfForm"/> representing interactive form in the document (AcroForm). Use <see cref="JavaScriptBlocks"/>
+        /// property to access all JavaScript code blocks embedded in the document. Use <see cref="FileAttachments"/> 
+        /// property to access file attachments embedded in the document.
+        /// </remarks>
+        public PdfFixedDocument(Stream stream, string password, PdfDocumentFeatures documentFeatures)
+        {
+            pdfFile = new PdfFile(stream, password, documentFeatures);
+            userDataSet = documentFeatures;
+            InitDocument(pdfFile);
+        }
+        #endregion
+
+        #region public methods
+
+        /// <summary>
+        /// Appends specified PDF file at the end of document.
+        /// </summary>
+        /// <param name="stream">Input stream containing PDF file loaded for reading.</param>
+        public void AppendFile(Stream stream)
+        {
+            InsertFile(Pages.Count, Outline.Count, stream);
+        }
+
+        /// <summary>
+        /// Inserts specified PDF file in document at specified location (page index, outline index).
+        /// </summary>
+        /// <param name="pageIndex">Page index where start inserting specified PDF file.</param>
+        /// <param name="outlineIndex">Index of the outline item where insert outline items of the specified PDF file.</param>
+        /// <param name="stream">Input stream containing PDF file loaded for reading.</param>
+        public void InsertFile(int pageIndex, int outlineIndex, Stream stream)
+        {
+            PdfFile otherFile = new PdfFile(stream);
+
+            PdfPage page = null;
+            int[] p = new int[1];
+
+            // Pages are loaded and inserted one at a time so each page keeps its place; the i-th
+            // page of the other file lands at pageIndex + i.
+            for (int i = 0; i < otherFile.PageCount; i++)
+            {
+                p[0] = i;
+                page = otherFile.LoadView(p, true)[0];
+
+                Pages.Insert(pageIndex + i, page);
+            }
+
+            PdfOutlineItemCollection outline = otherFile.ExtractOutlines();
+
+            PdfNamedDestinationCollection namedDest = otherFile.ExtractNamedDestinations(true);
+
+            // Page numbers in named destinations refer to the other file, so they are shifted by
+            // pageIndex to match where its pages now sit. With pageIndex 5, source page 2 becomes
+            // page 7.
+            for (int i = 0; i < namedDest.Count; i++)
+            {
+                PdfPageNumberDestination dest = namedDest[i].Destination as PdfPageNumberDestination;
+
+                if (dest != null)
+                {
+                    dest.PageNumber = dest.PageNumber + pageIndex;
+                }
+            }
+
+            // Links and outline items are resolved after the pages are inserted, since the direct
+            // destinations they build need the new page objects.
+            PrintProcess(this, pageIndex, otherFile.PageCount, namedDest);
+            ExitPane(this, pageIndex, outline, namedDest);
+
+            for (int k = 0; k < outline.Count; k++)
+            {
+                Outline.Insert(k + outlineIndex, outline[k]);
+            }
+
+            PdfJavaScriptBlockCollection scripts = otherFile.ExtractJavaScriptFragments();
+
+            int index = 0;
+
+            for (int k = 0; k < scripts.Count; k++)
+            {
+                index = 0;
+
+                // Duplicate script names get "_0", and on further clashes another "_N" is appended
+                // to the current name, so suffixes build up (for example "a_0_1"), not replace one
+                // another.
+                if (JavaScriptBlocks[scripts[k].Name] != null)
+                {
+                    scripts[k].Name = scripts[k].Name + "_" + index.ToString();
+
+                    while (JavaScriptBlocks[scripts[k].Name] != null)
+                    {
+                        index++;
+
+                        scripts[k].Name = scripts[k].Name + "_" + index.ToString();
+                    }
+                }
+
+                JavaScriptBlocks.Add(scripts[k]);
+            }
+
+            PdfDocumentFileAttachmentCollection attachments = otherFile.ExtractFileAttachments();
+
+            for (int k = 0; k < attachments.Count; k++)
+            {
+                index = 0;
+
+                // Attachments with the same name are renamed with the same stacked suffix rule as
+                // scripts.
+                if (FileAttachments[attachments[k].JoinToolbox.Value] != null)
+                {
+                    attachments[k].JoinToolbox.Value = attachments[k].JoinToolbox.Value + "_" + index.ToString();
+
+                    while (FileAttachments[attachments[k].JoinToolbox.Value] != null)
+                    {
+                        index++;
+
+                        attachments[k].JoinToolbox.Value = attachments[k].JoinToolbox.Value + "_" + index.ToString();
+                    }
+                }
+
+                FileAttachments.Add(attachments[k]);
+            }
+
+            // Layer order is merged only when this document already has optional content
+            // properties; otherwise the other file's layer tree is dropped.
+            if (propStoreAvailable != null)
+            {
+                if (otherFile.OpenRegistry.FormatServer != null)
+                {
+                    PdfCosDictionary ocDict = otherFile.OpenRegistry.FormatServer[PdfNames.D] as PdfCosDictionary;
+
+                    if (ocDict != null)
+                    {
+                        PdfCosArray optionalContentOrder = ocDict[PdfNames.Order] as PdfCosArray;
+
+                        if (optionalContentOrder != null)
+                        {
+                            // A temporary root holds the parsed order tree so only its children
+                            // are added to this document's tree.
+                            PdfOptionalContentDisplayTreeNode tempRootNodeCancel = new PdfOptionalContentDisplayTreeNode("dummy");
+
+                            this.DisposeBuilder(tempRootNodeCancel, optionalContentOrder);
+
+                            for (int k = 0; k < tempRootNodeCancel.Nodes.Count; k++)
+                            {
+                                this.propStoreAvailable.DisplayTree.Nodes.Add(tempRootNodeCancel.Nodes[k]);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds display tree nodes from an optional content Order array. A reference becomes a
+        /// node for the group whose original object number matches, a string becomes a label node,
+        /// and a nested array becomes the children of the node made just before it, or of the root
+        /// when no node was made yet.
+        /// </summary>
+        private void DisposeBuilder(PdfOptionalContentDisplayTreeNode rootCancel, PdfCosArray userDataSet)
+        {
+            PdfOptionalContentDisplayTreeNode node = rootCancel;
+
+            for (int i = 0; i < userDataSet.Length; i++)
+            {
+                PdfCosIndirectReference opRef = userDataSet[i] as PdfCosIndirectReference;
+
+                if (opRef != null)
+                {
+                    for (int k = 0; k < this.propStoreAvailable.LoadServer.Count; k++)
+                    {
+                        if ((this.propStoreAvailable.LoadServer[k].BatchBuildTextFile as PdfCosDictionaryContainer).OriginalObjectNumber == opRef.ObjectNumber)
+                        {
+                            node = new PdfOptionalContentDisplayTreeNode(this.propStoreAvailable.LoadServer[k]);
+                            rootCancel.Nodes.Add(node);
+                        }
+                    }
+                }
+                else
+                {
+                    PdfCosString optionalContentName = userDataSet[i] as PdfCosString;
+
+                    if (optionalContentName != null)
+                    {
+                        node = new PdfOptionalContentDisplayTreeNode(optionalContentName.Value);
+                        rootCancel.Nodes.Add(node);
+                    }
+                    else
+                    {
+                        PdfCosArray optionalContentOrder = userDataSet[i] as PdfCosArray;
+
+                        if (optionalContentOrder != null)
+                        {
+                            this.DisposeBuilder(node, optionalContentOrder);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Turns link targets on the inserted pages into targets inside this document. Named
+        /// targets are replaced by the matching entry from the other file; page-number targets
+        /// become direct page targets offset by the insert index.
+        /// </summary>
+        private void PrintProcess(PdfFixedDocument rootCancel, int userDataSet, int outputCount, PdfNamedDestinationCollection variableSet)
+        {
+            for (int i = 0; i < outputCount; i++)
+            {
+                PdfAnnotationCollection annotations = Pages[i + userDataSet].Annotations;
+
+                for (int k = 0; k < annotations.Count; k++)
+                {
+                    PdfLinkAnnotation link = annotations[k] as PdfLinkAnnotation;
+
+                    if (link != null)
+                    {
+                        if (link.Destination != null)
+                        {
+                            if (link.Destination.Type == PdfDestinationType.NamedDestination)
+                            {
+                                PdfNamedDestination namedDest = variableSet[(link.Destination as PdfNamedDestination).Name];
+
+                                if (namedDest != null)
+                                {
+                                    link.Destination = namedDest.Destination;
+                                }
+                            }
+                            else if (link.Destination.Type == PdfDestinationType.PageNumberDestination)
+                            {
+                                PdfPageNumberDestination pageNumDest = link.Destination as PdfPageNumberDestination;
+
+                                PdfCosArray optionalContentOrder = new PdfCosArray();
+
+                                for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                {
+                                    optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                }
+
+                                PdfPageDirectDestination d = null;
+
+                                // A page number past the end of the document leaves the link with
+                                // no destination rather than pointing at a missing page.
+                                if ((userDataSet + pageNumDest.PageNumber) < rootCancel.Pages.Count)
+                                {
+                                    d = new PdfPageDirectDestination(optionalContentOrder);
+                                    d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                                }
+
+                                link.Destination = d;
+                            }
+                        }
+                        else
+                        {
+                            PdfGoToAction gta = link.Action as PdfGoToAction;
+
+                            if (gta != null)
+                            {
+                                if (gta.Destination != null)
+                                {
+                                    if (gta.Destination.Type == PdfDestinationType.NamedDestination)
+                                    {
+                                        PdfNamedDestination namedDest = variableSet[(gta.Destination as PdfNamedDestination).Name];
+
+                                        if (namedDest != null)
+                                        {
+                                            gta.Destination = namedDest.Destination;
+                                        }
+                                    }
+                                    else if (gta.Destination.Type == PdfDestinationType.PageNumberDestination)
+                                    {
+                                        PdfPageNumberDestination pageNumDest = gta.Destination as PdfPageNumberDestination;
+
+                                        PdfCosArray optionalContentOrder = new PdfCosArray();
+
+                                        for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                        {
+                                            optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                        }
+
+                                        PdfPageDirectDestination d = null;
+
+                                        if ((userDataSet + pageNumDest.PageNumber) < rootCancel.Pages.Count)
+                                        {
+                                            d = new PdfPageDirectDestination(optionalContentOrder);
+                                            d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                                        }
+
+                                        gta.Destination = d;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same resolution as for links but over outline items and their children, recursively.
+        /// Here the page index is not range-checked, so an outline entry pointing past the inserted
+        /// pages throws.
+        /// </summary>
+        private void ExitPane(PdfFixedDocument rootCancel, int userDataSet, PdfOutlineItemCollection outputCount, PdfNamedDestinationCollection variableSet)
+        {
+            for (int i = 0; i < outputCount.Count; i++)
+            {
+                if (outputCount[i].Destination != null)
+                {
+                    if (outputCount[i].Destination.Type == PdfDestinationType.NamedDestination)
+                    {
+                        PdfNamedDestination namedDest = variableSet[(outputCount[i].Destination as PdfNamedDestination).Name];
+
+                        if (namedDest != null)
+                        {
+                            outputCount[i].Destination = namedDest.Destination;
+                        }
+                    }
+                    else if (outputCount[i].Destination.Type == PdfDestinationType.PageNumberDestination)
+                    {
+                        PdfPageNumberDestination pageNumDest = outputCount[i].Destination as PdfPageNumberDestination;
+
+                        PdfCosArray optionalContentOrder = new PdfCosArray();
+
+                        for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                        {
+                            optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                        }
+
+                        PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
+                        d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+
+                        outputCount[i].Destination = d;
+                    }
+                }
+                else
+                {
+                    PdfGoToAction gta = outputCount[i].Action as PdfGoToAction;
+
+                    if (gta != null)
+                    {
+                        if (gta.Destination != null)
+                        {
+                            if (gta.Destination.Type == PdfDestinationType.NamedDestination)
+                            {
+                                PdfNamedDestination namedDest = variableSet[(gta.Destination as PdfNamedDestination).Name];
+
+                                if (namedDest != null)
+                                {
+                                    gta.Destination = namedDest.Destination;
+                                }
+                            }
+                            else if (gta.Destination.Type == PdfDestinationType.PageNumberDestination)
+                            {
+                                PdfPageNumberDestination pageNumDest = gta.Destination as PdfPageNumberDestination;
+
+                                PdfCosArray optionalContentOrder = new PdfCosArray();
+
+                                for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                {
+                                    optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                }
+
+                                PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
+                                d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+
+                                gta.Destination = d;
+                            }
+                        }
+                    }
+                }
+
+                if (outputCount[i].Items.Count > 0)
+                {
+                    this.ExitPane(rootCancel, userDataSet, outputCount[i].Items, variableSet);
+                }
+            }
+        }
+        #endregion
+
+        #region public properties
+
+
+        /// <summary>
+        /// Gets the collection of PDF document's pages.
+        /// </summary>
+        public PdfPageCollection Pages
+        {
+            get
+            {
+                return currentSyncObject;
+            }
+        }
+
+
+        /// <summary>
+        /// Gets the collection outline items of PDF document.
+        /// </summary>
+        public PdfOutlineItemCollection Outline
+        {
+            get
+            {
+                return generatorPosition;
+            }
+        }
+
+
+        /// <summary>
+        /// Gets the PDF interactive form (AcroForms).
+        /// </summary>
+        public PdfForm Form
+        {
+            get
+            {
+                return optionsHeader;
+            }
+        }
+
+
+        /// <summary>
+        /// Gets the collection of JavaScript code blocks stored in PDF document.
+        /// </summary>
+        public PdfJavaScriptBlockCollection JavaScriptBlocks
+        {
+            get
+            {
+                return valuesAvailable;
+            }
+        }
+
+
+        /// <summary>
+        /// Gets the collection of file attachments stored in PDF document.
+        /// </summary>
+        public PdfDocumentFileAttachmentCollection FileAttachments
+        {
+            get
+            {
+                return messageMap;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets optional content properties.
+        /// </summary>
+        public PdfOptionalContentProperties OptionalContentProperties
+        {
+            get
+            {
+                return this.propStoreAvailable;
+            }
+            // Setting null removes OCProperties from the catalog; a new value replaces it with the
+            // value's dictionary.
+            set
+            {
+                this.propStoreAvailable = value;
+
+                if (this.propStoreAvailable != null)
+                {
+                    pdfFile.PrintCommand[PdfNames.OCProperties] = this.propStoreAvailable.IncreaseDrive;
+
+                    return;
+                }
+
+                pdfFile.PrintCommand[PdfNames.OCProperties] = null;
+            }
+        }
+
+        #endregion
+
+        #region internal methods
+
+        internal void SearchReference()
+        {
+            if (this.currentSyncObject != null)
+            {
+                for (int i = 0; i < this.Pages.Count; i++)
+                {
+                    this.Pages[i].ShowComponent();
+                }
+            }
+        }
+        #endregion
+
+        #region private methods
+
+        private void SearchNode()
+        {
+            if (this.Form != null)
+            {
+                // Field DR dictionaries are merged into the form-level DR, and Parent is removed
+                // from top-level fields. The field's modified flag is restored afterwards so this
+                // cleanup alone does not mark it changed.
+                PdfCosDictionary defaultResourceDictionary = this.Form.CosDictionary[PdfNames.DR] as PdfCosDictionary;
+
+                if (this.Form != null)
+                {
+                    PdfCosArray fieldArray = this.Form.CosDictionary[PdfNames.Fields] as PdfCosArray;
+
+                    if (fieldArray != null)
+                    {
+                        for (int i = 0; i < fieldArray.Length; i++)
+                        {
+                            PdfCosDictionary fieldDict = fieldArray[i] as PdfCosDictionary;
+
+                            if (fieldDict != null)
+                            {
+                                bool savedModStatus = fieldDict.SearchPackage;
+
+                                fieldDict[PdfNames.Parent] = null;
+
+                                fieldDict.SearchPackage = savedModStatus;
+
+                                PdfCosDictionary fieldDefaultResourceDictionary = fieldDict[PdfNames.DR] as PdfCosDictionary;
+
+                                if (fieldDefaultResourceDictionary != null)
+                                {
+                                    defaultResourceDictionary = IconDictionary.IncreaseDrive(defaultResourceDictionary, fieldDefaultResourceDictionary);
+                                }
+                            }
+                        }
+                    }
+
+                    this.Form.CosDictionary[PdfNames.DR] = defaultResourceDictionary;
+                }
+            }
+        }
+
+        private void EnableEmulator()
+        {
+            if (this.valuesAvailable != null)
+            {
+                if (this.valuesAvailable.Count > 0)
+                {
+                    PdfCosDictionary nameDict = pdfFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+
+                    if (nameDict == null)
+                    {
+                        nameDict = new PdfCosDictionary();
+                        pdfFile.PrintCommand[PdfNames.Names] = nameDict;
+                    }
+
+                    PdfCosDictionary jsDict = nameDict[PdfNames.JavaScript] as PdfCosDictionary;
+
+                    if (jsDict == null)
+                    {
+                        jsDict = new PdfCosDictionaryContainer();
+                        nameDict[PdfNames.JavaScript] = jsDict;
+                    }
+
+                    // The collection rebuilds its name array before it is stored, so the
+                    // JavaScript name tree holds the current blocks.
+                    this.valuesAvailable.TestPlugin();
+
+                    jsDict[PdfNames.Names] = this.valuesAvailable.CheckDeployment;
+                }
+            }
+        }
+
+        private void OrderActivity()
+        {
+            if (this.currentWindow != null)
+            {
+                if (this.currentWindow.Count > 0)
+                {
+                    PdfCosDictionary nameDict = pdfFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+
+                    if (nameDict == null)
+                    {
+                        nameDict = new PdfCosDictionary();
+                        pdfFile.PrintCommand[PdfNames.Names] = nameDict;
+                    }
+
+                    PdfCosDictionary nameTreeDict = nameDict[PdfNames.Dests] as PdfCosDictionary;
+
+                    if (nameTreeDict == null)
+                    {
+                        nameTreeDict = new PdfCosDictionaryContainer();
+                        nameDict[PdfNames.Dests] = nameTreeDict;
+                    }
+
+                    this.currentWindow.TestPlugin();
+
+                    nameTreeDict[PdfNames.Names] = this.currentWindow.CheckDeployment;
+
+                    // Drop any Kids from the destinations name tree; we're going to write all the
+                    // desintations in the Names element of the dictionary using the flat name tree format.
+                    nameTreeDict[PdfNames.Kids] = null;
+                }
+            }
+        }
+
+        protected override void UpdateFileAttachments()
+        {
+            if (this.messageMap != null)
+            {
+                if (this.messageMap.Count > 0)
+                {
+                    PdfCosDictionary nameDict = RebuildFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+
+                    if (nameDict == null)
+                    {
+                        nameDict = new PdfCosDictionary();
+                        RebuildFile.PrintCommand[PdfNames.Names] = nameDict;
+                    }
+
+                    PdfCosDictionary nameTreeDict = nameDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
+
+                    if (nameTreeDict == null)
+                    {
+                        nameTreeDict = new PdfCosDictionaryContainer();
+                        nameDict[PdfNames.EmbeddedFiles] = nameTreeDict;
+                    }
+
+                    // The attachment name tree is rebuilt from the collection, like scripts and
+                    // destinations.
+                    this.messageMap.TestPlugin();
+
+                    nameTreeDict[PdfNames.Names] = this.messageMap.CheckDeployment;
+                }
+            }
+        }
+
+        private void ShowComponent()
+        {
+            PdfCosDictionary oulinesDict = pdfFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+
+            if (oulinesDict != null)
+            {
+                // The marker shows the Outlines dictionary was made here for a file without one.
+                // It is removed before saving, and the dictionary too when no outline items were
+                // added; the catalog flag is restored so this cleanup does not count as an edit.
+                if (oulinesDict["/Source:MIVOZA.Pdf"] != null)
+                {
+                    bool modStatus = pdfFile.PrintCommand.SearchPackage;
+
+                    if (this.Outline.Count == 0)
+                    {
+                        pdfFile.PrintCommand[PdfNames.Outlines] = null;
+                    }
+
+                    oulinesDict["/Source:MIVOZA.Pdf"] = null;
+
+                    pdfFile.PrintCommand.SearchPackage = modStatus;
+                }
+            }
+        }
+
+        private void ViewPackage()
+        {
+            // An empty label collection removes PageLabels, with the catalog's modified flag kept
+            // as it was.
+            if (this.activeReason.Count == 0)
+            {
+                bool modStatus = pdfFile.PrintCommand.SearchPackage;
+
+                RebuildFile.PrintCommand[PdfNames.PageLabels] = null;
+
+                pdfFile.PrintCommand.SearchPackage = modStatus;
+            }
+        }
+
+        /// <summary>
+        /// Document information is copied into XMP metadata only when both exist.
+        /// </summary>
+        private void PrintNetwork()
+        {
+            if (this.parentFont != null)
+            {
+                if (this.parentPath != null)
+                {
+                    this.parentFont.ExitFunction(this.parentPath);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the default layer configuration: ON, OFF and Locked lists from each group's
+        /// default and lock state, the Order from the display tree, and AS entries for view, print
+        /// and export usage. With no groups, OCProperties is removed.
+        /// </summary>
+        private void RemoveStub()
+        {
+            bool modStatus = pdfFile.PrintCommand.SearchPackage;
+
+            if (this.propStoreAvailable != null)
+            {
+                if (this.propStoreAvailable.LoadServer.Count > 0)
+                {
+                    PdfCosArray visibilityGroupList = new PdfCosArray();
+                    PdfCosArray printGroupList = new PdfCosArray();
+                    PdfCosArray exportGroupList = new PdfCosArray();
+
+                    for (int i = 0; i < this.propStoreAvailable.LoadServer.Count; i++)
+                    {
+                        if (this.propStoreAvailable.LoadServer[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
+                        {
+                            this.propStoreAvailable.LoadView.Add(this.propStoreAvailable.LoadServer[i]);
+                        }
+                        else if (this.propStoreAvailable.LoadServer[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
+                        {
+                            this.propStoreAvailable.ProcessVector.Add(this.propStoreAvailable.LoadServer[i]);
+                        }
+
+                        if (this.propStoreAvailable.LoadServer[i].Locked == true)
+                        {
+                            this.propStoreAvailable.CloneProject.Add(this.propStoreAvailable.LoadServer[i]);
+                        }
+
+                        if (this.propStoreAvailable.LoadServer[i].VisibilityState != PdfOptionalContentGroupState.Undefined)
+                        {
+                            visibilityGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                        }
+
+                        if (this.propStoreAvailable.LoadServer[i].PrintState != PdfOptionalContentGroupState.Undefined)
+                        {
+                            printGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                        }
+
+                        if (this.propStoreAvailable.LoadServer[i].ExportState != PdfOptionalContentGroupState.Undefined)
+                        {
+                            exportGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                        }
+                    }
+
+                    PdfCosDictionary ocgDefaultConfigurationDict = this.propStoreAvailable.IncreaseDrive[PdfNames.D] as PdfCosDictionary;
+
+                    ocgDefaultConfigurationDict[PdfNames.Order] = this.propStoreAvailable.DisplayTree.Nodes.ShowPlugin();
+
+                    PdfCosArray autoStateArray = null;
+
+                    // The AS array is created only when at least one group has a usage state, so
+                    // no empty AS entry is written.
+                    if ((visibilityGroupList.Length > 0) || (printGroupList.Length > 0) || (exportGroupList.Length > 0))
+                    {
+                        autoStateArray = new PdfCosArray();
+                        ocgDefaultConfigurationDict[PdfNames.AS] = autoStateArray;
+                    }
+
+                    if (visibilityGroupList.Length > 0)
+                    {
+                        PdfCosArray categoryList = new PdfCosArray();
+                        categoryList.Add(PdfNames.View);
+
+                        PdfCosDictionary visibilityStateDict = new PdfCosDictionary();
+                        visibilityStateDict[PdfNames.Event] = PdfNames.View;
+                        visibilityStateDict[PdfNames.OCGs] = visibilityGroupList;
+                        visibilityStateDict[PdfNames.Category] = categoryList;
+
+                        autoStateArray.Add(visibilityStateDict);
+                    }
+
+                    if (printGroupList.Length > 0)
+                    {
+                        PdfCosArray categoryList = new PdfCosArray();
+                        categoryList.Add(PdfNames.Print);
+
+                        PdfCosDictionary printStateDict = new PdfCosDictionary();
+                        printStateDict[PdfNames.Event] = PdfNames.Print;
+                        printStateDict[PdfNames.OCGs] = printGroupList;
+                        printStateDict[PdfNames.Category] = categoryList;
+
+                        autoStateArray.Add(printStateDict);
+                    }
+
+                    if (exportGroupList.Length > 0)
+                    {
+                        PdfCosArray categoryList = new PdfCosArray();
+                        categoryList.Add(PdfNames.Export);
+
+                        PdfCosDictionary exportStateDict = new PdfCosDictionary();
+                        exportStateDict[PdfNames.Event] = PdfNames.Export;
+                        exportStateDict[PdfNames.OCGs] = exportGroupList;
+                        exportStateDict[PdfNames.Category] = categoryList;
+
+                        autoStateArray.Add(exportStateDict);
+                    }
+
+                    // Returning here skips restoring the modified flag, so building the
+                    // configuration leaves the catalog marked changed.
+                    return;
+                }
+            }
+
+            pdfFile.PrintCommand[PdfNames.OCProperties] = null;
+
+            pdfFile.PrintCommand.SearchPackage = modStatus;
+        }
+
+        /// <summary>
+        /// Saves the PDF document.
+        /// </summary>
+        /// <param name="stream">Write access output stream where the PDF document will be saved.</param>
+        /// <param name="securityHandler">Security handler used to encrypt the document or null if the document should be
+        /// saved without encryption.</param>
+        /// <param name="enableObjectCompression">When true will enable object compression, otherwise objects will not be compressed.</param>
+        /// <exception cref="NotSupportedException">If PDF document encryption specified, but the security handler would
+        /// not perform document encryption.</exception>
+        /// <exception cref="IOException">If there was an I/O exception during saving PDF document.</exception>
+        /// <exception cref="LicenseException">If PDF document encryption required but provided license does not
+        /// allow applications for PDF document encryption.</exception>
+        /// <exception cref="ObjectDisposedException">If the document has already been disposed.</exception>
+        /// <exception cref="ArgumentNullException">If stream is null.</exception>
+        /// <remarks>Specify null for the <paramref name="securityHandler"/> to save document without encryption.
+        /// Specify valid <see cref="PdfSecurityHandler"/> object for password protected or encrypted document 
+        /// with public key certificates.
+        /// The PDF document should contain at least one page. When enableObjectCompression is true file size will 
+        /// be reduced. However if PDF document contain signatures then signatures might be invalid if third party
+        /// not able to decompress objects streams.</remarks>
+        public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
+        {
+            // The steps below push in-memory collections back into the catalog and must all finish
+            // before writing; signature preparation runs last because it reads the completed form.
+            if (this.categoryEnabled != null)
+            {
+                this.categoryEnabled.ReplaceResource();
+            }
+
+            this.SearchNode();
+            this.ShowComponent();
+            this.ViewPackage();
+            this.EnableEmulator();
+            this.OrderActivity();
+            this.UpdateFileAttachments();
+            this.RemoveStub();
+            this.PrintNetwork();
+            this.SearchReference();
+            this.CleanConnection();
+
+            // The handler receives the document id before writing so the encryption it sets up is
+            // tied to this file.
+            if (securityHandler != null)
+            {
+                securityHandler.BuildPane = id;
+                securityHandler.ClearBookmark();
+            }
+
+            if (this.userDataSet == null)
+            {
+                pdfFile.ReplaceSelection(stream, id, securityHandler, enableObjectCompression);
+            }
+            else
+            {
+                // With features supplied at open, the file is written through a different path
+                // that takes the count gathered at open; otherwise it is fully rewritten with
+                // optional object compression.
+                pdfFile.GeneratePackage(stream, id, securityHandler, this.outputCount);
+            }
+
+            // Signatures are finalized only after the whole file is on the stream, because their
+            // byte ranges and digests depend on final offsets.
+            this.RemoveTextFile(stream);
+        }
+
+        private void CleanConnection()
+        {
+            if (this.Form == null)
+            {
+                return;
+            }
+
+            for (int k = 0; k < this.Form.Fields.Count; k++)
+            {
+                PdfSignatureField signatureField = this.Form.Fields[k] as PdfSignatureField;
+
+                if ((signatureField != null) && (signatureField.Signature != null))
+                {
+                    PdfDigitalSignature signature = signatureField.Signature as PdfDigitalSignature;
+
+                    if (signature != null)
+                    {
+                        if (this.Form.CosDictionary[PdfNames.SigFlags] == null)
+                        {
+                            // SigFlags is added only when absent, so a value already present in
+                            // the form is kept.
+                            this.Form.CosDictionary[PdfNames.SigFlags] = new PdfCosNumber((double)3);
+                        }
+
+                        // Only signatures that can be computed here, those with a certificate or
+                        // document time stamps, reserve their placeholders.
+                        if ((signature.Certificate != null) || (signatureField.Signature is PdfDocumentTimeStamp))
+                        {
+                            signature.SortDockingPane();
+                            signature.QuotePackage();
+                        }
+                    }
+                }
+            }
+        }
+
+        private void RemoveTextFile(Stream rootCancel)
+        {
+            if (this.Form == null)
+            {
+                return;
+            }
+
+            // The position after saving is taken as the file length, so the stream must still sit
+            // at the end of the written data when this runs.
+            long save_pos = rootCancel.Position;
+
+            for (int k = 0; k < this.Form.Fields.Count; k++)
+            {
+                PdfSignatureField signatureField = this.Form.Fields[k] as PdfSignatureField;
+
+                if (signatureField != null)
+                {
+                    if (signatureField.Signature != null)
+                    {
+                        PdfBaseDigitalSignature signature = signatureField.Signature;
+
+                        long byteRangeValueOffset1 = signature.LoadView;
+                        long byteRangeValueOffset2 = signature.ProcessVector;
+                        // Length of the second signed range, from offset2 to the end of the file.
+                        long byteRangeValueOffset2Resolved = save_pos - byteRangeValueOffset2;
+                        long contentsValueOffsetCorrection = signature.CloneProject;
+
+                        String byteRangeString;
+
+                        if (byteRangeValueOffset1 > 0)
+                        {
+                            // The byte range covers everything except the signature contents:
+                            // bytes 0 to offset1, then from offset2 to the end of the stream. With
+                            // offset1 = 1000, offset2 = 9000 and the stream at 12000, this writes
+                            // "[0 1000 9000 3000]".
+                            byteRangeString = String.Format(CultureInfo.InvariantCulture, "[0 {0} {1} {2}]", byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved);
+
+                            // A byte range shorter than 34 characters is padded with spaces so it
+                            // fully overwrites the placeholder reserved at save time; a longer one
+                            // would run past the slot into following bytes.
+                            if (byteRangeString.Length < 34)
+                            {
+                                byteRangeString = byteRangeString.PadRight(34, ' ');
+                            }
+
+                            long newPos = rootCancel.Seek(contentsValueOffsetCorrection, SeekOrigin.Begin);
+
+                            byte[] byteRangeStringBytes = PaneHelper.ReplaceResource.LoadView(byteRangeString);
+
+                            rootCancel.Write(byteRangeStringBytes, 0, byteRangeStringBytes.Length);
+                        }
+
+                        PdfCmsDigitalSignature cmsDigitalSignature = signatureField.Signature as PdfCmsDigitalSignature;
+
+                        bool isCustomCmsSignature = cmsDigitalSignature == null ? false : cmsDigitalSignature.OnComputeSignature != null;
+
+                        // Signing runs only when it can produce data: a non-computed signature
+                        // whose certificate has a private key or has a custom CMS callback, or any
+                        // time stamp or custom signature.
+                        if (((signature is PdfComputedDigitalSignature) == false) && (signature.Certificate != null && (signature.Certificate.HasPrivateKey || isCustomCmsSignature))
+                            || ((signatureField.Signature is PdfDocumentTimeStamp) || (signatureField.Signature is PdfCustomDigitalSignature)))
+                        {
+                            // The reader is given the same two ranges written into the byte range,
+                            // so the digest covers exactly the signed bytes.
+                            ConditionManager sc = new ConditionManager(rootCancel, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
+                            byte[] signatureData = signature.CheckDeployment(sc);
+
+                            if (signatureData != null)
+                            {
+                                // Short signature data is zero-padded to the reserved size so the
+                                // hex string written back fills the whole contents placeholder and
+                                // leaves no stale bytes.
+                                if (signatureData.Length < signature.LoadServer)
+                                {
+                                    byte[] signatureDataResized = new byte[signature.LoadServer];
+
+                                    Array.Copy(signatureData, signatureDataResized, signatureData.Length);
+
+                                    signatureData = signatureDataResized;
+                                }
+
+                                String signatureString = PcitureLoader.JoinToolbox(signatureData);
+
+                                // The signature hex string is written starting at offset1, where
+                                // the first signed range ends, so it lands inside the unsigned gap
+                                // between the two ranges.
+                                long bla = rootCancel.Seek(byteRangeValueOffset1, SeekOrigin.Begin);
+
+                                byte[] signatureStringBytes = PaneHelper.ReplaceResource.LoadView(signatureString);
+
+                                rootCancel.Write(signatureStringBytes, 0, signatureStringBytes.Length);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Initializes the document.
+        /// </summary>
+        /// <param name="file">PDF file instance to initialize.</param>
+        protected override void InitDocument(PdfFile file)
+        {
+            base.InitDocument(file);
+
+            securityHandler = file.SecurityHandler;
+
+            lockInstance = new Dictionary<PdfCosDictionary, PdfStructureElement>();
+
+            PdfDocumentFeatures f = this.userDataSet;
+
+            if (f == null)
+            {
+                f = new PdfDocumentFeatures(true);
+            }
+
+            // Perms is always removed, since permission entries from the opened file do not hold
+            // once it is edited.
+            file.PrintCommand[PdfNames.Perms] = null;
+
+            if (f.EnablePages == true)
+            {
+                // Pages must exist before outline, form, annotation and named destination loading,
+                // which all resolve page references against this collection.
+                this.currentSyncObject = new PdfPageCollection(this, f.EnablePageGraphics, f.EnablePageAnnotations, f.EnableDocumentFormFields);
+            }
+
+            this.RemoveContext();
+
+            if (f.EnableDocumentOutline == true)
+            {
+                this.DisconnectDrive();
+            }
+
+            // The form needs the pages because its fields sit in page annotations.
+            if (f.EnablePages == true)
+            {
+                if (f.EnableDocumentFormFields == true)
+                {
+                    this.IncreaseConnection(file.PrintCommand);
+                }
+            }
+
+            if (f.EnablePages == true)
+            {
+                if (f.EnablePageAnnotations == true)
+                {
+                    this.DisposeAssembly();
+                }
+            }
+
+            if (f.EnableDocumentFileAttachments == true)
+            {
+                this.FormatEditor();
+            }
+
+            if (f.EnableDocumentNamedDestinations == true)
+            {
+                this.ReplaceActivity();
+            }
+
+            if (f.EnableDocumentJavaScriptBlocks == true)
+            {
+                this.FormatImage();
+            }
+
+            this.OpenVector();
+            this.SelectServer();
+            this.AddMemory();
+            this.CopyConnection();
+            UncheckBitmap();
+
+            PdfCosDictionary documentSecurityStoreDict = pdfFile.PrintCommand[PdfNames.DSS] as PdfCosDictionary;
+
+            if (documentSecurityStoreDict != null)
+            {
+                documentSecurityStore = new PdfDocumentSecurityStore(documentSecurityStoreDict);
+            }
+
+            // Loading clears the catalog's modified flag, so only later edits mark it changed.
+            pdfFile.PrintCommand.SearchPackage = false;
+
+            this.outputCount = 1;
+
+            // The count is read from the source file only when features were given at open; a new
+            // or default-opened document keeps 1.
+            if (this.userDataSet != null)
+            {
+                this.outputCount = pdfFile.OpenRegistry.ShowComponent;
+            }
+
+            // This snapshot keeps the loaded objects as they were at open time, one slot per
+            // registry entry; empty entries stay null.
+            if (pdfFile.OpenRegistry != null)
+            {
+                this.variableSet = new PdfCosObject[pdfFile.OpenRegistry.SearchNode.Length];
+
+                for (int i = 0; i < this.variableSet.Length; i++)
+                {
+                    if (pdfFile.OpenRegistry.SearchNode[i] != null)
+                    {
+                        this.variableSet[i] = pdfFile.OpenRegistry.SearchNode[i].LoadServer;
+                    }
+                }
+            }
+        }
+
+        private void RemoveContext()
+        {
+            PdfCosDictionary extensionDict = RebuildFile.PrintCommand[PdfNames.Extensions] as PdfCosDictionary;
+
+            if (extensionDict != null)
+            {
+                PdfCosDictionary extensionDictPdf32000 = extensionDict[PdfNames.ADBE] as PdfCosDictionary;
+
+                if (extensionDictPdf32000 != null)
+                {
+                    this.fontSet = new PdfVersionExtension(extensionDictPdf32000);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Binds page-based link targets to page objects of this document. GoTo actions are handled
+        /// first and skip the direct destination check; targets whose page is not found stay
+        /// unbound.
+        /// </summary>
+        private void DisposeAssembly()
+        {
+            for (int i = 0; i < this.currentSyncObject.Count; i++)
+            {
+                this.currentSyncObject[i].SearchNode();
+
+                PdfAnnotationCollection annotationsList = currentSyncObject[i].Annotations;
+
+                for (int j = 0; j < annotationsList.Count; j++)
+                {
+                    PdfLinkAnnotation link = annotationsList[j] as PdfLinkAnnotation;
+
+                    if (link != null)
+                    {
+                        PdfGoToAction gotoAction = link.Action as PdfGoToAction;
+
+                        if (gotoAction != null)
+                        {
+                            if (gotoAction.Destination != null)
+                            {
+                                if (gotoAction.Destination.Type != PdfDestinationType.NamedDestination)
+                                {
+                                    // The first destination entry is the page dictionary; its
+                                    // index in the page collection selects the page object.
+                                    PdfCosDictionary pageDict = gotoAction.Destination.TestPlugin[0] as PdfCosDictionary;
+
+                                    if (pageDict != null)
+                                    {
+                                        int idx = this.Pages.CheckDeployment(pageDict);
+
+                                        if ((idx != -1) && (idx < this.Pages.Count))
+                                        {
+                                            (gotoAction.Destination as PdfPageDirectDestination).Page = this.Pages[idx];
+                                        }
+                                    }
+
+                                    continue;
+                                }
+                            }
+                        }
+
+                        PdfPageDirectDestination pdd = link.Destination as PdfPageDirectDestination;
+
+                        if (pdd != null)
+                        {
+                            PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+
+                            if (pageDict != null)
+                            {
+                                int idx = this.Pages.CheckDeployment(pageDict);
+
+                                if (idx != -1)
+                                {
+                                    if (idx < this.Pages.Count)
+                                    {
+                                        pdd.Page = this.Pages[idx];
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// An opened file without Outlines gets a new, marked, empty Outlines dictionary so items
+        /// can be added. The marker lets saving tell it apart from one read from the file.
+        /// </summary>
+        private void DisconnectDrive()
+        {
+            this.generatorPosition = new PdfOutlineItemCollection(null);
+            this.generatorPosition.BatchBuildTextFile = this;
+
+            PdfCosDictionary outlineDict = RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+
+            if (outlineDict != null)
+            {
+                PdfCosDictionary nodeDict = outlineDict[PdfNames.First] as PdfCosDictionary;
+
+                // Shared across the whole recursion to record visited items so a cyclic outline
+                // cannot loop forever.
+                Dictionary<PdfCosDictionary, PdfCosDictionary> outlineSet = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
+
+                this.DisconnectDrive(nodeDict, this.generatorPosition, outlineSet);
+
+                outlineDict.SearchPackage = false;
+            }
+            else
+            {
+                outlineDict = new PdfCosDictionaryContainer();
+
+                outlineDict[PdfNames.Type] = PdfNames.Outlines;
+                outlineDict[PdfNames.Count] = new PdfCosNumber((double)0);
+                outlineDict["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
+
+                outlineDict.SearchPackage = false;
+
+                RebuildFile.PrintCommand[PdfNames.Outlines] = outlineDict;
+            }
+        }
+
+        /// <summary>
+        /// Reads one level of outline items by following Next, then each item's First children.
+        /// Loading stops at any item already seen at this level or on the path above, so malformed
+        /// cyclic outlines end instead of recursing without limit.
+        /// </summary>
+        private void DisconnectDrive(PdfCosDictionary rootCancel, PdfOutlineItemCollection userDataSet, Dictionary<PdfCosDictionary, PdfCosDictionary> outputCount)
+        {
+            if (rootCancel != null)
+            {
+                if (outputCount.ContainsKey(rootCancel))
+                {
+                    return;
+                }
+                else
+                {
+                    outputCount[rootCancel] = rootCancel;
+                }
+            }
+
+            Dictionary<PdfCosDictionary, PdfCosDictionary> queueingTable = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
+
+            // The flag is set while the file reads items in and cleared afterwards, so the adds
+            // here are treated as loading, not user edits.
+            userDataSet.TestPlugin = true;
+
+            while (rootCancel != null)
+            {
+                PdfCosDictionary nextItemDict = rootCancel[PdfNames.Next] as PdfCosDictionary;
+
+                PdfOutlineItem f = new PdfOutlineItem(rootCancel);
+                userDataSet.Add(f);
+
+                if (userDataSet.JoinToolbox != null)
+                {
+                    userDataSet.JoinToolbox.TestPlugin.SearchPackage = false;
+                }
+
+                PdfPageDirectDestination pdd = f.Destination as PdfPageDirectDestination;
+
+                if (pdd != null)
+                {
+                    PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+
+                    if (pageDict != null)
+                    {
+                        for (int k = 0; k < this.Pages.Count; k++)
+                        {
+                            if (pageDict == this.Pages[k].ContentStreamContainer)
+                            {
+                                pdd.Page = this.Pages[k];
+                                break;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    PdfGoToAction gotoAction = f.Action as PdfGoToAction;
+
+                    if (gotoAction != null)
+                    {
+                        pdd = gotoAction.Destination as PdfPageDirectDestination;
+
+                        if (pdd != null)
+                        {
+                            PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+
+                            if (pageDict != null)
+                            {
+                                for (int k = 0; k < this.Pages.Count; k++)
+                                {
+                                    if (pageDict == this.Pages[k].ContentStreamContainer)
+                                    {
+                                        pdd.Page = this.Pages[k];
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                this.DisconnectDrive(rootCancel[PdfNames.First] as PdfCosDictionary, f.Items, outputCount);
+
+                rootCancel = nextItemDict;
+
+                f.TestPlugin.SearchPackage = false;
+
+                if (rootCancel != null)
+                {
+                    if (outputCount.ContainsKey(rootCancel) || queueingTable.ContainsKey(rootCancel))
+                    {
+                        return;
+                    }
+                    else
+                    {
+                        queueingTable[rootCancel] = rootCancel;
+                    }
+                }
+            }
+
+            userDataSet.TestPlugin = false;
+
+            if (rootCancel != null)
+            {
+                // The entry that stopped the loop is taken off the path set so a sibling list
+                // elsewhere can still reach it.
+                bool bla = outputCount.Remove(rootCancel);
+            }
+        }
+
+        private void IncreaseConnection(PdfCosDictionary rootCancel)
+        {
+            this.optionsHeader = new PdfForm(this, rootCancel);
+
+            this.optionsHeader.PrintCommand();
+        }
+
+        private void SelectServer()
+        {
+            PdfCosDictionary openActionDict = RebuildFile.PrintCommand[PdfNames.OpenAction] as PdfCosDictionary;
+
+            if (openActionDict != null)
+            {
+                this.pathCache = PdfAction.CreateAction(openActionDict);
+            }
+
+            PdfCosDictionary addDict = RebuildFile.PrintCommand[PdfNames.AA] as PdfCosDictionary;
+
+            if (addDict != null)
+            {
+                PdfCosDictionary wcDict = addDict[PdfNames.WC] as PdfCosDictionary;
+
+                if (wcDict != null)
+                {
+                    this.categoryID = PdfAction.CreateAction(wcDict) as PdfJavaScriptAction;
+                }
+
+                PdfCosDictionary wsDict = addDict[PdfNames.WS] as PdfCosDictionary;
+
+                if (wsDict != null)
+                {
+                    this.currentData = PdfAction.CreateAction(wsDict) as PdfJavaScriptAction;
+                }
+
+                PdfCosDictionary dsDict = addDict[PdfNames.DS] as PdfCosDictionary;
+
+                if (dsDict != null)
+                {
+                    this.windowMap = PdfAction.CreateAction(dsDict) as PdfJavaScriptAction;
+                }
+
+                PdfCosDictionary wpDict = addDict[PdfNames.WP] as PdfCosDictionary;
+
+                if (wpDict != null)
+                {
+                    this.uriEnabled = PdfAction.CreateAction(wpDict) as PdfJavaScriptAction;
+                }
+
+                PdfCosDictionary dpDict = addDict[PdfNames.DP] as PdfCosDictionary;
+
+                if (dpDict != null)
+                {
+                    this.wrapperCount = PdfAction.CreateAction(dpDict) as PdfJavaScriptAction;
+                }
+            }
+        }
+
+        private void UncheckBitmap()
+        {
+            if (RebuildFile.ReplaceResource != null)
+            {
+                this.parentPath = new PdfDocumentInformation(RebuildFile.ReplaceResource);
+            }
+
+            PdfCosDictionary viewerPreferencesDict = RebuildFile.PrintCommand[PdfNames.ViewerPreferences] as PdfCosDictionary;
+
+            if (viewerPreferencesDict != null)
+            {
+                this.currentLine = new PdfViewerPreferences(viewerPreferencesDict);
+            }
+
+            PdfCosStream metadataStream = RebuildFile.PrintCommand[PdfNames.Metadata] as PdfCosStream;
+
+            if (metadataStream != null)
+            {
+                this.parentFont = new PdfXmpMetadata(metadataStream);
+            }
+        }
+
+        private void FormatImage()
+        {
+            this.valuesAvailable = new PdfJavaScriptBlockCollection(pdfFile.PrintCommand);
+        }
+
+        private void ReplaceActivity()
+        {
+            this.currentWindow = new PdfNamedDestinationCollection(pdfFile.PrintCommand, false);
+
+            for (int i = 0; i < this.currentWindow.Count; i++)
+            {
+                PdfPageDirectDestination dest = this.currentWindow[i].Destination as PdfPageDirectDestination;
+
+                if (dest != null)
+                {
+                    PdfCosDictionaryContainer cancelCosDocument = dest.TestPlugin[0] as PdfCosDictionaryContainer;
+
+                    if (cancelCosDocument != null)
+                    {
+                        // A named destination's page is found by its object number in the file's
+                        // page registry; a negative index leaves it unbound.
+                        int idx = pdfFile.OpenRegistry.AddMemory(cancelCosDocument.OpenVector);
+
+                        if (idx >= 0)
+                        {
+                            dest.Page = this.Pages[idx];
+                        }
+                    }
+                }
+            }
+        }
+
+        private void FormatEditor()
+        {
+            // An empty AF array is placed in the catalog each time attachments are loaded,
+            // replacing any AF the file had.
+            pdfFile.PrintCommand["/AF"] = new PdfCosArray();
+
+            this.messageMap = new PdfDocumentFileAttachmentCollection(pdfFile.PrintCommand);
+        }
+
+        private void AddMemory()
+        {
+            PdfCosArray outputIntentsDictArray = RebuildFile.PrintCommand[PdfNames.OutputIntents] as PdfCosArray;
+
+            if (outputIntentsDictArray != null)
+            {
+                this.urlCollection = new PdfOutputIntentCollection(outputIntentsDictArray);
+            }
+        }
+
+        private void CopyConnection()
+        {
+            PdfCosDictionary optionalContentPropertiesDict = pdfFile.PrintCommand[PdfNames.OCProperties] as PdfCosDictionary;
+
+            if (optionalContentPropertiesDict != null)
+            {
+                this.propStoreAvailable = new PdfOptionalContentProperties(optionalContentPropertiesDict);
+
+                // Each page's Properties entries whose Type is /OCG are added to that page's group
+                // list while the flag is set, so loading does not mark the page as edited.
+                for (int i = 0; i < this.currentSyncObject.Count; i++)
+                {
+                    PdfCosDictionary resourcesDict = this.currentSyncObject[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+
+                    if (resourcesDict != null)
+                    {
+                        PdfCosDictionary propertiesDict = resourcesDict[PdfNames.Properties] as PdfCosDictionary;
+
+                        if (propertiesDict != null)
+                        {
+                            this.currentSyncObject[i].OptionalContentGroups.CheckDeployment = true;
+
+                            foreach (String optionalContentName in propertiesDict.Keys)
+                            {
+                                PdfCosDictionary optionalContentGroupDict = propertiesDict[optionalContentName] as PdfCosDictionary;
+
+                                if (optionalContentGroupDict != null)
+                                {
+                                    if (optionalContentGroupDict.GetKeyValueAsString(PdfNames.Type, "") == "/OCG")
+                                    {
+                                        PdfOptionalContentGroup grp = this.propStoreAvailable.LoadServer.GetOptionalContentGroupForCosObject(optionalContentGroupDict);
+
+                                        if (grp != null)
+                                        {
+                                            this.currentSyncObject[i].OptionalContentGroups.Add(grp);
+                                        }
+                                    }
+                                }
+                            }
+
+                            this.currentSyncObject[i].OptionalContentGroups.CheckDeployment = false;
+                        }
+                    }
+                }
+            }
+        }
+
+        private void OpenVector()
+        {
+            this.activeReason = new PdfPageLabelingRangeCollection(pdfFile.PrintCommand);
+        }
+
+        #endregion
+
+
+    }
+}

@@ -1,0 +1,33 @@
+namespace Mivoza.Pdf
+{
+    using Mivoza.Pdf.Core;
+
+    using Mivoza.Pdf.Core.Cos;
+
+    using Mivoza.Pdf.Interactive;
+
+
+
+    /// <summary>
+
+    /// Represents PDF viewer preferences.
+
+    /// </summary>
+    public class PdfViewerPreferences
+
+    {
+        /// <summary>
+        /// The viewer preferences dictionary is held by reference, so changes write straight into
+        /// the document.
+        /// </summary>
+        private PdfCosDictionary pdfCosDictionary;
+
+
+
+        internal PdfViewerPreferences(PdfCosDictionary pdfCosDictionary)
+
+        {
+            this.pdfCosDictionary = pdfCosDictionary;
+        }
+    }
+}
