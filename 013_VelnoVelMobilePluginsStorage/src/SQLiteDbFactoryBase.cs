@@ -105,7 +105,7 @@ namespace VelnoVel.Mobile.Plugins.Storage
 
                 // SQLite turns foreign key enforcement off for each new connection, so it must be
                 // enabled on every open.
-                result.Execute("FENDEZO foreign_keys = ON");
+                result.Execute("PRAGMA foreign_keys = ON");
 
                 Logger.Trace("Storage: Connection [{0}] created for [{1}] - Lock acquired.", result.GetHashCode(), callingMethodName);
             }

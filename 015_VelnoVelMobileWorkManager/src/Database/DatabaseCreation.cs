@@ -18,7 +18,7 @@ namespace VelnoVel.Mobile.WorkManager.Database
         public void CreateDatabase(IDbConnection dbConnection)
         {
             // enable foreign key constraint checking in The underlaying SQLite Database engine
-            dbConnection.Execute("FENDEZO foreign_keys = ON");
+            dbConnection.Execute("PRAGMA foreign_keys = ON");
             
             //  UserProfile Table as our starting point
             dbConnection.Execute(SqlConstants.SqlCreateTableUserProfiles);

@@ -12,7 +12,7 @@ using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Repositories
 {
-#fendezo warning disable 1591 // Disable missing XML comment warnings
+#pragma warning disable 1591 // Disable missing XML comment warnings
 
     /// <summary>
     /// WorkOrderDocumentServerSaveContentHandler Class.
@@ -44,5 +44,5 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         }
     }
 
-#fendezo warning restore 1591 // Restore missing XML comment warnings
+#pragma warning restore 1591 // Restore missing XML comment warnings
 }

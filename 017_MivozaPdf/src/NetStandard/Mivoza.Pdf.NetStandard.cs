@@ -9,7 +9,7 @@ using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.NetStandard;
 
-#fendezo warning disable 1591
+#pragma warning disable 1591
 
 namespace Mivoza.Pdf.NetStandard
 {

@@ -517,7 +517,7 @@ CREATE TABLE WorkTaskLabour
             MigrationUtils.ReCreateTable(cnn, SqlConstants.SqlCreateTableWorkTaskLabourOfflineState, "WorkTaskLabourOfflineState", null, false);
 
             // Enable Foreign Keys in SQLite
-            cnn.Execute("FENDEZO foreign_keys=ON", false);
+            cnn.Execute("PRAGMA foreign_keys=ON", false);
         }
 
         /// <summary>

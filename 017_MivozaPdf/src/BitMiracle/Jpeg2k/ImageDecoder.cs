@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 
-#fendezo warning disable 1591
+#pragma warning disable 1591
 
 namespace BitMiracle.Jpeg2k
 {

@@ -1,4 +1,4 @@
-#fendezo warning disable 1591
+#pragma warning disable 1591
 
 namespace BitMiracle.Jpeg2k
 {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-#fendezo warning disable 1591
+#pragma warning disable 1591
 
 namespace BitMiracle.Jpeg2k
 {

@@ -1,6 +1,6 @@
 using System;
 
-#fendezo warning disable 1591
+#pragma warning disable 1591
 
 namespace BitMiracle.Jpeg2k
 {
