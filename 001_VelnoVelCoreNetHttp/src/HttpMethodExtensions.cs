@@ -13,6 +13,14 @@ namespace VelnoVel.Core.Net.Http
 		public static HttpMethod Patch = new HttpMethod("PATCH");
 
 		/// <summary>
+		/// The RestSharp method of the same name; a null method is GET.
+		/// </summary>
+		public static Method ToMethod(this HttpMethod method)
+		{
+			return method == null ? Method.GET : (Method)System.Enum.Parse(typeof(Method), method.Method, true);
+		}
+
+		/// <summary>
 		/// Merges the vendor media types into any existing Accept default, so calling it twice
 		/// appends the vendor list a second time.
 		/// </summary>

@@ -11,6 +11,6 @@ namespace VelnoVel.Core.Net.Http
     {
         IHttpClient CreateHttpClient(Uri baseAddress);
         IRestClient CreateRestClient(Uri baseAddress, IAuthenticator authenticator = null);
-        HttpClient CreateStandardHttpClient(Uri baseAddress, TimeSpan? timeout);
+        HttpClient CreateStandardHttpClient(Uri baseAddress, TimeSpan? timeout = null);
     }
 }

@@ -19,7 +19,7 @@ namespace VelnoVel.Core.Net.Http
 		/// <summary>
 		/// The timeout is nullable, so a null leaves the choice of timeout to the implementation.
 		/// </summary>
-		public abstract HttpClient CreateStandardHttpClient(Uri baseAddress, TimeSpan? timeout);
+		public abstract HttpClient CreateStandardHttpClient(Uri baseAddress, TimeSpan? timeout = null);
 
 		#endregion IWebApiFactory Members
 	}

@@ -545,7 +545,7 @@ namespace VelnoVel.Core.Net.Http.Formatting
                 // Convert.ChangeType cannot target Nullable<T> directly; the boxed result still
                 // assigns to the nullable property.
                 Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                if (type.IsEnum())
+                if (type.IsEnum)
                 {
                     // Enum.ToObject accepts the underlying integer, so a JSON number such as 2
                     // becomes the enum member with value 2; a string name is not accepted here.

@@ -1,4 +1,3 @@
-using RestSharp.Portable.Deserializers;
 
 
 namespace VelnoVel.Core.Net.Http.Formatting

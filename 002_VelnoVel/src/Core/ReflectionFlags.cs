@@ -13,5 +13,8 @@ namespace VelnoVel.Core
         Public = 16,
         NonPublic = 32,
         FlattenHierarchy = 64,
+        PublicProperties = Instance | Public,
+        // 2 is BindingFlags.DeclaredOnly.
+        DeclaredStaticBindingFlags = 2 | Static | Public,
     }
 }

@@ -56,7 +56,7 @@ namespace VelnoVel.Core.Validations
 					|| (CollectionRequiredRule != null && CollectionRequiredRule.CanExecute(context)));
 			}
 
-			if ((context.Environment & ValidationEnvironment.Client) > 0)
+			if ((context.Environment & Environments.ClientOnly) > 0)
 			{
 				var clientState = new PropertyState();
 				RunClientStateRules(clientState, context);

@@ -1,0 +1,9 @@
+namespace VelnoVel.Core.Net.Http.Hypermedia
+{
+    /// <summary>
+    /// Adds links and actions to a response.
+    /// </summary>
+    public interface IHypermediaGenerator
+    {
+    }
+}
