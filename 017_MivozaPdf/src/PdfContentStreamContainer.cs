@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
             // Device color spaces are referred to directly by their own name and need no
             // ColorSpace resource entry, so the resource dictionaries are left unchanged.
             if (pdfColorSpace.Type == PdfColorSpaceType.Rgb || pdfColorSpace.Type == PdfColorSpaceType.Cmyk || pdfColorSpace.Type == PdfColorSpaceType.Gray)
-                return pdfColorSpace.BatchBuildFile;
+                return pdfColorSpace.Name;
 
             var resources = GetResources();
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf
                 // The identity check runs against the object from CloseTextFile, which is also the
                 // value stored under a new name below. Both must refer to the same instance for a
                 // later call to find the existing name.
-                if (element.Value == pdfColorSpace.CloseTextFile)
+                if (element.Value == pdfColorSpace.CosColorSpace)
                 {
                     pdfName = element.Key.Value;
                     break;
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf
                     pdfName = string.Format("/CS{0}", index);
                 }
 
-                colorSpace[pdfName] = pdfColorSpace.CloseTextFile;
+                colorSpace[pdfName] = pdfColorSpace.CosColorSpace;
             }
 
             return pdfName;
@@ -325,12 +325,12 @@ namespace Mivoza.Pdf
 
 			// The array is kept under the key PluginCollection.rootCancel and created on first
 			// use. A value of any other type under that key is replaced with a new empty array.
-			var structParents = contentStreamContainer[PluginCollection.rootCancel] as PdfCosArray;
+			var structParents = contentStreamContainer[PluginCollection.StructureElements] as PdfCosArray;
 
 			if (structParents == null)
 			{
 				structParents = new PdfCosArray();
-				contentStreamContainer[PluginCollection.rootCancel] = structParents;
+				contentStreamContainer[PluginCollection.StructureElements] = structParents;
 			}
 
 			// The order of these two calls matters: the number must come just before its element

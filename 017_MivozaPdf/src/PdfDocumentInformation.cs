@@ -75,7 +75,7 @@ namespace Mivoza.Pdf
                 // callers must test for MinValue.
                 if (str.Length == 0) return DateTime.MinValue; 
 
-                return PcitureLoader.LoadServer(str); 
+                return PcitureLoader.ParseDate(str); 
             }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
                 string str = this.infoDictionary.IncreaseConnection("/ModDate", "");
                 if (str.Length == 0) return DateTime.MinValue;
 
-                return PcitureLoader.LoadServer(str);
+                return PcitureLoader.ParseDate(str);
             }
         }
     }

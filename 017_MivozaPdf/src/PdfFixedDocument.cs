@@ -220,15 +220,15 @@ namespace Mivoza.Pdf
 
                 // Attachments with the same name are renamed with the same stacked suffix rule as
                 // scripts.
-                if (FileAttachments[attachments[k].JoinToolbox.Value] != null)
+                if (FileAttachments[attachments[k].NameObject.Value] != null)
                 {
-                    attachments[k].JoinToolbox.Value = attachments[k].JoinToolbox.Value + "_" + index.ToString();
+                    attachments[k].NameObject.Value = attachments[k].NameObject.Value + "_" + index.ToString();
 
-                    while (FileAttachments[attachments[k].JoinToolbox.Value] != null)
+                    while (FileAttachments[attachments[k].NameObject.Value] != null)
                     {
                         index++;
 
-                        attachments[k].JoinToolbox.Value = attachments[k].JoinToolbox.Value + "_" + index.ToString();
+                        attachments[k].NameObject.Value = attachments[k].NameObject.Value + "_" + index.ToString();
                     }
                 }
 
@@ -281,11 +281,11 @@ namespace Mivoza.Pdf
 
                 if (opRef != null)
                 {
-                    for (int k = 0; k < this.propStoreAvailable.LoadServer.Count; k++)
+                    for (int k = 0; k < this.propStoreAvailable.OptionalContentGroupList.Count; k++)
                     {
-                        if ((this.propStoreAvailable.LoadServer[k].BatchBuildTextFile as PdfCosDictionaryContainer).OriginalObjectNumber == opRef.ObjectNumber)
+                        if ((this.propStoreAvailable.OptionalContentGroupList[k].CosOCG as PdfCosDictionaryContainer).OriginalObjectNumber == opRef.ObjectNumber)
                         {
-                            node = new PdfOptionalContentDisplayTreeNode(this.propStoreAvailable.LoadServer[k]);
+                            node = new PdfOptionalContentDisplayTreeNode(this.propStoreAvailable.OptionalContentGroupList[k]);
                             rootCancel.Nodes.Add(node);
                         }
                     }
@@ -346,9 +346,9 @@ namespace Mivoza.Pdf
 
                                 PdfCosArray optionalContentOrder = new PdfCosArray();
 
-                                for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                for (int j = 0; j < pageNumDest.CosArray.Length; j++)
                                 {
-                                    optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                    optionalContentOrder.Add(pageNumDest.CosArray[j]);
                                 }
 
                                 PdfPageDirectDestination d = null;
@@ -387,9 +387,9 @@ namespace Mivoza.Pdf
 
                                         PdfCosArray optionalContentOrder = new PdfCosArray();
 
-                                        for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                        for (int j = 0; j < pageNumDest.CosArray.Length; j++)
                                         {
-                                            optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                            optionalContentOrder.Add(pageNumDest.CosArray[j]);
                                         }
 
                                         PdfPageDirectDestination d = null;
@@ -436,9 +436,9 @@ namespace Mivoza.Pdf
 
                         PdfCosArray optionalContentOrder = new PdfCosArray();
 
-                        for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                        for (int j = 0; j < pageNumDest.CosArray.Length; j++)
                         {
-                            optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                            optionalContentOrder.Add(pageNumDest.CosArray[j]);
                         }
 
                         PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
@@ -470,9 +470,9 @@ namespace Mivoza.Pdf
 
                                 PdfCosArray optionalContentOrder = new PdfCosArray();
 
-                                for (int j = 0; j < pageNumDest.TestPlugin.Length; j++)
+                                for (int j = 0; j < pageNumDest.CosArray.Length; j++)
                                 {
-                                    optionalContentOrder.Add(pageNumDest.TestPlugin[j]);
+                                    optionalContentOrder.Add(pageNumDest.CosArray[j]);
                                 }
 
                                 PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf
 
                 if (this.propStoreAvailable != null)
                 {
-                    pdfFile.PrintCommand[PdfNames.OCProperties] = this.propStoreAvailable.IncreaseDrive;
+                    pdfFile.PrintCommand[PdfNames.OCProperties] = this.propStoreAvailable.CosOCPropertiesDictionary;
 
                     return;
                 }
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf
             {
                 for (int i = 0; i < this.Pages.Count; i++)
                 {
-                    this.Pages[i].ShowComponent();
+                    this.Pages[i].PrepareForWrite();
                 }
             }
         }
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf
 
                                 if (fieldDefaultResourceDictionary != null)
                                 {
-                                    defaultResourceDictionary = IconDictionary.IncreaseDrive(defaultResourceDictionary, fieldDefaultResourceDictionary);
+                                    defaultResourceDictionary = PageCoordinates.MergeResources(defaultResourceDictionary, fieldDefaultResourceDictionary);
                                 }
                             }
                         }
@@ -664,9 +664,9 @@ namespace Mivoza.Pdf
 
                     // The collection rebuilds its name array before it is stored, so the
                     // JavaScript name tree holds the current blocks.
-                    this.valuesAvailable.TestPlugin();
+                    this.valuesAvailable.Sort();
 
-                    jsDict[PdfNames.Names] = this.valuesAvailable.CheckDeployment;
+                    jsDict[PdfNames.Names] = this.valuesAvailable.NamesLayer;
                 }
             }
         }
@@ -693,9 +693,9 @@ namespace Mivoza.Pdf
                         nameDict[PdfNames.Dests] = nameTreeDict;
                     }
 
-                    this.currentWindow.TestPlugin();
+                    this.currentWindow.Sort();
 
-                    nameTreeDict[PdfNames.Names] = this.currentWindow.CheckDeployment;
+                    nameTreeDict[PdfNames.Names] = this.currentWindow.CosArray;
 
                     // Drop any Kids from the destinations name tree; we're going to write all the
                     // desintations in the Names element of the dictionary using the flat name tree format.
@@ -728,9 +728,9 @@ namespace Mivoza.Pdf
 
                     // The attachment name tree is rebuilt from the collection, like scripts and
                     // destinations.
-                    this.messageMap.TestPlugin();
+                    this.messageMap.Sort();
 
-                    nameTreeDict[PdfNames.Names] = this.messageMap.CheckDeployment;
+                    nameTreeDict[PdfNames.Names] = this.messageMap.NamesLayer;
                 }
             }
         }
@@ -799,47 +799,47 @@ namespace Mivoza.Pdf
 
             if (this.propStoreAvailable != null)
             {
-                if (this.propStoreAvailable.LoadServer.Count > 0)
+                if (this.propStoreAvailable.OptionalContentGroupList.Count > 0)
                 {
                     PdfCosArray visibilityGroupList = new PdfCosArray();
                     PdfCosArray printGroupList = new PdfCosArray();
                     PdfCosArray exportGroupList = new PdfCosArray();
 
-                    for (int i = 0; i < this.propStoreAvailable.LoadServer.Count; i++)
+                    for (int i = 0; i < this.propStoreAvailable.OptionalContentGroupList.Count; i++)
                     {
-                        if (this.propStoreAvailable.LoadServer[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
+                        if (this.propStoreAvailable.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
                         {
-                            this.propStoreAvailable.LoadView.Add(this.propStoreAvailable.LoadServer[i]);
+                            this.propStoreAvailable.DefaultOptionalContentGroupListOn.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
                         }
-                        else if (this.propStoreAvailable.LoadServer[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
+                        else if (this.propStoreAvailable.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
                         {
-                            this.propStoreAvailable.ProcessVector.Add(this.propStoreAvailable.LoadServer[i]);
-                        }
-
-                        if (this.propStoreAvailable.LoadServer[i].Locked == true)
-                        {
-                            this.propStoreAvailable.CloneProject.Add(this.propStoreAvailable.LoadServer[i]);
+                            this.propStoreAvailable.DefaultOptionalContentGroupListOff.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
                         }
 
-                        if (this.propStoreAvailable.LoadServer[i].VisibilityState != PdfOptionalContentGroupState.Undefined)
+                        if (this.propStoreAvailable.OptionalContentGroupList[i].Locked == true)
                         {
-                            visibilityGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                            this.propStoreAvailable.DefaultOptionalContentGroupListLocked.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
                         }
 
-                        if (this.propStoreAvailable.LoadServer[i].PrintState != PdfOptionalContentGroupState.Undefined)
+                        if (this.propStoreAvailable.OptionalContentGroupList[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
                         {
-                            printGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                            visibilityGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
                         }
 
-                        if (this.propStoreAvailable.LoadServer[i].ExportState != PdfOptionalContentGroupState.Undefined)
+                        if (this.propStoreAvailable.OptionalContentGroupList[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
                         {
-                            exportGroupList.Add(this.propStoreAvailable.LoadServer[i].BatchBuildTextFile);
+                            printGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
+                        }
+
+                        if (this.propStoreAvailable.OptionalContentGroupList[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
+                        {
+                            exportGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
                         }
                     }
 
-                    PdfCosDictionary ocgDefaultConfigurationDict = this.propStoreAvailable.IncreaseDrive[PdfNames.D] as PdfCosDictionary;
+                    PdfCosDictionary ocgDefaultConfigurationDict = this.propStoreAvailable.CosOCPropertiesDictionary[PdfNames.D] as PdfCosDictionary;
 
-                    ocgDefaultConfigurationDict[PdfNames.Order] = this.propStoreAvailable.DisplayTree.Nodes.ShowPlugin();
+                    ocgDefaultConfigurationDict[PdfNames.Order] = this.propStoreAvailable.DisplayTree.Nodes.ToArray();
 
                     PdfCosArray autoStateArray = null;
 
@@ -1083,7 +1083,7 @@ namespace Mivoza.Pdf
                                     signatureData = signatureDataResized;
                                 }
 
-                                String signatureString = PcitureLoader.JoinToolbox(signatureData);
+                                String signatureString = PcitureLoader.ToHexString(signatureData);
 
                                 // The signature hex string is written starting at offset1, where
                                 // the first signed range ends, so it lands inside the unsigned gap
@@ -1204,7 +1204,7 @@ namespace Mivoza.Pdf
                 {
                     if (pdfFile.OpenRegistry.SearchNode[i] != null)
                     {
-                        this.variableSet[i] = pdfFile.OpenRegistry.SearchNode[i].LoadServer;
+                        this.variableSet[i] = pdfFile.OpenRegistry.SearchNode[i].StreamReference;
                     }
                 }
             }
@@ -1234,7 +1234,7 @@ namespace Mivoza.Pdf
         {
             for (int i = 0; i < this.currentSyncObject.Count; i++)
             {
-                this.currentSyncObject[i].SearchNode();
+                this.currentSyncObject[i].LoadAnnotations();
 
                 PdfAnnotationCollection annotationsList = currentSyncObject[i].Annotations;
 
@@ -1254,11 +1254,11 @@ namespace Mivoza.Pdf
                                 {
                                     // The first destination entry is the page dictionary; its
                                     // index in the page collection selects the page object.
-                                    PdfCosDictionary pageDict = gotoAction.Destination.TestPlugin[0] as PdfCosDictionary;
+                                    PdfCosDictionary pageDict = gotoAction.Destination.CosArray[0] as PdfCosDictionary;
 
                                     if (pageDict != null)
                                     {
-                                        int idx = this.Pages.CheckDeployment(pageDict);
+                                        int idx = this.Pages.IndexOf(pageDict);
 
                                         if ((idx != -1) && (idx < this.Pages.Count))
                                         {
@@ -1275,11 +1275,11 @@ namespace Mivoza.Pdf
 
                         if (pdd != null)
                         {
-                            PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+                            PdfCosDictionary pageDict = pdd.CosArray[0] as PdfCosDictionary;
 
                             if (pageDict != null)
                             {
-                                int idx = this.Pages.CheckDeployment(pageDict);
+                                int idx = this.Pages.IndexOf(pageDict);
 
                                 if (idx != -1)
                                 {
@@ -1302,7 +1302,7 @@ namespace Mivoza.Pdf
         private void DisconnectDrive()
         {
             this.generatorPosition = new PdfOutlineItemCollection(null);
-            this.generatorPosition.BatchBuildTextFile = this;
+            this.generatorPosition.Document = this;
 
             PdfCosDictionary outlineDict = RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
 
@@ -1355,7 +1355,7 @@ namespace Mivoza.Pdf
 
             // The flag is set while the file reads items in and cleared afterwards, so the adds
             // here are treated as loading, not user edits.
-            userDataSet.TestPlugin = true;
+            userDataSet.ItemsCountChanging = true;
 
             while (rootCancel != null)
             {
@@ -1364,16 +1364,16 @@ namespace Mivoza.Pdf
                 PdfOutlineItem f = new PdfOutlineItem(rootCancel);
                 userDataSet.Add(f);
 
-                if (userDataSet.JoinToolbox != null)
+                if (userDataSet.Parent != null)
                 {
-                    userDataSet.JoinToolbox.TestPlugin.SearchPackage = false;
+                    userDataSet.Parent.Dictionary.SearchPackage = false;
                 }
 
                 PdfPageDirectDestination pdd = f.Destination as PdfPageDirectDestination;
 
                 if (pdd != null)
                 {
-                    PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+                    PdfCosDictionary pageDict = pdd.CosArray[0] as PdfCosDictionary;
 
                     if (pageDict != null)
                     {
@@ -1397,7 +1397,7 @@ namespace Mivoza.Pdf
 
                         if (pdd != null)
                         {
-                            PdfCosDictionary pageDict = pdd.TestPlugin[0] as PdfCosDictionary;
+                            PdfCosDictionary pageDict = pdd.CosArray[0] as PdfCosDictionary;
 
                             if (pageDict != null)
                             {
@@ -1418,7 +1418,7 @@ namespace Mivoza.Pdf
 
                 rootCancel = nextItemDict;
 
-                f.TestPlugin.SearchPackage = false;
+                f.Dictionary.SearchPackage = false;
 
                 if (rootCancel != null)
                 {
@@ -1433,7 +1433,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            userDataSet.TestPlugin = false;
+            userDataSet.ItemsCountChanging = false;
 
             if (rootCancel != null)
             {
@@ -1537,7 +1537,7 @@ namespace Mivoza.Pdf
 
                 if (dest != null)
                 {
-                    PdfCosDictionaryContainer cancelCosDocument = dest.TestPlugin[0] as PdfCosDictionaryContainer;
+                    PdfCosDictionaryContainer cancelCosDocument = dest.CosArray[0] as PdfCosDictionaryContainer;
 
                     if (cancelCosDocument != null)
                     {
@@ -1593,7 +1593,7 @@ namespace Mivoza.Pdf
 
                         if (propertiesDict != null)
                         {
-                            this.currentSyncObject[i].OptionalContentGroups.CheckDeployment = true;
+                            this.currentSyncObject[i].OptionalContentGroups.AllowModification = true;
 
                             foreach (String optionalContentName in propertiesDict.Keys)
                             {
@@ -1603,7 +1603,7 @@ namespace Mivoza.Pdf
                                 {
                                     if (optionalContentGroupDict.GetKeyValueAsString(PdfNames.Type, "") == "/OCG")
                                     {
-                                        PdfOptionalContentGroup grp = this.propStoreAvailable.LoadServer.GetOptionalContentGroupForCosObject(optionalContentGroupDict);
+                                        PdfOptionalContentGroup grp = this.propStoreAvailable.OptionalContentGroupList.GetOptionalContentGroupForCosObject(optionalContentGroupDict);
 
                                         if (grp != null)
                                         {
@@ -1613,7 +1613,7 @@ namespace Mivoza.Pdf
                                 }
                             }
 
-                            this.currentSyncObject[i].OptionalContentGroups.CheckDeployment = false;
+                            this.currentSyncObject[i].OptionalContentGroups.AllowModification = false;
                         }
                     }
                 }

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf
                     if (str != null)
                     {
                         this.destination = new PdfNamedDestination();
-                        (this.destination as PdfNamedDestination).Name = str;
+                        (this.destination as PdfNamedDestination).CosName = str;
                     }
                     else
                     {
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf
                         if (cn != null)
                         {
                             this.destination = new PdfNamedDestination();
-                            (this.destination as PdfNamedDestination).Name = new PdfCosString(cn.Value);
+                            (this.destination as PdfNamedDestination).CosName = new PdfCosString(cn.Value);
                         }
                     }
                 }
@@ -140,9 +140,9 @@ namespace Mivoza.Pdf
                     {
                         PdfNamedDestination namedDestination = value as PdfNamedDestination;
                         if (namedDestination != null)
-                            this.outline[PdfNames.Dest] = namedDestination.Name;
+                            this.outline[PdfNames.Dest] = namedDestination.CosName;
                         else
-                            this.outline[PdfNames.Dest] = this.destination.Dictionary;
+                            this.outline[PdfNames.Dest] = this.destination.CosArray;
                     }
                     // An outline entry holds either a destination or an action, so setting a
                     // destination removes the action.

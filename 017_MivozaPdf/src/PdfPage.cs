@@ -63,7 +63,7 @@ namespace Mivoza.Pdf
 				// The field collection is created with a null argument and bound to this page;
 				// LoadFieldsFromAnnotations and FlattenFormFields use it without a null check.
 				this.fields = new PdfFieldCollection(null);
-				this.fields.BatchBuildTextFile = this;
+				this.fields.PageContainer = this;
 			}
 
 			PdfCosArray viewports = contentStreamContainer[PdfNames.VP] as PdfCosArray;
@@ -85,12 +85,12 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// Reads boxes through IconDictionary.LoadServer rather than the page dictionary directly,
+		/// Reads boxes through PageCoordinates.GetInheritedValue rather than the page dictionary directly,
 		/// so values can come from elsewhere than the page's own keys.
 		/// </summary>
 		private void LoadPageBoundaries(PdfCosDictionaryContainer pageDictionary)
 		{
-			PdfCosArray mediaBoxArray = IconDictionary.LoadServer(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBoxArray = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.MediaBox) as PdfCosArray;
 			if (mediaBoxArray != null)
 			{
 				if (mediaBoxArray.Length == 4)
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf
 				MediaBox = new PdfStandardRectangle(0d, 0d, 612d, 792d);
 			}
 
-			PdfCosArray cropBoxArray = IconDictionary.LoadServer(pageDictionary, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBoxArray = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.CropBox) as PdfCosArray;
 			if (cropBoxArray != null)
 			{
 				if (cropBoxArray.Length == 4)
@@ -142,19 +142,19 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray artBoxArray = IconDictionary.LoadServer(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBoxArray = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.ArtBox) as PdfCosArray;
 			if (artBoxArray != null && artBoxArray.Length == 4)
 			{
 				this.artBoxPrivate = new PdfStandardRectangle(artBoxArray);
 			}
 
-			PdfCosArray trimBoxArray = IconDictionary.LoadServer(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBoxArray = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.TrimBox) as PdfCosArray;
 			if (trimBoxArray != null && trimBoxArray.Length == 4)
 			{
 				this.trimBoxPrivate = new PdfStandardRectangle(trimBoxArray);
 			}
 
-			PdfCosArray bleedBoxArray = IconDictionary.LoadServer(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBoxArray = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.BleedBox) as PdfCosArray;
 			if (bleedBoxArray != null && bleedBoxArray.Length == 4)
 			{
 				this.bleedBoxPrivate = new PdfStandardRectangle(bleedBoxArray);
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
 
 			// Rotation is normalised into 0..359 only for the check; for example, -90 becomes 270
 			// and is kept.
-			PdfCosNumber rotation = IconDictionary.LoadServer(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber rotation = PageCoordinates.GetInheritedValue(pageDictionary, PdfNames.Rotate) as PdfCosNumber;
 			if (rotation != null)
 			{
 				int angle = (int)rotation.Value;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf
 
 			// Must be turned off again after the loop; an early return above happens before it is
 			// turned on.
-			this.pageOptionalContentGroups.CheckDeployment = true;
+			this.pageOptionalContentGroups.AllowModification = true;
 			foreach (string key in properties.Keys)
 			{
 				PdfCosDictionaryContainer groupDictionary = properties[key] as PdfCosDictionaryContainer;
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf
 					}
 				}
 			}
-			this.pageOptionalContentGroups.CheckDeployment = false;
+			this.pageOptionalContentGroups.AllowModification = false;
 		}
 
 		/// <summary>
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf
 				{
 					// A widget already known to the field collection is reused; otherwise a field
 					// is built from it and its first widget taken.
-					annotation = this.fields.ProcessVector(annotationDictionary);
+					annotation = this.fields.Search(annotationDictionary);
 					if (annotation == null)
 					{
 						PdfField field = ActivityEventArgs.LoadView(annotationDictionary, false);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf
 		{
 			// Must be reset after the loop; each widget annotation is replaced in place by the
 			// widget of its newly built field.
-			this.fields.JoinToolbox = true;
+			this.fields.IsNewField = true;
 			for (int i = 0; i < this.annotations.Count; i++)
 			{
 				if (this.annotations[i].ViewIcon.IncreaseConnection("/Subtype", "") == "/Widget")
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf
 					}
 				}
 			}
-			this.fields.JoinToolbox = false;
+			this.fields.IsNewField = false;
 		}
 
 		internal void FlattenFormFields()
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf
 				PdfCosStream stream = contents[i] as PdfCosStream;
 				// Reuses a stream marked with the flatten key if one exists, so repeated
 				// flattening appends to one stream; with several marked, the last wins.
-				if (stream != null && stream.GetKeyValueAsString(PluginCollection.userDataSet, "") == PluginCollection.lockInstance.Value)
+				if (stream != null && stream.GetKeyValueAsString(PluginCollection.Type, "") == PluginCollection.FormFieldsLayer.Value)
 				{
 					flattenStream = stream;
 					isNewStream = false;
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 			if (flattenStream == null)
 			{
 				flattenStream = new PdfCosStream();
-				flattenStream[PluginCollection.userDataSet] = PluginCollection.lockInstance;
+				flattenStream[PluginCollection.Type] = PluginCollection.FormFieldsLayer;
 				flattenStream.InternalStream = new PdfBlockStream();
 			}
 
@@ -531,11 +531,11 @@ namespace Mivoza.Pdf
 
 		internal void PrepareForWrite()
 		{
-			PdfCosDictionary resources = PrintProcess();
+			PdfCosDictionary resources = GetResources();
 			if (resources != null)
 			{
 				Dictionary<PdfCosDictionary, PdfCosDictionary> processedDictionaries = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-				IconDictionary.TestPlugin(resources, processedDictionaries);
+				PageCoordinates.FinalizeFonts(resources, processedDictionaries);
 			}
 
 			if (this.annotations != null)
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				PdfCosNumber rotation = IconDictionary.LoadServer(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
+				PdfCosNumber rotation = PageCoordinates.GetInheritedValue(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
 
 				int result = rotation != null ? (int)rotation.Value : 0;	
 

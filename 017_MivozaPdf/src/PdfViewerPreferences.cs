@@ -4,7 +4,6 @@ namespace Mivoza.Pdf
 
     using Mivoza.Pdf.Core.Cos;
 
-    using Mivoza.Pdf.Interactive;
 
 
 

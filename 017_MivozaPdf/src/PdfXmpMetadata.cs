@@ -348,7 +348,7 @@ namespace Mivoza.Pdf
                 createDateNode.ParentNode = descriptionNode;
             }
 
-            createDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.TestPlugin(documentInformation.CreationDate);
+            createDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.FormatXmpDate(documentInformation.CreationDate);
             Mivoza.Pdf.Core.Xml.XmlNode modifyDateNode = descriptionNode.SelectSingleNode(new string[] { "xmp:ModifyDate" });
             if (modifyDateNode == null)
             {
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf
                 modifyDateNode.ParentNode = descriptionNode;
             }
 
-            modifyDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.TestPlugin(documentInformation.ModifyDate);
+            modifyDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.FormatXmpDate(documentInformation.ModifyDate);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Actions
                 if (cosDestinationName != null)
                 {
                     lockInstance = new PdfNamedDestination();
-                    (lockInstance as PdfNamedDestination).LoadServer = cosDestinationName;
+                    (lockInstance as PdfNamedDestination).CosName = cosDestinationName;
                 }
             }
         }
@@ -65,11 +65,11 @@ namespace Mivoza.Pdf.Actions
                     var namedDestination = lockInstance as PdfNamedDestination;
                     if (namedDestination != null)
                     {
-                        CosAction[PdfNames.D] = namedDestination.LoadServer;
+                        CosAction[PdfNames.D] = namedDestination.CosName;
                     }
                     else
                     {
-                        CosAction[PdfNames.D] = lockInstance.TestPlugin;
+                        CosAction[PdfNames.D] = lockInstance.CosArray;
                     }
                 }
             }

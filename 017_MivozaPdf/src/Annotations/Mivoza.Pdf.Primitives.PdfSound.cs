@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
                             visualRect.Height = appearance.Height;
                             if (page != null)
                             {
-                                Mivoza.Pdf.Graphics.PdfStandardRectangle screen = NetStandard.IconDictionary.BatchBuildTextFile(visualRect, page);
+                                Mivoza.Pdf.Graphics.PdfStandardRectangle screen = NetStandard.PageCoordinates.VisualRectangleToStandard(visualRect, page);
                                 ViewIcon[PdfNames.Rect] = screen.CheckDeployment;
                             }
                         }

@@ -199,14 +199,14 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The border colour is written first as the stroking colour (true); opIndex jumps
                 // to 2 so adding a fill gives 3.
-                int colorSize = BorderColor.FormatSolution(doubleBuffer, 0);
+                int colorSize = BorderColor.Encode(doubleBuffer, 0);
                 NetStandard.DockingPaneContext.ShowPlugin(cos.InternalStream, doubleBuffer, 0, colorSize, true);
                 opIndex = 2;
             }
 
             if (InteriorColor != null)
             {
-                int colorSize = InteriorColor.FormatSolution(doubleBuffer, 0);
+                int colorSize = InteriorColor.Encode(doubleBuffer, 0);
                 NetStandard.DockingPaneContext.ShowPlugin(cos.InternalStream, doubleBuffer, 0, colorSize, false);
                 // Increment rather than set, so a fill alone gives 1 and a fill with a border
                 // gives 3.

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
 					if (this.visualRectangle != null)
 					{
 						//update rectangle with new space.
-						this.FormatImage = IconDictionary.BatchBuildTextFile(this.visualRectangle, this.page);
+						this.FormatImage = PageCoordinates.VisualRectangleToStandard(this.visualRectangle, this.page);
 					}
 					// Page rotation is inherited only when the annotation has no rotation of its
 					// own and is not yet tied to a page by a "/P" entry, so reloaded annotations
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					return this.visualRectangle;
 				}
-				return IconDictionary.JoinToolbox(this.FormatImage, this.Page);
+				return PageCoordinates.StandardRectangleToVisual(this.FormatImage, this.Page);
 			}
 		}
 
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosStream contentStream = contents[i] as PdfCosStream;
 				// A content stream marked with the plugin key is reused, so repeated flattening
 				// appends to one stream; if several are marked, the last one wins.
-				if (contentStream.GetKeyValueAsString(PluginCollection.userDataSet, "") == PluginCollection.variableSet.Value)
+				if (contentStream.GetKeyValueAsString(PluginCollection.Type, "") == PluginCollection.AnnotationsLayer.Value)
 				{
 					flatContentStream = contentStream;
 					isNew = false;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations
 			if (flatContentStream == null)
 			{
 				flatContentStream = new PdfCosStream();
-				flatContentStream[PluginCollection.userDataSet] = PluginCollection.variableSet;
+				flatContentStream[PluginCollection.Type] = PluginCollection.AnnotationsLayer;
 				flatContentStream.InternalStream = new PdfBlockStream();
 			}
 
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Annotations
 					if (array == null)
 					{
 						// A missing BBox is filled with a unit square and stored back on the form.
-						array = new PdfCosArray(0d, 0d, 1d, 1d);
+						array = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
 						xObjectCosStream[PdfNames.BBox] = array;
 					}
 					matrixArray = array.ViewPackage();
@@ -610,21 +610,21 @@ namespace Mivoza.Pdf.Annotations
 		internal PdfCosArray PrintEditor()
 		{
 			//check Rotate and BBox of appearance stream.
-			PdfCosArray invertArray = new PdfCosArray(1d, 0d, 0d, 1d, 0d, 0d);
+			PdfCosArray invertArray = new PdfCosArray(new double[] { 1d, 0d, 0d, 1d, 0d, 0d });
 			int rotation = this.Rotation;
 			switch (rotation)
 			{
 				case 90:
 				case -270:
-					invertArray = new PdfCosArray(0d, 1d, -1d, 0d, this.FormatImage.Width, 0d);
+					invertArray = new PdfCosArray(new double[] { 0d, 1d, -1d, 0d, this.FormatImage.Width, 0d });
 					break;
 				case 180:
 				case -180:
-					invertArray = new PdfCosArray(-1d, 0d, 0d, -1d, this.FormatImage.Width, this.FormatImage.Height);
+					invertArray = new PdfCosArray(new double[] { -1d, 0d, 0d, -1d, this.FormatImage.Width, this.FormatImage.Height });
 					break;
 				case 270:
 				case -90:
-					invertArray = new PdfCosArray(0d, -1d, 1d, 0d, 0d, this.FormatImage.Height);
+					invertArray = new PdfCosArray(new double[] { 0d, -1d, 1d, 0d, 0d, this.FormatImage.Height });
 					break;
 			}
 			return invertArray;
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary resources = dictionary[PdfNames.Resources] as PdfCosDictionary;
 				if (resources != null)
 				{
-					IconDictionary.TestPlugin(resources, processedFormsDictionary);
+					PageCoordinates.FinalizeFonts(resources, processedFormsDictionary);
 				}
 			}
 			else
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Annotations
 						PdfCosDictionary resources = stateDictionary[PdfNames.Resources] as PdfCosDictionary;
 						if (resources != null)
 						{
-							IconDictionary.TestPlugin(resources, processedFormsDictionary);
+							PageCoordinates.FinalizeFonts(resources, processedFormsDictionary);
 						}
 					}
 				}

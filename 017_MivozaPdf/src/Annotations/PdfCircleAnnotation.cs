@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Both colours share doubleBuffer, so each one is written to the stream before the
                 // buffer is reused.
-                int borderSetLength = this.BorderColor.FormatSolution(doubleBuffer, 0);
+                int borderSetLength = this.BorderColor.Encode(doubleBuffer, 0);
                 DockingPaneContext.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, borderSetLength, true);
 
                 paintOperator = 2;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
 
             if (InteriorColor != null)
             {
-                int interiorSetLength = this.InteriorColor.FormatSolution(doubleBuffer, 0);
+                int interiorSetLength = this.InteriorColor.Encode(doubleBuffer, 0);
                 DockingPaneContext.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, interiorSetLength, false);
 
                 ++paintOperator;

@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (color != null)
 			{
-				double[] values = color.ExitFunction;
+				double[] values = color.ColorComponents;
 
 				switch (values.Length)
 				{
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 			layoutOptions.Width = width;
-            lines = RegistryType.TestPlugin(contents, font, layoutOptions);
+            lines = TextLayout.BreakTextIntoLines(contents, font, layoutOptions);
 
 			// The first baseline is one font size below the top. When the box is shorter than the
 			// font, it is placed at 1 instead of going negative.
@@ -581,9 +581,9 @@ namespace Mivoza.Pdf.Annotations
 					Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, height - borderWidth / 2);
                     Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
 
-					Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.BatchBuildFile);
+					Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
 
-					int c = borderColor.FormatSolution(doubleBuffer, 0);
+					int c = borderColor.Encode(doubleBuffer, 0);
 					Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
 
                     Node.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
@@ -613,9 +613,9 @@ namespace Mivoza.Pdf.Annotations
             Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
             Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
 
-            Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace.BatchBuildFile);
+            Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace.Name);
 
-			int c = interiorColor.FormatSolution(doubleBuffer, 0);
+			int c = interiorColor.Encode(doubleBuffer, 0);
 
             Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
 

@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
 			// graphics-state setup and no strokes.
 			if (this.InkColor != null && lineWidth > 0)
 			{
-				int colorNumbers = this.InkColor.FormatSolution(doubleBuffer, 0);
+				int colorNumbers = this.InkColor.Encode(doubleBuffer, 0);
 				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 
 				DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });

@@ -256,14 +256,14 @@ namespace Mivoza.Pdf.Annotations
 			// never stroked.
 			if (this.LineColor != null && lineWidth > 0)
 			{
-				int colorNumbers = this.LineColor.FormatSolution(doubleBuffer, 0);
+				int colorNumbers = this.LineColor.Encode(doubleBuffer, 0);
 				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 				lineCommandIndex = 2;
 			}
 
 			if (this.InteriorColor != null)
 			{
-				int colorNumbers = this.InteriorColor.FormatSolution(doubleBuffer, 0);
+				int colorNumbers = this.InteriorColor.Encode(doubleBuffer, 0);
 				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, false);
 				lineCommandIndex++;
 			}

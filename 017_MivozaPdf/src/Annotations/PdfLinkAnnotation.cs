@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
                 if (destString != null)
                 {
                     destination = new PdfNamedDestination();
-                    (destination as PdfNamedDestination).LoadServer = destString;
+                    (destination as PdfNamedDestination).CosName = destString;
                 }
                 else
                 {
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
                     if (destName != null)
                     {
                         destination = new PdfNamedDestination();
-                        (destination as PdfNamedDestination).LoadServer = destName;
+                        (destination as PdfNamedDestination).CosName = destName;
                     }
 
                 }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
                         ViewIcon[PdfNames.Dest] = null;
                         return;
                     }
-                    ViewIcon[PdfNames.Dest] = destination.TestPlugin;
+                    ViewIcon[PdfNames.Dest] = destination.CosArray;
                     // A destination and an action are exclusive here, so setting a destination
                     // drops the stored action entry and the cached action.
                     ViewIcon[PdfNames.A] = null;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
             // form is still written, empty.
             if (BorderColor != null && wd > 0)
             {
-                int count = BorderColor.FormatSolution(doubleBuffer, 0);
+                int count = BorderColor.Encode(doubleBuffer, 0);
                 DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
                 DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd });
                 DockingPaneContext.CheckDeployment(aPStream.InternalStream, "w\n");

@@ -163,14 +163,14 @@ namespace Mivoza.Pdf.Annotations
             // both are present and 1 for fill only.
             if (LineColor != null && lineWidth > 0)
             {
-                int count = LineColor.FormatSolution(doubleBuffer, 0);
+                int count = LineColor.Encode(doubleBuffer, 0);
                 DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
                 opIndex = 2;
             }
 
             if (InteriorColor != null)
             {
-                int count = InteriorColor.FormatSolution(doubleBuffer, 0);
+                int count = InteriorColor.Encode(doubleBuffer, 0);
                 DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, false);
                 opIndex++;
             }

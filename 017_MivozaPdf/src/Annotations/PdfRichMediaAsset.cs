@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Annotations
     {
         #region Fields
 
-        private PathStream _file;
+        private PdfFileSpecification _file;
 
         #endregion Fields
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfRichMediaAsset(string assetName, PdfCosDictionary file)
         {
-            _file = new PathStream(file);
+            _file = new PdfFileSpecification(file);
             AssetName = assetName;
         }
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
 
         #region Internal Properties
 
-        internal PathStream FileSpecification
+        internal PdfFileSpecification FileSpecification
         {
             get { return _file; }
         }
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string AssetName
         {
-            get { return _file.JoinToolbox; }
+            get { return _file.FileName; }
             set 
             {
                 // Both null and empty are rejected with ArgumentNullException.
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("AssetName cannot be empty.");
                 }
 
-                _file.JoinToolbox = value; 
+                _file.FileName = value; 
             }
         }
 

@@ -1,3 +1,4 @@
+using Mivoza.Pdf.NetStandard;
 using System;
 using System.Collections.ObjectModel;
 using Mivoza.Pdf.Core;
@@ -74,11 +75,11 @@ namespace Mivoza.Pdf.Annotations
             PdfCosArray assets = _assets[PdfNames.Names] as PdfCosArray;
             // A file specification already in the array is not added again, which keeps each file
             // listed once.
-            if (assets.IndexOf(newItem.FileSpecification.CheckDeployment) == -1)
+            if (assets.IndexOf(newItem.FileSpecification.FilespecificationDictionary) == -1)
             {
                 // Collection index i maps to array slots 2i (name) and 2i+1 (file).
                 assets.Insert(2 * index, new PdfCosString(newItem.AssetName));
-                assets.Insert(2 * index + 1, newItem.FileSpecification.CheckDeployment);
+                assets.Insert(2 * index + 1, newItem.FileSpecification.FilespecificationDictionary);
                 base.InsertItem(index, newItem);
             }
         }
@@ -87,10 +88,10 @@ namespace Mivoza.Pdf.Annotations
         protected override void SetItem(int index, PdfRichMediaAsset newItem)
         {
             PdfCosArray assets = _assets[PdfNames.Names] as PdfCosArray;
-            if (assets.IndexOf(newItem.FileSpecification.CheckDeployment) == -1)
+            if (assets.IndexOf(newItem.FileSpecification.FilespecificationDictionary) == -1)
             {
                 assets[2 * index] = new PdfCosString(newItem.AssetName);
-                assets[2 * index + 1] = newItem.FileSpecification.CheckDeployment;
+                assets[2 * index + 1] = newItem.FileSpecification.FilespecificationDictionary;
                 base.SetItem(index, newItem);
             }
         }

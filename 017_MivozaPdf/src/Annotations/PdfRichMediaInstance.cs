@@ -1,3 +1,4 @@
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
@@ -34,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
             // Assets are matched by dictionary identity. If several match, the last one wins.
             for (int i = 0; i < assets.Count; i++)
             {
-                if (assets[i].FileSpecification.CheckDeployment == assetFile)
+                if (assets[i].FileSpecification.FilespecificationDictionary == assetFile)
                 {
                     _asset = assets[i];
                 }

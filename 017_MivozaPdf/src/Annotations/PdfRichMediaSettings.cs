@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 userDataSet = value;
-                rootCancel[PdfNames.Activation] = userDataSet == null ? null : userDataSet.CheckDeployment;
+                rootCancel[PdfNames.Activation] = userDataSet == null ? null : userDataSet.CosDictionary;
             }
         }
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 outputCount = value;
-                rootCancel[PdfNames.Deactivation] = outputCount == null ? null : outputCount.CheckDeployment;
+                rootCancel[PdfNames.Deactivation] = outputCount == null ? null : outputCount.CosDictionary;
             }
         }
         #endregion

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class PdfScreenAnnotation : PdfAnnotation
     {
-        PdfStreamAction action;
+        StreamStream action;
         PdfFormXObject icon;
 
         internal PdfScreenAnnotation(PdfCosDictionary cosDictionary)
@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary actionDictionary = cosDictionary[PdfNames.A] as PdfCosDictionary;
             if (actionDictionary != null)
             {
-                action = new PdfStreamAction(actionDictionary);
-                action.Parent = this;
+                action = new StreamStream(actionDictionary);
+                action.ProcessVector = this;
             }
 
             PdfCosDictionary mkDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void UpdateAppearance()
+        internal override void DisposeAssembly()
         {
             // For a standard appearance, the /MK icon is stretched to the rectangle. With no icon,
             // the normal appearance is removed.
@@ -56,10 +56,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // Falls back to the visual rectangle. If both are null, the appearance is 0 by
                     // 0.
-                    if (InternalRectangle != null)
+                    if (FormatImage != null)
                     {
-                        width = InternalRectangle.Width;
-                        height = InternalRectangle.Height;
+                        width = FormatImage.Width;
+                        height = FormatImage.Height;
                     }
                     else if (VisualRectangle != null)
                     {
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Only the matrix of a custom appearance is refreshed, so its drawn content is
                 // kept.
-                PdfCosArray matrix = this.CreateAppearanceMatrix();
+                PdfCosArray matrix = this.PrintEditor();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -94,14 +94,14 @@ namespace Mivoza.Pdf.Annotations
 
 			// The outline colour is always written, with black as the default. It comes before the
 			// icon path so the path's stroke and fill operators use it.
-			int i = this.OutlineColor.FormatSolution(doubleBuffer, 0);
+			int i = this.OutlineColor.Encode(doubleBuffer, 0);
 			DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, true);
 
 			// With no interior colour, the icon's filled areas keep whatever fill colour is
 			// current, unless the icon string sets one itself.
 			if (InteriorColor != null)
 			{
-				i = InteriorColor.FormatSolution(doubleBuffer, 0);
+				i = InteriorColor.Encode(doubleBuffer, 0);
 
 				DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, false);
 			}
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
 							// Otherwise only the in-memory rectangle changes.
 							if (page != null)
 							{
-								PdfStandardRectangle srcRect = IconDictionary.BatchBuildTextFile(rec, page);
+								PdfStandardRectangle srcRect = PageCoordinates.VisualRectangleToStandard(rec, page);
 
 								ViewIcon[PdfNames.Rect] = srcRect.CheckDeployment;
 							}

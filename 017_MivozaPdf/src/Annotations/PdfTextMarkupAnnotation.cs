@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Annotations
             // visible.
             if (color != null)
             {
-                int count = color.FormatSolution(doubleBuffer, 0);
+                int count = color.Encode(doubleBuffer, 0);
 
                 switch (TextMarkupType)
                 {

@@ -1,8 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Output;
-using Mivoza.Pdf.Core.Input;
-using Mivoza.Pdf.Core.IO;
 
 namespace Mivoza.Pdf.Destinations
 {

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Destinations
 
 		internal PdfPageDirectDestination(PdfCosArray destinationArray)
 		{
-			this.array = destinationArray;
+			this.CosArray = destinationArray;
 			this.type = PdfDestinationType.PageDestination;
 		}
 
@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Destinations
 
 					// A null page writes an explicit null so element 0 never keeps the old page.
 					if (pdfPage == null)
-						array[0] = new PdfCosNull();
+						CosArray[0] = new PdfCosNull();
 					else
-						array[0] = pdfPage.ContentStreamContainer;
+						CosArray[0] = pdfPage.ContentStreamContainer;
 				}
 			}
 		}

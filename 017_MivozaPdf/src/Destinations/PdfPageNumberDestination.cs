@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Destinations
 	{
 		internal PdfPageNumberDestination(PdfCosArray destinationArray)
 		{
-			this.array = destinationArray;
+			this.CosArray = destinationArray;
 			this.type = PdfDestinationType.PageNumberDestination;
 		}
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Destinations
 		/// </summary>
 		public int PageNumber
 		{
-			get { return (int)(array[0] as PdfCosNumber).Value; }
+			get { return (int)(CosArray[0] as PdfCosNumber).Value; }
 			set
 			{
 				// Rejected before touching the array, so a negative value leaves the stored target
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Destinations
 
 				// Element 0 may hold a non-number; it is replaced by a new number so the getter
 				// can read it back.
-				PdfCosNumber number = array[0] as PdfCosNumber;
+				PdfCosNumber number = CosArray[0] as PdfCosNumber;
 
 				if (number == null)
 				{
 					number = new PdfCosNumber();
-					array[0] = number;
+					CosArray[0] = number;
 				}
 
 				number.Value = value;

@@ -95,9 +95,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             if (sig != null)
             {
                 // The signature is read as a DER tree down to nesting depth 999.
-                List<DockingPaneScope> tlvList = WindowService.ShowPlugin(sig, 999);
+                List<Asn1ParserToken> tlvList = Asn1Parser.ParseTokens(sig, 999);
                 List<Asn1Object> asn1List = new List<Asn1Object>();
-                WindowService.BatchBuildTextFile(tlvList, asn1List);
+                Asn1Parser.CreateObjects(tlvList, asn1List);
                 asn1Seq = asn1List.ToArray();
             }
             return asn1Seq;
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             }
 
             Asn1ContextSpecificSequence asn1Content = asn1ContentInfo[1] as Asn1ContextSpecificSequence;
-            if (asn1Content == null || asn1Content.LoadView != 0)
+            if (asn1Content == null || asn1Content.TagNumber != 0)
             {
                 return null;
             }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             Asn1ContextSpecificSequence asn1Sid = asn1SignerInfo[1] as Asn1ContextSpecificSequence;
             if (asn1Sid != null)
             {
-                if (asn1Sid.LoadView != 0)
+                if (asn1Sid.TagNumber != 0)
                 {
                     return null;
                 }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             // The certificates are read from element 3, the [0] tagged set; a signature without it
             // gives null.
             Asn1ContextSpecificSequence asn1Certificates = asn1Signed[3] as Asn1ContextSpecificSequence;
-            if (asn1Certificates == null || asn1Certificates.LoadView != 0)
+            if (asn1Certificates == null || asn1Certificates.TagNumber != 0)
             {
                 return null;
             }

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The list is updated first so a failing insert leaves the CO array untouched.
                 base.InsertItem(index, newItem);
-                calculationOrder.Insert(index, newItem.BatchBuildFile);
+                calculationOrder.Insert(index, newItem.CosDictionary);
             }
         }
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
                 form.CosDictionary[PdfNames.CO] = calculationOrder;
             }
 
-            calculationOrder[index] = newItem.BatchBuildFile;
+            calculationOrder[index] = newItem.CosDictionary;
         }
 
         /// <summary>

@@ -12,17 +12,17 @@ namespace Mivoza.Pdf.Forms
         internal PdfCheckBoxField(string fieldName, PdfCosDictionary dictionary, bool fromDocument) : base(fieldName)
         {
             Type = PdfFieldType.CheckBox;
-            BatchBuildFile = dictionary;
+            CosDictionary = dictionary;
 
             // Only a field read from a document takes its name and actions from the stored
             // dictionary.
             if (fromDocument)
             {
                 name = fieldName;
-                EditActivator = ActivityEventArgs.LoadServer(BatchBuildFile);
+                ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
             }
 
-            QuotePackage();
+            AddWidgets();
         }
 
         /// <summary>

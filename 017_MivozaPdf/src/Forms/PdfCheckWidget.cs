@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 // get widget parent.
-                PdfCosDictionary parent = this.Field.BatchBuildFile;
+                PdfCosDictionary parent = this.Field.CosDictionary;
                 // A widget merged into its field has no /T of its own, so the dictionary that
                 // carries /T and /V is one level up.
                 if (parent.IncreaseConnection("/T", "") == "")
@@ -472,10 +472,10 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void DrawAppearance(PdfAnnotationAppearance appearance, string sectionType, bool drawForCheckedState)
         {
-            SelectServer(appearance);
+            FillAppearanceStream(appearance);
 
             // get bounding rectangle, but shrink it a little.
-            double[] bounds = UncheckBitmap(appearance, sectionType == "/D");
+            double[] bounds = DrawBorder(appearance, sectionType == "/D");
 
             // the checked appearance is the unchecked box with the check mark drawn on top.
             if (drawForCheckedState)
@@ -498,12 +498,12 @@ namespace Mivoza.Pdf.Forms
             // unchecked one.
             if (color != null)
             {
-                int inComponentCount = color.FormatSolution(this.doubleBuffer, 0);
+                int inComponentCount = color.Encode(this.doubleBuffer, 0);
 
                 // set color spaces and colors.
-                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.BatchBuildFile);
+                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
                 Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
-                Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.BatchBuildFile);
+                Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
                 Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
 
                 switch (this.CheckStyle)
@@ -592,10 +592,10 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Gets widget default appearance string.
         /// </summary>
-        internal override string DisconnectDrive(PdfFont font, PdfColor color)
+        internal override string BuildDefaultAppearance(PdfFont font, PdfColor color)
         {
             // gets default font setting, for check widget, we use ZapfDingbats as default font.
-            string defaultCommand = base.DisconnectDrive(font, color);
+            string defaultCommand = base.BuildDefaultAppearance(font, color);
             if (font == null)
                 defaultCommand = "/ZapfDingbats 0 Tf " + defaultCommand;
 

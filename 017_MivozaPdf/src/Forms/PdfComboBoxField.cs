@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Forms
                 dictionary[PdfNames.Opt] = optArray;
             }
 
-            this.BatchBuildFile = dictionary;
+            this.CosDictionary = dictionary;
             // Only a field loaded from a file takes its name and flags from the dictionary.
             if (isLoaded)
             {
                 this.name = name;
-                this.EditActivator = ActivityEventArgs.LoadServer(this.BatchBuildFile);
+                this.ParentCosDictionary = ActivityEventArgs.LoadServer(this.CosDictionary);
             }
             // Runs after BatchBuildFile is assigned, since both calls read from the dictionary.
-            QuotePackage();
+            AddWidgets();
             PopulateField();
         }
     }

@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Forms
                 PdfCosArray matrix = PrintEditor();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-                SelectServer(appearance);
-                double[] bb = UncheckBitmap(appearance, false);
+                FillAppearanceStream(appearance);
+                double[] bb = DrawBorder(appearance, false);
 
                 // set clipping path
                 Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
                     font[Font.ChangeAction] = Font.ClearBookmark;
 
                     // gets widget default appearance string.
-                    string defaultCommand = DisconnectDrive(Font, this.TextColor);
+                    string defaultCommand = BuildDefaultAppearance(Font, this.TextColor);
 
                     // set widget dictionary value.
                     ViewIcon[PdfNames.DA] = new PdfCosString(defaultCommand);
@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.Forms
                     DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
 
                     // set text setting.
-                    string command = DisconnectDrive(appearanceAppearanceFont, this.TextColor);
+                    string command = BuildDefaultAppearance(appearanceAppearanceFont, this.TextColor);
                     // An auto-size font (size 0) is drawn at 10 for the appearance and then reset
                     // to 0, so the stored font keeps auto-sizing.
                     if (appearanceAppearanceFont.Size == 0)
                     {
                         appearanceAppearanceFont.Size = 10;
-                        command = DisconnectDrive(appearanceAppearanceFont, this.TextColor);
+                        command = BuildDefaultAppearance(appearanceAppearanceFont, this.TextColor);
                         appearanceAppearanceFont.Size = 0;
                     }
 

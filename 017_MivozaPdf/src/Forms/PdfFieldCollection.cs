@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
             else
             {
                 field.Form = this.form;
-                this.form.ProcessVector(field, field.Name);
+                this.form.ProcessAggregatorEnd(field, field.Name);
                 if (this[field.Name] == null)
                 {
                     base.InsertItem(this.Count, field);
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Forms
                     field.Widgets[i].Page.Annotations.Remove(field.Widgets[i]);
                 }
 
-                this.form.CloneProject(field);
+                this.form.UnBindField(field);
             }
             base.RemoveItem(index);
         }
@@ -202,11 +202,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // The document collection is cleared by clearing each page collection, which
                 // removes the fields from the document too before the final base clear.
-                for (int i = 0; i < this.form.LoadView.Pages.Count; i++)
+                for (int i = 0; i < this.form.Document.Pages.Count; i++)
                 {
-                    if (this.form.LoadView.Pages[i].Fields != null)
+                    if (this.form.Document.Pages[i].Fields != null)
                     {
-                        this.form.LoadView.Pages[i].Fields.Clear();
+                        this.form.Document.Pages[i].Fields.Clear();
                     }
                 }
             }

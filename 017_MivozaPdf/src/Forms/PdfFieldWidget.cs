@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The component count picks the operator: 1 is g, 3 is rg, 4 is k; other counts
                 // add no colour.
-                switch (color.FormatSolution(doubleBuffer, 0))
+                switch (color.Encode(doubleBuffer, 0))
                 {
                     case 1:
                         colorPart = string.Format(CultureInfo.InvariantCulture,
@@ -468,9 +468,9 @@ namespace Mivoza.Pdf.Forms
                 Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
 
                 Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
-                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace.BatchBuildFile);
+                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace.Name);
 
-                int colorComponentsCount = backgroundColor.FormatSolution(doubleBuffer, 0);
+                int colorComponentsCount = backgroundColor.Encode(doubleBuffer, 0);
                 Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
                 Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
             }
@@ -499,9 +499,9 @@ namespace Mivoza.Pdf.Forms
                     Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, h - borderWidth / 2);
 
                     Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
-                    Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.BatchBuildFile);
+                    Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
 
-                    int colorComponentsCount = borderColor.FormatSolution(doubleBuffer, 0);
+                    int colorComponentsCount = borderColor.Encode(doubleBuffer, 0);
                     Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
 
                     Node.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);

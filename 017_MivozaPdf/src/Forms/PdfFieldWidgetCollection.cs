@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Radio widgets are linked into the Kids array here only when the field already
                 // has one; a missing array is left for the general path below.
-                PdfCosArray kids = mOwner.BatchBuildFile[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray kids = mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                 if (kids != null)
                 {
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         kids.Add(newItem.ViewIcon);
 
-                        newItem.ViewIcon[PdfNames.Parent] = mOwner.BatchBuildFile;
+                        newItem.ViewIcon[PdfNames.Parent] = mOwner.CosDictionary;
                     }
                 }
             }
@@ -111,19 +111,19 @@ namespace Mivoza.Pdf.Forms
 
                 // When the widget dictionary is the field dictionary itself, the field and widget
                 // are merged and there is no Kids entry to add.
-                if (newItem.ViewIcon != mOwner.BatchBuildFile)
+                if (newItem.ViewIcon != mOwner.CosDictionary)
                 {
                     // Called before Kids is read, on the expectation that it leaves a Kids array
                     // in place; the cast result is used without a null check.
-                    mOwner.SortDockingPane();
+                    mOwner.SeparateWidget();
 
-                    PdfCosArray kids = mOwner.BatchBuildFile[PdfNames.Kids] as PdfCosArray;
+                    PdfCosArray kids = mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
                     if (kids.IndexOf(newItem.ViewIcon) == -1)
                     {
                         kids.Add(newItem.ViewIcon);
 
-                        newItem.ViewIcon[PdfNames.Parent] = mOwner.BatchBuildFile;
+                        newItem.ViewIcon[PdfNames.Parent] = mOwner.CosDictionary;
                     }
                 }
 
@@ -164,13 +164,13 @@ namespace Mivoza.Pdf.Forms
 
             // Called before the Kids array is read below, whose cast result is used without a null
             // check.
-            widget.Field.SortDockingPane();
+            widget.Field.SeparateWidget();
 
             // The field link is cleared before the base removal, and the dictionary's Parent entry
             // is dropped so the widget no longer points at this field.
             widget.Field = null;
 
-            (mOwner.BatchBuildFile[PdfNames.Kids] as PdfCosArray).Remove(widget.ViewIcon);
+            (mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray).Remove(widget.ViewIcon);
 
             widget.ViewIcon[PdfNames.Parent] = null;
 

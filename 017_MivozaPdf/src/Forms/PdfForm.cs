@@ -71,8 +71,8 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfField parentField = mFields[name];
 
-                parentField.SortDockingPane();
-                field.SortDockingPane();
+                parentField.SeparateWidget();
+                field.SeparateWidget();
 
                 // Each widget's Field is cleared first because the collection rejects widgets that
                 // already belong to a field.
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray kids = mAcroForm[PdfNames.Fields] as PdfCosArray;
             // Dictionaries from the top-level ancestor down to this field; element 0 is the one
             // that would sit in AcroForm Fields.
-            List<PdfCosDictionary> widgetTree = field.FormatSolution;
+            List<PdfCosDictionary> widgetTree = field.FieldNameParts;
             if (kids.IndexOf(widgetTree[0]) == -1)
             {
                 for (int loop = 0; loop < widgetTree.Count; ++loop)
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void UnBindField(PdfField field)
         {
-            PdfCosDictionary fieldDict = field.BatchBuildFile;
+            PdfCosDictionary fieldDict = field.CosDictionary;
             PdfCosDictionary parentDict = fieldDict[PdfNames.Parent] as PdfCosDictionary;
 
             while (parentDict != null)
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Forms
 
                     if (pageIndex >= 0)
                     {
-                        mDocument.Pages[pageIndex].Fields.LoadServer(field);
+                        mDocument.Pages[pageIndex].Fields.AssureFieldAdded(field);
                         field.Widgets[i].Page = mDocument.Pages[pageIndex];
                     }
                 }
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Forms
             // reachable from it.
             for (int loop = 0; loop < mDocument.Pages.Count; ++loop)
             {
-                mDocument.Pages[loop].OrderActivity();
+                mDocument.Pages[loop].FlattenFormFields();
             }
 
             ReplaceResource();

@@ -29,17 +29,17 @@ namespace Mivoza.Pdf.Forms
                 (container as PdfCosDictionary)[PdfNames.Opt] = options;
             }
 
-            BatchBuildFile = container;
+            CosDictionary = container;
 
             // Only newly created fields set the name and activator; loaded fields keep what their
             // dictionary holds.
             if (originalCreation)
             {
                 this.name = name;
-                EditActivator = ActivityEventArgs.LoadServer(BatchBuildFile);
+                ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
             }
 
-            QuotePackage();
+            AddWidgets();
             PopulateField();
         }
     }

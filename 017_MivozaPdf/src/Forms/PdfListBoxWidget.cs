@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.Forms
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-            SelectServer(appearance);
+            FillAppearanceStream(appearance);
 
             // Margins are ordered left, bottom, right, top, as their use in the clip below shows.
-            double[] margins = UncheckBitmap(appearance, false);
+            double[] margins = DrawBorder(appearance, false);
 
             Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream,
                 margins[0], margins[1], x - margins[0] - margins[2], y - margins[1] - margins[3], 0.0);
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Forms
             defaultResource[PdfNames.Font] = defaultFont;
             defaultFont[Font.ChangeAction] = Font.ClearBookmark;
 
-            string defaultAppearance = DisconnectDrive(Font, TextColor);
+            string defaultAppearance = BuildDefaultAppearance(Font, TextColor);
             ViewIcon[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
             PdfCosDictionary appearanceResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 
             DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
 
-            string fontStyle = DisconnectDrive(Font, TextColor);
+            string fontStyle = BuildDefaultAppearance(Font, TextColor);
 
             DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontStyle);
             DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");

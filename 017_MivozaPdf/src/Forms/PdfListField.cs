@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				// A null array stores no /I entry, so clearing the selection leaves no stale index
 				// behind.
-				BatchBuildFile[PdfNames.I] = cosArray;
+				CosDictionary[PdfNames.I] = cosArray;
 			}
 		}
 
@@ -193,8 +193,8 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				BatchBuildFile[PdfNames.I] = I;
-				BatchBuildFile[PdfNames.V] = V;
+				CosDictionary[PdfNames.I] = I;
+				CosDictionary[PdfNames.V] = V;
 
 				// update field widgets appearance
 				for (int i = 0; i < Widgets.Count; i++)
@@ -285,13 +285,13 @@ namespace Mivoza.Pdf.Forms
 			var allSelectedIndexesList = new List<int>();
 
 			// /V may be one string or an array of strings; only string elements are collected.
-			var cosString = BatchBuildFile[PdfNames.V] as PdfCosString;
+			var cosString = CosDictionary[PdfNames.V] as PdfCosString;
 			if (cosString != null)
 			{
 				singleValue = cosString.Value;
 				vCollection.Add(singleValue);
 			}
-			var cosArray = BatchBuildFile[PdfNames.V] as PdfCosArray;
+			var cosArray = CosDictionary[PdfNames.V] as PdfCosArray;
 			if (cosArray != null)
 			{
 				isSingle = false;
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// An /I array makes the field count as multi-select even if /V was one string.
-			PdfCosArray I = BatchBuildFile[PdfNames.I] as PdfCosArray;
+			PdfCosArray I = CosDictionary[PdfNames.I] as PdfCosArray;
 			if (I != null)
 			{
 				isSingle = false;
@@ -321,12 +321,12 @@ namespace Mivoza.Pdf.Forms
 				selectedIndexesList.Clear();
 			}
 
-			edit = (ExitFunction & FieldFlags.Edit) == FieldFlags.Edit;
+			edit = (FieldFlags & 0x40000) == 0x40000; // Edit flag, bit 19 of /Ff
 			// Loading turns off writing back to /Opt, so adding parsed items does not duplicate
 			// them in the file.
 			currentWindow.IsLoading = true;
 
-			var arrayOptions = BatchBuildFile[PdfNames.Opt] as PdfCosArray;
+			var arrayOptions = CosDictionary[PdfNames.Opt] as PdfCosArray;
 			if (arrayOptions != null)
 			{
 				for (var i = 0; i < arrayOptions.Length; i++)

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// This assumes /Opt already exists as an array; without it the insert fails on a
 				// null reference.
-				var opt = parent.BatchBuildFile[PdfNames.Opt] as PdfCosArray;
+				var opt = parent.CosDictionary[PdfNames.Opt] as PdfCosArray;
 				var temp = new PdfCosArray();
 				temp.Add(new PdfCosString(newItem.Value));
 				// Written as value then name, matching the order read back when loading.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!isLoading)
 			{
-				var opt = parent.BatchBuildFile[PdfNames.Opt] as PdfCosArray;
+				var opt = parent.CosDictionary[PdfNames.Opt] as PdfCosArray;
 				var temp = new PdfCosArray();
 				temp.Add(new PdfCosString(newItem.Value));
 				temp.Add(new PdfCosString(newItem.Name));
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!isLoading)
 			{
-				var opt = parent.BatchBuildFile[PdfNames.Opt] as PdfCosArray;
+				var opt = parent.CosDictionary[PdfNames.Opt] as PdfCosArray;
 				opt.RemoveAt(index);
 			}
 			base.RemoveItem(index);
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			// Unlike the other overrides, clearing ignores the loading flag and always empties
 			// /Opt.
-			var opt = parent.BatchBuildFile[PdfNames.Opt] as PdfCosArray;
+			var opt = parent.CosDictionary[PdfNames.Opt] as PdfCosArray;
 			opt.Clear();
 			base.ClearItems();
 		}

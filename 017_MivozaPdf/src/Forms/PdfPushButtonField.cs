@@ -16,17 +16,17 @@ namespace Mivoza.Pdf.Forms
 			base(name)
 		{
 			Type = PdfFieldType.PushButton;
-			BatchBuildFile = fieldDictionary;
+			CosDictionary = fieldDictionary;
 
 			if (fieldCanHaveKids)
 			{
 				// Only a field that can have kids takes its name and its activator from the
 				// dictionary.
 				this.name = name;
-				EditActivator = ActivityEventArgs.LoadServer(BatchBuildFile);
+				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
 			}
 
-			QuotePackage();
+			AddWidgets();
 		}
 		#endregion
 
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Forms
 			var rectInternalW = yAppearance.Width;
 			var rectInternalH = yAppearance.Height;
 
-			SelectServer(yAppearance);
+			FillAppearanceStream(yAppearance);
 
 			// The returned insets are left, bottom, right, top, and the next call uses the area
 			// inside them.
-			var width = UncheckBitmap(yAppearance, appearanceState == "/D");
+			var width = DrawBorder(yAppearance, appearanceState == "/D");
 			Node.SearchPackage(yAppearance.Graphics.IncreaseDrive.InternalStream,
 				width[0], width[1],
 				rectInternalW - width[0] - width[2],
@@ -255,12 +255,12 @@ namespace Mivoza.Pdf.Forms
 
 			DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
 
-			var fontCommand = DisconnectDrive(captionFont, TextColor);
+			var fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			// here applies rule: text size equals rectangle size (style.size = 0)
 			if (captionFont.Size == 0)
 			{
 				captionFont.Size = 10;
-				fontCommand = DisconnectDrive(captionFont, TextColor);
+				fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			}
 			DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, fontCommand + "\n");
 

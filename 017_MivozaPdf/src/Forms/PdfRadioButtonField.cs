@@ -12,18 +12,18 @@ namespace Mivoza.Pdf.Forms
 		internal PdfRadioButtonField(string name, PdfCosDictionary fieldDictionary, bool fieldCanHaveKids) :
 			base(name)
 		{
-			CloseTextFile(name);
+			ValidateName(name);
 			
 			Type = PdfFieldType.RadioButton;
-			BatchBuildFile = fieldDictionary;
+			CosDictionary = fieldDictionary;
 
 			if (fieldCanHaveKids)
 			{
 				this.name = name;
-				EditActivator = ActivityEventArgs.LoadServer(BatchBuildFile);
+				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
 			}
 
-			QuotePackage();
+			AddWidgets();
 		}
 		#endregion
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Forms
 		#endregion
 
 		#region DrawCheckAppearance
-		internal override void SelectServer(
+		internal override void FillAppearanceStream(
 			Mivoza.Pdf.Annotations.PdfAnnotationAppearance appearance)
 		{
 			var backgroundColor = BackgroundColor;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override double[] UncheckBitmap(Mivoza.Pdf.Annotations.PdfAnnotationAppearance appearance, bool reference)
+		internal override double[] DrawBorder(Mivoza.Pdf.Annotations.PdfAnnotationAppearance appearance, bool reference)
 		{
 			var borderColor = BorderColor;
 			var borderWidth = BorderWidth;

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Forms
 		internal PdfSignatureField(string name, PdfCosDictionary fieldDictionary, bool fieldCanHaveKids) : base(name)
 		{
 			Type = PdfFieldType.Signature;
-			BatchBuildFile = fieldDictionary;
+			CosDictionary = fieldDictionary;
 
 			// get signature lock dictionary
-			var signatureLockDictionary = BatchBuildFile[PdfNames.Lock] as PdfCosDictionary;
+			var signatureLockDictionary = CosDictionary[PdfNames.Lock] as PdfCosDictionary;
 			if (signatureLockDictionary != null)
 			{
 				fieldAction = new PdfSignatureLockFieldAction(signatureLockDictionary);
@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.Forms
 
 			if (fieldCanHaveKids)
 			{
-				EditActivator = ActivityEventArgs.LoadServer(BatchBuildFile);
+				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
 			}
 
 			// get signature value dictionary
-			var valueDict = BatchBuildFile[PdfNames.V] as PdfCosDictionary;
+			var valueDict = CosDictionary[PdfNames.V] as PdfCosDictionary;
 			if (valueDict != null)
 			{
 				var filterName = valueDict.GetKeyValueAsString(PdfNames.SubFilter, "");
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			QuotePackage();
+			AddWidgets();
 		}
 		#endregion
 

@@ -22,16 +22,16 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.TextBox;
 
-            BatchBuildFile = cosDictionary;
+            CosDictionary = cosDictionary;
             if (isKid)
             {
                 this.name = name;
-                EditActivator = NCas.ActivityEventArgs.LoadServer(BatchBuildFile);
-                EditActivator[PdfNames.Parent] = cosDictionary[PdfNames.AcroForm];
+                ParentCosDictionary = NCas.ActivityEventArgs.LoadServer(CosDictionary);
+                ParentCosDictionary[PdfNames.Parent] = cosDictionary[PdfNames.AcroForm];
             }
 
             // init certain items.
-            QuotePackage();
+            AddWidgets();
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public string Text
         {
-            get { return BatchBuildFile.IncreaseConnection("/V", null); }
+            get { return CosDictionary.IncreaseConnection("/V", null); }
             set { SetFieldValue(value); }
         }
 
@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.Forms
         public bool Multiline
         {
             // Bit 13 (0x1000) of the field flags marks a multi-line text box.
-            get { return (ExitFunction & 0x1000) == 0x1000; }
+            get { return (FieldFlags & 0x1000) == 0x1000; }
         }
 
         public bool Comb
         {
             // Bit 25 (0x1000000) of the field flags marks a comb field, where the text is split
             // into MaxLength equal cells.
-            get { return (ExitFunction & 0x1000000) == 0x1000000; }
+            get { return (FieldFlags & 0x1000000) == 0x1000000; }
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
         public int MaxLength
         {
             // Returns 0 when /MaxLen is absent; comb layout divides by this value.
-            get { return BatchBuildFile.DisconnectDrive("/MaxLen", 0); }
+            get { return CosDictionary.DisconnectDrive("/MaxLen", 0); }
         }
 
         protected override void SetFieldValue(object value)
@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Forms
             {
                 if (value != null)
                 {
-                    BatchBuildFile[PdfNames.V] = new PdfCosString(value.ToString());
+                    CosDictionary[PdfNames.V] = new PdfCosString(value.ToString());
                 }
                 else
                 {
-                    BatchBuildFile[PdfNames.V] = null;
+                    CosDictionary[PdfNames.V] = null;
                 }
 
                 // Reset appearance stream.

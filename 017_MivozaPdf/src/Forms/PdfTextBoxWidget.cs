@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Forms
             #region draw border, background
 
 
-            SelectServer(appearance);
+            FillAppearanceStream(appearance);
 
             // rect holds the border insets as left, bottom, right and top; the fill below is sized
             // to the area inside them.
-            double[] rect = UncheckBitmap(appearance, false);
+            double[] rect = DrawBorder(appearance, false);
 
             NCas.Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
             NCas.Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
                 // Each comb cell is the width divided by MaxLength; a 100-point box with MaxLength
                 // 5 gives 20-point cells. MaxLength must be above zero for a comb field.
                 combWidth = width / PdfTextBoxFieldTemplate.MaxLength;
-                if (PdfTextBoxFieldTemplate.BatchBuildFile["/XFld"] != null)
+                if (PdfTextBoxFieldTemplate.CosDictionary["/XFld"] != null)
                 {
                     if (rect[0] > 0)
                     {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
             fontDictionary[Font.ChangeAction] = Font.ClearBookmark;
 
             //  create DA text.
-            String da = DisconnectDrive(Font, TextColor);
+            String da = BuildDefaultAppearance(Font, TextColor);
             ViewIcon[PdfNames.DA] = new PdfCosString(da);
 
             String contentText = PdfTextBoxFieldTemplate.Text ?? "";
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Forms
             {
                 NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
 
-                String at = DisconnectDrive(font, TextColor);
+                String at = BuildDefaultAppearance(font, TextColor);
 
                 // autoSize if needed.
                 bool autoSize = Font.Size == 0;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Forms
 
 
                     // recompute at with new size.
-                    at = DisconnectDrive(font, TextColor);                    
+                    at = BuildDefaultAppearance(font, TextColor);                    
                 }
 
                 NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, at);
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Forms
                 if (PdfTextBoxFieldTemplate.Multiline)
                 {
                     options = new PdfStringLayoutOptions { Width = width - 4, ForceLongWordsWrap = true };
-                    lineList = NCas.RegistryType.TestPlugin(contentText, font, options);
+                    lineList = NCas.TextLayout.BreakTextIntoLines(contentText, font, options);
 
 
                     if (!isXFA)

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The shading dictionary refers to the function's own CosObject, so later changes
                 // to the function object show up in the shading's output.
-                CosObject[PdfNames.Function] = _function.CosObject;
+                CosObject[PdfNames.Function] = _function.CosDictionary;
             }
         }
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // C0 holds the function's output at input 0, which is the colour at the start
                 // point.
-                expFunc.C0 = _startColor.ExitFunction;
+                expFunc.C0 = _startColor.ColorComponents;
             }
         }
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // C1 holds the function's output at input 1, which is the colour at the end point.
-                expFunc.C1 = _endColor.ExitFunction;
+                expFunc.C1 = _endColor.ColorComponents;
             }
         }
 

@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Graphics
 			// the array has elements.
 			for(int i = 0; i < cosArray.Length; ++i)
 			{
-				PdfCosName name = cosArray.GetElement(i) as PdfCosName;
+				PdfCosName name = cosArray.SearchNode(i) as PdfCosName;
 				if(name != null)
 				{
 					// Strips the leading "/" and decodes escape sequences in the name.
-					string colorantName = PdfEncodings.DecodeName(name.Value.Substring(1));
+					string colorantName = NetStandard.ControlStack.IncreaseDrive(name.Value.Substring(1));
 					// This calls base.InsertItem directly because the override would insert the
 					// name into the COS array a second time.
 					base.InsertItem(colorantIndex, colorantName);
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
 			base.InsertItem(index, newItem);
 			// Items and array entries must stay at the same positions, so the array is updated at
 			// the same index. The name is re-encoded and prefixed with "/".
-			_cosArray.Insert(index, new PdfCosName("/" + PdfEncodings.EncodeName(newItem)));
+			_cosArray.Insert(index, new PdfCosName("/" + NetStandard.ControlStack.TestPlugin(newItem)));
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 		protected override void SetItem(int index, string newItem)
 		{
 			base.SetItem(index, newItem);
-			_cosArray[index] = new PdfCosName("/" + PdfEncodings.EncodeName(newItem));
+			_cosArray[index] = new PdfCosName("/" + NetStandard.ControlStack.TestPlugin(newItem));
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 			graphicsState.Push(state);
 			graphicsContentStream = new PdfCosStream();
 			graphicsContentStream.InternalStream = new PdfBlockStream();
-			graphicsContentStream.ViewIcon = true;
+			graphicsContentStream.Buffered = true;
 		}
 		internal Mivoza.Pdf.Core.Cos.PdfCosStream IncreaseDrive
 		{
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Graphics
 			// wrapped in a form XObject so the form drawing can apply the flip and rotation.
 			if (image.Orientation == PdfImageOrientation.TopLeft)
 			{
-				string resourceName = this.graphicsContainer.RebuildCommand(image.PrintCommand);
+				string resourceName = this.graphicsContainer.GetXObjectResourceName(image.PrintCommand);
 				int verticalFlipFactor = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
 				int horizontalFlipFactor = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 				// For a direct image the scale arguments are the drawn width and height
@@ -570,15 +570,15 @@ namespace Mivoza.Pdf.Graphics
 				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
-			string fontName = this.graphicsContainer.BuildPane(font);		//Maps a font to its associated name in the resource dictionary for the current page.
+			string fontName = this.graphicsContainer.GetFontResourceName(font);		//Maps a font to its associated name in the resource dictionary for the current page.
 			PdfTrueTypeFont ttFont = font as PdfTrueTypeFont;
 
 			if (ttFont != null)
 			{
 				ContextList fontContext;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.outputCount] is ContextList)
+				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] is ContextList)
 				{
-					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.outputCount] as ContextList;
+					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as ContextList;
 					if (fontContext != null)
 					{
 						ttFont.NavigateProject = fontContext.PrintNetwork as PackageEventArgs;
@@ -593,14 +593,14 @@ namespace Mivoza.Pdf.Graphics
 			// A rendering mode of -1 means it is chosen from which of pen and brush are present.
 			if (renderMode == -1)
 			{
-				renderMode = RegistryType.CheckDeployment(pen, brush);
+				renderMode = TextLayout.GetTextRenderingMode(pen, brush);
 			}
 
 			byte[] data = font.CloseTextFile(s, font.AllocateTextFile);
 
 			// Moves x and y according to the alignment, so the decorations below start from the
 			// aligned position.
-			RegistryType.JoinToolbox(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+			TextLayout.AlignTextPosition(s, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
 			if (structureElement != null)
 			{
@@ -701,15 +701,15 @@ namespace Mivoza.Pdf.Graphics
 				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
-			string fontName = this.graphicsContainer.BuildPane(font);
+			string fontName = this.graphicsContainer.GetFontResourceName(font);
 			PdfTrueTypeFont ttFont = font as PdfTrueTypeFont;
 
 			if (ttFont != null)
 			{
 				ContextList tempMaterials;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.outputCount] is Mivoza.Pdf.NetStandard.ContextList)
+				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] is Mivoza.Pdf.NetStandard.ContextList)
 				{
-					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.outputCount] as Mivoza.Pdf.NetStandard.ContextList;
+					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as Mivoza.Pdf.NetStandard.ContextList;
 					if (tempMaterials != null)
 					{
 						ttFont.NavigateProject = tempMaterials.PrintNetwork as PackageEventArgs;
@@ -721,14 +721,14 @@ namespace Mivoza.Pdf.Graphics
 			int renderMode = (int)font.TextRenderingMode;
 			if (renderMode == -1)
 			{
-				renderMode = RegistryType.CheckDeployment(pen, brush);
+				renderMode = TextLayout.GetTextRenderingMode(pen, brush);
 			}
 
 			// Splits the text into lines that fit the layout width, then applies further layout
 			// that returns the line height used for the first baseline.
-			List<string> lines = RegistryType.TestPlugin(s, font, stringLayoutOptions);
+			List<string> lines = TextLayout.BreakTextIntoLines(s, font, stringLayoutOptions);
 			double lineHeight = 0;
-			lines = RegistryType.IncreaseDrive(lines, stringAppearanceOptions, stringLayoutOptions, out lineHeight);
+			lines = TextLayout.FitLinesVertically(lines, stringAppearanceOptions, stringLayoutOptions, out lineHeight);
 
 			if (lines.Count > 0)
 			{
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Graphics
 				double vectorY = stringLayoutOptions.Y;
 				// Moves the start point down by one line height, taking rotation into account, so
 				// the first baseline sits inside the layout box.
-				RegistryType.BatchBuildTextFile(ref vectorX, ref vectorY, 0, lineHeight, stringLayoutOptions.Rotation);
+				TextLayout.OffsetTextPosition(ref vectorX, ref vectorY, 0, lineHeight, stringLayoutOptions.Rotation);
 
 				if (structureElement != null)
 				{
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="extendedGraphicState">The extended graphic state to set.</param>
 		public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
 		{
-			string extGStateName = this.graphicsContainer.CleanSelection(extendedGraphicState);
+			string extGStateName = this.graphicsContainer.GetExtGStateResourceName(extendedGraphicState);
 			Mivoza.Pdf.NetStandard.Node.QuotePackage(this.graphicsContentStream.InternalStream, extGStateName);
 		}
 
@@ -1048,7 +1048,7 @@ namespace Mivoza.Pdf.Graphics
 				svgDrawing.RenderSvgDrawing();
 			}
 
-			string resourceName = this.graphicsContainer.RebuildCommand(formXObject.ContentStreamContainer);
+			string resourceName = this.graphicsContainer.GetXObjectResourceName(formXObject.ContentStreamContainer);
 			int verticalFlipFactor = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
 			int horizontalFlipFactor = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 

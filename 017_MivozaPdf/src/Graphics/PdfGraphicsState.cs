@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics.Text;
@@ -314,25 +313,25 @@ namespace Mivoza.Pdf.Graphics
 							// unchanged.
 							throw new System.ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
 						}
-						paintColor = patternPen.UncoloredPatternPaintColor.ExitFunction;
-						string paintColorSpaceName = currentContainer.FormatDirectory(patternPen.UncoloredPatternPaintColor.ColorSpace);
-						colorSpaceName = currentContainer.FormatDirectory(pen.Color.ColorSpace);
-						(pen.Color.ColorSpace as PdfPatternColorSpace).ResolveXmlFile[1] = new PdfCosName(paintColorSpaceName);
+						paintColor = patternPen.UncoloredPatternPaintColor.ColorComponents;
+						string paintColorSpaceName = currentContainer.GetColorSpaceResourceName(patternPen.UncoloredPatternPaintColor.ColorSpace);
+						colorSpaceName = currentContainer.GetColorSpaceResourceName(pen.Color.ColorSpace);
+						(pen.Color.ColorSpace as PdfPatternColorSpace).CosArray[1] = new PdfCosName(paintColorSpaceName);
 					}
 					else
 					{
 						// Colored patterns use the plain pattern color space name.
 						colorSpaceName = "/Pattern";
 					}
-					patternName = currentContainer.RebuildFile(pattern);
+					patternName = currentContainer.GetPatternResourceName(pattern);
 				}
 				else
 				{
-					colorSpaceName = currentContainer.FormatDirectory(pen.Color.ColorSpace);
+					colorSpaceName = currentContainer.GetColorSpaceResourceName(pen.Color.ColorSpace);
 				}
 				// Nothing is written when the pen's color already matches the current stroke
 				// color.
-				if (!pen.Color.ReplaceSelection(strokeColor))
+				if (!pen.Color.Equals(strokeColor))
 				{
 					// The color space operator is written only when the space changes; the color
 					// operator always follows it.
@@ -340,7 +339,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						Node.ResolveXmlFile(stream, colorSpaceName);
 					}
-					strokeColor = pen.Color.ExitFunction;
+					strokeColor = pen.Color.ColorComponents;
 					strokeColorSpace = pen.Color.ColorSpace;
 					// A null pattern name means an ordinary color; a pattern is written by name,
 					// with paint components only when the pattern is uncolored.
@@ -404,29 +403,29 @@ namespace Mivoza.Pdf.Graphics
 						{
 							throw new System.ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
 						}
-						paintColor = patternBrush.UncoloredPatternPaintColor.ExitFunction;
-						string paintColorSpaceName = currentContainer.FormatDirectory(patternBrush.UncoloredPatternPaintColor.ColorSpace);
-						colorSpaceName = currentContainer.FormatDirectory(brush.Color.ColorSpace);
-						(brush.Color.ColorSpace as PdfPatternColorSpace).ResolveXmlFile[1] = new PdfCosName(paintColorSpaceName);
+						paintColor = patternBrush.UncoloredPatternPaintColor.ColorComponents;
+						string paintColorSpaceName = currentContainer.GetColorSpaceResourceName(patternBrush.UncoloredPatternPaintColor.ColorSpace);
+						colorSpaceName = currentContainer.GetColorSpaceResourceName(brush.Color.ColorSpace);
+						(brush.Color.ColorSpace as PdfPatternColorSpace).CosArray[1] = new PdfCosName(paintColorSpaceName);
 					}
 					else
 					{
 						colorSpaceName = "/Pattern";
 					}
-					patternName = currentContainer.RebuildFile(pattern);
+					patternName = currentContainer.GetPatternResourceName(pattern);
 				}
 				else
 				{
-					colorSpaceName = currentContainer.FormatDirectory(brush.Color.ColorSpace);
+					colorSpaceName = currentContainer.GetColorSpaceResourceName(brush.Color.ColorSpace);
 				}
 				// Skips output when the brush color already equals the current fill color.
-				if (!brush.Color.ReplaceSelection(fillColor))
+				if (!brush.Color.Equals(fillColor))
 				{
 					if (!brush.Color.ColorSpace.Equals(fillColorSpace))
 					{
 						Node.DetachProject(stream, colorSpaceName);
 					}
-					fillColor = brush.Color.ExitFunction;
+					fillColor = brush.Color.ColorComponents;
 					fillColorSpace = brush.Color.ColorSpace;
 					if (patternName == null)
 					{

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
                 colorSpace = value;
                 if (colorSpace != null)
                 {
-                    PrintCommand[PdfNames.ColorSpace] = colorSpace.CloseTextFile;
+                    PrintCommand[PdfNames.ColorSpace] = colorSpace.CosColorSpace;
                 }
                 else
                 {

@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			prefixStream = new PdfCosStream();
 			prefixStream.InternalStream = new PdfBlockStream();
-			prefixStream.ViewIcon = true;
+			prefixStream.Buffered = true;
 			suffixStream = new PdfCosStream();
 			suffixStream.InternalStream = new PdfBlockStream();
-			suffixStream.ViewIcon = true;
+			suffixStream.Buffered = true;
 			// The suffix ends with the restore operator, to pair with the save written to the
 			// prefix.
 			DockingPaneContext.CheckDeployment(suffixStream.InternalStream, " Q\n");
@@ -50,14 +50,14 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override void JoinToolbox()
 		{
-			(graphicsContainer as PdfPage).IncreaseConfig = false;
+			(graphicsContainer as PdfPage).HasInkAnnotations = false;
 			(graphicsContainer as PdfPage).SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
 			(graphicsContainer as PdfPage).Graphics = null;
 			PdfCosArray contents = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			contents.Clear();
 			IncreaseDrive = new PdfCosStream();
 			IncreaseDrive.InternalStream = new PdfBlockStream();
-			IncreaseDrive.ViewIcon = true;
+			IncreaseDrive.Buffered = true;
 			contents.Add(IncreaseDrive);
 		}
 	}

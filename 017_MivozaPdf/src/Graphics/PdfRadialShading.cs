@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The dictionary points at the function's CosObject, so later edits to the
                 // function are reflected in the shading.
-                CosObject[PdfNames.Function] = _function.CosObject;
+                CosObject[PdfNames.Function] = _function.CosDictionary;
             }
         }
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // C0 is the colour the function returns at input 0, at the start circle.
-                expFunc.C0 = _startColor.ExitFunction;
+                expFunc.C0 = _startColor.ColorComponents;
             }
         }
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // C1 is the colour the function returns at input 1, at the end circle.
-                expFunc.C1 = _endColor.ExitFunction;
+                expFunc.C1 = _endColor.ColorComponents;
             }
         }
 

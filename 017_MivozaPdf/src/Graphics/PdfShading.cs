@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
                 _colorSpace = value;
                 // The dictionary holds the colour space's CosObject, and each set replaces the
                 // previous entry.
-                _dictionary["/ColorSpace"] = _colorSpace.CosObject;
+                _dictionary["/ColorSpace"] = _colorSpace.CosColorSpace;
             }
         }
 

@@ -7,16 +7,16 @@ namespace Mivoza.Pdf.Graphics
 
 	public class PdfStandardFont : PdfFont
 	{
-		private EmbeddedStandardFont m_documentFont;
+		private PartitionTable m_documentFont;
 
 		private PdfStandardFontFace m_fontFace;
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
-			m_cosObject = dictionary;
+			ClearBookmark = dictionary;
 			// A missing or unlisted /BaseFont matches no branch, so m_fontFace stays at its
 			// default enum value and the metrics of that face are used.
-			string a = dictionary.GetName("/BaseFont", null);
+			string a = dictionary.IncreaseConnection("/BaseFont", null);
 			if (a == "/Helvetica")
 			{
 				m_fontFace = PdfStandardFontFace.Helvetica;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 			m_fontFace = fontFace;
 			Underline = false;
 			Strikethrough = false;
-			m_cosObject = Create();
+			ClearBookmark = Create();
 		}
 
 		/// <summary>
@@ -117,19 +117,19 @@ namespace Mivoza.Pdf.Graphics
 			_ => true, 
 		};
 
-		internal override double GetCharacterLength(char source)
+		internal override double FormatSolution(char source)
 		{
 			if (m_documentFont == null)
 			{
 				// Only the first encoded byte is looked up, so the width comes from the
 				// single-byte ANSI code of the character.
-				byte[] bytes = PdfAnsiEncoding.Default.GetBytes(source.ToString());
+				byte[] bytes = PaneHelper.ReplaceResource.LoadView(source.ToString());
 				return StandardFontData.CharacterWidths[(int)m_fontFace][(int)bytes[0]];
 			}
-			return m_documentFont.GetCharacterLength(source);
+			return m_documentFont.FormatSolution(source);
 		}
 
-		internal override double TextHeight
+		internal override double ExitFunction
 		{
 			get
 			{
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf.Graphics
 					// height 718 gives 12 * 718 / 1000 = 8.616.
 					return Size * StandardFontData.Heights[(int)m_fontFace] / 1000.0;
 				}
-				return m_documentFont.TextHeight;
+				return m_documentFont.ExitFunction;
 			}
 		}
 
-		internal override double EffectiveSize
+		internal override double ReplaceSelection
 		{
 			get
 			{
@@ -151,11 +151,11 @@ namespace Mivoza.Pdf.Graphics
 				{
 					return Size;
 				}
-				return m_documentFont.EffectiveSize;
+				return m_documentFont.ReplaceSelection;
 			}
 		}
 
-		internal override bool UsesSimpleEncoding
+		internal override bool SortDockingPane
 		{
 			get
 			{
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					return true;
 				}
-				return m_documentFont.UsesSimpleEncoding;
+				return m_documentFont.SortDockingPane;
 			}
 		}
 
@@ -185,15 +185,15 @@ namespace Mivoza.Pdf.Graphics
 					pdfCosDictionaryContainer[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				}
 				pdfCosDictionaryContainer[PdfNames.BaseFont] = new PdfCosName(StandardFontData.FontNames[fontFace]);
-				encoding = new PdfAnsiEncoding();
+				encoding = new PaneHelper();
 			}
 			else
 			{
 				// From here on m_documentFont is set, and every width, height, size, encoding and
 				// metrics member defers to it.
-				m_documentFont = new EmbeddedStandardFont(m_fontFace, Size);
-				pdfCosDictionaryContainer = m_documentFont.m_cosObject as PdfCosDictionaryContainer;
-				encoding = new PdfUnicodeEncoding();
+				m_documentFont = new PartitionTable(m_fontFace, Size);
+				pdfCosDictionaryContainer = m_documentFont.ClearBookmark as PdfCosDictionaryContainer;
+				encoding = new FunctionLayout();
 			}
 			// Runs after the branch because metrics come from m_documentFont whenever it was
 			// created just above.
@@ -226,16 +226,16 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override byte[] EncodeText(string source, bool useMask)
+		internal override byte[] CloseTextFile(string source, bool useMask)
 		{
 			if (m_documentFont == null)
 			{
 				// Parentheses and escaping turn the text into a literal string operand for page
 				// content before it is ANSI-encoded.
-				source = "(" + EscapeString(source) + ")";
-				return PdfAnsiEncoding.Default.GetBytes(source);
+				source = "(" + CopyFunction(source) + ")";
+				return PaneHelper.ReplaceResource.LoadView(source);
 			}
-			return m_documentFont.EncodeText(source, useMask);
+			return m_documentFont.CloseTextFile(source, useMask);
 		}
 	}
 }

@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.LogicalStructure
 
         private void UpdateStructParents(PdfCosDictionary dictionary, ref int nextKey)
         {
-            PdfCosArray markedContent = dictionary[NetStandard.PluginCollection.rootCancel] as PdfCosArray;
+            PdfCosArray markedContent = dictionary[NetStandard.PluginCollection.StructureElements] as PdfCosArray;
             if (markedContent != null)
             {
-                dictionary[NetStandard.PluginCollection.rootCancel] = null;
+                dictionary[NetStandard.PluginCollection.StructureElements] = null;
                 int key = -1;
                 if (dictionary[PdfNames.StructParents] == null)
                 {

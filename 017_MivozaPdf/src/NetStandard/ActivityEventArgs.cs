@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						//this is a simple attribute or field with a singe widget annotation only, load in the field
 						PdfField field = LoadView(kidAndFieldSibling, false);
-						fields.LoadServer(field);
+						fields.AssureFieldAdded(field);
 					}
 				}
 			}

@@ -12,3 +12,13 @@ namespace Mivoza.Pdf.NetStandard
         internal byte lockInstance;
     }
 }
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Link from an AddinEventArgs entry to the entry it refers to; no members are read.
+    /// </summary>
+    internal class ReferenceAttribute
+    {
+    }
+}

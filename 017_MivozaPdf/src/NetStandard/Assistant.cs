@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 
     internal void ReplaceResource(Stream rootCancel, Stream userDataSet)
     {
-      this.userDataSet.JoinToolbox(rootCancel);
+      this.userDataSet.SetStream(rootCancel);
 
       while (!this.rootCancel.CloneProject)
       {

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(ResourceType saveContext, long objectNumber)
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "null");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
         }
     }
 }

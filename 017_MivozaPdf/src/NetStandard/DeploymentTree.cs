@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.subsetTables = listOfOptinalTables.ToArray();
 
 			indexToLocFormat = fontFile.UncheckConnection.IndexToLocFormat;
-			glyphCount = fontFile.DetachProject.NumGlyphs;
+			glyphCount = (int)fontFile.DetachProject.NumGlyphs;
 
 			usedGlyphs = glyphs;
 

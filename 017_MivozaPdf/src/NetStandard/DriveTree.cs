@@ -193,14 +193,14 @@ namespace Mivoza.Pdf.NetStandard
                         if (dataSize == 0)
                         {
                             // получить число
-                            d1 = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                            d1 = (int)PcitureLoader.ParseNumber(text, 0, result);
                         }
 
                         // если второе число
                         if (dataSize == 1)
                         {
                             // получить число
-                            d2 = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                            d2 = (int)PcitureLoader.ParseNumber(text, 0, result);
                         }
 
                         // увеличить
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
                     case DirectoryToken.userDataSet:
                     {
                         // положить число
-                        array.Add(new PdfCosNumber(PcitureLoader.BatchBuildTextFile(text, 0, result)));
+                        array.Add(new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result)));
 
                         // userDataSet numbers are stored without the int cast used for integer
                         // tokens.
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // положить строку
-                        PdfCosString stringData = new PdfCosString(PcitureLoader.CheckDeployment(buffer, 0, buffer.Length));
+                        PdfCosString stringData = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
                         // BinaryValue keeps the decrypted raw bytes next to the converted string.
                         // A null decryption result was replaced with an empty array, so this is
                         // never null.
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
                         case DirectoryToken.userDataSet:
                         {
                             // получить число
-                            value = new PdfCosNumber(PcitureLoader.BatchBuildTextFile(text, 0, result));
+                            value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
 
                             break;
                         }
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (buffer != null)
                             {
                                 // получить строку
-                                value = new PdfCosString(PcitureLoader.CheckDeployment(buffer, 0, buffer.Length));
+                                value = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
 
                                 // установить бинарное представление
                                 (value as PdfCosString).BinaryValue = buffer;
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.NetStandard
                         case DirectoryToken.rootCancel:
                         {
                             // сохранить число
-                            long v1 = (long)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                            long v1 = (long)PcitureLoader.ParseNumber(text, 0, result);
 
                             // получить группу
                             result = order.PrintCommand(text, out detail);
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
                             else if (detail == DirectoryToken.rootCancel)
                             {
                                 // сохранить число
-                                long v2 = (long)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                                long v2 = (long)PcitureLoader.ParseNumber(text, 0, result);
 
                                 // получить группу
                                 result = order.PrintCommand(text, out detail);
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.NetStandard
                 case DirectoryToken.userDataSet:
                 {
                     // получить число
-                    value = new PdfCosNumber(PcitureLoader.BatchBuildTextFile(text, 0, result));
+                    value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
 
                     // Only the dictionary branch records objectNumber on the result.
                     break;
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.NetStandard
                 case DirectoryToken.currentLine:
                 {
                     // получить строку
-                    value = new PdfCosString(PcitureLoader.CheckDeployment(text, 0, result));
+                    value = new PdfCosString(PcitureLoader.DecodeTextString(text, 0, result));
 
                     // The string is converted straight from the token bytes, without decryption
                     // and without BinaryValue.
@@ -850,7 +850,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить номер
-            objectNumber = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+            objectNumber = (int)PcitureLoader.ParseNumber(text, 0, result);
 
             // получить группу
             result = order.PrintCommand(text, out detail);
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить номер
-            generationNumber = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+            generationNumber = (int)PcitureLoader.ParseNumber(text, 0, result);
 
             // получить группу
             result = order.PrintCommand(text, out detail);
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.NetStandard
                 case DirectoryToken.userDataSet:
                 {
                     // получить число
-                    value = new PdfCosNumber(PcitureLoader.BatchBuildTextFile(text, 0, result));
+                    value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
 
                     break;
                 }
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (buffer != null)
                     {
                         // получить строку
-                        value = new PdfCosString(PcitureLoader.CheckDeployment(buffer, 0, buffer.Length));
+                        value = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
 
                         // установить бинарное представление
                         (value as PdfCosString).BinaryValue = buffer;
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.NetStandard
                 case DirectoryToken.rootCancel:
                 {
                     // сохранить число
-                    int v1 = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                    int v1 = (int)PcitureLoader.ParseNumber(text, 0, result);
 
                     // получить группу
                     result = order.PrintCommand(text, out detail);
@@ -1044,7 +1044,7 @@ namespace Mivoza.Pdf.NetStandard
                     else if (detail == DirectoryToken.rootCancel)
                     {
                         // сохранить число
-                        int v2 = (int)PcitureLoader.BatchBuildTextFile(text, 0, result);
+                        int v2 = (int)PcitureLoader.ParseNumber(text, 0, result);
 
                         // получить группу
                         result = order.PrintCommand(text, out detail);
@@ -1189,10 +1189,10 @@ namespace Mivoza.Pdf.NetStandard
                     (valueDictionary as PdfCosStream).InternalStream = stream;
 
                     // установить смещение в потоке
-                    (valueDictionary as PdfCosStream).PublishSymbol = streamStartPosition;
+                    (valueDictionary as PdfCosStream).Id = streamStartPosition;
 
                     // установить регистрацию
-                    (valueDictionary as PdfCosStream).RegisterControl = !checkLength;
+                    (valueDictionary as PdfCosStream).AllowProcessing = !checkLength;
                 }
                 else
                 {

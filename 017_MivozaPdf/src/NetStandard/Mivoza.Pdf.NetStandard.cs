@@ -850,7 +850,7 @@ public abstract class PdfFont
                 }
 
                 string baseFont = fontCosObject.IncreaseConnection("/BaseFont", "");
-                if (Array.IndexOf(DiskFactory.rootCancel, baseFont) != -1)
+                if (Array.IndexOf(StandardFontData.FontNames, baseFont) != -1)
                 {
                     if (fontCosObject[PdfNames.Widths] == null)
                     {

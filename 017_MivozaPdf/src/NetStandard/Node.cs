@@ -3,7 +3,6 @@ using System.IO;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Common;
 
 namespace Mivoza.Pdf.NetStandard
 {
@@ -333,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void UncheckConnection(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
 			DockingPaneContext.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.ReplaceSelection + "\n");
+			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.StrokeColorOperator + "\n");
 		}
 		
 		/// <summary>
@@ -360,7 +359,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void PrintGroup(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
 			DockingPaneContext.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.SortDockingPane + "\n");
+			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.FillColorOperator + "\n");
 		}
 		
 		/// <summary>

@@ -41,9 +41,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             // numberSaveId starts at 0, so a context whose LoadView is 0 never assigns a number
             // here.
-            if (context.LoadView != numberSaveId)
+            if (context.PermissionFlags != numberSaveId)
             {
-                numberSaveId = context.LoadView;
+                numberSaveId = context.PermissionFlags;
                 this.assignedNumber = nextNumber;
                 ++nextNumber;
             }
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
         public bool ProcessObject(object saveContext)
         {
             var data = saveContext as ResourceType;
-            var result = writeSaveId != data.LoadView;
-            writeSaveId = data.LoadView;
+            var result = writeSaveId != data.PermissionFlags;
+            writeSaveId = data.PermissionFlags;
             return result;
         }
     
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            numberSaveId = (saveContext as ResourceType).LoadView;
+            numberSaveId = (saveContext as ResourceType).PermissionFlags;
             assignedNumber = objectNumber;
             return objectNumber = objectNumber + 1;
         }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (dictionary[PdfNames.Contents] is PdfCosString pdfCosString)
             {
-                string binaryValue = PcitureLoader.JoinToolbox(pdfCosString.BinaryValue);
+                string binaryValue = PcitureLoader.ToHexString(pdfCosString.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawString(binaryValue);
             }
         }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
             ResourceType saveContext = saveContextObj as ResourceType;
 
             // Write object to PDF.
-            String hexZeroes = PcitureLoader.JoinToolbox(new byte[len]);
+            String hexZeroes = PcitureLoader.ToHexString(new byte[len]);
             this[PdfNames.Contents] = new PdfCosRawString(hexZeroes);
             // Reserves fixed space for ByteRange, to be overwritten in place after the offsets are
             // known.
@@ -57,46 +57,46 @@ namespace Mivoza.Pdf.NetStandard
 
             // Writes without the checks in the base Save, so the signature dictionary is written
             // on every save.
-            saveContext.PrintCommand[this.ExitPane] = saveContext.ProcessVector.Position;
-            DockingPaneContext.TestPlugin(saveContext.ProcessVector, this.ExitPane);
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 obj\n");
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "<<\n");
+            saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
+            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, this.ExitPane);
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 obj\n");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "<<\n");
 
             // Keys and values are written on the same line, separated by one space.
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in FormatEditor)
             {
                 if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
                 {
-                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, keyValuePair.Key.Value + " ");
-                    DockingPaneContext.TestPlugin(saveContext.ProcessVector, pdfCosContainer.ExitPane);
-                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 R\n");
+                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
+                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.ExitPane);
+                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R\n");
                     continue;
                 }
 
-                DockingPaneContext.CheckDeployment(saveContext.ProcessVector, keyValuePair.Key.Value + " ");
+                DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
 
                 if( keyValuePair.Key.Equals( PdfNames.ByteRange ) )
                 {
                     // The position is taken after the key and its space, so it is the start of the
                     // value placeholder.
-                    this.byteRangePosition = saveContext.ProcessVector.Position;
+                    this.byteRangePosition = saveContext.EncryptedKey.Position;
                 }
                 if( keyValuePair.Key.Equals( PdfNames.Contents ) )
                 {
                     // contentsStart and contentsEnd enclose exactly the written Contents value.
-                    this.contentsStart = saveContext.ProcessVector.Position;
+                    this.contentsStart = saveContext.EncryptedKey.Position;
                 }
 
                 keyValuePair.Value.Save(saveContext, objectNumber);
 
                 if( keyValuePair.Key.Equals( PdfNames.Contents ) )
                 {
-                    this.contentsEnd = saveContext.ProcessVector.Position;
+                    this.contentsEnd = saveContext.EncryptedKey.Position;
                 }
             }
 
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ">>");
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "\nendobj\r\n");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ">>");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "\nendobj\r\n");
         }
     }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject cosObject = cosStack.Pop();
                 // Skips containers that were already processed in this context, which also stops
                 // cycles.
-                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.LoadView))
+                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.PermissionFlags))
                 {
                     continue;
                 }

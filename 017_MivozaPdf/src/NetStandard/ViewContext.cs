@@ -561,8 +561,8 @@ namespace Mivoza.Pdf.NetStandard
 				PdfExponentialFunction f = new PdfExponentialFunction();
 				f.Exponent = 1;
 				f.Domain = new double[] { 0, 1 };
-				f.C0 = colors[0].ExitFunction;
-				f.C1 = colors[1].ExitFunction;
+				f.C0 = colors[0].ColorComponents;
+				f.C1 = colors[1].ColorComponents;
 
 				function = f;
 			}
@@ -579,8 +579,8 @@ namespace Mivoza.Pdf.NetStandard
 					PdfExponentialFunction tmp = new PdfExponentialFunction();
 					tmp.Exponent = 1;
 					tmp.Domain = new double[] { 0, 1 };
-					tmp.C0 = colors[i].ExitFunction;
-					tmp.C1 = colors[i + 1].ExitFunction;
+					tmp.C0 = colors[i].ColorComponents;
+					tmp.C1 = colors[i + 1].ColorComponents;
 
 					f.Functions.Add(tmp);
 

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
                         documentId = (idArray[0] as PdfCosString).BinaryValue;
                     }
 
-                    outputCount = PdfStandardSecurityHandler.SearchNode(encryptDict, documentId, rootCancel);
+                    outputCount = PdfStandardSecurityHandler.Create(encryptDict, documentId, rootCancel);
                     userDataSet.TestPlugin = outputCount;
                 }
             }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
             optionsHeader = new ToolboxHelper(rootDict);
             optionsHeader.OpenVector = rootDict.OpenVector;
             optionsHeader.OriginalObjectNumber = rootDict.OpenVector;
-            urlCollection[rootDict.OpenVector].LoadServer = optionsHeader;
+            urlCollection[rootDict.OpenVector].StreamReference = optionsHeader;
         }
 
         internal void SortDockingPane()
@@ -461,17 +461,17 @@ namespace Mivoza.Pdf.NetStandard
         {
             for (int index = 0; index < urlCollection.Length; index++)
             {
-                if (urlCollection[index] != null && urlCollection[index].LoadServer == null)
+                if (urlCollection[index] != null && urlCollection[index].StreamReference == null)
                 {
-                    switch (urlCollection[index].IncreaseDrive)
+                    switch (urlCollection[index].Letter)
                     {
                         case 'n': // in-use
                             {
-                                long seekPos = rootCancel.Seek(urlCollection[index].BatchBuildTextFile, SeekOrigin.Begin);
-                                urlCollection[index].LoadServer = userDataSet.CloneProject(pathCache, true);
+                                long seekPos = rootCancel.Seek(urlCollection[index].StreamOffset, SeekOrigin.Begin);
+                                urlCollection[index].StreamReference = userDataSet.CloneProject(pathCache, true);
 
-                                PdfCosStream stream = urlCollection[index].LoadServer as PdfCosStream;
-                                if (stream != null && stream.PublishSymbol > 0)
+                                PdfCosStream stream = urlCollection[index].StreamReference as PdfCosStream;
+                                if (stream != null && stream.Id > 0)
                                 {
                                     if (stream.InternalStream == null)
                                     {
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.NetStandard
                                             }
                                             if (lengthNumber != null)
                                             {
-                                                seekPos = rootCancel.Seek(stream.PublishSymbol, SeekOrigin.Begin);
+                                                seekPos = rootCancel.Seek(stream.Id, SeekOrigin.Begin);
                                                 stream.InternalStream = userDataSet.PrintCommand((int)lengthNumber.Value, (int)stream.OpenVector, (int)stream.IncreaseConfig, outputCount, pathCache);
                                             }
                                         }
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case 'o': // in compressed object stream
                             {
-                                PdfCosIndirectReference streamReference = new PdfCosIndirectReference((int)urlCollection[index].BatchBuildTextFile, 0);
+                                PdfCosIndirectReference streamReference = new PdfCosIndirectReference((int)urlCollection[index].StreamOffset, 0);
                                 PdfCosStream objectStream = SelectServer(streamReference, outputCount) as PdfCosStream;
                                 if (objectStream != null)
                                 {
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             break;
                         case 'f': // free object
-                            urlCollection[index].LoadServer = PdfCosNull.OrderTemplate;
+                            urlCollection[index].StreamReference = PdfCosNull.OrderTemplate;
                             break;
                     }
                 }
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.NetStandard
                             contents = SelectServer(streams, this.outputCount);
                             if (contents.Type == PdfCosObjectType.Cos)
                             {
-                                urlCollection[objectNumber].LoadServer = null;
+                                urlCollection[objectNumber].StreamReference = null;
                                 PdfCosArray streamArray = new PdfCosArray();
                                 streamArray.Add(streams);
                                 pageDict[PdfNames.Contents] = streamArray;
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long objectNumber = (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
 
-                    pageDict = DatabaseService.ShowPlugin(pageDict);
+                    pageDict = DatabaseService.ClonePageDictionary(pageDict);
 
                     (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
                     OpenVector(pageDict, true);
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (nodeToken == null)
                             break;
 
-                        PdfCosDictionary nodeDict = nodeToken.LoadServer as PdfCosDictionary;
+                        PdfCosDictionary nodeDict = nodeToken.StreamReference as PdfCosDictionary;
                         if (nodeDict == null)
                             break;
 
@@ -892,12 +892,12 @@ namespace Mivoza.Pdf.NetStandard
                                 if (valueToken == null)
                                     break;
 
-                                if (valueToken.LoadServer == null)
+                                if (valueToken.StreamReference == null)
                                 {
-                                    valueToken.LoadServer = SelectServer(valueReference, outputCount) as PdfCosArray;
+                                    valueToken.StreamReference = SelectServer(valueReference, outputCount) as PdfCosArray;
                                 }
 
-                                valueArray = valueToken.LoadServer as PdfCosArray;
+                                valueArray = valueToken.StreamReference as PdfCosArray;
                             }
                         }
 
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (nodeToken == null)
                             break;
 
-                        PdfCosDictionary nodeDict = nodeToken.LoadServer as PdfCosDictionary;
+                        PdfCosDictionary nodeDict = nodeToken.StreamReference as PdfCosDictionary;
                         if (nodeDict == null)
                             break;
 
@@ -954,12 +954,12 @@ namespace Mivoza.Pdf.NetStandard
                                 if (valueToken == null)
                                     break;
 
-                                if (valueToken.LoadServer == null)
+                                if (valueToken.StreamReference == null)
                                 {
-                                    valueToken.LoadServer = SelectServer(valueReference, outputCount) as PdfCosArray;
+                                    valueToken.StreamReference = SelectServer(valueReference, outputCount) as PdfCosArray;
                                 }
 
-                                valueNumber = valueToken.LoadServer as PdfCosNumber;
+                                valueNumber = valueToken.StreamReference as PdfCosNumber;
                             }
                         }
 
@@ -992,7 +992,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (nodeToken == null)
                             break;
 
-                        PdfCosDictionary nodeDict = nodeToken.LoadServer as PdfCosDictionary;
+                        PdfCosDictionary nodeDict = nodeToken.StreamReference as PdfCosDictionary;
                         if (nodeDict == null)
                             break;
 
@@ -1103,9 +1103,9 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (urlCollection[index] != null)
                             {
-                                if (urlCollection[index].IncreaseDrive == 'n')
+                                if (urlCollection[index].Letter == 'n')
                                 {
-                                    if (urlCollection[index].BatchBuildTextFile < 0 || urlCollection[index].BatchBuildTextFile >= rootCancel.Length)
+                                    if (urlCollection[index].StreamOffset < 0 || urlCollection[index].StreamOffset >= rootCancel.Length)
                                     {
                                         result = false;
                                         break;
@@ -1181,7 +1181,7 @@ namespace Mivoza.Pdf.NetStandard
                             chunkIndex++;
                         }
 
-                        xrefOffset = PcitureLoader.BatchBuildTextFile(chunk, number, chunkIndex - number);
+                        xrefOffset = (long)PcitureLoader.ParseNumber(chunk, number, chunkIndex - number);
                         break;
                     }
                 }
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             byte[] xref = new byte[] { 0x78, 0x72, 0x65, 0x66 };
 
-            int length = this.rootCancel.SortDockingPane(rootCancel);
+            int length = this.rootCancel.ReadLine(rootCancel);
 
             if (ControlStack.ShowPlugin(rootCancel, 0, xref) == -1)
                 return false;
@@ -1280,14 +1280,14 @@ namespace Mivoza.Pdf.NetStandard
                 if (tokenType != 0)
                     return false;
 
-                int startObjNumber = (int)PcitureLoader.BatchBuildTextFile(rootCancel, 0, length);
+                int startObjNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
 
                 length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
-                int lastObjNumber = (int)PcitureLoader.BatchBuildTextFile(rootCancel, 0, length);
+                int lastObjNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
 
                 if (startObjNumber < 0 || lastObjNumber < 0 || (long)startObjNumber + lastObjNumber > int.MaxValue)
                     return false;
@@ -1302,7 +1302,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (tokenType != 0)
                         return false;
 
-                    long objectOffset = (long)PcitureLoader.BatchBuildTextFile(rootCancel, 0, length);
+                    long objectOffset = (long)PcitureLoader.ParseNumber(rootCancel, 0, length);
 
                     //read generation number
                     length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
@@ -1310,7 +1310,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (tokenType != 0)
                         return false;
 
-                    int genNumber = (int)PcitureLoader.BatchBuildTextFile(rootCancel, 0, length);
+                    int genNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
 
                     //read in-use keyword
                     length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
@@ -1463,19 +1463,19 @@ namespace Mivoza.Pdf.NetStandard
             if (nodeToken == null)
                 return null;
 
-            result = nodeToken.LoadServer;
-            bool notComplete = (result as PdfCosStream != null && (result as PdfCosStream).RegisterControl) && outputCount;
+            result = nodeToken.StreamReference;
+            bool notComplete = (result as PdfCosStream != null && (result as PdfCosStream).AllowProcessing) && outputCount;
             if (result == null || notComplete)
             {
-                switch (nodeToken.IncreaseDrive)
+                switch (nodeToken.Letter)
                 {
                     case 'n': // in-use
                         {
-                            long filePos = this.rootCancel.Seek(nodeToken.BatchBuildTextFile, SeekOrigin.Begin);
+                            long filePos = this.rootCancel.Seek(nodeToken.StreamOffset, SeekOrigin.Begin);
                             result = this.userDataSet.CloneProject(pathCache, outputCount);
 
                             PdfCosStream stream = result as PdfCosStream;
-                            if (stream != null && stream.PublishSymbol > 0 && stream.InternalStream == null && outputCount == true)
+                            if (stream != null && stream.Id > 0 && stream.InternalStream == null && outputCount == true)
                             {
                                 var lengthReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                 if (lengthReference != null)
@@ -1483,7 +1483,7 @@ namespace Mivoza.Pdf.NetStandard
                                     var lengthStreamSize = SelectServer(lengthReference, userDataSet) as PdfCosNumber;
                                     if (lengthStreamSize != null)
                                     {
-                                        this.rootCancel.Seek(stream.PublishSymbol, SeekOrigin.Begin);
+                                        this.rootCancel.Seek(stream.Id, SeekOrigin.Begin);
                                         stream.InternalStream = this.userDataSet.PrintCommand((int)lengthStreamSize.Value, (int)stream.OpenVector, (int)stream.IncreaseConfig, userDataSet, pathCache);
                                     }
                                 }
@@ -1492,19 +1492,19 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case 'o': // in compressed object stream
                         {
-                            var streamReference = new PdfCosIndirectReference((int)nodeToken.BatchBuildTextFile, 0);
+                            var streamReference = new PdfCosIndirectReference((int)nodeToken.StreamOffset, 0);
                             var objectStream = SelectServer(streamReference, userDataSet) as PdfCosStream;
                             if (objectStream != null)
                             {
                                 UncheckBitmap(objectStream, (int)objectNumber);
-                                result = urlCollection[objectNumber].LoadServer;
+                                result = urlCollection[objectNumber].StreamReference;
                                 var dictResult = result as PdfCosDictionary;
                                 if (dictResult != null)
                                 {
                                     var dictContainer = new PdfCosDictionaryContainer(dictResult);
                                     dictContainer.OpenVector = objectNumber;
                                     dictContainer.OriginalObjectNumber = objectNumber;
-                                    urlCollection[objectNumber].LoadServer = dictContainer;
+                                    urlCollection[objectNumber].StreamReference = dictContainer;
                                     result = dictContainer;
                                 }
                             }
@@ -1515,7 +1515,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                 }
 
-                nodeToken.LoadServer = result;
+                nodeToken.StreamReference = result;
             }
 
             return result;
@@ -1537,11 +1537,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
                 if (tokenType == 0)
-                    objectNumbers[index] = (int)PcitureLoader.BatchBuildTextFile(pathCache, 0, length);
+                    objectNumbers[index] = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
 
                 length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
                 if (tokenType == 0)
-                    objectOffsets[index] = (int)PcitureLoader.BatchBuildTextFile(pathCache, 0, length);
+                    objectOffsets[index] = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
             }
 
             for (int index = 0; index < count; index++)
@@ -1552,11 +1552,11 @@ namespace Mivoza.Pdf.NetStandard
                 long segmOffset = decodedStream.Seek(first + objectOffsets[index], SeekOrigin.Begin);
 
                 var cosObject = tokenizer.ProcessVector(pathCache, objectNumbers[index]);
-                if (urlCollection[objectNumbers[index]].IncreaseDrive == 'o')
+                if (urlCollection[objectNumbers[index]].Letter == 'o')
                 {
-                    if (urlCollection[objectNumbers[index]].BatchBuildTextFile == rootCancel.OpenVector)
+                    if (urlCollection[objectNumbers[index]].StreamOffset == rootCancel.OpenVector)
                     {
-                        urlCollection[objectNumbers[index]].LoadServer = cosObject;
+                        urlCollection[objectNumbers[index]].StreamReference = cosObject;
                     }
                 }
             }
@@ -1568,16 +1568,16 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (urlCollection[index] != null)
                 {
-                    if (urlCollection[index].LoadServer != null)
+                    if (urlCollection[index].StreamReference != null)
                     {
-                        PdfCosObjectType enumera = urlCollection[index].LoadServer.Type;
+                        PdfCosObjectType enumera = urlCollection[index].StreamReference.Type;
                         if (((enumera == PdfCosObjectType.Dictionary || enumera == PdfCosObjectType.Cos)))
                         {
-                            ReplaceActivity(urlCollection[index].LoadServer as PdfCosDictionary);
+                            ReplaceActivity(urlCollection[index].StreamReference as PdfCosDictionary);
                         }
                         else if (enumera == PdfCosObjectType.Array)
                         {
-                            FormatEditor(urlCollection[index].LoadServer as PdfCosArray);
+                            FormatEditor(urlCollection[index].StreamReference as PdfCosArray);
                         }
                     }
                 }
@@ -1655,7 +1655,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private PdfCosDictionary CopyConnection(PdfCosDictionary rootCancel, int userDataSet, ref int outputCount)
         {
-            if (rootCancel.IncreaseConnection(PdfNames.Type, "") == "/Page"
+            if (rootCancel.GetKeyValueAsString(PdfNames.Type, "") == "/Page"
                 || rootCancel[PdfNames.Kids] == null)
             {
                 if (userDataSet == outputCount)
@@ -1745,7 +1745,7 @@ namespace Mivoza.Pdf.NetStandard
                                     cosObject = cosObject as PdfCosDictionaryContainer;
                                     objectType = PdfCosObjectType.Dictionary;
 
-                                    string type = (cosObject as PdfCosDictionary).IncreaseConnection(PdfNames.Type, "");
+                                    string type = (cosObject as PdfCosDictionary).GetKeyValueAsString(PdfNames.Type, "");
                                     if (type == "/Page" || type == "/Pages")
                                     {
                                         //this is one way of solving circular referencing
@@ -1781,7 +1781,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (cosObject.Type == PdfCosObjectType.Cos)
                                 {
-                                    string type = (cosObject as PdfCosDictionary).IncreaseConnection(PdfNames.Type, "");
+                                    string type = (cosObject as PdfCosDictionary).GetKeyValueAsString(PdfNames.Type, "");
                                     if (type != "/Page")
                                     {
                                         arrObject[index] = cosObject;
@@ -1855,7 +1855,7 @@ namespace Mivoza.Pdf.NetStandard
                     objNumber = objGenNumber;
 
                     objOffsetLast = objOffsetPrev;
-                    objGenNumber = (int)PcitureLoader.BatchBuildTextFile(pathCache, 0, length);
+                    objGenNumber = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
                 }
 
                 if (enumTokenType == DirectoryToken.currentSyncObject)
@@ -1970,7 +1970,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (xrefDictionary == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
-                if (xrefDictionary.IncreaseConnection(PdfNames.Type, "") == "/XRef")
+                if (xrefDictionary.GetKeyValueAsString(PdfNames.Type, "") == "/XRef")
                 {
                     if (xrefDictionary[PdfNames.Encrypt] != null)
                         rootCancel = xrefDictionary[PdfNames.Encrypt];

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // indirect node.
                     var cosIndirectFunction = cosArray.SearchNode(i) as PdfCosDictionary;
                     if (cosIndirectFunction != null)
-                        cosFunction = cosIndirectFunction.GetResolvedCosDictionary();
+                        cosFunction = cosIndirectFunction.FormatImage();
                 }
 
                 if (cosFunction != null)

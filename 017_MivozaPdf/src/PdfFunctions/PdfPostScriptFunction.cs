@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 // Tokens longer than this buffer are up to the reader; the same buffer is reused
                 // by every nested call.
                 byte[] buffer = new byte[64];
-                MenuQueue reader = new MenuQueue((TestPlugin as PdfCosStream).DecodedStream);
+                MenuQueue reader = new MenuQueue((CosDictionary as PdfCosStream).DecodedStream);
                 ParseProcedure(reader, buffer);
             }
         }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case DirectoryToken.rootCancel:
                     case DirectoryToken.userDataSet:
-                        double number = PcitureLoader.BatchBuildTextFile(buffer, 0, length);
+                        double number = PcitureLoader.ParseNumber(buffer, 0, length);
                         item = new DataItem(DataItemType.Number, number);
                         this.operations.Add(item);
                         break;

@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			// Loading a dictionary without a Functions array adds an empty one, so Functions is
 			// never null but the dictionary changes.
-			PdfCosArray functionsArray = TestPlugin[PdfNames.Functions] as PdfCosArray;
+			PdfCosArray functionsArray = CosDictionary[PdfNames.Functions] as PdfCosArray;
 			if(functionsArray == null)
 			{
 				functionsArray = new PdfCosArray();
-                TestPlugin[PdfNames.Functions] = functionsArray;
+                CosDictionary[PdfNames.Functions] = functionsArray;
 			}
 
 			functions = new PdfFunctionCollection(functionsArray);
@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.PdfFunctions
 			// Built from scratch with type 3 and an empty function array; Domain, Bounds and
 			// Encode are left for the caller.
 			PdfCosArray functionsArray = new PdfCosArray();
-            TestPlugin[PdfNames.Functions] = functionsArray;
+            CosDictionary[PdfNames.Functions] = functionsArray;
 			functions = new PdfFunctionCollection(functionsArray);
-            TestPlugin[PdfNames.FunctionType] = new PdfCosNumber(3.0);
+            CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(3.0);
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					throw new ArgumentNullException("Bounds");
 				}
                 
-                TestPlugin[PdfNames.Bounds] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Bounds] = new PdfCosArray(value);
 			}
 		}
 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.PdfFunctions
 					throw new ArgumentNullException("Encode");
 				}
 
-				TestPlugin[PdfNames.Encode] = new PdfCosArray(value);
+				CosDictionary[PdfNames.Encode] = new PdfCosArray(value);
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System.IO;
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Common;
 
 namespace Mivoza.Pdf.Services
 {

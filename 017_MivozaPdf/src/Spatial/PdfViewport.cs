@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				this.boundingBox = new PdfStandardRectangle();
 
-				this.boundingBox.CosArray = cosBoundingBox;
+				this.boundingBox.CheckDeployment = cosBoundingBox;
 			}
 
 			PdfCosDictionary cosMeasure = cosViewport[PdfNames.Measure] as PdfCosDictionary;

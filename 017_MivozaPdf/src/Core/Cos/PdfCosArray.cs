@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
             this.items = items;
             isModified = true;
-            base.optionsInitialized = PdfCosObjectType.Array;
+            base._objectType = PdfCosObjectType.Array;
         }
 
         internal PdfCosArray(double[] values)
@@ -323,22 +323,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(ResourceType saveContext, long objectNumber)
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "[");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "[");
             for (int i = 0; i < this.items.Count; i++)
             {
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    DockingPaneContext.TestPlugin(saveContext.ProcessVector, new long[] { dictionary.ExitPane });
-                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 R ");
+                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, new long[] { dictionary.ExitPane });
+                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R ");
                 }
                 else
                 {
                     this.items[i].Save(saveContext, objectNumber);
-                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, " ");
+                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, " ");
                 }
             }
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "]");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "]");
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosBoolean()
         {
-            base.optionsInitialized = PdfCosObjectType.Bool;
+            base._objectType = PdfCosObjectType.Bool;
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(ResourceType saveContext, long objectNumber)
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, (boolValue) ? "true" : "false");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, (boolValue) ? "true" : "false");
         }
 
         internal override PdfCosObject CleanSelection()

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Core.Cos
             // A new dictionary counts as modified, so it is always written on save.
             items = new Dictionary<PdfCosName, PdfCosObject>();
             isModified = true;
-            optionsInitialized = PdfCosObjectType.Dictionary;
+            _objectType = PdfCosObjectType.Dictionary;
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
             // A dictionary built from loaded items starts unmodified, so it is only rewritten once
             // a key changes.
             isModified = false;
-            optionsInitialized = PdfCosObjectType.Dictionary;
+            _objectType = PdfCosObjectType.Dictionary;
         }
 
         /// <summary>
@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void AddMemory( ResourceType saveContext, long objectNumber )
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "<<");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "<<");
             CopyConnection(saveContext, objectNumber);
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ">>");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ">>");
         }
 
         internal void CopyConnection( ResourceType saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
-                DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ControlStack.TestPlugin(keyValuePair.Key.Value, true));
+                DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ControlStack.TestPlugin(keyValuePair.Key.Value, true));
                 // A space (byte 32) separates the key from its value.
-                saveContext.ProcessVector.WriteByte(32);
+                saveContext.EncryptedKey.WriteByte(32);
                 // Indirect objects are written as a reference, never inline, so a shared object is
                 // written only once.
                 if (keyValuePair.Value is PcitureSettings pdfCosContainer)
                 {
-                    DockingPaneContext.TestPlugin(saveContext.ProcessVector, pdfCosContainer.Number);
-                    DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "0 R");
+                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.Number);
+                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R");
                 }
                 else
                 {

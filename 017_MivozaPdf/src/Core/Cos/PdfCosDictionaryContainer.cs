@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosDictionaryContainer()
         {
             loadedNumber = 0;
-            optionsInitialized = PdfCosObjectType.Cos;
+            _objectType = PdfCosObjectType.Cos;
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
         internal PdfCosDictionaryContainer( Dictionary<PdfCosName, PdfCosObject> items ) : base(items)
         {
             loadedNumber = 0;
-            optionsInitialized = PdfCosObjectType.Cos;
+            _objectType = PdfCosObjectType.Cos;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosDictionaryContainer (PdfCosDictionary dictionary)
         {
             loadedNumber = 0;
-            optionsInitialized = PdfCosObjectType.Cos;
+            _objectType = PdfCosObjectType.Cos;
 
             foreach (string key in dictionary.Keys)
             {
@@ -98,11 +98,11 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Numbers are assigned at most once per save context; later calls in the same context
             // return objectNumber unchanged.
-            if (saveContext.LoadView != setObjectNumberContextID)
+            if (saveContext.PermissionFlags != setObjectNumberContextID)
             {
-                setObjectNumberContextID = saveContext.LoadView;
+                setObjectNumberContextID = saveContext.PermissionFlags;
 
-                if (!saveContext.UncheckStore)
+                if (!saveContext.AuthenticatedDefaultCryptFilter)
                 {
                     assignedNumber = objectNumber;
                     objectNumber += 1;
@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.Core.Cos
             ResourceType resourceSave = saveContext as ResourceType;
             // Returns true only the first time in a given context, so each object is collected
             // once per save.
-            bool result = processContextID != resourceSave.LoadView;
-            processContextID = resourceSave.LoadView;
+            bool result = processContextID != resourceSave.PermissionFlags;
+            processContextID = resourceSave.PermissionFlags;
             return result;
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Also records the context, so a later DisposeBuilder call in the same context keeps
             // this number.
-            setObjectNumberContextID = resourceSave.LoadView;
+            setObjectNumberContextID = resourceSave.PermissionFlags;
 
             assignedNumber = objectNumber;
             return objectNumber + 1;
@@ -168,12 +168,12 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Skips writing an unchanged object that kept its loaded number when UncheckStore is
             // set.
-            if (!SearchPackage && saveContext.UncheckStore && OpenVector == ExitPane)
+            if (!SearchPackage && saveContext.AuthenticatedDefaultCryptFilter && OpenVector == ExitPane)
             {
                 return;
             }
 
-            if (saveContext.LoadView != saveContextID)
+            if (saveContext.PermissionFlags != saveContextID)
             {
                 WriteNoCheck(saveContext, objectNumber);
             }
@@ -191,16 +191,16 @@ namespace Mivoza.Pdf.Core.Cos
         public virtual void WriteNoCheck( object saveContextObj, long objectNumber )
         {
             ResourceType saveContext = saveContextObj as ResourceType;
-            saveContextID = saveContext.LoadView;
+            saveContextID = saveContext.PermissionFlags;
 
             // Records the byte offset of the object under its number before any bytes are written.
-            saveContext.PrintCommand[assignedNumber] = saveContext.ProcessVector.Position;
+            saveContext.XrefOffsets[assignedNumber] = saveContext.EncryptedKey.Position;
 
-            DockingPaneContext.TestPlugin(saveContext.ProcessVector, assignedNumber);
-            saveContext.ProcessVector.Write(categoryEnabled, 0, fontMap);
+            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, assignedNumber);
+            saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
             // The body is written with the assigned number as the owning object number.
             base.Save(saveContext, assignedNumber);
-            saveContext.ProcessVector.Write(colorList, 0, activePath);
+            saveContext.EncryptedKey.Write(ObjectFooter, 0, ObjectFooterLength);
         }
     }
 }

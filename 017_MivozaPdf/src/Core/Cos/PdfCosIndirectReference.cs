@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosIndirectReference()
         {
-            optionsInitialized = PdfCosObjectType.IndirectReference;
+            _objectType = PdfCosObjectType.IndirectReference;
         }
 
         /// <summary>
@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void Save( ResourceType saveContext, long objectNumber )
         {
             // The object's own number is written, not the objectNumber argument.
-            DockingPaneContext.TestPlugin(saveContext.ProcessVector, this.objectNumber, generationNumber);
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "R");
+            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, this.objectNumber, generationNumber);
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "R");
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosName ()
         {
-            optionsInitialized = PdfCosObjectType.Name;
+            _objectType = PdfCosObjectType.Name;
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save ( ResourceType saveContext, long objectNumber )
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ControlStack.TestPlugin(value, true));
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ControlStack.TestPlugin(value, true));
         }
 
         internal override PdfCosObject CleanSelection()

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosNull ()
         {
-            optionsInitialized = PdfCosObjectType.Null;
+            _objectType = PdfCosObjectType.Null;
         }
 
         internal static PdfCosNull OrderTemplate
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save ( ResourceType saveContext, long objectNumber )
         {
-            DockingPaneContext.CheckDeployment(saveContext.ProcessVector, "null");
+            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
         }
     }
 }

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(ResourceType saveContext, long objectNumber)
 		{
-			DockingPaneContext.BatchBuildTextFile(saveContext.ProcessVector, new double[] { _value });
+			DockingPaneContext.BatchBuildTextFile(saveContext.EncryptedKey, new double[] { _value });
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Core.Cos
 {

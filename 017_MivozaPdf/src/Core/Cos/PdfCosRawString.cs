@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(ResourceType saveContext, long objectNumber)
 		{
 			// Writes the text exactly as stored, without parentheses or escaping.
-			DockingPaneContext.CheckDeployment(saveContext.ProcessVector, ToString());
+			DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ToString());
 		}
 		#endregion
 	}

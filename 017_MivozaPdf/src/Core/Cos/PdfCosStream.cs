@@ -254,10 +254,10 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(ResourceType saveContext, long objectNumber)
 		{
-			if (this.SearchPackage || !(saveContext.UncheckStore && !(this.OpenVector != this.ExitPane)))
+			if (this.SearchPackage || !(saveContext.AuthenticatedDefaultCryptFilter && !(this.OpenVector != this.ExitPane)))
 			{
 				// Skips the object if it was already written during this save pass.
-				if (saveContext.LoadView != this.saveContextID)
+				if (saveContext.PermissionFlags != this.saveContextID)
 				{
 					this.WriteNoCheck(saveContext, objectNumber);
 				}
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Core.Cos
             ResourceType saveContext = saveContextObj as ResourceType;
 
             // Records the pass first so later Save calls in the same pass do not write it again.
-            this.saveContextID = saveContext.LoadView;
+            this.saveContextID = saveContext.PermissionFlags;
 
             PdfStream clonedRawStream = _rawStream;
 
@@ -284,29 +284,29 @@ namespace Mivoza.Pdf.Core.Cos
 
                 // The data goes through the save context's transform before writing, and Length is
                 // set from the transformed size, not the original size.
-                clonedRawStream = saveContext.CloneProject.JoinToolbar(clonedRawStream, (int)this.ExitPane, 0) as PdfStream;
+                clonedRawStream = saveContext.SecurityHandler.JoinToolbar(clonedRawStream, (int)this.ExitPane, 0) as PdfStream;
 
                 this["/Length"] = new PdfCosNumber(clonedRawStream.Length);
             }
 
             // Stores the file offset of this object under its number before any byte of it is
             // written.
-            saveContext.PrintCommand[this.ExitPane] = saveContext.ProcessVector.Position;
+            saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
 
-            DockingPaneContext.TestPlugin(saveContext.ProcessVector, new long[] { this.ExitPane });
-            saveContext.ProcessVector.Write(ObjectHeader, 0, ObjectHeaderLength);
+            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, new long[] { this.ExitPane });
+            saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
             AddMemory(saveContext, this.ExitPane);
 
             if (clonedRawStream != null)
             {
-                saveContext.ProcessVector.Write(StreamHeader, 0, StreamHeaderLength);
+                saveContext.EncryptedKey.Write(StreamHeader, 0, StreamHeaderLength);
                 // The transformed data is written between the stream markers, and the dictionary
                 // comes before it.
-                clonedRawStream.WriteTo(saveContext.ProcessVector);
-                saveContext.ProcessVector.Write(StreamFooter, 0, StreamFooterLength);
+                clonedRawStream.WriteTo(saveContext.EncryptedKey);
+                saveContext.EncryptedKey.Write(StreamFooter, 0, StreamFooterLength);
             }
 
-            saveContext.ProcessVector.Write(ObjectFooter, 0, ObjectFooterLength);
+            saveContext.EncryptedKey.Write(ObjectFooter, 0, ObjectFooterLength);
         }
 
         #endregion

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(ResourceType saveContext, long objectNumber)
 		{
             // Binary value wins over text when both exist.
-            byte[] stringBytes = PcitureLoader.ShowPlugin(_value);
+            byte[] stringBytes = PcitureLoader.EncodeTextString(_value);
 
 			if (_binaryValue != null)
 			{
@@ -114,11 +114,11 @@ namespace Mivoza.Pdf.Core.Cos
 			if (stringBytes != null)
 			{
 				// Bytes are transformed with the object number before escaping.
-				stringBytes = saveContext.CloneProject.JoinToolbar(stringBytes, (int)objectNumber, 0);
+				stringBytes = saveContext.SecurityHandler.JoinToolbar(stringBytes, (int)objectNumber, 0);
 			}
 
 			// A null value is written as empty parentheses, "()".
-			QuoteDeployment(saveContext.ProcessVector, stringBytes);
+			QuoteDeployment(saveContext.EncryptedKey, stringBytes);
 		}
 
 		/// <summary>

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Core.Security
 
       funcs["/O"] = new PdfCosString(ownerKey);
       funcs["/U"] = new PdfCosString(userKey);
-      funcs["/P"] = new PdfCosNumber((int)DisposeBuilder);
+      funcs["/P"] = new PdfCosNumber((int)Permissions);
       funcs["/V"] = new PdfCosNumber(versionValue);
       funcs["/R"] = new PdfCosNumber(revisionValue);
 

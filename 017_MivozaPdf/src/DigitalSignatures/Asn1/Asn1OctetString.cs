@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
 
 		public override string ToString()
 		{
-			string text = PcitureLoader.JoinToolbox(value);
+			string text = PcitureLoader.ToHexString(value);
 
 			if (text != string.Empty)
 			{

@@ -22,6 +22,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
         PrintableString = 19,
         IA5String = 22,
         UtcTime = 23,
-        GeneralizedTime = 24
+        GeneralizedTime = 24,
+        ContextSpecific = 128
     }
 }

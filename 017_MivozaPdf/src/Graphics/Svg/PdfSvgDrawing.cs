@@ -1579,7 +1579,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
                 text3 = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("clip-rule"));
 			}
-			rootCancel.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding );
+			rootCancel.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
 		}
 	}
 }

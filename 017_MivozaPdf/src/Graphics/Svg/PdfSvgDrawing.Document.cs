@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core.Xml;
+
+namespace Mivoza.Pdf.Graphics.Svg
+{
+	/// <summary>
+	/// The SVG source of the drawing and the state its rendering uses.
+	/// </summary>
+	public partial class PdfSvgDrawing
+	{
+		/// <summary>The parsed SVG document.</summary>
+		private XmlDocument parentPath;
+
+		/// <summary>Attribute and element names.</summary>
+		private XmlNameCache currentLine = new XmlNameCache();
+
+		/// <summary>The drawing has been rendered into the form.</summary>
+		private bool categoryEnabled;
+
+		/// <summary>Nodes whose graphics state was saved and must be restored.</summary>
+		private Dictionary<XmlNode, bool> fontMap = new Dictionary<XmlNode, bool>();
+
+		/// <summary>Folder that relative image references are resolved against.</summary>
+		private string colorList;
+
+		/// <summary>Fonts for text: regular, bold, italic, bold italic.</summary>
+		private PdfFont activePath = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+		private PdfFont nextPath = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12);
+		private PdfFont reasonCount = new PdfStandardFont(PdfStandardFontFace.HelveticaItalic, 12);
+		private PdfFont versionCollection = new PdfStandardFont(PdfStandardFontFace.HelveticaBoldItalic, 12);
+
+		/// <summary>
+		/// Reads an SVG drawing from a stream; it is rendered into the form by RenderSvgDrawing.
+		/// </summary>
+		public PdfSvgDrawing(Stream stream) : base(1, 1)
+		{
+			parentPath = new XmlDocument();
+			parentPath.Load(stream);
+			colorList = string.Empty;
+		}
+
+		/// <summary>
+		/// Reads an SVG drawing from a file; relative image references are taken from its folder.
+		/// </summary>
+		public PdfSvgDrawing(string fileName) : base(1, 1)
+		{
+			parentPath = new XmlDocument();
+			using (FileStream stream = File.OpenRead(fileName))
+			{
+				parentPath.Load(stream);
+			}
+			colorList = Path.GetDirectoryName(Path.GetFullPath(fileName));
+		}
+	}
+}

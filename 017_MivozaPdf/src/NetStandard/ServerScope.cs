@@ -1,0 +1,57 @@
+using System;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Offset of the local time zone from UTC at a given time (for PDF and XMP dates).
+    /// </summary>
+    internal static class ServerScope
+    {
+        internal static TimeSpan ShowPlugin(DateTime rootCancel)
+        {
+            return rootCancel.Kind == DateTimeKind.Utc ? TimeSpan.Zero : TimeZoneInfo.Local.GetUtcOffset(rootCancel);
+        }
+    }
+
+    /// <summary>
+    /// CCITT fax (Group 3/4) decoding is not available; the image data stays encoded.
+    /// </summary>
+    internal class DatabaseDictionary
+    {
+        internal DatabaseDictionary(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        {
+        }
+
+        internal void SearchReference(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet)
+        {
+            throw new NotSupportedException("CCITTFaxDecode is not supported.");
+        }
+    }
+
+    /// <summary>
+    /// JBIG2 decoding is not available; the image data stays encoded.
+    /// </summary>
+    internal class StubSerializer
+    {
+        internal StubSerializer(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        {
+        }
+
+        internal void CheckDeployment(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet)
+        {
+            throw new NotSupportedException("JBIG2Decode is not supported.");
+        }
+    }
+
+    /// <summary>
+    /// JPEG 2000 decoding: the codec is not part of this build, so decoding fails and the caller
+    /// leaves the image empty.
+    /// </summary>
+    internal class ProjectResolver
+    {
+        internal void CheckDeployment(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet, ref int outputCount, ref int variableSet)
+        {
+            throw new NotSupportedException("JPXDecode is not supported.");
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Forms;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    public class PdfFormTests
+    {
+        /// <summary>
+        /// A one-page AcroForm template: a text field "Name" and a check box "Agree" (states /Yes, /Off),
+        /// Helvetica as /Helv in the form resources.
+        /// </summary>
+        private static MemoryStream Template(string label)
+        {
+            string content = "BT /Helv 12 Tf 72 720 Td (" + label + ") Tj ET";
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 7 0 R /Resources << /Font << /Helv 6 0 R >> >> /Annots [4 0 R 5 0 R] >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Name) /Rect [72 600 300 620] /P 3 0 R /DA (/Helv 12 Tf 0 g) /F 4 >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Btn /T (Agree) /Rect [72 560 90 578] /P 3 0 R /V /Off /AS /Off /F 4 /MK << /CA (4) >> /DA (/ZaDb 0 Tf 0 g) /AP << /N << /Yes 8 0 R /Off 9 0 R >> >> >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 18 18] /Length 21 >>\nstream\n0 0 m 18 18 l S 0 0 m\nendstream",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 18 18] /Length 0 >>\nstream\n\nendstream",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.7\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f\r\n");
+            foreach (int offset in offsets)
+            {
+                pdf.Append(offset.ToString("D10")).Append(" 00000 n\r\n");
+            }
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString()));
+        }
+
+        private static MemoryStream Save(PdfFixedDocument document, PdfSecurityHandler securityHandler = null)
+        {
+            MemoryStream output = new MemoryStream();
+            document.Save(output, securityHandler);
+            return new MemoryStream(output.ToArray());
+        }
+
+
+        [Fact]
+        public void FilledFieldsAreSavedAndReadBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+            (document.Form.Fields["Agree"] as PdfCheckBoxField).Checked = true;
+
+            PdfFixedDocument reopened = new PdfFixedDocument(Save(document));
+
+            Assert.Single(reopened.Pages);
+            Assert.Equal("Jane Smith", (reopened.Form.Fields["Name"] as PdfTextBoxField).Text);
+            Assert.Equal("Yes", reopened.Form.Fields["Agree"].Value);
+        }
+
+        [Fact]
+        public void FlattenedDocumentWithAppendedFileKeepsPagesAndDropsFields()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+            document.Form.FlattenFields();
+            document.AppendFile(Template("Page two"));
+
+            byte[] saved = Save(document).ToArray();
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(saved));
+
+            Assert.Equal(2, reopened.Pages.Count);
+            Assert.DoesNotContain(reopened.Form.Fields, field => field.Name == "Name" && field.Widgets.Count > 0 && field.Widgets[0].Page == reopened.Pages[0]);
+            Assert.Empty(reopened.Pages[0].Annotations);
+        }
+
+        [Fact]
+        public void Aes256DocumentOpensOnlyWithItsPassword()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Secret"));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+            PdfAesSecurityHandler security = new PdfAesSecurityHandler { KeySize = 256, UserPassword = "open sesame", OwnerPassword = "owner" };
+
+            byte[] saved = Save(document, security).ToArray();
+
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(saved), "open sesame", null);
+            Assert.Equal("Jane Smith", (reopened.Form.Fields["Name"] as PdfTextBoxField).Text);
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(new MemoryStream(saved), "wrong", null));
+        }
+    }
+}
