@@ -1,7 +1,7 @@
 using System.Globalization;
 
 namespace VelnoVel.Mobile.Core {
-	class Helpers {
+	class CultureHelpers {
 		/// <summary>
 		/// This is a cached reference for culture-independent parsing and formatting.
 		/// </summary>

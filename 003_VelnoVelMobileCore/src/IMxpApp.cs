@@ -33,11 +33,13 @@ namespace VelnoVel.Mobile.Core
     }
     
     /// <summary>
-    /// Tells a full app apart from a background task, which has no UI.
+    /// Tells a full app apart from a background task, which has no UI, and from an app run under test, which asks
+    /// the user nothing.
     /// </summary>
     public enum MxpAppType
     {
 		App,
-		BackgroundTask
+		BackgroundTask,
+		Test
 	}
 }

@@ -6,7 +6,7 @@ using System.Linq;
 // ReSharper disable InconsistentNaming
 
 namespace VelnoVel.Mobile.Core {
-	static class Uri
+	static class UriHex
 	{
 		public static int FromHex(char digit)
 		{
@@ -16,7 +16,7 @@ namespace VelnoVel.Mobile.Core {
 				throw new ArgumentOutOfRangeException("digit");
 			}
 			// Upper-case digits are folded first, so 'B' and 'b' both give 11.
-			return Uri.hexDigits[char.ToLowerInvariant(digit)];
+			return UriHex.hexDigits[char.ToLowerInvariant(digit)];
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace VelnoVel.Mobile.Core {
 
 		public static bool IsHexDigit(char c)
 		{
-			return Uri.hexDigits.ContainsKey(char.ToLowerInvariant(c));
+			return UriHex.hexDigits.ContainsKey(char.ToLowerInvariant(c));
 		}
 	}
 }

@@ -13,6 +13,14 @@ namespace VelnoVel.Mobile.Core.Navigation
         ClearTop = 1 << 1,
         SingleTop = 1 << 2,
         ClearTask = 1 << 3,
-        ShowModal = 1 << 4
+        ShowModal = 1 << 4,
+        /// <summary>
+        /// Shows the view even when it is shown already.
+        /// </summary>
+        Force = 1 << 5,
+        /// <summary>
+        /// The view being replaced is removed without saving its state.
+        /// </summary>
+        RemoveViewWithoutStateSave = 1 << 6
     }
 }

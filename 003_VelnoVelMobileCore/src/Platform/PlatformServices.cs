@@ -1,6 +1,5 @@
 using System;
 using VelnoVel.CoreXp;
-using VelnoVel.Mobile.Core.Platform.Plugins;
 
 namespace VelnoVel.Mobile.Core.Platform
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Platform.Plugins;
 using VelnoVel.Mobile.Core.Serialization;
 
 namespace VelnoVel.Mobile.Core.Platform

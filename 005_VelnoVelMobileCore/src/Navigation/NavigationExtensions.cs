@@ -37,13 +37,13 @@ namespace VelnoVel.Mobile.Core.Navigation
         }
 
         /// <summary>
-        /// The key string itself is what gets deserialized; the container is not read.
+        /// Reads back the nested bundle that WriteBundle stored under the key.
         /// </summary>
         public static IMxpBundle ReadBundle(this IMxpBundle container, string key)
         {
             var strSerialiser = new MxpStringDictionarySerializer();
 
-            return new MxpBundle(strSerialiser.Read(key));
+            return new MxpBundle(strSerialiser.Read(container.Read<string>(key)));
         }
     }
 }

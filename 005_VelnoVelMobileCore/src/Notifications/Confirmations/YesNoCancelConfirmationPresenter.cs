@@ -22,8 +22,8 @@ namespace VelnoVel.Mobile.Core.Notifications.Confirmations
                                 confirmation.NeutralButtonText);
 
             // Choosing No leaves both Confirmed and Cancelled false.
-            confirmation.Confirmed = response == ConfirmThreeButtonsResponse.Positive;
-            confirmation.Cancelled = response == ConfirmThreeButtonsResponse.Neutral;
+            confirmation.Confirmed = response == ConfirmThreeButtonsResponse.Yes;
+            confirmation.Cancelled = response == ConfirmThreeButtonsResponse.Cancel;
 
             return confirmation;
         }
