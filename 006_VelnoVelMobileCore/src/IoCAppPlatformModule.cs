@@ -1,4 +1,3 @@
-using VelnoVel.Core.Ioc;
 using VelnoVel.Mobile.Core.Device;
 using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Notifications.Alerts;

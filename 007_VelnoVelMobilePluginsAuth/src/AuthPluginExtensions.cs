@@ -8,7 +8,6 @@ using System.Net.Http;
 using VelnoVel.CoreXp.Http;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Plugins.Auth.Events;
 using VelnoVel.Mobile.Plugins.Auth.Models;
 using VelnoVel.Mobile.Plugins.Auth.Services;
 using Newtonsoft.Json.Linq;

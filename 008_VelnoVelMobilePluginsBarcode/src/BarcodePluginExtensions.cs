@@ -1,6 +1,5 @@
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Device;
-using VelnoVel.Mobile.Core.Services;
 
 namespace VelnoVel.Mobile.Plugins.Barcode
 {

@@ -7,7 +7,6 @@ using System.Globalization;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf;
-using VelnoVel.Mobile.Core.Collections;
 using System.IO;
 using Mivoza.Pdf.Graphics;
 

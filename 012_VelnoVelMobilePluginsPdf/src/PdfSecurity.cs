@@ -1,6 +1,5 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Collections;
 using VelnoVel.Mobile.Core.Plugins;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core.Security;

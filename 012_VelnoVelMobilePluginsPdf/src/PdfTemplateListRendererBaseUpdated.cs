@@ -4,9 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
-using VelnoVel.Mobile.Core.Mxp.Platform;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Forms;
 
@@ -237,7 +236,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
             var fileGuid = Guid.NewGuid();
             // Each call gets a new GUID name inside the shared "Temp" folder, so concurrent
             // renders do not overwrite each other's files.
-            var tempFolder = await FileSystem.LocalStorage.CreateFolderAsync("Temp", CreationCollisionOption.OpenIfExists);
+            var tempFolder = await Platform.FileSystem.LocalStorage.CreateFolderAsync("Temp", CreationCollisionOption.OpenIfExists);
             var file = await tempFolder.CreateFileAsync(fileGuid.ToString(), CreationCollisionOption.ReplaceExisting);
             return file;
         }

@@ -1,9 +1,6 @@
 using VelnoVel.Core;
-using VelnoVel.Core.Extensions;
-using VelnoVel.Mobile.Core.Mxp;
-using VelnoVel.Mobile.Core.Mxp.Platform;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
-using VelnoVel.Mobile.Plugins.Pdf.Android;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,7 +100,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
             var outputFileName = Guid.NewGuid();
             // The file name is a new GUID, so ReplaceExisting only matters on a collision, and
             // earlier renders stay in Temp.
-            return await (await FileSystem.LocalStorage.CreateFolderAsync("Temp", CreationCollisionOption.OpenIfExists)).CreateFileAsync(outputFileName.ToString(), CreationCollisionOption.ReplaceExisting);
+            return await (await Platform.FileSystem.LocalStorage.CreateFolderAsync("Temp", CreationCollisionOption.OpenIfExists)).CreateFileAsync(outputFileName.ToString(), CreationCollisionOption.ReplaceExisting);
         }
 
         private ITemplateField GetTemplateField(PdfField field, List<ITemplateField> templateFields)

@@ -7,8 +7,7 @@ namespace VelnoVel.Mobile.Plugins.Storage
     using System.Threading.Tasks;
     using VelnoVel.Core;
     using Core.Platform;
-    using Mobile.Core.Mxp;
-    using Mobile.Core.Mxp.Platform.FileSystem;
+    using static VelnoVel.Mobile.Core.Mxp;
 
     /// <summary>
     ///     Database store class that is responsible for opening and closing the store 
@@ -96,14 +95,14 @@ namespace VelnoVel.Mobile.Plugins.Storage
             // same settings to reopen the store.
             var dbSettings = Settings;
             // The file is looked up before Close, while Settings still holds the database name.
-            var dbFile = await LocalStorage.GetFileAsync(Settings.DatabaseName);
+            var dbFile = await Platform.FileSystem.LocalStorage.GetFileAsync(Settings.DatabaseName);
 
             // Closing first blocks new connections while the database file is deleted and
             // replaced.
             Close();
             await dbFile.DeleteAsync();
 
-            var backup = await LocalStorage.GetFileAsync(backupName);
+            var backup = await Platform.FileSystem.LocalStorage.GetFileAsync(backupName);
             // The backup takes the database file's name, so Open finds the restored data at the
             // same name and path.
             await backup.RenameAsync(dbFile.Name, NameCollisionOption.ReplaceExisting);

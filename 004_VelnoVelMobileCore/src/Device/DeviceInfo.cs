@@ -54,7 +54,7 @@ namespace VelnoVel.Mobile.Core.Device
                 Build.VERSION.Release,
                 (int)Build.VERSION.SdkInt);
 
-        public PowerSource PowerSource => IsBatteryPluggedIn(Application.Context) ? PowerSource.DirectCurrent : PowerSource.Battery;
+        public PowerSource PowerSource => IsBatteryPluggedIn(Application.Context) ? PowerSource.External : PowerSource.Battery;
 
         /// <summary>
         /// Height and width are in density-independent pixels, not physical pixels, and follow the
@@ -75,7 +75,7 @@ namespace VelnoVel.Mobile.Core.Device
                     case Orientation.Square:
                         return ScreenOrientation.Square;
                     case Orientation.Undefined:
-                        return ScreenOrientation.Undefined;
+                        return ScreenOrientation.Unknown;
                     default:
                         // Any orientation value outside the four known ones throws instead of
                         // mapping to Undefined.

@@ -4,7 +4,7 @@ using Java.IO;
 using Java.Lang;
 using static Android.Util.Log;
 using VelnoVel.Mobile.Core.Platform;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -9,7 +9,7 @@ namespace VelnoVel.Mobile.Core.Device
 	using Android.Provider;
 	using Android.Webkit;
     using System.IO;
-	using VelnoVel.Mobile.Core.Mxp;
+	using static VelnoVel.Mobile.Core.Mxp;
 	using System;
 	using VelnoVel.Core;
 

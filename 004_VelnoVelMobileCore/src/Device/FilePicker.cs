@@ -4,7 +4,7 @@ namespace VelnoVel.Mobile.Core.Device
     using System.Threading.Tasks;
     using Android.Content;
     using Android.Webkit;
-    using VelnoVel.Mobile.Core.Mxp;
+    using static VelnoVel.Mobile.Core.Mxp;
     using Java.IO;
     using Android.OS;
     using Android.Net;

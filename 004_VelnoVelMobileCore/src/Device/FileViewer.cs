@@ -9,7 +9,7 @@ using AndroidX.Core.Content;
 
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Resources;
 using VelnoVel.Mobile.Core.Tasks;

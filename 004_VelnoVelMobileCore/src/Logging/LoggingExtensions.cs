@@ -1,7 +1,7 @@
 using Android.OS;
 using VelnoVel.Core.Logging;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using System.Globalization;
 using System.Text;
 

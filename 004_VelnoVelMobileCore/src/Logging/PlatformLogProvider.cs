@@ -33,7 +33,7 @@ namespace VelnoVel.Mobile.Core.Logging
         /// Double-checked locking on a volatile field. The arguments are used only on the first
         /// call, and later calls get the existing instance with its original settings.
         /// </summary>
-        public static PlatformLogProvider GetInstance(string tag, LogLevel level, bool showLevel, bool showDateTime, string dateTimeFormat)
+        public static PlatformLogProvider GetInstance(string tag, LogLevel level = LogLevel.Info, bool showLevel = false, bool showDateTime = true, string dateTimeFormat = null)
         {
             if (_instance == null)
             {

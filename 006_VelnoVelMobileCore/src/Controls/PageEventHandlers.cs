@@ -1,3 +1,5 @@
+using static AndroidX.ViewPager.Widget.ViewPager;
+
 namespace VelnoVel.Mobile.Core.Controls
 {
 	/// <summary>

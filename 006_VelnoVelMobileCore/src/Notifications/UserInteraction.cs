@@ -265,7 +265,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				{
 					currentActivity.ShowDialogFragment("MxpAlertDialog",
 														() => AlertDialogFragment.NewInstance(currentActivity, message, title, okButton),
-														cancellable: false);
+														addToBackStack: false);
 				}
 				else
 				{
@@ -283,7 +283,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				{
 					currentActivity.ShowDialogFragment("MxpConfirmationDialog",
 														() => ConfirmationDialogFragment.NewInstance(currentActivity, message, title, okButton, cancelButton, neutralButton),
-														cancellable: false);
+														addToBackStack: false);
 				}
 				else
 				{
@@ -300,7 +300,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				{
 					currentActivity.ShowDialogFragment("MxpInputDialog", 
 					                                   () => VelnoVel.Mobile.Core.Notifications.Input.InputDialogFragment.NewInstance(currentActivity, message, title, hint, okButton, cancelButton, initialText),
-					                                   cancellable: false);
+					                                   addToBackStack: false);
 				}
 				else
 				{
@@ -321,7 +321,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				{
 					currentActivity.ShowDialogFragment("SingleOptionPromptDialogFragment",
 														() => SingleOptionPromptDialogFragment.NewInstance(currentActivity, title, options.ToArray()),
-														cancellable: false);
+														addToBackStack: false);
 				}
 				else
 				{

@@ -10,7 +10,6 @@ using VelnoVel.Mobile.Core;
 using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
-using VelnoVel.Mobile.Plugins.Auth.Events;
 using VelnoVel.Mobile.Plugins.Auth.Models;
 using VelnoVel.Mobile.Plugins.Auth.Resources;
 using VelnoVel.Mobile.Plugins.Network.Http;

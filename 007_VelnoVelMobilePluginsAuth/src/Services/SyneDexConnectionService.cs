@@ -9,6 +9,7 @@ using VelnoVel.Mobile.Core;
 using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
+using VelnoVel.Core.Net.Http.Hypermedia;
 using VelnoVel.Mobile.Plugins.Auth.Models;
 using VelnoVel.Mobile.Plugins.Network.Http;
 using RestSharp.Portable;
@@ -66,7 +67,7 @@ namespace VelnoVel.Mobile.Plugins.Auth.Services
 				if (container.IsValid())
 				{
 					// Each pair is a connection and the URL of its "Connection" GET link.
-					var items = container.Data.ExtractWithLinkValue<SyneDexServerConnection>("Connection", HttpMethod.Get);
+					var items = container.Data.ExtractWithLinkValue<SyneDexServerConnection>("Connection", HttpMethod.Get, RelationType.Menu);
 					foreach (var pair in items)
 					{
 						var item = pair.Key;

@@ -27,6 +27,16 @@ namespace Plugin.ExternalMaps
 
                 return Task.FromResult(true);
             }
+
+            public Task<bool> NavigateTo(string name, double latitude, double longitude, NavigationType navigationType = NavigationType.Default)
+            {
+                lock (Requests)
+                {
+                    Requests.Add("Navigate (" + navigationType + ") to " + name + ": " + latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + longitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                }
+
+                return Task.FromResult(true);
+            }
         }
     }
 }
@@ -45,5 +55,8 @@ namespace Plugin.ExternalMaps.Abstractions
         /// <summary>Opens the maps app with directions to the address; true when it could be opened.</summary>
         Task<bool> NavigateTo(string name, string street, string city, string state, string zip = null, string country = null,
             string countryCode = null, NavigationType navigationType = NavigationType.Default);
+
+        /// <summary>Opens the maps app with directions to the coordinates; true when it could be opened.</summary>
+        Task<bool> NavigateTo(string name, double latitude, double longitude, NavigationType navigationType = NavigationType.Default);
     }
 }

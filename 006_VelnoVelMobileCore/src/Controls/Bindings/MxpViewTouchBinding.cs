@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Android.Views;
 using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding.Target;
+using MvvmCross.WeakSubscription;
 
 namespace VelnoVel.Mobile.Core.Controls.Bindings
 {

@@ -36,7 +36,7 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
                 {
                     currentActivity.ShowDialogFragment(ProgressDialogTag,
                                                        () => ProgressDialogFragment.NewInstance(currentActivity, notification.IsIndeterminate, notification.Message, null, (int)notification.Value),
-                                                       cancellable: false);
+                                                       addToBackStack: false);
                 }, null);
             }
             else

@@ -35,6 +35,6 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
       int layoutResId,
       Bundle arguments = null,
       FragmentTransaction ft = null,
-      NavigationFlags flags = NavigationFlags.AddToBackStack);
+      NavigationFlags flags = NavigationFlags.AddHistory);
   }
 }

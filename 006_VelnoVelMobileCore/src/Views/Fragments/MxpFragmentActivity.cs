@@ -176,13 +176,13 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
         }
 
         protected void ShowFragment(IMxpFragmentInfo fragmentInfo, Bundle arguments = null,
-            FragmentTransaction ft = null, NavigationFlags flags = NavigationFlags.None)
+            FragmentTransaction ft = null, NavigationFlags flags = NavigationFlags.AddHistory)
         {
             FragmentHelper.ShowFragment(fragmentInfo.Tag, fragmentInfo.LayoutResId, arguments, ft, flags);
         }
 
         protected void ShowFragment(string tag, int layoutResId, Bundle arguments = null,
-            FragmentTransaction ft = null, NavigationFlags flags = NavigationFlags.None)
+            FragmentTransaction ft = null, NavigationFlags flags = NavigationFlags.AddHistory)
         {
             FragmentHelper.ShowFragment(tag, layoutResId, arguments, ft, flags);
         }

@@ -1,6 +1,6 @@
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Plugins;
 using VelnoVel.Mobile.Core.ViewModels;

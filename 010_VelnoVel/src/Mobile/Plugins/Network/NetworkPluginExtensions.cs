@@ -1,7 +1,8 @@
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
-using VelnoVel.Mobile.Core.Mxp;
+using VelnoVel.Mobile.Core;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Plugins.Network.Http;
 using VelnoVel.Mobile.Plugins.Network.Resources;

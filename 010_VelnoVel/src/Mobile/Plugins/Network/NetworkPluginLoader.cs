@@ -1,4 +1,5 @@
-using VelnoVel.Mobile.Core.Mxp;
+using VelnoVel.Mobile.Core;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Plugins;
 
 namespace VelnoVel.Mobile.Plugins.Network

@@ -1,5 +1,4 @@
 using VelnoVel.Core;
-using VelnoVel.Core.Security;
 using VelnoVel.Core.Net.Http.Formatting;
 using RestSharp.Portable;
 using System.IO;

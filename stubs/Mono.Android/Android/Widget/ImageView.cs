@@ -1,0 +1,76 @@
+// Stand-in for Mono.Android (Android host): ImageView and ImageButton (they hold the drawable they show).
+using System;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Widget
+{
+    public class ImageView : Android.Views.View
+    {
+        public ImageView(Context context) : this(context, null)
+        {
+        }
+
+        public ImageView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+        {
+        }
+
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+            var src = attrs?.GetAttributeValue(ResourceTable.AndroidNs, "src") ?? attrs?.GetAttributeValue(ResourceTable.AutoNs, "srcCompat");
+            if (src != null)
+                Drawable = DrawableOf(context, src);
+        }
+
+        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public Drawable Drawable { get; private set; }
+
+        public ColorStateList ImageTintList { get; set; }
+
+        public ScaleType ScaleType { get; private set; } = ScaleType.FitCenter;
+
+        public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId);
+
+        public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
+
+        public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new BitmapDrawable(Resources, bm);
+
+        public void SetColorFilter(Color color) => Drawable?.SetColorFilter(new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop));
+
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => Drawable?.SetColorFilter(new PorterDuffColorFilter(color, mode));
+
+        public void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
+    }
+
+    public sealed class ScaleType : Java.Lang.Object
+    {
+        public static readonly ScaleType Center = new ScaleType();
+        public static readonly ScaleType CenterCrop = new ScaleType();
+        public static readonly ScaleType CenterInside = new ScaleType();
+        public static readonly ScaleType FitCenter = new ScaleType();
+        public static readonly ScaleType FitXy = new ScaleType();
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : this(context, null)
+        {
+        }
+
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Clickable = true;
+        }
+
+        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+}
