@@ -125,7 +125,7 @@ namespace VelnoVel.Mobile.WorkManager
             }
 
             var workOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(workOrderId.Value);
-            var endTime = MobileTime.UtcNow();
+            var endTime = SystemTime.UtcNow();
             // Labour time runs from the latest start or resume to now, rounded to the nearest
             // whole minute, for example 14 min 31 s gives 15 and 14 min 29 s gives 14.
             // LatestStartedResumedDate must have a value here or .Value throws.
@@ -300,7 +300,7 @@ namespace VelnoVel.Mobile.WorkManager
         {
             var results = new Notification();
 
-            var workOrderDocuments = await _offlineStore.Documents.FetchWorkOrderDocumentsAsync(workOrder.Id.Value, results, fetchLowResAfterDownload: true);
+            var workOrderDocuments = await _offlineStore.Documents.FetchWorkOrderDocumentsAsync(workOrder.Id.Value, results, includeDocumentsPendingDelete: true);
 
             if (!results.IsValid())
             {

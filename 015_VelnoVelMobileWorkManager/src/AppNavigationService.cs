@@ -344,7 +344,7 @@ namespace VelnoVel.Mobile.WorkManager
             // source connection is passed.
             bundle.Write("ServerUrl", userProfileConnection.ServerUrl);
             var context = new NavigationContext(bundle);
-            Navigate("ServerConnectionView", context);
+            Navigate("UserProfileConnection", context);
         }
 
         public virtual void ShowCreateUserProfileConnection(int userProfileId)
@@ -364,7 +364,7 @@ namespace VelnoVel.Mobile.WorkManager
                 ? new NavigationRequest("UserProfileConnectionStartup", context)
                 : new NavigationRequest("UserProfileConnection", context)
                   {
-                      Flags = NavigationFlags.ClearBackStack
+                      Flags = NavigationFlags.ClearTask
                   };
 
             Navigate(request);
@@ -449,7 +449,7 @@ namespace VelnoVel.Mobile.WorkManager
             // screen again does not stack duplicates.
             var request = new NavigationRequest("SortingGroupingView", new NavigationContext(context))
                           {
-                              Flags = NavigationFlags.PopBackStackTo
+                              Flags = NavigationFlags.ClearTop
                           };
 
             Navigate(request);
@@ -480,7 +480,7 @@ namespace VelnoVel.Mobile.WorkManager
 
             var request = new NavigationRequest("HelpViewPage", new NavigationContext(context))
                           {
-                              Flags = NavigationFlags.PopBackStackTo
+                              Flags = NavigationFlags.ClearTop
                           };
 
             // First-time help is shown only once per page. It waits 2 seconds, presumably so the
@@ -587,12 +587,12 @@ namespace VelnoVel.Mobile.WorkManager
 
         public void ShowRepairTypeLookup(long? componentId)
         {
-            // Repair types use the root cause criteria and context types. Only the page name and
-            // title differ from ShowRootCauseLookup.
+            // Repair types use the root cause criteria. The context is the RepairTypeLookupContext
+            // that RepairTypeLookupViewModel reads back.
             var criteria = new RootCauseLookupCriteria(null, componentId);
             var options = new LookupOptions(new LookupPageSettings(0, 50));
 
-            var listContext = new RootCauseLookupContext(
+            var listContext = new RepairTypeLookupContext(
                 "RepairTypeListLookup",
                 AppResources.TitleRepairTypes,
                 true,
@@ -904,7 +904,7 @@ namespace VelnoVel.Mobile.WorkManager
                 ? new NavigationRequest("UserProfileConnectionStartup", context)
                 : new NavigationRequest("UserProfileConnection", context)
                   {
-                      Flags = NavigationFlags.ClearBackStack
+                      Flags = NavigationFlags.ClearTask
                   };
 
             Navigate(request);
@@ -928,7 +928,7 @@ namespace VelnoVel.Mobile.WorkManager
                 ? new NavigationRequest("UserProfileLoginStartup", context)
                 : new NavigationRequest("UserProfileLogin", context)
                   {
-                      Flags = NavigationFlags.ClearBackStack
+                      Flags = NavigationFlags.ClearTask
                   };
 
             Navigate(request);
@@ -962,7 +962,7 @@ namespace VelnoVel.Mobile.WorkManager
         {
             var request = new NavigationRequest("WorkOrderCollection")
                           {
-                              Flags = NavigationFlags.PopBackStackTo2
+                              Flags = NavigationFlags.SingleTop
                           };
 
             Navigate(request);
@@ -980,7 +980,7 @@ namespace VelnoVel.Mobile.WorkManager
                 ? new NavigationRequest("WorkOrderCollectionStartup", context)
                 : new NavigationRequest("WorkOrderCollection")
                   {
-                      Flags = NavigationFlags.PopBackStackTo2 | NavigationFlags.ClearBackStack
+                      Flags = NavigationFlags.SingleTop | NavigationFlags.ClearTask
                   };
 
             Navigate(request);
@@ -1111,7 +1111,7 @@ namespace VelnoVel.Mobile.WorkManager
         {
             Navigate(new NavigationRequest("WorkOrderErrors", context)
                      {
-                         Flags = NavigationFlags.PopBackStackTo
+                         Flags = NavigationFlags.ClearTop
                      });
         }
 
@@ -1139,7 +1139,7 @@ namespace VelnoVel.Mobile.WorkManager
 
             return new NavigationRequest("UserProfileLogin", context)
                    {
-                       Flags = NavigationFlags.PopBackStackTo
+                       Flags = NavigationFlags.ClearTop
                    };
         }
 

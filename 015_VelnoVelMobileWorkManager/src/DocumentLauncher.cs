@@ -12,7 +12,6 @@ using VelnoVel.Mobile.Core.Device;
 using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Notifications.Toasts;
 using VelnoVel.Mobile.Core.Platform;
-using VelnoVel.Mobile.Core.Platform.FileSystem;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
@@ -290,7 +289,7 @@ namespace VelnoVel.Mobile.WorkManager
                     await using (input)
                     {
                         // Create a file name for the new file.
-                        string filename = string.Format("{0}_{1}{2}", Path.GetFileNameWithoutExtension(document.Name), MobileTime.Now().TimeOfDay.Ticks, Path.GetExtension(document.Name));
+                        string filename = string.Format("{0}_{1}{2}", Path.GetFileNameWithoutExtension(document.Name), SystemTime.Now().TimeOfDay.Ticks, Path.GetExtension(document.Name));
                         externalFile = await CreateLaunchableFile(filename, input, results);
                     }
                 }
@@ -331,7 +330,7 @@ namespace VelnoVel.Mobile.WorkManager
                             await using (input)
                             {
                                 // Create a file name for the new file.
-                                string filename = string.Format("{0}_{1}{2}", Path.GetFileNameWithoutExtension(tempFileInfo.FileNameAndExtension), MobileTime.Now().TimeOfDay.Ticks, Path.GetExtension(tempFileInfo.FileNameAndExtension));
+                                string filename = string.Format("{0}_{1}{2}", Path.GetFileNameWithoutExtension(tempFileInfo.FileNameAndExtension), SystemTime.Now().TimeOfDay.Ticks, Path.GetExtension(tempFileInfo.FileNameAndExtension));
                                 externalFile = await CreateLaunchableFile(filename, input, results);
                             }
                         }
@@ -375,7 +374,7 @@ namespace VelnoVel.Mobile.WorkManager
                                 await using (input)
                                 {
                                     // Create a file name for the new file.
-                                    string filename = string.Format(CultureInfo.InvariantCulture, "{0}_{1}{2}", Path.GetFileNameWithoutExtension(document.Name), MobileTime.Now().TimeOfDay.Ticks.ToString(CultureInfo.InvariantCulture), Path.GetExtension(document.Name));
+                                    string filename = string.Format(CultureInfo.InvariantCulture, "{0}_{1}{2}", Path.GetFileNameWithoutExtension(document.Name), SystemTime.Now().TimeOfDay.Ticks.ToString(CultureInfo.InvariantCulture), Path.GetExtension(document.Name));
                                     externalFile = await CreateLaunchableFile(filename, input, results);
                                 }
                             }

@@ -9,10 +9,9 @@ using MvvmCross.Plugin.Messenger;
 using Plugin.Media.Abstractions;
 
 using VelnoVel.Core;
-using VelnoVel.CoreXp.Http.Mxp;
 
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 
 using VelnoVel.Mobile.Plugins.Auth;
 using VelnoVel.Mobile.Plugins.Barcode;
@@ -20,7 +19,6 @@ using VelnoVel.Mobile.Plugins.Network.Http;
 
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Commands;
-using VelnoVel.Mobile.WorkManager.ModelsXp;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.Repositories;
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using VelnoVel.CoreXp.Http;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.UI;
 using VelnoVel.Mobile.Plugins.Auth;
 using VelnoVel.Mobile.Plugins.Barcode;
 using VelnoVel.Mobile.Plugins.Network;

@@ -1,4 +1,5 @@
 using VelnoVel.Mobile.Core;
+using VelnoVel.Mobile.Core.Device;
 using VelnoVel.Mobile.Core.Logging;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.WorkManager.Common;
@@ -8,6 +9,7 @@ namespace VelnoVel.Mobile.WorkManager
 {
     using System;
     using System.Collections.Generic;
+    using System.Threading.Tasks;
 
     public static class MxpExtensions
     {
@@ -52,6 +54,17 @@ namespace VelnoVel.Mobile.WorkManager
         public static IWorkManagerStateBundle State(this IMxpApp app) => Mxp.IoC.Resolve<IWorkManagerStateBundle>();
 
         public static ISyncMonitor SyncMonitor(this IMxpApp app) => Mxp.IoC.Resolve<ISyncMonitor>();
+
+        public static IFilePickerTask FilePicker(this IDevice device) => Mxp.IoC.Resolve<IFilePickerTask>();
+
+        /// <summary>
+        /// Creates (or replaces) a file in the named folder of local storage.
+        /// </summary>
+        public static async Task<IFile> CreateLocalStorageFileAsync(this IFileSystem fileSystem, string fileName, string folderName)
+        {
+            var folder = await fileSystem.LocalStorage.CreateFolderAsync(folderName, CreationCollisionOption.OpenIfExists);
+            return await folder.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
+        }
 
         public static IDisposable TrackWithTimer(this IMxpInsights insights, string @event, IDictionary<string, string> data = null)
         {

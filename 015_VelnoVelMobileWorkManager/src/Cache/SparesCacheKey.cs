@@ -10,9 +10,9 @@ namespace VelnoVel.Mobile.WorkManager.Cache
 
         public SparesCacheKey(long? workOrderServerId, int? taskId)
         {
-            Check.Assert(workOrderServerId == null && taskId == null,
+            Check.Assert(workOrderServerId != null || taskId != null,
                 () => "Either workOrderServerId or taskId must be specified");
-            Check.Assert(workOrderServerId != null && taskId != null,
+            Check.Assert(workOrderServerId == null || taskId == null,
                 () => "Either workOrderServerId or taskId must be specified, not both");
 
             _workOrderServerId = workOrderServerId;

@@ -53,7 +53,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         private string GetWorkOrderOfflineChangesSummary(BuildOfflineChangesSummaryCommandContext context)
         {
 
-            using (new Measure("Building work order offline changes summary...", SyneDex.Core.Logging.LogLevel.Trace))
+            using (new Measure("Building work order offline changes summary...", VelnoVel.Core.Logging.LogLevel.Trace))
             {
                 List<WorkOrderChangeLogEntry> changes = context.WorkOrderChanges;
 

@@ -130,7 +130,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             // actually created.
             if (results.IsValid() && newDocument != null)
             {
-                results.AddRange(await _documentLauncher.LaunchWorkOrderDocumentAsync(newDocument));
+                results.AddRange(await _documentLauncher.LaunchWorkOrderDocumentAsync(newDocument, false));
             }
             return new CreateWorkOrderDocumentCommandResult(newDocument) { Notification = results };
 
@@ -201,7 +201,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         {
             // The name is work order code, shared document code, a 14 digit local timestamp and
             // the original extension, for example "W100_SIGN_" followed by 14 digits and ".pdf".
-            string fileName = context.WorkOrder.Code + "_" + context.SharedDocument.Code + "_" + MobileTime.LocalNow().ToString("yyyyMMddhhmmss") + context.SharedDocument.Extension;
+            string fileName = context.WorkOrder.Code + "_" + context.SharedDocument.Code + "_" + SystemTime.LocalNow().ToString("yyyyMMddhhmmss") + context.SharedDocument.Extension;
             return await _offlineStore.Documents.CreateWorkOrderDocumentAsync(context.WorkOrder, fileName, content, results, true);
         }
 

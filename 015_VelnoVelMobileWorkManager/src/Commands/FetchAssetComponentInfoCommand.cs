@@ -56,7 +56,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             // showWarning lets the connectivity check warn the user when offline.
             if (await Mxp.App.NetworkUtilities().CanConnectAsync(
                         context.Operation,
-                        showWarning: true) == NetworkState.Connected)
+                        showNetworkStateMessages: true) == NetworkState.Connected)
             {
                 assetComponent = await _service.GetAssetComponentAsync(
                         context.AssetComponentId,

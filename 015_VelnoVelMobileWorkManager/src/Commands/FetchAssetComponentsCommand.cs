@@ -31,15 +31,15 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             
             if (await Mxp.App.NetworkUtilities().CanConnectAsync(
                         context.Operation,
-                        showWarning: true) == NetworkState.Connected)
+                        showNetworkStateMessages: true) == NetworkState.Connected)
             {
                 var onlineResults = await _onlineLookupService.AssetComponentLookupAsync(
                                              context.Criteria.AssetServerId,
                                              context.Criteria.SearchPhrase,
                                              results,
                                              context.Operation,
-                                             skip: context.Options.Paging.Skip,
-                                             take: context.Options.Paging.Take).ConfigureAwait(continueOnCapturedContext: false);
+                                             skipCount: context.Options.Paging.Skip,
+                                             takeCount: context.Options.Paging.Take).ConfigureAwait(continueOnCapturedContext: false);
                 // On a failed lookup the list stays empty and the errors travel in the
                 // notification.
                 if (results.IsValid())

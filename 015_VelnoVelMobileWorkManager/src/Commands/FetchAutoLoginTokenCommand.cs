@@ -27,7 +27,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
             Mxp.Logger.Debug($"{nameof(FetchAutoLoginTokenCommand)}: Generate Auto Login Token - Start");
             if (await Mxp.App.NetworkUtilities()
-                    .CanConnectAsync(context, showWarning: true) == NetworkState.Connected)
+                    .CanConnectAsync(context, showNetworkStateMessages: true) == NetworkState.Connected)
             {
                 identityAutoLoginTokenGetOutput = await _identityService.FetchAutoLoginTokenAsync(context, results);
                 if (results.IsValid())

@@ -30,7 +30,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         {
             var results = new Notification();
             var itemViewModels = new List<CodedNonStockItemItemViewModel>();
-            if (await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showWarning: true) != NetworkState.Connected)
+            if (await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showNetworkStateMessages: true) != NetworkState.Connected)
             {
                 return new ListLookupCommandResult<CodedNonStockItemItemViewModel>(itemViewModels) { Notification = results };
             }

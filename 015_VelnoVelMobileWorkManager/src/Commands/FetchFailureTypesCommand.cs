@@ -32,7 +32,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             var onlineResults = new Notification();
             var offlineResults = new Notification();
             var onlineItemViewModels = new List<FailureTypeItemViewModel>();
-            NetworkState networkState = await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showWarning: true);
+            NetworkState networkState = await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showNetworkStateMessages: true);
 
             // The online lookup needs a component id; without one only offline failure types are
             // listed.
@@ -44,8 +44,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                                              context.Criteria.SearchPhrase,
                                              onlineResults,
                                              context.Operation,
-                                             skip: context.Options.Paging.Skip,
-                                             take: context.Options.Paging.Take);
+                                             skipCount: context.Options.Paging.Skip,
+                                             takeCount: context.Options.Paging.Take);
                 // A header is added only when there are rows, so an empty group never shows a lone
                 // header.
                 if (onlineResults.IsValid() && onlineFailureTypes.Count > 0)

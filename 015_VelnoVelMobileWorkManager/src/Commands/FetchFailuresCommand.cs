@@ -33,7 +33,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             var offlineResults = new Notification();
             var onlineItemViewModels = new List<FailureItemViewModel>();
             // Checked once up front so the offline lookup below runs whatever the network state.
-            NetworkState networkState = await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showWarning: true);
+            NetworkState networkState = await Mxp.App.NetworkUtilities().CanConnectAsync(context.Operation, showNetworkStateMessages: true);
 
             // The online lookup needs a component id; without one only offline failures are
             // listed.
@@ -46,8 +46,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                                              context.Criteria.SearchPhrase,
                                              onlineResults,
                                              context.Operation,
-                                             skip: context.Options.Paging.Skip,
-                                             take: context.Options.Paging.Take).ConfigureAwait(continueOnCapturedContext: false);
+                                             skipCount: context.Options.Paging.Skip,
+                                             takeCount: context.Options.Paging.Take).ConfigureAwait(continueOnCapturedContext: false);
                 // A header is added only when there are rows, so an empty group never shows a lone
                 // header.
                 if (onlineResults.IsValid() && onlineFailures.Count > 0)

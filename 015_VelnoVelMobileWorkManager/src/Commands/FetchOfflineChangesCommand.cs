@@ -35,7 +35,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         {
             // The timing scope is disposed after the return value is computed, so the measurement
             // covers the change log read.
-            using (new Measure(message: "Fetching work order offline changes", logLevel: LogLevel.Information))
+            using (new Measure(message: "Fetching work order offline changes", logLevel: LogLevel.Info))
             {
                 var result = new List<WorkOrderChangeLogEntry>();
 

@@ -5,7 +5,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
     using System.Threading.Tasks;
     using Core;
     using Models;
-    using Plugins.Storage;
+    using VelnoVel.Mobile.Plugins.Storage;
     using VelnoVel.Core;
     using Repositories;
 

@@ -1,5 +1,6 @@
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using VelnoVel.Mobile.Core;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Events;
@@ -117,7 +118,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                     // New orders get a status that depends on the feature flag. When the flag is
                     // on, NotRead marks only orders whose server temporary documents have not been
                     // read.
-                    if (App.Features.CanUploadServerTemporaryDocuments())
+                    if (Mxp.App.Features.CanUploadServerTemporaryDocuments())
                     {
                         //set to not read so we know the not read statuses only relate to the server's temporary documents.
                         updatedWorkOrder.MobileStatus = MobileStatus.NotRead;

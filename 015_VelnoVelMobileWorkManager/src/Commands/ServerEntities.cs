@@ -2,9 +2,7 @@ using System;
 using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
-using VelnoVel.Core.Net.Rest;
 using RestSharp.Portable;
-using VelnoVel.Mobile.WorkManager.Commands.Impl;
 using VelnoVel.Mobile.WorkManager.Sync;
 
 namespace VelnoVel.Mobile.WorkManager.Commands

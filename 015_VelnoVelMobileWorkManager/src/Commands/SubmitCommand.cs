@@ -1,6 +1,6 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Plugins;

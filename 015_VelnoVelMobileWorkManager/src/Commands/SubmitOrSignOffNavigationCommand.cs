@@ -99,12 +99,12 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
         private bool CanAddWorkOrderTypeOfWork
         {
-            get { return App.Features.CanAddWorkOrderTypeOfWork(); }
+            get { return Mxp.App.Features.CanAddWorkOrderTypeOfWork(); }
         }
 
         private int CurrentUserConnectionId
         {
-            get { return App.State().ActiveUserProfileConnection.Id.Value; }
+            get { return Mxp.App.State().ActiveUserProfileConnection.Id.Value; }
         }
 
         private IFetchOfflineChangesCommand FetchOfflineChangesCommand { get; set; }
@@ -247,7 +247,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         /// </summary>
         private bool IsMandatoryTemplateDocument(SharedDocument sharedDocument, bool userHasPausedWorkOrder, bool userHasResumedWorkOrder)
         {
-            var isMandatory = sharedDocument.Mandatory != ExpressFeedbackDocumentMandatoryOption.No;
+            var isMandatory = sharedDocument.Mandatory != ExpressFeedbackDocumentMandatoryOption.NotApplicable;
             var isMandatoryWhenPaused = sharedDocument.Mandatory == ExpressFeedbackDocumentMandatoryOption.OnPause;
             var isMandatoryWhenResumed = sharedDocument.Mandatory == ExpressFeedbackDocumentMandatoryOption.OnResume;
 

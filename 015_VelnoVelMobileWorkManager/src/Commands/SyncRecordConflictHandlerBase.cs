@@ -4,7 +4,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
     using Models;
     using Repositories;
     using Cache;
-    using Plugins.Storage;
+    using VelnoVel.Mobile.Plugins.Storage;
 
     public abstract class SyncRecordConflictHandlerBase : ISyncRecordConflictHandler
     {

@@ -46,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkOrder",
                 Class = "WorkOrder",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             results.AddRange(ErrorsRepository.SaveError(connection, ErrorPathBuilder.ForWorkOrder(context.UserProfileConnectionId, context.WorkOrderId), ErrorType.DownloadDelete, AppResources.MessageDeleteWorkOrderFailed));

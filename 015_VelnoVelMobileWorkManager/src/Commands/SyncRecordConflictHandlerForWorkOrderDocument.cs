@@ -51,7 +51,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkOrderFile",
                 Class = "WorkOrderFile",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             results.AddRange(ErrorsRepository.SaveError(connection, ErrorPathBuilder.ForDocument(context.UserProfileConnectionId, context.WorkOrderId, context.WorkDocumentId.Value), ErrorType.DownloadDelete, AppResources.MessageDownloadDocumentDeleteError));

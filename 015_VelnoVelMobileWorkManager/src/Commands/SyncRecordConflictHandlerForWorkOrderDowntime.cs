@@ -39,7 +39,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkOrderDowntime",
                 Class = "WorkOrderDowntime",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             // ResolveSyncRecord deletes this error by the same path, so the two calls must keep

@@ -50,7 +50,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkOrderTask",
                 Class = "WorkOrderTask",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             results.AddRange(ErrorsRepository.SaveError(connection, ErrorPathBuilder.ForTask(context.UserProfileConnectionId, context.WorkOrderId, context.WorkTaskId.Value), ErrorType.DownloadDelete, AppResources.MessageDownloadTaskDeleteError));

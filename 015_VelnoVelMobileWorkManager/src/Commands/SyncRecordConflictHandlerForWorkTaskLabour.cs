@@ -50,7 +50,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkTaskLabourItem",
                 Class = "WorkTaskLabourItem",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             results.AddRange(ErrorsRepository.SaveError(connection, ErrorPathBuilder.ForTaskLabour(context.UserProfileConnectionId, context.WorkOrderId, null, context.WorkTaskLabourId.Value), ErrorType.DownloadDelete, AppResources.MessageDownloadLabourDeleteError));

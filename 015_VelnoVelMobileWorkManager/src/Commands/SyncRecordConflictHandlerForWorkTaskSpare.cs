@@ -46,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 Type = "WorkTaskSpare",
                 Class = "WorkTaskSpare",
                 ChangeType = SyncRecordChangeType.Delete.GetEnumEntityValue<char>(),
-                ChangedOn = MobileTime.Now()
+                ChangedOn = SystemTime.Now()
             };
 
             // The error is saved before the sync record; both outcomes go into results.

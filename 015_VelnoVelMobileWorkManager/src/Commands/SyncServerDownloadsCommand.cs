@@ -5,14 +5,12 @@ using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.UI.Commands;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Services;
 using VelnoVel.Mobile.WorkManager.Sync;
 using VelnoVel.Mobile.WorkManager.Tasks;
 using VelnoVel.Core.Logging;
-using VelnoVel.Core.Strings;
 using System.Collections.Generic;
 
 namespace VelnoVel.Mobile.WorkManager.Commands
@@ -803,10 +801,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         /// <returns>
         /// The <see cref="Task"/>.
         /// </returns>
-        private async Task<IEnumerable> SaveWorkOrdersAsync(SyncServerDownloadsContext context)
+        private async Task<VelnoVel.Core.Notification> SaveWorkOrdersAsync(SyncServerDownloadsContext context)
         {
-            // This method returns IEnumerable rather than a Notification. ExecuteAsync adds it
-            // like any other step's result.
             using (new Measure("Saving Work Orders from server", LogLevel.Debug))
             {
                 var results = new VelnoVel.Core.Notification();
@@ -834,7 +830,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                                .Where(x => x.Type == "WorkOrder" && x.ChangeType == EnumExtensions.GetEnumEntityValue<char>(HttpSyncEntityChangeType.Update));
                     var wosNewChanges =
                         context.SyncBatch.SyncChangesCollection
-                               .Where(x => x.Type == "WorkOrder" && x.ChangeType == EnumExtensions.GetEnumEntityValue<char>(HttpSyncEntityChangeType.Create));
+                               .Where(x => x.Type == "WorkOrder" && x.ChangeType == EnumExtensions.GetEnumEntityValue<char>(HttpSyncEntityChangeType.Insert));
 
                     var updatedWOs =
                         new HashSet<long>(wosChanges.Select(y => y.Id.Value));

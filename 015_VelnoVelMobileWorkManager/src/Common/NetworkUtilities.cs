@@ -30,7 +30,7 @@ namespace VelnoVel.Mobile.WorkManager.Common
 
             // The local network check comes first, so the slower host probe only runs when a
             // network exists.
-            if (Mxp.Platform.NetworkDevice().GetNetworkStatus() == ConnectivityState.NoNetwork) 
+            if (Mxp.Platform.NetworkDevice().GetNetworkStatus() == ConnectivityState.NotConnected) 
             {
                 connectivity = NetworkState.NoConnectivity;
                 if (showNetworkStateMessages)

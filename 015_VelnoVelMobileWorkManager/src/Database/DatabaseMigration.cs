@@ -1,7 +1,7 @@
 namespace VelnoVel.Mobile.WorkManager.Database
 {
     using VelnoVel.Mobile.Core;
-    using VelnoVel.Mobile.Core.Mxp;
+    using static VelnoVel.Mobile.Core.Mxp;
     using VelnoVel.Mobile.Plugins.Storage;
     using SQLite;
     using System;

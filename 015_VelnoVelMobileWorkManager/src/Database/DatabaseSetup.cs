@@ -1,6 +1,6 @@
 namespace VelnoVel.Mobile.WorkManager.Database
 {
-    using VelnoVel.Mobile.Core.Mxp;
+    using static VelnoVel.Mobile.Core.Mxp;
     using VelnoVel.Mobile.Plugins.Storage;
     using System;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Dynamic;
-using VelnoVel.Mobile.WorkManager.Helpers;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Dto

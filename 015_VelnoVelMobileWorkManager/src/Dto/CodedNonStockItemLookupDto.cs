@@ -1,5 +1,4 @@
 using System.Dynamic;
-using VelnoVel.Mobile.WorkManager.Helpers;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Dto

@@ -25,7 +25,7 @@ namespace VelnoVel.Mobile.WorkManager.Models {
         /// caller clears it.
         /// </summary>
         public FileStoreSettings () {
-            this.ModifiedOn = MobileTime.Now ();
+            this.ModifiedOn = VelnoVel.Core.SystemTime.Now ();
         }
 
         #region accessors

@@ -158,7 +158,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
 			// Sign-off and attachment templates are added, but fillable weblinks are left out,
 			// because they are completed on screen.
 			return (TemplateOption == TemplateOption.WorkOrderTemplate || TemplateOption == TemplateOption.WorkTaskTemplate || TemplateOption == TemplateOption.WorkTaskSpareTemplate ||
-					TemplateOption == TemplateOption.SignOff || TemplateOption == TemplateOption.AttachmentsToWorkOrders) && !WeblinkFillable(); //exclude filled in on-screen
+					TemplateOption == TemplateOption.SignOff || TemplateOption == TemplateOption.Supporting) && !WeblinkFillable(); //exclude filled in on-screen
 		}
 
 		/// <summary>

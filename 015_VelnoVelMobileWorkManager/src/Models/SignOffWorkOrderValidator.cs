@@ -1,7 +1,8 @@
 using VelnoVel.Core;
+using VelnoVel.Mobile.Core;
 using VelnoVel.Core.Validations;
 using VelnoVel.Core.Validations.Validators;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.WorkManager.Features;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Resources;
@@ -53,7 +54,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
             var localSystemOptions = (SystemOptions) context.Items["SystemOptions"];
 
             // Check if status allows signature and indicates that artisan signature step should be present
-            if (!App.Features.CanToggleWorkSignOffSignatureSteps() || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.ArtisanAndClient || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.Artisan)
+            if (!Mxp.App.Features.CanToggleWorkSignOffSignatureSteps() || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.ArtisanAndClient || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.Artisan)
             {
                 if (signature == null || signature.Length == 0)
                 {
@@ -75,7 +76,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
             var localSystemOptions = (SystemOptions) context.Items["SystemOptions"];
 
             // Check if status allows signature and indicates that artisan signature step should be present
-            if (App.Features.CanToggleWorkSignOffSignatureSteps() && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.ArtisanAndClient && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.Artisan)
+            if (Mxp.App.Features.CanToggleWorkSignOffSignatureSteps() && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.ArtisanAndClient && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.Artisan)
                 return true;
 
             // An empty name fails just as null does; a name made only of spaces passes.
@@ -97,7 +98,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
             var localSystemOptions = (SystemOptions) context.Items["SystemOptions"];
 
             // Check if status allows signature and indicates that client signature step should be present
-            if (!App.Features.CanToggleWorkSignOffSignatureSteps() || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.ArtisanAndClient || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.Client)
+            if (!Mxp.App.Features.CanToggleWorkSignOffSignatureSteps() || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.ArtisanAndClient || localSystemOptions.WorkSignOffSignatureOption == WorkSignOffSignatureOption.Client)
             {
                 if (signature == null || signature.Length == 0)
                 {
@@ -119,7 +120,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
             var localSystemOptions = (SystemOptions) context.Items["SystemOptions"];
 
             // Check if status allows signature and indicates that client signature step should be present
-            if (App.Features.CanToggleWorkSignOffSignatureSteps() && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.ArtisanAndClient && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.Client)
+            if (Mxp.App.Features.CanToggleWorkSignOffSignatureSteps() && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.ArtisanAndClient && localSystemOptions.WorkSignOffSignatureOption != WorkSignOffSignatureOption.Client)
                 return true;
 
             if (string.IsNullOrEmpty(signatureName))

@@ -798,10 +798,10 @@ namespace VelnoVel.Mobile.WorkManager.Models
                 {
                     // A completed order with a CompletedOn date is measured at that date, so its
                     // progress freezes. Any other order, including a completed one without
-                    // CompletedOn, is measured against MobileTime.Now(), so the value changes
+                    // CompletedOn, is measured against SystemTime.Now(), so the value changes
                     // between reads.
                     var currentTicks = MobileStatus == MobileStatus.Completed && 
-                        CompletedOn != null ? CompletedOn.Value.Ticks : MobileTime.Now().Ticks;
+                        CompletedOn != null ? CompletedOn.Value.Ticks : VelnoVel.Core.SystemTime.Now().Ticks;
                     // Any point past CompleteBy is capped at 100 rather than going above it. For
                     // example, finishing at 13:00 against a CompleteBy of 12:00 gives 100, not
                     // 125.
@@ -1360,10 +1360,10 @@ namespace VelnoVel.Mobile.WorkManager.Models
 
         public bool CanEditFeedback()
         {
-            // This compares the enum order, so every MobileStatus declared before Synced allows
-            // editing, and Synced together with every later member blocks it. Reordering or
+            // This compares the enum order, so every MobileStatus declared before Completed allows
+            // editing, and Completed together with every later member blocks it. Reordering or
             // inserting MobileStatus members changes this result.
-            return IsMine && MobileStatus < MobileStatus.Synced;
+            return IsMine && MobileStatus < MobileStatus.Completed;
         }
 
         /// <summary>

@@ -215,7 +215,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
   public static class WorkOrderDocumentExtensions
   {
     /// <summary>
-    /// Builds the download request for a document. Mandatory documents are addressed by their
+    /// Builds the download request for a document. Document links are addressed by their
     /// standard-document record. All others are addressed by the work order they belong to on the
     /// server.
     /// </summary>
@@ -224,7 +224,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
       long fileId;
       long recordId;
 
-      if ( document.Classification == DocumentClassification.Mandatory )
+      if ( document.Classification == DocumentClassification.DocumentLink )
       {
         // Uses the record file id when present and otherwise falls back to ServerId. If both are
         // null, ServerId.Value throws InvalidOperationException. ServerStandardDocumentId must

@@ -48,7 +48,7 @@ namespace VelnoVel.Mobile.WorkManager.Plugins
 				{
 					// The started event is published before the snack is shown, and the finally
 					// block always publishes the matching stop event.
-					Mxp.Messenger.Publish(new LocationCaptureEvent(this, started: true));
+					Mxp.Messenger.Publish(new LocationCaptureEvent(this, isCapturing: true));
 					await Presenter.ShowLocationCaptureAsync();
 
 					gpsPosition = await Gps.GetPositionAsync(TimeSpan.FromMilliseconds(PositionTimeout));
@@ -79,7 +79,7 @@ namespace VelnoVel.Mobile.WorkManager.Plugins
 				}
 				finally
 				{
-					Mxp.Messenger.Publish(new LocationCaptureEvent(this, started: false));
+					Mxp.Messenger.Publish(new LocationCaptureEvent(this, isCapturing: false));
 				}
 			}
 

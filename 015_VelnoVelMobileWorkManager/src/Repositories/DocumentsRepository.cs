@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Repositories.Builders;
@@ -616,7 +616,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// </summary>
         public bool SaveOfflineWorkOrderDocument(IDbConnection connection, int userProfileConnectionId, WorkOrderDocument document, Notification results, bool withChangeLog)
         {
-            Check.Assert(document.Classification == DocumentClassification.DocumentLink, document.ServerStandardDocumentId.HasValue, () => "A document link must always contain a standard StandardDocumentId value");
+            Check.Assert(document.Classification != DocumentClassification.DocumentLink || document.ServerStandardDocumentId.HasValue, () => "A document link must always contain a standard StandardDocumentId value");
 
             Logger.Debug("Document Repository:  Saving Document {0} for WorkOrder: {1}", document.Name, document.ParentId);
 
@@ -941,7 +941,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             // The three ChangeType values fill the IN (?,?,?) placeholders in order.
             connection.Execute(SqlConstants.SqlDeleteFromWorkOrderChangeLogAllDocumentChanges, document.ParentId, document.Id, ChangeType.RenameDocument, ChangeType.SaveDocumentContent, ChangeType.DeleteDocument);
 
-            WorkOrderChangeLogEntry entry = new WorkOrderChangeLogEntry(document.ParentId.Value, ChangeType.DeleteDocument, MobileTime.Now(), document.Id, Guid.NewGuid(), null);
+            WorkOrderChangeLogEntry entry = new WorkOrderChangeLogEntry(document.ParentId.Value, ChangeType.DeleteDocument, SystemTime.Now(), document.Id, Guid.NewGuid(), null);
 
             if (_changeLogRepository.SaveWorkOrderChangeLogEntry(connection, entry, results))
             {
@@ -1119,7 +1119,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// </summary>
         private void SaveDocumentChangeLogEntry(IDbConnection connection, WorkOrderDocument workOrderDocument, Notification results, ChangeType changeType, string gpsPositionWellKnownText = null)
         {
-            WorkOrderChangeLogEntry loggedDocumentChange = new WorkOrderChangeLogEntry(workOrderDocument.ParentId.Value, changeType, MobileTime.Now(), workOrderDocument.Id, Guid.NewGuid(), gpsPositionWellKnownText);
+            WorkOrderChangeLogEntry loggedDocumentChange = new WorkOrderChangeLogEntry(workOrderDocument.ParentId.Value, changeType, SystemTime.Now(), workOrderDocument.Id, Guid.NewGuid(), gpsPositionWellKnownText);
 
             _changeLogRepository.SaveWorkOrderChangeLogEntry(connection, loggedDocumentChange, results);
         }

@@ -1,6 +1,6 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Threading;
 using VelnoVel.Mobile.WorkManager.Resources;
@@ -92,12 +92,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                     }
                     else
                     {
-                        // A missing file is reported only at Debug severity, so deleting something
+                        // A missing file is reported only at Information severity, so deleting something
                         // already gone does not show up as a user-facing failure.
                         results.Add(new NotificationItem(
                             string.Format(CultureInfo.InvariantCulture, AppResources.DeleteFailedFileDoesNotExist,
                                 folder.Path,
-                                fileId), SeverityType.Debug));
+                                fileId), SeverityType.Information));
                     }
                 }
                 catch (Exception ex)
@@ -137,7 +137,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                         results.Add(new NotificationItem(
                             string.Format(CultureInfo.InvariantCulture, AppResources.DeleteFailedFileDoesNotExist,
                                 folder.Path,
-                                fullFileName), SeverityType.Debug));
+                                fullFileName), SeverityType.Information));
                     }
                 }
                 catch (Exception ex)
@@ -402,7 +402,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         [ExcludeFromCodeCoverage]
         private async Task<IFolder> CreateLocalFolder(int userProfileConnectionId, string folder)
         {
-            return await (await (await VelnoVel.Mobile.Core.Mxp.Platform.FileSystem.LocalStorage.CreateFolderAsync(App.Name, CreationCollisionOption.OpenIfExists)).CreateFolderAsync(userProfileConnectionId.ToString(CultureInfo.InvariantCulture), CreationCollisionOption.OpenIfExists)).CreateFolderAsync(folder, CreationCollisionOption.OpenIfExists);
+            return await (await (await VelnoVel.Mobile.Core.Mxp.Platform.FileSystem.LocalStorage.CreateFolderAsync(Mxp.App.Name, CreationCollisionOption.OpenIfExists)).CreateFolderAsync(userProfileConnectionId.ToString(CultureInfo.InvariantCulture), CreationCollisionOption.OpenIfExists)).CreateFolderAsync(folder, CreationCollisionOption.OpenIfExists);
         }
     }
 }

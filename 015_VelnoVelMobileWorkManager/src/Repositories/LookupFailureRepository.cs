@@ -22,14 +22,14 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             // Problems are reported through results, with defaultErrorMessage as the fallback
             // text.
             return await RunRepositoryTaskAsync(
-                function: (connection, notification) =>
+                action: (connection, notification) =>
                 {
                     // The parameters follow the order of the ? placeholders: user first, then
                     // failure type.
                     return failureTypeServerId.HasValue ? connection.Query<LookupFailure>(SqlConstants.SqlSelectLookupFailuresByFailureTypeServerId,userProfileConnectionId, failureTypeServerId ): connection.Query<LookupFailure>(SqlConstants.SqlSelectLookupFailures,userProfileConnectionId );
                 },
                 results: results,
-                defaultErrorMessage: defaultErrorMessage
+                logMessage: defaultErrorMessage
             ).ConfigureAwait(false);
         }
 

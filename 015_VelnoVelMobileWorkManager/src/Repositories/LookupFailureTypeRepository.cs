@@ -20,12 +20,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             string defaultErrorMessage = "Failure Types Repository: Fetching LookupFailureTypes";
 
             return await RunRepositoryTaskAsync(
-                function: (connection, notification) =>
+                action: (connection, notification) =>
                 {
                     return connection.Query<LookupFailureType>(SqlConstants.SqlSelectLookupFailureTypes, userProfileConnectionId);
                 },
                 results: results,
-                defaultErrorMessage: defaultErrorMessage
+                logMessage: defaultErrorMessage
             ).ConfigureAwait(false);
         }
 

@@ -20,12 +20,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             string defaultErrorMessage = "Repair Types Repository: Fetching RepairTypes";
 
             return await RunRepositoryTaskAsync(
-                function: (connection, notification) =>
+                action: (connection, notification) =>
                 {
                     return connection.Query<LookupRepairType>(SqlConstants.SqlSelectLookupRepairTypes,userProfileConnectionId );
                 },
                 results: results,
-                defaultErrorMessage: defaultErrorMessage
+                logMessage: defaultErrorMessage
             ).ConfigureAwait(false);
         }
 

@@ -20,12 +20,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             string defaultErrorMessage = "Root Causes Repository: Fetching RootCauses";
 
             return await RunRepositoryTaskAsync(
-                function: (connection, notification) =>
+                action: (connection, notification) =>
                 {
                     return connection.Query<LookupRootCause>(SqlConstants.SqlSelectLookupRootCauses, userProfileConnectionId);
                 },
                 results: results,
-                defaultErrorMessage: defaultErrorMessage
+                logMessage: defaultErrorMessage
             ).ConfigureAwait(false);
         }
 

@@ -1,5 +1,5 @@
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using SQLite;
 using System;
@@ -150,7 +150,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// <param name="results">A Notification object</param>
         /// <param name="logMessage">The string used to log the beginning of this repository task</param>
         /// <returns>A WorkData object that extends WorkDataRS</returns>
-        protected async Task<T> RunRepositoryTaskAsync<T>(Func<IDbConnection, Notification, T> action, Notification results, string logMessage)
+        protected async Task<T> RunRepositoryTaskAsync<T>(Func<IDbConnection, Notification, T> action, Notification results, string logMessage = null)
         {
             // This is the synchronous-delegate form of the task above. Work runs on a thread-pool
             // thread, and the delegate gets its own new connection each run.
@@ -319,7 +319,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// <param name="results">A Notification object</param>
         /// <param name="logMessage">The string used to log the beginning of this repository task</param>
         /// <returns>A WorkData object that extends WorkDataRS</returns>
-        protected T RunRepositoryTaskOnCurrentThread<T>(Func<Notification, T> action, Notification results, string logMessage)
+        protected T RunRepositoryTaskOnCurrentThread<T>(Func<Notification, T> action, Notification results, string logMessage = null)
         {
             // No connection is opened here. The action must get its own database access, and it
             // runs synchronously on the caller's thread, so it blocks that thread.

@@ -6,8 +6,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
-using VelnoVel.Mobile.Core.Mxp.Content;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Repositories

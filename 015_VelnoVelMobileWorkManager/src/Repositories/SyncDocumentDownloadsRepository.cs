@@ -55,7 +55,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         {
             Check.ArgumentNotNull(downloadedDocuments);
             Check.ArgumentNotNull(serverWorkOrderIdsByServerDocumentId);
-            Check.Assert<ArgumentException>(downloadedDocuments.All(x => x.Classification != DocumentClassification.Link || x.ServerStandardDocumentId != null), () => "A document link must always contain a standard StandardDocumentId value");
+            Check.Assert<ArgumentException>(downloadedDocuments.All(x => x.Classification != DocumentClassification.DocumentLink || x.ServerStandardDocumentId != null), () => "A document link must always contain a standard StandardDocumentId value");
             Check.Assert<ArgumentException>(downloadedDocuments.All(x => x.ServerId.HasValue), () => "All downloaded documents must have a server id.");
 
             // With an empty list the joined text is empty, and no query runs.

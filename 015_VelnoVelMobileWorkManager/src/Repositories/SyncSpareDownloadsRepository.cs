@@ -1,5 +1,5 @@
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Commands;
@@ -93,7 +93,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             Messenger.Publish(
                 new WorkTaskSparesDeletedEvent(
                     this,
-                    new WorkOrderChildrenChangedEventArgs(updatedWorkOrderIds, isSystem: true)));
+                    new WorkOrderChildrenChangedEventArgs(updatedWorkOrderIds, updateFromServer: true)));
 
             return results;
         }
@@ -176,7 +176,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
 
                 // Only updated spares have a mobile Id at this point. Created spares receive
                 // theirs further down.
-                ClearTaskDetailDownloadErrors(connection, updatedSpares.Select(x => x.Id.Value), ErrorColumn.WorkTaskSpareId);
+                ClearTaskDetailDownloadErrors(connection, updatedSpares.Select(x => x.Id.Value), nameof(WorkOrderError.WorkTaskSpareId));
 
                 connection.Release(transactionPoint);
 
@@ -208,7 +208,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 Messenger.Publish(
                     new WorkTaskSparesUpdatedEvent(
                         this,
-                        new WorkOrderChildrenChangedEventArgs(workOrderIds, isSystem: true)));
+                        new WorkOrderChildrenChangedEventArgs(workOrderIds, updateFromServer: true)));
 
                 return Notification.Success();
 

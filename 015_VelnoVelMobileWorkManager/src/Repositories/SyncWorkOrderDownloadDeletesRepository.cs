@@ -4,7 +4,6 @@ using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Commands;
 using VelnoVel.Mobile.WorkManager.Models;
-using VelnoVel.Mobile.WorkManager.Tasks.Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Utility;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Commands;
 using VelnoVel.Mobile.WorkManager.Models;

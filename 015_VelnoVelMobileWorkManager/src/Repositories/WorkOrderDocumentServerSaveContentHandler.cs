@@ -6,8 +6,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
-using VelnoVel.Mobile.Core.Mxp.Content;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Repositories
@@ -39,7 +38,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             // The save still runs even if the lookup failed and document is null. How that case is
             // handled depends on SaveWorkOrderDocumentContentAsync.
             results.AddRange(await _offlineStore.Documents.SaveWorkOrderDocumentContentAsync(document, content,
-                isMarkedForResync: true));
+                serverUpdate: true));
             return results;
         }
     }

@@ -4,8 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
-using VelnoVel.Mobile.Core.Utilities;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Models;
@@ -221,7 +220,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 {
                     WorkOrderId = workOrderDowntime.ParentId.Value,
                     Change = ChangeType.DeleteWorkOrderDowntime,
-                    ChangeDate = MobileTime.Now(),
+                    ChangeDate = SystemTime.Now(),
                     WorkOrderDowntimeId = workOrderDowntime.Id,
                     SnapshotId = Guid.NewGuid()
                 };
@@ -309,7 +308,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 WorkOrderId = workOrderDowntime.ParentId.Value,
                 Change = ChangeType.SaveWorkOrderDowntime,
-                ChangeDate = MobileTime.Now(),
+                ChangeDate = SystemTime.Now(),
                 WorkOrderDowntimeId = workOrderDowntime.Id,
                 SnapshotId = Guid.NewGuid()
             };

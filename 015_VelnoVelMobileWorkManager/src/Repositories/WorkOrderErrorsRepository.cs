@@ -1,6 +1,5 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Services.Database;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Events;

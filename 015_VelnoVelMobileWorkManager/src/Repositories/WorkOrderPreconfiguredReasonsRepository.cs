@@ -1,5 +1,4 @@
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Services.Database;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Models;
 using System;

@@ -1,6 +1,6 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Events;
@@ -749,7 +749,7 @@ SELECT
 FROM 
     WorkTaskSpares S 
     JOIN WorkOrders W ON (W.Id = S.WorkOrderId)    
-    LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.TaskSpareId = S.Id) AND (WCL.Change = {(int)ChangeType.SaveWorkTaskSpare}))
+    LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.TaskSpareId = S.Id) AND (WCL.Change = {(int)ChangeType.DeleteTaskSpare}))
 WHERE 
     (W.Id IN ({workOrder.Id})) AND (PendingDeletion = 0)
 GROUP BY W.Id");
@@ -1039,11 +1039,11 @@ GROUP BY W.Id";
 			workOrder.HasBeenResumedCount = saveParameters.ChangeType == ChangeType.Resume ?
 				workOrder.HasBeenResumedCount + 1 : workOrder.HasBeenResumedCount;
 
-			var now = MobileTime.Now();
+			var now = SystemTime.Now();
 
 			if (saveParameters.ChangeType == ChangeType.Start || saveParameters.ChangeType == ChangeType.Resume)
 			{
-				workOrder.LatestStartedResumedDate = MobileTime.UtcNow();
+				workOrder.LatestStartedResumedDate = SystemTime.UtcNow();
 			}
 
 			// Caller can supply custom offline state logic
@@ -1108,7 +1108,7 @@ GROUP BY W.Id";
 			var changeLogEntry = new WorkOrderChangeLogEntry(
 				workOrder.Id.Value,
 				forCreate ? ChangeType.Create : ChangeType.Save,
-				MobileTime.Now(),
+				SystemTime.Now(),
 				null,
 				Guid.NewGuid(),
 				null);

@@ -267,7 +267,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 WorkOrderId = labour.WorkOrderId.Value,
                 Change = ChangeType.SaveTaskLabour,
-                ChangeDate = MobileTime.Now(),
+                ChangeDate = SystemTime.Now(),
                 TaskId = labour.ParentId,
                 TaskLabourId = labour.Id,
                 SnapshotId = Guid.NewGuid()

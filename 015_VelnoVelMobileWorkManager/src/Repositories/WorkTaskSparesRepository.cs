@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Cache;
 using VelnoVel.Mobile.WorkManager.Events;
@@ -357,7 +357,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 {
                     WorkOrderId = workTaskSpare.WorkOrderId,
                     Change = ChangeType.DeleteTaskSpare,
-                    ChangeDate = MobileTime.Now(),
+                    ChangeDate = SystemTime.Now(),
                     TaskId = workTaskSpare.ParentId,
                     TaskSpareId = workTaskSpare.Id,
                     SnapshotId = Guid.NewGuid()
@@ -457,7 +457,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 WorkOrderId = workTaskSpare.WorkOrderId,
                 Change = ChangeType.SaveTaskSpare,
-                ChangeDate = MobileTime.Now(),
+                ChangeDate = SystemTime.Now(),
                 TaskId = workTaskSpare.ParentId,
                 TaskSpareId = workTaskSpare.Id,
                 SnapshotId = Guid.NewGuid()

@@ -104,7 +104,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             }
 
             // ReSharper disable once RedundantArgumentName
-            var groupedTasks = _workTasksHelper.SortTasksByMainTaskGroups(tasks, preSortList:null);
+            var groupedTasks = _workTasksHelper.SortTasksByMainTaskGroups(tasks, listSortingColumn:null);
             return groupedTasks;
         }
         // NOTE: useCache argument is only false inside RepositoryServices.cs file.  I am sure there is 
@@ -376,7 +376,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         {
             Mxp.Logger.Debug("Work Tasks Repository: SaveTaskStatus: WorkTaskId = {0} - Started", saveParameters.WorkTaskId);
 
-            var changeLogEntry = new WorkOrderChangeLogEntry(saveParameters.WorkOrderId.Value, saveParameters.ChangeType, MobileTime.Now(),  null, Guid.NewGuid(), saveParameters.GpsPositionWellKnownText)
+            var changeLogEntry = new WorkOrderChangeLogEntry(saveParameters.WorkOrderId.Value, saveParameters.ChangeType, SystemTime.Now(),  null, Guid.NewGuid(), saveParameters.GpsPositionWellKnownText)
             {
                 TaskId = saveParameters.WorkTaskId,
                 PreconfiguredReasonId = saveParameters.PreconfiguredReasonId,
@@ -425,7 +425,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 WorkOrderId = task.ParentId.Value,
                 Change = ChangeType.SaveTask,
-                ChangeDate = MobileTime.Now(),                 
+                ChangeDate = SystemTime.Now(),                 
                 TaskId = task.Id, 
                 SnapshotId = Guid.NewGuid()
             };

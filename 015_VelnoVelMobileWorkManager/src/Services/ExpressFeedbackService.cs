@@ -12,7 +12,7 @@ using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
 using VelnoVel.Core.Net.Http.Hypermedia;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Plugins.Auth;
 using VelnoVel.Mobile.Plugins.Network.Http;
@@ -378,7 +378,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
                         .AddUrlSegment("id", id);
 
                     // endregion
-                    var serverWorkOrder = await restClient.GetItem<ServerWorkOrder>(request);
+                    var serverWorkOrder = (await restClient.GetItem<ServerWorkOrder>(request)).Item;
                     // GetItem can yield null, for example when the item is not found. The null
                     // propagates, and the method returns null without adding a notification.
                     var result = serverWorkOrder?.AsWorkOrder(context.Data.UserProfileConnectionId);
@@ -426,7 +426,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 
                     // endregion
 
-                    var serverAssetComponent = await restClient.GetItem<ServerAssetComponent>(request);
+                    var serverAssetComponent = (await restClient.GetItem<ServerAssetComponent>(request)).Item;
 
                     if (serverAssetComponent != null)
                     {

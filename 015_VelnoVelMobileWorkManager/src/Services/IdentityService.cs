@@ -51,7 +51,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
                     var request = RequestBuilder.CreateFor(
                         await _hypermedia.GetAutoLoginTokenLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 
-                    output = await restClient.GetItem<IdentityAutoLoginTokenGetOutput>((RestSharp.Portable.RestRequest)request);
+                    output = (await restClient.GetItem<IdentityAutoLoginTokenGetOutput>((RestSharp.Portable.RestRequest)request)).Item;
                 }
             }
             catch (Exception ex)

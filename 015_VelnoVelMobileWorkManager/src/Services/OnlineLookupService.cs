@@ -8,8 +8,8 @@ using VelnoVel.Core;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Http;
-using VelnoVel.Mobile.Core.Mxp;
+using VelnoVel.Mobile.Plugins.Network.Http;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Plugins.Auth;
 using VelnoVel.Mobile.WorkManager.Dto;
 using VelnoVel.Mobile.WorkManager.Models;
@@ -89,7 +89,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
                 {
                     // The endpoint address comes from the hypermedia links for the current server
                     // and connection, not from a fixed path.
-                    var request = RequestBuilder.CreateFor(await _hypermedia.GetAssetComponentLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+                    var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetAssetComponentLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
                     request.AddQueryParameter("$filter", filterString);
                     // Paging follows OData $skip/$top. For example, skipCount 40 with takeCount 20
                     // returns results 41 to 60. An empty list means the end was reached or the
@@ -196,7 +196,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetCodedNonStockItemLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetCodedNonStockItemLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					// This fills the {workOrderId} placeholder in the link returned by the
 					// hypermedia service. It must be set before the request is sent, or the
 					// placeholder stays unresolved.
@@ -240,7 +240,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetStockItemLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetStockItemLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddUrlSegment("workOrderId", workOrderId);
 
 					if (filterString != null)
@@ -277,7 +277,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetWarehouseLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetWarehouseLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddUrlSegment("workOrderId", workOrderId);
 					if (filterString != null)
 						request.AddQueryParameter("$filter", filterString);
@@ -311,7 +311,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetSupplierLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetSupplierLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddUrlSegment("workOrderId", workOrderId);
 					if (filterString != null)
 						request.AddQueryParameter("$filter", filterString);
@@ -348,7 +348,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetUnitOfMeasureLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetUnitOfMeasureLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddUrlSegment("workOrderId", workOrderId);
 					if (filterString != null)
 						request.AddQueryParameter("$filter", filterString);
@@ -380,7 +380,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetAssetLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetAssetLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddQueryParameter("$filter", filterString);
 					request.AddQueryParameter("$skip", skipCount);
 					request.AddQueryParameter("$top", takeCount);
@@ -415,7 +415,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetComponentFailureLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetComponentFailureLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddQueryParameter("$filter", filterString);
 					request.AddQueryParameter("$skip", skipCount);
 					request.AddQueryParameter("$top", takeCount);
@@ -446,7 +446,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetComponentFailureTypeLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetComponentFailureTypeLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddQueryParameter("$filter", filterString);
 					request.AddQueryParameter("$skip", skipCount);
 					request.AddQueryParameter("$top", takeCount);
@@ -477,7 +477,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetComponentRepairTypeLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetComponentRepairTypeLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddQueryParameter("$filter", filterString);
 					request.AddQueryParameter("$skip", skipCount);
 					request.AddQueryParameter("$top", takeCount);
@@ -508,7 +508,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
 			{
 				using (var restClient = _webApi.CreateAuthRestClient(context.AsAuthOperation()))
 				{
-					var request = RequestBuilder.CreateFor(await _hypermedia.GetComponentRootCauseLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName)) as RestRequest;
+					var request = (RestRequest) RequestBuilder.CreateFor(await _hypermedia.GetComponentRootCauseLookupLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
 					request.AddQueryParameter("$filter", filterString);
 					request.AddQueryParameter("$skip", skipCount);
 					request.AddQueryParameter("$top", takeCount);

@@ -16,7 +16,7 @@ using VelnoVel.Mobile.WorkManager.WebApi;
 using RestSharp.Portable;
 using Http = VelnoVel.Mobile.Plugins.Network.Http.RestClientExtensions;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Services
@@ -58,11 +58,11 @@ namespace VelnoVel.Mobile.WorkManager.Services
                 {
                     // The file-types link comes from the settings response, so the two requests
                     // must run in this order and share one authenticated client.
-                    var fileStoreSettingsRequest = RequestBuilder.CreateFor(await _hypermedia.FetchSettingsFileStoreLink(context.Data.ServerUrl, context.Data.ServerConnectionName));
+                    var fileStoreSettingsRequest = RequestBuilder.CreateFor(await _hypermedia.FetchSettingsFileStoreLink(context.Data.ServerUrl, context.Data.ServerConnectionName)).Build();
                     var fileStoreSettingsContainer = await restClient.GetEntity(fileStoreSettingsRequest);
                     if(fileStoreSettingsContainer.IsValid())
                     {
-                        var fileStoreSettingsFileTypesRequest = RequestBuilder.CreateFor(fileStoreSettingsContainer.Data.Links.Rel("FileStoreSupportedFileTypes"));
+                        var fileStoreSettingsFileTypesRequest = RequestBuilder.CreateFor(fileStoreSettingsContainer.Data.Links.Rel("FileStoreSupportedFileTypes")).Build();
                         var fileTypesContainerResult = await restClient.GetEntityCollectionContainer(fileStoreSettingsFileTypesRequest);
                         if (fileTypesContainerResult.IsValid())
                         {

@@ -303,7 +303,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 		{
 			get
 			{
-				return (IAppSettings)App.Settings;
+				return (IAppSettings)Mxp.App.Settings;
 			}
 		}
 
@@ -346,7 +346,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 				// Without settings, or with Wi-Fi-only off, any connectivity is allowed.
 				if (Settings != null && Settings.WifiOnly)
 				{
-					wifiAllowed = connectivity == ConnectivityState.WiFi;
+					wifiAllowed = connectivity == ConnectivityState.ConnectedViaWifiNetwork;
 				}
 
 				canConnect = (wifiAllowed || force) && isServerReachable && IsRunning && isUserProfileConnectionValid;
@@ -413,11 +413,11 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 
 			// Refresh happens when there are no cached settings, when earlier settings errors are
 			// stored, or when the cache is older than the maximum age.
-			if (currentSettings == null || errors.Count > 0 || (currentSettings.ModifiedOn < MobileTime.UtcNow().AddHours(-MaxFileStoreSettingsAgeHours)))
+			if (currentSettings == null || errors.Count > 0 || (currentSettings.ModifiedOn < SystemTime.UtcNow().AddHours(-MaxFileStoreSettingsAgeHours)))
 			{
 				// System options are fetched only when the server version supports adding and
 				// editing spares.
-				if (results.IsValid() && App.Features.CanAddAndEditSpares(context.Data.UserProfileConnectionServerVersion))
+				if (results.IsValid() && Mxp.App.Features.CanAddAndEditSpares(context.Data.UserProfileConnectionServerVersion))
 				{
 					Logger.Debug("syncMonitor: syncMonitor: Refresh server settings - Fetching latest system options");
 

@@ -363,7 +363,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 		{
 			get
 			{
-				return App.Settings.Cast<IAppSettings>();
+				return Mxp.App.Settings.Cast<IAppSettings>();
 			}
 		}
 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Polly;
 using RestSharp.Portable;
 using VelnoVel.Core;
-using VelnoVel.Core.Mobile;
 using VelnoVel.Core.Net.Http;
 using VelnoVel.Core.Net.Http.Formatting;
 using VelnoVel.Core.Net.Http.Hypermedia;
@@ -303,9 +302,8 @@ namespace VelnoVel.Mobile.WorkManager.Sync
                 try
                 {
                     // The batch is confirmed with a DELETE on its confirmation link.
-                    var request = RequestBuilder
-                        .CreateFor(confirmSyncBatchLink.Href, HttpMethod.Delete)
-                        as RestRequest;
+                    var request = (RestRequest) RequestBuilder
+                        .CreateFor(confirmSyncBatchLink.Href, HttpMethod.Delete);
                     
                     container = 
                         await api.Delete(request);
@@ -343,12 +341,12 @@ namespace VelnoVel.Mobile.WorkManager.Sync
                 try
                 {
                     var request =
-                        RequestBuilder.CreateFor
+                        (RestRequest) RequestBuilder.CreateFor
                         (
                             await _hypermedia.CreateSyncProfileAction(
                                 context.Data.ServerUrl,
                                 context.Data.ServerConnectionName)
-                        ) as RestRequest;
+                        );
                     
                     var response = await restClient.Execute(request);
 
@@ -439,9 +437,9 @@ namespace VelnoVel.Mobile.WorkManager.Sync
                 var syncProfileDataLink = await _hypermedia.GetSyncProfileDataLink(
                     context.Data.ServerUrl, context.Data.ServerConnectionName);
 
-                var request = RequestBuilder.CreateFor(syncProfileDataLink)
+                var request = (RestRequest) RequestBuilder.CreateFor(syncProfileDataLink)
                     .AddUrlSegment("syncProfileId", context.Data.UserProfileConnectionSyncProfileUrl)
-                    .AddUrlSegment("limit", SyncServiceBatchLimit) as RestRequest;
+                    .AddUrlSegment("limit", SyncServiceBatchLimit);
 
                 // Each wait grows linearly. With DownloadRetryIncrement 5 and DownloadRetryCount
                 // 3, the waits are 5, 10 and 15 seconds before the last exception is rethrown.
@@ -569,9 +567,9 @@ namespace VelnoVel.Mobile.WorkManager.Sync
             var results = new Notification();
 
             var document = await _offlineStore.Documents.FetchWorkOrderDocumentAsync(documentId, results);
-            // DocumentRecord documents are known to the server by their standard record file id.
+            // DocumentLink documents are known to the server by their standard record file id.
             // All other documents are known by their own server id.
-            var serverId = document.Classification == DocumentClassification.DocumentRecord
+            var serverId = document.Classification == DocumentClassification.DocumentLink
                 ? document.StandardDocumentRecordFileId.Value
                 : document.ServerId.Value;
 
@@ -835,9 +833,9 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 
             var document = await _offlineStore.Documents.FetchWorkOrderDocumentAsync(documentId, results);
             
-            // DocumentRecord documents are deleted by their standard record file id. All other
+            // DocumentLink documents are deleted by their standard record file id. All other
             // documents are deleted by their own server id.
-            var serverId = document.Classification == DocumentClassification.DocumentRecord
+            var serverId = document.Classification == DocumentClassification.DocumentLink
                 ? document.StandardDocumentRecordFileId.Value
                 : document.ServerId.Value;
 
@@ -1023,7 +1021,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
             {
                 // A document with no server id is created on the server. Otherwise it is updated
                 // using its stored version.
-                CrudAction crudAction = document.ServerId.HasValue ? CrudAction.Update : CrudAction.Create;
+                CrudAction crudAction = document.ServerId.HasValue ? CrudAction.Update : CrudAction.Insert;
 
                 using (var input = await content.OpenAsync(FileAccess.Read))
                 {
@@ -1041,7 +1039,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
                     // The server id is stored in memory and in the offline store only for a
                     // successful create, so a retried upload after a failure creates the document
                     // again.
-                    if (results.IsValid() && crudAction == CrudAction.Create)
+                    if (results.IsValid() && crudAction == CrudAction.Insert)
                     {
                         Check.Assert(serverId.HasValue,
                             () => "Server must return a server Id for work order attachment saved");

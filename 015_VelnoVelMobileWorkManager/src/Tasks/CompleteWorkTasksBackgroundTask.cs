@@ -145,7 +145,7 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
                     }
                     else
                     {
-                        task.CompletedOn = MobileTime.Now();
+                        task.CompletedOn = SystemTime.Now();
                     }
                 }
 

@@ -12,7 +12,7 @@ namespace VelnoVel.Mobile.WorkManager.Templates
         {
             var templateFields = new List<ITemplateField>
             {
-                new SystemTemplateField("System_CurrentDate", MobileTime.LocalNow())
+                new SystemTemplateField("System_CurrentDate", VelnoVel.Core.SystemTime.LocalNow())
             };
             return templateFields;
         }

@@ -69,7 +69,7 @@ namespace VelnoVel.Mobile.WorkManager.Validators
             {
                 // We can tolerate up to about 24 hours (actually, a little more than 24 due to UI rounding). This allows the
                 // user to enter a date which is at the start or end of day in an adjacent time zone.
-                var limit = MobileTime.UtcNow()
+                var limit = SystemTime.UtcNow()
                     .AddHours(24)
                     .AddMinutes(1); // UI doesn't display seconds - add a minute so we let equal values pass.
 

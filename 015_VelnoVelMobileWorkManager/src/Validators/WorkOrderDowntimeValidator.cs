@@ -32,7 +32,7 @@ namespace VelnoVel.Mobile.WorkManager.Validators
             {
                 // The extra minute lets a DownTo of exactly now plus 24 hours pass; only values
                 // from that minute onward fail.
-                var validateDatetime = MobileTime.UtcNow().AddHours(24).AddMinutes(1);
+                var validateDatetime = SystemTime.UtcNow().AddHours(24).AddMinutes(1);
                 if (downTo >= validateDatetime)
                 {
                     results.Add(new ValidationResult(AppResources.MessageDownToWithinOneDay, SeverityType.Error, context));

@@ -54,7 +54,7 @@ namespace VelnoVel.Mobile.WorkManager.Validators
 
         public static bool WarehouseIdRequired(WorkTaskSpare spare, ValidationContext context)
         {
-            if (spare.ItemType == WorkTaskSpareItemType.Catalog)
+            if (spare.ItemType == WorkTaskSpareItemType.StockItem)
             {
                 return spare.WarehouseId == null;
             }
@@ -63,12 +63,12 @@ namespace VelnoVel.Mobile.WorkManager.Validators
         }
 
         /// <summary>
-        /// The warehouse item is required only for Catalog items that have none set; other item
+        /// The warehouse item is required only for stock items that have none set; other item
         /// types never need it.
         /// </summary>
         public static bool WarehouseItemServerIdRules(WorkTaskSpare spare, ValidationContext context)
         {
-            if (spare.ItemType == WorkTaskSpareItemType.Catalog)
+            if (spare.ItemType == WorkTaskSpareItemType.StockItem)
             {
                 return spare.WarehouseItemServerId == null;
             }
@@ -80,9 +80,9 @@ namespace VelnoVel.Mobile.WorkManager.Validators
         {
             var spare = context.Target as WorkTaskSpare;
 
-            // Only an explicit 0 fails here; a null WorkOrderId on a Catalog item passes this
+            // Only an explicit 0 fails here; a null WorkOrderId on a stock item passes this
             // check.
-            if (spare.ItemType == WorkTaskSpareItemType.Catalog && spare.WorkOrderId == 0)
+            if (spare.ItemType == WorkTaskSpareItemType.StockItem && spare.WorkOrderId == 0)
             {
                 results.Add(new NotificationItem(AppResources.WorkOrderIdNotSpecified));
             }

@@ -30,7 +30,7 @@ namespace VelnoVel.Mobile.WorkManager.Validators
         /// </summary>
         public static bool CompletionReadingIsRequiredTriggerRule(WorkTask task, ValidationContext context)
         {
-            return (task.TaskSchedulingKind == (int)TaskSchedulingType.Recurring ||
+            return (task.TaskSchedulingKind == (int)WorkTaskSchedulingKind.PLANNED ||
                     task.TaskIsNonUsageBasedReadingRequired == true) &&
                     task.TaskSchedulingMethod != 0 && task.SubTaskId == null &&
                     task.IsComplete == true &&

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using MvvmCross.Commands;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Security;
 using VelnoVel.Mobile.Core.ViewModels;
@@ -189,7 +189,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
                 var results = new Notification();
 
-                var connection = App.State().ActiveUserProfileConnection;
+                var connection = Mxp.App.State().ActiveUserProfileConnection;
                 var operation = new WorkManagerOperation(connection.ToWorkManagerContext());
                 var commandContext = new AssetComponentInfoCommandContext(operation, AssetComponentServerId);
                 var fetchCommandResult = await _fetchAssetComponentInfoCommand.ExecuteAsync(commandContext);
@@ -302,12 +302,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             // Opens the full asset path screen with the raw path text rather than the parsed
             // models.
-            App.NavigationService().ShowAssetOrComponentPath(new AssetOrComponentPath(PathType.Asset, AssetComponent.AssetPath));
+            Mxp.App.NavigationService().ShowAssetOrComponentPath(new AssetOrComponentPath(PathType.Asset, AssetComponent.AssetPath));
         }
 
         private void ViewComponentPath()
         {
-            App.NavigationService().ShowAssetOrComponentPath(new AssetOrComponentPath(PathType.Component, AssetComponent.ComponentPath));
+            Mxp.App.NavigationService().ShowAssetOrComponentPath(new AssetOrComponentPath(PathType.Component, AssetComponent.ComponentPath));
         }
     }
 }

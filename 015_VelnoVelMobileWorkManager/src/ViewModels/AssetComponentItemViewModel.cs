@@ -54,7 +54,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             // Opens the info screen for this component's id; that screen can publish the selection
             // back to the lookup.
-            App.NavigationService().ShowAssetComponentInfo(AssetComponent.ServerId);
+            Mxp.App.NavigationService().ShowAssetComponentInfo(AssetComponent.ServerId);
         }
     }
 }

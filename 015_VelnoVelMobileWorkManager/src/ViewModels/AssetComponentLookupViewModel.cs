@@ -25,7 +25,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             base.OnSubscribeEvents();
             // Subscribed on the main thread because the handler runs SelectCommand, which updates
             // bound state. The token is kept for unsubscribing.
-            _listLookupSelectCompletedEventToken = Messenger.SubscribeOnMainThread<AssetComponentLookupSelectCompletedEvent>(OnListLookupSelectCompleted);
+            _listLookupSelectCompletedEventToken = Mxp.Messenger.SubscribeOnMainThread<AssetComponentLookupSelectCompletedEvent>(OnListLookupSelectCompleted);
         }
 
         protected override void OnUnsubscribeEvents()
@@ -33,7 +33,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             base.OnUnsubscribeEvents();
             // Unsubscribing with the same token stops further selection events from reaching this
             // lookup.
-            Messenger.Unsubscribe<AssetComponentLookupSelectCompletedEvent>(_listLookupSelectCompletedEventToken);
+            Mxp.Messenger.Unsubscribe<AssetComponentLookupSelectCompletedEvent>(_listLookupSelectCompletedEventToken);
         }
 
         private void OnListLookupSelectCompleted(AssetComponentLookupSelectCompletedEvent @event)

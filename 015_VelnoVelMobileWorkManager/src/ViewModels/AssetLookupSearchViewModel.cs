@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using MvvmCross.Commands;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager.Commands;
@@ -153,7 +153,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             // Loads all work-order assets for the active connection, which must have an Id here,
             // then shows them unfiltered.
-            var assets = await _offlineStore.WorkOrders.FetchWorkOrderAssetsAsync(App.State().ActiveUserProfileConnection.Id.Value);
+            var assets = await _offlineStore.WorkOrders.FetchWorkOrderAssetsAsync(Mxp.App.State().ActiveUserProfileConnection.Id.Value);
             _assetData = assets;
             FilterAssets(null);
         }
@@ -171,7 +171,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     Assets = new ObservableCollection<AssetItemViewModel>();
                     var results = new Notification();
 
-                    var connection = App.State().ActiveUserProfileConnection;
+                    var connection = Mxp.App.State().ActiveUserProfileConnection;
                     var operation = new WorkManagerOperation(connection.ToWorkManagerContext());
                     var criteria = new AssetLookupCriteria(phrase, matchBarcodeOnly);
                     // Only the first page of up to 50 matches is requested; further matches are

@@ -2,7 +2,8 @@ using System.Threading.Tasks;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Mobile.Core.Models;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
+using Mxp = VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications.Input;
 using VelnoVel.Mobile.Core.ViewModels;
@@ -209,7 +210,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             if (result)
             {
                 _scanCompletedToken = Messenger.SubscribeOnMainThread<ScanCompletedEvent>(OnScanCompleted);
-                App.NavigationService().ShowBarcodeScanner(BarcodeFromType.Task);
+                Mxp.App.NavigationService().ShowBarcodeScanner(BarcodeFromType.Task);
             }
         }
 
@@ -219,12 +220,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void Search(bool? searchOnlineOnly)
         {
             _searchOnlineToken = Messenger.SubscribeOnMainThread<AssetOnlineSearchCompletedEvent>(OnSeachOnlineCompleted);
-            App.NavigationService().ShowAssetLookupSearch(searchOnlineOnly ?? false);
+            Mxp.App.NavigationService().ShowAssetLookupSearch(searchOnlineOnly ?? false);
         }
 
         private async Task ShowFreeTextDialog()
         {
-            var inputPrompt = new InputPrompt(title: WorkManagerResources.TitleEnterFreeText);
+            var inputPrompt = new InputPrompt(message: null, title: WorkManagerResources.TitleEnterFreeText);
             inputPrompt = await ShowInputPromptAsync(inputPrompt);
             if (inputPrompt.Confirmed)
             {

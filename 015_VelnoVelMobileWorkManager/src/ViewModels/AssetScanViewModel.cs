@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.WorkManager.Resources;
+using VelnoVel.Mobile.WorkManager.Commands;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.Core.ViewModels;
 

@@ -2,10 +2,12 @@ using System.Threading.Tasks;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Mobile.Core.Models;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
+using Mxp = VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Plugins.Barcode;
+using VelnoVel.Mobile.WorkManager.Commands;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Models;
 using WorkManagerResources = VelnoVel.Mobile.WorkManager.Resources.AppResources;
@@ -132,7 +134,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// <summary>
         /// Assumes an active user profile connection with an Id. Otherwise reading .Value throws.
         /// </summary>
-        protected int CurrentUserProfileConnectionId => App.State().ActiveUserProfileConnection.Id.Value;
+        protected int CurrentUserProfileConnectionId => Mxp.App.State().ActiveUserProfileConnection.Id.Value;
 
         /// <summary>
         /// Having a skip reason, either a text or an id, bypasses barcode validation entirely.
@@ -183,7 +185,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // Cleared first so a cancelled or failed scan does not leave the previous method in
             // place.
             BarcodeInputMethod = null;
-            if (@event.ScanResult.TaskResult != Core.Device.DeviceTaskResult.Completed)
+            if (@event.ScanResult.TaskResult != Core.Device.DeviceTaskResult.Success)
             {
                 return;
             }

@@ -181,7 +181,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         public override void Initialise(IMxpBundle parameters)
         {
             base.Initialise(parameters);
-            WorkOrderId = parameters.Read<int>(Constants.StateNames.WorkOrderId, 0);
+            WorkOrderId = parameters.Read<int>(Constants.State.WorkOrderId, 0);
         }
 
         /// <summary>
@@ -191,32 +191,32 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         public override void LoadState(IMxpBundle state)
         {
             base.LoadState(state);
-            WorkOrderId = state.Read(Constants.StateNames.WorkOrderId, 0);
-            Spare = state.Read<WorkTaskSpare>(Constants.StateNames.WorkTaskSpare);
-            Warehouse = state.Read<LookupWarehouse>(Constants.StateNames.Warehouse);
-            Supplier = state.Read<LookupSupplier>(Constants.StateNames.Supplier);
-            QuantityRequired = state.Read<double?>(Constants.StateNames.QuantityRequired);
-            ItemCost = state.Read<decimal?>(Constants.StateNames.ItemCost);
-            WareHouseSearchPhrase = state.Read<string>(Constants.StateNames.WarehouseSearchPhrase);
-            SupplierSearchPhrase = state.Read<string>(Constants.StateNames.SupplierSearchPhrase);
-            CodedNonStockItem = state.Read<LookupCodedNonStockItem>(Constants.StateNames.CodedNonStockItem);
+            WorkOrderId = state.Read(Constants.State.WorkOrderId, 0);
+            Spare = state.Read<WorkTaskSpare>(Constants.State.WorkTaskSpare);
+            Warehouse = state.Read<LookupWarehouse>(Constants.State.Warehouse);
+            Supplier = state.Read<LookupSupplier>(Constants.State.Supplier);
+            QuantityRequired = state.Read<double?>(Constants.State.QuantityRequired);
+            ItemCost = state.Read<decimal?>(Constants.State.ItemCost);
+            WareHouseSearchPhrase = state.Read<string>(Constants.State.WarehouseSearchPhrase);
+            SupplierSearchPhrase = state.Read<string>(Constants.State.SupplierSearchPhrase);
+            CodedNonStockItem = state.Read<LookupCodedNonStockItem>(Constants.State.CodedNonStockItem);
             CodedNonStockItemSearchPhrase =
-                state.Read<string>(Constants.StateNames.CodedNonStockItemSearchPhrase);
+                state.Read<string>(Constants.State.CodedNonStockItemSearchPhrase);
         }
 
         public override void SaveState(IMxpBundle state)
         {
             base.SaveState(state);
-            state.Write(Constants.StateNames.WorkOrderId, WorkOrderId);
-            state.Write(Constants.StateNames.WorkTaskSpare, Spare);
-            state.Write(Constants.StateNames.Warehouse, Warehouse);
-            state.Write(Constants.StateNames.Supplier, Supplier);
-            state.Write(Constants.StateNames.QuantityRequired, QuantityRequired);
-            state.Write(Constants.StateNames.ItemCost, ItemCost);
-            state.Write(Constants.StateNames.WarehouseSearchPhrase, WareHouseSearchPhrase);
-            state.Write(Constants.StateNames.SupplierSearchPhrase, SupplierSearchPhrase);
-            state.Write(Constants.StateNames.CodedNonStockItem, CodedNonStockItem);
-            state.Write(Constants.StateNames.CodedNonStockItemSearchPhrase, CodedNonStockItemSearchPhrase);
+            state.Write(Constants.State.WorkOrderId, WorkOrderId);
+            state.Write(Constants.State.WorkTaskSpare, Spare);
+            state.Write(Constants.State.Warehouse, Warehouse);
+            state.Write(Constants.State.Supplier, Supplier);
+            state.Write(Constants.State.QuantityRequired, QuantityRequired);
+            state.Write(Constants.State.ItemCost, ItemCost);
+            state.Write(Constants.State.WarehouseSearchPhrase, WareHouseSearchPhrase);
+            state.Write(Constants.State.SupplierSearchPhrase, SupplierSearchPhrase);
+            state.Write(Constants.State.CodedNonStockItem, CodedNonStockItem);
+            state.Write(Constants.State.CodedNonStockItemSearchPhrase, CodedNonStockItemSearchPhrase);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         protected override NavigationRequest OnClose()
         {
-            return new GoBackNavigationRequest(Constants.ViewOrWizardNames.CodedNonStockItemWizard);
+            return new GoBackNavigationRequest(Constants.Navigation.CodedNonStockItemWizard);
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // whose code equals the scan ignoring case is taken automatically.
             var lookupOptions = new LookupOptions(new LookupPageSettings(0, 2));
             var context = new CodedNonStockItemLookupContext(
-                Constants.ModelListLookupNames.CodedNonStockItemListLookup,
+                Constants.Navigation.CodedNonStockItemListLookup,
                 AppResources.TitleCodedNonStockitems,
                 true,
                 lookupCriteria,
@@ -442,7 +442,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             };
 
             var result = await handler.LookupCommand.ExecuteAsync(context);
-            if (result is { IsValid: true } && result.Items.Count == 1)
+            if (result?.IsValid() == true && result.Items.Count == 1)
             {
                 if (result.Items[0]?.CodedNonStockItem?.Code != null
                     && string.Equals(result.Items[0].CodedNonStockItem.Code, searchPhrase,

@@ -144,7 +144,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // This reads only the cached work order, so WorkOrder being null here would make the
             // next statement throw.
             WorkOrder =
-                await _offlineStore.WorkOrders.FetchWorkOrderAsync(_workOrderId, cachedOnly: true);
+                await _offlineStore.WorkOrders.FetchWorkOrderAsync(_workOrderId, useCache: true);
             // A fresh spare replaces any one restored by LoadState, keeping the restored Supplier
             // and UnitPrice only on the view model.
             Spare = new WorkTaskSpare

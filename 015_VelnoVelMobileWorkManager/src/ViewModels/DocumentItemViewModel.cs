@@ -35,7 +35,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // A document that already has content starts out as downloaded, so tapping it will not
             // fetch it again.
             DownloadStatus =
-                document.HasContent ? DownloadProcessStatus.Downloaded : DownloadProcessStatus.NotDownloaded;
+                document.HasContent ? DownloadProcessStatus.Downloaded : DownloadProcessStatus.ToDownload;
             IsGroupItem = false;
             EditCommand = new MvxCommand(EditDocument);
             SelectCommand = new MvxCommand(Select);
@@ -107,7 +107,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// </summary>
         private async Task Download()
         {
-            if (DownloadStatus == DownloadProcessStatus.NotDownloaded)
+            if (DownloadStatus == DownloadProcessStatus.ToDownload)
                 if (Document.ErrorCount > 0)
                     await PromptUser();
                 else
@@ -147,7 +147,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void Select()
         {
             // A tap changes the selection only while the list is in multiple-selection mode.
-            if (DocumentsViewModel.SelectionState == SelectionState.MultipleSelection)
+            if (DocumentsViewModel.SelectionState == SelectionState.Multiple)
                 DocumentsViewModel.SelectDocumentCommand.Execute(this);
         }
 

@@ -2,19 +2,16 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
 using VelnoVel.Core.Validations;
-using VelnoVel.CoreXp.Http.Mobile;
 using VelnoVel.Mobile.Core.Hints;
 using static VelnoVel.Mobile.Core.Mxp;
+using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications.Alerts;
 using VelnoVel.Mobile.Core.Notifications.Input;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Resources;
-using VelnoVel.Mobile.Core.Services;
-using VelnoVel.Mobile.Core.Services.Positioning;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
-using VelnoVel.Mobile.WorkManager.Authorization;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Hints;
 using VelnoVel.Mobile.WorkManager.Models;
@@ -100,7 +97,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     ChangePresentation(new WorkOrderDocumentsContextMenuHint(this, _contextMenu));
                 }
 
-                var state = value == WorkOrderDocumentsContextMenu.HideContextMenu ? SelectionState.Normal : SelectionState.Action;
+                var state = value == WorkOrderDocumentsContextMenu.HideContextMenu ? SelectionState.None : SelectionState.Multiple;
 
                 if (SelectionState != state)
                 {
@@ -222,7 +219,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         public async Task StartDownloadContent(WorkOrderDocument document)
         {
-            var connection = App.State().ActiveUserProfileConnection.ToWorkManagerContext();
+            var connection = Mxp.App.State().ActiveUserProfileConnection.ToWorkManagerContext();
 
             DownloadManager.StartDownload(document, new WorkManagerOperation(connection));
             await ShowToastAsync(
@@ -245,7 +242,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         public IOfflineStore OfflineStore { get; set; }
 
-        public IAppSettings Settings => (IAppSettings) App.Settings;
+        public IAppSettings Settings => (IAppSettings) Mxp.App.Settings;
 
         public DocumentsStateRules StateRules
         {
@@ -289,7 +286,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         public override async Task StartAsync()
         {
             await base.StartAsync();
-            WorkOrder = await OfflineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, includeDestroyed: true);
+            WorkOrder = await OfflineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, useCache: true);
             await RefreshDocumentsAsync();
         }
 
@@ -419,7 +416,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     var selectedDocumentId = d.Id.Value;
                     var documentName = d.Name;
 
-                    var results = await OfflineStore.Documents.DeleteWorkOrderDocumentAsync(d.Id.Value);
+                    var results = await OfflineStore.Documents.DeleteWorkOrderDocumentAsync(d.Id.Value, false);
 
                     if (results.IsValid())
                     {
@@ -449,14 +446,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// </summary>
         private async Task DisplayDocument(DocumentItemViewModel itemViewModel, bool viewOnly)
         {
-            if (SelectionState == SelectionState.Action)
+            if (SelectionState == SelectionState.Multiple)
             {
                 ToggleSelection(itemViewModel);
             }
             else
             {
                 if (itemViewModel.Document.FileName != null &&
-                    itemViewModel.DownloadStatus == DownloadProcessStatus.NotDownloaded)
+                    itemViewModel.DownloadStatus == DownloadProcessStatus.ToDownload)
                 {
                     var result = await ShowConfirmationAsync(AppResources.MessageDownloadDocument,
                         AppResources.MessageDownloadDocumentTitle);
@@ -513,7 +510,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 {
                     var file = await Device.FilePicker().PickFileFromDeviceAsync(tempFile.Path);
                     var email = new EmailMessageBuilder()
-                        .Subject(App.Name + " " + AppResources.EmailDocumentTitle + " " + WorkOrder.Code)
+                        .Subject(Mxp.App.Name + " " + AppResources.EmailDocumentTitle + " " + WorkOrder.Code)
                         .Body(AppResources.EmailDocumentText)
                         .WithAttachment(file.Path, file.MimeType)
                         .Build();
@@ -703,7 +700,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                             {
                                 results.AddRange(
                                     await OfflineStore.Documents.SaveWorkOrderDocumentContentAsync(document, inputStream,
-                                        newDocument: false, saveInChanges: true));
+                                        serverUpdate: false, withChangeLog: true));
 
                                 if (results.IsValid())
                                 {
@@ -970,7 +967,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                         // save fails, the object keeps the new name.
                         document.Name = result.Text + ext;
                         
-                        var results = await OfflineStore.Documents.SaveOfflineWorkOrderDocumentAsync(document.UserProfileConnectionId.Value, document);
+                        var results = await OfflineStore.Documents.SaveOfflineWorkOrderDocumentAsync(document.UserProfileConnectionId.Value, document, true);
 
                         if (!results.IsValid())
                         {
@@ -1042,7 +1039,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             if (results.IsValid())
             {
-                App.NavigationService().ShowWorkOrderErrors(errors);
+                Mxp.App.NavigationService().ShowWorkOrderErrors(errors);
             }
             else
             {

@@ -1,7 +1,6 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager.Hints;
-using VelnoVel.Mobile.WorkManager.Messages;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Services;

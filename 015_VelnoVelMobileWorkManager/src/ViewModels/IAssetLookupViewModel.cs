@@ -1,7 +1,6 @@
 using MvvmCross.Commands;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core.ViewModels;
-using VelnoVel.Mobile.Plugins.Barcode.Interactions;
 using VelnoVel.Mobile.WorkManager.Hints;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;

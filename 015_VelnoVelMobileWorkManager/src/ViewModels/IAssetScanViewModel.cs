@@ -1,4 +1,3 @@
-using VelnoVel.Mobile.Plugins.Barcode.Models;
 using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.ViewModels

@@ -120,7 +120,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 var userProfileConnection = Mxp.App.State().ActiveUserProfileConnection;
                 Model = new WorkTaskLabour
                 {
-                    PerformedOn = workOrder.CompletedOn ?? MobileTime.UtcNow(),
+                    PerformedOn = workOrder.CompletedOn ?? SystemTime.UtcNow(),
                     WorkOrderId = WorkOrderId,
                     UserProfileConnectionId = CurrentUserProfileConnectionId,
                     ServerStaffMemberId = userProfileConnection.StaffMemberId,

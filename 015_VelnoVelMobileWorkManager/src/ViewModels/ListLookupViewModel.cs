@@ -11,7 +11,6 @@ using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Hints;
 using VelnoVel.Mobile.Core.Navigation;
-using VelnoVel.Mobile.Core.UI.Extensions;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.WorkManager.Hints;
@@ -159,7 +158,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             SearchBusy = state.Read<bool>("OnlineSearchBusy");
             // The menu is derived from the restored phrase rather than saved, so it always matches
             // the search state.
-            ContextMenu = string.IsNullOrEmpty(SearchPhrase) ? ListLookupContextMenu.Lookup : ListLookupContextMenu.Search;
+            ContextMenu = string.IsNullOrEmpty(SearchPhrase) ? ListLookupContextMenu.None : ListLookupContextMenu.Search;
         }
 
         public override void SaveState(IMxpBundle state)

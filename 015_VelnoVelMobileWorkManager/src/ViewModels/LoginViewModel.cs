@@ -243,7 +243,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
                     ToastNotification notification = new ToastNotification(NetworkMonitor.GetHostStatusMessage(false))
                     {
-                        Duration = ToastDuration.LongDuration
+                        Duration = ToastDuration.Long
                     };
 
                     await ShowToastAsync(notification);                    
@@ -279,19 +279,19 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             if (string.IsNullOrEmpty(UserProfileConnection.UserName))
             {
-                results.Add(new ValidationResult("'UserName' is required") { MemberName = "UserName" });
+                results.Add(new ValidationResult("'UserName' is required", SeverityType.Error) { MemberName = "UserName" });
             }
 
             if (string.IsNullOrEmpty(Password))
             {
-                results.Add(new ValidationResult("'Password' is required") { MemberName = "Password" });
+                results.Add(new ValidationResult("'Password' is required", SeverityType.Error) { MemberName = "Password" });
             }
 
             // The confirmation is checked only when activating and only when both fields are
             // filled, so at most one kind of error shows at once.
             if (ActivateUser && results.IsValid() && Password != ConfirmPassword)
             {
-                results.Add(new ValidationResult(AppResources.MessagePasswordMismatch) { MemberName = "ConfirmPassword" });
+                results.Add(new ValidationResult(AppResources.MessagePasswordMismatch, SeverityType.Error) { MemberName = "ConfirmPassword" });
             }
 
             if (!results.IsValid())

@@ -239,7 +239,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
                 if (!commandResult.Notification.IsValid())
                 {
-                    await ShowAlertAsync(commandResult.Notification.ToString(), AlertSeverity.Danger);
+                    await ShowAlertAsync(commandResult.Notification.ToString(), AlertSeverity.Error);
                 }
             }
 

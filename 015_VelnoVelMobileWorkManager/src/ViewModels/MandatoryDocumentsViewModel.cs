@@ -112,7 +112,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // _context may be null if the parameter is missing, but FetchDocumentsAsync
             // dereferences it, so callers must pass an "ActionContext".
             _context = parameters.Read<StartActionContext>("ActionContext", null);
-            _changeType = parameters.Read<ChangeType>("ChangeType", ChangeType.None);
+            _changeType = parameters.Read<ChangeType>("ChangeType", default(ChangeType));
         }
 
         public override async Task StartAsync()
@@ -232,7 +232,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             var workOrderDocuments = await _offlineStore.Documents.FetchWorkOrderDocumentsAsync(
                 workOrderId,
                 results,
-                deleteNotApplicable: true);
+                includeDocumentsPendingDelete: false);
 
             if (!results.IsValid())
             {
@@ -271,7 +271,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     // Linking the new work order document to its template is what lets later
                     // fetches count it toward the requirement, even after leaving this view.
                     updatedWorkOrderDocument.MandatorySharedDocumentId = (int)selectedDocument.Id;
-                    await _offlineStore.Documents.SaveOfflineWorkOrderDocumentAsync(CurrentUserProfileConnectionId, updatedWorkOrderDocument);
+                    await _offlineStore.Documents.SaveOfflineWorkOrderDocumentAsync(CurrentUserProfileConnectionId, updatedWorkOrderDocument, false);
                 }
 
                 await RecordAttachedDocument(selectedDocument, workOrder);

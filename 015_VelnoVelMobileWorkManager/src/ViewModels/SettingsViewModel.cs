@@ -69,7 +69,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         public IAppSettings Settings
         {
-            get { return (IAppSettings)App.Settings; }
+            get { return (IAppSettings)Mxp.App.Settings; }
         }
 
         public IMvxAsyncCommand<bool> ShowFeedbackDisclaimerCommand { get; set; }
@@ -151,7 +151,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 AppResources.MessageSyncDeleteUserDataConfirmation,
                 AppResources.SettingsSyncDeleteUserData);
 
-            if (result == ConfirmationButtonResult.OK)
+            if (result == ConfirmationButtonResult.Yes)
             {
                 var results = new Notification();
 
@@ -161,8 +161,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     // or not the delete succeeded.
                     _syncMonitor.Stop(true);
 
-                    UserProfile userProfile = App.State().ActiveUserProfile;
-                    UserProfileConnection userProfileConnection = App.State().ActiveUserProfileConnection;
+                    UserProfile userProfile = Mxp.App.State().ActiveUserProfile;
+                    UserProfileConnection userProfileConnection = Mxp.App.State().ActiveUserProfileConnection;
                     // The profile no longer points at the connection that is about to be deleted.
                     userProfile.LastActiveConnectionId = null;
 
@@ -237,7 +237,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 var filePickerResult = await Device.FilePicker()
                                              .PickFileFromDeviceAsync(file.Path);                
 	            IEmailMessage message = new EmailMessageBuilder()
-	                                                 .Subject(App.Name + " Device Log")
+	                                                 .Subject(Mxp.App.Name + " Device Log")
 	                                                 .Body(Device.Log.BuildEmailLogBody())
 	                                                 .WithAttachment(filePickerResult.Path,
 	                                                     filePickerResult.MimeType)
@@ -263,7 +263,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // kept.
             Logger.Debug("Settings: SyncProfile reset", Settings.SyncOn);
 
-            var userProfileConnection = App.State().ActiveUserProfileConnection;
+            var userProfileConnection = Mxp.App.State().ActiveUserProfileConnection;
             userProfileConnection.SyncProfileUrl = null;
             await _offlineStore.UserProfileConnections.SaveUserProfileConnectionAsync(userProfileConnection);
 

@@ -79,7 +79,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         protected int CurrentUserProfileConnectionId
         {
-            get { return App.State().ActiveUserProfileConnection.Id.Value; }
+            get { return Mxp.App.State().ActiveUserProfileConnection.Id.Value; }
         }
 
         private async Task FetchDocumentsAsync()

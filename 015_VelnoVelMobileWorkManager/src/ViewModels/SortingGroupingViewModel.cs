@@ -1,14 +1,11 @@
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Navigation;
-using VelnoVel.Mobile.Core.Repositories;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Resources;
-using VelnoVel.Mobile.WorkManager.Serving;
-using VelnoVel.Mobile.WorkManager.Session;
 using MvvmCross.Commands;
 using System;
 using System.Linq;

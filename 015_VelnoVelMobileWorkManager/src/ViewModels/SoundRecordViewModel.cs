@@ -14,7 +14,6 @@ using VelnoVel.Mobile.Core.Messages;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications.Alerts;
 using VelnoVel.Mobile.Core.Notifications.Input;
-using VelnoVel.Mobile.Core.Notifications.Prompts;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
@@ -25,7 +24,6 @@ using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Resources;
 using Mxp = VelnoVel.Mobile.Core.Mxp;
-using MobileTime = VelnoVel.Mobile.Core.MobileTime;
 
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
@@ -155,8 +153,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
 		public bool Cleanup()
 		{
-			if (_soundRecord.CurrentSoundRecordAction != SoundRecordAction.Record &&
-			    _soundRecord.CurrentSoundRecordAction != SoundRecordAction.Playback)
+			if (_soundRecord.CurrentSoundRecordAction != SoundRecordAction.StartRecord &&
+			    _soundRecord.CurrentSoundRecordAction != SoundRecordAction.StartPlayback)
 			{
 				TerminateSoundRecord(true);
 				return true;
@@ -167,8 +165,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
 		public void PlaybackSeek(int seekBarValue)
 		{
-			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.Playback ||
-			    _soundRecord.CurrentSoundRecordAction == SoundRecordAction.Paused)
+			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.StartPlayback ||
+			    _soundRecord.CurrentSoundRecordAction == SoundRecordAction.PausePlayback)
 			{
 				var seekValueInMilliSeconds = (int) (seekBarValue*(double) _totalFileDurationInMilliSeconds/100.0);
 				_soundRecord.PlaybackSeekTo(seekValueInMilliSeconds);
@@ -242,7 +240,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 			{
 				SetProperty(ref _saveSoundRecordingEnabled, value);
 				ContextMenu = _saveSoundRecordingEnabled
-					? SoundRecordContextMenu.ShowContextMenu
+					? SoundRecordContextMenu.ShowSaveAction
 					: SoundRecordContextMenu.HideContextMenu;
 			}
 		}
@@ -318,14 +316,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
 		protected override void Dispose(bool disposing)
 		{
-			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.Record)
+			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.StartRecord)
 			{
 				StopSoundRecord();
 				TerminateSoundRecord(true);
 				ReRecord();
 			}
 
-			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.Playback)
+			if (_soundRecord.CurrentSoundRecordAction == SoundRecordAction.StartPlayback)
 			{
 				StopSoundPlayback();
 				TerminateSoundRecord(false);
@@ -380,7 +378,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 		private string GenerateSoundRecordingFileName()
 		{
 			var newDocumentName = string.Format("{0}_{1}_{2}{3}", WorkOrderCode, AppResources.VoiceRecordingFileName,
-				MobileTime.LocalNow().ToString("yyyyMMddhhmmss"), ".m4a");
+				SystemTime.LocalNow().ToString("yyyyMMddhhmmss"), ".m4a");
 			return newDocumentName;
 		}
 
@@ -396,18 +394,18 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				}
 				else
 				{
-					await ShowAlertAsync<Alert>(new Alert(results.ToString(), AppResources.MessageCaptionError));
+					await ShowAlertAsync(new Alert(results.ToString(), AppResources.MessageCaptionError));
 				}
 			}
 		}
 
 		private void OnAudioFocusLostEvent(AudioFocusLostEvent @event)
 		{
-			if (@event.Args.SoundRecordAction == SoundRecordAction.Paused)
+			if (@event.Args.SoundRecordAction == SoundRecordAction.PausePlayback)
 			{
 				PauseSoundPlaybackCommand.Execute(null);
 			}
-			else if (@event.Args.SoundRecordAction == SoundRecordAction.Stopped)
+			else if (@event.Args.SoundRecordAction == SoundRecordAction.StopRecord)
 			{
 				StopSoundRecordCommand.Execute(null);
 			}

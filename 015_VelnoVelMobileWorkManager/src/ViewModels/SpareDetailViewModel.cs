@@ -241,10 +241,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         StateRules.QuantityApprovedVisible = SystemOptions.UseMaterialManager.Value && !SystemOptions.UseRequisitions.Value && StateRules.AddAndEditSparesFeatureEnabled;
         StateRules.QuantityUsedVisible = !SystemOptions.UseRequisitions.Value && StateRules.AddAndEditSparesFeatureEnabled;
       }
-      // Free text items have no price, so the unit price field is hidden for them.
-      StateRules.UnitPriceVisible = Model.ItemType != WorkTaskSpareItemType.FreeTextItem && StateRules.AddAndEditSparesFeatureEnabled;
+      // Stock items have no editable price, so the unit price field is hidden for them.
+      StateRules.UnitPriceVisible = Model.ItemType != WorkTaskSpareItemType.StockItem && StateRules.AddAndEditSparesFeatureEnabled;
 
-      StateRules.WarehouseVisible = (Model.ItemType == WorkTaskSpareItemType.FreeTextItem || Model.ItemType == WorkTaskSpareItemType.CodedNonStockItem) && StateRules.AddAndEditSparesFeatureEnabled;
+      StateRules.WarehouseVisible = (Model.ItemType == WorkTaskSpareItemType.StockItem || Model.ItemType == WorkTaskSpareItemType.CodedNonStockItem) && StateRules.AddAndEditSparesFeatureEnabled;
 
       // Editing needs both the feature and the CanEditFeedback flag passed in the navigation
       // parameters.

@@ -9,7 +9,6 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Messages;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
@@ -20,6 +19,7 @@ using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.Tasks;
 using static VelnoVel.Mobile.Core.Mxp;
+using Mxp = VelnoVel.Mobile.Core.Mxp;
 
 #endregion
 
@@ -233,7 +233,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             {
                 if (SetProperty(ref _contextMenu, value))
                     ChangePresentation(new TaskSparesContextMenuHint(this, _contextMenu));
-                SelectionState = value == TaskSparesContextMenu.Default ? SelectionState.InActive : SelectionState.Active;
+                SelectionState = value == TaskSparesContextMenu.Default ? SelectionState.None : SelectionState.Multiple;
             }
         }
 
@@ -326,7 +326,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         #region P + F
 
-        private int CurrentUserProfileConnectionId => App.State().ActiveUserProfileConnection.Id.Value;
+        private int CurrentUserProfileConnectionId => Mxp.App.State().ActiveUserProfileConnection.Id.Value;
 
         /// <summary>
         /// Setting the filter also selects the matching tag. The indexer is keyed by the enum,
@@ -384,16 +384,16 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             switch (spareItemType)
             {
                 case WorkTaskSpareItemType.StockItem:
-                    App.NavigationService().ShowAddStockItemSpareWizard(_workOrderId.Value);
+                    Mxp.App.NavigationService().ShowAddStockItemSpareWizard(_workOrderId.Value);
                     break;
                 case WorkTaskSpareItemType.CodedNonStockItem:
-                    App.NavigationService().ShowAddCodedNonStockItemSpareWizard(_workOrderId.Value);
+                    Mxp.App.NavigationService().ShowAddCodedNonStockItemSpareWizard(_workOrderId.Value);
                     break;
                 case WorkTaskSpareItemType.ContractorItem:
-                    App.NavigationService().ShowAddContractorItemSpareWizard(_workOrderId.Value);
+                    Mxp.App.NavigationService().ShowAddContractorItemSpareWizard(_workOrderId.Value);
                     break;
                 case WorkTaskSpareItemType.DirectPurchaseItem:
-                    App.NavigationService().ShowAddDirectPurchaseItemSpareWizard(_workOrderId.Value);
+                    Mxp.App.NavigationService().ShowAddDirectPurchaseItemSpareWizard(_workOrderId.Value);
                     break;
                 default:
                     throw new NotImplementedException(string.Format(@"Invalid work task spare item type: [{0}]", spareItemType));
@@ -462,7 +462,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             var fetchResults = new Notification();
             var systemOptions = await _offlineStore.Settings.FetchSystemOptionsAsync(userProfileConnectionId, fetchResults);
             if (!fetchResults.IsValid()) {
-                await ShowAlertAsync(@"SystemOptions fetch error:" + fetchResults, AlertSeverity.CriticalError);
+                await ShowAlertAsync(@"SystemOptions fetch error:" + fetchResults, AlertSeverity.Error);
             }
             return systemOptions;
         }
@@ -490,7 +490,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     FilterSpares();
                 }
                 else {
-                    await ShowAlertAsync(results.ToString(), AlertSeverity.CriticalError);
+                    await ShowAlertAsync(results.ToString(), AlertSeverity.Error);
                 }
                 // The flag is cleared after both the valid path and the alert path. An exception
                 // thrown by the store would leave it set and block later refreshes.
@@ -622,7 +622,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 FetchWorkTaskSparesAsync(_workOrderId, WorkTaskId);
             }
             else {
-                ShowAlertAsync(results.ToString(), AlertSeverity.CriticalError);
+                ShowAlertAsync(results.ToString(), AlertSeverity.Error);
             }
         }
 
@@ -780,10 +780,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 errors.AddRange(await _offlineStore.Errors.FetchErrorsAsync(ErrorPathBuilder.ForTaskSpare(spare.UserProfileConnectionId, spare.WorkOrderId, spare.Id.Value), results));
             }
             if (results.IsValid()) {
-                App.NavigationService().ShowWorkOrderErrors(errors);
+                Mxp.App.NavigationService().ShowWorkOrderErrors(errors);
             }
             else {
-                await ShowAlertAsync(results.ToString(), AlertSeverity.CriticalError);
+                await ShowAlertAsync(results.ToString(), AlertSeverity.Error);
             }
         }
 
@@ -794,7 +794,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 ToggleSelection(spareItemViewModel);
             }
             else {
-                App.NavigationService().ShowSpare(spareItemViewModel, WorkOrder.CanEditFeedback());
+                Mxp.App.NavigationService().ShowSpare(spareItemViewModel, WorkOrder.CanEditFeedback());
             }
         }
 

@@ -1,6 +1,7 @@
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
     using Core;
+    using VelnoVel.Core;
     using Core.Models;
     using Core.ViewModels;
     using Models;

@@ -9,7 +9,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
     {
         #region  Constructors
 
-        public StaffMemberLookupViewModel(StaffMemberListLookupHandler lookupHandler)
+        public StaffMemberLookupViewModel(IStaffMemberListLookupHandler lookupHandler)
             : base(lookupHandler)
         {
         }

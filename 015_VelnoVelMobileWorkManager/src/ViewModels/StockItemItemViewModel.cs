@@ -1,6 +1,7 @@
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
     using Core;
+    using VelnoVel.Core;
     using System.Windows.Input;
     using Lookups;
     using Models;

@@ -1,6 +1,7 @@
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
     using Core;
+    using VelnoVel.Core;
     using Core.Hints;
     using Core.Models;
     using Core.Navigation;
@@ -8,6 +9,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
     using Events;
     using Lookups;
     using Models;
+    using Repositories;
     using MvvmCross.Commands;
     using Resources;
     using System;
@@ -103,7 +105,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         public override async Task StartAsync()
         {
-            WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, loadSpares: true);
+            WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, useCache: true);
 
             // Spare is created fresh each start, after the work order is loaded; setting it also
             // builds the Validator. Throws if the work order has no Id.
@@ -401,7 +403,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             var criteria = new StockItemLookupCriteria(searchPhrase, WorkOrderId, Warehouse.ServerId);
             // A page size of 2 is enough to tell whether the scan matched exactly one item.
-            var options = new LookupOptions(new LookupPageSettings(pageSize: 2));
+            var options = new LookupOptions(new LookupPageSettings(take: 2));
 
             var context = new StockItemLookupContext("StockItemListLookup", AppResources.TitleStockitems, true, criteria, options)
             {

@@ -1,6 +1,7 @@
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
     using Core;
+    using VelnoVel.Core;
     using Lookups;
     using Models;
     using System.Windows.Input;

@@ -8,10 +8,8 @@ using Polly;
 using VelnoVel.Core;
 using VelnoVel.Core.Validations;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Messaging;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
-using VelnoVel.Mobile.Core.Services;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager.Events;
 using VelnoVel.Mobile.WorkManager.Features;
@@ -20,7 +18,7 @@ using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.Services;
-using MxpExtensions = VelnoVel.Mobile.WorkManager.Features.MxpExtensions;
+using MxpExtensions = VelnoVel.Mobile.WorkManager.MxpExtensions;
 
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
@@ -141,7 +139,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             UpdateStateRules();
         }
 
-        public bool CanAddAndEditSparesPhase2 => App.Features.CanAddAndEditSparesPhase2();
+        public bool CanAddAndEditSparesPhase2 => Mxp.App.Features.CanAddAndEditSparesPhase2();
 
         public TaskDetailsContextMenu ContextMenu
         {
@@ -266,7 +264,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         #region Properties
 
-        private int CurrentUserProfileConnectionId => App.State().ActiveUserProfileConnection.Id.Value;
+        private int CurrentUserProfileConnectionId => Mxp.App.State().ActiveUserProfileConnection.Id.Value;
 
         private int WorkOrderId { get; set; }
 
@@ -295,7 +293,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             WorkTask = Tasks[index + 1];
 
-            Messenger.Publish(new AnimationEvent(sender: this, data: new AnimationEventArgs(AnimationDirection.Left)));
+            Messenger.Publish(new AnimationEvent(sender: this, args: new AnimationEventArgs(AnimationDirection.Left)));
         }
 
         public void PerformStepPrevious()
@@ -316,12 +314,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             WorkTask = Tasks[index - 1];
 
-            Messenger.Publish(new AnimationEvent(sender: this, data: new AnimationEventArgs(AnimationDirection.Right)));
+            Messenger.Publish(new AnimationEvent(sender: this, args: new AnimationEventArgs(AnimationDirection.Right)));
         }
 
         public void UpdateStateRules()
         {
-            App.Dispatcher.BeginInvoke(() =>
+            Mxp.Dispatcher.BeginInvoke(() =>
             {
                 // Runs on the UI dispatcher, so the rules are computed after this call returns;
                 // callers that read StateRules straight after calling it can still see the
@@ -473,7 +471,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                         // Keeps an existing completion time. Otherwise it takes the work order's
                         // completion time, then the current time. Marking a task complete also
                         // sets the inspection as passed by default.
-                        WorkTask.CompletedOn = WorkTask.CompletedOn ?? WorkOrder.CompletedOn ?? MobileTime.Now();
+                        WorkTask.CompletedOn = WorkTask.CompletedOn ?? WorkOrder.CompletedOn ?? SystemTime.Now();
 
                         WorkTask.InspectionPassed = true;
                     }
@@ -661,7 +659,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     // tasks untouched.
                     var button = await ShowConfirmationAsync(AppResources.MessageMeterReadingAssist, AppResources.CaptionMeterReadingAssist, ConfirmationButton.YesNo);
 
-                    if (button == ConfirmationButtonResult.BtnYes)
+                    if (button == ConfirmationButtonResult.Yes)
                     {
                         // Apply the reading to all of the related tasks
 
@@ -746,7 +744,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 {
                     _scanCompletedToken = Messenger.SubscribeOnMainThread<ScanCompletedEvent>(OnScanCompleted);
 
-                    App.NavigationService().ShowScanTaskAsset(WorkTask);
+                    Mxp.App.NavigationService().ShowScanTaskAsset(WorkTask);
                 }
             }
             else
@@ -761,14 +759,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private Task ShowErrors()
         {
-            App.NavigationService().ShowTaskErrors(WorkTask);
+            Mxp.App.NavigationService().ShowTaskErrors(WorkTask);
 
             return Task.FromResult<object>(null);
         }
 
         private void ShowSpares()
         {
-            App.NavigationService().ShowSpares(WorkTask);
+            Mxp.App.NavigationService().ShowSpares(WorkTask);
         }
 
         private async Task StartWorkTask(bool isActivated)
@@ -804,12 +802,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private void ViewAssetDetails()
         {
-            App.NavigationService().ShowAssetPath(WorkTask);
+            Mxp.App.NavigationService().ShowAssetPath(WorkTask);
         }
 
         private void ViewComponentDetails()
         {
-            App.NavigationService().ShowComponentPath(WorkTask);
+            Mxp.App.NavigationService().ShowComponentPath(WorkTask);
         }
 
         #endregion

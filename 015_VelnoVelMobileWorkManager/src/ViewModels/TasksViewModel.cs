@@ -861,7 +861,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 {
                     var results = new Notification();
                     results.AddRange(await _offlineStore.WorkTasks.StartWorkTaskAsync(WorkOrder.Id.Value,
-                        workTask.Id.Value, barcodeInputMethod: barcodeInputMethod, results: results));
+                        workTask.Id.Value, reason: null, preconfiguredReasonId: null, barcodeInputMethod: barcodeInputMethod, results: results));
                     if (!results.IsValid())
                         await ShowAlertAsync($"Start work task with Id {workTask.Id} error:" +
                                              results);
@@ -1031,7 +1031,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
                 var index = newTasks.IndexOf(assetGroupItem) + 1;
                 var result = _workTasksFactory.Create(new WorkTasksFactoryContext(filterTasks,
-                    new List<WorkTaskState>(), _workTasksData, ListGroupingColumn, isToggling: true));
+                    new List<WorkTaskState>(), _workTasksData, ListGroupingColumn, groupingIsExpanded: true));
 
                 foreach (var item in result)
                     if (item.WorkTaskState.IsGroup ||
@@ -1087,7 +1087,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     var index = newTasks.IndexOf(mainTaskItem) + 1;
                     var result = _workTasksFactory.Create(new WorkTasksFactoryContext(
                         children, new List<WorkTaskState>(), _workTasksData, ListGroupingColumn,
-                        isToggling: isExpanded));
+                        groupingIsExpanded: isExpanded));
 
                     // Skips the main task itself and rows without a task. Only its children are
                     // inserted, directly after it and in factory order.

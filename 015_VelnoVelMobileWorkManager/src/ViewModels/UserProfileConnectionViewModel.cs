@@ -345,7 +345,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
       get
       {
         return
-            StartupViewValue == StartupView.Default && (
+            StartupViewValue == StartupView.None && (
             UserProfileConnection == null || UserProfileConnection.Id != null) &&
             ContextMenu == UserProfileConnectionContextMenu.Hide;
       }
@@ -356,7 +356,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
       get
       {
         return
-            StartupViewValue == StartupView.Default && (
+            StartupViewValue == StartupView.None && (
             UserProfileConnection == null || UserProfileConnection.Id != null) &&
             ContextMenu == UserProfileConnectionContextMenu.Hide;
       }
@@ -386,7 +386,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
     {
       // Android closes this screen before the login navigation and iOS closes it after, so the
       // order of these steps matters on each platform.
-      if (Mxp.App.Platform == Platform.PlatformMoniker.Android)
+      if (Mxp.App.Platform == Core.Platform.PlatformMoniker.Android)
       {
         Close();
       }
@@ -399,7 +399,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         Mxp.App.NavigationService().ShowUserProfileLoginAtStartup(UserProfileConnection.Id.Value, false, _activateUser);
       }
 
-      if (Mxp.App.Platform == Platform.PlatformMoniker.iOS)
+      if (Mxp.App.Platform == Core.Platform.PlatformMoniker.iOS)
       {
         Close();
       }
@@ -442,7 +442,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         // After a discard, a connection that was never saved has nothing left to show, so in the
         // default view the screen closes.
         if (UserProfileConnection.Id == null &&
-            StartupViewValue == StartupView.Default)
+            StartupViewValue == StartupView.None)
         {
           Close();
         }
@@ -485,9 +485,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         return;
       }
 
-      var confirmationResult = await ShowConfirmationAsync(AppResources.AlertDeleteConnectionConfirmation, AppResources.ButtonDelete, ConfirmationButton.Cancel);
+      var confirmationResult = await ShowConfirmationAsync(AppResources.AlertDeleteConnectionConfirmation, AppResources.ButtonDelete, ConfirmationButton.OkCancel);
 
-      if (confirmationResult == ConfirmationButtonResult.Accept)
+      if (confirmationResult == ConfirmationButtonResult.Ok)
       {
         // Id.Value throws for a connection that was never saved; the delete action is only shown
         // when an Id exists.
@@ -635,7 +635,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
           // An unreachable host only shows a toast; the existing list and selection are left as
           // they were.
-          var toastNotification = new ToastNotification(NetworkMonitor.GetHostStatusMessage())
+          var toastNotification = new ToastNotification(NetworkMonitor.GetHostStatusMessage(false))
           {
             Duration = ToastDuration.Long
           };

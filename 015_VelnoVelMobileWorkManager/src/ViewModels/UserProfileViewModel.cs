@@ -1,13 +1,9 @@
 using System;
 using System.Threading.Tasks;
 using VelnoVel.Core;
-using VelnoVel.CoreXp.Dal.Access;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Extensions;
-using VelnoVel.Mobile.Core.Login;
-using VelnoVel.Mobile.Core.Mvx;
 using VelnoVel.Mobile.Core.Navigation;
-using VelnoVel.Mobile.Core.Services;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.WorkManager.Commands;
@@ -197,7 +193,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 			if (StartupView == StartupView.UserProfile)
 			{
 				// Replace the view after a new user profile is saved
-				App.NavigationService().ShowCreateUserProfileConnectionAtStartup(UserProfile.Id.Value, false, _activateUserLink);
+				Mxp.App.NavigationService().ShowCreateUserProfileConnectionAtStartup(UserProfile.Id.Value, false, _activateUserLink);
 				// The connection view is shown before this one closes, so this view is replaced
 				// rather than returned to.
 				Close();
@@ -277,7 +273,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 		/// </summary>
 		private void ShowHelp()
 		{
-			App.NavigationService().ShowHelpPage(HelpPage.GettingStarted, HelpPageMode.GeneralUse);
+			Mxp.App.NavigationService().ShowHelpPage(HelpPage.GettingStarted, HelpPageMode.GeneralUse);
 		}
 
 		/// <summary>

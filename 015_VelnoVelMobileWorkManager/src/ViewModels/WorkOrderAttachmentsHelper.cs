@@ -10,13 +10,11 @@ using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Device;
 using VelnoVel.Mobile.Core.Extensions;
 using VelnoVel.Mobile.Core.Logging;
-using VelnoVel.Mobile.Core.Mvx;
 using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Notifications.Alerts;
 using VelnoVel.Mobile.Core.Notifications.Toasts;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager.Events;
-using VelnoVel.Mobile.WorkManager.Extensions;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Plugins;
 using VelnoVel.Mobile.WorkManager.Resources;
@@ -66,7 +64,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				var toastNotification = new ToastNotification(workOrderDocument.Name + " " + AppResources.Added);
 				await Notifications.ShowToastAsync(toastNotification);
 			} else {
-				var alert = Alert.WithSeverity(results.ToString(), AlertSeverity.Caution);
+				var alert = Alert.WithSeverity(results.ToString(), AlertSeverity.Warning);
 				await Notifications.ShowNotificationAsync(alert);
 			}
 		}
@@ -81,7 +79,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
 			// The "hh" format is a 12-hour clock, so photos taken twelve hours apart within a day
 			// get the same name.
-			var filename = $"{WorkOrder.Code}_{MobileTime.LocalNow().ToString("yyyyMMddhhmmss")}{".jpg"}";
+			var filename = $"{WorkOrder.Code}_{SystemTime.LocalNow().ToString("yyyyMMddhhmmss")}{".jpg"}";
 			await CreateWorkOrderDocumentFromContent(content, filename);
 		}
 
@@ -142,13 +140,13 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 					if(stream && streamEmpty) {
 						result = false;
 						notification.Add(new NotificationItem(string.Format(AppResources.RequestedFileDoesNotExist, pickerResult.Path)));
-						var alert = Alert.WithSeverity(notification.ToString(), AlertSeverity.Caution);
+						var alert = Alert.WithSeverity(notification.ToString(), AlertSeverity.Warning);
 						await ShowAlertAsync(alert);
 					}
 
 				} else if(!pickerResult.ResultReasons.IsValid()) {
 					result = false;
-					var alert = Alert.WithSeverity(pickerResult.ResultReasons.ToStringWithLineFeeds(), AlertSeverity.Caution);
+					var alert = Alert.WithSeverity(pickerResult.ResultReasons.ToStringWithLineFeeds(), AlertSeverity.Warning);
 					await ShowAlertAsync(alert);
 				}
 			} else {
@@ -279,7 +277,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 						// allowed file type.
 						bool validated = await ValidateFileAttachmentAsync(userProfileConnectionId, extension, null, length, results);
 						if(!validated) {
-							var alert = Alert.WithSeverity(results.ToStringWithLineFeeds(), AlertSeverity.Caution);
+							var alert = Alert.WithSeverity(results.ToStringWithLineFeeds(), AlertSeverity.Warning);
 							await ShowAlertAsync(alert);
 						} else {
 							if(attachToWorkOrder) {

@@ -10,7 +10,7 @@ using VelnoVel.Core.Validations;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Hints;
 using VelnoVel.Mobile.Core.Models;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications.Input;
 using VelnoVel.Mobile.Core.ViewModels;
@@ -201,14 +201,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         public IAppPermissions AppPermissions { get; }
 
-        public bool CanAddWorkOrderTypeOfWork => FeatureExtensions.CanAddWorkOrderTypeOfWork(App.Features);
+        public bool CanAddWorkOrderTypeOfWork => FeatureExtensions.CanAddWorkOrderTypeOfWork(Mxp.App.Features);
         /// <summary>
         /// Depends on the upload-temporary-documents feature rather than a feature specific to
         /// staff assignment.
         /// </summary>
-        public bool CanAssignStaffMember => FeatureExtensions.CanUploadServerTemporaryDocuments(App.Features);
+        public bool CanAssignStaffMember => FeatureExtensions.CanUploadServerTemporaryDocuments(Mxp.App.Features);
 
-        private int CurrentUserProfileConnectionId => App.State().ActiveUserProfileConnection.Id.Value;
+        private int CurrentUserProfileConnectionId => Mxp.App.State().ActiveUserProfileConnection.Id.Value;
 
         public int DeviceAssetCount
         {
@@ -297,7 +297,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             set => SetProperty(ref _workOrderAssignToUserMessage, value);
         }
 
-        private UserProfileConnection UserProfileConnection => App.State().ActiveUserProfileConnection;
+        private UserProfileConnection UserProfileConnection => Mxp.App.State().ActiveUserProfileConnection;
 
         public override async void WizardStepErrorsOccured(int errorCount)
         {
@@ -348,7 +348,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             IWorkOrderAttachmentsHelper attach = IoC.Resolve<IWorkOrderAttachmentsHelper>(takePhotoParam);
             // The hh format gives a 12-hour clock with no AM/PM marker, so a photo taken at 01:00
             // and one taken at 13:00 in the same minute and second get the same default name.
-            string fileName = WorkOrder.Code + "_" + MobileTime.LocalNow().ToString("yyyyMMddhhmmss") + ".jpg";
+            string fileName = WorkOrder.Code + "_" + SystemTime.LocalNow().ToString("yyyyMMddhhmmss") + ".jpg";
             Plugin.Media.Abstractions.MediaFile mediaFile = await attach.TakePhotoAsync(UserProfileConnection.Id.Value, results);
 
             // An empty or cancelled prompt keeps the default name. Typed text is passed through
@@ -391,7 +391,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 Messenger.SubscribeOnMainThread<WorkOrderCreateSoundRecordEvent>(
                     OnSoundRecordingUpdated);
             // TempFileId is read here and advances the counter even if no recording is returned.
-            App.NavigationService().ShowRecordSound(WorkOrder, TempFileId);
+            Mxp.App.NavigationService().ShowRecordSound(WorkOrder, TempFileId);
         }
 
         #endregion New
@@ -866,14 +866,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             WorkOrder.IsMine = !IsAllocatedToUser;
             _staffMemberLookupToken = Messenger.SubscribeOnMainThread<StaffMemberLookupCompletedEvent>(
                 OnStaffMemberLookupCompleted);
-            App.NavigationService().ShowStaffMemberLookup();
+            Mxp.App.NavigationService().ShowStaffMemberLookup();
         }
 
         private void ViewTypeOfWork()
         {
             _typeOfWorkLookupToken = Messenger.SubscribeOnMainThread<TypeOfWorkLookupCompletedEvent>(
                 OnTypeOfWorkLookupCompleted);
-            App.NavigationService().ShowTypeOfWorkLookup();
+            Mxp.App.NavigationService().ShowTypeOfWorkLookup();
         }
 
         #endregion Private helper methods

@@ -98,8 +98,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				// time, owned by the active user profile connection.
 				Model = new WorkOrderDowntime
 				{
-					DownFrom = MobileTime.UtcNow(),
-					DownTo = MobileTime.UtcNow(),
+					DownFrom = SystemTime.UtcNow(),
+					DownTo = SystemTime.UtcNow(),
 					ParentId = _workOrderId,
 					UserProfileConnectionId = CurrentUserProfileConnectionId,
 				};

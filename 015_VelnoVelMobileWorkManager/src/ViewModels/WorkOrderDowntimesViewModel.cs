@@ -1,7 +1,6 @@
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
-using VelnoVel.Core.Extensions;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.ViewModels;
@@ -409,7 +408,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void SelectWorkOrderDowntime(WorkOrderDowntimeItemViewModel workOrderDowntimeItemViewModel)
         {
             // Selecting any item switches the list into editing mode before toggling that item.
-            SelectionState = SelectionState.Editing;
+            SelectionState = SelectionState.Multiple;
             ToggleSelection(workOrderDowntimeItemViewModel);
         }
 
@@ -444,8 +443,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             StateRules.CanAddWorkOrderDowntime = WorkOrder?.CanEditFeedback() ?? false;
 
             ContextMenu = StateRules.CanAddWorkOrderDowntime
-                ? WorkOrderDowntimesContextMenu.New
-                : WorkOrderDowntimesContextMenu.Hide;
+                ? WorkOrderDowntimesContextMenu.ShowAddButton
+                : WorkOrderDowntimesContextMenu.HideAddButton;
             ChangePresentation(new WorkOrderDowntimesGeneralHint(this,
                 WorkOrderDowntimesGeneral.ShowTitle));
         }

@@ -195,9 +195,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             }
             else
             {
-                // A UserProfileConnection classification fetches by connection id alone; every
+                // A General classification (ShowAllErrors) fetches by connection id alone; every
                 // other classification passes the whole path.
-                if (_errorPath.Classification == ErrorClassification.UserProfileConnection)
+                if (_errorPath.Classification == ErrorClassification.General)
                 {
                     workOrderErrors = await _errorRepository.FetchErrorsForUserProfileConnectionAsync(_errorPath.UserProfileConnectionId, results);
                 }
@@ -219,7 +219,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				// The errors screen closes before the login screen is shown. This assumes an
 				// active user profile connection whose Id has a value.
 				Close();
-				App.NavigationService().ShowUserProfileLogin(App.State().ActiveUserProfileConnection.Id.Value);
+				Mxp.App.NavigationService().ShowUserProfileLogin(Mxp.App.State().ActiveUserProfileConnection.Id.Value);
             }
         }
 

@@ -7,8 +7,8 @@ using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
 using System.Threading.Tasks;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Messages;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
+using Mxp = VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.WorkManager;
@@ -133,8 +133,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             await FetchSystemOptionAsync();
         }
 
-        public bool CanAddAndEditSparesPhase2 => App.Features.CanAddAndEditSparesPhase2();
-        public bool CanDoFailureAnalysis => App.Features.CanAddWorkOrderFailureAnalysis();
+        public bool CanAddAndEditSparesPhase2 => Mxp.App.Features.CanAddAndEditSparesPhase2();
+        public bool CanDoFailureAnalysis => Mxp.App.Features.CanAddWorkOrderFailureAnalysis();
         public bool CanEditFeedback => WorkOrder?.CanEditFeedback() ?? false;
 
         public WorkOrderContextMenu ContextMenu
@@ -168,9 +168,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             set => Model = value;
         }
 
-        public bool CanAddDowntimes => App.Features.CanAddDowntimes();
+        public bool CanAddDowntimes => Mxp.App.Features.CanAddDowntimes();
 
-        public bool CanAddWorkOrderTypeOfWork => App.Features.CanAddWorkOrderTypeOfWork();
+        public bool CanAddWorkOrderTypeOfWork => Mxp.App.Features.CanAddWorkOrderTypeOfWork();
 
         /// <summary>
         /// A count reported by the downtimes screen takes precedence over the stored one; with
@@ -461,7 +461,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private Task ShowErrors()
         {
-            var navigationService = App.NavigationService();
+            var navigationService = Mxp.App.NavigationService();
             navigationService.ShowWorkOrderErrors(WorkOrder);
             return Task.FromResult((object)null);
         }
@@ -483,7 +483,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // Set before navigating so changes raised while the analysis screen is open are
             // ignored.
             _suspendOnPropertyChangeOccurred = true;
-            var navigationService = App.NavigationService();
+            var navigationService = Mxp.App.NavigationService();
             navigationService.ShowFailureAnalysis(workOrderId);
         }
 
@@ -491,7 +491,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             _typeOfWorkLookupToken = Messenger.SubscribeOnMainThread<TypeOfWorkLookupCompletedEvent>(OnTypeOfWorkLookupCompleted);
 
-            var navigationService = App.NavigationService();
+            var navigationService = Mxp.App.NavigationService();
             navigationService.ShowTypeOfWorkLookup();
         }
 
@@ -504,7 +504,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             }
 
             var workOrderId = WorkOrder.Id.Value;
-            var navigationService = App.NavigationService();
+            var navigationService = Mxp.App.NavigationService();
             navigationService.ShowWorkOrderDowntimes(workOrderId);
         }
 

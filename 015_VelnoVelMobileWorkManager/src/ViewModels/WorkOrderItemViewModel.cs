@@ -1,6 +1,6 @@
 using MvvmCross.Commands;
 using VelnoVel.Mobile.Core;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Models;
 using VelnoVel.Mobile.WorkManager.Features;
@@ -72,7 +72,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private void ShowErrors()
         {
-            var navigationService = App.NavigationService();
+            var navigationService = Mxp.App.NavigationService();
             navigationService.ShowWorkOrderErrors(this.WorkOrder);
         }
     }

@@ -22,7 +22,7 @@ namespace VelnoVel.Mobile.WorkManager.Database.Migrations
             // script for the first time.
             MigrationUtils.AddColumnsInTable(cnn,
                 SqlConstants.SqlCreateTableWorkOrderChangeLog,
-                nameof(WorkOrderChangeLog),
+                DatabaseTableNames.SqlTableNameWorkOrderChangeLog,
                 new List<string>
                 {
                     "BarCodeInputMethod",

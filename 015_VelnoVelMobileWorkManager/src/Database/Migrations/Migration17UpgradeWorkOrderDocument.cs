@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager.Database.Migrations;
+using VelnoVel.Mobile.WorkManager.Models;
 
 namespace VelnoVel.Mobile.WorkManager.Database.Migrations
 {
@@ -41,7 +42,7 @@ namespace VelnoVel.Mobile.WorkManager.Database.Migrations
             // foreign keys are enforced.
             MigrationUtils.AddColumnsInTable(cnn,
                 SqlConstants.SqlCreateTableWorkOrderOfflineState,
-                nameof(WorkOrderOfflineState),
+                DatabaseTableNames.SqlTableNameWorkOrderOfflineState,
                 new List<string> 
                 {
                     "StaffId",

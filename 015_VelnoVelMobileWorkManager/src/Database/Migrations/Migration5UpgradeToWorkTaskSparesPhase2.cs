@@ -335,15 +335,15 @@ CREATE TABLE WorkOrderChangeLog (
             // time against a database that already has the table throws.
             cnn.Execute(SqlConstants.SqlCreateTableLookupWorkOrderPreconfiguredReasons);
 
-            // resetTable is set only for the change log. It is the one table here whose new column
-            // carries a foreign key.
+            // The change log is rebuilt and its former table dropped. It is the one table here whose new
+            // column carries a foreign key.
             MigrationUtils.AddColumnsInTable(
                   cnn, SqlConstants.SqlCreateTableWorkOrderChangeLog, "WorkOrderChangeLog",
                   new List<string>
                    {
                         "PreconfiguredReasonId",
                     },
-                  resetTable: true
+                  dropFormer: true
             );
         }
     }

@@ -135,7 +135,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
                         JOIN WorkOrders W ON (W.Id = WOD.ParentId)
                         LEFT JOIN TimeLossReasons TLROS ON (TLROS.Id = WODOS.TimeLossReasonId)
                         LEFT JOIN TimeLossReasons TLR ON (TLR.Id = WOD.TimeLossReasonId)
-                        LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.WorkOrderDowntimeId = WOD.Id) AND (WCL.Change = {(int)WorkOrderChangeTrackingType.WorkOrderDowntime}))
+                        LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.WorkOrderDowntimeId = WOD.Id) AND (WCL.Change = {(int)ChangeType.DeleteWorkOrderDowntime}))
                 WHERE 
                     {whereClause}";
 

@@ -246,7 +246,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
                             {2}
                         ORDER BY
                             Name",
-                properties.TrimEnd(','), (int)WorkOrderChange.WorkOrderDocumentDeleted, whereClause);
+                properties.TrimEnd(','), (int)ChangeType.DeleteDocument, whereClause);
             return sql;
         }
 

@@ -222,7 +222,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
                             LEFT JOIN Suppliers S ON (S.Id = WTS.SupplierId)
                             LEFT JOIN Warehouses WH ON (WH.Id = WTS.WarehouseId)
                             LEFT JOIN Units U ON (U.Id = WTS.UnitId)
-                            LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.TaskSpareId = WTS.Id) AND (WCL.Change = {(int)OfflineStateChanges.WorkOrderSpareDeleted}))
+                            LEFT JOIN WorkOrderChangeLog WCL ON ((WCL.TaskSpareId = WTS.Id) AND (WCL.Change = {(int)ChangeType.DeleteTaskSpare}))
                 WHERE 
                             {whereClause}";
         }

@@ -2,6 +2,7 @@
 // intent and drives its lifecycle; it holds a window with the content view, the options menu and an action mode.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -398,6 +399,9 @@ namespace Android.App
             State = LifecycleState.Destroyed;
             IsDestroyed = true;
             Window.SetAttached(false);
+            lock (HostDevice.Dialogs)
+                foreach (var leaked in HostDevice.Dialogs.Where(d => d.IsShowing && d.OwnerActivity == this).ToList())
+                    leaked.Hide();
         }
 
         internal void PerformNewIntent(Intent intent)

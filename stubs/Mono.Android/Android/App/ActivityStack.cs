@@ -52,6 +52,12 @@ namespace Android.App
 
         internal void Finish(Activity activity) => Post(() => DoFinish(activity));
 
+        internal void DestroyNow(Activity activity)
+        {
+            PendingExternal = null;
+            Destroy(activity);
+        }
+
         internal void MoveToBack() => Post(() =>
         {
             var top = Top;

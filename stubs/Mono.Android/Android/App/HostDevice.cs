@@ -111,7 +111,8 @@ namespace Android.App
             var context = new LooperSynchronizationContext(Looper.MainLooper);
             Application.SynchronizationContext = context;
             SynchronizationContext.SetSynchronizationContext(context);
-            var appType = appAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ApplicationAttribute>() != null)
+            var appType = ManifestType(Manifest?.Element("application"))
+                          ?? appAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ApplicationAttribute>() != null)
                           ?? appAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                           ?? typeof(Application);
             var theme = appType.GetCustomAttribute<ApplicationAttribute>()?.Theme;
@@ -122,6 +123,35 @@ namespace Android.App
             ResourceIdManager.UpdateIdValues();
             AndroidEnvironment.Run(app.OnCreate);
             return app;
+        }
+
+        /// <summary>
+        /// Stops the app (its activities are destroyed, services stopped) and forgets it and all that was recorded, so that
+        /// Launch can start an app again (e.g. in the next test).
+        /// </summary>
+        public static void Shutdown()
+        {
+            foreach (var activity in Activities.Reverse())
+                AndroidEnvironment.Run(() => ActivityManagerImpl.DestroyNow(activity));
+            foreach (var service in RunningServices.Values.ToList())
+                StopService(service);
+            lock (Receivers)
+                Receivers.Clear();
+            Application = null;
+            AppAssembly = null;
+            ThemeName = null;
+            _manifest = null;
+            _manifestRead = false;
+            Vibrations = 0;
+            foreach (var list in new System.Collections.IList[] { Toasts, Snackbars, Dialogs, Alarms, StartedIntents })
+                lock (list)
+                    list.Clear();
+            lock (Notifications)
+                Notifications.Clear();
+            Looper.MainLooper?.Remove(_ => true);
+            ResourceIdManager.Reset();
+            ResourceTable.Reset();
+            ResourceTable.ApplicationAssembly = null;
         }
 
         /// <summary>Starts the launcher activity (the [Activity(MainLauncher = true)] or MAIN/LAUNCHER one) and runs what is due.</summary>
@@ -208,8 +238,9 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Chooses a menu item by id: in the action mode's menu if one is open, else the top activity's options menu
-        /// (android.R.id.home is the Up button). Returns false if there is no such enabled item.
+        /// Chooses a menu item by id: in the action mode's menu if one is open, else the top activity's options menu.
+        /// android.R.id.home is the Up/drawer button: the support toolbar's navigation button when it has a handler (a
+        /// drawer toggle), else the Home item given to the activity. Returns false if nothing took the item.
         /// </summary>
         public static bool SelectMenuItem(int itemId)
         {
@@ -221,6 +252,11 @@ namespace Android.App
             {
                 if (activity.CurrentActionMode?.Menu.FindItem(itemId) != null)
                     done = activity.CurrentActionMode.Menu.PerformIdentifierAction(itemId, MenuPerformFlags.None);
+                else if (itemId == Android.Resource.Id.Home && (activity as AndroidX.AppCompat.App.AppCompatActivity)?.SupportToolbar is { HasNavigationHandler: true } toolbar)
+                {
+                    toolbar.PerformNavigationClick();
+                    done = true;
+                }
                 else if (itemId == Android.Resource.Id.Home)
                     done = activity.OnMenuItemSelected(new Menu(activity).Add(0, itemId, 0, null));
                 else
@@ -308,8 +344,24 @@ namespace Android.App
             }
         }
 
+        private static string ManifestName(XElement element) => (string)element.Attribute(XName.Get("name", ResourceTable.AndroidNs));
+
+        /// <summary>The class a manifest component names (android:name; ".X" is in the package), as Android loads it; null without a name.</summary>
+        private static Type ManifestType(XElement component)
+        {
+            var name = component == null ? null : ManifestName(component);
+            if (name == null)
+                return null;
+            name = name.StartsWith(".", StringComparison.Ordinal) ? PackageName + name : name;
+            return AppAssembly.GetType(name) ?? throw new Java.Lang.RuntimeException("Unable to instantiate " + name + ": class not found");
+        }
+
         internal static Type FindLauncherActivity()
         {
+            var launcher = Manifest?.Element("application")?.Elements("activity").FirstOrDefault(a => a.Elements("intent-filter").Any(f =>
+                f.Elements("action").Any(e => ManifestName(e) == Intent.ActionMain) && f.Elements("category").Any(e => ManifestName(e) == Intent.CategoryLauncher)));
+            if (launcher != null)
+                return ManifestType(launcher);
             var types = AppAssembly?.GetTypes().Where(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract).ToList() ?? new List<Type>();
             return types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                    ?? types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f =>

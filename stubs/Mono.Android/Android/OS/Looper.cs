@@ -125,23 +125,13 @@ namespace Android.OS
 
         public bool Post(Action action) => PostDelayed(action, 0);
 
-        public bool Post(Java.Lang.IRunnable runnable) => PostDelayed(runnable, 0);
-
         public bool PostDelayed(Action action, long delayMillis)
         {
             Looper.Enqueue(action, delayMillis, (this, (object)action));
             return true;
         }
 
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis)
-        {
-            Looper.Enqueue(runnable.Run, delayMillis, (this, (object)runnable));
-            return true;
-        }
-
         public void RemoveCallbacks(Action action) => Looper.Remove(i => i.Owner is (Handler h, object a) && h == this && Equals(a, action));
-
-        public void RemoveCallbacks(Java.Lang.IRunnable runnable) => Looper.Remove(i => i.Owner is (Handler h, object a) && h == this && a == runnable);
 
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(i => i.Owner is (Handler h, object) && h == this);
     }

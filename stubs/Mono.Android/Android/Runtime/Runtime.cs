@@ -118,6 +118,8 @@ namespace Android.Runtime
     {
         private static bool _done;
 
+        internal static void Reset() => _done = false;
+
         /// <summary>Calls the application's Resource.UpdateIdValues() once, so library Resource fields get the app's ids.</summary>
         public static void UpdateIdValues()
         {

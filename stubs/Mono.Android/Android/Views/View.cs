@@ -473,6 +473,5 @@ namespace Android.Views
 
             public MotionEvent Event { get; }
         }
-
     }
 }

@@ -26,8 +26,6 @@ namespace Android.Webkit
     {
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
 
-        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url.ToString());
-
         public virtual void OnPageStarted(WebView view, string url, Bitmap favicon)
         {
         }
@@ -35,11 +33,6 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url)
         {
         }
-    }
-
-    public interface IWebResourceRequest : Android.Runtime.IJavaObject
-    {
-        Android.Net.Uri Url { get; }
     }
 
     public class WebView : FrameLayout

@@ -44,7 +44,6 @@ namespace Android.Widget
                 try
                 {
                     CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
-                    _listener?.OnCheckedChanged(this, value);
                 }
                 finally
                 {
@@ -54,10 +53,6 @@ namespace Android.Widget
         }
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
-        private IOnCheckedChangeListener _listener;
-
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _listener = listener;
 
         public virtual void Toggle() => Checked = !Checked;
 
@@ -75,11 +70,6 @@ namespace Android.Widget
             }
 
             public bool IsChecked { get; }
-        }
-
-        public interface IOnCheckedChangeListener : IJavaObject
-        {
-            void OnCheckedChanged(CompoundButton buttonView, bool isChecked);
         }
     }
 
@@ -109,17 +99,6 @@ namespace Android.Widget
         public string TextOn { get; set; }
 
         public string TextOff { get; set; }
-    }
-
-    public class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context)
-        {
-        }
-
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
     }
 
     /// <summary>A radio button only turns on when tapped; its group turns the others off.</summary>

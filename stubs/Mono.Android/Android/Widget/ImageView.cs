@@ -34,8 +34,6 @@ namespace Android.Widget
 
         public ColorStateList ImageTintList { get; set; }
 
-        public ScaleType ScaleType { get; private set; } = ScaleType.FitCenter;
-
         public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId);
 
         public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
@@ -45,17 +43,6 @@ namespace Android.Widget
         public void SetColorFilter(Color color) => Drawable?.SetColorFilter(new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop));
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => Drawable?.SetColorFilter(new PorterDuffColorFilter(color, mode));
-
-        public void SetScaleType(ScaleType scaleType) => ScaleType = scaleType;
-    }
-
-    public sealed class ScaleType : Java.Lang.Object
-    {
-        public static readonly ScaleType Center = new ScaleType();
-        public static readonly ScaleType CenterCrop = new ScaleType();
-        public static readonly ScaleType CenterInside = new ScaleType();
-        public static readonly ScaleType FitCenter = new ScaleType();
-        public static readonly ScaleType FitXy = new ScaleType();
     }
 
     public class ImageButton : ImageView

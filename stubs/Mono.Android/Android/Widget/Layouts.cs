@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android (Android host): layout containers (LinearLayout, FrameLayout, RelativeLayout, ScrollView,
-// TableRow, ViewAnimator/ViewSwitcher). They hold children; there is no measuring.
+// Stand-in for Mono.Android (Android host): layout containers (LinearLayout, FrameLayout, ScrollView, TableRow,
+// ViewAnimator/ViewSwitcher). They hold children; there is no measuring.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -119,21 +119,6 @@ namespace Android.Widget
         }
     }
 
-    public class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context) : this(context, null)
-        {
-        }
-
-        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-    }
-
     public class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : this(context, null)
@@ -149,18 +134,6 @@ namespace Android.Widget
         public void ScrollTo(int x, int y) => ScrollY = y;
 
         public void SmoothScrollTo(int x, int y) => ScrollY = y;
-
-        public bool FullScroll(FocusSearchDirection direction)
-        {
-            ScrollY = direction == FocusSearchDirection.Up ? 0 : int.MaxValue;
-            return true;
-        }
-    }
-
-    public enum FocusSearchDirection
-    {
-        Up = 33,
-        Down = 130
     }
 
     public class HorizontalScrollView : FrameLayout
@@ -171,18 +144,6 @@ namespace Android.Widget
 
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-        }
-    }
-
-    public class TableLayout : LinearLayout
-    {
-        public TableLayout(Context context) : this(context, null)
-        {
-        }
-
-        public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Orientation = Orientation.Vertical;
         }
     }
 
@@ -250,17 +211,6 @@ namespace Android.Widget
         }
 
         public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class ViewFlipper : ViewAnimator
-    {
-        public ViewFlipper(Context context) : this(context, null)
-        {
-        }
-
-        public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }

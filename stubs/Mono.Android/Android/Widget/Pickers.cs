@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (Android host): DatePicker and TimePicker widgets (hold a date/time, raise changes).
+// Stand-in for Mono.Android (Android host): DatePicker and TimePicker widgets (they hold a date / a time).
 using System;
 using Android.Content;
 using Android.Util;
@@ -30,32 +30,7 @@ namespace Android.Widget
 
         public int DayOfMonth => _date.Day;
 
-        public event EventHandler<DateChangedEventArgs> DateChanged;
-
-        public void UpdateDate(int year, int month, int dayOfMonth)
-        {
-            var date = new DateTime(year, month + 1, dayOfMonth);
-            if (date == _date)
-                return;
-            _date = date;
-            DateChanged?.Invoke(this, new DateChangedEventArgs(year, month, dayOfMonth));
-        }
-
-        public class DateChangedEventArgs : EventArgs
-        {
-            public DateChangedEventArgs(int year, int monthOfYear, int dayOfMonth)
-            {
-                Year = year;
-                MonthOfYear = monthOfYear;
-                DayOfMonth = dayOfMonth;
-            }
-
-            public int Year { get; }
-
-            public int MonthOfYear { get; }
-
-            public int DayOfMonth { get; }
-        }
+        public void UpdateDate(int year, int month, int dayOfMonth) => _date = new DateTime(year, month + 1, dayOfMonth);
     }
 
     public class TimePicker : FrameLayout
@@ -83,27 +58,6 @@ namespace Android.Widget
             set => SetTime(_hour, value);
         }
 
-        public event EventHandler<TimeChangedEventArgs> TimeChanged;
-
-        private void SetTime(int hour, int minute)
-        {
-            if (hour == _hour && minute == _minute)
-                return;
-            (_hour, _minute) = (hour, minute);
-            TimeChanged?.Invoke(this, new TimeChangedEventArgs(hour, minute));
-        }
-
-        public class TimeChangedEventArgs : EventArgs
-        {
-            public TimeChangedEventArgs(int hourOfDay, int minute)
-            {
-                HourOfDay = hourOfDay;
-                Minute = minute;
-            }
-
-            public int HourOfDay { get; }
-
-            public int Minute { get; }
-        }
+        private void SetTime(int hour, int minute) => (_hour, _minute) = (hour, minute);
     }
 }

@@ -96,19 +96,13 @@ namespace Android.Widget
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 
-        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
-
-        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
-
         public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => _listener = l;
 
         /// <summary>A user's drag to the value: start tracking, the change (fromUser), stop tracking.</summary>
         public void DragTo(int progress)
         {
-            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
             _listener?.OnStartTrackingTouch(this);
             SetProgressInternal(progress, true);
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
             _listener?.OnStopTrackingTouch(this);
         }
 
@@ -141,26 +135,6 @@ namespace Android.Widget
             public int Progress { get; }
 
             public bool FromUser { get; }
-        }
-
-        public class StartTrackingTouchEventArgs : EventArgs
-        {
-            public StartTrackingTouchEventArgs(SeekBar seekBar)
-            {
-                SeekBar = seekBar;
-            }
-
-            public SeekBar SeekBar { get; }
-        }
-
-        public class StopTrackingTouchEventArgs : EventArgs
-        {
-            public StopTrackingTouchEventArgs(SeekBar seekBar)
-            {
-                SeekBar = seekBar;
-            }
-
-            public SeekBar SeekBar { get; }
         }
     }
 }

@@ -196,19 +196,6 @@ namespace AndroidX.Preference
 
         public override string ToString() => string.Join(" ", new[] { _title, _summary }.Where(s => !string.IsNullOrEmpty(s)));
 
-        public class PreferenceClickEventArgs : EventArgs
-        {
-            public PreferenceClickEventArgs(bool handled, Preference preference)
-            {
-                Handled = handled;
-                Preference = preference;
-            }
-
-            public bool Handled { get; set; }
-
-            public Preference Preference { get; }
-        }
-
         public class PreferenceChangeEventArgs : EventArgs
         {
             public PreferenceChangeEventArgs(bool handled, Preference preference, Java.Lang.Object newValue)
@@ -223,6 +210,19 @@ namespace AndroidX.Preference
             public Preference Preference { get; }
 
             public Java.Lang.Object NewValue { get; }
+        }
+
+        public class PreferenceClickEventArgs : EventArgs
+        {
+            public PreferenceClickEventArgs(bool handled, Preference preference)
+            {
+                Handled = handled;
+                Preference = preference;
+            }
+
+            public bool Handled { get; set; }
+
+            public Preference Preference { get; }
         }
     }
 
@@ -332,9 +332,7 @@ namespace AndroidX.Preference
 
         protected override void OnClick()
         {
-            var newValue = !Checked;
-            if (CallChangeListener(new Java.Lang.String(newValue ? "true" : "false")))
-                Checked = newValue;
+            Checked = !Checked;
         }
 
         protected override void OnSetInitialValue(string defaultValue) => Checked = GetPersistedBoolean(defaultValue == "true");
@@ -347,20 +345,6 @@ namespace AndroidX.Preference
         }
 
         public SwitchPreferenceCompat(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class SwitchPreference : TwoStatePreference
-    {
-        public SwitchPreference(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    public class CheckBoxPreference : TwoStatePreference
-    {
-        public CheckBoxPreference(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }
@@ -464,55 +448,5 @@ namespace AndroidX.Preference
             var id = raw == null ? 0 : ResourceTable.IdOfReference(raw);
             return id == 0 ? null : context.Resources.GetStringArray(id);
         }
-    }
-
-    public class EditTextPreference : DialogPreference
-    {
-        private string _text;
-
-        public EditTextPreference(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public string Text
-        {
-            get => _text;
-            set
-            {
-                _text = value;
-                PersistString(value);
-                NotifyChanged();
-            }
-        }
-
-        protected override void OnSetInitialValue(string defaultValue) => Text = GetPersistedString(defaultValue);
-    }
-
-    public class SeekBarPreference : Preference
-    {
-        private int _value;
-
-        public SeekBarPreference(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Max = int.TryParse(attrs == null ? null : Attr(attrs, "max"), out var max) ? max : 100;
-            Min = int.TryParse(attrs == null ? null : Attr(attrs, "min"), out var min) ? min : 0;
-        }
-
-        public int Max { get; set; }
-
-        public int Min { get; set; }
-
-        public int Value
-        {
-            get => _value;
-            set
-            {
-                _value = Math.Clamp(value, Min, Max);
-                PersistInt(_value);
-                NotifyChanged();
-            }
-        }
-
-        protected override void OnSetInitialValue(string defaultValue) => Value = GetPersistedInt(int.TryParse(defaultValue, out var v) ? v : 0);
     }
 }

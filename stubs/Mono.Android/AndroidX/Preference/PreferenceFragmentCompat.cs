@@ -139,7 +139,6 @@ namespace AndroidX.Preference
             AndroidX.Fragment.App.DialogFragment dialog = preference switch
             {
                 ListPreference => ListPreferenceDialogFragmentCompat.NewInstance(preference.Key),
-                EditTextPreference => null,
                 _ => null
             };
             if (dialog == null)

@@ -67,23 +67,6 @@ namespace Java.Lang
         public override string ToString() => Value?.ToString();
     }
 
-    public interface IRunnable : IJavaObject
-    {
-        void Run();
-    }
-
-    public class Runnable : Object, IRunnable
-    {
-        private readonly Action _action;
-
-        public Runnable(Action action)
-        {
-            _action = action;
-        }
-
-        public virtual void Run() => _action?.Invoke();
-    }
-
     public class Class : Object
     {
         private Class(Type type)

@@ -57,6 +57,8 @@ namespace Android.Content.Res
 
         public int GetColor(int index, int defValue) => Value(index) is { } v ? ResourceTable.ParseColor(v) : defValue;
 
+        public Android.Graphics.Color GetColor(int index, Android.Graphics.Color defValue) => new Android.Graphics.Color(GetColor(index, defValue.ToArgb()));
+
         public float GetDimension(int index, float defValue) => Value(index) is { } v ? ResourceTable.ParseDimension(v) : defValue;
 
         public int GetDimensionPixelSize(int index, int defValue) => Value(index) is { } v ? (int)Math.Round(ResourceTable.ParseDimension(v)) : defValue;

@@ -43,7 +43,6 @@ namespace Android.Views.Animations
         public bool HasEnded { get; private set; }
 
         internal void RunOn(View view) => HasEnded = true;
-
     }
 
     public static class AnimationUtils

@@ -3,7 +3,6 @@ using System;
 using Android.App;
 using Android.Views;
 
-
 namespace AndroidX.AppCompat.App
 {
     public class ActionBarDrawerToggle : Java.Lang.Object, AndroidX.DrawerLayout.Widget.DrawerLayout.IDrawerListener

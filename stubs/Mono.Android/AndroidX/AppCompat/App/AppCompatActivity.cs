@@ -27,8 +27,12 @@ namespace AndroidX.AppCompat.App
         /// <summary>The action bar: the Toolbar set with SetSupportActionBar, else the window's own title bar (none with NoTitle).</summary>
         public ActionBar SupportActionBar => _actionBar ??= _noTitle ? null : new ActionBar(this, null);
 
+        /// <summary>The Toolbar given to SetSupportActionBar (null if none).</summary>
+        internal AndroidX.AppCompat.Widget.Toolbar SupportToolbar { get; private set; }
+
         public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
         {
+            SupportToolbar = toolbar;
             _actionBar = toolbar == null ? null : new ActionBar(this, toolbar);
             if (toolbar != null && Title != null && toolbar.Title == null)
                 toolbar.Title = Title;

@@ -55,10 +55,6 @@ namespace AndroidX.AppCompat.Widget
 
         public int MaxWidth { get; set; }
 
-        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-
-        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
-
         public void SetOnQueryTextListener(IOnQueryTextListener listener) => _listener = listener;
 
         public void SetIconifiedByDefault(bool iconified) => Iconified = iconified;
@@ -91,8 +87,6 @@ namespace AndroidX.AppCompat.Widget
             if (text == _oldQuery)
                 return;
             _oldQuery = text;
-            var args = new QueryTextChangeEventArgs(false, text);
-            QueryTextChange?.Invoke(this, args);
             _listener?.OnQueryTextChange(text);
         }
 
@@ -101,9 +95,7 @@ namespace AndroidX.AppCompat.Widget
             var text = _query.Text;
             if (string.IsNullOrEmpty(text))
                 return;
-            var args = new QueryTextSubmitEventArgs(false, text);
-            QueryTextSubmit?.Invoke(this, args);
-            if (_listener?.OnQueryTextSubmit(text) == true || args.Handled)
+            if (_listener?.OnQueryTextSubmit(text) == true)
                 return;
             InputMethodManager.Instance.HideSoftInputFromWindow(WindowToken, HideSoftInputFlags.None);
         }
@@ -113,32 +105,6 @@ namespace AndroidX.AppCompat.Widget
             bool OnQueryTextChange(string newText);
 
             bool OnQueryTextSubmit(string query);
-        }
-
-        public class QueryTextChangeEventArgs : EventArgs
-        {
-            public QueryTextChangeEventArgs(bool handled, string newText)
-            {
-                Handled = handled;
-                NewText = newText;
-            }
-
-            public bool Handled { get; set; }
-
-            public string NewText { get; }
-        }
-
-        public class QueryTextSubmitEventArgs : EventArgs
-        {
-            public QueryTextSubmitEventArgs(bool handled, string query)
-            {
-                Handled = handled;
-                Query = query;
-            }
-
-            public bool Handled { get; set; }
-
-            public string Query { get; }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for AndroidX.AppCompat (Android host): Toolbar (title, navigation button, its own menu).
+// Stand-in for AndroidX.AppCompat (Android host): Toolbar (title and the navigation button).
 using System;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -10,8 +10,6 @@ namespace AndroidX.AppCompat.Widget
 {
     public class Toolbar : ViewGroup
     {
-        private Menu _menu;
-
         public Toolbar(Context context) : this(context, null)
         {
         }
@@ -34,14 +32,7 @@ namespace AndroidX.AppCompat.Widget
 
         public string NavigationContentDescription { get; set; }
 
-        /// <summary>The toolbar's own menu (InflateMenu); an activity's options menu is Activity.OptionsMenu.</summary>
-        public IMenu Menu => _menu ??= new Menu(Context) { Callback = OnItemClick };
-
-        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
-
         public event EventHandler<NavigationClickEventArgs> NavigationClick;
-
-        public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
 
         public void SetNavigationIcon(int resId) => NavigationIcon = resId == 0 ? null : Resources.GetDrawable(resId);
 
@@ -59,29 +50,6 @@ namespace AndroidX.AppCompat.Widget
         }
 
         internal bool HasNavigationHandler => NavigationClick != null || _navigationListener != null;
-
-        private bool OnItemClick(IMenuItem item)
-        {
-            var args = new MenuItemClickEventArgs(true, item);
-            var handler = MenuItemClick;
-            if (handler == null)
-                return false;
-            handler(this, args);
-            return args.Handled;
-        }
-
-        public class MenuItemClickEventArgs : EventArgs
-        {
-            public MenuItemClickEventArgs(bool handled, IMenuItem item)
-            {
-                Handled = handled;
-                Item = item;
-            }
-
-            public bool Handled { get; set; }
-
-            public IMenuItem Item { get; }
-        }
 
         public class NavigationClickEventArgs : EventArgs
         {

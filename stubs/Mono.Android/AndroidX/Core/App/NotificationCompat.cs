@@ -131,11 +131,4 @@ namespace AndroidX.Core.App
 
         public bool AreNotificationsEnabled() => true;
     }
-
-    public static class ActivityCompat
-    {
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
-    }
 }

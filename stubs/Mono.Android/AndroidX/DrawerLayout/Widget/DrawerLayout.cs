@@ -30,10 +30,6 @@ namespace AndroidX.DrawerLayout.Widget
         {
         }
 
-        public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
-
-        public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
-
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
 
         public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
@@ -57,7 +53,6 @@ namespace AndroidX.DrawerLayout.Widget
         {
             if (drawerView == null || !_open.Add(drawerView))
                 return;
-            DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
             foreach (var l in _listeners.ToArray())
                 l.OnDrawerOpened(drawerView);
         }
@@ -68,7 +63,6 @@ namespace AndroidX.DrawerLayout.Widget
         {
             if (drawerView == null || !_open.Remove(drawerView))
                 return;
-            DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
             foreach (var l in _listeners.ToArray())
                 l.OnDrawerClosed(drawerView);
         }
@@ -133,26 +127,6 @@ namespace AndroidX.DrawerLayout.Widget
             void OnDrawerSlide(View drawerView, float slideOffset);
 
             void OnDrawerStateChanged(int newState);
-        }
-
-        public class DrawerOpenedEventArgs : EventArgs
-        {
-            public DrawerOpenedEventArgs(View drawerView)
-            {
-                DrawerView = drawerView;
-            }
-
-            public View DrawerView { get; }
-        }
-
-        public class DrawerClosedEventArgs : EventArgs
-        {
-            public DrawerClosedEventArgs(View drawerView)
-            {
-                DrawerView = drawerView;
-            }
-
-            public View DrawerView { get; }
         }
     }
 }

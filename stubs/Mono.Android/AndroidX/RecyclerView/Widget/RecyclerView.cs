@@ -453,27 +453,4 @@ namespace AndroidX.RecyclerView.Widget
             public abstract int GetSpanSize(int position);
         }
     }
-
-    public class StaggeredGridLayoutManager : RecyclerView.LayoutManager
-    {
-        public StaggeredGridLayoutManager(int spanCount, int orientation)
-        {
-            SpanCount = spanCount;
-            Orientation = orientation;
-        }
-
-        public int SpanCount { get; }
-
-        public int Orientation { get; }
-    }
-
-    public class DividerItemDecoration : RecyclerView.ItemDecoration
-    {
-        public const int Horizontal = 0;
-        public const int Vertical = 1;
-
-        public DividerItemDecoration(Context context, int orientation)
-        {
-        }
-    }
 }

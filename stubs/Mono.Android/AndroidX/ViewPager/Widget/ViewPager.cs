@@ -279,21 +279,6 @@ namespace AndroidX.ViewPager.Widget
             void TransformPage(View page, float position);
         }
 
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrollStateChanged(int state)
-            {
-            }
-
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels)
-            {
-            }
-
-            public virtual void OnPageSelected(int position)
-            {
-            }
-        }
-
         public class PageSelectedEventArgs : EventArgs
         {
             public PageSelectedEventArgs(int position)

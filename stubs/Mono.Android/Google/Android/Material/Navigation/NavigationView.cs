@@ -14,7 +14,6 @@ namespace Google.Android.Material.Navigation
     {
         private readonly List<View> _headers = new List<View>();
         private Menu _menu;
-        private IOnNavigationItemSelectedListener _listener;
 
         public NavigationView(Context context) : this(context, null)
         {
@@ -59,8 +58,6 @@ namespace Google.Android.Material.Navigation
 
         public View GetHeaderView(int index) => _headers[index];
 
-        public void SetNavigationItemSelectedListener(IOnNavigationItemSelectedListener listener) => _listener = listener;
-
         public void SetCheckedItem(int id)
         {
             var item = Menu.FindItem(id);
@@ -81,8 +78,6 @@ namespace Google.Android.Material.Navigation
                 handled = args.Handled;
             }
 
-            if (_listener != null)
-                handled |= _listener.OnNavigationItemSelected(item);
             if (handled && item.IsCheckable)
             {
                 item.SetChecked(true);
@@ -90,11 +85,6 @@ namespace Google.Android.Material.Navigation
             }
 
             return handled;
-        }
-
-        public interface IOnNavigationItemSelectedListener : IJavaObject
-        {
-            bool OnNavigationItemSelected(IMenuItem item);
         }
 
         public class NavigationItemSelectedEventArgs : EventArgs

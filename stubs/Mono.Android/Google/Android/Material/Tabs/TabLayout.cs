@@ -19,7 +19,6 @@ namespace Google.Android.Material.Tabs
         public const int GravityCenter = 1;
 
         private readonly List<Tab> _tabs = new List<Tab>();
-        private readonly List<IOnTabSelectedListener> _listeners = new List<IOnTabSelectedListener>();
         private readonly LinearLayout _strip;
         private AndroidX.ViewPager.Widget.ViewPager _pager;
         private Tab _selected;
@@ -43,12 +42,6 @@ namespace Google.Android.Material.Tabs
 
         public int TabGravity { get; set; } = GravityFill;
 
-        public event EventHandler<TabSelectedEventArgs> TabSelected;
-
-        public event EventHandler<TabUnselectedEventArgs> TabUnselected;
-
-        public event EventHandler<TabReselectedEventArgs> TabReselected;
-
         public Tab NewTab() => new Tab(this);
 
         public Tab GetTabAt(int index) => index >= 0 && index < _tabs.Count ? _tabs[index] : null;
@@ -70,10 +63,6 @@ namespace Google.Android.Material.Tabs
             _strip.RemoveAllViews();
             _selected = null;
         }
-
-        public void AddOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Add(listener);
-
-        public void RemoveOnTabSelectedListener(IOnTabSelectedListener listener) => _listeners.Remove(listener);
 
         /// <summary>One tab per page (its title from GetPageTitle); the tab and the current page follow each other.</summary>
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager) => SetupWithViewPager(viewPager, true);
@@ -99,31 +88,10 @@ namespace Google.Android.Material.Tabs
         internal void SelectTab(Tab tab)
         {
             if (tab == _selected)
-            {
-                if (tab != null)
-                {
-                    TabReselected?.Invoke(this, new TabReselectedEventArgs(tab));
-                    foreach (var l in _listeners.ToArray())
-                        l.OnTabReselected(tab);
-                }
-
                 return;
-            }
-
-            var old = _selected;
             _selected = tab;
-            if (old != null)
-            {
-                TabUnselected?.Invoke(this, new TabUnselectedEventArgs(old));
-                foreach (var l in _listeners.ToArray())
-                    l.OnTabUnselected(old);
-            }
-
             if (tab == null)
                 return;
-            TabSelected?.Invoke(this, new TabSelectedEventArgs(tab));
-            foreach (var l in _listeners.ToArray())
-                l.OnTabSelected(tab);
             if (_pager != null && !_syncing)
             {
                 _syncing = true;
@@ -196,45 +164,6 @@ namespace Google.Android.Material.Tabs
             }
 
             public void Select() => _parent.SelectTab(this);
-        }
-
-        public interface IOnTabSelectedListener : IJavaObject
-        {
-            void OnTabReselected(Tab tab);
-
-            void OnTabSelected(Tab tab);
-
-            void OnTabUnselected(Tab tab);
-        }
-
-        public class TabSelectedEventArgs : EventArgs
-        {
-            public TabSelectedEventArgs(Tab tab)
-            {
-                Tab = tab;
-            }
-
-            public Tab Tab { get; }
-        }
-
-        public class TabUnselectedEventArgs : EventArgs
-        {
-            public TabUnselectedEventArgs(Tab tab)
-            {
-                Tab = tab;
-            }
-
-            public Tab Tab { get; }
-        }
-
-        public class TabReselectedEventArgs : EventArgs
-        {
-            public TabReselectedEventArgs(Tab tab)
-            {
-                Tab = tab;
-            }
-
-            public Tab Tab { get; }
         }
     }
 }

@@ -59,15 +59,4 @@ namespace Google.Android.Material.TextField
             }
         }
     }
-
-    public class TextInputEditText : AndroidX.AppCompat.Widget.AppCompatEditText
-    {
-        public TextInputEditText(Context context) : this(context, null)
-        {
-        }
-
-        public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
 }

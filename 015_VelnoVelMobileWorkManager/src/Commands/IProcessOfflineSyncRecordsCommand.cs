@@ -1,0 +1,9 @@
+namespace VelnoVel.Mobile.WorkManager.Commands
+{
+    /// <summary>
+    /// Replays the sync records kept while offline.
+    /// </summary>
+    public interface IProcessOfflineSyncRecordsCommand : IApplicationCommand<ProcessOfflineSyncRecordsCommandContext, ApplicationCommandResult>
+    {
+    }
+}

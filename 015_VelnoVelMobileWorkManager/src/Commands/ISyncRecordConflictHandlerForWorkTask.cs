@@ -1,0 +1,9 @@
+namespace VelnoVel.Mobile.WorkManager.Commands
+{
+    /// <summary>
+    /// Sync record conflict handler for WorkTask records.
+    /// </summary>
+    public interface ISyncRecordConflictHandlerForWorkTask : ISyncRecordConflictHandler
+    {
+    }
+}
