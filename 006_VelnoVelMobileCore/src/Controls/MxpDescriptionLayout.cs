@@ -14,6 +14,7 @@ namespace VelnoVel.Mobile.Core.Controls
     {
         private readonly TextView _label;
         private readonly TextView _line1;
+        private readonly TextView _line2;
 
         public MxpDescriptionLayout(Context context) : this(context, null)
         {
@@ -24,8 +25,10 @@ namespace VelnoVel.Mobile.Core.Controls
             Orientation = Orientation.Vertical;
             _label = new TextView(context);
             _line1 = new TextView(context);
+            _line2 = new TextView(context);
             AddView(_label);
             AddView(_line1);
+            AddView(_line2);
         }
 
         protected MxpDescriptionLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -42,6 +45,12 @@ namespace VelnoVel.Mobile.Core.Controls
         {
             get => _line1.Text;
             set => _line1.Text = value;
+        }
+
+        public string Line2
+        {
+            get => _line2.Text;
+            set => _line2.Text = value;
         }
     }
 }

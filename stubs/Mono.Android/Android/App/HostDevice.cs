@@ -97,9 +97,14 @@ namespace Android.App
 
         /// <summary>
         /// Starts the app: makes the calling thread the main thread, creates the Application subclass of the assembly
-        /// (its [Application] class), updates the library resource ids and runs OnCreate.
+        /// (the manifest's application class, else its [Application] class), updates the library resource ids and runs OnCreate.
         /// </summary>
-        public static Application Launch(Assembly appAssembly)
+        public static Application Launch(Assembly appAssembly) => Launch(appAssembly, null);
+
+        /// <summary>Starts the app with the given Application class (its assembly is the app's).</summary>
+        public static Application Launch(Type applicationType) => Launch(applicationType.Assembly, applicationType);
+
+        private static Application Launch(Assembly appAssembly, Type applicationType)
         {
             if (Application != null)
                 throw new InvalidOperationException("The application is already running.");
@@ -111,11 +116,12 @@ namespace Android.App
             var context = new LooperSynchronizationContext(Looper.MainLooper);
             Application.SynchronizationContext = context;
             SynchronizationContext.SetSynchronizationContext(context);
-            var appType = ManifestType(Manifest?.Element("application"))
+            var appType = applicationType
+                          ?? ManifestType(Manifest?.Element("application"))
                           ?? appAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ApplicationAttribute>() != null)
                           ?? appAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                           ?? typeof(Application);
-            var theme = appType.GetCustomAttribute<ApplicationAttribute>()?.Theme;
+            var theme = appType.GetCustomAttribute<ApplicationAttribute>()?.Theme ?? (string)Manifest?.Element("application")?.Attribute(XName.Get("theme", ResourceTable.AndroidNs));
             if (theme != null && ResourceTable.TryParseReference(theme, out _, out var themeName, out _))
                 ThemeName = themeName;
             var app = (Application)Create(appType);
@@ -353,7 +359,7 @@ namespace Android.App
             if (name == null)
                 return null;
             name = name.StartsWith(".", StringComparison.Ordinal) ? PackageName + name : name;
-            return AppAssembly.GetType(name) ?? throw new Java.Lang.RuntimeException("Unable to instantiate " + name + ": class not found");
+            return AppAssembly.GetType(name) ?? RegisterAttribute.FindType(name) ?? throw new Java.Lang.RuntimeException("Unable to instantiate " + name + ": class not found");
         }
 
         internal static Type FindLauncherActivity()

@@ -279,7 +279,7 @@ namespace Android.Views
         }
 
         private static string Position(XElement element) =>
-            "Layout line #" + (((IXmlLineInfo)element).HasLineInfo() ? ((IXmlLineInfo)element).LineNumber.ToString() : "?") + " <" + element.Name.LocalName + ">";
+            "Layout line " + (((IXmlLineInfo)element).HasLineInfo() ? ((IXmlLineInfo)element).LineNumber.ToString() : "?") + " <" + element.Name.LocalName + ">";
 
         public interface IFactory : IJavaObject
         {

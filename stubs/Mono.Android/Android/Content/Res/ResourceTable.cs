@@ -209,7 +209,7 @@ namespace Android.Content.Res
             if (!TryGetName(id, out var kind, out var name, out _) || (expectedKind != null && kind != expectedKind))
                 throw new Resources.NotFoundException($"Resource ID #0x{id:x}");
             using var stream = Open(kind, name) ?? throw new Resources.NotFoundException($"File res/{kind}/{name}.xml from resource ID #0x{id:x}");
-            return XDocument.Load(stream).Root;
+            return XDocument.Load(stream, LoadOptions.SetLineInfo).Root;
         }
 
         private static void EnsureValues()

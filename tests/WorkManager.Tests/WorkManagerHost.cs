@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using VelnoVel.Core;
+using VelnoVel.Core.Logging;
+using VelnoVel.Mobile.Core;
+using VelnoVel.Mobile.Core.Device;
+using VelnoVel.Mobile.Core.Logging;
+using VelnoVel.Mobile.Core.Platform;
+using VelnoVel.Mobile.Core.Plugins;
+using VelnoVel.Mobile.Plugins.Auth;
+using VelnoVel.Mobile.Plugins.Network;
+using VelnoVel.Mobile.Plugins.Storage;
+using VelnoVel.Mobile.WorkManager;
+using VelnoVel.Mobile.WorkManager.Commands;
+using VelnoVel.Mobile.WorkManager.Models;
+using VelnoVel.Mobile.WorkManager.Pdf;
+using VelnoVel.Mobile.WorkManager.Repositories;
+using VelnoVel.Mobile.WorkManager.Sync;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WorkManagerTests
+{
+    [CollectionDefinition(Name)]
+    public class AppCollection : ICollectionFixture<WorkManagerHost>
+    {
+        public const string Name = "Work Manager";
+    }
+
+    /// <summary>
+    /// The server stand-in on a free port of 127.0.0.1, and the app started as its start chain starts it, without UI:
+    /// bootstrapper (container, IoCSharedModule, storage/network/auth plugins), then App.Start (database, state, sync
+    /// monitor). User tech logs on to connection Main through the app's own command.
+    /// </summary>
+    public sealed class WorkManagerHost : IAsyncLifetime
+    {
+        internal static readonly string Folder = Directory.CreateTempSubdirectory("workmanager-tests").FullName;
+        private readonly string _serverState = Path.Combine(Folder, "server.json");
+        private Process _server;
+
+        public IOfflineStore Store { get; private set; }
+        public UserProfileConnection Connection { get; private set; }
+        public static TestSyncNotifier Notifier { get; } = new TestSyncNotifier();
+        public static List<SyncOptions> SyncRequests { get; } = new List<SyncOptions>();
+
+        public async Task InitializeAsync()
+        {
+            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "Server", "bin", output.Parent.Name, output.Name, "Server.dll");
+            _server = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { dll, "--port", "0", "--state", _serverState }, RedirectStandardOutput = true });
+            var firstLine = _server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server stand-in did not start: " + dll);
+            _ = _server.StandardOutput.ReadToEndAsync();
+
+            Mxp.RegisterBootstrapper<TestBootstrapper>();
+            MxpBootstrapperLoader.Load().Initialize(false);
+
+            Store = Mxp.IoC.Resolve<IOfflineStore>();
+            var profile = new UserProfile { Name = "Tech", FirstName = "John", LastName = "Smith" };
+            AssertValid(await Store.UserProfiles.SaveUserProfileAsync(profile));
+            Connection = new UserProfileConnection
+            {
+                UserProfileId = profile.Id.Value, Name = "Main", ServerConnectionName = "Main", ConnectionUrl = "api/Main", ServerVersion = "5.18.3.0",
+                ServerUrl = firstLine.Substring(firstLine.LastIndexOf("http://", StringComparison.Ordinal)).Trim() + "/",
+                UserName = "tech", Password = "Field#2024"
+            };
+            AssertValid((await Mxp.IoC.Resolve<ISaveUserProfileConnectionCommand>().ExecuteAsync(new SaveUserProfileCommandContext(Connection, true))).Notification);
+        }
+
+        public Task DisposeAsync()
+        {
+            _server.Kill();
+            _server.Dispose();
+            return Task.CompletedTask;
+        }
+
+        public static void AssertValid(Notification notification) => Assert.True(notification.IsValid(), notification.ToString());
+
+        /// <summary>
+        /// One forced pass of the app's sync monitor (download, upload, download), which must complete without failures.
+        /// </summary>
+        public async Task SyncAsync()
+        {
+            await Mxp.App.SyncMonitor().ExecuteSyncAsync(new SyncOptions(true));
+            Assert.False(Notifier.HasFailed, Notifier.BuildFailureText());
+            Assert.Equal(SyncProgressStatus.Completed, Notifier.Status);
+        }
+
+        /// <summary>
+        /// What the server stand-in keeps (written after every change).
+        /// </summary>
+        public JObject ServerState() => JObject.Parse(File.ReadAllText(_serverState));
+    }
+
+    public class TestBootstrapper : MxpBootstrapperBase
+    {
+        protected override void ConfigureContainer()
+        {
+            Mxp.IoC.LoadModule(new IoCSharedModule());
+            Mxp.IoC.RegisterSingletonInstance<ISettingsStore>(new InMemorySettingsStore());
+            Mxp.IoC.RegisterSingletonInstance<IFileSystem>(new TestFileSystem());
+            Mxp.IoC.RegisterSingleton<ITimerFactory, TimerFactory>();
+            Mxp.IoC.RegisterSingletonInstance<IPackageInfo>(new TestPackageInfo());
+            Mxp.IoC.RegisterSingletonInstance<IDispatchOnUIThread>(new InlineDispatcher());
+            Mxp.IoC.RegisterSingletonInstance(DispatchProxy.Create<IDeviceInfo, Unused>());
+            // Sign-off rendering is the Android head's; no test here signs off.
+            Mxp.IoC.RegisterSingletonInstance(DispatchProxy.Create<IPdfWorkOrderWithDetailsRenderer, Unused>());
+            Mxp.IoC.RegisterSingletonInstance<ISyncNotifier>(WorkManagerHost.Notifier);
+            Mxp.IoC.RegisterSingletonInstance<IBackgroundSyncManager>(new RecordingSyncManager());
+        }
+
+        protected override void ConfigurePlatform()
+        {
+        }
+
+        protected override IMxpApp CreateApp() =>
+            new App(new AppSettings(Mxp.Platform.SettingsStore), new MxpAppUpdater(), PlatformMoniker.Android) { AppType = MxpAppType.Test };
+
+        protected override IMxpInsights CreateInsights()
+        {
+            var insights = new MxpInsights();
+            insights.Start(new NullInsightsPlatform());
+            return insights;
+        }
+
+        protected override ILogger CreateLogger() => LogProvider.GetLogger("Work Manager tests");
+
+        protected override IMxpPluginManager CreatePluginManager() => new MxpFilePluginManager(new List<string> { ".Android" });
+
+        protected override void LoadPlugins(IMxpPluginManager pluginManager)
+        {
+            pluginManager.LoadPlugin<StoragePluginLoader>();
+            pluginManager.LoadPlugin<NetworkPluginLoader>();
+            pluginManager.LoadPlugin<AuthPluginLoader>();
+        }
+    }
+
+    public class TestSyncNotifier : SyncNotifierBase
+    {
+        public override void Refresh()
+        {
+        }
+
+        protected override void ShowProgressAlert()
+        {
+        }
+    }
+
+    public class RecordingSyncManager : IBackgroundSyncManager
+    {
+        public void ScheduleBackgroundSync(SyncOptions syncOptions) => WorkManagerHost.SyncRequests.Add(syncOptions);
+    }
+
+    public class TestFileSystem : IFileSystem
+    {
+        public IExternalStorage ExternalStorage => null;
+        public IFolder LocalStorage => new FileSystemFolder(Path.Combine(WorkManagerHost.Folder, "local"));
+        public IFolder RoamingStorage => null;
+        public Task<IFile> GetFileFromPathAsync(string path, System.Threading.CancellationToken cancellationToken = default) =>
+            Task.FromResult<IFile>(File.Exists(path) ? new FileSystemFile(path) : null);
+        public Task<IFolder> GetFolderFromPathAsync(string path, System.Threading.CancellationToken cancellationToken = default) =>
+            Task.FromResult<IFolder>(Directory.Exists(path) ? new FileSystemFolder(path) : null);
+    }
+
+    /// <summary>
+    /// A host without a UI thread: dispatched work runs on the calling thread.
+    /// </summary>
+    public class InlineDispatcher : IDispatchOnUIThread
+    {
+        public bool IsOnUIThread => true;
+        public void Invoke(Action action) => action();
+        public Task InvokeAsync(Action action) => Task.Run(action);
+        public void BeginInvoke(Action action) => Task.Run(action);
+    }
+
+    public class TestPackageInfo : IPackageInfo
+    {
+        public PackageVersion GetPackageVersion() => new PackageVersion("2.0.0", "1");
+    }
+
+    public class InMemorySettingsStore : ISettingsStore
+    {
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        public void Clear() => _values.Clear();
+        public bool Contains(string key) => _values.ContainsKey(key);
+        public T GetValue<T>(string key) => _values.TryGetValue(key, out var v) ? (T)v : default(T);
+        public bool InsertOrUpdate<T>(string key, T value) { var existed = Contains(key); _values[key] = value; return existed; }
+        public bool Remove(string key) => _values.Remove(key);
+        public void Save() { }
+        public bool TryGetValue<T>(string key, out T value, T @default = default(T))
+        {
+            value = _values.TryGetValue(key, out var v) ? (T)v : @default;
+            return _values.ContainsKey(key);
+        }
+    }
+
+    /// <summary>
+    /// A platform part the tests never call.
+    /// </summary>
+    public class Unused : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
+    }
+}
