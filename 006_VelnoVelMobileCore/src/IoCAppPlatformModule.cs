@@ -22,6 +22,8 @@ namespace VelnoVel.Mobile.Core
         {
             builder.RegisterSingleton<IDeviceCapabilities, DeviceCapabilities>();
             builder.RegisterSingleton<IVibrationDevice, VibrationDevice>();
+            builder.Register<ISoundRecord, SoundRecord>();
+            builder.RegisterSingleton<IMxpAppReviewer, MxpAppReviewer>();
 
             builder.RegisterSingleton<IMxpActivityResultHandler, MxpActivityResultHandler>();
             builder.RegisterSingleton<IMxpViewModelCache, MxpViewModelCache>();

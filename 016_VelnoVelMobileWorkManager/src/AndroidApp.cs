@@ -70,7 +70,7 @@ namespace VelnoVel.Mobile.WorkManager
         /// CreateInsightsPlatform return NullInsightsPlatform.
         /// </summary>
         public static readonly string InsightsKey = InsightsRtm;
-        public static readonly InsightsConfig InsightsSettings = InsightsConfig.CrashesOnly;
+        public static readonly InsightsConfig InsightsSettings = InsightsConfig.CrashReporting;
 
         private const string InsightsDev = null;
         private const string InsightsAlpha = "<insights-alpha-key>";

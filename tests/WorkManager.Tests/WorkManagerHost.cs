@@ -10,15 +10,23 @@ using VelnoVel.Core.Logging;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Device;
 using VelnoVel.Mobile.Core.Logging;
+using VelnoVel.Mobile.Core.Navigation;
+using VelnoVel.Mobile.Core.Notifications;
+using VelnoVel.Mobile.Core.Notifications.Alerts;
+using VelnoVel.Mobile.Core.Notifications.Confirmations;
+using VelnoVel.Mobile.Core.Notifications.Toasts;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Plugins;
+using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Plugins.Auth;
 using VelnoVel.Mobile.Plugins.Network;
+using VelnoVel.Mobile.Plugins.Pdf;
 using VelnoVel.Mobile.Plugins.Storage;
 using VelnoVel.Mobile.WorkManager;
 using VelnoVel.Mobile.WorkManager.Commands;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Pdf;
+using VelnoVel.Mobile.WorkManager.Plugins;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using VelnoVel.Mobile.WorkManager.Sync;
 using Xunit;
@@ -108,10 +116,17 @@ namespace WorkManagerTests
             Mxp.IoC.RegisterSingletonInstance<IPackageInfo>(new TestPackageInfo());
             Mxp.IoC.RegisterSingletonInstance<IDispatchOnUIThread>(new InlineDispatcher());
             Mxp.IoC.RegisterSingletonInstance(DispatchProxy.Create<IDeviceInfo, Unused>());
-            // Sign-off rendering is the Android head's; no test here signs off.
-            Mxp.IoC.RegisterSingletonInstance(DispatchProxy.Create<IPdfWorkOrderWithDetailsRenderer, Unused>());
+            // The Android head's PDF renderers, registered as its IoCAppModule does; its location presenter shows nothing here.
+            Mxp.IoC.Register<IPdfTemplateListRenderer<WorkTask>, PdfWorkTaskTemplateRenderer>();
+            Mxp.IoC.Register<IPdfTemplateListRenderer<WorkTaskSpare>, PdfWorkTaskSpareTemplateRenderer>();
+            Mxp.IoC.Register<IPdfWorkOrderWithDetailsRenderer, PdfWorkOrderWithDetailsRenderer>();
+            Mxp.IoC.RegisterSingletonInstance(DispatchProxy.Create<ILocationPresenter, Unused>());
             Mxp.IoC.RegisterSingletonInstance<ISyncNotifier>(WorkManagerHost.Notifier);
             Mxp.IoC.RegisterSingletonInstance<IBackgroundSyncManager>(new RecordingSyncManager());
+            Mxp.IoC.RegisterSingletonInstance<IUserInteraction>(TestUi.Instance);
+            Mxp.IoC.RegisterSingletonInstance<IToastNotificationPresenter<ToastNotification>>(TestUi.Instance);
+            Mxp.IoC.RegisterSingletonInstance<IMxpViewPresenter>(TestUi.Instance);
+            Mxp.IoC.RegisterSingleton<IAppNavigationService, AppNavigationService>();
         }
 
         protected override void ConfigurePlatform()
@@ -137,6 +152,11 @@ namespace WorkManagerTests
             pluginManager.LoadPlugin<StoragePluginLoader>();
             pluginManager.LoadPlugin<NetworkPluginLoader>();
             pluginManager.LoadPlugin<AuthPluginLoader>();
+            pluginManager.LoadPlugin<PdfPluginLoader>();
+            pluginManager.LoadPlugin<MessagingPluginLoader>();
+            pluginManager.LoadPlugin<ExternalMapsPluginLoader>();
+            pluginManager.LoadPlugin<MediaPluginLoader>();
+            pluginManager.LoadPlugin<LocationPluginLoader>();
         }
     }
 
@@ -158,13 +178,24 @@ namespace WorkManagerTests
 
     public class TestFileSystem : IFileSystem
     {
-        public IExternalStorage ExternalStorage => null;
+        public IExternalStorage ExternalStorage => new TestExternalStorage();
         public IFolder LocalStorage => new FileSystemFolder(Path.Combine(WorkManagerHost.Folder, "local"));
         public IFolder RoamingStorage => null;
         public Task<IFile> GetFileFromPathAsync(string path, System.Threading.CancellationToken cancellationToken = default) =>
             Task.FromResult<IFile>(File.Exists(path) ? new FileSystemFile(path) : null);
         public Task<IFolder> GetFolderFromPathAsync(string path, System.Threading.CancellationToken cancellationToken = default) =>
             Task.FromResult<IFolder>(Directory.Exists(path) ? new FileSystemFolder(path) : null);
+    }
+
+    /// <summary>
+    /// The phone's shared folders: only Downloads, where the app drops the files it opens or e-mails.
+    /// </summary>
+    public class TestExternalStorage : IExternalStorage
+    {
+        public IFolder Downloads => new FileSystemFolder(Directory.CreateDirectory(Path.Combine(WorkManagerHost.Folder, "Downloads")).FullName);
+        public IFolder Movies => null;
+        public IFolder Music => null;
+        public IFolder Pictures => null;
     }
 
     /// <summary>
@@ -197,6 +228,44 @@ namespace WorkManagerTests
             value = _values.TryGetValue(key, out var v) ? (T)v : @default;
             return _values.ContainsKey(key);
         }
+    }
+
+    /// <summary>
+    /// The user's side of the screens: alerts and toasts shown and navigation requests made are recorded;
+    /// confirmations are answered with Confirm, input prompts with InputText, option prompts with OptionIndex.
+    /// </summary>
+    public class TestUi : IUserInteraction, IToastNotificationPresenter<ToastNotification>, IMxpViewPresenter
+    {
+        public static TestUi Instance { get; } = new TestUi();
+        public List<string> Alerts { get; } = new List<string>();
+        public List<string> Toasts { get; } = new List<string>();
+        public List<NavigationRequest> Requests { get; } = new List<NavigationRequest>();
+        public bool Confirm { get; set; } = true;
+        public string InputText { get; set; }
+        public int? OptionIndex { get; set; }
+
+        public void Clear()
+        {
+            Alerts.Clear();
+            Toasts.Clear();
+            Requests.Clear();
+            Confirm = true;
+            InputText = null;
+            OptionIndex = null;
+        }
+
+        public Task AlertAsync(string message, string title = "", string okButton = "OK") { Alerts.Add(message); return Task.CompletedTask; }
+        public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") => Task.FromResult(Confirm);
+        public Task<ConfirmThreeButtonsResponse> ConfirmThreeButtonsAsync(string message, string title = null, string positive = "Yes", string negative = "No", string neutral = "Maybe") =>
+            Task.FromResult(Confirm ? ConfirmThreeButtonsResponse.Yes : ConfirmThreeButtonsResponse.No);
+        public Task<InputResponse> InputAsync(string message, string placeholder = null, string title = null, string okButton = "OK", string cancelButton = "Cancel", string initialText = null) =>
+            Task.FromResult(new InputResponse { Ok = InputText != null, Text = InputText });
+        public Task<SingleOptionPromptResult> SingleOptionPromptAsync(string title, List<string> options) =>
+            Task.FromResult(new SingleOptionPromptResult(OptionIndex, OptionIndex == null));
+        public Task ShowAsync(ToastNotification toast) { Toasts.Add(toast.Message); return Task.CompletedTask; }
+        public bool Show(NavigationRequest request) { Requests.Add(request); return true; }
+        public bool Close(GoBackNavigationRequest request) { Requests.Add(request); return true; }
+        public void ChangePresentation(IMxpPresentationHint hint) { }
     }
 
     /// <summary>

@@ -251,7 +251,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
             // nothing beyond the base view.
             switch (ScreenStep)
             {
-                case SoundRecordingScreenStep.Start:
+                case SoundRecordingScreenStep.Initial:
                     DrawStartOuterCircleShadow(canvas);
                     DrawStartOuterCircleBorder(canvas);
                     DrawStartOuterCircle(canvas);
@@ -265,7 +265,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
                     DrawImage(canvas);
                     DrawProgressBar(canvas);
                     break;
-                case SoundRecordingScreenStep.Play:
+                case SoundRecordingScreenStep.RecordingStopped:
                     DrawStartOuterCircleBorder(canvas);
                     DrawStartOuterCircleShadow(canvas);
                     DrawStopCircle(canvas);
@@ -499,7 +499,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
         {
             switch (ScreenStep)
             {
-                case SoundRecordingScreenStep.Start:
+                case SoundRecordingScreenStep.Initial:
                     // The command for the current step is called without a null check, so it must
                     // be bound before the control is clicked.
                     StartRecordCommand.Execute(null);
@@ -507,7 +507,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
                 case SoundRecordingScreenStep.Recording:
                     StopRecordingCommand.Execute(null);
                     break;
-                case SoundRecordingScreenStep.Play:
+                case SoundRecordingScreenStep.RecordingStopped:
                     PlayCommand.Execute(null);
                     break;
                 default:

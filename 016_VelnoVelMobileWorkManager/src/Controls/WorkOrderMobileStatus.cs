@@ -405,16 +405,16 @@ namespace VelnoVel.Mobile.WorkManager.Controls
 
             switch (status)
             {
-                case MobileStatus.Departing:
+                case MobileStatus.AwaitingCompletion:
                     color = VelnoVel.Mobile.Core.Theme.Colors.Purple400;
                     break;
-                case MobileStatus.OnSite:
+                case MobileStatus.Started:
                     color = VelnoVel.Mobile.Core.Theme.Colors.Lime400;
                     break;
                 case MobileStatus.Paused:
                     color = VelnoVel.Mobile.Core.Theme.Colors.Orange400;
                     break;
-                // NotDeparted and any other status fall back to the sky-blue color.
+                // NotStarted and any other status fall back to the sky-blue color.
                 default:
                     color = VelnoVel.Mobile.Core.Theme.Colors.BluSky400;
                     break;
@@ -435,10 +435,10 @@ namespace VelnoVel.Mobile.WorkManager.Controls
         {
             switch (status)
             {
-                case MobileStatus.NotDeparted:
-                case MobileStatus.Departing:
+                case MobileStatus.NotStarted:
+                case MobileStatus.AwaitingCompletion:
                     return Resource.Drawable.ic_start_light_small;
-                case MobileStatus.OnSite:
+                case MobileStatus.Started:
                     return Resource.Drawable.ic_image_solo_light_small;
                 case MobileStatus.Paused:
                     return Resource.Drawable.ic_play_solo_light_small;
@@ -461,10 +461,10 @@ namespace VelnoVel.Mobile.WorkManager.Controls
         {
             switch (status)
             {
-                case MobileStatus.OnSite:
-                case MobileStatus.Departing:
+                case MobileStatus.Started:
+                case MobileStatus.AwaitingCompletion:
                     return Resource.Drawable.ic_stop_light_small;
-                // Only OnSite and Departing have a stop action; for other statuses the right
+                // Only Started and AwaitingCompletion have a stop action; for other statuses the right
                 // button is hidden.
                 default:
                     return null;
@@ -550,8 +550,8 @@ namespace VelnoVel.Mobile.WorkManager.Controls
 
             //determine if it is capturing
             var displayingProgress = capturingGps || !ViewModel.DisplayProgress;
-            // Departing shows the bar at half opacity to set it apart from the other states.
-            var alpha = status == MobileStatus.Departing ?
+            // AwaitingCompletion shows the bar at half opacity to set it apart from the other states.
+            var alpha = status == MobileStatus.AwaitingCompletion ?
                 0.5f :
                 1.0f;
 
@@ -613,7 +613,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
 
             //button hidden while on site
             _centerButton.Visibility =
-                Status == MobileStatus.OnSite &&
+                Status == MobileStatus.Started &&
                 !capturingGps ?
                 ViewStates.Gone :
                 ViewStates.Visible;

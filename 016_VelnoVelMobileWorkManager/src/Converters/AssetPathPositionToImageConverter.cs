@@ -12,11 +12,11 @@ namespace VelnoVel.Mobile.WorkManager.Converters
             // The cast throws on null or a wrong type. Any value other than Begin or Mid,
             // including ones added later, maps to the right-end image.
             var path = (AssetPathPosition)value;
-            if (path == AssetPathPosition.Begin)
+            if (path == AssetPathPosition.First)
             {
                 return Resource.Drawable.ic_filter_left;
             }
-            else if (path == AssetPathPosition.Mid)
+            else if (path == AssetPathPosition.Middle)
             {
                 return Resource.Drawable.ic_filter_middle;
             }

@@ -16,19 +16,19 @@ namespace VelnoVel.Mobile.WorkManager.Converters
             {
                 imageResId = Resource.Drawable.ic_error;
             }
-            else if (status == MobileStatus.New)
+            else if (status == MobileStatus.NotRead)
             {
                 imageResId = Resource.Drawable.ic_new;
             }
-            else if (status == MobileStatus.CheckedOut)
+            else if (status == MobileStatus.NotStarted)
             {
                 imageResId = Resource.Drawable.ic_checked_out;
             }
-            else if (status == MobileStatus.StartWork)
+            else if (status == MobileStatus.Started)
             {
                 imageResId = Resource.Drawable.ic_work_started;
             }
-            else if (status == MobileStatus.Complete)
+            else if (status == MobileStatus.Completed)
             {
                 imageResId = Resource.Drawable.ic_check;
             }

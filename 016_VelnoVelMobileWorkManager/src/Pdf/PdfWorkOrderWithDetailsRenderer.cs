@@ -1,7 +1,5 @@
 using VelnoVel.Core;
-using VelnoVel.Mobile.Core.Mxp;
-using VelnoVel.Mobile.Core.Mxp.Extensions;
-using VelnoVel.Mobile.Core.Mxp.Platform;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Plugins.Pdf;
 using VelnoVel.Mobile.WorkManager.Models;
@@ -48,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
       WorkOrder workOrder,
       ITemplateMappingRegistry templateMappings,
       PdfTemplateRenderOptions options,
-      SyneDex.Core.Notification results)
+      VelnoVel.Core.Notification results)
     {
       IFile filledForm = null;
 
@@ -122,7 +120,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
         {
           // The exception message becomes a notification so the caller sees it like any other
           // failure.
-          results.Add(new SyneDex.Core.NotificationItem(ex.Message));
+          results.Add(new VelnoVel.Core.NotificationItem(ex.Message));
           Logger.Error(ex, (GetType().Name) + ": Autofill PDF document - FAILED");
 
           if (filledForm != null)
@@ -147,7 +145,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
     /// code and the same option adds a notification and also returns null. The first match wins
     /// when there are duplicates.
     /// </summary>
-    private SharedDocument LookupSharedDocument(IList<SharedDocument> documents, string code, TemplateOption templateOption, SyneDex.Core.Notification results)
+    private SharedDocument LookupSharedDocument(IList<SharedDocument> documents, string code, TemplateOption templateOption, VelnoVel.Core.Notification results)
     {
       SharedDocument document = null;
       if (!string.IsNullOrEmpty(code))
@@ -155,7 +153,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
         document = documents.FirstOrDefault(x => x.Code == code && x.TemplateOption == templateOption);
         if (document == null)
         {
-          results.Add(new SyneDex.Core.NotificationItem(AppResources.DocumentTemplateNotfound + $"'{code}' - [{templateOption}]"));
+          results.Add(new VelnoVel.Core.NotificationItem(AppResources.DocumentTemplateNotfound + $"'{code}' - [{templateOption}]"));
         }
       }
 
@@ -184,8 +182,8 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
         // A failed fetch leaves both templates null instead of reporting every code as not found.
         if (results.IsValid())
         {
-          templates.WorkTask = LookupSharedDocument(sharedDocuments, taskTemplateCode, TemplateOption.WPF_Task, results);
-          templates.WorkTaskSpare = LookupSharedDocument(sharedDocuments, taskSpareTemplateCode, TemplateOption.WPF_TaskSpare, results);
+          templates.WorkTask = LookupSharedDocument(sharedDocuments, taskTemplateCode, TemplateOption.WorkTaskTemplate, results);
+          templates.WorkTaskSpare = LookupSharedDocument(sharedDocuments, taskSpareTemplateCode, TemplateOption.WorkTaskSpareTemplate, results);
         }
       }
       return templates;
@@ -201,7 +199,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
       var outputFileName = Guid.NewGuid();
 
       // Create local 'Temp' folder
-      var folder = await FileSystem.LocalStorage.CreateFolderAsync("Temp",
+      var folder = await Platform.FileSystem.LocalStorage.CreateFolderAsync("Temp",
         CreationCollisionOption.OpenIfExists);
 
       // Create a file in local 'Temp' folder...

@@ -6,7 +6,7 @@ using VelnoVel.Mobile.WorkManager.Sync;
 
 namespace VelnoVel.Mobile.WorkManager.Tasks
 {
-	[Service(Name = "velnovel.mobile.workmanager.tasks.SyncBroadcastReceiver")]
+	[BroadcastReceiver(Name = "velnovel.mobile.workmanager.tasks.SyncBroadcastReceiver")]
 	public class SyncBroadcastReceiver : MxpBroadcastReceiver
 	{
 		/// <summary>

@@ -187,11 +187,23 @@ namespace VelnoVel.Mobile.WorkManager.Views
             base.OnChangePresentation(hint);
         }
 
-        private MxpMvxRecyclerAdapter CreateAdapter()
+        private MxpRecyclerAdapter CreateAdapter()
         {
             var adapter = new AssetsLookupAdapter((IMvxAndroidBindingContext)BindingContext);
 
             return adapter;
+        }
+
+        /// <summary>
+        /// The search submit item shows while the lookup's context menu is Search. Before the menu exists there is
+        /// nothing to change; the menu then follows the search state when it is created.
+        /// </summary>
+        private void OnContextMenuChange(IMxpPresentationHint hint)
+        {
+            if (hint is AssetLookupContextMenuHint contextMenuHint && _menu != null)
+            {
+                _menu.SetItemVisible(Resource.Id.menuSearch, contextMenuHint.ContextMenu == AssetLookupContextMenu.Search);
+            }
         }
 
         /// <summary>

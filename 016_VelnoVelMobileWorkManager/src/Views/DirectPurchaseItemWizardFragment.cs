@@ -25,10 +25,10 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		protected override IMxpFragmentPager CreateFragmentPager(ViewPagerWidget viewPager, IMxpPageIndicator pageIndicator)
 		{
 			_pager = base.CreateFragmentPager(viewPager, pageIndicator);
-			_pager.WithFragments("DirectPurchaseItemWizardDescription",
+			_pager.WithFragments(new[] { "DirectPurchaseItemWizardDescription",
 				"DirectPurchaseItemWizardSupplier",
 				"DirectPurchaseItemWizardQuantityRequired",
-				"DirectPurchaseItemWizardItemCost");
+				"DirectPurchaseItemWizardItemCost" });
 			return _pager;
 		}
 

@@ -6,7 +6,6 @@ using Android.Views;
 using AndroidX.RecyclerView.Widget;
 using MvvmCross.Binding.Extensions;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Presenters.Attributes;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Hints;
@@ -60,7 +59,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             // Items are only built for ToggleFavorite; in any other state the action bar stays
             // empty.
-            if (DocumentsViewModel.ContextMenu == WorkOrderDocumentsContextMenu.ToggleFavorite)
+            if (DocumentsViewModel.ContextMenu == WorkOrderDocumentsContextMenu.ShowWorkOrderDocumentsActions)
             {
                 mode.MenuInflater.Inflate(Resource.Menu.document_items_toggle_favorites_menu, menu);
 
@@ -78,7 +77,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
                 // The bar's title is the selected document's name, or empty when nothing is
                 // selected.
-                var document = DocumentsViewModel.SelectedItem?.Document;
+                var document = ((ViewModel as ViewModels.DocumentsViewModel)?.SelectedItem as DocumentItemViewModel)?.Document;
 
                 mode.Title = document?.Name;
             }
@@ -113,7 +112,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             var recyclerView = view.FindViewById<MxpRecyclerView>(Resource.Id.recycler_view);
 
-            var adapter = new WorkOrderDocumentsAdapter(BindingContext);
+            var adapter = new WorkOrderDocumentsAdapter((MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext)BindingContext);
 
             recyclerView.Adapter = adapter;
 
@@ -176,7 +175,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         private void OnContextMenuChange(WorkOrderDocumentsContextMenu contextMenu,
             bool resumed = false)
         {
-            if (contextMenu == WorkOrderDocumentsContextMenu.ToggleFavorite)
+            if (contextMenu == WorkOrderDocumentsContextMenu.ShowWorkOrderDocumentsActions)
             {
                 // Only one action mode is started, even when the hint arrives again.
                 if (_actionMode == null)
@@ -191,7 +190,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                     ((DetailsFragment) ParentFragment).SuspendNavigation();
                 }
             }
-            else if (contextMenu == WorkOrderDocumentsContextMenu.None)
+            else if (contextMenu == WorkOrderDocumentsContextMenu.HideContextMenu)
             {
                 if (_actionMode != null)
                 {

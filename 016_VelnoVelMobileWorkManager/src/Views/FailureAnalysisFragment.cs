@@ -9,7 +9,7 @@ using Google.Android.Material.FloatingActionButton;
 using MvvmCross;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Events;
@@ -51,7 +51,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public override bool OnBackPressed()
         {
-            if (FailureAnalysisViewModel.ContextMenu is FailureAnalysisContextMenu.DetailsEdit)
+            if (FailureAnalysisViewModel.ContextMenu is FailureAnalysisContextMenu.ShowWorkOrderEditActions)
             {
                 FailureAnalysisViewModel.DiscardFailureAnalysisCommand.Execute(false);
 
@@ -77,7 +77,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             // The save item exists only in edit mode. Changing mode needs the menu rebuilt before
             // save appears or disappears.
-            if (FailureAnalysisViewModel?.ContextMenu == FailureAnalysisContextMenu.DetailsEdit)
+            if (FailureAnalysisViewModel?.ContextMenu == FailureAnalysisContextMenu.ShowWorkOrderEditActions)
             {
                 inflater.Inflate(Resource.Menu.menu_save, menu);
                 menu.TranslateItem(Resource.Id.menuSave, AppResources.ButtonSave);
@@ -141,7 +141,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             FailureAnalysisContextMenu contextMenu,
             bool resumed = false)
         {
-            if (contextMenu == FailureAnalysisContextMenu.DetailsEdit)
+            if (contextMenu == FailureAnalysisContextMenu.ShowWorkOrderEditActions)
             {
                 this.EnterEditMode(null);
 
@@ -152,7 +152,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
                 SupportActionBar.Title = ResolveFailureAnalysisTitle();
             }
-            else if (contextMenu == FailureAnalysisContextMenu.Details)
+            else if (contextMenu == FailureAnalysisContextMenu.HideContextMenu)
             {
                 this.ExitEditMode(ResolveFailureAnalysisTitle());
 

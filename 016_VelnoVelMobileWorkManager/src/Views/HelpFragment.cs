@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
-using VelnoVel.Mobile.Core.Presenters.Attributes;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.Plugins.Network.Http;
 using VelnoVel.Mobile.WorkManager.Resources;

@@ -72,7 +72,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 			_buttonOk = view.FindViewById<Button>(Resource.Id.help_page_button_ok);
 			// View mode shows "OK" and every other page mode shows "Got it"; both buttons simply
 			// dismiss the dialog.
-			_buttonOk.Text = ViewModel.PageMode == HelpPageMode.View ? CoreResources.ButtonOk : AppResources.ButtonGotIt;
+			_buttonOk.Text = ViewModel.PageMode == HelpPageMode.GeneralUse ? CoreResources.ButtonOk : AppResources.ButtonGotIt;
 			_buttonOk.Click += (sender, e) =>
 			{
 				Dismiss();

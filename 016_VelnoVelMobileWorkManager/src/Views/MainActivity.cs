@@ -9,7 +9,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
@@ -156,17 +156,17 @@ namespace VelnoVel.Mobile.WorkManager.Views
             base.OnFragmentClosed(fragmentInfo);
             
             // Moving through the login/connection process
-            if (fragmentInfo == UserProfileFragmentInfo   && MainViewModel.StartupView == StartupView.StartWithUserProfile)
+            if (fragmentInfo == UserProfileFragmentInfo   && MainViewModel.StartupView == StartupView.UserProfile)
             {
-                MainViewModel.StartupView = StartupView.StartWithConnection;
+                MainViewModel.StartupView = StartupView.UserProfileConnection;
             }
-            else if (fragmentInfo == UserProfileConnectionFragmentInfo && MainViewModel.StartupView == StartupView.StartWithConnection)
+            else if (fragmentInfo == UserProfileConnectionFragmentInfo && MainViewModel.StartupView == StartupView.UserProfileConnection)
             {
-                MainViewModel.StartupView = StartupView.StartWithLogin;
+                MainViewModel.StartupView = StartupView.UserProfileLogin;
             }
-            else if (fragmentInfo == UserProfileLoginFragmentInfo && MainViewModel.StartupView == StartupView.StartWithLogin)
+            else if (fragmentInfo == UserProfileLoginFragmentInfo && MainViewModel.StartupView == StartupView.UserProfileLogin)
             {
-                MainViewModel.StartupView = StartupView.StartWithWorkOrders;
+                MainViewModel.StartupView = StartupView.WorkOrderCollection;
             }
 
             // Runs after StartupView may have changed, so the lock state reflects the next step.
@@ -204,7 +204,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             RefreshDrawerIndicator();
         }
 
-        public override bool SyneDexDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
+        public override bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
             if (keyCode == Keycode.Back)
             {
@@ -216,7 +216,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 }
             }
 
-            return base.SyneDexDown(keyCode, e);
+            return base.OnKeyDown(keyCode, e);
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
@@ -251,19 +251,19 @@ namespace VelnoVel.Mobile.WorkManager.Views
             // these four values, nothing is shown.
             if (savedInstanceState == null) // If re-created then fragment will be re-added automatically
             {
-                if(MainViewModel.StartupView == StartupView.StartWithUserProfile)
+                if(MainViewModel.StartupView == StartupView.UserProfile)
                 {
                     ShowFragment(UserProfileFragmentInfo, null, null, NavigationFlags.Force);
                 }
-                else if(MainViewModel.StartupView == StartupView.StartWithConnection)
+                else if(MainViewModel.StartupView == StartupView.UserProfileConnection)
                 {
                     ShowFragment(UserProfileConnectionFragmentInfo, null, null, NavigationFlags.Force);
                 }
-                else if(MainViewModel.StartupView == StartupView.StartWithLogin)
+                else if(MainViewModel.StartupView == StartupView.UserProfileLogin)
                 {
                     ShowFragment(UserProfileLoginFragmentInfo, null, null, NavigationFlags.Force);
                 }
-                else if(MainViewModel.StartupView == StartupView.StartWithWorkOrders)
+                else if(MainViewModel.StartupView == StartupView.WorkOrderCollection)
                 {
                     ShowFragment(WorkOrderListFragmentInfo, null, null, NavigationFlags.Force);
                 }
@@ -345,7 +345,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         private void OnDrawerShowHintChange(DrawerShowHintEnum contextMenu)
         {
-            if (contextMenu == DrawerShowHintEnum.ShowOff)
+            if (contextMenu == DrawerShowHintEnum.HideDrawer)
             {
                 Drawer?.CloseDrawer();
             }
@@ -368,9 +368,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
             // While a first-run step is on screen, the drawer is locked and its toolbar indicator
             // is hidden so the user cannot leave setup. Only the work order list unlocks the
             // drawer. Every other screen keeps it locked but still shows the indicator.
-            if (IsFragmentShowing(UserProfileFragmentInfo) && startupView == StartupView.StartWithUserProfile ||
-                IsFragmentShowing(UserProfileConnectionFragmentInfo) && startupView == StartupView.StartWithConnection ||
-                IsFragmentShowing(UserProfileLoginFragmentInfo) && startupView == StartupView.StartWithLogin)
+            if (IsFragmentShowing(UserProfileFragmentInfo) && startupView == StartupView.UserProfile ||
+                IsFragmentShowing(UserProfileConnectionFragmentInfo) && startupView == StartupView.UserProfileConnection ||
+                IsFragmentShowing(UserProfileLoginFragmentInfo) && startupView == StartupView.UserProfileLogin)
             {
                 Drawer.LockDrawer();
                 showDrawerIndicator = false;

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
-using VelnoVel.Mobile.Core.Presenters.Attributes;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.ViewModels;

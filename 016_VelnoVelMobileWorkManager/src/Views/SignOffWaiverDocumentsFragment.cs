@@ -4,10 +4,8 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Java.Lang;
-using VelnoVel.Mobile.Core.Reports;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
-using Mivoza.Pdf.Rendering;
 
 namespace VelnoVel.Mobile.WorkManager.Views
 {

@@ -136,9 +136,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
     private void ApplyContextMenu(SoundRecordContextMenuHint contextMenuHint)
     {
-      // Any context menu other than Empty shows Save. This needs the options menu to exist first,
+      // Any context menu other than HideContextMenu shows Save. This needs the options menu to exist first,
       // or _saveMenuItem is null.
-      if (contextMenuHint.ContextMenu == SoundRecordContextMenu.Empty)
+      if (contextMenuHint.ContextMenu == SoundRecordContextMenu.HideContextMenu)
       {
         _saveMenuItem.SetVisible(false);
       }
@@ -150,7 +150,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
     private void ApplyDurationTimeColor(SoundRecordDurationTimeColor color)
     {
-      if (color == SoundRecordDurationTimeColor.Suppress)
+      if (color == SoundRecordDurationTimeColor.SuppressDurationTimeColor)
       {
         _durationTimeString.SetTextColor(_durationTimeStringSuppressColor);
       }

@@ -3,7 +3,7 @@ using Android.OS;
 using Android.Views;
 using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Hints;
@@ -45,7 +45,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             // In edit mode, back discards the edits and is consumed, so the fragment stays open;
             // in view mode it returns false and normal back navigation proceeds.
-            if (SpareViewModel.ContextMenu == SpareDetailsContextMenu.Edit)
+            if (SpareViewModel.ContextMenu == SpareDetailsContextMenu.ShowSpareDetailsEditActions)
             {
                 SpareViewModel.DiscardChangesCommand.Execute(false);
                 return true;
@@ -71,7 +71,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             base.OnCreateOptionsMenu(menu, inflater);
 
-            if (SpareViewModel.ContextMenu == SpareDetailsContextMenu.Edit)
+            if (SpareViewModel.ContextMenu == SpareDetailsContextMenu.ShowSpareDetailsEditActions)
             {
                 inflater.Inflate(Resource.Menu.edit_save_menu, menu);
 
@@ -170,7 +170,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         private void OnContextMenuChange(SpareDetailsContextMenu contextMenu, bool resumed = false)
         {
-            if (contextMenu == SpareDetailsContextMenu.Edit)
+            if (contextMenu == SpareDetailsContextMenu.ShowSpareDetailsEditActions)
             {
                 this.EnterEditMode();
                 // When the change comes from a hint rather than a resume, the styling call runs a
@@ -181,7 +181,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 }
                 SupportActionBar.Title = ResolveSpareTitle();
             }
-            else if (contextMenu == SpareDetailsContextMenu.View)
+            else if (contextMenu == SpareDetailsContextMenu.HideContextMenu)
             {
                 this.ExitEditMode(ResolveSpareTitle());
                 if (!resumed)

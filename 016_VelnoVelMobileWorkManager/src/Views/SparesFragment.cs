@@ -5,7 +5,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Features;
@@ -16,7 +16,7 @@ using MvvmCross;
 using MvvmCross.Binding.Extensions;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Services;
+using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.WorkManager.Resources;
 
 namespace VelnoVel.Mobile.WorkManager.Views
@@ -89,8 +89,8 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public bool OnCreateActionMode(ActionMode mode, IMenu menu)
         {
-            if (SparesViewModel.ContextMenu == TaskSparesContextMenu.Approve &&
-                App.Features.CanAddAndEditSparesPhase2())
+            if (SparesViewModel.ContextMenu == TaskSparesContextMenu.BatchOperations &&
+                Mxp.App.Features.CanAddAndEditSparesPhase2())
             {
                 mode.MenuInflater.Inflate(Resource.Menu.ApproveSpares, menu);
 
@@ -117,7 +117,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 _actionMode = null;
             }
 
-            if (SparesViewModel.ContextMenu == TaskSparesContextMenu.Approve)
+            if (SparesViewModel.ContextMenu == TaskSparesContextMenu.BatchOperations)
             {
                 SparesViewModel.ExitBatchOperationMode();
             }
@@ -336,13 +336,13 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 // Adding is allowed only in the add-spares context with feedback allowed, for a
                 // work order with no WorkTaskId, with the feature on and the search closed. The
                 // non-stock, direct and contractor items also need the phase-two feature.
-                if (SparesViewModel.ContextMenu == TaskSparesContextMenu.AddSpares && SparesViewModel.CanDoFeedback)
+                if (SparesViewModel.ContextMenu == TaskSparesContextMenu.Default && SparesViewModel.CanDoFeedback)
                 {
                     if (!SparesViewModel.WorkTaskId.HasValue)
                     {
-                        canAddSpares = App.Features.CanAddAndEditSpares() && !SparesViewModel.ListSettings.SearchOpen;
+                        canAddSpares = Mxp.App.Features.CanAddAndEditSpares() && !SparesViewModel.ListSettings.SearchOpen;
 
-                        canAddSparesCreation = App.Features.CanAddAndEditSparesPhase2() && canAddSpares;
+                        canAddSparesCreation = Mxp.App.Features.CanAddAndEditSparesPhase2() && canAddSpares;
                     }
                 }
 
@@ -390,7 +390,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         }
 
         /// <summary>
-        /// None and AddSpares close any approve action bar; Approve starts one only if none is
+        /// None and Default close any approve action bar; BatchOperations starts one only if none is
         /// open. Any other value throws.
         /// </summary>
         private void OnContextMenuChange(TaskSparesContextMenu contextMenu)
@@ -398,14 +398,14 @@ namespace VelnoVel.Mobile.WorkManager.Views
             switch (contextMenu)
             {
                 case TaskSparesContextMenu.None:
-                case TaskSparesContextMenu.AddSpares:
+                case TaskSparesContextMenu.Default:
                     if (_actionMode != null)
                     {
                         _actionMode.Finish();
                         _actionMode = null;
                     }
                     break;
-                case TaskSparesContextMenu.Approve:
+                case TaskSparesContextMenu.BatchOperations:
                     if (_actionMode == null)
                     {
                         _actionMode = Activity.StartActionMode(this);

@@ -49,9 +49,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
                 switch (item.WorkTask.TaskType)
                 {
-                    case TaskType.Subtask:
+                    case TaskType.SubTask:
                         return SubTaskType;
-                    case TaskType.FollowUp:
+                    case TaskType.FollowupTask:
                         return FollowupType;
                 }
 

@@ -7,7 +7,7 @@ using AndroidX.Core.Content;
 
 using MvvmCross.Binding.BindingContext;
 
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Hints;
 using VelnoVel.Mobile.WorkManager.ViewModels;
@@ -44,7 +44,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		/// </summary>
 		public override bool OnBackPressed()
 		{
-			if (UserProfileConnectionViewModel.ContextMenu == UserProfileConnectionContextMenu.Edit)
+			if (UserProfileConnectionViewModel.ContextMenu == UserProfileConnectionContextMenu.EditActions)
 			{
 				UserProfileConnectionViewModel.DiscardChangesCommand.Execute(true);
 				return true;
@@ -159,9 +159,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		{
 			// On the required mandatory data startup view edit mode is left as it is and only the
 			// buttons are refreshed.
-			if (UserProfileConnectionViewModel.StartupViewValue != StartupView.RequiredMandatoryData)
+			if (UserProfileConnectionViewModel.StartupViewValue != StartupView.UserProfileConnection)
 			{
-				if (UserProfileConnectionViewModel.ContextMenu == UserProfileConnectionContextMenu.Edit)
+				if (UserProfileConnectionViewModel.ContextMenu == UserProfileConnectionContextMenu.EditActions)
 				{
 					this.EnterEditMode();
 				}

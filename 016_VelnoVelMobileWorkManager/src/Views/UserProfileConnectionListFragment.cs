@@ -57,7 +57,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		{
 			// The contextual menu is filled only for a selected connection; for any other value an
 			// empty bar is still shown because true is returned.
-			if (_contextMenu == UserProfileConnectionContextMenu.UserProfileConnection)
+			if (_contextMenu == UserProfileConnectionContextMenu.EditActions)
 			{
 				mode.MenuInflater.Inflate(Resource.Menu.user_profile_connection_list_contextual_menu, menu);
 				menu.TranslateItem(Resource.Id.action_edit, AppResources.ButtonEdit);
@@ -154,7 +154,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		{
 			_contextMenu = contextMenu;
 
-			if (_contextMenu == UserProfileConnectionContextMenu.UserProfileConnection)
+			if (_contextMenu == UserProfileConnectionContextMenu.EditActions)
 			{
 				// A repeated hint for the same selection does not start a second action mode.
 				if (_actionMode == null)
@@ -162,7 +162,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 					_actionMode = Activity.StartActionMode(this);
 				}
 			}
-			else if (_contextMenu == UserProfileConnectionContextMenu.Standard)
+			else if (_contextMenu == UserProfileConnectionContextMenu.Hide)
 			{
 				if (_actionMode != null)
 				{

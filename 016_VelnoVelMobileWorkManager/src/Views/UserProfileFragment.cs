@@ -1,7 +1,7 @@
 using Android.OS;
 using Android.Views;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Hints;
@@ -30,7 +30,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public override bool OnBackPressed()
         {
-            if (!UserProfileViewModel.IsAddUserProfile && UserProfileViewModel.ContextMenu == UserProfileContextMenu.Edit)
+            if (!UserProfileViewModel.IsAddUserProfile && UserProfileViewModel.ContextMenu == UserProfileContextMenu.ShowUserProfileEditActions)
             {
                 UserProfileViewModel.DiscardChangesCommand.Execute(true);
                 return true;
@@ -57,7 +57,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             // Save appears only while editing an existing profile; in add mode it stays hidden
             // here.
-            bool isVisible = !UserProfileViewModel.IsAddUserProfile && UserProfileViewModel.ContextMenu == UserProfileContextMenu.Edit;
+            bool isVisible = !UserProfileViewModel.IsAddUserProfile && UserProfileViewModel.ContextMenu == UserProfileContextMenu.ShowUserProfileEditActions;
             menu.SetItemVisible(Resource.Id.save_action, isVisible);
         }
 
@@ -119,7 +119,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             {
                 Activity?.ShowToolBarHome(true);
 
-                if (contextMenu == UserProfileContextMenu.Edit)
+                if (contextMenu == UserProfileContextMenu.ShowUserProfileEditActions)
                 {
                     this.EnterEditMode();
                 }

@@ -2,7 +2,6 @@ using System;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using VelnoVel.Mobile.Core.Presenters.Attributes;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 

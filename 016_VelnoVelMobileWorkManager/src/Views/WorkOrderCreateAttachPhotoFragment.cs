@@ -6,8 +6,6 @@ using AndroidX.RecyclerView.Widget;
 using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Lookups;
-using VelnoVel.Mobile.Core.Reports;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.WorkManager.Lookups;
 using VelnoVel.Mobile.WorkManager.Resources;

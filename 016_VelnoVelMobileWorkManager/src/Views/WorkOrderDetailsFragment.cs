@@ -121,9 +121,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
             return errorLinearLayout;
         }
 
-        private static Android.Widget.TextView CreateErrorTextView(Context contexṭ, string label, Android.Graphics.Color color, TypefaceStyle? typefaceStyle = null)
+        private static Android.Widget.TextView CreateErrorTextView(Context context, string label, Android.Graphics.Color color, TypefaceStyle? typefaceStyle = null)
         {
-            var textView = new Android.Widget.TextView(contexṭ) { Text = label, Gravity = GravityFlags.CenterVertical };
+            var textView = new Android.Widget.TextView(context) { Text = label, Gravity = GravityFlags.CenterVertical };
             textView.SetTextColor(color);
             if (typefaceStyle.HasValue)
             {

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using MvvmCross.Binding.BindingContext;
-using VelnoVel.CoreXp.Core;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.WorkManager.Models;
@@ -41,7 +40,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             set.Bind(view)
                 .For(p => p.Visibility)
                 .To(vm => vm.AssetLookupResult)
-                .WithConversion("AssetLookupResultToVisibility", AssetLookupResult.Default.ToString());
+                .WithConversion("AssetLookupResultToVisibility", AssetLookupResult.SearchMatch.ToString());
 
             return view;
         }

@@ -3,9 +3,9 @@ using Android.Views;
 using AndroidX.Core.Content;
 using MvvmCross.Binding.BindingContext;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Resource;
+using static VelnoVel.Mobile.Core.Resource;
 using VelnoVel.Mobile.WorkManager.ViewModels;
-using ViewExtensions = VelnoVel.Mobile.Core.Controls.ViewExtensions;
+using ViewExtensions = VelnoVel.Mobile.WorkManager.Views.ViewExtensions;
 
 namespace VelnoVel.Mobile.WorkManager.Views
 {

@@ -5,11 +5,9 @@ using MvvmCross.Base;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Combiners;
 
-using VelnoVel.Mobile.Core.Android;
 using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.ViewModels;
-using VelnoVel.Mobile.Core.Exceptions;
 using VelnoVel.Mobile.WorkManager.Resources;
 
 namespace VelnoVel.Mobile.WorkManager.Views

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.UI.Android.Views;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.ViewModels;
 

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using MvvmCross.Binding.BindingContext;
-using VelnoVel.Mobile.Core.Binding;
 using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Resources;

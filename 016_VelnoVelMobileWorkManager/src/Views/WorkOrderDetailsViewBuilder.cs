@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using MvvmCross.Binding.BindingContext;
 using VelnoVel.Mobile.Core.Controls;
-using VelnoVel.Mobile.Core.Models.Enums;
-using VelnoVel.Mobile.Core.Util;
 using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Profiles;
 using VelnoVel.Mobile.WorkManager.Resources;

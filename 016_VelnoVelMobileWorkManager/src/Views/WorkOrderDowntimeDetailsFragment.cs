@@ -5,7 +5,6 @@ using MvvmCross;
 using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
-using VelnoVel.Mobile.WorkManager.Contracts.Models;
 using VelnoVel.Mobile.WorkManager.Hints;
 using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.ViewModels;
@@ -61,7 +60,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 			// While editing, back discards the changes instead of leaving the screen, and
 			// returning true consumes the press. In any other mode the press is left to the
 			// default handling.
-			if(WorkOrderDowntimeDetailViewModel.ContextMenu == DowntimeDetailsContextMenu.Edit)
+			if(WorkOrderDowntimeDetailViewModel.ContextMenu == DowntimeDetailsContextMenu.ShowDowntimeDetailsEditActions)
 			{
 				WorkOrderDowntimeDetailViewModel.DiscardChangesCommand.Execute(false);
 				return true;
@@ -98,7 +97,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 			// The view model may not be attached yet when the menu is first built. In that case,
 			// and outside edit mode, no save item is added.
 			if (WorkOrderDowntimeDetailViewModel != null &&
-				WorkOrderDowntimeDetailViewModel.ContextMenu == DowntimeDetailsContextMenu.Edit)
+				WorkOrderDowntimeDetailViewModel.ContextMenu == DowntimeDetailsContextMenu.ShowDowntimeDetailsEditActions)
 			{
 				inflater.Inflate(Resource.Menu.work_downtime_details_menu, menu);
 				menu.TranslateItem(Resource.Id.work_downtime_details_save, AppResources.ButtonSave);
@@ -186,7 +185,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 			switch (contextMenu)
 			{
 				// We need to enable edit mode.
-				case DowntimeDetailsContextMenu.Edit:
+				case DowntimeDetailsContextMenu.ShowDowntimeDetailsEditActions:
 					this.EnterEditMode(null);
 					// If the fragment is not being resumed we need to call EnterEditMode() once again
 					// to kind of triggering a double render.
@@ -200,7 +199,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 					break;
 
 				// We need to exit edit mode.
-				case DowntimeDetailsContextMenu.Cancel:
+				case DowntimeDetailsContextMenu.HideContextMenu:
 					this.ExitEditMode(ResolveDowntimeTitle());
 					if (!resumed)
 					{

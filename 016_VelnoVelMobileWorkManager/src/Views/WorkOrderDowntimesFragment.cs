@@ -2,7 +2,7 @@ using Android.Runtime;
 using Android.Views;
 using MvvmCross.Commands;
 using VelnoVel.Mobile.Core.Hints;
-using VelnoVel.Mobile.Core.Mxp;
+using static VelnoVel.Mobile.Core.Mxp;
 using VelnoVel.Mobile.Core.Views;
 using VelnoVel.Mobile.Core.Views.Fragments;
 using VelnoVel.Mobile.WorkManager.Events;
@@ -126,7 +126,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             {
                 // The title is only reset when the hint returns to the list; the add item is
                 // refreshed for every general hint.
-                if (generalHint.ContextMenu == WorkOrderDowntimesGeneral.List)
+                if (generalHint.ContextMenu == WorkOrderDowntimesGeneral.ShowTitle)
                 {
                     SupportActionBar.Title = ResolveDowntimesTitle();
                 }
@@ -159,11 +159,11 @@ namespace VelnoVel.Mobile.WorkManager.Views
             if (_menu == null)
                 return;
 
-            if (contextMenu == WorkOrderDowntimesContextMenu.Add)
+            if (contextMenu == WorkOrderDowntimesContextMenu.ShowAddButton)
             {
                 _menu.SetItemVisible(Resource.Id.add_action, true);
             }
-            else if (contextMenu == WorkOrderDowntimesContextMenu.Edit)
+            else if (contextMenu == WorkOrderDowntimesContextMenu.HideAddButton)
             {
                 _menu.SetItemVisible(Resource.Id.add_action, false);
             }

@@ -46,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public override bool OnBackPressed()
         {
-            if (ViewModel.ContextMenu == WorkOrderContextMenu.Edit)
+            if (ViewModel.ContextMenu == WorkOrderContextMenu.ShowWorkOrderEditActions)
             {
                 ViewModel.DiscardFeedbackCommand.Execute(false);
 
@@ -69,7 +69,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             // ViewModel may be null here because the options menu can be built before the view
             // model is set. The save action only exists in edit mode.
-            if (ViewModel?.ContextMenu == WorkOrderContextMenu.Edit)
+            if (ViewModel?.ContextMenu == WorkOrderContextMenu.ShowWorkOrderEditActions)
             {
                 inflater.Inflate(Resource.Menu.WorkOrderActionEdit, menu);
                 menu.TranslateItem(Resource.Id.WorkOrderDetails_SaveFeedback, AppResources.ButtonSave);
@@ -154,14 +154,14 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private void OnWorkOrderContextMenuChange(WorkOrderContextMenu contextMenu, bool resumed = false)
         {
-            if (contextMenu == WorkOrderContextMenu.Edit)
+            if (contextMenu == WorkOrderContextMenu.ShowWorkOrderEditActions)
             {
                 this.EnterEditMode();
                 ((DetailsFragment)ParentFragment).EnterEditMode();
                 return;
             }
 
-            if (contextMenu == WorkOrderContextMenu.Show)
+            if (contextMenu == WorkOrderContextMenu.HideContextMenu)
             {
                 this.ExitEditMode(ViewModel.WorkOrder?.Code);
                 ((DetailsFragment)ParentFragment).ExitEditMode();
@@ -180,7 +180,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             if (!ViewModel.CanEditFeedback)
                 return;
 
-            if (ViewModel.WorkOrder.MobileStatus == Models.MobileStatus.Complete)
+            if (ViewModel.WorkOrder.MobileStatus == Models.MobileStatus.Completed)
                 return;
 
             var pickerResult = await Activity.ShowDateTimePickerDialogAsync(ViewModel.WorkOrder.CompletedOn, true);
@@ -195,7 +195,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             if (!ViewModel.CanEditFeedback)
                 return;
 
-            if (ViewModel.WorkOrder.MobileStatus == Models.MobileStatus.Complete)
+            if (ViewModel.WorkOrder.MobileStatus == Models.MobileStatus.Completed)
                 return;
 
             var pickerResult = await Activity.ShowDateTimePickerDialogAsync(ViewModel.WorkOrder.WorkStartedOn, true);

@@ -37,7 +37,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public override bool OnBackPressed()
         {
-            if (LabourViewModel.ContextMenu == LabourDetailsContextMenu.Edit)
+            if (LabourViewModel.ContextMenu == LabourDetailsContextMenu.ShowLabourDetailsEditActions)
             {
                 LabourViewModel.DiscardChangesCommand.Execute(false);
                 return true;
@@ -60,7 +60,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             base.OnCreateOptionsMenu(menu, inflater);
 
-            if (LabourViewModel != null && LabourViewModel.ContextMenu == LabourDetailsContextMenu.Edit)
+            if (LabourViewModel != null && LabourViewModel.ContextMenu == LabourDetailsContextMenu.ShowLabourDetailsEditActions)
             {
                 inflater.Inflate(Resource.Menu.WorkOrderLabourDetails, menu);
 
@@ -129,11 +129,11 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private void OnContextMenuChange(LabourDetailsContextMenu contextMenu)
         {
-            if (contextMenu == LabourDetailsContextMenu.Edit)
+            if (contextMenu == LabourDetailsContextMenu.ShowLabourDetailsEditActions)
             {
                 this.EnterEditMode();
             }
-            else if (contextMenu == LabourDetailsContextMenu.View)
+            else if (contextMenu == LabourDetailsContextMenu.HideContextMenu)
             {
                 this.ExitEditMode(AppResources.LabelLabour);
             }

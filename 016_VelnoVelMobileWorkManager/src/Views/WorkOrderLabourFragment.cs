@@ -67,7 +67,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             var recyclerView = view.FindViewById<MxpRecyclerView>(Resource.Id.recyclerview);
 
-            var adapter = new WorkTaskLabourAdapter(BindingContext);
+            var adapter = new WorkTaskLabourAdapter((MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext)BindingContext);
             recyclerView.Adapter = adapter;
 
             // On tablets the list becomes a two-column grid; phones keep the layout manager set by

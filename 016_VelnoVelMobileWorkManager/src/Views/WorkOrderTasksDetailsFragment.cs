@@ -68,7 +68,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         public override bool OnBackPressed()
         {
-            if (TasksDetailViewModel.ContextMenu == TaskDetailsContextMenu.Edit)
+            if (TasksDetailViewModel.ContextMenu == TaskDetailsContextMenu.ShowTaskDetailsEditActions)
             {
                 TasksDetailViewModel.DiscardTaskDetailsCommand.Execute(false);
                 return true;
@@ -89,7 +89,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             base.OnCreateOptionsMenu(menu, inflater);
 
             // The save item exists only if the menu is built while in edit mode.
-            if (TasksDetailViewModel.ContextMenu == TaskDetailsContextMenu.Edit)
+            if (TasksDetailViewModel.ContextMenu == TaskDetailsContextMenu.ShowTaskDetailsEditActions)
             {
                 inflater.Inflate(Resource.Menu.save, menu);
                 menu.TranslateItem(Resource.Id.action_save, AppResources.ButtonSave);
@@ -192,12 +192,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private void OnTaskDetailsContextMenuChange(TaskDetailsContextMenu contextMenu)
         {
-            if (contextMenu == TaskDetailsContextMenu.Edit)
+            if (contextMenu == TaskDetailsContextMenu.ShowTaskDetailsEditActions)
             {
                 this.EnterEditMode(null);
                 SupportActionBar.Title = TasksDetailViewModel.ResolveWorkTaskTitle();
             }
-            else if (contextMenu == TaskDetailsContextMenu.View)
+            else if (contextMenu == TaskDetailsContextMenu.HideContextMenu)
             {
                 this.ExitEditMode(TasksDetailViewModel.ResolveWorkTaskTitle());
             }

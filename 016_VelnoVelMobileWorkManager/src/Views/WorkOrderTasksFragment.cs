@@ -119,7 +119,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         public bool OnCreateActionMode(ActionMode mode, IMenu menu)
         {
-            if (TasksViewModel.ContextMenu == WorkOrderTasksContextMenu.SelectMany)
+            if (TasksViewModel.ContextMenu == WorkOrderTasksContextMenu.ShowWorkTaskListActions)
             {
                 mode.MenuInflater.Inflate(Resource.Menu.selectmany, menu);
                 menu.TranslateItem(Resource.Id.action_complete, AppResources.ButtonCompleteAll);
@@ -235,7 +235,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             notStartedList.SetLayoutManager(new LinearLayoutManager(Context) { Orientation = MxpRecyclerView.Horizontal });
 
             var inProgressList = view.FindViewById<MxpRecyclerView>(Resource.Id.recyclerview);
-            var adapter = new TasksAdapter(BindingContext);
+            var adapter = new TasksAdapter((MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext)BindingContext);
             inProgressList.Adapter = adapter;
 
             int space = Resources.GetDimensionPixelSize(Resource.Dimension.spacelist);
@@ -366,7 +366,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         private void OnContextMenuChange(WorkOrderTasksContextMenu contextMenu, bool resumed = false)
         {
-            if (contextMenu == WorkOrderTasksContextMenu.SelectMany)
+            if (contextMenu == WorkOrderTasksContextMenu.ShowWorkTaskListActions)
             {
                 // Guards against a second action mode when a hint repeats SelectMany.
                 if (_actionMode == null)
@@ -380,7 +380,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                     (ParentFragment as Views.DetailsFragment).SuspendNavigation();
                 }
             }
-            else if (contextMenu == WorkOrderTasksContextMenu.None)
+            else if (contextMenu == WorkOrderTasksContextMenu.HideContextMenu)
             {
                 if (_actionMode != null)
                 {

@@ -83,7 +83,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             // The CAB menu is only inflated in Context mode. Returning true in every case still
             // starts the mode, with an empty menu outside Context.
-            if (ViewModel.ContextMenu == WorkOrderContextMenu.Context)
+            if (ViewModel.ContextMenu == WorkOrderContextMenu.ShowWorkOrderListActions)
             {
                 mode.MenuInflater.Inflate(Resource.Menu.WorkOrderListAction, menu);
 
@@ -372,7 +372,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         private void OnContextMenuChange(WorkOrderContextMenu contextMenu)
         {
-            if (contextMenu == WorkOrderContextMenu.Context)
+            if (contextMenu == WorkOrderContextMenu.ShowWorkOrderListActions)
             {
                 // Start the CAB
                 if (_actionMode == null)
@@ -380,7 +380,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 return;
             }
 
-            if (contextMenu == WorkOrderContextMenu.Show)
+            if (contextMenu == WorkOrderContextMenu.HideContextMenu)
             {
                 // Hide the CAB
                 OnHideContextMenu();

@@ -72,6 +72,9 @@ namespace Android.App
 
         public static int Vibrations { get; internal set; }
 
+        /// <summary>The loudness (0..32767) of what the microphone hears while MediaRecorder records (0 = silence).</summary>
+        public static int MicrophoneLevel { get; set; }
+
         internal static Vibrator Vibrator { get; } = new Vibrator();
 
         internal static ActivityStack ActivityManagerImpl { get; } = new ActivityStack();

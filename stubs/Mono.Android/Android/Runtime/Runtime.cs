@@ -32,8 +32,8 @@ namespace Android.Runtime
     public sealed class RegisterAttribute : Attribute
     {
         private static readonly object Sync = new object();
-        private static Dictionary<string, Type> _types;
-        private static int _assemblyCount;
+        private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.Ordinal);
+        private static readonly HashSet<Assembly> Scanned = new HashSet<Assembly>();
 
         public RegisterAttribute(string name)
         {
@@ -63,35 +63,49 @@ namespace Android.Runtime
             var key = className.Replace('/', '.').Replace('$', '+');
             lock (Sync)
             {
-                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-                if (_types == null || _assemblyCount != assemblies.Length)
+                if (Lookup(key) is { } found)
+                    return found;
+                foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                    if (Scanned.Add(assembly) && !assembly.IsDynamic && !IsFramework(assembly.GetName().Name))
+                        Scan(assembly);
+                return Lookup(key);
+            }
+        }
+
+        /// <summary>The loadable types of the assembly (those whose dependencies are missing are skipped).</summary>
+        internal static Type[] LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null).ToArray();
+            }
+        }
+
+        internal static bool IsFramework(string name) =>
+            name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft", StringComparison.Ordinal) ||
+            name == "mscorlib" || name == "netstandard";
+
+        private static Type Lookup(string key) => Types.TryGetValue(key, out var type) || Types.TryGetValue(key.ToLowerInvariant(), out type) ? type : null;
+
+        private static void Scan(Assembly assembly)
+        {
+            foreach (var t in LoadableTypes(assembly))
+            {
+                try
                 {
-                    _assemblyCount = assemblies.Length;
-                    _types = new Dictionary<string, Type>(StringComparer.Ordinal);
-                    foreach (var assembly in assemblies.Where(a => !a.IsDynamic))
-                    {
-                        Type[] types;
-                        try
-                        {
-                            types = assembly.GetTypes();
-                        }
-                        catch (ReflectionTypeLoadException e)
-                        {
-                            types = e.Types.Where(t => t != null).ToArray();
-                        }
-
-                        foreach (var t in types)
-                        {
-                            if (t.FullName == null || t.IsGenericTypeDefinition)
-                                continue;
-                            _types.TryAdd(t.FullName, t);
-                            _types.TryAdd(t.FullName.ToLowerInvariant(), t);
-                            _types.TryAdd(JavaNameOf(t), t);
-                        }
-                    }
+                    if (t.FullName == null || t.IsGenericTypeDefinition)
+                        continue;
+                    Types.TryAdd(t.FullName, t);
+                    Types.TryAdd(t.FullName.ToLowerInvariant(), t);
+                    Types.TryAdd(JavaNameOf(t), t);
                 }
-
-                return _types.TryGetValue(key, out var type) || _types.TryGetValue(key.ToLowerInvariant(), out type) ? type : null;
+                catch (System.IO.IOException)
+                {
+                }
             }
         }
     }

@@ -156,18 +156,8 @@ namespace Android.Views
                 type = RegisterAttribute.FindType(name.Substring(4));
             if (type == null && !name.Contains('.'))
             {
-                var matches = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                    .SelectMany(a =>
-                    {
-                        try
-                        {
-                            return a.GetTypes();
-                        }
-                        catch (ReflectionTypeLoadException e)
-                        {
-                            return e.Types.Where(t => t != null).ToArray();
-                        }
-                    })
+                var matches = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && !RegisterAttribute.IsFramework(a.GetName().Name))
+                    .SelectMany(RegisterAttribute.LoadableTypes)
                     .Where(t => t.Name == name && typeof(View).IsAssignableFrom(t) && !t.IsAbstract).Take(2).ToList();
                 if (matches.Count == 1)
                     type = matches[0];

@@ -1,0 +1,47 @@
+using Android.Runtime;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+
+using VelnoVel.Mobile.Core.Controls;
+using VelnoVel.Mobile.Core.Views;
+
+namespace VelnoVel.Mobile.WorkManager.Views
+{
+	[Register("velnovel.mobile.workmanager.views.DirectPurchaseItemWizardItemCostFragment")]
+	public class DirectPurchaseItemWizardItemCostFragment : MxpWizardStepFragment
+	{
+		public DirectPurchaseItemWizardItemCostFragment()
+		{
+		}
+
+		public DirectPurchaseItemWizardItemCostFragment(System.IntPtr javaReference, JniHandleOwnership transfer)
+			: base(javaReference, transfer)
+		{
+		}
+
+		/// <summary>
+		/// The last step name listed in the wizard pager.
+		/// </summary>
+		public override string ViewModelTag
+		{
+			get { return "DirectPurchaseItemWizardItemCost"; }
+		}
+
+		public override View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
+		{
+			base.OnCreateView(inflater, container, savedInstanceState);
+
+			return BindingInflate(VelnoVel.Mobile.WorkManager.Resource.Layout.view_step_direct_purchase_item_item_cost, inflater, container, false);
+		}
+
+		public override void OnViewCreated(View view, Android.OS.Bundle savedInstanceState)
+		{
+			base.OnViewCreated(view, savedInstanceState);
+
+			// A unit price has decimals, entered with digits in the local format.
+			var editable = view.FindViewById<EditText>(VelnoVel.Mobile.WorkManager.Resource.Id.Edit);
+			editable.LocalizeDigits(InputTypes.ClassNumber | InputTypes.NumberFlagDecimal);
+		}
+	}
+}
