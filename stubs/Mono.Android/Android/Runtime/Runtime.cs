@@ -103,7 +103,7 @@ namespace Android.Runtime
                     Types.TryAdd(t.FullName.ToLowerInvariant(), t);
                     Types.TryAdd(JavaNameOf(t), t);
                 }
-                catch (System.IO.IOException)
+                catch (Exception e) when (e is System.IO.IOException || e is TypeLoadException)
                 {
                 }
             }
