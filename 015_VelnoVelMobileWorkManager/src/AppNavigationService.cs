@@ -340,8 +340,9 @@ namespace VelnoVel.Mobile.WorkManager
         {
             var bundle = new MxpBundle();
 
-            // Only the server URL is copied to the new connection screen. Nothing else from the
-            // source connection is passed.
+            // Only the server URL is copied to the new connection screen, which adds the
+            // connection to the same user profile. Nothing else from the source connection is passed.
+            bundle.Write("UserProfileId", userProfileConnection.UserProfileId);
             bundle.Write("ServerUrl", userProfileConnection.ServerUrl);
             var context = new NavigationContext(bundle);
             Navigate("UserProfileConnection", context);

@@ -1,15 +1,13 @@
-using System;
-
 namespace VelnoVel.Mobile.WorkManager.Extensions
 {
     public static class FileNameExtensions
     {
         /// <summary>
-        /// Gives the file name ending in the extension (compared ignoring case), adding it when missing.
+        /// The file name with one lowercase extension, as WorkOrderAttachmentsHelper.FileNameExtension gives it.
         /// </summary>
         public static string FileNameExtension(this string fileName, string extension)
         {
-            return fileName.EndsWith(extension, StringComparison.OrdinalIgnoreCase) ? fileName : fileName + extension;
+            return ViewModels.WorkOrderAttachmentsHelper.FileNameExtension(fileName, extension);
         }
     }
 }

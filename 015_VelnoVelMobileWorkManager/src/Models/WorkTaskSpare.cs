@@ -8,7 +8,8 @@ namespace VelnoVel.Mobile.WorkManager.Models
 	/// <summary>
 	/// A spare of a work order, optionally under one of its tasks. Codes, descriptions and server
 	/// ids of the work order, task, warehouse, supplier and unit are not stored in the
-	/// WorkTaskSpares table; the select fills them from joins.
+	/// WorkTaskSpares table; the select fills them from joins. A new spare starts with nothing
+	/// approved or used (0): the validator requires both quantities and the wizards set neither.
 	/// </summary>
 	public class WorkTaskSpare : Entity, IDownloadModel
 	{
@@ -27,9 +28,9 @@ namespace VelnoVel.Mobile.WorkManager.Models
 		private int? _parentId;
 		private long? _parentServerId;
 		private bool _pendingDeletion;
-		private double? _quantityApproved;
+		private double? _quantityApproved = 0;
 		private double? _quantityRequired;
-		private double? _quantityUsed;
+		private double? _quantityUsed = 0;
 		private long? _serverId;
 		private string _sourceCurrencyCode;
 		private long? _sourceCurrencyServerId;

@@ -2,13 +2,16 @@ using VelnoVel.Core;
 
 namespace VelnoVel.Mobile.WorkManager.Models
 {
+    /// <summary>
+    /// The entity value is the item type the server takes and sends (ExpressFeedbackService sends it on insert).
+    /// </summary>
     public enum WorkTaskSpareItemType
     {
-        StockItem,
-        CodedNonStockItem,
-        DirectPurchaseItem,
-        ContractorItem,
-        TravelItem,
-        AdHocItem
+        [EntityValue(0)] StockItem,
+        [EntityValue(1)] CodedNonStockItem,
+        [EntityValue(2)] DirectPurchaseItem,
+        [EntityValue(3)] ContractorItem,
+        [EntityValue(4)] TravelItem,
+        [EntityValue(5)] AdHocItem
     }
 }

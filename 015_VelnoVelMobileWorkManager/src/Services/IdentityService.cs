@@ -78,7 +78,7 @@ namespace VelnoVel.Mobile.WorkManager.Services
                     var request = RequestBuilder.CreateFor(
                         await _hypermedia.GenerateAutoLoginTokenAction(context.Data.ServerUrl, context.Data.ServerConnectionName));
 
-                    var output = await restClient.Post((RestSharp.Portable.IRestRequest)request);
+                    var output = await restClient.Post((RestSharp.Portable.RestRequest)request);
                     // A non-success response does not throw, so it is reported here as a failure
                     // instead of being treated as success.
                     if (!output.Response.IsSuccess)

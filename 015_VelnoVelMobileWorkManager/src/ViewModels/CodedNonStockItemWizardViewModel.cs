@@ -412,7 +412,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             _codedNonStockItemLookupCompletedToken =
                 Mxp.Messenger.SubscribeOnMainThread<CodedNonStockItemLookupCompletedEvent>(
                     OnCodedNonStockItemLookupCompleted);
-            _appNavigationService.ShowCodedNonStockItemLookup(CodedNonStockItemSearchPhrase, WorkOrderId,
+            _appNavigationService.ShowCodedNonStockItemLookup(CodedNonStockItemSearchPhrase, WorkOrder.ServerId.GetValueOrDefault(),
                 Warehouse.ServerId);
         }
 
@@ -426,7 +426,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             var handler =
                 Mxp.IoC.Resolve<ICodedNonStockItemListLookupHandler>();
             var lookupCriteria =
-                new CodedNonStockItemLookupCriteria(searchPhrase, WorkOrderId, Warehouse.ServerId);
+                new CodedNonStockItemLookupCriteria(searchPhrase, WorkOrder.ServerId.GetValueOrDefault(), Warehouse.ServerId);
             // A page of two is enough to tell a single match from several; only exactly one match
             // whose code equals the scan ignoring case is taken automatically.
             var lookupOptions = new LookupOptions(new LookupPageSettings(0, 2));
@@ -474,14 +474,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             _supplierLookupCompletedToken =
                 Mxp.Messenger.SubscribeOnMainThread<SupplierLookupCompletedEvent>(OnSupplierLookupCompletedToken);
-            _appNavigationService.ShowSupplierLookup(SupplierSearchPhrase, WorkOrderId);
+            _appNavigationService.ShowSupplierLookup(SupplierSearchPhrase, WorkOrder.ServerId.GetValueOrDefault());
         }
 
         private void LookupWarehouse()
         {
             _warehouseLookupCompletedToken =
                 Mxp.Messenger.SubscribeOnMainThread<WarehouseLookupCompletedEvent>(OnWarehouseLookupCompletedToken);
-            _appNavigationService.ShowWarehouseLookup(WareHouseSearchPhrase, WorkOrderId);
+            _appNavigationService.ShowWarehouseLookup(WareHouseSearchPhrase, WorkOrder.ServerId.GetValueOrDefault());
         }
 
         /// <summary>

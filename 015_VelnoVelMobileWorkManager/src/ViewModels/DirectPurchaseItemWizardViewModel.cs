@@ -317,7 +317,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // arrives.
             _supplierLookupCompletedToken = Mxp.Messenger.SubscribeOnMainThread<SupplierLookupCompletedEvent>(
                 OnSupplierLookupCompletedToken);
-            _appNavigationService.ShowSupplierLookup(SupplierSearchPhrase, _workOrderId);
+            _appNavigationService.ShowSupplierLookup(SupplierSearchPhrase, WorkOrder.ServerId.GetValueOrDefault());
         }
 
         private void LookupUnitOfMeasurement()
@@ -325,7 +325,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             _unitOfMeasurementLookupCompletedToken =
                 Mxp.Messenger.SubscribeOnMainThread<UnitOfMeasurementLookupCompletedEvent>(
                     OnUnitOfMeasurementLookupCompletedToken);
-            _appNavigationService.ShowUnitOfMeasurementLookup(UnitOfMeasurementSearchPhrase, _workOrderId);
+            _appNavigationService.ShowUnitOfMeasurementLookup(UnitOfMeasurementSearchPhrase, WorkOrder.ServerId.GetValueOrDefault());
         }
 
         private void OnSupplierLookupCompletedToken(SupplierLookupCompletedEvent @event)

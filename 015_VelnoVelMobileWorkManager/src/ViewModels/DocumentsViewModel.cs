@@ -648,6 +648,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void HideContextMenu()
         {
             ContextMenu = WorkOrderDocumentsContextMenu.HideContextMenu;
+            DeselectAll();
         }
 
         /// <summary>

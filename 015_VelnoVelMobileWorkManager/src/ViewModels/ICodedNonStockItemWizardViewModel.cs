@@ -7,7 +7,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
     /// <summary>
     /// Wizard for adding a coded non stock item as a spare.
     /// </summary>
-    public interface ICodedNonStockItemWizardViewModel : IMxpWizardViewModel
+    public interface ICodedNonStockItemWizardViewModel : IMxpWizardViewModel, IMxpWizardStepViewModel
     {
         IMvxCommand ClearLookupResultCommand { get; }
         IMvxCommand LookupCodedNonStockItemCommand { get; }

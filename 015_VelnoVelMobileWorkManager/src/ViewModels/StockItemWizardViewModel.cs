@@ -401,7 +401,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             var handler = Mxp.IoC.Resolve<IStockItemListLookupHandler>();
 
-            var criteria = new StockItemLookupCriteria(searchPhrase, WorkOrderId, Warehouse.ServerId);
+            var criteria = new StockItemLookupCriteria(searchPhrase, WorkOrder.ServerId.GetValueOrDefault(), Warehouse.ServerId);
             // A page size of 2 is enough to tell whether the scan matched exactly one item.
             var options = new LookupOptions(new LookupPageSettings(take: 2));
 
@@ -437,13 +437,13 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // only so the handler can dispose it.
             _stockItemLookupCompletedToken = Mxp.Messenger.SubscribeOnMainThread<StockItemLookupCompletedEvent>(OnStockItemLookupCompleted);
             // Requires a selected Warehouse, or this throws.
-            _appNavigationService.ShowStockItemLookup(StockItemSearchPhrase, WorkOrderId, Warehouse.ServerId);
+            _appNavigationService.ShowStockItemLookup(StockItemSearchPhrase, WorkOrder.ServerId.GetValueOrDefault(), Warehouse.ServerId);
         }
 
         private void LookupWarehouse()
         {
             _warehouseLookupCompletedToken = Mxp.Messenger.SubscribeOnMainThread<WarehouseLookupCompletedEvent>(OnWarehouseLookupCompletedToken);
-            _appNavigationService.ShowWarehouseLookup(WareHouseSearchPhrase, WorkOrderId);
+            _appNavigationService.ShowWarehouseLookup(WareHouseSearchPhrase, WorkOrder.ServerId.GetValueOrDefault());
         }
 
         /// <summary>

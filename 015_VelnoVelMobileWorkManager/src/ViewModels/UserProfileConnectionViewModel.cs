@@ -126,7 +126,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         // profile before StartAsync runs.
         UserProfileConnection = new UserProfileConnection()
         {
-          UserProfileId = _userProfileId
+          UserProfileId = _userProfileId,
+          ServerUrl = parameters.Read<string>("ServerUrl", null)
         };
       }
 
@@ -464,7 +465,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
     protected override async Task<Notification> OnSaveChangesAsync()
     {
-      var saveCommandResult = await _saveCommand.ExecuteAsync(new SaveUserProfileCommandContext(UserProfileConnection, _makeThisMyActiveConnection));
+      var saveCommandResult = await _saveCommand.ExecuteAsync(new SaveUserProfileCommandContext(UserProfileConnection, _makeThisMyActiveConnection, false));
 
       return saveCommandResult.Notification;
     }

@@ -562,7 +562,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// </summary>
         private IEnumerable<WorkOrder> Order(IEnumerable<WorkOrder> workOrders)
         {
-            var descending = _listSortOrder == ListSortOrder.Descending;
+            // Until a sorting column is saved the list sorts ascending, as the sorting dialog shows.
+            var descending = _listSortingColumn != null && _listSortOrder == ListSortOrder.Descending;
             var groupByAsset = _listGroupingColumn?.ColumnName == "Asset";
             var sortColumn = _listSortingColumn?.ColumnName ?? "Importance";
 

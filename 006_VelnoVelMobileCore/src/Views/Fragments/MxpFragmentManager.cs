@@ -117,7 +117,8 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
 
             var transaction = ft ?? SupportFragmentManager.BeginTransaction();
             _activity.OnFragmentCreateStarting(fragmentInfo, transaction);
-            var fragment = (Fragment)_activity.CreateFragment(fragmentInfo.FragmentType, arguments);
+            // A fragment the activity shows without arguments (its startup fragment) takes the activity's navigation request.
+            var fragment = (Fragment)_activity.CreateFragment(fragmentInfo.FragmentType, arguments ?? _activity.Intent?.Extras);
             var addToBackStack = !flags.HasFlag(NavigationFlags.NoHistory) && !flags.HasFlag(NavigationFlags.ClearTask)
                                  && (fragment is DialogFragment || SupportFragmentManager.FindFragmentById(layoutResId) != null);
             if (addToBackStack)
