@@ -70,23 +70,23 @@ namespace VelnoVel.Mobile.WorkManager.Views
         static View[] CreateIsScheduled(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
             var layout = CreateDescriptionLayout(context, AppResources.LabelIsScheduled);
-            // "BoolToTextConverter" turns the flag into display text. The permit and investigated
+            // "BoolToText" turns the flag into display text. The permit and investigated
             // entries depend on the same converter name.
-            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.IsScheduled).WithConversion("BoolToTextConverter");
+            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.IsScheduled).WithConversion("BoolToText");
             return new View[] { layout };
         }
 
         static View[] CreatePermitRequired(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
             var layout = CreateDescriptionLayout(context, AppResources.LabelPermitRequired);
-            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.IsPermitRequired).WithConversion("BoolToTextConverter");
+            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.IsPermitRequired).WithConversion("BoolToText");
             return new View[] { layout };
         }
 
         static View[] CreateInvestigated(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
             var layout = CreateDescriptionLayout(context, AppResources.LabelInvestigated);
-            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.Investigated).WithConversion("BoolToTextConverter");
+            _ = set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.Investigated).WithConversion("BoolToText");
             return new View[] { layout };
         }
     }

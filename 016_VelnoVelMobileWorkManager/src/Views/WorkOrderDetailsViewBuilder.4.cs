@@ -13,12 +13,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         /// <summary>
         /// Approval row: the bound Approved flag goes through the converter registered as
-        /// "BoolToTextConverter", so the row shows text rather than the raw boolean.
+        /// "BoolToText", so the row shows text rather than the raw boolean.
         /// </summary>
         private static View[] CreateApproved(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
             var xp = CreateDescriptionLayout(context, AppResources.LabelApproved);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.Approved).WithConversion("BoolToTextConverter");
+            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.Approved).WithConversion("BoolToText");
             return new View[] { xp };
         }
 
