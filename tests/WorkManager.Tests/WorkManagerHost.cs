@@ -157,6 +157,7 @@ namespace WorkManagerTests
             pluginManager.LoadPlugin<ExternalMapsPluginLoader>();
             pluginManager.LoadPlugin<MediaPluginLoader>();
             pluginManager.LoadPlugin<LocationPluginLoader>();
+            pluginManager.LoadPlugin<VelnoVel.Mobile.Plugins.SignaturePad.SignaturePadPluginLoader>();
         }
     }
 
@@ -269,10 +270,10 @@ namespace WorkManagerTests
     }
 
     /// <summary>
-    /// A platform part the tests never call.
+    /// A platform part the tests never call, or one that only shows something (its tasks are done at once).
     /// </summary>
     public class Unused : DispatchProxy
     {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.ReturnType == typeof(Task) ? Task.CompletedTask : null;
     }
 }

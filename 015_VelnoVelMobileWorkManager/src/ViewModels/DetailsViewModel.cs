@@ -207,14 +207,17 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             await base.StartAsync();
 
-            WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, true);
-            if (WorkOrder == null)
+            var workOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, true);
+            if (workOrder == null)
             {
                 return;
             }
 
+            // The status control words its button (submit or sign off) when the work order
+            // arrives, so the system options are there first.
             var results = new Notification();
-            SystemOptions = await _offlineStore.Settings.FetchSystemOptionsAsync(WorkOrder.UserProfileConnectionId, results);
+            SystemOptions = await _offlineStore.Settings.FetchSystemOptionsAsync(workOrder.UserProfileConnectionId, results);
+            WorkOrder = workOrder;
             await RefreshErrorsAsync();
 
             // Opening a new order marks it read; the read is uploaded with the place it was read.

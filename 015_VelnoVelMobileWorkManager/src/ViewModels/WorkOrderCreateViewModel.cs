@@ -349,7 +349,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // The hh format gives a 12-hour clock with no AM/PM marker, so a photo taken at 01:00
             // and one taken at 13:00 in the same minute and second get the same default name.
             string fileName = WorkOrder.Code + "_" + SystemTime.LocalNow().ToString("yyyyMMddhhmmss") + ".jpg";
-            Plugin.Media.Abstractions.MediaFile mediaFile = await attach.TakePhotoAsync(UserProfileConnection.Id.Value, results);
+            Plugin.Media.Abstractions.MediaFile mediaFile = await attach.TakePhotoAsync(UserProfileConnection.Id.Value, results, attachToWorkOrder: false);
 
             // An empty or cancelled prompt keeps the default name. Typed text is passed through
             // FileNameExtension with ".JPG".
