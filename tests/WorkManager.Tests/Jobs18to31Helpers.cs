@@ -123,13 +123,6 @@ namespace WorkManagerTests
         public static async Task<List<WorkOrderDocument>> DocumentsAsync(this WorkManagerHost host, WorkOrder workOrder) =>
             await host.Store.Documents.FetchWorkOrderDocumentsAsync(workOrder.Id.Value, new Notification(), false);
 
-        public static async Task<string> ContentAsync(this WorkManagerHost host, WorkOrderDocument document)
-        {
-            using var content = await host.Store.Documents.FetchWorkOrderDocumentContentAsync(document.Id.Value, new Notification());
-            using var reader = new StreamReader(await content.OpenAsync(FileAccess.Read));
-            return await reader.ReadToEndAsync();
-        }
-
         /// <summary>Waits for work the app started without awaiting it.</summary>
         public static async Task UntilAsync(Func<Task<bool>> condition)
         {
