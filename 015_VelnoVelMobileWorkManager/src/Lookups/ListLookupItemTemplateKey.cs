@@ -31,6 +31,17 @@ namespace VelnoVel.Mobile.WorkManager.Lookups
         TimeLossReason = 23,
         TimeLossReasonGroup = 24,
         StaffMember = 25,
-        StaffMemberGroup = 26
+        StaffMemberGroup = 26,
+        OperationCompletedItem = 27,
+        OperationCompletedInfo = 28,
+        OutcomeItem = 29,
+        OutcomeInfo = 30,
+        StatusReasonItem = 31,
+        StatusReasonInfo = 32,
+        DowntimeCodeItem = 33,
+        DowntimeCodeInfo = 34,
+        PriorityItem = 35,
+        SectionItem = 37,
+        TradeItem = 39
     }
 }

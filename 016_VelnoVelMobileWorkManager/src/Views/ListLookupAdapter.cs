@@ -69,14 +69,26 @@ namespace VelnoVel.Mobile.WorkManager.Views
 				// giving one layout per item kind.
 				switch ((ListLookupItemTemplateKey)viewType)
 				{
+					case ListLookupItemTemplateKey.OperationCompletedItem:
+						res = Resource.Layout.lookup_item_work_operation_completed;
+						break;
+					case ListLookupItemTemplateKey.OutcomeItem:
+						res = Resource.Layout.lookup_item_work_outcome;
+						break;
 					case ListLookupItemTemplateKey.RootCause:
 						res = Resource.Layout.lookup_item_work_root_cause;
+						break;
+					case ListLookupItemTemplateKey.StatusReasonItem:
+						res = Resource.Layout.lookup_item_work_status_reason;
 						break;
 					case ListLookupItemTemplateKey.TypeOfWork:
 						res = Resource.Layout.lookup_item_work_type_of_work;
 						break;
 					case ListLookupItemTemplateKey.TimeLossReason:
 						res = Resource.Layout.lookup_item_work_downtime_reason;
+						break;
+					case ListLookupItemTemplateKey.DowntimeCodeItem:
+						res = Resource.Layout.lookup_item_work_downtime_code;
 						break;
 					case ListLookupItemTemplateKey.Failure:
 						res = Resource.Layout.lookup_item_work_failure;
@@ -87,10 +99,23 @@ namespace VelnoVel.Mobile.WorkManager.Views
 					case ListLookupItemTemplateKey.RepairType:
 						res = Resource.Layout.lookup_item_work_repair_type;
 						break;
-					// All the group heading rows share a single layout.
+					case ListLookupItemTemplateKey.PriorityItem:
+						res = Resource.Layout.lookup_item_work_priority;
+						break;
+					case ListLookupItemTemplateKey.SectionItem:
+						res = Resource.Layout.lookup_item_work_section;
+						break;
+					case ListLookupItemTemplateKey.TradeItem:
+						res = Resource.Layout.lookup_item_work_trade;
+						break;
+					// All the info rows share a single layout.
+					case ListLookupItemTemplateKey.OperationCompletedInfo:
+					case ListLookupItemTemplateKey.OutcomeInfo:
 					case ListLookupItemTemplateKey.RootCauseGroup:
+					case ListLookupItemTemplateKey.StatusReasonInfo:
 					case ListLookupItemTemplateKey.TypeOfWorkGroup:
 					case ListLookupItemTemplateKey.TimeLossReasonGroup:
+					case ListLookupItemTemplateKey.DowntimeCodeInfo:
 					case ListLookupItemTemplateKey.FailureGroup:
 					case ListLookupItemTemplateKey.FailureTypeGroup:
 					case ListLookupItemTemplateKey.RepairTypeGroup:
