@@ -29,6 +29,9 @@ namespace AndroidHost
         private Exception _crash;
         private int _toasts;
         private int _snackbars;
+        private int _intents;
+        private int _outbox;
+        private int _maps;
 
         public Host(string dataDir)
         {
@@ -54,7 +57,10 @@ namespace AndroidHost
             switch (parts.Length == 0 ? "show" : parts[0])
             {
                 case "tap":
-                    if (Find(arg) is { } view)
+                    // "tap <id> N": the Nth shown view with that id (e.g. a button in the Nth row with one).
+                    if ((parts.Length > 2 && int.TryParse(parts[2], out var nth)
+                            ? Views(HostDevice.TopDialog?.Window.DecorView ?? HostDevice.TopActivity?.Window.DecorView).Where(v => v.IsShown && IdName(v.Id) == arg).ElementAtOrDefault(nth)
+                            : Find(arg)) is { } view)
                         HostDevice.Tap(view);
                     else if (!SelectMenuItem(arg))
                         return "no view or menu item " + arg + Environment.NewLine + ScreenText();
@@ -63,8 +69,21 @@ namespace AndroidHost
                     if (!SelectMenuItem(arg))
                         return "no menu item " + arg + Environment.NewLine + ScreenText();
                     break;
+                case "type" when arg == "-" && Views(HostDevice.TopDialog?.Window.DecorView).OfType<TimePicker>().FirstOrDefault() is { } clock:
+                    // "type - H:MM": the time (or duration) picker of the dialog on top.
+                    var time = (parts.Length > 2 ? parts[2] : "0:00").Split(':');
+                    clock.Hour = int.Parse(time[0]);
+                    clock.Minute = int.Parse(time[1]);
+                    break;
+                case "type" when arg == "-" && Views(HostDevice.TopDialog?.Window.DecorView).OfType<SeekBar>().FirstOrDefault() is { } slider:
+                    // "type - N": the seek bar of the dialog on top.
+                    slider.Progress = int.Parse(parts.Length > 2 ? parts[2] : "0");
+                    break;
                 case "type":
-                    if (Find(arg) is not TextView field)
+                    // Into a text field, or into the edit text of a compound control (MxpTextEditLayout ...).
+                    // "-": the text field with no id (an input dialog's).
+                    if ((arg == "-" ? Views(HostDevice.TopDialog?.Window.DecorView).OfType<EditText>().FirstOrDefault(v => v.IsShown && v.Id <= 0)
+                            : (Find(arg) ?? MenuActionView(arg)) is ViewGroup control ? Views(control).OfType<EditText>().FirstOrDefault() : Find(arg)) is not TextView field)
                         return "no text field " + arg + Environment.NewLine + ScreenText();
                     HostDevice.TypeText(field, parts.Length > 2 ? parts[2] : string.Empty);
                     break;
@@ -73,10 +92,18 @@ namespace AndroidHost
                     var index = parts.Length > 2 && int.TryParse(parts[2], out var i) ? i : -1;
                     if (list is Spinner spinner && index >= 0 && index < (spinner.Adapter?.Count ?? 0))
                         spinner.SetSelection(index);
+                    else if (list is Google.Android.Material.Tabs.TabLayout tabs && tabs.GetTabAt(index) is { } tab)
+                        tab.Select();
                     else if (list is ViewGroup items && items.GetChildAt(index) is { } item)
                         HostDevice.Tap(item);
                     else
                         return "no list " + arg + " or no item " + index + Environment.NewLine + ScreenText();
+                    break;
+                case "hold":
+                    // A long press on a list item.
+                    if (Find(arg) is not ViewGroup rows || !int.TryParse(parts.Length > 2 ? parts[2] : null, out var row) || rows.GetChildAt(row) is not { } held)
+                        return "no list " + arg + " or no item" + Environment.NewLine + ScreenText();
+                    Android.Runtime.AndroidEnvironment.Run(() => held.PerformLongClick());
                     break;
                 case "dialog":
                     var text = line.Trim().Substring("dialog".Length).Trim();
@@ -85,23 +112,81 @@ namespace AndroidHost
                         return "no dialog button " + text + Environment.NewLine + ScreenText();
                     HostDevice.Tap(button);
                     break;
+                case "answer":
+                    // The other app the app is waiting for (file picker, viewer ...) returns that file, or is cancelled without one.
+                    HostDevice.AnswerActivityResult(arg == null ? Result.Canceled : Result.Ok,
+                        arg == null ? null : new Android.Content.Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(arg)))));
+                    break;
+                case "camera":
+                    Plugin.Media.CrossMedia.NextPhotoPath = arg == null ? null : System.IO.Path.GetFullPath(arg);
+                    break;
+                case "gallery":
+                    Plugin.Media.CrossMedia.NextPickedPhotoPath = arg == null ? null : System.IO.Path.GetFullPath(arg);
+                    break;
+                case "sign":
+                    // The PNG the user signs on the signature pad next.
+                    VelnoVel.Mobile.Plugins.SignaturePad.SignaturePadTask.NextSignaturePath = arg == null ? null : System.IO.Path.GetFullPath(arg);
+                    break;
+                case "scan":
+                    // The picture (with a barcode) the scanner's camera sees.
+                    ZXing.Mobile.MobileBarcodeScanner.NextImagePath = arg == null ? null : System.IO.Path.GetFullPath(arg);
+                    break;
+                case "notification":
+                    // "notification <id>" taps it, "... dismiss" swipes it away, "... <action title>" taps that action.
+                    Android.App.Notification shown;
+                    var nid = int.TryParse(arg, out var number) ? number : -1;
+                    lock (HostDevice.Notifications)
+                        HostDevice.Notifications.TryGetValue(nid, out shown);
+                    var action = parts.Length > 2 ? shown?.Actions.FirstOrDefault(a => string.Equals(a.Title, parts[2], StringComparison.OrdinalIgnoreCase)) : null;
+                    if (shown == null || parts.Length > 2 && parts[2] != "dismiss" && action == null)
+                        return "no notification " + arg + " or no action " + (parts.Length > 2 ? parts[2] : "") + Environment.NewLine + ScreenText();
+                    if (action != null)
+                        Android.Runtime.AndroidEnvironment.Run(action.ActionIntent.Send);
+                    else if (parts.Length > 2)
+                        HostDevice.DismissNotification(nid);
+                    else
+                        HostDevice.TapNotification(nid);
+                    break;
+                case "network":
+                    // The device's connectivity: off, wifi or mobile.
+                    VelnoVel.Mobile.Plugins.Network.NetworkDevice.State = arg == "off" ? VelnoVel.Mobile.Plugins.Network.ConnectivityState.NotConnected
+                        : arg == "mobile" ? VelnoVel.Mobile.Plugins.Network.ConnectivityState.ConnectedViaCellularNetwork : VelnoVel.Mobile.Plugins.Network.ConnectivityState.ConnectedViaWifiNetwork;
+                    break;
                 case "back":
                     HostDevice.Back();
                     break;
                 case "wait":
                     var until = DateTime.UtcNow.AddMilliseconds(int.TryParse(arg, out var ms) ? ms : 1000);
                     while (DateTime.UtcNow < until)
-                        HostDevice.RunPending(10);
+                        if (HostDevice.RunPending() == 0)
+                            Thread.Sleep(5);
                     break;
                 case "show":
                     break;
                 default:
-                    return "actions: tap <id>, menu <id>, type <id> <text>, pick <list id> <index>, dialog <button text>, back, show, wait <ms>";
+                    return "actions: tap <id> [N], menu <id>, type <id or -> <text>, pick <list id> <index>, hold <list id> <index>, dialog <button text>, answer [file], camera <file>, gallery <file>, network off|wifi|mobile, notification <id> [dismiss|<action>], sign <png>, scan <picture>, back, show, wait <ms>";
             }
 
-            HostDevice.RunPending(QuietMillis);
+            Settle();
             return ScreenText();
         });
+
+        /// <summary>
+        /// Runs the main looper until it has been idle for QuietMillis, at most 3 s: work that keeps posting (a recording's
+        /// timer, an animation) does not hold the screen back.
+        /// </summary>
+        private static void Settle()
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(3);
+            var quietSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < deadline && (DateTime.UtcNow - quietSince).TotalMilliseconds < QuietMillis)
+            {
+                if (HostDevice.RunPending() > 0)
+                    quietSince = DateTime.UtcNow;
+                else
+                    Thread.Sleep(5);
+            }
+        }
 
         /// <summary>What the user sees: the top activity's views, its menu, the dialog on top, new toasts and snackbars, notifications.</summary>
         public string Screen() => Run(ScreenText);
@@ -126,11 +211,21 @@ namespace AndroidHost
             lock (HostDevice.Toasts)
                 lines.AddRange(HostDevice.Toasts.Skip(_toasts).Select(t => "toast \"" + t.Text + "\""));
             _toasts = HostDevice.Toasts.Count;
+            lock (HostDevice.StartedIntents)
+                lines.AddRange(HostDevice.StartedIntents.Skip(_intents).Select(i => "other app: " + i.Action + " " + i.Data + (HostDevice.AwaitingActivityResult ? " (waiting for answer/back)" : "")));
+            _intents = HostDevice.StartedIntents.Count;
+            lock (Plugin.Messaging.CrossMessaging.Outbox)
+                lines.AddRange(Plugin.Messaging.CrossMessaging.Outbox.Skip(_outbox).Select(m => "other app: " + m.Replace("\n", " / ")));
+            _outbox = Plugin.Messaging.CrossMessaging.Outbox.Count;
+            lock (Plugin.ExternalMaps.CrossExternalMaps.Requests)
+                lines.AddRange(Plugin.ExternalMaps.CrossExternalMaps.Requests.Skip(_maps).Select(m => "other app: " + m));
+            _maps = Plugin.ExternalMaps.CrossExternalMaps.Requests.Count;
             lock (HostDevice.Snackbars)
                 lines.AddRange(HostDevice.Snackbars.Skip(_snackbars).Select(s => "snackbar \"" + s + "\""));
             _snackbars = HostDevice.Snackbars.Count;
             lock (HostDevice.Notifications)
-                lines.AddRange(HostDevice.Notifications.Select(n => "notification " + n.Key + " \"" + n.Value.ToString().Replace("\n", " / ") + "\""));
+                lines.AddRange(HostDevice.Notifications.Select(n => "notification " + n.Key + " \"" + n.Value.ToString().Replace("\n", " / ") + "\""
+                                                                    + string.Concat(n.Value.Actions.Select(a => " [" + a.Title + "]"))));
             return string.Join(Environment.NewLine, lines);
         }
 
@@ -196,7 +291,18 @@ namespace AndroidHost
         {
             var root = HostDevice.TopDialog?.Window.DecorView ?? HostDevice.TopActivity?.Window.DecorView;
             return root == null ? null : Views(root).FirstOrDefault(v => v.IsShown && IdName(v.Id) == name)
-                                         ?? (HostDevice.TopDialog == null ? null : Views(HostDevice.TopActivity?.Window.DecorView).FirstOrDefault(v => v.IsShown && IdName(v.Id) == name));
+                                         ?? (HostDevice.TopDialog == null ? null : Views(HostDevice.TopActivity?.Window.DecorView).FirstOrDefault(v => v.IsShown && IdName(v.Id) == name))
+                                         // A view built in code, by its accessibility id (content description).
+                                         ?? Views(root).FirstOrDefault(v => v.IsShown && v.ContentDescription == name)
+                                         // A settings row, by its preference key.
+                                         ?? Views(root).FirstOrDefault(v => v.IsShown && v.Clickable && v.Tag is Java.Lang.String key && key.ToString() == name);
+        }
+
+        /// <summary>The action view of a menu item (a search field in the toolbar), by the item's id name.</summary>
+        private static View MenuActionView(string name)
+        {
+            var id = HostDevice.Application.Resources.GetIdentifier(name, "id", HostDevice.PackageName);
+            return id == 0 ? null : HostDevice.TopActivity?.OptionsMenu?.FindItem(id)?.ActionView;
         }
 
         private static IEnumerable<View> Views(View view)
@@ -206,9 +312,14 @@ namespace AndroidHost
             yield return view;
             if (view is ViewGroup group)
                 for (var i = 0; i < group.ChildCount; i++)
-                    foreach (var child in Views(group.GetChildAt(i)))
-                        yield return child;
+                    if (!OffScreen(group, group.GetChildAt(i)))
+                        foreach (var child in Views(group.GetChildAt(i)))
+                            yield return child;
         }
+
+        /// <summary>A page of a pager other than the one shown (the pager keeps its neighbours ready off the screen).</summary>
+        private static bool OffScreen(ViewGroup parent, View child) =>
+            parent is AndroidX.ViewPager.Widget.ViewPager pager && pager.CurrentPageView is { } page && child != page;
 
         private static string IdName(int id)
         {
@@ -228,7 +339,7 @@ namespace AndroidHost
         {
             if (!view.IsShown || view.Parent is AndroidX.DrawerLayout.Widget.DrawerLayout drawers && drawers.IndexOfChild(view) > 0 && !drawers.IsDrawerOpen(view))
                 return;
-            var name = IdName(view.Id);
+            var name = IdName(view.Id) ?? view.ContentDescription;
             var state = (view.Enabled ? "" : " [disabled]") + (view is CompoundButton c ? c.Checked ? " [x]" : " [ ]" : view is CheckedTextView ct && ct.Checked ? " [x]" : "");
             switch (view)
             {
@@ -236,12 +347,23 @@ namespace AndroidHost
                     if (!string.IsNullOrEmpty(toolbar.Title))
                         lines.Add(indent + "title \"" + toolbar.Title + "\"");
                     break;
+                case Google.Android.Material.Navigation.NavigationView navigation:
+                    // The open drawer's items (choose one with "menu <id>").
+                    var entries = Enumerable.Range(0, navigation.Menu.Size()).Select(i => navigation.Menu.GetItem(i)).Where(i => i.IsVisible);
+                    lines.Add(indent + "drawer: " + string.Join(", ", entries.Select(i => IdName(i.ItemId) + " \"" + i.TitleFormatted + "\"")));
+                    break;
                 case RecyclerView or AdapterView when view is not Spinner:
                     var group = (ViewGroup)view;
                     lines.Add(indent + "list " + name + " (" + group.ChildCount + " items)");
                     for (var i = 0; i < group.ChildCount; i++)
                         lines.Add(indent + "  [" + i + "] " + string.Join(" | ", Views(group.GetChildAt(i)).OfType<TextView>()
                             .Where(t => t.IsShown && !string.IsNullOrEmpty(t.Text)).Select(t => t.Text)));
+                    return;
+                case Android.Webkit.WebView web:
+                    lines.Add(indent + (name ?? "-") + " WebView " + web.Url);
+                    return;
+                case SeekBar slider:
+                    lines.Add(indent + (name ?? "-") + " SeekBar " + slider.Progress + " (" + slider.Min + ".." + slider.Max + ")" + state);
                     return;
                 case Spinner spinner:
                     lines.Add(indent + name + " Spinner \"" + spinner.SelectedItem + "\" (" + (spinner.Adapter?.Count ?? 0) + " items)" + state);
@@ -255,6 +377,16 @@ namespace AndroidHost
                 case Google.Android.Material.TextField.TextInputLayout layout when layout.Error != null:
                     lines.Add(indent + (name ?? "-") + " error \"" + layout.Error + "\"");
                     break;
+                case ViewGroup when name != null && view.GetType().Namespace?.StartsWith("VelnoVel") == true && view is not AndroidX.ViewPager.Widget.ViewPager
+                                    && Views(view).Skip(1).All(v => IdName(v.Id) == null):
+                    // The app's compound controls (lookup and edit layouts, no ids inside): their texts on one line.
+                    lines.Add(indent + name + " " + view.GetType().Name + " \"" + string.Join(" | ", Views(view).OfType<TextView>()
+                        .Where(t => t.IsShown && !string.IsNullOrEmpty(t.Text)).Select(t => t.Text)) + "\"" + state);
+                    return;
+                case ViewGroup when name == null && view.Clickable && view.Tag is Java.Lang.String key && key.ToString().Length > 0:
+                    // A settings row: its preference key (tap it by that), then its title and summary.
+                    lines.Add(indent + key + " " + view.GetType().Name + state + (Views(view).OfType<CompoundButton>().FirstOrDefault() is { } onOff ? onOff.Checked ? " [x]" : " [ ]" : ""));
+                    break;
                 case ViewGroup:
                     break;
                 default:
@@ -265,7 +397,8 @@ namespace AndroidHost
 
             if (view is ViewGroup children)
                 for (var i = 0; i < children.ChildCount; i++)
-                    Describe(children.GetChildAt(i), lines, indent);
+                    if (!OffScreen(children, children.GetChildAt(i)))
+                        Describe(children.GetChildAt(i), lines, indent);
         }
     }
 }

@@ -105,6 +105,10 @@ namespace AppTests
                         failures.Add(entry.PageName + ": " + e);
                     }
                 }
+
+                // The create wizard's asset step is also a screen of its own (a work order's asset lookup).
+                Mxp.IoC.Resolve<INavigationService>().Navigate(new NavigationRequest("AssetLookup"));
+                WaitFor(() => ((MainActivity)HostDevice.TopActivity).SupportFragmentManager.FindFragmentById(VelnoVel.Mobile.WorkManager.Resource.Id.MainDetailLayout) is AssetLookupFragment { View: not null });
             });
 
             failures.AddRange(log.ToString().Split('\n').Where(line => line.Contains("MvxBind")));

@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using AndroidHost;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.WorkManager;
+using VelnoVel.Mobile.WorkManager.Models;
 using VelnoVel.Mobile.WorkManager.Repositories;
 using Xunit;
 
@@ -67,6 +69,9 @@ namespace StartTests
             Profile();
             if (_jobsDone >= 2)
                 return;
+            Host.Do("tap connection_next");
+            WaitFor("Name is required.");
+            Host.Do("dialog OK");
             Host.Do("type connection_server_url " + ServerUrl);
             Host.Do("tap connection_refresh");
             WaitFor("connection_server_connection TextView \"Main\"");
@@ -92,6 +97,20 @@ namespace StartTests
             WaitFor("title \"Work list\"");
             _jobsDone = 3;
         }
+
+        /// <summary>Back to the work list (signed on), then the work order with that code opened from it.</summary>
+        public string Open(string code)
+        {
+            LogOn();
+            for (var i = 0; i < 8 && !Host.Screen().Contains("title \"Work list\""); i++)
+                Host.Do("back");
+            var line = WaitFor("] " + code + " |").Split('\n').First(l => l.Contains("] " + code + " |"));
+            Host.Do("pick WorkOrders_List " + line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1));
+            return WaitFor("title \"" + code + "\"");
+        }
+
+        public WorkOrder WorkOrder(string code) =>
+            Store.WorkOrders.FetchWorkOrdersAsync(Mxp.App.State().ActiveUserProfileConnection.Id.Value).Result.Single(x => x.Code == code);
 
         public void Dispose()
         {
@@ -133,10 +152,71 @@ namespace StartTests
         {
             _app.LogOn();
 
-            _app.Host.Do("menu WorkOrders_FetchWorkOrders");
             var screen = _app.WaitFor("WO1001 |");
             Assert.Contains("Pump P-101 leaks at the mechanical seal.", screen);
             Assert.True(Mxp.App.State().ActiveUserProfileConnection.IsLoggedIn);
+        }
+
+        [Fact]
+        public void Drawer_header_shows_the_user_and_switches_the_connection()
+        {
+            _app.Open("WO1002");
+            _app.Host.Do("back");
+            _app.Host.Do("menu home");
+            _app.WaitFor("drawer_user_profile_name TextView \"John Smith\"");
+            _app.Host.Do("tap drawer_switch_connection");
+            _app.WaitFor("dialog \"Select connection\"");
+            _app.Host.Do("dialog Plant");
+            Assert.DoesNotContain("Select connection", _app.Host.Screen());
+        }
+
+        [Fact]
+        public void Feedback_typed_on_its_tab_is_saved_from_the_save_item()
+        {
+            _app.Open("WO1004");
+            _app.Host.Do("pick Tabs 1");
+            _app.Host.Do("type feedback_notes Seal checked");
+            _app.WaitFor("WorkOrderDetails_SaveFeedback \"Save\"");
+            _app.Host.Do("menu WorkOrderDetails_SaveFeedback");
+            Assert.Equal("Seal checked", _app.WorkOrder("WO1004").Notes);
+        }
+
+        [Fact]
+        public void Labour_added_from_its_tab_is_saved_and_the_screen_closes()
+        {
+            _app.Open("WO1005");
+            Assert.Contains("action_add \"Add\"", _app.Host.Do("pick Tabs 3"));
+            _app.Host.Do("menu action_add");
+            _app.Host.Do("dialog Yes");
+            _app.Host.Do("tap NormalTimeLookupLayout");
+            _app.Host.Do("type - 0:40");
+            _app.Host.Do("dialog OK");
+            _app.Host.Do("menu saveMenuItem");
+            _app.WaitFor("title \"WO1005\"");
+            var labour = _app.Store.WorkTaskLabour.FetchWorkTaskLabourByWorkOrderAsync(_app.WorkOrder("WO1005").Id.Value, new Notification()).Result;
+            Assert.Contains(labour, x => x.NormalTime == 40);
+        }
+
+        [Fact]
+        public void Signed_off_work_order_leaves_the_work_list_on_its_own()
+        {
+            _app.Open("WO1007");
+            _app.Host.Do("tap viewMobileStatus_buttonCenter"); // start: the asset's label is not scanned
+            _app.Host.Do("menu menuScanSkip");
+            _app.Host.Do("dialog Barcode label missing");
+            _app.Host.Do("pick Tabs 1");
+            _app.Host.Do("type feedback_work_performed Checked and greased.");
+            _app.Host.Do("menu WorkOrderDetails_SaveFeedback");
+            _app.Host.Do("pick Tabs 0");
+            _app.Host.Do("tap viewMobileStatus_imageButtonRight"); // stop
+            _app.Host.Do("tap viewMobileStatus_buttonCenter");
+            var signature = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../016_VelnoVelMobileWorkManager/Resources/drawable/ic_assets.png"));
+            foreach (var step in new[] { "type sign_off_contractor_name John Smith", "sign " + signature, "tap imageViewContractorSignature", "tap buttonNext",
+                         "tap buttonNext", "tap buttonNext", "type sign_off_client_name Peter Brown", "sign " + signature, "tap imageViewClientSignature", "tap buttonComplete" })
+                _app.Host.Do(step);
+            _app.WaitFor("title \"Work list\"");
+            Assert.Equal(MobileStatus.Completed, _app.WorkOrder("WO1007").MobileStatus);
+            Assert.Equal(0, _app.Host.Run(() => ((AndroidX.Fragment.App.FragmentActivity)Android.App.HostDevice.TopActivity).SupportFragmentManager.BackStackEntryCount));
         }
     }
 }

@@ -94,6 +94,9 @@ namespace WorkManagerTests
         /// </summary>
         public async Task SyncAsync()
         {
+            // A pass a screen started (the work list asks for one when it opens) ends first.
+            while (Mxp.App.SyncMonitor().IsSyncing)
+                await Task.Delay(50);
             await Mxp.App.SyncMonitor().ExecuteSyncAsync(new SyncOptions(true));
             Assert.False(Notifier.HasFailed, Notifier.BuildFailureText());
             Assert.Equal(SyncProgressStatus.Completed, Notifier.Status);

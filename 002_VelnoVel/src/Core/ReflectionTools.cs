@@ -111,7 +111,7 @@ namespace VelnoVel.Core
 
         public static TypeCode GetTypeCode(Type type)
         {
-            return Type.GetTypeCode(type);
+            return Type.GetTypeCode(Nullable.GetUnderlyingType(type) ?? type);
         }
 
         public static bool IsNullable(Type type)

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using VelnoVel.Core;
+using VelnoVel.Core.Validations;
 using VelnoVel.Mobile.Core.Notifications.Confirmations;
 using VelnoVel.Mobile.Core.Resources;
 
@@ -109,9 +110,18 @@ namespace VelnoVel.Mobile.Core.ViewModels
             await OnDiscardChangesAsync();
         }
 
+        /// <summary>
+        /// Validates with the Validator when one is set, else the model with its own rules (those of the ValidationMap).
+        /// </summary>
         protected virtual Task<Notification> OnBeforeSaveChangesAsync()
         {
-            return Task.FromResult(Validator?.Validate() ?? Notification.Success());
+            var results = Validator?.Validate() ?? Notification.Success();
+            if (Validator == null && Model != null)
+            {
+                Validation.Instance.TryValidate(ValidationContext.ForClient(Model), results);
+            }
+
+            return Task.FromResult(results);
         }
 
         protected virtual Task<Notification> OnSaveChangesAsync()

@@ -155,7 +155,10 @@ namespace VelnoVel.Mobile.Core.Views
             OnBootstrapperInitialize(savedInstanceState);
             base.OnCreate(savedInstanceState);
 
-            SetContentView(LayoutId);
+            // The layout is bound to the view model (e.g. the drawer's header).
+            if (BindingContext == null)
+                BindingContext = new MvxAndroidBindingContext(this, this, DataContext);
+            SetContentView(((IMvxAndroidBindingContext)BindingContext).BindingInflate(LayoutId, null));
             if (ToolbarId.HasValue)
             {
                 Toolbar = FindViewById<Toolbar>(ToolbarId.Value);
@@ -164,8 +167,6 @@ namespace VelnoVel.Mobile.Core.Views
 
             if (ViewModel == null)
                 ViewModel = LoadViewModel(savedInstanceState);
-            if (BindingContext == null)
-                BindingContext = new MvxAndroidBindingContext(this, this, DataContext);
 
             Drawer?.OnCreate(this, savedInstanceState);
         }

@@ -105,6 +105,9 @@ namespace VelnoVel.Mobile.Core.Views
 
             if (_navigationView != null && drawerView is IMxpDrawerView view)
             {
+                // The items are named by the activity (the menu resource has no titles).
+                for (var i = 0; i < _navigationView.Menu.Size(); i++)
+                    _navigationView.Menu.GetItem(i).SetTitle(view.GetDrawerItemTitle(_navigationView.Menu.GetItem(i).ItemId));
                 _navigationView.NavigationItemSelected += (sender, args) =>
                     args.Handled = view.DrawerItemSelected(args.MenuItem.ItemId);
             }

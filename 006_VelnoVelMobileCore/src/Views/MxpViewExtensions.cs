@@ -28,6 +28,9 @@ namespace VelnoVel.Mobile.Core.Views
         public static void OnViewIsVisible(this IMxpView view, bool isVisible)
         {
             Mxp.Logger.Trace("Mxp: {0} visible={1}", view.GetType().Name, isVisible);
+            // A view shown again (e.g. back from another app) gets back the events SaveDataContext removed.
+            if (isVisible)
+                view.ViewModel?.SubscribeEvents();
         }
 
         public static ActionBar SupportActionBar(this FragmentActivity activity)

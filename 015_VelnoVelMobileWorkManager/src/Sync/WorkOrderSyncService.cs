@@ -728,9 +728,8 @@ namespace VelnoVel.Mobile.WorkManager.Sync
                             }
                         }
                         
-                        // The create messages are prefixed with the change context. Because they
-                        // are changed in place, this also alters the items already added above.
-                        results.AddRange(AddChangeTypeContext(changeLogEntry.Change, workOrderCreateResult.Notification));
+                        // The create messages, added above, are prefixed in place with the change context.
+                        AddChangeTypeContext(changeLogEntry.Change, workOrderCreateResult.Notification);
                     }
                     
                     return UploadResult.Build(results);

@@ -185,12 +185,13 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                         var oldUserProfileConnectionId = userProfileConnection.Id.Value;
 
                         // Clearing the id and sync URL makes the save store the connection as a
-                        // new record with no sync profile.
+                        // new record with no sync profile, again the active one; it keeps its sign-in
+                        // (the password is not kept, so it is not logged on again).
                         userProfileConnection.Id = null;
                         userProfileConnection.SyncProfileUrl = null;
 
                         var userProfileResults = (await _saveUserProfileConnectionCommand.ExecuteAsync(
-                                                      new SaveUserProfileCommandContext(userProfileConnection)))
+                                                      new SaveUserProfileCommandContext(userProfileConnection, makeThisMyActiveConnection: true, login: false)))
                             .Notification;
                         results.AddRange(userProfileResults);
 

@@ -249,6 +249,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             await LoadListSettingsAsync();
             await FetchWorkOrdersAsync();
             RefreshIsBusy();
+
+            // A normal sync when the list opens (the first one after log-on fills it); the monitor checks the connection itself.
+            _ = _syncMonitor.ExecuteSyncAsync(new SyncOptions());
         }
 
         protected override void OnSubscribeEvents()

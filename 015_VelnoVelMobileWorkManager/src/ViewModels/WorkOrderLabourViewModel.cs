@@ -2,6 +2,7 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
+using VelnoVel.Mobile.Core.Hints;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications.Confirmations;
 using VelnoVel.Mobile.Core.ViewModels;
@@ -163,6 +164,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, true);
             await FetchWorkOrderLabour();
             UpdateStateRules();
+            // As the other tabs do once their work order is there: the menu is built again for the rules (Add).
+            ChangePresentation(new RefreshToolBarHint(this, WorkOrder?.Code));
         }
 
         /// <summary>

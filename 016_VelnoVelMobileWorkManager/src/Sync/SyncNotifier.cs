@@ -99,6 +99,8 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 					TotalDownloadUpdatedWorkOrderCount > 0 || TotalDownloadNewWorkOrderCount > 0)
 				{
 					var notification = _builder.BuildSyncResultAlert(Application.Context);
+					// The sync is over: its progress alert goes, the result stays.
+					NotificationManager.Cancel(ProgressAlertId);
 					NotificationManager.Notify(ResultAlertId, notification);
 				}
 				else

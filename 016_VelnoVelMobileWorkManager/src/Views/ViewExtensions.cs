@@ -10,11 +10,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
     public static class ViewExtensions
     {
         /// <summary>
-        /// Applies edit-mode styling: dark primary colour and a back arrow. Does nothing if there
-        /// is no support action bar.
+        /// Applies edit-mode styling: dark primary colour and a back arrow (none without a support
+        /// action bar), and has the options menu rebuilt for the edit actions.
         /// </summary>
         public static void EnterEditMode(this MxpFragment fragment, string title = null)
         {
+            fragment.Activity?.InvalidateOptionsMenu();
             var actionBar = fragment.SupportActionBar;
             if (actionBar == null)
                 return;
@@ -23,7 +24,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         }
 
         /// <summary>
-        /// Restores the primary colour and hides the soft keyboard; Activity must not be null, even
+        /// Restores the primary colour, hides the soft keyboard and has the options menu rebuilt; Activity must not be null, even
         /// when the action bar is missing.
         /// </summary>
         public static void ExitEditMode(this MxpFragment fragment, string title = null)
@@ -33,6 +34,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 actionBar.UpdateActionBar(title, AppTheme.ColorFromResource(Resource.Color.mxp_colorPrimary));
 
             fragment.Activity.HideSoftKeyboard();
+            fragment.Activity.InvalidateOptionsMenu();
         }
 
         /// <summary>

@@ -144,6 +144,11 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             var source = LayoutInflater ?? LayoutInflater.From(_droidContext);
             var inflater = source.CloneInContext(_droidContext ?? source.Context);
             inflater.Factory2 = new MvxBindingLayoutInflaterFactory(inflater, this, source.Factory2, source.Factory);
+            // As MvvmCross's context wrapper does, the context's own inflater binds as well meanwhile, so views that
+            // inflate their children through LayoutInflater.From(context) (a NavigationView's header) are bound too.
+            var contextInflater = LayoutInflater.From(inflater.Context);
+            var contextFactory2 = contextInflater.Factory2;
+            contextInflater.Factory2 = inflater.Factory2;
             MvxAndroidBindingContextHelpers.Push(this);
             try
             {
@@ -152,6 +157,7 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             finally
             {
                 MvxAndroidBindingContextHelpers.Pop();
+                contextInflater.Factory2 = contextFactory2;
             }
         }
     }

@@ -6,8 +6,9 @@ using VelnoVel.Mobile.Core.ViewModels;
 namespace VelnoVel.Mobile.Core.Views.Fragments
 {
     /// <summary>
-    /// The registry of the app's fragments. Registering a tag again (the activity registers on every create) keeps
-    /// the info already there and updates its layout and title.
+    /// The registry of the app's fragments. Registering a tag again (the activity registers on every create; a
+    /// fragment shown on its own can be a wizard's step too) keeps the info already there, with the container it was
+    /// first registered with (a wizard's pager places its steps itself), and updates its title.
     /// </summary>
     public class MxpFragmentHost : IMxpFragmentHost
     {
@@ -38,7 +39,6 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
                 Fragments.Add(fragmentInfo);
             }
 
-            fragmentInfo.LayoutResId = layoutResId;
             fragmentInfo.Title = title ?? fragmentInfo.Title;
             return fragmentInfo;
         }

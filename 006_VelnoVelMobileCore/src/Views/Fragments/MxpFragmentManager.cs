@@ -65,6 +65,10 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
         public void CloseFragment(string tag)
         {
             var fragment = SupportFragmentManager.FindFragmentByTag(tag);
+            // A view registered under several tags (view and add) closes under any of them: the one of its type showing.
+            if (fragment == null && FragmentHost.FindFragmentInfoByTag(tag) is { } info
+                                 && SupportFragmentManager.FindFragmentById(info.LayoutResId) is { } shown && shown.GetType() == info.FragmentType)
+                (fragment, tag) = (shown, shown.Tag);
             if (fragment == null)
                 return;
 
@@ -102,6 +106,14 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
 
             if (flags.HasFlag(NavigationFlags.ClearTask))
                 ClearBackStack();
+            // SingleTop to the fragment at the bottom of the back stack (the first one shown): back to it.
+            if (flags.HasFlag(NavigationFlags.SingleTop) && !IsOnBackStack(tag) && SupportFragmentManager.FindFragmentByTag(tag) != null)
+            {
+                ClearBackStack();
+                _activity.OnFragmentShowing(fragmentInfo);
+                return;
+            }
+
             if (IsOnBackStack(tag))
             {
                 if (flags.HasFlag(NavigationFlags.SingleTop))

@@ -18,7 +18,7 @@ namespace Android.Util
         Assert = 7
     }
 
-    /// <summary>Android's log: lines go to HostDevice.LogWriter (none by default), in logcat's brief form.</summary>
+    /// <summary>Android's log: lines are kept in the device's log buffer and go to HostDevice.LogWriter (none by default), in logcat's brief form.</summary>
     public static class Log
     {
         public static int Verbose(string tag, string msg) => Println(LogPriority.Verbose, tag, msg);
@@ -33,12 +33,22 @@ namespace Android.Util
 
         public static bool IsLoggable(string tag, LogPriority level) => true;
 
+        /// <summary>The device's log buffer (the last 256 KB), as "logcat -d" dumps it.</summary>
+        internal static readonly System.Text.StringBuilder Buffer = new System.Text.StringBuilder();
+
         public static int Println(LogPriority priority, string tag, string msg)
         {
+            var line = $"{priority.ToString()[0]}/{tag}: {msg}";
+            lock (Buffer)
+            {
+                Buffer.AppendLine(line);
+                if (Buffer.Length > 256 * 1024)
+                    Buffer.Remove(0, Buffer.Length - 256 * 1024);
+            }
+
             var writer = Android.App.HostDevice.LogWriter;
             if (writer == null)
                 return 0;
-            var line = $"{priority.ToString()[0]}/{tag}: {msg}";
             lock (writer)
                 writer.WriteLine(line);
             return line.Length;

@@ -435,7 +435,8 @@ namespace AndroidX.Preference
             get
             {
                 var summary = base.Summary;
-                return summary != null && summary.Contains("%s") ? Android.Content.Res.Resources.JavaFormat(summary, new object[] { Entry ?? string.Empty }) : summary;
+                // As AndroidX: the summary is a format ("%s" the chosen entry, "%%" a percent sign).
+                return summary != null ? Android.Content.Res.Resources.JavaFormat(summary, new object[] { Entry ?? string.Empty }) : summary;
             }
             set => base.Summary = value;
         }

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (Android host): java.lang.Runtime.exec runs a program of this machine.
+// Stand-in for Mono.Android (Android host): java.lang.Runtime.exec runs a program of this machine ("logcat" dumps the device's log buffer).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -16,6 +16,10 @@ namespace Java.Lang
 
         public Process Exec(string[] command)
         {
+            // The device's logcat: a dump of its log buffer.
+            if (command[0] == "logcat")
+                lock (Android.Util.Log.Buffer)
+                    return new Process(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Android.Util.Log.Buffer.ToString())));
             var info = new ProcessStartInfo(command[0]) { RedirectStandardOutput = true, UseShellExecute = false };
             for (var i = 1; i < command.Length; i++)
                 info.ArgumentList.Add(command[i]);
@@ -34,17 +38,24 @@ namespace Java.Lang
     {
         private readonly System.Diagnostics.Process _process;
 
+        private readonly Stream _output;
+
         internal Process(System.Diagnostics.Process process)
         {
             _process = process;
         }
 
-        public Stream InputStream => _process.StandardOutput.BaseStream;
+        internal Process(Stream output)
+        {
+            _output = output;
+        }
+
+        public Stream InputStream => _output ?? _process.StandardOutput.BaseStream;
 
         public int WaitFor()
         {
-            _process.WaitForExit();
-            return _process.ExitCode;
+            _process?.WaitForExit();
+            return _process?.ExitCode ?? 0;
         }
     }
 }

@@ -46,6 +46,9 @@ namespace AndroidX.Fragment.App
 
         internal Bundle SavedState { get; set; }
 
+        /// <summary>The state of the views, kept while the view is gone (back stack) and given back to the next view.</summary>
+        internal System.Collections.Generic.Dictionary<int, Android.OS.IParcelable> SavedViewState { get; set; }
+
         public Bundle Arguments { get; set; }
 
         public string Tag { get; internal set; }
@@ -239,6 +242,9 @@ namespace AndroidX.Fragment.App
         internal virtual void PerformActivityCreated(Bundle savedState)
         {
             Call(() => OnActivityCreated(savedState), "onActivityCreated");
+            if (SavedViewState != null)
+                View?.RestoreHierarchyState(SavedViewState);
+            SavedViewState = null;
             Call(() => OnViewStateRestored(savedState), "onViewStateRestored");
         }
 

@@ -440,6 +440,8 @@ namespace AndroidX.Fragment.App
             if (f.State > Fragment.Created && target <= Fragment.Created)
             {
                 f.ChildManagerOrNull?.DispatchState(Fragment.Created);
+                if (f.View != null)
+                    f.View.SaveHierarchyState(f.SavedViewState = new Dictionary<int, IParcelable>());
                 f.PerformDestroyView();
                 var view = f.View;
                 if (view?.Parent is ViewGroup parent)

@@ -112,6 +112,20 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
+        /// <summary>The page shown is kept with the view's state (a fragment's view made again from the back stack shows it again).</summary>
+        protected override Android.OS.IParcelable OnSaveInstanceState()
+        {
+            var state = new Android.OS.Bundle();
+            state.PutInt("position", _current);
+            return state;
+        }
+
+        protected override void OnRestoreInstanceState(Android.OS.IParcelable state)
+        {
+            if (state is Android.OS.Bundle bundle)
+                SetCurrentItem(bundle.GetInt("position"), false);
+        }
+
         public int CurrentItem
         {
             get => _current;
