@@ -127,7 +127,8 @@ namespace MvvmCross.Binding.Bindings
             try
             {
                 var value = _source.GetValue();
-                if (_converter != null)
+                // No data context yet: the source is unset, and no converter is asked.
+                if (_converter != null && _dataContext != null)
                     value = _converter.Convert(value, _target.TargetType, _description.ConverterParameter, CultureInfo.CurrentUICulture);
                 if (value == null && _description.FallbackValue != null)
                     value = _description.FallbackValue;
