@@ -218,5 +218,24 @@ namespace StartTests
             Assert.Equal(MobileStatus.Completed, _app.WorkOrder("WO1007").MobileStatus);
             Assert.Equal(0, _app.Host.Run(() => ((AndroidX.Fragment.App.FragmentActivity)Android.App.HostDevice.TopActivity).SupportFragmentManager.BackStackEntryCount));
         }
+
+        [Fact]
+        public void Upload_error_shows_the_work_list_error_bar_which_filters_the_list_until_the_change_is_undone()
+        {
+            _app.Open("WO1013");
+            foreach (var step in new[] { "tap viewMobileStatus_buttonCenter", "menu menuScanSkip", "dialog Barcode label missing", "tap viewMobileStatus_imageButtonRight", "back" })
+                _app.Host.Do(step); // started and stopped: the automatic labour has no task on the server
+            for (var i = 0; i < 20 && !_app.Host.Do("menu WorkOrders_FetchWorkOrders").Contains("WorkOrders_Errors"); i++)
+                _app.Host.Do("wait 1000");
+            Assert.Contains("notification 1 \"Work order sync failed: ", _app.Host.Do("wait 3000")); // not left "in progress"
+            var filtered = _app.Host.Do("tap WorkOrders_Errors");
+            Assert.Contains("] WO1013 |", filtered);
+            Assert.DoesNotContain("] WO1001 |", filtered);
+            _app.Host.Do("hold WorkOrders_List " + filtered.Split('\n').First(l => l.Contains("] WO1013 |")).Split('[', ']')[1]);
+            _app.Host.Do("menu WorkOrders_UndoChanges");
+            var screen = _app.Host.Do("dialog Yes");
+            // The bar stays only while other orders have errors; without it the whole list is back.
+            Assert.True(screen.Contains("WorkOrders_Errors") ? !screen.Contains("] WO1013 |") : screen.Contains("] WO1001 |"), screen);
+        }
     }
 }

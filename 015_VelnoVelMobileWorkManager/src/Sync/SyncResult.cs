@@ -173,7 +173,11 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 
 		public void Download()
 		{
-			Status = SyncProgressStatus.Downloading;
+			// A failed pass stays failed: the download after a failed upload does not hide the failure.
+			if (!HasFailed)
+			{
+				Status = SyncProgressStatus.Downloading;
+			}
 		}
 
 		/// <summary>

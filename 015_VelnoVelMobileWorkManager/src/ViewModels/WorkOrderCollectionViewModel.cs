@@ -352,6 +352,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             var searchText = ListSettings.SearchString;
             var filtered = _workOrdersData.Where(MatchesStatusFilter);
 
+            // When no errors remain, the errors view is switched off (its bar is hidden then).
+            if (!_workOrdersData.Any(x => x.ErrorCount > 0))
+            {
+                ListSettings.FilterByErrors = false;
+            }
+
             if (ListSettings.FilterByErrors)
             {
                 filtered = filtered.Where(x => x.ErrorCount > 0);
