@@ -202,6 +202,10 @@ namespace AndroidHost
             var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(i => menu.GetItem(i)).Where(i => i.IsVisible).ToList();
             if (items.Count > 0)
                 lines.Add("  menu: " + string.Join(", ", items.Select(i => IdName(i.ItemId) + " \"" + i.TitleFormatted + "\"" + (i.IsEnabled ? "" : " [disabled]"))));
+            // The items of a submenu (e.g. Attach: take photo, choose file ...), which Android shows when its item is tapped.
+            foreach (var sub in items.Where(i => i.HasSubMenu))
+                lines.Add("    " + IdName(sub.ItemId) + ": " + string.Join(", ", Enumerable.Range(0, sub.SubMenu.Size()).Select(i => sub.SubMenu.GetItem(i)).Where(i => i.IsVisible)
+                    .Select(i => IdName(i.ItemId) + " \"" + i.TitleFormatted + "\"")));
             if (HostDevice.TopDialog is { } dialog)
             {
                 lines.Add("dialog" + (string.IsNullOrEmpty(dialog.Title) ? "" : " \"" + dialog.Title + "\"") + ":");
