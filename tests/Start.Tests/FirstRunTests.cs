@@ -231,6 +231,8 @@ namespace StartTests
             var filtered = _app.Host.Do("tap WorkOrders_Errors");
             Assert.Contains("] WO1013 |", filtered);
             Assert.DoesNotContain("] WO1001 |", filtered);
+            Assert.Contains("The work order has no task to book labour on.", _app.Host.Do("tap work_order_card_errors")); // the card's errors
+            _app.Host.Do("back");
             _app.Host.Do("hold WorkOrders_List " + filtered.Split('\n').First(l => l.Contains("] WO1013 |")).Split('[', ']')[1]);
             _app.Host.Do("menu WorkOrders_UndoChanges");
             var screen = _app.Host.Do("dialog Yes");
