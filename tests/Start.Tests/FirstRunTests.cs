@@ -239,5 +239,19 @@ namespace StartTests
             // The bar stays only while other orders have errors; without it the whole list is back.
             Assert.True(screen.Contains("WorkOrders_Errors") ? !screen.Contains("] WO1013 |") : screen.Contains("] WO1001 |"), screen);
         }
+
+        [Fact]
+        public void Connection_held_in_the_list_is_copied_into_a_new_connection_with_its_address()
+        {
+            _app.Open("WO1001");
+            _app.Host.Do("back");
+            _app.Host.Do("menu home");
+            _app.Host.Do("menu menu_connections");
+            Assert.Contains("action_copy \"Copy\"", _app.Host.Do("hold user_profile_connections 0"));
+            Assert.Contains("connection_server_url EditText \"" + _app.ServerUrl + "\"", _app.Host.Do("menu action_copy"));
+            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
+                _app.Host.Do("back");
+            _app.WaitFor("title \"Work list\"");
+        }
     }
 }

@@ -45,6 +45,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             CopyUserProfileConnectionCommand = new MvxCommand<UserProfileConnection>(CopyUserProfileConnection);
             ViewUserProfileConnectionCommand = new MvxCommand<UserProfileConnection>(ViewUserProfileConnection);
             HideActionMenuCommand = new MvxCommand(HideActionMenu);
+            SelectUserProfileConnectionCommand = new MvxCommand<UserProfileConnection>(SelectUserProfileConnection);
 
             // Fixed at 1 and never changed. Every fetch and every create uses this profile.
             ActiveUserProfileId = 1;
@@ -59,6 +60,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         public IMvxAsyncCommand FetchUserProfileConnectionsCommand { get; }
         public IMvxCommand<UserProfileConnection> ViewUserProfileConnectionCommand { get; }
         public IMvxCommand HideActionMenuCommand { get; set; }
+        public IMvxCommand<UserProfileConnection> SelectUserProfileConnectionCommand { get; }
 
         #endregion
 
@@ -218,6 +220,13 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // change still carries the connection that was selected.
             ContextMenu = UserProfileConnectionContextMenu.Hide;
             SelectedUserProfileConnection = null;
+        }
+
+        void SelectUserProfileConnection(UserProfileConnection userProfileConnection)
+        {
+            // The selection is set first, so the hint raised by the menu change carries it.
+            SelectedUserProfileConnection = userProfileConnection;
+            ContextMenu = UserProfileConnectionContextMenu.EditActions;
         }
 
         void OnUserProfileConnectionDelete(UserProfileConnectionDeletedEvent @event)
