@@ -253,5 +253,32 @@ namespace StartTests
                 _app.Host.Do("back");
             _app.WaitFor("title \"Work list\"");
         }
+
+        [Fact]
+        public void Asset_row_of_a_synced_work_order_shows_the_asset_tree_path()
+        {
+            _app.Open("WO1001");
+            var screen = _app.Host.Do("tap LookupAsset");
+            Assert.Contains("dialog \"Asset\"", screen);
+            Assert.Contains("[COOL] | Cooling", screen);
+            _app.Host.Do("back");
+        }
+
+        [Fact]
+        public void Asset_picked_for_a_new_work_order_clears_its_no_asset_error()
+        {
+            _app.Open("WO1001");
+            foreach (var step in new[] { "back", "menu WorkOrders_CreateWorkOrder", "tap buttonNext", "type text_work_required Yard gate motor hums.", "tap buttonNext", "tap buttonNext",
+                         "tap work_order_create_allocate_to_me", "tap buttonComplete" })
+                _app.Host.Do(step);
+            var order = _app.Store.WorkOrders.FetchWorkOrdersAsync(Mxp.App.State().ActiveUserProfileConnection.Id.Value).Result.Single(x => x.WorkRequired == "Yard gate motor hums.");
+            Assert.Contains(_app.Store.Errors.FetchErrorsAsync(order.Id.Value, new Notification()).Result, x => x.ErrorType == ErrorType.Validation);
+            _app.Host.Do("pick WorkOrders_List " + _app.WaitFor("Yard gate motor hums.").Split('\n').First(l => l.Contains("Yard gate motor hums.")).Split('[', ']')[1]);
+            _app.Host.Do("tap LookupAsset");
+            _app.Host.Do("pick recyclerList " + _app.Host.Do("tap asset_lookup_search").Split('\n').First(l => l.Contains("] P-101 |")).Split('[', ']')[1]);
+            Assert.DoesNotContain(_app.Store.Errors.FetchErrorsAsync(order.Id.Value, new Notification()).Result, x => x.ErrorType == ErrorType.Validation);
+            Assert.Equal("P-101", _app.Store.WorkOrders.FetchWorkOrderAsync(order.Id.Value).Result.AssetCode);
+            _app.Host.Do("back");
+        }
     }
 }

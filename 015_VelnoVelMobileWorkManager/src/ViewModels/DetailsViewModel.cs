@@ -89,8 +89,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             PhoneContactCommand = new MvxAsyncCommand(PhoneContactAsync);
 
             // Only an order created on the device and not yet uploaded takes its asset from a
-            // lookup; the asset of any other order is kept by the server.
-            ViewAssetLookupResultCommand = new MvxCommand(LookupAsset, CanChangeAsset);
+            // lookup; the asset of any other order is kept by the server and shows its tree path.
+            ViewAssetLookupResultCommand = new MvxCommand(() => { if (CanChangeAsset()) LookupAsset(); else ViewAssetDetailsCommand.Execute(null); });
             ClearLookupResultCommand = new MvxAsyncCommand(() => ChangeAssetAsync(new Asset()), CanChangeAsset);
         }
 
@@ -282,6 +282,11 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private async Task ChangeAssetAsync(Asset asset)
         {
             var results = await _offlineStore.WorkOrders.ChangeOfflineWorkOrderAssetAsync(WorkOrder.Id.Value, asset);
+            // An asset given now answers the "no asset" error saved when the order was created.
+            if (results.IsValid() && (asset.ServerId != null || asset.Barcode != null || asset.FreeText != null))
+            {
+                results.AddRange(await _offlineStore.Errors.DeleteErrorsAsync(ErrorPathBuilder.ForWorkOrder(WorkOrder.UserProfileConnectionId, WorkOrder.Id.Value), ErrorType.Validation));
+            }
             if (!results.IsValid())
             {
                 await ShowAlertAsync(results.ToString(), AlertSeverity.Error);
