@@ -270,6 +270,7 @@ namespace AndroidHost
                 try
                 {
                     HostDevice.RunPending();
+                    HostDevice.FireDueAlarms();
                 }
                 catch (Exception e)
                 {

@@ -286,14 +286,27 @@ namespace Android.App
             RunPending();
         }
 
-        /// <summary>Fires an alarm now: its pending intent is sent (a one-off alarm is then removed).</summary>
+        /// <summary>Fires an alarm now: its pending intent is sent (a one-off alarm is then removed, a repeating one set again an interval on).</summary>
         public static void FireAlarm(Alarm alarm)
         {
-            if (alarm.IntervalMillis == 0)
-                lock (Alarms)
-                    Alarms.Remove(alarm);
+            lock (Alarms)
+            {
+                Alarms.Remove(alarm);
+                if (alarm.IntervalMillis > 0)
+                    Alarms.Add(new Alarm(alarm.Type, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + alarm.IntervalMillis, alarm.IntervalMillis, alarm.Operation));
+            }
             AndroidEnvironment.Run(alarm.Operation.Send);
             RunPending();
+        }
+
+        /// <summary>Fires the alarms whose (wall-clock) time has come, as the device's alarm service does.</summary>
+        public static void FireDueAlarms()
+        {
+            Alarm[] due;
+            lock (Alarms)
+                due = Alarms.Where(a => a.TriggerAtMillis <= DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()).ToArray();
+            foreach (var alarm in due)
+                FireAlarm(alarm);
         }
 
         /// <summary>A tap on a posted notification: its content intent is sent; an auto-cancel notification goes away.</summary>
