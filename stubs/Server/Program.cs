@@ -577,7 +577,7 @@ namespace SyneDexServerStandIn
             var warehouse = _store.FindLookup("WarehouseId", (long?)spare["WarehouseId"]);
             spare["WarehouseCode"] = warehouse?["Code"];
             spare["WarehouseDescription"] = warehouse?["Description"];
-            var item = _store.FindLookup("StockItemId", (long?)spare["WarehouseItemId"]);
+            var item = _store.FindLookup((int?)spare["ItemType"] == 1 ? "CodedNonStockItemId" : "StockItemId", (long?)spare["WarehouseItemId"]);
             if (item != null)
             {
                 spare["WarehouseItemStockItemCode"] = item["Code"];

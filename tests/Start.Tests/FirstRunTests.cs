@@ -280,5 +280,21 @@ namespace StartTests
             Assert.Equal("P-101", _app.Store.WorkOrders.FetchWorkOrderAsync(order.Id.Value).Result.AssetCode);
             _app.Host.Do("back");
         }
+
+        [Fact]
+        public void New_downtime_shows_its_times_and_duration_and_discarding_clears_the_typed_notes()
+        {
+            _app.Open("WO1014");
+            _app.Host.Do("pick Tabs 1");
+            _app.Host.Do("tap feedback_downtimes");
+            var screen = _app.Host.Do("menu add_action");
+            Assert.DoesNotContain("workDowntimeDetailsFromField MxpLookupLayout \"\"", screen);
+            Assert.Contains("downtime_duration TextView \"0\"", screen);
+            _app.Host.Do("type downtime_notes Gone");
+            _app.Host.Do("back");
+            Assert.Contains("downtime_notes MxpTextEditLayout \"\"", _app.Host.Do("dialog Yes"));
+            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
+                _app.Host.Do("back");
+        }
     }
 }
