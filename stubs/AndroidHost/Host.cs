@@ -131,6 +131,11 @@ namespace AndroidHost
                     // The picture (with a barcode) the scanner's camera sees.
                     ZXing.Mobile.MobileBarcodeScanner.NextImagePath = arg == null ? null : System.IO.Path.GetFullPath(arg);
                     break;
+                case "position":
+                    // Where the device is: "position <latitude> <longitude>", or "position off" (location switched off).
+                    Plugin.Geolocator.CrossGeolocator.DevicePosition = arg == null || arg == "off" ? null
+                        : new Plugin.Geolocator.Abstractions.Position(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
+                    break;
                 case "notification":
                     // "notification <id>" taps it, "... dismiss" swipes it away, "... <action title>" taps that action.
                     Android.App.Notification shown;
@@ -164,7 +169,7 @@ namespace AndroidHost
                 case "show":
                     break;
                 default:
-                    return "actions: tap <id> [N], menu <id>, type <id or -> <text>, pick <list id> <index>, hold <list id> <index>, dialog <button text>, answer [file], camera <file>, gallery <file>, network off|wifi|mobile, notification <id> [dismiss|<action>], sign <png>, scan <picture>, back, show, wait <ms>";
+                    return "actions: tap <id> [N], menu <id>, type <id or -> <text>, pick <list id> <index>, hold <list id> <index>, dialog <button text>, answer [file], camera <file>, gallery <file>, network off|wifi|mobile, notification <id> [dismiss|<action>], sign <png>, scan <picture>, position <lat> <lon>|off, back, show, wait <ms>";
             }
 
             Settle();

@@ -296,5 +296,53 @@ namespace StartTests
             for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
                 _app.Host.Do("back");
         }
+
+        [Fact]
+        public void Tasks_tab_scan_bar_opens_the_scanner_when_tasks_start_by_scan()
+        {
+            _app.LogOn();
+            var connectionId = Mxp.App.State().ActiveUserProfileConnection.Id.Value;
+            var options = _app.Store.Settings.FetchSystemOptionsAsync(connectionId, new Notification()).Result;
+            options.WorkTaskScanToStart = true;
+            _app.Store.Settings.SaveSystemOptionsAsync(connectionId, options).Wait();
+            try
+            {
+                _app.Open("WO1006");
+                Assert.Contains("tasks_scan_to_activate", _app.Host.Do("pick Tabs 2"));
+                Assert.Contains("title \"Scan barcode\"", _app.Host.Do("tap tasks_scan_to_activate"));
+            }
+            finally
+            {
+                options.WorkTaskScanToStart = false;
+                _app.Store.Settings.SaveSystemOptionsAsync(connectionId, options).Wait();
+            }
+            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
+                _app.Host.Do("back");
+        }
+
+        [Fact]
+        public void Sign_off_waiver_step_lists_the_mandatory_documents_to_answer()
+        {
+            _app.Open("WO1006");
+            var connectionId = Mxp.App.State().ActiveUserProfileConnection.Id.Value;
+            var form = _app.Store.Documents.FetchSharedDocumentsAsync(connectionId, string.Empty, new Notification()).Result.Single(x => x.Code == "WOFORM");
+            form.Mandatory = ExpressFeedbackDocumentMandatoryOption.OnStop;
+            _app.Store.Documents.SaveSharedDocumentAsync(connectionId, form).Wait();
+            try
+            {
+                foreach (var step in new[] { "tap viewMobileStatus_buttonCenter", "menu menuScanSkip", "dialog Barcode label missing", "pick Tabs 1", "type feedback_work_performed Pump overhauled.",
+                             "menu WorkOrderDetails_SaveFeedback", "pick Tabs 0", "tap viewMobileStatus_imageButtonRight", "pick documents 0", "answer", "wait 2500", "back", "tap viewMobileStatus_buttonCenter" })
+                    _app.Host.Do(step); // started, stopped with the mandatory form filled in, then signed off
+                Assert.Contains("[0] WO1006_WOFORM_", _app.WaitFor("list sign_off_waiver_documents (1 items)"));
+                Assert.Contains("sign_off_contractor_name", _app.Host.Do("tap sign_off_waiver_yes") + _app.Host.Do("tap buttonNext"));
+            }
+            finally
+            {
+                form.Mandatory = ExpressFeedbackDocumentMandatoryOption.NotApplicable;
+                _app.Store.Documents.SaveSharedDocumentAsync(connectionId, form).Wait();
+            }
+            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
+                _app.Host.Do("back");
+        }
     }
 }

@@ -72,7 +72,8 @@ namespace VelnoVel.Mobile.Core.Views
         }
 
         /// <summary>
-        /// A screen reached from another: the toolbar shows the Up arrow and the screen's title.
+        /// A screen reached from another: the toolbar shows the Up arrow and the screen's title
+        /// (a null title keeps the current one, e.g. the labour tab under its work order's code).
         /// </summary>
         public static void SetHomeAsUpIndicator(this Fragment fragment, string title)
         {
@@ -80,7 +81,8 @@ namespace VelnoVel.Mobile.Core.Views
             if (actionBar == null)
                 return;
             actionBar.SetDisplayHomeAsUpEnabled(true);
-            actionBar.Title = title;
+            if (title != null)
+                actionBar.Title = title;
         }
 
         /// <summary>

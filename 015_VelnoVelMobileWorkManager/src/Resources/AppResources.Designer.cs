@@ -2615,7 +2615,7 @@ namespace VelnoVel.Mobile.WorkManager.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Please wait: '{0}' is still in progress..
+        ///   Looks up a localized string similar to Please wait: another action is still in progress; '{0}' was not done..
         /// </summary>
         public static string MessageActionLauncherBusy {
             get {
