@@ -98,12 +98,18 @@ namespace StartTests
             _jobsDone = 3;
         }
 
+        /// <summary>Back presses, at most that many, until the work list shows.</summary>
+        public void BackToWorkList(int mostBacks)
+        {
+            for (var i = 0; i < mostBacks && !Host.Screen().Contains("title \"Work list\""); i++)
+                Host.Do("back");
+        }
+
         /// <summary>Back to the work list (signed on), then the work order with that code opened from it.</summary>
         public string Open(string code)
         {
             LogOn();
-            for (var i = 0; i < 8 && !Host.Screen().Contains("title \"Work list\""); i++)
-                Host.Do("back");
+            BackToWorkList(8);
             var line = WaitFor("] " + code + " |").Split('\n').First(l => l.Contains("] " + code + " |"));
             Host.Do("pick WorkOrders_List " + line.Substring(line.IndexOf('[') + 1, line.IndexOf(']') - line.IndexOf('[') - 1));
             return WaitFor("title \"" + code + "\"");
@@ -249,8 +255,7 @@ namespace StartTests
             _app.Host.Do("menu menu_connections");
             Assert.Contains("action_copy \"Copy\"", _app.Host.Do("hold user_profile_connections 0"));
             Assert.Contains("connection_server_url EditText \"" + _app.ServerUrl + "\"", _app.Host.Do("menu action_copy"));
-            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
-                _app.Host.Do("back");
+            _app.BackToWorkList(4);
             _app.WaitFor("title \"Work list\"");
         }
 
@@ -293,8 +298,7 @@ namespace StartTests
             _app.Host.Do("type downtime_notes Gone");
             _app.Host.Do("back");
             Assert.Contains("downtime_notes MxpTextEditLayout \"\"", _app.Host.Do("dialog Yes"));
-            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
-                _app.Host.Do("back");
+            _app.BackToWorkList(4);
         }
 
         [Fact]
@@ -316,8 +320,7 @@ namespace StartTests
                 options.WorkTaskScanToStart = false;
                 _app.Store.Settings.SaveSystemOptionsAsync(connectionId, options).Wait();
             }
-            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
-                _app.Host.Do("back");
+            _app.BackToWorkList(4);
         }
 
         [Fact]
@@ -341,8 +344,7 @@ namespace StartTests
                 form.Mandatory = ExpressFeedbackDocumentMandatoryOption.NotApplicable;
                 _app.Store.Documents.SaveSharedDocumentAsync(connectionId, form).Wait();
             }
-            for (var i = 0; i < 4 && !_app.Host.Screen().Contains("title \"Work list\""); i++)
-                _app.Host.Do("back");
+            _app.BackToWorkList(4);
         }
     }
 }
