@@ -137,7 +137,7 @@ namespace VelnoVel.Mobile.Core.Device
         /// Returns null when no installed app handles the chosen action for this type, which the
         /// caller reports as no applications available.
         /// </summary>
-        private Intent ResolveOpenFileIntent(Uri uri, string mimeType, bool viewOnly)
+        protected virtual Intent ResolveOpenFileIntent(Uri uri, string mimeType, bool viewOnly)
         {
             // Both intents grant read and write so an editor can save back through the content
             // URI.

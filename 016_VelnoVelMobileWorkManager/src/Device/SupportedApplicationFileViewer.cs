@@ -1,17 +1,12 @@
-using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
-using AndroidX.Core.Content;
-using VelnoVel.Core;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Device;
-using VelnoVel.Mobile.Core.Resources;
 using VelnoVel.Mobile.Core.Tasks;
 using VelnoVel.Mobile.WorkManager.Validators;
-using static VelnoVel.Mobile.Core.Mxp;
 
-using Application = Android.App.Application;
-using Result = Android.App.Result;
+using Uri = Android.Net.Uri;
 
 namespace VelnoVel.Mobile.WorkManager.Device
 {
@@ -20,6 +15,9 @@ namespace VelnoVel.Mobile.WorkManager.Device
     /// </summary>
     public class SupportedApplicationFileViewer : FileViewer, ISupportedApplicationFileViewer
     {
+        // The application the current open call asked for; it flows with that call only.
+        private readonly AsyncLocal<SupportedApplication> _openWithApplication = new AsyncLocal<SupportedApplication>();
+
         public SupportedApplicationFileViewer(IMxpActivityMonitor activityMonitor) : base(activityMonitor)
         {
         }
@@ -31,73 +29,25 @@ namespace VelnoVel.Mobile.WorkManager.Device
         /// </summary>
         public async Task<IFileViewerResult> OpenFileAsync(IFilePickerResult file, SupportedApplication openWithApplication)
         {
+            _openWithApplication.Value = openWithApplication;
+            return await OpenFileAsync(file, openWithApplication?.ViewOnly ?? false);
+        }
+
+        protected override Intent ResolveOpenFileIntent(Uri uri, string mimeType, bool viewOnly)
+        {
+            var openWithApplication = _openWithApplication.Value;
             if (openWithApplication == null)
             {
-                return await OpenFileAsync(file, false);
+                return base.ResolveOpenFileIntent(uri, mimeType, viewOnly);
             }
 
-            Check.ArgumentNotNull(file, nameof(file));
+            var intent = new Intent(viewOnly ? Intent.ActionView : Intent.ActionEdit);
+            intent.SetDataAndType(uri, mimeType);
+            intent.SetFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
+            intent.SetPackage(openWithApplication.PackageName);
 
-            var originalFile = (FilePickerResult)file;
-
-            Logger.Info("Mxp: OpenFile started. Path={0}, Package={1}", originalFile.FileUri, openWithApplication.PackageName);
-
-            var taskResult = new FileViewerResult();
-            try
-            {
-                var activity = ActivityMonitor.Activity;
-
-                var uri = originalFile.FileUri;
-                if (uri.Scheme != "content")
-                    uri = FileProvider.GetUriForFile(Application.Context, Application.Context.PackageName + ".fileprovider", new Java.IO.File(originalFile.FileUri.Path));
-
-                var intent = new Intent(openWithApplication.ViewOnly ? Intent.ActionView : Intent.ActionEdit);
-                intent.SetDataAndType(uri, originalFile.MimeType);
-                intent.SetFlags(ActivityFlags.GrantReadUriPermission | ActivityFlags.GrantWriteUriPermission);
-                intent.SetPackage(openWithApplication.PackageName);
-
-                if (intent.ResolveActivity(activity.PackageManager) == null)
-                {
-                    Logger.Info("Mxp: OpenFile found the application {0} not installed", openWithApplication.PackageName);
-                    taskResult.FailTask(CoreResources.DeviceTaskOperationNoApplicationsAvailable);
-                    return taskResult;
-                }
-
-                var activityResult = await ((IMxpStartActivityForResult)activity).StartActivityForResultAsync(intent, OpenFileRequestCode);
-
-                if (activityResult?.Intent?.Data != null)
-                {
-                    TryOverwriteOriginalFile(originalFile, activityResult.Intent.Data);
-                }
-                else
-                {
-                    // The application may have written the original in place; it gets time to finish.
-                    await Task.Delay(2000);
-                }
-
-                var oldSize = originalFile.Size;
-
-                await originalFile.ResolveFileMetadataAsync();
-
-                taskResult.FileUri = originalFile.FileUri;
-                taskResult.Modified = oldSize != originalFile.Size;
-
-                if (activityResult.Result != Result.Ok)
-                {
-                    if (activityResult.Result == Result.Canceled)
-                        taskResult.CancelTask(CoreResources.DeviceTaskOperationCancelled);
-                    else
-                        taskResult.FailTask(CoreResources.DeviceTaskOperationFailed);
-                }
-
-                Logger.Info($"Mxp: OpenFile completed. Result={activityResult.Result}, Modified={taskResult.Modified}");
-            }
-            catch (OperationCanceledException)
-            {
-                taskResult.CancelTask(CoreResources.DeviceTaskOperationCancelled);
-            }
-
-            return taskResult;
+            // An application that is not installed takes nothing: the open fails as with no application at all.
+            return intent.CanResolveActivity(ActivityMonitor.Activity) ? intent : null;
         }
     }
 }
