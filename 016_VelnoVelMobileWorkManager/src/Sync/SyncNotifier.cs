@@ -93,19 +93,14 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 			// A user who dismissed the progress notification gets no result alert for that sync.
 			if (ShouldShowAlerts && !UserDismissedProgress)
 			{
-				// Success with at most one item each way and no work order changes is treated as
-				// unremarkable; only the progress alert is cleared.
+				// The sync is over: its progress alert goes. Success with at most one item each way and
+				// no work order changes is treated as unremarkable; anything else leaves a result alert.
+				NotificationManager.Cancel(ProgressAlertId);
 				if (HasFailed || TotalDownloadCount > 1 || TotalUploadCount > 1 ||
 					TotalDownloadUpdatedWorkOrderCount > 0 || TotalDownloadNewWorkOrderCount > 0)
 				{
 					var notification = _builder.BuildSyncResultAlert(Application.Context);
-					// The sync is over: its progress alert goes, the result stays.
-					NotificationManager.Cancel(ProgressAlertId);
 					NotificationManager.Notify(ResultAlertId, notification);
-				}
-				else
-				{
-					NotificationManager.Cancel(ProgressAlertId);
 				}
 			}
 		}
