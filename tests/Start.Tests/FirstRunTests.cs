@@ -81,7 +81,7 @@ namespace StartTests
             _jobsDone = 2;
         }
 
-        /// <summary>Job 3: a wrong password is refused with the server's message; the right one opens the work list.</summary>
+        /// <summary>Job 3: offline the log-on is refused with a toast and stays usable; a wrong password is refused with the server's message; the right one opens the work list.</summary>
         public void LogOn()
         {
             Connection();
@@ -89,6 +89,9 @@ namespace StartTests
                 return;
             Host.Do("type login_user_name tech");
             Host.Do("type login_password wrong");
+            Host.Do("network off");
+            Assert.Contains("toast \"No Wi-Fi or a cellular network", Host.Do("tap login_logon"));
+            Assert.DoesNotContain("progress_text", Host.Do("network wifi"));
             Host.Do("tap login_logon");
             WaitFor("The user name or password is incorrect.");
             Host.Do("dialog OK");

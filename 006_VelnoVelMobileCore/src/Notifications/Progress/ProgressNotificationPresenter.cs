@@ -16,12 +16,13 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
 
         /// <summary>
         /// Removes the fragment found by tag, so the notification argument is ignored, and one call
-        /// hides whatever progress dialog is shown.
+        /// hides whatever progress dialog is shown. It is posted, so it runs after a show posted before it;
+        /// while that show's transaction is still pending the tag finds nothing, and the dialog it made is removed.
         /// </summary>
         public Task HideProgress<T>(T notification)
             where T : ProgressNotification
         {
-            ClearProgressIndicator();
+            Android.App.Application.SynchronizationContext.Post(ignored => ClearProgressIndicator(), null);
             return Task.FromResult((object?)null);
         }
 
@@ -35,7 +36,7 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
                 Android.App.Application.SynchronizationContext.Post(ignored =>
                 {
                     currentActivity.ShowDialogFragment(ProgressDialogTag,
-                                                       () => ProgressDialogFragment.NewInstance(currentActivity, notification.IsIndeterminate, notification.Message, null, (int)notification.Value),
+                                                       () => _shownDialog = ProgressDialogFragment.NewInstance(currentActivity, notification.IsIndeterminate, notification.Message, null, (int)notification.Value),
                                                        addToBackStack: false);
                 }, null);
             }
@@ -64,7 +65,7 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
         {
             try
             {
-                if (ProgressDialog is { } progressDialog)
+                if ((ProgressDialog ?? _shownDialog) is { } progressDialog)
                 {
                     if (ActivityMonitor.CanShowDialogFragment(out var currentActivity))
                     {
@@ -93,6 +94,8 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
                 Mxp.Logger.Error(exc, "Dismissing the progress indicator thrown exception. Exception handled.");
             }
         }
+
+        private ProgressDialogFragment? _shownDialog;
 
         private const string ProgressDialogTag = "MxpProgressDialog";
     }
