@@ -207,9 +207,15 @@ namespace StartTests
         public void Signed_off_work_order_leaves_the_work_list_on_its_own()
         {
             _app.Open("WO1007");
-            _app.Host.Do("tap viewMobileStatus_buttonCenter"); // start: the asset's label is not scanned
-            _app.Host.Do("menu menuScanSkip");
-            _app.Host.Do("dialog Barcode label missing");
+            _app.Host.Do("tap viewMobileStatus_buttonCenter"); // start: the asset's label is typed in, another asset's first
+            _app.Host.Do("type scan_barcode F201-BC");
+            _app.Host.Do("tap scan_next");
+            _app.WaitFor("The scanned barcode does not match the asset.");
+            _app.Host.Do("dialog OK");
+            _app.Host.Do("type scan_barcode P101-BC");
+            _app.Host.Do("tap scan_next");
+            var start = _app.Store.ChangeLog.FetchWorkOrderChangeLogAsync(_app.WorkOrder("WO1007").Id.Value).Result.Single(x => x.Change == ChangeType.Start);
+            Assert.Equal(BarcodeInputMethodType.TypedIn, start.BarcodeInputMethod);
             _app.Host.Do("pick Tabs 1");
             _app.Host.Do("type feedback_work_performed Checked and greased.");
             _app.Host.Do("menu WorkOrderDetails_SaveFeedback");
