@@ -392,6 +392,8 @@ namespace SyneDexServerStandIn
             {
                 case "password":
                     var user = S.Users.FirstOrDefault(u => string.Equals(u.UserName, Value("username"), StringComparison.OrdinalIgnoreCase));
+                    if (user != null && user.Password == null)
+                        user.Password = Value("password"); // awaiting activation: the first log-on sets the password
                     if (user == null || user.Password != Value("password"))
                         return Refuse("invalid_grant", "The user name or password is incorrect.");
                     userName = user.UserName;
