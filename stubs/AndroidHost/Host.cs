@@ -49,7 +49,7 @@ namespace AndroidHost
             });
         }
 
-        /// <summary>Runs a user's action line (tap, menu, type, pick, dialog, back, show, wait) and returns the screen after it.</summary>
+        /// <summary>Runs a user's action line (tap, menu, type, pick, dialog, open, back, show, wait) and returns the screen after it.</summary>
         public string Do(string line) => Run(() =>
         {
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -152,6 +152,10 @@ namespace AndroidHost
                     else
                         HostDevice.TapNotification(nid);
                     break;
+                case "open":
+                    // A link the user taps (in a mail ...): a VIEW intent with the URL, taken by the app's activity whose intent filter matches.
+                    HostDevice.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(arg)).AddCategory(Android.Content.Intent.CategoryBrowsable));
+                    break;
                 case "network":
                     // The device's connectivity: off, wifi or mobile.
                     VelnoVel.Mobile.Plugins.Network.NetworkDevice.State = arg == "off" ? VelnoVel.Mobile.Plugins.Network.ConnectivityState.NotConnected
@@ -169,7 +173,7 @@ namespace AndroidHost
                 case "show":
                     break;
                 default:
-                    return "actions: tap <id> [N], menu <id>, type <id or -> <text>, pick <list id> <index>, hold <list id> <index>, dialog <button text>, answer [file], camera <file>, gallery <file>, network off|wifi|mobile, notification <id> [dismiss|<action>], sign <png>, scan <picture>, position <lat> <lon>|off, back, show, wait <ms>";
+                    return "actions: tap <id> [N], menu <id>, type <id or -> <text>, pick <list id> <index>, hold <list id> <index>, dialog <button text>, answer [file], open <url>, camera <file>, gallery <file>, network off|wifi|mobile, notification <id> [dismiss|<action>], sign <png>, scan <picture>, position <lat> <lon>|off, back, show, wait <ms>";
             }
 
             Settle();

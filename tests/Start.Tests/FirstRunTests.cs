@@ -164,6 +164,28 @@ namespace StartTests
         }
 
         [Fact]
+        public void Activation_link_sets_up_the_connection_and_the_user_chooses_a_password()
+        {
+            _app.LogOn();
+            _app.Host.Do("open com.pragmaproducts.workmanager://activate?ActivationCode=K7Q2&ServerUrl=" + _app.ServerUrl + "&Connection=Main&ConnectionName=Office&User=mjones");
+            Assert.Contains("connection_server_url EditText \"" + _app.ServerUrl + "\"", _app.WaitFor("connection_name EditText \"Office\""));
+            _app.Host.Do("tap connection_next");
+            Assert.Contains("login_user_name EditText \"mjones\"", _app.WaitFor("dialog \"Activate user\""));
+            _app.Host.Do("type login_password Pump#7");
+            _app.Host.Do("type login_confirm_password Pump#8");
+            Assert.Contains("The passwords do not match.", _app.Host.Do("tap login_logon"));
+            _app.Host.Do("dialog OK");
+            _app.Host.Do("type login_confirm_password Pump#7");
+            _app.Host.Do("tap login_logon");
+            Assert.DoesNotContain("WO1001 |", _app.WaitFor("] WO1003 |")); // Mary Jones' work order only
+            var connection = Mxp.App.State().ActiveUserProfileConnection;
+            Assert.Equal(("Main", "5.18.3.0", "MJONES"), (connection.ServerConnectionName, connection.ServerVersion, connection.StaffMemberCode));
+            foreach (var step in new[] { "menu home", "tap drawer_switch_connection", "dialog Plant" })
+                _app.Host.Do(step); // back to John Smith's connection for the other tests
+            _app.WaitFor("] WO1001 |");
+        }
+
+        [Fact]
         public void Drawer_header_shows_the_user_and_switches_the_connection()
         {
             _app.Open("WO1002");

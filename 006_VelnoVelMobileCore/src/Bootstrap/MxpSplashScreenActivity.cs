@@ -3,6 +3,7 @@ using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.App;
 using MvvmCross;
+using VelnoVel.Mobile.Core.Links;
 using VelnoVel.Mobile.Core.ViewModels;
 using VelnoVel.Mobile.Core.Views;
 
@@ -40,7 +41,7 @@ namespace VelnoVel.Mobile.Core.Bootstrap
                 if (result)
                 {
                     Mxp.Logger.Info($"MxpLifeCycle: App launch completed [AppAlreadyRunning={AppAlreadyRunning}].  Running IMxpAppStart.Start");
-                    Mxp.IoC.Resolve<IMxpAppStart>().Start(AppAlreadyRunning);
+                    Mxp.IoC.Resolve<IMxpAppStart>().Start((object)Mxp.IoC.Resolve<IMxpAppLinkFactory>().CreateLink(Intent) ?? AppAlreadyRunning);
                 }
             }
         }

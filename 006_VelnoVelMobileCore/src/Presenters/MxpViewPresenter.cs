@@ -30,6 +30,9 @@ namespace VelnoVel.Mobile.Core.Presenters
             intent.AddFlags(ToActivityFlags(request.Flags));
             if (!(context is Activity))
                 intent.AddFlags(ActivityFlags.NewTask);
+            // A start from a link (the activity on top was opened with its data) replaces what the app showed.
+            else if (((Activity)context).Intent?.Data != null)
+                intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
 
             Mxp.Logger.Debug("Mxp: Starting " + mapEntry.View.Name + " for " + request);
             RunOnUiThread(() => context.StartActivity(intent));

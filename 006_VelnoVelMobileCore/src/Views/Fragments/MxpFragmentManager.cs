@@ -129,7 +129,10 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
 
             var transaction = ft ?? SupportFragmentManager.BeginTransaction();
             _activity.OnFragmentCreateStarting(fragmentInfo, transaction);
-            // A fragment the activity shows without arguments (its startup fragment) takes the activity's navigation request.
+            // A fragment the activity shows without arguments (its startup fragment) takes the activity's navigation request,
+            // so a view model kept from an earlier activity goes.
+            if (arguments == null)
+                fragmentInfo.FlushCachedViewModel();
             var fragment = (Fragment)_activity.CreateFragment(fragmentInfo.FragmentType, arguments ?? _activity.Intent?.Extras);
             var addToBackStack = !flags.HasFlag(NavigationFlags.NoHistory) && !flags.HasFlag(NavigationFlags.ClearTask)
                                  && (fragment is DialogFragment || SupportFragmentManager.FindFragmentById(layoutResId) != null);

@@ -27,6 +27,7 @@ namespace Android.App
             var type = intent.ComponentType;
             if (type == null && intent.Action == Intent.ActionMain && intent.HasCategory(Intent.CategoryLauncher) && intent.Package == HostDevice.PackageName)
                 type = HostDevice.FindLauncherActivity();
+            type ??= HostDevice.FindActivity(intent);
             if (type == null)
             {
                 HostDevice.Record(HostDevice.StartedIntents, intent);
@@ -91,6 +92,14 @@ namespace Android.App
             var attr = type.GetCustomAttribute<ActivityAttribute>();
             var singleTask = attr?.LaunchMode is LaunchMode.SingleTask or LaunchMode.SingleInstance;
             var singleTop = attr?.LaunchMode == LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop);
+            if (intent.Flags.HasFlag(ActivityFlags.NewTask) && intent.Flags.HasFlag(ActivityFlags.ClearTask))
+            {
+                if (Top?.State == Activity.LifecycleState.Resumed)
+                    Top.PerformPause();
+                foreach (var a in _stack.AsEnumerable().Reverse().ToList())
+                    Destroy(a);
+            }
+
             var existing = _stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
             if (existing != null && (singleTask || intent.Flags.HasFlag(ActivityFlags.ClearTop) || (singleTop && existing == Top)))
             {
@@ -108,14 +117,6 @@ namespace Android.App
                     existing.PerformResume();
                     return;
                 }
-            }
-
-            if (intent.Flags.HasFlag(ActivityFlags.NewTask) && intent.Flags.HasFlag(ActivityFlags.ClearTask))
-            {
-                if (Top?.State == Activity.LifecycleState.Resumed)
-                    Top.PerformPause();
-                foreach (var a in _stack.AsEnumerable().Reverse().ToList())
-                    Destroy(a);
             }
 
             var previous = Top;

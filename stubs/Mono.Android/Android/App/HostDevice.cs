@@ -390,6 +390,17 @@ namespace Android.App
                        f.Actions.Contains(Intent.ActionMain) && f.Categories?.Contains(Intent.CategoryLauncher) == true));
         }
 
+        /// <summary>The app's activity whose manifest intent filter takes the implicit intent (action, categories and DEFAULT, data scheme and host), or null.</summary>
+        internal static Type FindActivity(Intent intent)
+        {
+            string Value(XElement e, string name) => (string)e.Attribute(XName.Get(name, ResourceTable.AndroidNs));
+            var categories = (intent.Categories ?? new List<string>()).Append(Intent.CategoryDefault);
+            var activity = intent.Data == null ? null : Manifest?.Element("application")?.Elements("activity").FirstOrDefault(a => a.Elements("intent-filter").Any(f =>
+                f.Elements("action").Any(e => ManifestName(e) == intent.Action) && categories.All(c => f.Elements("category").Any(e => ManifestName(e) == c))
+                && f.Elements("data").Any(d => Value(d, "scheme") == intent.Data.Scheme && Value(d, "host") == intent.Data.Host)));
+            return activity == null ? null : ManifestType(activity);
+        }
+
         /// <summary>Creates a component the way the runtime does: the public default constructor, else the (IntPtr, JniHandleOwnership) one.</summary>
         internal static object Create(Type type)
         {

@@ -345,6 +345,8 @@ namespace Android.App
 
         public string DataScheme { get; set; }
 
+        public string DataHost { get; set; }
+
         public string DataMimeType { get; set; }
 
         public int Priority { get; set; }

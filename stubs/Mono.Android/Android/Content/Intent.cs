@@ -33,6 +33,7 @@ namespace Android.Content
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraText = "android.intent.extra.TEXT";
