@@ -170,7 +170,7 @@ namespace StartTests
         public void Activation_link_sets_up_the_connection_and_the_user_chooses_a_password()
         {
             _app.LogOn();
-            _app.Host.Do("open com.pragmaproducts.workmanager://activate?ActivationCode=K7Q2&ServerUrl=" + _app.ServerUrl + "&Connection=Main&ConnectionName=Office&User=mjones");
+            _app.Host.Do("open " + Constants.AppLinks.DataScheme + "://activate?ActivationCode=K7Q2&ServerUrl=" + _app.ServerUrl + "&Connection=Main&ConnectionName=Office&User=mjones");
             Assert.Contains("connection_server_url EditText \"" + _app.ServerUrl + "\"", _app.WaitFor("connection_name EditText \"Office\""));
             _app.Host.Do("tap connection_next");
             Assert.Contains("login_user_name EditText \"mjones\"", _app.WaitFor("dialog \"Activate user\""));
