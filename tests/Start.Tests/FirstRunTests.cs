@@ -216,6 +216,7 @@ namespace StartTests
             _app.Host.Do("pick Tabs 0");
             _app.Host.Do("tap viewMobileStatus_imageButtonRight"); // stop
             _app.Host.Do("tap viewMobileStatus_buttonCenter");
+            _app.Host.Do("dialog Yes"); // sign off rather than submit
             var signature = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../016_VelnoVelMobileWorkManager/Resources/drawable/ic_assets.png"));
             foreach (var step in new[] { "type sign_off_contractor_name John Smith", "sign " + signature, "tap imageViewContractorSignature", "tap buttonNext",
                          "tap buttonNext", "tap buttonNext", "type sign_off_client_name Peter Brown", "sign " + signature, "tap imageViewClientSignature", "tap buttonComplete" })
@@ -334,7 +335,7 @@ namespace StartTests
             try
             {
                 foreach (var step in new[] { "tap viewMobileStatus_buttonCenter", "menu menuScanSkip", "dialog Barcode label missing", "pick Tabs 1", "type feedback_work_performed Pump overhauled.",
-                             "menu WorkOrderDetails_SaveFeedback", "pick Tabs 0", "tap viewMobileStatus_imageButtonRight", "pick documents 0", "answer", "wait 2500", "back", "tap viewMobileStatus_buttonCenter" })
+                             "menu WorkOrderDetails_SaveFeedback", "pick Tabs 0", "tap viewMobileStatus_imageButtonRight", "pick documents 0", "answer", "wait 2500", "back", "tap viewMobileStatus_buttonCenter", "dialog Yes" })
                     _app.Host.Do(step); // started, stopped with the mandatory form filled in, then signed off
                 Assert.Contains("[0] WO1006_WOFORM_", _app.WaitFor("list sign_off_waiver_documents (1 items)"));
                 Assert.Contains("sign_off_contractor_name", _app.Host.Do("tap sign_off_waiver_yes") + _app.Host.Do("tap buttonNext"));

@@ -236,7 +236,7 @@ namespace WorkManagerTests
             }
             finally
             {
-                options.SignOff = SignOff.Yes;
+                options.SignOff = SignOff.Maybe; // the server's option
                 await _host.Store.Settings.SaveSystemOptionsAsync(_host.ConnectionId(), options);
                 await Mxp.IoC.Resolve<VelnoVel.Mobile.WorkManager.Commands.IUndoOfflineChangesCommand>()
                     .ExecuteAsync(new VelnoVel.Mobile.WorkManager.Commands.UndoOfflineChangesCommandContext(_host.ConnectionId(), workOrder.Id.Value));
