@@ -31,6 +31,8 @@ namespace SyneDexServerStandIn
         public string Id { get; set; }
         public string UserName { get; set; }
         public long Confirmed { get; set; }
+        /// <summary>The work orders this profile was sent; each gets its delete once it is gone or no longer the user's.</summary>
+        public HashSet<long> Sent { get; set; } = new HashSet<long>();
     }
 
     public class StoredFile
@@ -46,6 +48,8 @@ namespace SyneDexServerStandIn
         public string Type { get; set; }
         public long Id { get; set; }
         public long? WorkOrderId { get; set; }
+        /// <summary>The sync profile this delete is for alone (a work order that left the user), or null for all.</summary>
+        public string Profile { get; set; }
         public long Seq { get; set; }
         public DateTime ChangedOn { get; set; }
     }
@@ -181,11 +185,17 @@ namespace SyneDexServerStandIn
 
         /// <summary>
         /// The changes a sync profile has not confirmed yet, oldest first: records of the reference
-        /// types, and the user's work orders with everything that belongs to them.
+        /// types, the user's work orders with everything that belongs to them, and a delete for each
+        /// work order it was sent that is gone or no longer the user's.
         /// </summary>
         public List<(long Seq, JObject Change)> PendingChanges(SyncProfile profile, User user, int limit)
         {
             var mine = new HashSet<long>(Records("WorkOrder").Where(w => IsMine(user, w)).Select(w => (long)w["Id"]));
+            foreach (var id in profile.Sent.Where(id => !mine.Contains(id)).ToList())
+            {
+                profile.Sent.Remove(id);
+                State.Deletes.Add(new Deleted { Type = "WorkOrder", Id = id, WorkOrderId = id, Profile = profile.Id, Seq = ++State.LastSeq, ChangedOn = DateTime.UtcNow });
+            }
             bool Visible(string type, long? workOrderId) => !WorkOrderKey.ContainsKey(type) || (workOrderId != null && mine.Contains(workOrderId.Value));
 
             var changes = new List<(long Seq, JObject Change)>();
@@ -208,10 +218,12 @@ namespace SyneDexServerStandIn
                 }
             }
 
-            foreach (var gone in State.Deletes.Where(d => d.Seq > profile.Confirmed && Visible(d.Type, d.WorkOrderId)))
+            foreach (var gone in State.Deletes.Where(d => d.Seq > profile.Confirmed && (d.Profile != null ? d.Profile == profile.Id : Visible(d.Type, d.WorkOrderId))))
                 changes.Add((gone.Seq, new JObject { ["type"] = gone.Type, ["id"] = gone.Id, ["change"] = "D", ["changedon"] = gone.ChangedOn }));
 
-            return changes.OrderBy(c => c.Seq).Take(limit).ToList();
+            var batch = changes.OrderBy(c => c.Seq).Take(limit).ToList();
+            profile.Sent.UnionWith(batch.Where(c => (string)c.Change["type"] == "WorkOrder" && (string)c.Change["change"] != "D").Select(c => (long)c.Change["id"]));
+            return batch;
         }
     }
 }

@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelnoVel.Core;
-using VelnoVel.Core.Net.Http.Formatting;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.WorkManager;
 using VelnoVel.Mobile.WorkManager.Commands;
@@ -58,13 +56,8 @@ namespace WorkManagerTests
             var workOrder = await FetchWorkOrderAsync("WO1002");
             WorkManagerHost.AssertValid(await _host.Store.WorkOrders.ReadAsync(workOrder.Id.Value, null));
 
-            var operation = new WorkManagerOperation(Mxp.App.State().ActiveUserProfileConnection.ToWorkManagerContext());
-            var delete = new HttpSyncEntityBatchContainer
-            {
-                Changes = new List<HttpSyncEntityBatchChangeContainer> { new HttpSyncEntityBatchChangeContainer { Id = 1002, Type = "WorkOrder", Class = "WorkOrder", ChangeType = 'D' } }
-            };
-            var result = await Mxp.IoC.Resolve<ISyncServerDownloadsCommand>().ExecuteAsync(new SyncServerDownloadsContext(new SyncBatch(delete), new SyncResult(), operation));
-            WorkManagerHost.AssertValid(result.Notification);
+            _host.ChangeServerState(state => state["Entities"]["WorkOrder"].Single(x => (long)x["Id"] == 1002)["StaffId"] = 102); // given to another staff member
+            await Mxp.App.SyncMonitor().ExecuteSyncAsync(new SyncOptions(true));
 
             // Kept with its change, the delete parked as a sync record, and the user told.
             Assert.NotNull(await FetchWorkOrderAsync("WO1002"));
@@ -73,13 +66,8 @@ namespace WorkManagerTests
             Assert.Equal(1002, parked.Content.Id);
             Assert.Contains(await _host.Store.Errors.FetchErrorsAsync(workOrder.Id.Value, new Notification()), x => x.ErrorType == ErrorType.DownloadDelete);
 
-            var replay = Mxp.IoC.Resolve<IProcessOfflineSyncRecordsCommand>();
-            WorkManagerHost.AssertValid((await replay.ExecuteAsync(new ProcessOfflineSyncRecordsCommandContext(operation))).Notification);
-            Assert.NotNull(await FetchWorkOrderAsync("WO1002"));
-            Assert.Single(await _host.Store.SyncRecords.FetchAllAsync(ConnectionId, new Notification()));
-
             WorkManagerHost.AssertValid((await Mxp.IoC.Resolve<IUndoOfflineChangesCommand>().ExecuteAsync(new UndoOfflineChangesCommandContext(ConnectionId, workOrder.Id.Value))).Notification);
-            WorkManagerHost.AssertValid((await replay.ExecuteAsync(new ProcessOfflineSyncRecordsCommandContext(operation))).Notification);
+            await _host.SyncAsync();
 
             Assert.Null(await FetchWorkOrderAsync("WO1002"));
             Assert.Empty(await _host.Store.SyncRecords.FetchAllAsync(ConnectionId, new Notification()));

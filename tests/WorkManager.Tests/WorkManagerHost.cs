@@ -59,11 +59,7 @@ namespace WorkManagerTests
 
         public async Task InitializeAsync()
         {
-            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "Server", "bin", output.Parent.Name, output.Name, "Server.dll");
-            _server = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { dll, "--port", "0", "--state", _serverState }, RedirectStandardOutput = true });
-            var firstLine = _server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server stand-in did not start: " + dll);
-            _ = _server.StandardOutput.ReadToEndAsync();
+            var firstLine = StartServer("0");
 
             Mxp.RegisterBootstrapper<TestBootstrapper>();
             MxpBootstrapperLoader.Load().Initialize(false);
@@ -78,6 +74,29 @@ namespace WorkManagerTests
                 UserName = "tech", Password = "Field#2024"
             };
             AssertValid((await Mxp.IoC.Resolve<ISaveUserProfileConnectionCommand>().ExecuteAsync(new SaveUserProfileCommandContext(Connection, true))).Notification);
+        }
+
+        private string StartServer(string port)
+        {
+            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "Server", "bin", output.Parent.Name, output.Name, "Server.dll");
+            _server = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { dll, "--port", port, "--state", _serverState }, RedirectStandardOutput = true });
+            var firstLine = _server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server stand-in did not start: " + dll);
+            _ = _server.StandardOutput.ReadToEndAsync();
+            return firstLine;
+        }
+
+        /// <summary>
+        /// Changes what the server keeps as its README says a run does: stops it, edits its state file, starts it again on its port.
+        /// </summary>
+        public void ChangeServerState(Action<JObject> change)
+        {
+            _server.Kill();
+            _server.WaitForExit();
+            var state = ServerState();
+            change(state);
+            File.WriteAllText(_serverState, state.ToString());
+            StartServer(new Uri(Connection.ServerUrl).Port.ToString());
         }
 
         public Task DisposeAsync()
