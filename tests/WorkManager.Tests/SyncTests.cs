@@ -66,6 +66,11 @@ namespace WorkManagerTests
             Assert.Equal(1002, parked.Content.Id);
             Assert.Contains(await _host.Store.Errors.FetchErrorsAsync(workOrder.Id.Value, new Notification()), x => x.ErrorType == ErrorType.DownloadDelete);
 
+            var operation = new WorkManagerOperation(Mxp.App.State().ActiveUserProfileConnection.ToWorkManagerContext());
+            WorkManagerHost.AssertValid((await Mxp.IoC.Resolve<IProcessOfflineSyncRecordsCommand>().ExecuteAsync(new ProcessOfflineSyncRecordsCommandContext(operation))).Notification);
+            Assert.NotNull(await FetchWorkOrderAsync("WO1002"));
+            Assert.Single(await _host.Store.SyncRecords.FetchAllAsync(ConnectionId, new Notification()));
+
             WorkManagerHost.AssertValid((await Mxp.IoC.Resolve<IUndoOfflineChangesCommand>().ExecuteAsync(new UndoOfflineChangesCommandContext(ConnectionId, workOrder.Id.Value))).Notification);
             await _host.SyncAsync();
 
