@@ -67,6 +67,7 @@ namespace VelnoVel.Mobile.Core.Notifications.Progress
             {
                 if ((ProgressDialog ?? _shownDialog) is { } progressDialog)
                 {
+                    _shownDialog = null; // removed below: a later hide has nothing left to remove
                     if (ActivityMonitor.CanShowDialogFragment(out var currentActivity))
                     {
                         Android.App.Application.SynchronizationContext.Post(ignored =>
