@@ -443,7 +443,7 @@ namespace VelnoVel.Core.Net.Http.Formatting
             string result = null;
             // Relation and method must match exactly, while the relation type is compared ignoring
             // case; with no match the result is null.
-            HypermediaLink hypermediaLink = container.Links.FirstOrDefault(x => x.Relation == linkRelationship
+            HypermediaLink hypermediaLink = container.Links == null ? null : container.Links.FirstOrDefault(x => x.Relation == linkRelationship
                 && x.Method == linkMethod.ToString() && string.Equals(x.RelationType, linkType.ToString(), StringComparison.OrdinalIgnoreCase));
             if (hypermediaLink != null)
             {
