@@ -19,9 +19,9 @@ namespace VelnoVel.Core.Net.Http.Formatting
 
             if (entity != null)
             {
-                // Only the media type is copied from the content's header, taken afresh on each
-                // call. Header parameters are not part of MediaType.
-                ContentType = entity.Headers.ContentType.MediaType;
+                // The whole content type, parameters included, is copied from the content's header,
+                // taken afresh on each call. Header parameters are not part of MediaType.
+                ContentType = entity.Headers.ContentType.ToString();
                 // .Result blocks the calling thread until the whole multipart body is buffered.
                 return entity.ReadAsByteArrayAsync().Result;
             }
