@@ -22,7 +22,7 @@ namespace VelnoVel.Core.Net.Http.Hypermedia
 		/// </summary>
 		public static bool Any(this IDictionary<string, object> properties, string name, object value)
 		{
-			return properties.Any(p => p.Key == name && p.Value.Equals(value));
+			return properties.Any(p => p.Key == name && Equals(p.Value, value));
 		}
 
 		public static IHypermediaResource Item(this IEnumerable<IHypermediaResource> items, string name, object value)
@@ -61,7 +61,7 @@ namespace VelnoVel.Core.Net.Http.Hypermedia
 
 		public static T Rel<T>(this IEnumerable<T> references, string relation, HttpMethod method) where T : IHypermediaRef
 		{
-			return references.SingleOrDefault(r => r.Relation == relation && string.Equals(r.Method, method.ToString(), StringComparison.OrdinalIgnoreCase));
+			return references.SingleOrDefault(r => r.Relation == relation && string.Equals(r.Method ?? HttpMethod.Get.Method, method.ToString(), StringComparison.OrdinalIgnoreCase));
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace VelnoVel.Core.Net.Http.Hypermedia
 		/// </summary>
 		public static T Rel<T>(this IEnumerable<T> references, string relation, RelationType relationType, HttpMethod method) where T : IHypermediaRef
 		{
-			return references.SingleOrDefault(r => r.Relation == relation && string.Equals(r.RelationType, relationType.ToString(), StringComparison.OrdinalIgnoreCase) && string.Equals(r.Method, method.ToString(), StringComparison.OrdinalIgnoreCase));
+			return references.SingleOrDefault(r => r.Relation == relation && string.Equals(r.RelationType, relationType.ToString(), StringComparison.OrdinalIgnoreCase) && string.Equals(r.Method ?? HttpMethod.Get.Method, method.ToString(), StringComparison.OrdinalIgnoreCase));
 		}
 	}
 }
