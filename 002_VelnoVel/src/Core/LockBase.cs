@@ -44,7 +44,8 @@ namespace VelnoVel.Core
 
         protected void GetWriteLock(int timeout)
         {
-            this.Lock.TryEnterWriteLock(timeout);
+            if (!this.Lock.TryEnterWriteLock(timeout))
+                throw new System.TimeoutException("The write lock could not be acquired within the timeout.");
         }
 
         protected void ReleaseLock()
