@@ -29,7 +29,14 @@ namespace VelnoVel.Core
 
                 // The invariant culture makes text such as "1.5" parse the same way whatever the
                 // device locale is.
-                convertedValue = Convert.ChangeType(value, conversionType, CultureInfo.InvariantCulture);
+                if (conversionType.IsEnum)
+                {
+                    convertedValue = value is string ? Enum.Parse(conversionType, (string)value) : Enum.ToObject(conversionType, value);
+                }
+                else
+                {
+                    convertedValue = Convert.ChangeType(value, conversionType, CultureInfo.InvariantCulture);
+                }
             }
 
             return convertedValue;
