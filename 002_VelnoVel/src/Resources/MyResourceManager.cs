@@ -143,6 +143,11 @@ namespace VelnoVel.Resources
                     // is "SQL547: ..." and not "547: ...".
                     messageCode = "SQL" + messageCode;
                     string str2 = base.GetString(messageCode, culture);
+                    if (str2 == null)
+                    {
+                        // No localised template for this code, so the original message is kept.
+                        return name;
+                    }
                     message = messageCode + ": " + InsertArguments(name, templateMessage, str2);
 
                     resourceString = message;
