@@ -24,7 +24,7 @@ namespace VelnoVel.Mobile.Core.Links
         /// </summary>
         public override bool Matches(object link)
         {
-            if (link is Intent intent && intent.Data.Host == Intent.Data.Host)
+            if (link is Intent intent && intent.Data != null && Intent.Data != null && intent.Data.Host == Intent.Data.Host)
             {
                 return true;
             }
