@@ -45,7 +45,7 @@ namespace VelnoVel.Mobile.Core.Theme
         public static Color Purple500 = ColorPalette.Purple500.ToNativeColor();
         public static Color Red100 = ColorPalette.Red100.ToNativeColor();
         public static Color Red200 = ColorPalette.Red200.ToNativeColor();
-        public static Color Red300 = ColorPalette.Red200.ToNativeColor();
+        public static Color Red300 = ColorPalette.Red300.ToNativeColor();
         public static Color Red400 = ColorPalette.Red400.ToNativeColor();
         public static Color Red500 = ColorPalette.Red500.ToNativeColor();
         public static Color BlueGrey100 = ColorPalette.BlueGrey100.ToNativeColor();

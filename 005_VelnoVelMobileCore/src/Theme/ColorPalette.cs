@@ -42,6 +42,7 @@ namespace VelnoVel.Mobile.Core.Theme
         public static readonly Color Purple500 = Color.FromArgb(0x9C, 0x27, 0xB0);
         public static readonly Color Red100 = Color.FromArgb(0xFF, 0xCD, 0xD2);
         public static readonly Color Red200 = Color.FromArgb(0xEF, 0x9A, 0x9A);
+        public static readonly Color Red300 = Color.FromArgb(0xE5, 0x73, 0x73);
         public static readonly Color Red400 = Color.FromArgb(0xEF, 0x53, 0x50);
         public static readonly Color Red500 = Color.FromArgb(0xF4, 0x43, 0x36);
         public static readonly Color CovertBlue300Alpha80 = Color.FromArgb(204, CovertBlue300);
