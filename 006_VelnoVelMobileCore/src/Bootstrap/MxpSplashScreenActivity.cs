@@ -115,6 +115,7 @@ namespace VelnoVel.Mobile.Core.Bootstrap
                     // Dialog recreated but while app loader fragment retained.
                     if (CheckCompletionStatus())
                     {
+                        _loaderFragment = null;
                         return;
                     }
                 }
