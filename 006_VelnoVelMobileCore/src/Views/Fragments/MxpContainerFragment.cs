@@ -107,7 +107,7 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
                 // dispose.
                 foreach (var child in ChildFragmentManager.Fragments)
                 {
-                    child.Dispose();
+                    child?.Dispose();
                 }
 
                 this.OnViewDispose();
