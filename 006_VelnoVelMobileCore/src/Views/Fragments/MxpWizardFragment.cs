@@ -213,8 +213,8 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
             }
 
             // The first step shows only Next and the last step shows Back and Finish. If there is
-            // only one step, the first-step check wins and Finish is never shown.
-            if (step == 0)
+            // only one step, it shows only Finish.
+            if (step == 0 && WizardViewModel.WizardStepsCount > 1)
             {
                 _buttonNext.Visibility = ViewStates.Visible;
                 _buttonPrevious.Visibility = ViewStates.Gone;
@@ -223,7 +223,7 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
             else if (step == WizardViewModel.WizardStepsCount - 1)
             {
                 _buttonNext.Visibility = ViewStates.Gone;
-                _buttonPrevious.Visibility = ViewStates.Visible;
+                _buttonPrevious.Visibility = step == 0 ? ViewStates.Gone : ViewStates.Visible;
                 _buttonComplete.Visibility = ViewStates.Visible;
             }
             else
