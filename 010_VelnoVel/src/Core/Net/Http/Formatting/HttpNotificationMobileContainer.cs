@@ -30,7 +30,12 @@ namespace VelnoVel.Core.Net.Http.Formatting
 
         public string GetFailureMessage()
         {
-            // Data is dereferenced here without a null check, unlike in IsValid.
+            // A null Data falls back to the status description, as in IsValid.
+            if (Data == null)
+            {
+                return Response.StatusDescription;
+            }
+
             var notification = Data.Extract();
             if (notification.IsValid())
             {
