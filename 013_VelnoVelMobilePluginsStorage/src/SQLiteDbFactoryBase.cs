@@ -92,7 +92,16 @@ namespace VelnoVel.Mobile.Plugins.Storage
                     settings.DatabasePath = this.FileSystem.LocalStorage.Path;
 
 
-                var connection = CreateSqliteConnection(settings);
+                SQLiteConnection connection;
+                try
+                {
+                    connection = CreateSqliteConnection(settings);
+                }
+                catch
+                {
+                    this._connectionLock.Set();
+                    throw;
+                }
 
                 // The lambda captures result, which is assigned before the callback can ever run
                 // from Dispose.
