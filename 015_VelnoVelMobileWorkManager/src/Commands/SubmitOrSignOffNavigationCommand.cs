@@ -182,8 +182,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                 // is the Completed base status.
                 if (results.IsValid() && submitOrSignoffId == BaseStatusDescription.Completed.GetEnumEntityValue<int?>())
                 {
-                    // Reading .Value throws when CheckStatusChangeWhenComplete is null.
-                    if (systemOptions.CheckStatusChangeWhenComplete.Value)
+                    // A null CheckStatusChangeWhenComplete counts as false.
+                    if (systemOptions.CheckStatusChangeWhenComplete == true)
                     {
                         results.AddRange(ValidateFailureAnalysis(workOrder, typeOfWork));
 
