@@ -43,7 +43,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             var results = new Notification();
 
             // Validation failures are only collected and do not stop the method, so the cache
-            // lookup and the branches below still run with missing values.
+            // lookup and the resolve below still run, but a new entry is persisted only when validation passed.
             AssertIsTrue(context.HasOfflineChanges.HasValue, nameof(context.HasOfflineChanges), results);
 
             if (!context.ServerId.HasValue)
@@ -66,7 +66,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
             // A new entry is recorded only when none exists yet, so repeated delete conflicts for
             // the same work order do not add duplicates.
-            if (!hasMatchingSyncRecord && context.HasOfflineChanges == true)
+            if (results.IsValid() && !hasMatchingSyncRecord && context.HasOfflineChanges == true)
             {
                 PersistSyncRecord(connection, context, results);
             }
