@@ -31,6 +31,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             // A document id is required, because both the error path and the queued record are
             // keyed on it.
             AssertIsTrue(context.WorkDocumentId.HasValue, "WorkDocumentId", results);
+            if (!context.WorkDocumentId.HasValue)
+                return;
 
             // Must match the path PersistSyncRecord saves under, so that the DownloadDelete error
             // it recorded is the one removed.
@@ -42,6 +44,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         protected override void PersistSyncRecord(IDbConnection connection, WorkOrderConflictContext context, Notification results)
         {
             AssertIsTrue(context.WorkDocumentId.HasValue, "WorkDocumentId", results);
+            if (!context.WorkDocumentId.HasValue)
+                return;
             var syncRecord = SyncRecord.CreateForWorkOrderDocument(context.WorkOrderId, context.WorkDocumentId.Value);
             // The content names the entity WorkOrderFile and carries the server id. ChangedOn is
             // stamped when the conflict is recorded.
