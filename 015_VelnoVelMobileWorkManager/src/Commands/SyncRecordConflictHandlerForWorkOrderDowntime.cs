@@ -32,6 +32,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             // The downtime id is required, because both the sync record and the error path are
             // keyed on it.
             AssertIsTrue(context.WorkOrderDowntimeId.HasValue, "WorkOrderDowntimeId", results);
+            if (!context.WorkOrderDowntimeId.HasValue)
+                return;
             var syncRecord = SyncRecord.CreateForWorkOrderDowntime(context.WorkOrderId, context.WorkOrderDowntimeId.Value);
             syncRecord.Content = new HttpSyncEntityBatchChangeContainer
             {
@@ -52,6 +54,8 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         protected override void ResolveSyncRecord(IDbConnection connection, WorkOrderConflictContext context, SyncRecord currentSyncRecord, Notification results)
         {
             AssertIsTrue(context.WorkOrderDowntimeId.HasValue, "WorkOrderDowntimeId", results);
+            if (!context.WorkOrderDowntimeId.HasValue)
+                return;
 
             results.AddRange(ErrorsRepository.DeleteErrors(connection, ErrorPathBuilder.ForWorkOrderDowntime(context.UserProfileConnectionId, context.WorkOrderId, context.WorkOrderDowntimeId.Value), ErrorType.DownloadDelete));
 
