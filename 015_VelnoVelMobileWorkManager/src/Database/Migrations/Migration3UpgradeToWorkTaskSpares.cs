@@ -112,8 +112,8 @@ INSERT INTO Units (UserProfileConnectionId, ServerId, Code, Description)
 ";
 
             /// <summary>
-            /// The match is on ServerId alone, not on UserProfileConnectionId. When the same server
-            /// id exists under two connections, each spare gets the first matching local Id. A NULL
+            /// The match is on ServerId and UserProfileConnectionId, so when the same server id
+            /// exists under two connections, each spare gets a local Id of its own connection. A NULL
             /// result is possible only where the hydrate step skipped nothing, so NOT NULL ids
             /// always find a row.
             /// </summary>
@@ -121,7 +121,8 @@ INSERT INTO Units (UserProfileConnectionId, ServerId, Code, Description)
 UPDATE WorkTaskSpares
    SET WarehouseId = (SELECT Id
                         FROM Warehouses
-                       WHERE Warehouses.ServerId = WorkTaskSpares.WarehouseId)
+                       WHERE Warehouses.ServerId = WorkTaskSpares.WarehouseId
+                         AND Warehouses.UserProfileConnectionId = WorkTaskSpares.UserProfileConnectionId)
  WHERE WarehouseId IS NOT NULL
 ";
 
@@ -129,7 +130,8 @@ UPDATE WorkTaskSpares
 UPDATE WorkTaskSpares
    SET SupplierId = (SELECT Id
                        FROM Suppliers
-                      WHERE Suppliers.ServerId = WorkTaskSpares.SupplierId)
+                      WHERE Suppliers.ServerId = WorkTaskSpares.SupplierId
+                        AND Suppliers.UserProfileConnectionId = WorkTaskSpares.UserProfileConnectionId)
  WHERE SupplierId IS NOT NULL
 ";
 
@@ -137,7 +139,8 @@ UPDATE WorkTaskSpares
 UPDATE WorkTaskSpares
    SET UnitId = (SELECT Id
                    FROM Units
-                  WHERE Units.ServerId = WorkTaskSpares.UnitId)
+                  WHERE Units.ServerId = WorkTaskSpares.UnitId
+                    AND Units.UserProfileConnectionId = WorkTaskSpares.UserProfileConnectionId)
  WHERE UnitId IS NOT NULL
 ";
 
