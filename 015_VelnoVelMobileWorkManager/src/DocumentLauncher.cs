@@ -197,6 +197,10 @@ namespace VelnoVel.Mobile.WorkManager
                     // This must run before the delete below, because the save reads the edited
                     // contents back from the exported file.
                     await SaveWorkOrderDocumentModificationsAsync(document, externalFile, viewerResult, results);
+                    if (document.Classification == DocumentClassification.Attachment && viewerResult.Modified && externalFile.Path != viewerResult.Path)
+                    {
+                        externalFile = await Mxp.Platform.FileSystem.GetFileFromPathAsync(viewerResult.Path);
+                    }
                 }
 
                 // Cleanup runs whenever a copy was made, even if launching or saving failed.
