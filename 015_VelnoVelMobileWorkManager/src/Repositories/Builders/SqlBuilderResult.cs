@@ -1,6 +1,7 @@
 using VelnoVel.Core;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -60,8 +61,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
             foreach (var parameter in Parameters)
             {
                 // Strings are quoted with doubled single quotes, e.g. O'Neil becomes 'O''Neil'.
-                // Null becomes NULL, and other values use their culture-dependent ToString().
-                valuesClause.Append(parameter != null ? parameter is string text ? $"'{text.Replace("'", "''")}'" : parameter : "NULL");
+                // Null becomes NULL, dates become ticks as the connection stores them, and other values use their invariant-culture string form.
+                valuesClause.Append(parameter != null ? parameter is string text ? $"'{text.Replace("'", "''")}'" : Convert.ToString(parameter is DateTime date ? date.Ticks : parameter is DateTimeOffset offset ? offset.UtcTicks : parameter, CultureInfo.InvariantCulture) : "NULL");
                 valuesClause.Append(", ");
             }
 
