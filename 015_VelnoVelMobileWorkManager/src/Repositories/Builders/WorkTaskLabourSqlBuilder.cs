@@ -189,7 +189,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
                     {columns.TrimEnd(',')}         
                     W.ServerId as ServerWorkOrderId,        
                     WT.ServerId as ParentServerId,                       
-                    CASE WHEN WTLOS.WorkTaskLabourId NOT NULL THEN WTLOS.StaffMemberId ELSE WTL.StaffMemberId END as StaffMemberId,
+                    CASE WHEN WTLOS.StaffMemberId NOT NULL THEN WTLOS.StaffMemberId ELSE WTL.StaffMemberId END as StaffMemberId,
                     CASE WHEN WTLOS.StaffMemberId NOT NULL THEN STOS.ServerId -- NOTE THE WTLOS can exist, with StaffMemberId = NULL - then look at online state
                          ELSE ST.ServerId 
                     END as ServerStaffMemberId,
