@@ -196,7 +196,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories.Builders
                     W.ServerId as WorkOrderServerId,                               
                     W.Code as WorkOrderCode,
                     W.Id as WorkOrderId, 
-                    T.Id as ParentServerId,
+                    T.ServerId as ParentServerId,
                     (SELECT COUNT(WorkOrderId) FROM WorkOrderErrors WE WHERE (WE.WorkTaskSpareId = WTS.Id)) AS ErrorCount,
                     T.AssetTaskCode,
                     T.AssetTaskDescription,
