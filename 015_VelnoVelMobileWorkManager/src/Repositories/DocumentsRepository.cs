@@ -437,8 +437,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
 
         /// <summary>
         /// Removes a document's offline state, its row and its offline and online files. The shared
-        /// link file is removed only when no other document of the same work order still points at
-        /// that standard document.
+        /// link file is removed only when no other document of the same user profile connection
+        /// still points at that standard document.
         /// </summary>
         public async Task<bool> DeleteWorkOrderDocumentFromStoreAsync(IDbConnection connection, WorkOrderDocument document, Notification results)
         {
@@ -456,8 +456,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             if (document.ServerStandardDocumentId.HasValue)
             {
                 // The count runs after this document's row is deleted, so a result of 0 means no
-                // other document of this work order uses the link file.
-                if (connection.ExecuteScalar<int>(SqlConstants.SqlCountWorkOrdersUsingStandardDocument, document.ParentId, document.UserProfileConnectionId, document.ServerStandardDocumentId.Value) == 0)
+                // other document of this user profile connection uses the link file.
+                if (connection.ExecuteScalar<int>("SELECT COUNT(Id) FROM WorkOrderDocuments WHERE (UserProfileConnectionId = ?) AND (ServerStandardDocumentId = ?)", document.UserProfileConnectionId, document.ServerStandardDocumentId.Value) == 0)
                 {
                     results.AddRange(await _fileRepository.DeleteFileAsync(document.UserProfileConnectionId.Value, FileLocation.WorkOrderDocumentLinks, document.ServerStandardDocumentId.Value).ConfigureAwait(false));
                 }
