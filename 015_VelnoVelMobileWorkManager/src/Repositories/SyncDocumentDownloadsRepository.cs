@@ -158,7 +158,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         Dictionary<long, DocumentDeleteData> FetchDocumentDeleteData(IDbConnection connection, int userProfileConnectionId, string serverIdsFilter)
         {
             var sql = $@"
-                SELECT 
+                SELECT DISTINCT
                     t.Id MobileId, 
                     t.ServerId, 
                     t.ParentId WorkOrderId, 
@@ -169,8 +169,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 WHERE 
                     t.ServerId IN ({serverIdsFilter}) AND t.UserProfileConnectionId = {userProfileConnectionId}";
 
-            // The key is the server id. Each document row is left-joined to the change log, so a
-            // document with several log entries gives duplicate keys and ToDictionary throws.
+            // The key is the server id. Each document row is left-joined to the change log, and
+            // DISTINCT folds a document with several log entries into a single row.
             return connection.Query<DocumentDeleteData>(sql).ToDictionary(x => x.ServerId, x => x);
         }
 
