@@ -138,10 +138,11 @@ WHERE UserProfileConnectionId = {0} AND ServerId IN ({1})";
                     LEFT OUTER JOIN WorkOrderChangeLog cl ON cl.TaskLabourId = t.Id 
                 WHERE 
                     t.ServerId IN ({1}) AND t.UserProfileConnectionId = {2}";
-            // Keyed by ServerId; duplicate rows produced by the join make ToDictionary throw.
+            // Keyed by ServerId; duplicate rows produced by the join are collapsed to one entry.
             return connection
                 .Query<LabourDeleteData>(string.Format(sql, "WorkTaskLabour", serverIdsFilter, userProfileConnectionId))
-                .ToDictionary(x => x.ServerId, x => x);
+                .GroupBy(x => x.ServerId)
+                .ToDictionary(x => x.Key, x => x.First());
         }
 
         private class LabourDeleteData : IdsAndChanges
