@@ -50,7 +50,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                     // Save the transaction point so that if something fails
                     // we can rollback the database to its previous state.
                     var savePoint = connection.SaveTransactionPoint();
-
+                    try
+                    {
                     // Insert the entry
                     var result = _sqlBuilder.BuildInsertStatement(syncRecord);
                     connection.Execute(result.Statement, result.Parameters);
@@ -66,6 +67,13 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
 
                     // All done -- release the savepoint
                     connection.Release(savePoint);
+                    }
+                    catch
+                    {
+                        connection.RollbackTo(savePoint);
+                        syncRecord.Id = null;
+                        throw;
+                    }
                 }, taskName));
             }
 
