@@ -274,11 +274,10 @@ SELECT
     s.ServerId ServerSpareId, 
     t.Id MobileTaskId, 
     t.ParentId MobileWorkOrderId,
-    CASE WHEN cl.Id IS NULL THEN 0 ELSE 1 END AS HasOfflineChanges
+    CASE WHEN EXISTS (SELECT 1 FROM WorkOrderChangeLog cl WHERE cl.TaskSpareId = s.Id) THEN 1 ELSE 0 END AS HasOfflineChanges
 FROM 
     WorkTaskSpares s
     JOIN WorkTasks t ON t.Id = s.ParentId
-    LEFT OUTER JOIN WorkOrderChangeLog cl ON cl.TaskSpareId = s.Id
 WHERE 
     (s.UserProfileConnectionId = ?) AND (s.ServerId IN (";
 
