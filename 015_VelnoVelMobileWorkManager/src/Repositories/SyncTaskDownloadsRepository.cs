@@ -93,14 +93,14 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         private Dictionary<long, TaskDeleteData> FetchTaskDeleteData(IDbConnection connection, int userProfileConnectionId, string serverIdsFilter)
         {
             var sql = string.Format(@"
-SELECT t.Id MobileId, t.ServerId, t.ParentId WorkOrderId, CASE WHEN cl.Id IS NULL THEN 0 ELSE 1 END AS HasOfflineChanges
+SELECT DISTINCT t.Id MobileId, t.ServerId, t.ParentId WorkOrderId, CASE WHEN cl.Id IS NULL THEN 0 ELSE 1 END AS HasOfflineChanges
 FROM WorkTasks t 
 LEFT OUTER JOIN WorkOrderChangeLog cl ON cl.TaskId = t.Id 
 WHERE t.ServerId IN ({0})  AND t.UserProfileConnectionId = {1}",
                 serverIdsFilter, userProfileConnectionId);
 
-            // ToDictionary throws on a duplicate ServerId, which can happen if the join returns
-            // several change-log rows for one task.
+            // Several change-log rows for one task give identical rows, which DISTINCT collapses,
+            // so each ServerId appears once for ToDictionary.
             return connection.Query<TaskDeleteData>(sql).ToDictionary(x=>x.ServerId, x=>x);
         }
 
