@@ -224,11 +224,11 @@ WHERE UserProfileConnectionId = {userProfileConnectionId} AND ServerId IN ({work
 
         private Dictionary<long, WorkOrderDowntimeDeleteData> FetchWorkOrderDowntimeDeleteData(IDbConnection connection, int userProfileConnectionId, string serverIdsFilter)
         {
-            // The LEFT JOIN returns a row for each change log entry. A downtime with several
-            // entries would therefore repeat, and ToDictionary would throw on the duplicate
-            // ServerId.
+            // The LEFT JOIN returns a row for each change log entry. DISTINCT collapses the
+            // repeated rows of a downtime with several entries, so each ServerId appears once
+            // for ToDictionary.
             var fetchSql = $@"
-SELECT t.Id MobileId, t.ServerId, t.ParentId WorkOrderId, CASE WHEN cl.Id IS NULL THEN 0 ELSE 1 END AS HasOfflineChanges
+SELECT DISTINCT t.Id MobileId, t.ServerId, t.ParentId WorkOrderId, CASE WHEN cl.Id IS NULL THEN 0 ELSE 1 END AS HasOfflineChanges
 FROM WorkOrderDowntimes t 
 LEFT OUTER JOIN WorkOrderChangeLog cl ON cl.WorkOrderDowntimeId = t.Id 
 WHERE t.ServerId IN ({serverIdsFilter})  AND t.UserProfileConnectionId = {userProfileConnectionId}";
