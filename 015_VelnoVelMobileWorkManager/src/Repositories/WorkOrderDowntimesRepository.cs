@@ -228,10 +228,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             }
             else
             {
-                // For a record created offline, its pending save entry is dropped so it is never
-                // uploaded. FirstOrDefault can return null if no such entry exists.
-                WorkOrderChangeLogEntry dirtyChangeLogEntry = _changeLogRepository.FetchWorkOrderChangeLog(connection, workOrderDowntime.ParentId.Value).FirstOrDefault(x => x.WorkOrderDowntimeId == workOrderDowntime.Id && x.Change == ChangeType.SaveWorkOrderDowntime);
-                _changeLogRepository.DeleteWorkOrderChangeLogEntry(connection, dirtyChangeLogEntry);
+                // For a record created offline, all its pending save entries are dropped so none is
+                // uploaded. Nothing is deleted if no such entry exists.
+                foreach (WorkOrderChangeLogEntry dirtyChangeLogEntry in _changeLogRepository.FetchWorkOrderChangeLog(connection, workOrderDowntime.ParentId.Value).Where(x => x.WorkOrderDowntimeId == workOrderDowntime.Id && x.Change == ChangeType.SaveWorkOrderDowntime).ToList())
+                {
+                    _changeLogRepository.DeleteWorkOrderChangeLogEntry(connection, dirtyChangeLogEntry);
+                }
                 DeleteWorkOrderDowntimeFromStore(connection, workOrderDowntime);
             }
 
