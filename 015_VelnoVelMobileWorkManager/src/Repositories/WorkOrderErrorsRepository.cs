@@ -179,11 +179,11 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         {
             var taskName = $"Errors Repository: Fetch WorkOrder Errors for {workOrderId}";
 
-            var errors = RunRepositoryTaskOnCurrentThread((connection, notification) =>
+            var errors = RunRepositoryTaskOnCurrentThread(notification =>
             {
                 const string sql = SqlConstants.FetchWorkOrderErrors;
 
-                var queryResult = connection.Query<WorkOrderError>(sql, workOrderId);
+                var queryResult = connnection.Query<WorkOrderError>(sql, workOrderId);
 
                 return queryResult;
             }, results, taskName);
