@@ -369,9 +369,12 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 // A spare never uploaded exists only on the device. Its pending SaveTaskSpare
                 // entry is dropped and the rows are deleted at once, so nothing is sent. When
-                // several save entries exist, only the first one found is removed here.
-                var changeLogEntry = this._changeLogRepository.FetchWorkOrderChangeLog(connection, workTaskSpare.WorkOrderId).FirstOrDefault(x => x.TaskSpareId == workTaskSpare.Id && x.Change == ChangeType.SaveTaskSpare);
-                this._changeLogRepository.DeleteWorkOrderChangeLogEntry(connection, changeLogEntry);
+                // several save entries exist, all of them are removed here.
+                var changeLogEntries = this._changeLogRepository.FetchWorkOrderChangeLog(connection, workTaskSpare.WorkOrderId).Where(x => x.TaskSpareId == workTaskSpare.Id && x.Change == ChangeType.SaveTaskSpare).ToList();
+                foreach (var changeLogEntry in changeLogEntries)
+                {
+                    this._changeLogRepository.DeleteWorkOrderChangeLogEntry(connection, changeLogEntry);
+                }
                 this.DeleteSpareFromStore(connection, workTaskSpare);
             }
 
