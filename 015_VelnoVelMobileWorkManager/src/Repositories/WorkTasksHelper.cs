@@ -116,6 +116,10 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 }
             }
 
+            // Subtasks and follow-ups with no matching main task keep their order at the end.
+            sortedList.AddRange(subtasksAndFollowUpList
+                .Where(t => mainTaskList.All(m => m.AssetTaskId != t.AssetTaskId)));
+
             // The caller's list is refilled in the new order, and a separate list with the same
             // contents is returned.
             tasks.Clear();
