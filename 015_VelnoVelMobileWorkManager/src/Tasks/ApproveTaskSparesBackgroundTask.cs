@@ -25,13 +25,13 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
         }
 
         /// <summary>
-        /// Only spares whose approved quantity differs from the required one are picked. .Value
-        /// throws when either quantity is null. Equals on doubles is exact, so 2.0 against
+        /// Only spares whose approved quantity differs from the required one are picked. A null
+        /// quantity only matches another null. Equals on doubles is exact, so 2.0 against
         /// 2.0000001 counts as different and will be approved.
         /// </summary>
         protected override Func<WorkTaskSpare, bool> Filter
         {
-            get { return spare => !spare.QuantityApproved.Value.Equals(spare.QuantityRequired.Value); }
+            get { return spare => !Nullable.Equals(spare.QuantityApproved, spare.QuantityRequired); }
         }
 
         protected override string LogMessage
