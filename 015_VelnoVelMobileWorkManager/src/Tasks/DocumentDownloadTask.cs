@@ -52,9 +52,12 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
         {
             var offlineStore = Mxp.IoC.Resolve<IOfflineStore>();
 
-            // A fresh source per start so a cancellation from an earlier run does not affect this
-            // one.
-            CancelTokenSource = new CancellationTokenSource();
+            // A fresh source once the previous one was cancelled so a cancellation from an earlier
+            // run does not affect this one; otherwise a running download keeps its source.
+            if (CancelTokenSource == null || CancelTokenSource.IsCancellationRequested)
+            {
+                CancelTokenSource = new CancellationTokenSource();
+            }
 
             var notification = await Task.Run(async () =>
             {
