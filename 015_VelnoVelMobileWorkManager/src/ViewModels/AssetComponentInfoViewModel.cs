@@ -155,7 +155,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         public override void LoadState(IMxpBundle state)
         {
             base.LoadState(state);
-            AssetComponentServerId = state.Read<int>("AssetComponentServerId");
+            AssetComponentServerId = state.Read<long>("AssetComponentServerId");
         }
 
         protected override NavigationRequest OnClose()
