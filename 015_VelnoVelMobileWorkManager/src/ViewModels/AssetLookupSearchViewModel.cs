@@ -115,9 +115,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             SearchOnlineOnly = state.Read("SearchOnlineOnly", false);
             SearchPhrase = state.Read<string>("SearchPhrase");
             SearchOpen = state.Read("SearchOpen", false);
-            // The busy flag is restored with the rest of the state, and FetchAssetsOnlineAsync
+            // No search survives a restore, so the busy flag starts cleared; FetchAssetsOnlineAsync
             // checks it before starting a search.
-            OnlineSearchBusy = state.Read("OnlineSearchBusy", false);
+            OnlineSearchBusy = false;
         }
 
         protected override NavigationRequest OnClose()
