@@ -88,7 +88,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private AssetPathModel PathTextToAssetPathModel(string path)
         {
             var bracketEndIndex = path.IndexOf(']');
-            var code = path.Substring(1, bracketEndIndex - 1).Trim();
+            var code = bracketEndIndex < 0 ? string.Empty : path.Substring(1, bracketEndIndex - 1).Trim();
             var description = path.Substring(bracketEndIndex + 1, path.Length - bracketEndIndex - 1).Trim();
 
             AssetPathModel model = new AssetPathModel()
