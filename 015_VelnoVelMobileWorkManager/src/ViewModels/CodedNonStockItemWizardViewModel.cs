@@ -220,14 +220,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         }
 
         /// <summary>
-        /// Builds a fresh spare typed as a coded non-stock item; WorkOrder.Id.Value throws if the
-        /// fetched order has no id.
+        /// Builds a fresh spare typed as a coded non-stock item unless LoadState restored one;
+        /// WorkOrder.Id.Value throws if the fetched order has no id.
         /// </summary>
         public override async Task StartAsync()
         {
             WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, true);
 
-            Spare = new WorkTaskSpare
+            Spare ??= new WorkTaskSpare
             {
                 UserProfileConnectionId = WorkOrder.UserProfileConnectionId,
                 ItemType = WorkTaskSpareItemType.CodedNonStockItem,
@@ -330,10 +330,15 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             Spare.QuantityRequired = QuantityRequired ?? new double();
             Spare.UnitPrice = ItemCost ?? new decimal();
             var systemOptions = await FetchSystemOptions(Spare.UserProfileConnectionId);
-            // Reading .Value throws if either option is null, which includes the case where the
-            // options fetch reported an error.
-            if (!systemOptions.UseMaterialManager.Value
-                && !systemOptions.UseRequisitions.Value)
+            // When the options fetch returns nothing the alert has already been shown, so
+            // completion stops; an unset option counts as off.
+            if (systemOptions == null)
+            {
+                return;
+            }
+
+            if (systemOptions.UseMaterialManager != true
+                && systemOptions.UseRequisitions != true)
             {
                 // Set approval details to equal request details
                 Spare.QuantityApproved = Spare.QuantityRequired ?? new double();
@@ -492,14 +497,17 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             _codedNonStockItemLookupCompletedToken.Dispose();
             CodedNonStockItem = @event.Args.Item;
-            // Unlike the scan path, SupplierServerId.Value here throws when the picked item has no
-            // supplier id.
-            Supplier = new LookupSupplier
+            // As in the scan path, the supplier is filled from the item only when all three
+            // supplier fields are present.
+            if (CodedNonStockItem is { SupplierServerId: { }, SupplierCode: { }, SupplierDescription: { } })
             {
-                ServerId = CodedNonStockItem.SupplierServerId.Value,
-                Code = CodedNonStockItem.SupplierCode,
-                Description = CodedNonStockItem.SupplierDescription
-            };
+                Supplier = new LookupSupplier
+                {
+                    ServerId = CodedNonStockItem.SupplierServerId.Value,
+                    Code = CodedNonStockItem.SupplierCode,
+                    Description = CodedNonStockItem.SupplierDescription
+                };
+            }
             // Moves on automatically after a pick; StepNext then runs CanStepNext for the current
             // page.
             StepNextCommand.Execute(null);
