@@ -145,8 +145,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // next statement throw.
             WorkOrder =
                 await _offlineStore.WorkOrders.FetchWorkOrderAsync(_workOrderId, useCache: true);
-            // A fresh spare replaces any one restored by LoadState, keeping the restored Supplier
-            // and UnitPrice only on the view model.
+            // A fresh spare is created only when LoadState did not restore one.
+            if (Spare == null)
             Spare = new WorkTaskSpare
             {
                 UserProfileConnectionId = WorkOrder.UserProfileConnectionId,
@@ -261,6 +261,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // A missing quantity is saved as zero.
             Spare.QuantityRequired = QuantityRequired.GetValueOrDefault();
             var systemOptions = await FetchSystemOptions(Spare.UserProfileConnectionId);
+            if (systemOptions == null)
+                return;
             // When neither material manager nor requisitions is used, the required quantity counts
             // as already approved.
             if (!systemOptions.UseMaterialManager.Value && !systemOptions.UseRequisitions.Value)
@@ -304,8 +306,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             var fetchResults = new VelnoVel.Core.Notification();
             var systemOptions =
                 await _offlineStore.Settings.FetchSystemOptionsAsync(userProfileConnectionId, fetchResults);
-            // A failed fetch still returns whatever the store produced, so the caller goes on
-            // using that value.
+            // A failed fetch still returns whatever the store produced, which is null; the caller
+            // then stops.
             if (!fetchResults.IsValid())
                 await ShowAlertAsync("SystemOptions fetch error:" + fetchResults, AlertSeverity.Error);
             return systemOptions;
