@@ -153,9 +153,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             LookupContext = state.Read<TLookupContext>("ListLookupContext");
             SearchPhrase = state.Read<string>("SearchPhrase");
             SearchOpen = state.Read<bool>("SearchOpen");
-            // The busy flag is restored as well, so a recreated screen keeps refusing new fetches
-            // while it is set.
-            SearchBusy = state.Read<bool>("OnlineSearchBusy");
+            // No fetch survives recreation, so the busy flag starts cleared on a recreated screen.
+            SearchBusy = false;
             // The menu is derived from the restored phrase rather than saved, so it always matches
             // the search state.
             ContextMenu = string.IsNullOrEmpty(SearchPhrase) ? ListLookupContextMenu.None : ListLookupContextMenu.Search;
@@ -188,6 +187,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             if (!SearchBusy)
             {
                 SearchBusy = true;
+                try
+                {
 
                 // The phrase is captured once so the toast and the lookup context use the same
                 // value even if the user keeps typing.
@@ -227,7 +228,11 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
                 // The keyboard is hidden and the busy flag cleared on both success and error.
                 ChangePresentation(new HideKeyboardHint(this));
-                SearchBusy = false;
+                }
+                finally
+                {
+                    SearchBusy = false;
+                }
             }
             else
             {
