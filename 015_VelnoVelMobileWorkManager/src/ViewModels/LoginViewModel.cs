@@ -187,6 +187,15 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             Notification notification = new Notification();
 
             UserProfileConnection = await _offlineStore.UserProfileConnections.FetchUserProfileConnectionAsync(userProfileConnectionId, notification);
+            if (!notification.IsValid())
+            {
+                await ShowErrorsAlertAsync(notification);
+                return;
+            }
+            if (UserProfileConnection == null)
+            {
+                return;
+            }
             // A connection with no saved user name lets the user type one; otherwise the name is
             // fixed.
             CanEditUserName = string.IsNullOrEmpty(UserProfileConnection.UserName);
@@ -257,8 +266,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             var uri = new Uri(String.Format(CultureInfo.InvariantCulture,
                                             "{0}OnBoarding/Default.aspx?cnn={1}",
-                                            Mxp.App.State().ActiveUserProfileConnection.ServerUrl.Replace("http:", "https:"),
-                                            Mxp.App.State().ActiveUserProfileConnection.ServerConnectionName));
+                                            UserProfileConnection.ServerUrl.Replace("http:", "https:"),
+                                            UserProfileConnection.ServerConnectionName));
             var launchNotification = await webBrowserTask.LaunchUrlAsync(uri.ToString());
 
             if (!launchNotification.IsValid())
