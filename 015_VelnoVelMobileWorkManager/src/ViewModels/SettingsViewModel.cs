@@ -237,6 +237,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 // and MIME type that come back.
                 var filePickerResult = await Device.FilePicker()
                                              .PickFileFromDeviceAsync(file.Path);                
+	            if (filePickerResult == null || string.IsNullOrEmpty(filePickerResult.Path))
+		            return;
 	            IEmailMessage message = new EmailMessageBuilder()
 	                                                 .Subject(Mxp.App.Name + " Device Log")
 	                                                 .Body(Device.Log.BuildEmailLogBody())
