@@ -165,7 +165,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
       }
       // With neither material manager nor requisitions in use there is no approval step, so
       // approved mirrors required; a null required gives 0.
-      if ( !SystemOptions.UseMaterialManager.Value && !SystemOptions.UseRequisitions.Value )
+      if ( SystemOptions != null && !SystemOptions.UseMaterialManager.Value && !SystemOptions.UseRequisitions.Value )
         if ( Model.QuantityRequired != null )
           Model.QuantityApproved = Model.QuantityRequired.Value;
         else
