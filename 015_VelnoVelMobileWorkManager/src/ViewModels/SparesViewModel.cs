@@ -404,7 +404,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             // Ids are taken from the displayed Spares collection, so only the spares shown by the
             // current filter and search are approved. Distinct removes duplicate ids.
-            var spareIds = Spares.Select(x => x.Spare.Id.Value).Distinct().ToList();
+            var spareIds = Spares.Where(x => x.Spare != null).Select(x => x.Spare.Id.Value).Distinct().ToList();
             ApproveSpares(spareIds);
         }
 
@@ -629,7 +629,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void IssueAllSpares()
         {
             // As with approve, only the spares currently displayed are issued.
-            var spareIds = Spares.Select(x => x.Spare.Id.Value).Distinct().ToList();
+            var spareIds = Spares.Where(x => x.Spare != null).Select(x => x.Spare.Id.Value).Distinct().ToList();
             IssueSpares(spareIds);
         }
 
@@ -743,8 +743,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private void SelectAll()
         {
             if (!CanSelectAllSpares()) return;
-            // Selection uses every row in the list, including group header rows.
-            var spares = _spares.ToList();
+            // Selection uses every spare row in the list, leaving out group header rows.
+            var spares = _spares.Where(x => x.Spare != null).ToList();
             base.SelectAll(spares);
         }
 
