@@ -107,9 +107,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         {
             WorkOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(WorkOrderId, useCache: true);
 
-            // Spare is created fresh each start, after the work order is loaded; setting it also
-            // builds the Validator. Throws if the work order has no Id.
-            Spare = new WorkTaskSpare()
+            // Spare is created after the work order is loaded, unless LoadState restored one;
+            // setting it also builds the Validator. Throws if the work order has no Id.
+            Spare ??= new WorkTaskSpare()
             {
                 UserProfileConnectionId = WorkOrder.UserProfileConnectionId,
                 ItemType = WorkTaskSpareItemType.StockItem,
@@ -306,6 +306,11 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             Spare.QuantityRequired = this.QuantityRequired.GetValueOrDefault();
 
             var systemOptions = await FetchSystemOptions(Spare.UserProfileConnectionId);
+
+            if (systemOptions == null)
+            {
+                return;
+            }
 
             // if QuantityApproved not required set to required
             if (systemOptions.UseMaterialManager.Value == false)
