@@ -107,10 +107,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         }
 
         /// <summary>
-        /// Tolerance of 0.1 makes a fraction above 0.9 count as all done, e.g. 10 of 11 (0.909)
-        /// reads as complete.
+        /// All done only when every task in a non-empty group is completed, e.g. 10 of 11 is not
+        /// complete.
         /// </summary>
-        public bool GroupAllCompleted => Math.Abs(GroupProgressFraction - 1.0) < 0.1f;
+        public bool GroupAllCompleted => TotalNumberOfTasksInGroup > 0 && CompletedNumberOfTasksInGroup == TotalNumberOfTasksInGroup;
 
         public string GroupProgressCountLabel => CompletedNumberOfTasksInGroup + "/" + TotalNumberOfTasksInGroup;
 
