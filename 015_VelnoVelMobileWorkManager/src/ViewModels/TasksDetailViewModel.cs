@@ -564,9 +564,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private bool CompletionReadingRequired(WorkTask task)
         {
-            // Non-planned tasks need a reading only when the non-usage reading flag is false. A
+            // Non-planned tasks need a reading only when the non-usage reading flag is true. A
             // null flag counts as not required.
-            if ((task.TaskSchedulingKind != (int)WorkTaskSchedulingKind.PLANNED) && (task.TaskIsNonUsageBasedReadingRequired ?? true))
+            if ((task.TaskSchedulingKind != (int)WorkTaskSchedulingKind.PLANNED) && (task.TaskIsNonUsageBasedReadingRequired != true))
             {
                 return false;
             }
