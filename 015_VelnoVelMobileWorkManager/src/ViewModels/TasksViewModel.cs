@@ -346,8 +346,9 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             set
             {
                 // Reselects the tag whose index equals the new TasksFilter. Errors is not one of
-                // the three tags, so it must not be the value here.
-                if (SetProperty(ref _listSettings, value)) SelectFilterTag(FilterTags[_listSettings.TasksFilter]);
+                // the three tags, so no tag is reselected for it.
+                if (SetProperty(ref _listSettings, value) && _listSettings.TasksFilter != TasksFilter.Errors)
+                    SelectFilterTag(FilterTags[_listSettings.TasksFilter]);
             }
         }
 
@@ -1187,13 +1188,15 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                             }
                             else
                             {
+                                updatedWorkTask.IsActivated = task.IsActivated;
                                 _workTasksData.Remove(task);
                                 _workTasksData.Add(updatedWorkTask);
                             }
                         }
 
                         OnPropertyChanged(nameof(HasAtLeastOneActivated), false);
-                        FilterTasksAndAssignAndApplySelectionState(ListSettings.TasksFilter);
+                        FilterTasks(ListFilteredByErrors ? TasksFilter.Errors : ListSettings.TasksFilter);
+                        ApplySelectionState(Tasks);
                     }
                 }
             });
