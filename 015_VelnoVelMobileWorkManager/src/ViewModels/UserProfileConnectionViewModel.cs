@@ -414,7 +414,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
       {
         UserProfileConnection.ServerVersion = SelectedServerConnection.ProductVersion;
         UserProfileConnection.ServerConnectionName = SelectedServerConnection.Name;
-        UserProfileConnection.ConnectionUrl = SelectedServerConnection.UrlLink;
+        if (SelectedServerConnection.UrlLink is not null)
+        {
+          UserProfileConnection.ConnectionUrl = SelectedServerConnection.UrlLink;
+        }
 
         // The address gets a trailing slash only when a server connection is selected; otherwise
         // it is saved as typed.
