@@ -324,7 +324,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             if (downtimeItem != null)
             {
                 _downtimesData.Remove(downtimeItem);
-                WorkOrderDowntimes = FilterWorkOrderDowntimes(_workOrderDowntimeFilter);
+                WorkOrderDowntimes = FilterWorkOrderDowntimes(ListFilteredByErrors ? WorkOrderDowntimeFilter.Errors : _workOrderDowntimeFilter);
             }
         }
 
@@ -350,7 +350,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 // The visible list is rebuilt once per merged record, so an event carrying three
                 // matching records rebuilds it three times and selection on the old item view
                 // models is lost each time.
-                WorkOrderDowntimes = FilterWorkOrderDowntimes(_workOrderDowntimeFilter);
+                WorkOrderDowntimes = FilterWorkOrderDowntimes(ListFilteredByErrors ? WorkOrderDowntimeFilter.Errors : _workOrderDowntimeFilter);
             }
         }
 
