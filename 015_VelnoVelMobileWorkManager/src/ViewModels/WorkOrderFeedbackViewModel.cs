@@ -430,6 +430,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             Notification notification = new Notification();
             var count = await _offlineStore.Errors.FetchWorkOrderErrorCountAsync(WorkOrderId, notification);
+            var hadChanges = HasChanges;
 
             // A failed count fetch resets ErrorCount to 0 rather than leaving a stale value.
             if (notification.IsValid() == false)
@@ -441,6 +442,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 WorkOrder.ErrorCount = count?.ErrorCount ?? 0;
             }
 
+            // The ErrorCount change clears HasChanges; the user's unsaved edits are kept.
+            HasChanges = hadChanges;
             HasErrors = WorkOrder.ErrorCount > 0;
         }
 
