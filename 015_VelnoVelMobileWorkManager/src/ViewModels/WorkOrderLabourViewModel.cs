@@ -503,7 +503,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             if (result != null)
             {
                 _labourData.Remove(result);
-                Labour = FilterWorkTaskLabour(_workTaskLabourFilter);
+                Labour = FilterWorkTaskLabour(ListFilteredByErrors ? WorkTaskLabourFilter.Errors : _workTaskLabourFilter);
             }
         }
 
@@ -530,7 +530,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                     _labourData.Add(updatedLabourItem);
                 }
 
-                Labour = FilterWorkTaskLabour(_workTaskLabourFilter);
+                Labour = FilterWorkTaskLabour(ListFilteredByErrors ? WorkTaskLabourFilter.Errors : _workTaskLabourFilter);
             }
         }
 
