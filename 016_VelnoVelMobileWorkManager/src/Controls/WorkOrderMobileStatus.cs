@@ -159,7 +159,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
             _progressBar.Max = 100;
             // The filter tints the whole progress drawable white so it stays visible over any of
             // the status background colors.
-            _progressBar.ProgressDrawable.SetColorFilter(Color.White);
+            _progressBar.ProgressDrawable.SetColorFilter(Color.White, PorterDuff.Mode.SrcIn);
         }
 
         /// <summary>
