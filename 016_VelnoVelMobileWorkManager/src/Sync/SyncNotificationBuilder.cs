@@ -182,9 +182,8 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 
 		public Notification BuildSyncResultAlert(Context context)
 		{
-			// Without lights every default is taken; vibrate and sound are then OR-ed on, so All
-			// already includes them in that branch.
-			NotificationDefaults defaults = ShouldShowLights ? NotificationDefaults.Lights : NotificationDefaults.All;
+			// Lights, vibrate and sound defaults are each added only when their setting is on.
+			NotificationDefaults defaults = ShouldShowLights ? NotificationDefaults.Lights : (NotificationDefaults)0;
 			if (ShouldVibrate)
 				defaults = defaults | NotificationDefaults.Vibrate;
 
