@@ -134,6 +134,17 @@ namespace VelnoVel.Mobile.WorkManager.Views
             base.OnPause();
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
+        }
+
         private void CloseSearchViewMenu()
         {
             if (_searchView != null)
