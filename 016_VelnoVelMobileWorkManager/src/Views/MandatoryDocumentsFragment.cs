@@ -186,9 +186,19 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		public override void OnPause()
 		{
 			// Listeners are detached on pause so search callbacks stop reaching the fragment. They
-			// are attached again only when the options menu is recreated.
+			// are attached again on resume or when the options menu is recreated.
 			CloseSearchViewMenu();
 			base.OnPause();
+		}
+
+		public override void OnResume()
+		{
+			base.OnResume();
+			if (_searchView != null)
+			{
+				_searchView.SetOnQueryTextListener(this);
+				_searchItem.SetOnActionExpandListener(this);
+			}
 		}
 
 		private void CloseSearchViewMenu()
