@@ -110,10 +110,21 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         public override void OnPause()
         {
-            // Listeners are detached here and attached again when the menu is next created.
+            // Listeners are detached here and attached again when the fragment resumes.
             CloseSearchViewMenu();
 
             base.OnPause();
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
         }
 
         private void CloseSearchViewMenu()
