@@ -130,7 +130,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 {
                     SupportActionBar.Title = ResolveDowntimesTitle();
                 }
-                _menu.SetItemVisible(Resource.Id.add_action, WorkOrderDowntimesViewModel.StateRules.CanAddWorkOrderDowntime);
+                _menu?.SetItemVisible(Resource.Id.add_action, WorkOrderDowntimesViewModel.StateRules.CanAddWorkOrderDowntime);
             }
 
             base.OnChangePresentation(hint);
@@ -147,9 +147,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
             }
             else
             {
-                // This branch also runs when _menu is null, so it depends on the menu having been
-                // prepared.
-                _menu.SetItemVisible(Resource.Id.delete_action, false);
+                // This branch also runs when _menu is null; in that case there is nothing to hide
+                // yet.
+                _menu?.SetItemVisible(Resource.Id.delete_action, false);
             }
         }
 
