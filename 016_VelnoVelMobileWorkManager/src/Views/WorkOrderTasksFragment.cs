@@ -305,6 +305,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             base.OnResume();
 
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
+
             if (TasksViewModel != null)
             {
                 // resumed=true restores the action mode without suspending or resuming the
