@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Actions
                     var action = PdfAction.CreateAction(cosDictionary);
                     // Calls the base method directly so that loading does not write entries back
                     // into the array.
-                    base.InsertItem(actionIndex, action);
+                    base.InsertItem(Count, action);
                 }
             }
         }
@@ -42,7 +42,14 @@ namespace Mivoza.Pdf.Actions
 
         protected override void SetItem(int index, PdfAction action)
         {
+            var oldAction = this[index];
             base.SetItem(index, action);
+            var arrayIndex = rootCancel.IndexOf(oldAction.CosAction);
+            if (arrayIndex != -1)
+            {
+                rootCancel.Insert(arrayIndex, action.CosAction);
+                rootCancel.Remove(oldAction.CosAction);
+            }
         }
 
         protected override void RemoveItem(int index)
