@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
 					if (sectionCosDictionary != null)
 					{
 						Pdf3DCrossSection section = new Pdf3DCrossSection(sectionCosDictionary);
-						this.Add(section);
+						this.Items.Add(section);
 					}
 				}
 			}
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
                 rawCrossSections = new PdfCosArray();
                 // A missing array is created and stored under the annotation dictionary before
                 // use.
-                this._cosDictionary[PdfNames.Saturation] = rawCrossSections;
+                this._cosDictionary[PdfNames.SA] = rawCrossSections;
             }
 
             // A dictionary already in the array is not added again, so duplicates are ignored
