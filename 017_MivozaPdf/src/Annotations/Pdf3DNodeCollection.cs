@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
 					if (nodeCosDictionary != null)
 					{
 						Pdf3DNode node = new Pdf3DNode(nodeCosDictionary);
-						this.Add(node);
+						this.Items.Add(node);
 					}
 				}
 			}
