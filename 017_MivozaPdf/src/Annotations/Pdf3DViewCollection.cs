@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 				if (viewDictionary != null)
 				{
 					Pdf3DView view = new Pdf3DView(viewDictionary);
-					Add(view);
+					Items.Add(view);
 				}
 			}
 		}
