@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
 				// '/' is a separator here, so the font name comes out without its slash and is put
 				// back below. The loop never breaks, so when there are several "Tf" operators the
 				// earliest one sets the values. Example: "/Helv 12 Tf 0 g" gives "/Helv" and 12.
-				string[] daParts = da.Split(new char[] { ' ', '/' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] daParts = da.Split(new char[] { ' ', '/', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
 				for (int i = daParts.Length - 1; i >= 0; i--)
 				{
@@ -439,6 +439,7 @@ namespace Mivoza.Pdf.Annotations
 			// unchanged.
 			if (this.Font == null)
 			{
+				appearance.Graphics.CompressAndClose();
 				return;
 			}
 
