@@ -54,9 +54,8 @@ namespace Mivoza.Pdf.Annotations
         /// <inheritdoc/>
         protected override void InsertItem(int index, PdfRichMediaConfiguration newItem)
         {
-            // A configuration already in the collection is ignored. The dictionary is always
-            // appended to the array whatever the index, so array order can differ from collection
-            // order.
+            // A configuration already in the collection is ignored. The dictionary is placed at the
+            // same index in the array, so array order follows collection order.
             if (IndexOf(newItem) == -1)
             {
                 PdfCosArray configurations = _content.CosDictionary[PdfNames.Configurations] as PdfCosArray;
@@ -68,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 base.InsertItem(index, newItem);
-                configurations.Add(newItem.CosDictionary);
+                configurations.Insert(index, newItem.CosDictionary);
             }
         }
 
