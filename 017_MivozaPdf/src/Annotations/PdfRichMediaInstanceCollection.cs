@@ -51,8 +51,8 @@ namespace Mivoza.Pdf.Annotations
         /// <inheritdoc/>
         protected override void InsertItem(int index, PdfRichMediaInstance newItem)
         {
-            // Duplicates are ignored. New dictionaries are always appended to the array, whatever
-            // the index.
+            // Duplicates are ignored. New dictionaries are placed in the array at the same index
+            // as in the collection.
             if (IndexOf(newItem) == -1)
             {
                 PdfCosArray instances = _configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 base.InsertItem(index, newItem);
-                instances.Add(newItem.CosDictionary);
+                instances.Insert(index, newItem.CosDictionary);
             }
         }
 
