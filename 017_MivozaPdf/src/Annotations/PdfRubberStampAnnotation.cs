@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
             this.isStandardAppearance = true;
             // A missing name falls back to a single space, so the text form still has a measurable
             // string.
-            string text = (this.StampName != null ? this.StampName : " ").ToUpper();
+            string text = (!string.IsNullOrEmpty(this.StampName) ? this.StampName : " ").ToUpper();
 
             PdfStandardFont textFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
             // The text is drawn into its own form sized to the string at 10 pt. The main stream
