@@ -16,8 +16,17 @@ namespace Mivoza.Pdf.Core
 
     public bool NoMoreData
     {
-      // True before the first read, because no bits are buffered yet.
-      get{return m_BitsRead == 0 || m_CurrentByte == -1;}
+      // When no bits are buffered, the next byte is fetched so the answer reflects the stream itself.
+      get
+      {
+        if (m_BitsRead == 0 && m_CurrentByte != -1 && m_Stream != null)
+        {
+          m_CurrentByte = m_Stream.ReadByte();
+          if (m_CurrentByte != -1)
+            m_BitsRead = 8;
+        }
+        return m_BitsRead == 0 || m_CurrentByte == -1;
+      }
     }
 
     internal virtual void SetStream (Stream stream)
