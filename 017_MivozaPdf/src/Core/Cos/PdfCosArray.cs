@@ -114,6 +114,7 @@ namespace Mivoza.Pdf.Core.Cos
         public void Clear()
         {
             items.Clear();
+            isModified = true;
         }
 
         public void RemoveAt(int index)
