@@ -183,9 +183,10 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override PdfCosObject CleanSelection()
 		{
-			// The copy keeps only the text value, so a string that holds only binary data copies
-			// as a null value.
-			return new PdfCosString(_value);
+			// The copy keeps both the text value and the binary value.
+			PdfCosString copy = new PdfCosString(_value);
+			copy._binaryValue = _binaryValue == null ? null : (byte[])_binaryValue.Clone();
+			return copy;
 		}
 
 		#endregion
