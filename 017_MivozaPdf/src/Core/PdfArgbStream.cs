@@ -106,8 +106,8 @@ namespace Mivoza.Pdf.Core
           m_Position += offset;
           break;
         case SeekOrigin.End:
-          // The offset is subtracted from the end, so a positive offset moves back from the end.
-          m_Position = m_Buffer.Length * 4 - offset;
+          // The offset is added to the end, so a negative offset moves back from the end.
+          m_Position = m_Buffer.Length * 4 + offset;
           break;
       }
 
