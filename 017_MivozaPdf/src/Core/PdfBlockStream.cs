@@ -239,6 +239,10 @@ namespace Mivoza.Pdf.Core
 
       // Only moves the logical end; blocks and their bytes stay, so growing again shows the old
       // data.
+      while ((long)m_Chunks.Count * BLOCK_SIZE < value)
+      {
+        m_Chunks.Add(new byte[BLOCK_SIZE]);
+      }
       m_Length = value;
 
       if (m_Position > m_Length)
@@ -260,7 +264,7 @@ namespace Mivoza.Pdf.Core
           m_Position += offset;
           break;
         case SeekOrigin.End:
-          m_Position = m_Length - offset;
+          m_Position = m_Length + offset;
           break;
       }
 
