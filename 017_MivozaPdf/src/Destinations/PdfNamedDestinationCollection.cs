@@ -66,6 +66,7 @@ namespace Mivoza.Pdf.Destinations
                     {
                         dict = new PdfCosDictionary();
                         dict[PdfNames.D] = arr;
+                        destArray[i + 1] = dict;
                     }
                 }
 
@@ -192,6 +193,11 @@ namespace Mivoza.Pdf.Destinations
             {
                 base.InsertItem(index, newItem);
 
+                if (destinations != null && newItem.Name != null)
+                {
+                    destinations[newItem.Name] = newItem;
+                }
+
                 if (string.IsNullOrEmpty(newItem.Name))
                 {
                     destArray.Insert(index * 2, new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString()));
@@ -207,7 +213,22 @@ namespace Mivoza.Pdf.Destinations
 
         protected override void SetItem(int index, PdfNamedDestination newItem)
         {
+            var oldItem = this[index];
             base.SetItem(index, newItem);
+
+            if (destinations != null)
+            {
+                if (oldItem != null && oldItem.Name != null && IndexOf(oldItem) == -1 &&
+                    destinations.ContainsKey(oldItem.Name) && destinations[oldItem.Name] == oldItem)
+                {
+                    destinations.Remove(oldItem.Name);
+                }
+
+                if (newItem.Name != null)
+                {
+                    destinations[newItem.Name] = newItem;
+                }
+            }
 
             destArray[index * 2] = newItem.CosName;
             destArray[index * 2 + 1] = newItem.CosDictionary;
@@ -215,7 +236,14 @@ namespace Mivoza.Pdf.Destinations
 
         protected override void RemoveItem(int index)
         {
+            var oldItem = this[index];
             base.RemoveItem(index);
+
+            if (destinations != null && oldItem != null && oldItem.Name != null &&
+                destinations.ContainsKey(oldItem.Name) && destinations[oldItem.Name] == oldItem)
+            {
+                destinations.Remove(oldItem.Name);
+            }
 
             destArray.RemoveAt(index * 2 + 1);
             destArray.RemoveAt(index * 2);
@@ -224,6 +252,10 @@ namespace Mivoza.Pdf.Destinations
         protected override void ClearItems()
         {
             destArray.Clear();
+            if (destinations != null)
+            {
+                destinations.Clear();
+            }
             base.ClearItems();
         }
         #endregion
