@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Forms
             string da = ActivityEventArgs.JoinToolbox(this.ViewIcon);
             if (da != "")
             {
-                string[] parts = da.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] parts = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                 // Scans backwards, and the last match examined is the earliest Tf, so that one
                 // sets the font; a Tf at index 0 makes parts[-1] throw.
                 for (int i = parts.Length - 1; i >= 0; i--)
