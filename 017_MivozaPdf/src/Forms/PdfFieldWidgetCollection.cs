@@ -147,11 +147,9 @@ namespace Mivoza.Pdf.Forms
         protected override void SetItem(int index, PdfFieldWidget newItem)
         {
             // The replaced widget is detached first so it can later be added to another field.
-            Items[index].Field = null;
+            RemoveItem(index);
 
-            base.SetItem(index, newItem);
-
-            newItem.Field = mOwner;
+            InsertItem(index, newItem);
         }
 
         /// <summary>
@@ -188,6 +186,11 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected override void ClearItems()
         {
+            for (int i = Count - 1; i >= 0; i--)
+            {
+                RemoveItem(i);
+            }
+
             base.ClearItems();
         }
     }
