@@ -222,6 +222,7 @@ namespace Mivoza.Pdf.Forms
 			// text part is skipped.
 			if ((Font == null) || (string.IsNullOrEmpty(caption)))
 			{
+				yAppearance.Graphics.CompressAndClose();
 				return;
 			}
 
