@@ -126,6 +126,7 @@ namespace Mivoza.Pdf.Forms
             // skipped.
             if (Font == null)
             {
+                appearance.Graphics.CompressAndClose();
                 return;
             }
 
