@@ -54,16 +54,17 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 if (subCosOrderArray != null)
                 {
                     // A nested array attaches to the last root node created, replacing any
-                    // children it already had.
-                    if (currentNode != null)
+                    // children it already had, unless it starts with a label: then it is a
+                    // sibling subtree.
+                    if (currentNode != null && !(subCosOrderArray.Length > 0 && subCosOrderArray[0] is PdfCosString))
                         currentNode.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(subCosOrderArray, optionalContentGroupList);
                     else
                     {
-                        // A nested array with no preceding node contributes only its first parsed
-                        // node as a root. Any further nodes in that array are dropped.
+                        // A labelled nested array, or one with no preceding node, contributes each of its parsed
+                        // nodes as a root.
                         var nodeCollection = new PdfOptionalContentDisplayTreeNodeCollection(subCosOrderArray, optionalContentGroupList);
-                        if (nodeCollection.Count > 0)
-                            _rootNodes.Add(nodeCollection[0]);
+                        for (int j = 0; j < nodeCollection.Count; j++)
+                            _rootNodes.Add(nodeCollection[j]);
                     }
                 }
             }
