@@ -49,8 +49,14 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 }
 
                 PdfCosArray subCosOrderArray = cosOrderArray[i] as PdfCosArray;
-                // A nested array with no preceding node is ignored at this level.
-                if (subCosOrderArray != null && currentNode != null)
+                // A nested array that starts with a label is a sibling subtree. Any other nested
+                // array with no preceding node is ignored at this level.
+                if (subCosOrderArray != null && subCosOrderArray.Length > 0 && subCosOrderArray[0] is PdfCosString)
+                {
+                    foreach (PdfOptionalContentDisplayTreeNode labelNode in new PdfOptionalContentDisplayTreeNodeCollection(subCosOrderArray, optionalContentGroupList))
+                        currentNodeCollection.Add(labelNode);
+                }
+                else if (subCosOrderArray != null && currentNode != null)
                     currentNode.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(subCosOrderArray, optionalContentGroupList);
             }
         }
