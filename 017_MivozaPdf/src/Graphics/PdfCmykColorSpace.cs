@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.Name.GetHashCode();
 		}
 
 		#region PdfColorSpace Members
