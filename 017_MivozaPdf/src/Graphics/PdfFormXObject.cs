@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                 case PdfImageOrientation.BottomLeft:
                     {
-                        PdfSize d = graphics.DrawImage(rootCancel, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+                        PdfSize d = graphics.DrawImage(rootCancel, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.LeftTop:
