@@ -639,10 +639,9 @@ namespace Mivoza.Pdf.Graphics
 					lineWidth = hightCapitalI / 3;
 				}
 
-				// The brush is read here without a null check, so a decorated font drawn with only
-				// a pen depends on a brush being set. This path uses 0.75 of the thickness, while
-				// the wrapped path uses the full value.
-				PdfPen tempPen = new PdfPen(brush.Color, lineWidth * 0.75);
+				// The brush color is used when a brush is set, otherwise the pen color. This path
+				// uses 0.75 of the thickness, while the wrapped path uses the full value.
+				PdfPen tempPen = new PdfPen(brush != null ? brush.Color : pen.Color, lineWidth * 0.75);
 
 				if (font.Underline)
 				{
@@ -847,7 +846,7 @@ namespace Mivoza.Pdf.Graphics
 					// Unlike single-line drawing, this pen uses the full thickness, and
 					// strikethrough always uses half of ExitFunction and ignores
 					// StrikethroughOffset.
-					PdfPen tempPen = new PdfPen(brush.Color, lineWidth);
+					PdfPen tempPen = new PdfPen(brush != null ? brush.Color : pen.Color, lineWidth);
 
 					//paint decorations
 					for (int i = 0; i < textDecorationSegments.Count; i += 3)
