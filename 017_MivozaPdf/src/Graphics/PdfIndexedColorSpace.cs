@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosObject @base = cosArray.SearchNode(1);
 			this._base = PdfColorSpace.CreateFromCosColorSpace(@base);
 			// An ICC base is replaced by the device space that matches its alternate's type. Any
-			// other alternate type keeps the ICC space as the base.
+			// other alternate type, or no alternate, keeps the ICC space as the base.
 			PdfIccColorSpace iccColorSpace = this._base as PdfIccColorSpace;
-			if(iccColorSpace != null)
+			if(iccColorSpace != null && iccColorSpace.AlternateColorSpace != null)
 			{
 				switch(iccColorSpace.AlternateColorSpace.Type)
 				{
