@@ -32,7 +32,17 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Must be set for an uncolored tiling pattern; printing the pen throws when it is null.
 		/// </summary>
-		public PdfColor UncoloredPatternPaintColor => uncoloredPatternPaintColor;
+		public PdfColor UncoloredPatternPaintColor
+		{
+			get
+			{
+				return uncoloredPatternPaintColor;
+			}
+			set
+			{
+				uncoloredPatternPaintColor = value;
+			}
+		}
 
 		public PdfPatternPen(PdfPatternColor color, double width)
 			: base(color, width)
