@@ -71,27 +71,27 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			if ( concurrency <= 0 )
 			{
-				// The extent is computed as width minus x rather than just width, so a viewBox of
-				// "10 0 110 50" gives an implied width of 100.
-				concurrency = width - x;
+				// The extent is the viewBox width itself, so a viewBox of "10 0 110 50" gives an
+				// implied width of 110.
+				concurrency = width;
 			}
 			else
 			{
 				if ( is_width_percents )
 				{
 					// Example: width="50%" with viewBox "0 0 200 100" gives 50 * 200 / 100 = 100.
-					concurrency =  concurrency * ( width - x ) / 100;
+					concurrency =  concurrency * width / 100;
 				}
 			}
 			if ( bitmapChild <= 0 )
 			{
-				bitmapChild = height - y;
+				bitmapChild = height;
 			}
 			else
 			{
 				if ( is_height_percents )
 				{
-					bitmapChild =  bitmapChild * ( height - y ) / 100;
+					bitmapChild =  bitmapChild * height / 100;
 				}
 			}
 			if ( concurrency > 0 && bitmapChild > 0 )
@@ -107,15 +107,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// When a usable viewBox exists, content is drawn into a nested form sized to the
 				// viewBox extent and scaled uniformly to fit. Example: a 200x100 size with a
 				// 100x100 viewBox gives a scale of min(2, 1) = 1.
-				if ( width > x && height > y )
+				if ( width > 0 && height > 0 )
 				{
-					double scale = Math.Min( concurrency / (width - x), bitmapChild / (height - y) );
+					double scale = Math.Min( concurrency / width, bitmapChild / height );
 					this.Graphics.ScaleTransform( scale, scale );
 					// The nested form's bounds act as the clip for content outside the viewBox
 					// extent.
-					PdfFormXObject clipfo = new PdfFormXObject( width - x, height - y );
+					PdfFormXObject clipfo = new PdfFormXObject( width, height );
 					this.Graphics.DrawFormXObject( clipfo, 0, 0, clipfo.Width, clipfo.Height );
 					graphics = clipfo.Graphics;
+					graphics.TranslateTransform( -x, -y );
 					// Children then resolve percentages against the viewBox extent rather than the
 					// outer size.
 					original_size = new PdfSize( clipfo.Width, clipfo.Height );
