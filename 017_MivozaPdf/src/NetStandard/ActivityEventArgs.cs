@@ -30,8 +30,11 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 				// we add a separate widget kid and move the widget attributes into it
-				kids = new PdfCosArray();
-				field[PdfNames.Kids] = kids;
+				if (kids == null)
+				{
+					kids = new PdfCosArray();
+					field[PdfNames.Kids] = kids;
+				}
 				widget = new PdfCosDictionaryContainer();
 				widget[PdfNames.Type] = PdfNames.Annot;
 				widget[PdfNames.Subtype] = PdfNames.Widget;
@@ -191,14 +194,15 @@ namespace Mivoza.Pdf.NetStandard
 
 					if (fieldReference[key] == null)
 						fieldReference[key] = parent[key].CleanSelection();
-					else if (key == "/AA" || parent[PdfNames.AA] != null)
+					else if (key == "/AA")
 					{
 						PdfCosDictionary aa = fieldReference[PdfNames.AA] as PdfCosDictionary;
 						if (aa == null)
 							aa = new PdfCosDictionary();
 						PdfCosDictionary newAA = parent[PdfNames.AA] as PdfCosDictionary;
 						foreach (string akey in newAA.Keys)
-							aa[akey] = newAA[akey].CleanSelection();
+							if (aa[akey] == null)
+								aa[akey] = newAA[akey].CleanSelection();
 						if (aa.Count > 0)
 							fieldReference[PdfNames.AA] = aa;
 					}
