@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int token = tokens[i].TestPlugin;
                 bool constructed = ((token & 0x20) != 0 ? true : false);
-                var tokenType = (Asn1Tag)(token & 0x1F);
+                var tokenType = (Asn1Tag)(token & ~0x20);
 
                 if (constructed)
                 {
