@@ -196,7 +196,8 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                for (int i = 0; i < width * height; i += 2)
+                                for (int row = 0; row < height; row++)
+                                for (int i = 0; i < width; i += 2)
                                 {
                                     int packed = imageData.ReadByte();
                                     int paletteIndex = (packed >> 4) & 0xF;
@@ -207,6 +208,10 @@ namespace Mivoza.Pdf.NetStandard
                                     else
                                     {
                                         alpha.WriteByte(byte.MaxValue);
+                                    }
+                                    if (i + 1 >= width)
+                                    {
+                                        continue;
                                     }
                                     paletteIndex = packed & 0xF;
                                     if (paletteIndex >= 0 && paletteIndex < alphaValues.Length)
@@ -280,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             byte highByte = inputRow[j * (components + 1) * 16 / 8 + components * 16 / 8];
                             byte lowByte = inputRow[j * (components + 1) * 16 / 8 + components * 16 / 8 + 1];
-                            alphaValue = (byte)((highByte + lowByte) / 2);
+                            alphaValue = highByte;
                         }
                         alpha.WriteByte(alphaValue);
                         if (alphaValue != byte.MaxValue)
