@@ -209,7 +209,10 @@ namespace Mivoza.Pdf.NetStandard
 				i += 2;
 
 				if (!this.usedGlyphs.ContainsKey(component))
+				{
 					this.usedGlyphs.Add(component, ' ');
+					AddCompositeComponents(component, glyfTableData, locaTable);
+				}
 
 				if ((flags & 0x20) == 0)
 					return;
