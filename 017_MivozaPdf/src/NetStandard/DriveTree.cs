@@ -371,7 +371,16 @@ namespace Mivoza.Pdf.NetStandard
         internal PdfCosDictionary LoadServer(byte[] text, long objectNumber, int generationNumber)
         {
             // вызвать простую загрузку
-            return new PdfCosDictionary(LoadView(text, objectNumber, generationNumber));
+            Dictionary<PdfCosName, PdfCosObject> dictionary = LoadView(text, objectNumber, generationNumber);
+
+            // если null
+            if (dictionary == null)
+            {
+                // вывести null
+                return null;
+            }
+
+            return new PdfCosDictionary(dictionary);
         }
 
         //--------------------------------------------------------
@@ -1147,6 +1156,13 @@ namespace Mivoza.Pdf.NetStandard
 
                 // получить смещение
                 streamStartPosition = source.Position;
+
+                // если перед потоком не словарь
+                if (!(value is PdfCosDictionary))
+                {
+                    // вывести null
+                    return null;
+                }
 
                 // длина потока
                 int streamLength = (value as PdfCosDictionary).DisconnectDrive("/Length", -1);

@@ -1902,7 +1902,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (enumTokenType == DirectoryToken.pathCache)
                 {
-                    var trailer = userDataSet.LoadServer(pathCache, 0, 0);
+                    var trailer = userDataSet.LoadServer(pathCache, 0, 0) ?? new PdfCosDictionary();
 
                     if (trailer[PdfNames.Encrypt] != null)
                         fileEncryptDict = trailer[PdfNames.Encrypt];
