@@ -163,9 +163,12 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override byte[] CloseTextFile(string text, bool flag)
 		{
-			text = "(" + CopyFunction(text) + ")";
+			// The two-byte codes go into a hex string, so no byte of them needs escaping.
+			System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
+			foreach (byte code in FunctionLayout.ReplaceResource.LoadView(text))
+				hex.Append(code.ToString("X2"));
 
-			return FunctionLayout.ReplaceResource.LoadView(text);
+			return PaneHelper.ReplaceResource.LoadView(hex.Append(">").ToString());
 		}
 
 		internal override double FormatSolution(char charCode)
