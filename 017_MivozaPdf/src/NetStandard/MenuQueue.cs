@@ -318,8 +318,8 @@ namespace Mivoza.Pdf.NetStandard
                         stream.Seek(-1L, SeekOrigin.Current);
                         done = true;
                         break;
-                    // Each '#' escape can write up to three bytes, but only one free slot is
-                    // checked. A buffer near full can therefore overflow here.
+                    // Each '#' escape can write up to three bytes. Bytes that do not fit in the
+                    // buffer are dropped.
                     case 35:
                         {
                             bool readSecond = true;
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // At end of stream, first is -1 and is written as (byte)-1, which
                                 // is 0xFF.
                                 buffer[length++] = 35;
-                                buffer[length++] = (byte)first;
+                                if (length < buffer.Length) buffer[length++] = (byte)first;
                                 done = true;
                             }
                             else
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // A non-hex first byte is kept literally, and the second read is
                                 // skipped so that byte is not lost.
                                 buffer[length++] = 35;
-                                buffer[length++] = (byte)first;
+                                if (length < buffer.Length) buffer[length++] = (byte)first;
                                 readSecond = false;
                             }
                             if (!done && readSecond)
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.NetStandard
                                     // When the second read hits end of stream, the valid first
                                     // digit is kept literally and the half-built value is dropped.
                                     buffer[length++] = 35;
-                                    buffer[length++] = (byte)first;
+                                    if (length < buffer.Length) buffer[length++] = (byte)first;
                                     done = true;
                                 }
                                 else
@@ -382,8 +382,8 @@ namespace Mivoza.Pdf.NetStandard
                                     // A non-hex second byte is kept literally, and the pending
                                     // high nibble is discarded because low stays -1.
                                     buffer[length++] = 35;
-                                    buffer[length++] = (byte)first;
-                                    buffer[length++] = (byte)second;
+                                    if (length < buffer.Length) buffer[length++] = (byte)first;
+                                    if (length < buffer.Length) buffer[length++] = (byte)second;
                                 }
                             }
                             if (!done && high != -1 && low != -1)
