@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.NetStandard
             break;
           default:
             next = false;
-            break;
+            continue;
         }
         output.Write(outputRow, 0, bytesPerRow);
 
