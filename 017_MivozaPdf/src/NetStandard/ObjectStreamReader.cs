@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
           Position += offset;
           break;
         case SeekOrigin.End:
-          Position = m_BaseStream.Length - offset;
+          Position = m_BaseStream.Length + offset;
           break;
       }
       return Position;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.NetStandard
           //either \r\n or line end - \r
           data = Peek();
           // A lone CR counts as the line end; the byte after it is left unread.
-          if (data == 10)
+          if (data == 10 && count < buf.Length)
           {
             data = ReadByte();
             buf[count] = (byte)data;
