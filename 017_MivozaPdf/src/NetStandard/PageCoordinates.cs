@@ -229,11 +229,11 @@ namespace Mivoza.Pdf.NetStandard
 
 								if (descendantFonts != null)
 								{
-									font = descendantFonts[0] as PdfCos.PdfCosDictionary;
+									PdfCos.PdfCosDictionary descendantFont = descendantFonts[0] as PdfCos.PdfCosDictionary;
 
-									if (font != null)
+									if (descendantFont != null)
 									{
-										fontDescriptor = font[PdfNames.FontDescriptor] as PdfCos.PdfCosDictionary;
+										fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCos.PdfCosDictionary;
 									}
 								}
 							}
