@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            ActionSettings offsetsEntry = entries[PaneManager.parentFont];
+            ActionSettings offsetsEntry = entries[PaneManager.addressInitialized];
             uint[] offsets = new uint[offsetsEntry.ProcessVector];
             int index;
             if (offsets.Length == 1)
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            ActionSettings countsEntry = entries[PaneManager.windowMap];
+            ActionSettings countsEntry = entries[PaneManager.category];
             uint[] byteCounts = new uint[countsEntry.ProcessVector];
             if (byteCounts.Length == 1)
             {
