@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
         if (buffer.Length >= offset + length)
         {
           // A mark check needs two bytes, so a one-byte string skips it.
-          if (offset + 1 < buffer.Length)
+          if (length > 1 && offset + 1 < buffer.Length)
           {
             if (buffer[offset] == 0xFE && buffer[offset + 1] == 0xFF)
             {
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.NetStandard
           pdfDate = DateTime.ParseExact(value, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
           int offsetHours = offsetSign * int.Parse(timezoneOffset.Substring(0,2));
-          int offsetMinutes = offsetSign * int.Parse(timezoneOffset.Substring(2,2));
+          int offsetMinutes = timezoneOffset.Length >= 4 ? offsetSign * int.Parse(timezoneOffset.Substring(2,2)) : 0;
 
           // Subtracting the offset gives UTC. Example: 120000 at +02'00' becomes 10:00 UTC before
           // changing to local time.
