@@ -451,10 +451,11 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private static PdfColor LoadView(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
-			double x1 = BatchBuildFile(gradientNode, new XmlName("x1"), 0);
-			double y1 = BatchBuildFile(gradientNode, new XmlName("y1"), 0);
-			double x2 = BatchBuildFile(gradientNode, new XmlName("x2"), 1);
-			double y2 = BatchBuildFile(gradientNode, new XmlName("y2"), 1);
+			bool percent;
+			double x1 = BatchBuildFile(gradientNode, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
+			double y1 = BatchBuildFile(gradientNode, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
+			double x2 = BatchBuildFile(gradientNode, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
+			double y2 = BatchBuildFile(gradientNode, new XmlName("y2"), 1, out percent) / (percent ? 100 : 1);
 
 			string unit = "objectBoundingBox";
 			// TryGetValue sets unit to null on failure, so the default is assigned again.
@@ -485,11 +486,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor ProcessVector(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
-			double cx = BatchBuildFile(gradientNode, new XmlName("cx"), 0);
-			double cy = BatchBuildFile(gradientNode, new XmlName("cy"), 0);
-			double r = BatchBuildFile(gradientNode, new XmlName("r"), 0.5);
-			double fx = BatchBuildFile(gradientNode, new XmlName("fx"), 1);
-			double fy = BatchBuildFile(gradientNode, new XmlName("fy"), 1);
+			bool percent;
+			double cx = BatchBuildFile(gradientNode, new XmlName("cx"), 0, out percent) / (percent ? 100 : 1);
+			double cy = BatchBuildFile(gradientNode, new XmlName("cy"), 0, out percent) / (percent ? 100 : 1);
+			double r = BatchBuildFile(gradientNode, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
+			double fx = BatchBuildFile(gradientNode, new XmlName("fx"), 1, out percent) / (percent ? 100 : 1);
+			double fy = BatchBuildFile(gradientNode, new XmlName("fy"), 1, out percent) / (percent ? 100 : 1);
 
 			string unit = "objectBoundingBox";
 			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out unit))
@@ -501,9 +503,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				cx = bounds.Left + bounds.Width * cx;
 				cy = bounds.Top + bounds.Height * cy;
-				// The radius and focus x are offset by a bounds origin here, and fy is not mapped.
-				r = bounds.Left + bounds.Width * r;
-				fx = bounds.Top + bounds.Height * fx;
+				// The radius is scaled by the width only, and the focus maps like the centre.
+				r = bounds.Width * r;
+				fx = bounds.Left + bounds.Width * fx;
+				fy = bounds.Top + bounds.Height * fy;
 			}
 
 			PdfFunction function = CloneProject(gradientNode);
