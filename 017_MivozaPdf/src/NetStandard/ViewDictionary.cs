@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (kidDict != null)
                     {
                         kidsArray[index] = kidDict; //replace reference with dictionary
-                        GeneratePackage(kidDict as PdfCosDictionaryContainer);
+                        ResolveXmlFile(kidDict as PdfCosDictionaryContainer);
                     }
                 }
 
@@ -1192,23 +1192,29 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool RemoveTextFile(byte[] rootCancel, long userDataSet)
         {
+            return RemoveTextFile(rootCancel, userDataSet, new HashSet<long>());
+        }
+
+        private bool RemoveTextFile(byte[] rootCancel, long userDataSet, HashSet<long> visitedOffsets)
+        {
+            visitedOffsets.Add(userDataSet);
             if (RemoveContext(rootCancel, userDataSet))
             {
                 PdfCosStream trailer = generatorPosition[generatorPosition.Count - 1];
                 long xrefStreamOffset = (long)trailer.DisposeAssembly("/XRefStm", -1);
                 if (xrefStreamOffset > 0)
                 {
-                    if (!RemoveTextFile(rootCancel, xrefStreamOffset))
+                    if (!RemoveTextFile(rootCancel, xrefStreamOffset, visitedOffsets))
                         return false;
                 }
 
                 long previousOffset = (long)trailer.DisposeAssembly("/Prev", -1);
                 if (previousOffset > 0)
                 {
-                    if (previousOffset == userDataSet) //next same as current
+                    if (visitedOffsets.Contains(previousOffset)) //next already read
                         return false;
 
-                    if (!RemoveTextFile(rootCancel, previousOffset))
+                    if (!RemoveTextFile(rootCancel, previousOffset, visitedOffsets))
                         return false;
                 }
 
