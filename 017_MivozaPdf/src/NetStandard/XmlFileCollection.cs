@@ -10,6 +10,8 @@ namespace Mivoza.Pdf.NetStandard
     {
         private List<PageManager> pages;
 
+        private long currentBaseOffset;
+
         internal XmlFileCollection()
         {
             pages = new List<PageManager>();
@@ -43,10 +45,12 @@ namespace Mivoza.Pdf.NetStandard
                 throw new TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {marker}");
             }
             uint directoryOffset = 0u;
+            currentBaseOffset = baseOffset;
+            HashSet<uint> visitedOffsets = new HashSet<uint>();
             while (true)
             {
                 directoryOffset = reader.TestPlugin();
-                if (directoryOffset > 0 && baseOffset + directoryOffset < stream.Length)
+                if (directoryOffset > 0 && baseOffset + directoryOffset < stream.Length && visitedOffsets.Add(directoryOffset))
                 {
                     stream.Seek(baseOffset + directoryOffset, SeekOrigin.Begin);
                     short entryCount = reader.CheckDeployment();
@@ -121,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
             if (fieldType == PaneList.variableSet)
             {
                 long position = reader.LoadServer.Position;
-                reader.LoadServer.Seek(value, SeekOrigin.Begin);
+                reader.LoadServer.Seek(currentBaseOffset + value, SeekOrigin.Begin);
                 uint numerator = reader.TestPlugin();
                 uint denominator = reader.TestPlugin();
                 reader.LoadServer.Position = position;
