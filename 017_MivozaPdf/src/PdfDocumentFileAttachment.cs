@@ -21,12 +21,6 @@ namespace Mivoza.Pdf
             name = new PdfCosString();
 
             this.fileSpecification = new PdfFileSpecification(fileSpecificationDictionary); 
-
-            // Both dates take the same instant so a new attachment never shows a modify date
-            // earlier than its creation date.
-            System.DateTime d = System.DateTime.Now;
-            CreationDate = d;
-            ModifyDate = d;
         }
 
         internal PdfFileSpecification FilespecificationObject
