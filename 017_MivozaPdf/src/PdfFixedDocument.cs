@@ -1556,9 +1556,12 @@ namespace Mivoza.Pdf
 
         private void FormatEditor()
         {
-            // An empty AF array is placed in the catalog each time attachments are loaded,
-            // replacing any AF the file had.
-            pdfFile.PrintCommand["/AF"] = new PdfCosArray();
+            // An empty AF array is placed in the catalog when attachments are loaded and the
+            // file has no AF yet.
+            if (pdfFile.PrintCommand["/AF"] == null)
+            {
+                pdfFile.PrintCommand["/AF"] = new PdfCosArray();
+            }
 
             this.messageMap = new PdfDocumentFileAttachmentCollection(pdfFile.PrintCommand);
         }
