@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // Calls the base insert to avoid reinserting the existing COS entry. Entries
                     // that resolve to no dictionary are skipped, which can leave later indexes out
                     // of line with the COS array.
-                    base.InsertItem(i, function);
+                    base.InsertItem(Count, function);
                 }
             }
         }
