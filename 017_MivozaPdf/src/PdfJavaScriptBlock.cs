@@ -45,6 +45,7 @@ namespace Mivoza.Pdf
                 {
                     o = new PdfCosStream();
                     this.jsDictionary[PdfNames.JS] = o;
+                    jsDictionary[PdfNames.JS] = o;
                     this.SourceCode = jsText.Value;
                 }
                 else
@@ -104,9 +105,9 @@ namespace Mivoza.Pdf
 
                 PdfCosStream jsStream = this.jsDictionary[PdfNames.JS] as PdfCosStream;
 
-                // Only scripts over 32 bytes are compressed; for shorter ones the filter overhead
-                // outweighs the gain, and /Filter is set to match.
-                if (m.Length > 32)
+                // Only scripts over 32 bytes, or streams that already declare a filter, are compressed;
+                // for other short ones the filter overhead outweighs the gain, and /Filter is set to match.
+                if (m.Length > 32 || jsStream[PdfNames.Filter] != null)
                 {
                     m = ServerSettings.LoadView(m);
 
