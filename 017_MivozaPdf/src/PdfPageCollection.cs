@@ -144,15 +144,16 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Page already belongs to a document.");
 			}
 
-			// Unlike insert, the new page is always put straight under the root, whatever parent
-			// the replaced page had.
+			// The new page takes the replaced page's place under that page's own parent.
+			PdfPage oldPage = this[index];
+			PdfCosDictionary parentDictionary = (oldPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary) ?? this.pageTreeRootDictionary;
+
 			base.SetItem(index, newItem);
 
-			PdfCosArray kidsArray = this.pageTreeRootDictionary[PdfNames.Kids] as PdfCosArray;
+			PdfCosArray kidsArray = parentDictionary[PdfNames.Kids] as PdfCosArray;
 
-			kidsArray[index] = newItem.ContentStreamContainer;
-			newItem.ContentStreamContainer[PdfNames.Parent] = this.pageTreeRootDictionary;
-			this.pageTreeRootDictionary[PdfNames.Count] = new PdfCosNumber(kidsArray.Length);
+			kidsArray[kidsArray.IndexOf(oldPage.CosDictionary)] = newItem.ContentStreamContainer;
+			newItem.ContentStreamContainer[PdfNames.Parent] = parentDictionary;
 
 			newItem.Document = document;
 		}
@@ -177,6 +178,13 @@ namespace Mivoza.Pdf
 
 		protected override void ClearItems()
 		{
+			for (int i = 0; i < this.Count; i++)
+			{
+				this[i].Fields.Clear();
+				this[i].Document = null;
+				this[i].CosDictionary[PdfNames.Parent] = null;
+			}
+
 			base.ClearItems();
 
 			(this.pageTreeRootDictionary[PdfNames.Kids] as PdfCosArray).Clear();
