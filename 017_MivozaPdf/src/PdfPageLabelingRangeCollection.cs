@@ -140,6 +140,28 @@ namespace Mivoza.Pdf
 
 
 
+            if (pageLabelsDictionary != null && create && pageLabelsDictionary[PdfNames.Kids] as PdfCosArray != null)
+            {
+                // A tree with Kids is rewritten as one flat Nums array in collection order so
+                // that collection indexes match the array slots.
+                pageLabelsDictionary = new PdfCosDictionaryContainer();
+
+                this.pdfCosDictionary[PdfNames.PageLabels] = pageLabelsDictionary;
+
+                PdfCosArray flatArray = new PdfCosArray();
+
+                foreach (PdfPageLabelingRange range in this.Items)
+                {
+                    flatArray.Insert(flatArray.Length, new PdfCosNumber(range.DocumentPageNumber));
+
+                    flatArray.Insert(flatArray.Length, range.Dictionary);
+                }
+
+                pageLabelsDictionary[PdfNames.Nums] = flatArray;
+            }
+
+
+
             if (pageLabelsDictionary != null)
             {
                 pageLabelsNumsArray = pageLabelsDictionary[PdfNames.Nums] as PdfCosArray;
@@ -184,11 +206,11 @@ namespace Mivoza.Pdf
 
 
 
+            PdfCosArray labelingArray = GetPageLabelsNumsArray(true);
+
             base.InsertItem(index, newItem);
 
 
-
-            PdfCosArray labelingArray = GetPageLabelsNumsArray(true);
 
             // Range i occupies Nums slots 2i and 2i+1; index 2 inserts at slots 4 and 5.
             labelingArray.Insert(2 * index, new PdfCosNumber(newItem.DocumentPageNumber));
@@ -227,11 +249,11 @@ namespace Mivoza.Pdf
 
 
 
+            PdfCosArray labelingArray = GetPageLabelsNumsArray(true);
+
             base.SetItem(index, newItem);
 
 
-
-            PdfCosArray labelingArray = GetPageLabelsNumsArray(true);
 
             labelingArray[2 * index] = new PdfCosNumber(newItem.DocumentPageNumber);
 
