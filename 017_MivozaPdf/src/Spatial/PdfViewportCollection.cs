@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Spatial
 				{
 					PdfViewport viewport = new PdfViewport(viewportCosDict);
 
-					base.InsertItem(i, viewport);
+					base.InsertItem(this.Count, viewport);
 				}
 			}
 		}
@@ -46,7 +46,16 @@ namespace Mivoza.Pdf.Spatial
 		}
 		protected override void SetItem(int index, PdfViewport viewport)
 		{
+			PdfViewport oldViewport = this[index];
+
 			base.SetItem(index, viewport);
+
+			int cosIndex = cosCollection.IndexOf(oldViewport.CosObject);
+			if (cosIndex != -1)
+			{
+				cosCollection.Remove(oldViewport.CosObject);
+				cosCollection.Insert(cosIndex, viewport.CosObject);
+			}
 		}
 
 		/// <summary>
