@@ -197,6 +197,7 @@ namespace WorkManagerTests
             var workOrder = await SyncAndFetchAsync(1006);
             var spares = await OpenAsync<SparesViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
             var seal = spares.Spares.Single(x => x.Spare.ServerId == 3102);
+            Assert.Equal(2007L, seal.Spare.ParentServerId); // the task id the spare's uploads are sent under
             spares.SelectSpareCommand.Execute(seal);
             spares.ApproveSparesCommand.Execute();
             await UntilAsync(async () => (await _host.Store.WorkTaskSpares.FetchWorkTaskSparesByWorkOrderIdAsync(workOrder.Id.Value, new Notification()))
