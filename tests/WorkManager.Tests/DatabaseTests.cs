@@ -91,6 +91,11 @@ namespace WorkManagerTests
                 cnn.Execute("INSERT INTO WorkOrders (Id, UserProfileConnectionId, ServerId, Version, Code, MobileStatus, ServerStaffId) VALUES (1, 1, 1001, 1, 'WO1001', 20, 501)");
                 cnn.Execute("INSERT INTO WorkTasks (Id, UserProfileConnectionId, ServerId, Version, ParentId) VALUES (1, 1, 2001, 1, 1)");
                 cnn.Execute("INSERT INTO WorkTaskSpares (Id, UserProfileConnectionId, ServerId, Version, ParentId, ItemType, WarehouseId, WarehouseCode, QuantityRequired) VALUES (1, 1, 3001, 1, 1, 0, 9, 'WH9', 2)");
+                // A second connection whose spare names the same server warehouse.
+                cnn.Execute("INSERT INTO UserProfileConnections (Id, UserProfileId) VALUES (?, ?)", 2, 1);
+                cnn.Execute("INSERT INTO WorkOrders (Id, UserProfileConnectionId, ServerId, Version, Code, MobileStatus) VALUES (?, ?, ?, ?, ?, ?)", 2, 2, 1002, 1, "WO1002", 20);
+                cnn.Execute("INSERT INTO WorkTasks (Id, UserProfileConnectionId, ServerId, Version, ParentId) VALUES (?, ?, ?, ?, ?)", 2, 2, 2002, 1, 2);
+                cnn.Execute("INSERT INTO WorkTaskSpares (Id, UserProfileConnectionId, ServerId, Version, ParentId, ItemType, WarehouseId, WarehouseCode, QuantityRequired) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)", 2, 2, 3002, 1, 2, 0, 9, "WH9", 3);
                 cnn.Execute("PRAGMA foreign_keys = ON");
             }
 
@@ -106,6 +111,8 @@ namespace WorkManagerTests
                 Assert.True(cnn.ExecuteScalar<bool>("SELECT MyTeam FROM LookupStaffMembers WHERE ServerId = 501"));
                 Assert.Equal(cnn.ExecuteScalar<int>("SELECT Id FROM Warehouses WHERE ServerId = 9 AND Code = 'WH9'"),
                     cnn.ExecuteScalar<int>("SELECT WarehouseId FROM WorkTaskSpares WHERE WorkOrderId = 1 AND QuantityRequired = 2"));
+                Assert.Equal(cnn.ExecuteScalar<int>("SELECT Id FROM Warehouses WHERE ServerId = ? AND UserProfileConnectionId = ?", 9, 2),
+                    cnn.ExecuteScalar<int>("SELECT WarehouseId FROM WorkTaskSpares WHERE WorkOrderId = ?", 2));
                 Assert.Null(cnn.ExecuteScalar<string>("SELECT SyncProfileUrl FROM UserProfileConnections"));
             }
         }
