@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
+using System.Text.RegularExpressions;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
@@ -15,7 +17,7 @@ namespace Pdf.Tests
         /// A one-page AcroForm template: a text field "Name" and a check box "Agree" (states /Yes, /Off),
         /// Helvetica as /Helv in the form resources.
         /// </summary>
-        private static MemoryStream Template(string label)
+        private static MemoryStream Template(string label, string nameDa = "/Helv 12 Tf 0 g")
         {
             string content = "BT /Helv 12 Tf 72 720 Td (" + label + ") Tj ET";
             string[] objects =
@@ -23,7 +25,7 @@ namespace Pdf.Tests
                 "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 7 0 R /Resources << /Font << /Helv 6 0 R >> >> /Annots [4 0 R 5 0 R] >>",
-                "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Name) /Rect [72 600 300 620] /P 3 0 R /DA (/Helv 12 Tf 0 g) /F 4 >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Name) /Rect [72 600 300 620] /P 3 0 R /DA (" + nameDa + ") /F 4 >>",
                 "<< /Type /Annot /Subtype /Widget /FT /Btn /T (Agree) /Rect [72 560 90 578] /P 3 0 R /V /Off /AS /Off /F 4 /MK << /CA (4) >> /DA (/ZaDb 0 Tf 0 g) /AP << /N << /Yes 8 0 R /Off 9 0 R >> >> >>",
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
                 "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
@@ -54,6 +56,20 @@ namespace Pdf.Tests
             return new MemoryStream(output.ToArray());
         }
 
+        /// <summary>The text of every Flate stream in a saved file, one after another.</summary>
+        private static string InflatedStreams(byte[] pdf)
+        {
+            StringBuilder text = new StringBuilder();
+            foreach (Match match in Regex.Matches(Encoding.Latin1.GetString(pdf), @"/FlateDecode[^>]*>>\s*stream\r?\n"))
+            {
+                using (var zlib = new ZLibStream(new MemoryStream(pdf, match.Index + match.Length, pdf.Length - match.Index - match.Length), CompressionMode.Decompress))
+                using (var reader = new StreamReader(zlib, Encoding.Latin1))
+                {
+                    text.Append(reader.ReadToEnd());
+                }
+            }
+            return text.ToString();
+        }
 
         [Fact]
         public void FilledFieldsAreSavedAndReadBack()
@@ -83,6 +99,16 @@ namespace Pdf.Tests
             Assert.Equal(2, reopened.Pages.Count);
             Assert.DoesNotContain(reopened.Form.Fields, field => field.Name == "Name" && field.Widgets.Count > 0 && field.Widgets[0].Page == reopened.Pages[0]);
             Assert.Empty(reopened.Pages[0].Annotations);
+        }
+
+        [Fact]
+        public void FlattenedFieldShowsItsTextWhenAppearanceOperatorsAreOnSeparateLines()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one", "/Helv 12 Tf\n0 g"));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+            document.Form.FlattenFields();
+
+            Assert.Contains("(Jane Smith) Tj", InflatedStreams(Save(document).ToArray()));
         }
 
         [Fact]
