@@ -76,6 +76,7 @@ namespace Mivoza.Pdf.Forms
             // Without a font only the background and border are drawn, with no text or /DA.
             if (Font == null)
             {
+                appearance.Graphics.CompressAndClose();
                 return;
             }
 
