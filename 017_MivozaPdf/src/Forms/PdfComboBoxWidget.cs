@@ -177,10 +177,10 @@ namespace Mivoza.Pdf.Forms
 
                     // end text
                     DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
-
-                    // compress appearance stream.
-                    appearance.Graphics.CompressAndClose();
                 }
+
+                // compress appearance stream.
+                appearance.Graphics.CompressAndClose();
             }
         }
     }
