@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.Name.GetHashCode();
 		}
 
 		#region PdfColorSpace
