@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <returns>A hash code for the current Object.</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return base.ColorSpace.GetHashCode();
 		}
 #endregion
 
