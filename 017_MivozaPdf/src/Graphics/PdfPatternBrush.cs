@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Required when the pattern is an uncolored tiling pattern, or printing the brush throws.
 		/// </summary>
-		public PdfColor UncoloredPatternPaintColor => uncoloredPatternPaintColor;
+		public PdfColor UncoloredPatternPaintColor { get => uncoloredPatternPaintColor; set => uncoloredPatternPaintColor = value; }
 
 		public PdfPatternBrush(PdfPatternColor color)
 			: base(color)
