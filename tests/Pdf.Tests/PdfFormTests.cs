@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mivoza.Pdf;
@@ -17,12 +18,12 @@ namespace Pdf.Tests
         /// A one-page AcroForm template: a text field "Name" and a check box "Agree" (states /Yes, /Off),
         /// Helvetica as /Helv in the form resources.
         /// </summary>
-        private static MemoryStream Template(string label, string nameDa = "/Helv 12 Tf 0 g")
+        private static MemoryStream Template(string label, string nameDa = "/Helv 12 Tf 0 g", string catalogEntries = "", params string[] moreObjects)
         {
             string content = "BT /Helv 12 Tf 72 720 Td (" + label + ") Tj ET";
             string[] objects =
             {
-                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> " + catalogEntries + ">>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 7 0 R /Resources << /Font << /Helv 6 0 R >> >> /Annots [4 0 R 5 0 R] >>",
                 "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Name) /Rect [72 600 300 620] /P 3 0 R /DA (" + nameDa + ") /F 4 >>",
@@ -32,6 +33,7 @@ namespace Pdf.Tests
                 "<< /Type /XObject /Subtype /Form /BBox [0 0 18 18] /Length 21 >>\nstream\n0 0 m 18 18 l S 0 0 m\nendstream",
                 "<< /Type /XObject /Subtype /Form /BBox [0 0 18 18] /Length 0 >>\nstream\n\nendstream",
             };
+            objects = objects.Concat(moreObjects).ToArray();
             StringBuilder pdf = new StringBuilder("%PDF-1.7\n");
             List<int> offsets = new List<int>();
             for (int i = 0; i < objects.Length; i++)
@@ -109,6 +111,35 @@ namespace Pdf.Tests
             document.Form.FlattenFields();
 
             Assert.Contains("(Jane Smith) Tj", InflatedStreams(Save(document).ToArray()));
+        }
+
+        [Fact]
+        public void FilledDocumentKeepsItsAttachmentDatesAndAssociatedFiles()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one",
+                catalogEntries: "/Names << /EmbeddedFiles << /Names [(notes.txt) 10 0 R] >> >> /AF [10 0 R] ",
+                moreObjects: new[] { "<< /Type /Filespec /F (notes.txt) /UF (notes.txt) /EF << /F 11 0 R >> /AFRelationship /Data >>",
+                "<< /Type /EmbeddedFile /Params << /CreationDate (D:20200102030405Z) /ModDate (D:20200102030405Z) >> /Length 5 >>\nstream\nhello\nendstream" }));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+
+            string saved = Encoding.ASCII.GetString(Save(document).ToArray());
+
+            Assert.Contains("/CreationDate (D:20200102030405Z)", saved);
+            Assert.Matches(@"/AF\s*\[\s*\d+ 0 R", saved);
+        }
+
+        [Fact]
+        public void FilledDocumentKeepsEveryLayerInItsLayerOrder()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one",
+                catalogEntries: "/OCProperties << /OCGs [10 0 R 11 0 R 12 0 R 13 0 R] /D << /Order [[10 0 R 11 0 R] 12 0 R [(Notes) 13 0 R]] >> >> ",
+                moreObjects: new[] { "<< /Type /OCG /Name (A) >>", "<< /Type /OCG /Name (B) >>", "<< /Type /OCG /Name (C) >>", "<< /Type /OCG /Name (D) >>" }));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+
+            PdfFixedDocument reopened = new PdfFixedDocument(Save(document));
+
+            Assert.Equal(4, reopened.OptionalContentProperties.DisplayTree.Nodes.Count);
+            Assert.Single(reopened.OptionalContentProperties.DisplayTree.Nodes[3].Nodes);
         }
 
         [Fact]
