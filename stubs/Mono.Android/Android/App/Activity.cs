@@ -370,7 +370,9 @@ namespace Android.App
             if (!Window.Attached)
                 Window.SetAttached(true);
             OnWindowFocusChanged(true);
-            InvalidateOptionsMenu();
+            // As on Android, the options menu is built once; later resumes keep it.
+            if (_optionsMenu == null)
+                InvalidateOptionsMenu();
         }
 
         internal void PerformPause()
