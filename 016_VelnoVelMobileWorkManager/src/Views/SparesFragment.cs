@@ -287,6 +287,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
             base.OnResume();
 
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
+
             if (SparesViewModel != null)
             {
                 OnContextMenuChange(SparesViewModel.ContextMenu);
