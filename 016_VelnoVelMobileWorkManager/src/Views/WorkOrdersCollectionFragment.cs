@@ -303,6 +303,12 @@ namespace VelnoVel.Mobile.WorkManager.Views
             // directly, so both effectively need a view model.
             ViewModel?.RefreshIsBusy();
             ViewModel.TryLaunchCreateWorkOrderShortcut();
+
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
         }
 
         protected override void OnChangePresentation(IMxpPresentationHint hint)
