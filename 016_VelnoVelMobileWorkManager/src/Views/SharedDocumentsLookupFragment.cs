@@ -67,6 +67,17 @@ namespace VelnoVel.Mobile.WorkManager.Views
             CloseSearchViewMenu();
             base.OnPause();
         }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+
+            if (_searchView != null)
+            {
+                _searchView.SetOnQueryTextListener(this);
+                _searchItem.SetOnActionExpandListener(this);
+            }
+        }
         #endregion
 
         #region Private Methods
