@@ -132,7 +132,7 @@ namespace VelnoVel.Mobile.Plugins.Network.Http
             if (hasBody && HttpNotificationMobileContainerMediaTypeFormatter.CanRead(response))
             {
                 var container = new HttpNotificationMobileContainerMediaTypeFormatter().GetResponseData(response);
-                if (!response.IsSuccess && container.Data.Extract().IsValid())
+                if (!response.IsSuccess && (container.Data == null || container.Data.Extract().IsValid()))
                 {
                     container.Data = ReadFailure(response).BuildNotificationContainer();
                 }
@@ -153,8 +153,8 @@ namespace VelnoVel.Mobile.Plugins.Network.Http
             var hasBody = response.RawBytes != null && response.RawBytes.Length > 0;
             if (hasBody && HttpNotificationMobileContainerMediaTypeFormatter.CanRead(response))
             {
-                var notification = new HttpNotificationMobileContainerMediaTypeFormatter().GetResponseData(response).Data.Extract();
-                if (!notification.IsValid())
+                var notification = new HttpNotificationMobileContainerMediaTypeFormatter().GetResponseData(response).Data?.Extract();
+                if (notification != null && !notification.IsValid())
                 {
                     return notification;
                 }
