@@ -17,11 +17,12 @@ namespace Plugins.Tests
     public class StorageTests : IDisposable
     {
         private readonly string _folder = Directory.CreateTempSubdirectory("plugins-storage").FullName;
+        private readonly SQLiteDbFactory _factory = new SQLiteDbFactory(new UnusedFileSystem());
         private readonly DbStore _store;
 
         public StorageTests()
         {
-            _store = new DbStore(new SQLiteDbFactory(new UnusedFileSystem()));
+            _store = new DbStore(_factory);
             _store.Open(SQLiteDbSettings.FileStore("app.db", _folder));
         }
 
@@ -72,6 +73,13 @@ namespace Plugins.Tests
                 cnn.Execute("DELETE FROM Orders WHERE Id = 1");
                 Assert.Equal(0, cnn.ExecuteScalar<int>("SELECT COUNT(*) FROM Tasks"));
             }
+        }
+
+        [Fact]
+        public void ConnectionsStillOpenAfterADatabaseInAMissingFolderFailedToOpen()
+        {
+            Assert.Throws<SQLiteException>(() => _factory.CreateConnection(SQLiteDbSettings.FileStore("app.db", Path.Combine(_folder, "missing")), null));
+            Assert.True(Task.Run(() => _store.CreateConnection().Dispose()).Wait(5000));
         }
 
         /// <summary>
