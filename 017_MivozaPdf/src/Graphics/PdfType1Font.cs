@@ -94,6 +94,15 @@ namespace Mivoza.Pdf.Graphics
 
         internal override byte[] CloseTextFile(string rootCancel, bool userDataSet)
         {
+            // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
+            if (encoding is FunctionLayout)
+            {
+                System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
+                foreach (byte code in encoding.LoadView(rootCancel))
+                    hex.Append(code.ToString("X2"));
+                return PaneHelper.ReplaceResource.LoadView(hex.Append(">").ToString());
+            }
+
             rootCancel = "(" + CopyFunction(rootCancel) + ")";
             return encoding.LoadView(rootCancel);
         }
