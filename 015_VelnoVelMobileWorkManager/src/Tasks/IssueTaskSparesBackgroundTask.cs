@@ -22,7 +22,7 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
 		/// already matching are skipped and not counted as saved.
 		/// </summary>
 		protected override Func<WorkTaskSpare, bool> Filter =>
-			spare => !spare.QuantityUsed.Value.Equals(spare.QuantityApproved.Value);
+			spare => !Nullable.Equals(spare.QuantityUsed, spare.QuantityApproved);
 
 		protected override string LogMessage => $"Issue Work Task Spares BackgroundTask: WorkOrder [{CurrentContext.WorkOrder.Code}] for {CurrentContext.WorkTaskSpareIds.Count} spares";
 
