@@ -333,6 +333,8 @@ namespace WorkManagerTests
             var spares = await Jobs11to17Tests.OpenAsync<SparesViewModel>(await WorkOrder1007Async());
             Assert.True(spares.CanApproveAll && spares.CanIssueAll); // material manager without requisitions
             var empty = spares.Spares.Single(x => x.Spare.ServerId == 3104).Spare;
+            spares.FilterTags.SelectTag(WorkTaskSpareFilter.Stock); // the stock view puts a warehouse heading row above its spares
+            Assert.Contains(spares.Spares, x => x.Spare == null);
             spares.ApproveAllSparesCommand.Execute();
             await Jobs11to17Tests.UntilAsync(async () => await ErrorOfAsync(x => x.WorkTaskSpareId == empty.Id) != null);
             await Jobs11to17Tests.UntilAsync(() => Task.FromResult(!spares.IsBusyWithApproveAllBackgroundTask));
