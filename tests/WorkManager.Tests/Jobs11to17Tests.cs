@@ -51,14 +51,16 @@ namespace WorkManagerTests
 
         /// <summary>
         /// Loads a screen's view model as the view model loader does, with the parameters of the last navigation
-        /// request for that screen (or the ones given), and waits for its start.
+        /// request for that screen (or the ones given) and the saved state if given, and waits for its start.
         /// </summary>
-        internal static async Task<T> OpenAsync<T>(object parametersOrKey) where T : IMxpViewModel
+        internal static async Task<T> OpenAsync<T>(object parametersOrKey, IMxpBundle savedState = null) where T : IMxpViewModel
         {
             var parameters = parametersOrKey as IMxpBundle
                 ?? Ui.Requests.Last(x => x.Key == (string)parametersOrKey && !(x is GoBackNavigationRequest)).Context.Parameters;
             var viewModel = Mxp.IoC.Resolve<T>();
             viewModel.Initialise(parameters);
+            if (savedState != null)
+                viewModel.LoadState(savedState);
             viewModel.SubscribeEvents();
             await viewModel.StartAsync();
             if (viewModel is IMxpWizardViewModel wizard)
@@ -234,6 +236,9 @@ namespace WorkManagerTests
             await PickAsync<WarehouseLookupViewModel>("MAIN");
             stock.LookupStockItemCommand.Execute();
             await PickAsync<StockItemLookupViewModel>("OIL-10");
+            var state = new MxpBundle();
+            stock.SaveState(state); // the screen is recreated from its saved state
+            stock = await OpenAsync<StockItemWizardViewModel>("StockItemWizard", state);
             stock.QuantityRequired = 4;
             await stock.CompleteWizardCommand.ExecuteAsync();
 
@@ -241,6 +246,8 @@ namespace WorkManagerTests
             var purchase = await OpenAsync<DirectPurchaseItemWizardViewModel>("DirectPurchaseItemWizard");
             purchase.Spare.ItemDescription = "Coupling guard";
             purchase.StepNextCommand.Execute(null);
+            purchase.SaveState(state = new MxpBundle());
+            purchase = await OpenAsync<DirectPurchaseItemWizardViewModel>("DirectPurchaseItemWizard", state);
             purchase.LookupSupplierCommand.Execute();
             await PickAsync<SupplierLookupViewModel>("PUMPCO");
             purchase.LookupUnitOfMeasurementCommand.Execute();
