@@ -16,7 +16,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		/// </summary>
 		static View[] CreateSpares(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
-            var layout = CreateLookupLayout(context, AppResources.LabelSpares, 2131230854)
+            var layout = CreateLookupLayout(context, AppResources.LabelSpares, Resource.Drawable.ic_spares)
                 .WithAccessibilityId("LookupSpares");
             // The binding is a text expression, so renaming SparesCount or the LabelSpares
             // resource key is not caught at compile time. The format puts two spaces between the
@@ -29,9 +29,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         static View[] CreateWorkOrderAssetGeoLocation(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
-            // This passes the same numeric resource value as the work location entry in
+            // This passes the same map icon as the work location entry in
             // CreateWorkOrderGeoLocation.
-            var layout = CreateLookupLayout(context, AppResources.LabelWorkOrderAssetLocation, 2131230898)
+            var layout = CreateLookupLayout(context, AppResources.LabelWorkOrderAssetLocation, Resource.Drawable.ic_baseline_map_24)
                 .WithAccessibilityId("LookupWorkOrderAssetLocation");
             _ = set.Bind(layout).For(p => p.Command).To(vm => vm.ViewWorkOrderAssetGeoLocationCommand);
             // Visibility follows CanAddAndEditSparesPhase2 through the "Visibility" converter, so
@@ -42,7 +42,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         static View[] CreateWorkOrderGeoLocation(Context context, MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, ViewModels.DetailsViewModel> set)
         {
-            var layout = CreateLookupLayout(context, AppResources.LabelWorkOrderLocation, 2131230898)
+            var layout = CreateLookupLayout(context, AppResources.LabelWorkOrderLocation, Resource.Drawable.ic_baseline_map_24)
                 .WithAccessibilityId("LookupWorkOrderLocation");
             _ = set.Bind(layout).For(p => p.Command).To(vm => vm.ViewWorkOrderGeoLocationCommand);
             // This uses the same flag as the asset location entry, so both location entries always

@@ -20,19 +20,19 @@ namespace VelnoVel.Mobile.WorkManager.Views
 		}
 
 		/// <summary>
-		/// These integers are generated resource IDs, valid only for the current build's resource
-		/// table; they change when resources are regenerated.
+		/// The wizard's layout and the ids of its buttons and pager in that layout, from the
+		/// generated resource table.
 		/// </summary>
-		protected override int ButtonCompleteResourceId => 2131296397;
+		protected override int ButtonCompleteResourceId => Resource.Id.buttonComplete;
 
-		protected override int ButtonNextResourceId => 2131296398;
+		protected override int ButtonNextResourceId => Resource.Id.buttonNext;
 
-		protected override int ButtonPreviousResourceId => 2131296399;
+		protected override int ButtonPreviousResourceId => Resource.Id.buttonPrevious;
 
-		protected override int? ViewPagerIndicatorResourceId => 2131296974;
+		protected override int? ViewPagerIndicatorResourceId => Resource.Id.wizardViewPagerIndicator;
 
-		protected override int ViewPagerResourceId => 2131296973;
+		protected override int ViewPagerResourceId => Resource.Id.wizardViewPager;
 
-		protected override int WizardResourceId => 2131492969;
+		protected override int WizardResourceId => Resource.Layout.fragment_wizard;
 	}
 }
