@@ -102,10 +102,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 			// Description
 			var objDescriptionLayoutPriority = CreateDescriptionLayout(context, AppResources.LabelPSPriority);
 			
-			// Priority is cast to object because a lambda can't be cast to the object-typed
-			// binding target directly; the cast makes the expression type match what the binding
-			// expects, and the row shows whatever text the bound view makes of that value.
-			set.Bind(objDescriptionLayoutPriority).For(p => p.Line1).To(vm => (object)vm.WorkOrder.Priority);
+			set.Bind(objDescriptionLayoutPriority).For(p => p.Line1).To(vm => vm.WorkOrder.Priority);
 
 			return new View[] {
 				objDescriptionLayoutPriority
