@@ -17,9 +17,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private static View[] CreateApproved(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelApproved);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.Approved).WithConversion("BoolToText");
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelApproved);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.Approved).WithConversion("BoolToText");
+            return new View[] { layout };
         }
 
         /// <summary>
@@ -28,16 +28,16 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private static View[] CreateReceivedOnDate(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelReceivedOnDate);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.ReceivedOn).WithConversion("DateTimeFormat");
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelReceivedOnDate);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.ReceivedOn).WithConversion("DateTimeFormat");
+            return new View[] { layout };
         }
 
         private static View[] CreateRequiredByDate(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelRequiredByDate);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.RequiredBy).WithConversion("DateTimeFormat");
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelRequiredByDate);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.RequiredBy).WithConversion("DateTimeFormat");
+            return new View[] { layout };
         }
 
         /// <summary>
@@ -46,16 +46,16 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private static View[] CreateInterval(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelInterval);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.IntervalCode);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelInterval);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.IntervalCode);
+            return new View[] { layout };
         }
 
         private static View[] CreateDurationInDays(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelDurationInDays);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.DurationInDays);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelDurationInDays);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.DurationInDays);
+            return new View[] { layout };
         }
 
         /// <summary>
@@ -64,9 +64,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private static View[] CreateEstimatedDuration(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelEstimatedDuration);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.EstimatedDurationInMinutes);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelEstimatedDuration);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.EstimatedDurationInMinutes);
+            return new View[] { layout };
         }
 
         /// <summary>
@@ -74,23 +74,23 @@ namespace VelnoVel.Mobile.WorkManager.Views
         /// </summary>
         private static View[] CreateEstimatedDowntime(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelEstimatedDowntime);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.EstimatedDowntimeInMinutes);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelEstimatedDowntime);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.EstimatedDowntimeInMinutes);
+            return new View[] { layout };
         }
 
         private static View[] CreatePermitNumber(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelPermitNumber);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.PermitNumber);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelPermitNumber);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.PermitNumber);
+            return new View[] { layout };
         }
 
         private static View[] CreateProgressPercentage(Context context, MvxFluentBindingDescriptionSet<WorkOrderDetailsFragment, DetailsViewModel> set)
         {
-            var xp = CreateDescriptionLayout(context, AppResources.LabelProgressPercentage);
-            set.Bind(xp).For(p => p.Line1).To(vm => vm.WorkOrder.ProgressPercentage);
-            return new View[] { xp };
+            var layout = CreateDescriptionLayout(context, AppResources.LabelProgressPercentage);
+            set.Bind(layout).For(p => p.Line1).To(vm => vm.WorkOrder.ProgressPercentage);
+            return new View[] { layout };
         }
 
         #endregion
