@@ -441,12 +441,12 @@ namespace VelnoVel.Mobile.WorkManager.Controls
                 var alpha = 255 - (i * 25);
 
                 var shadowColor = new Color(228, 228, 228, alpha);
-                var shadwRadius = _innerCircleRadius + 4;
+                var shadowRadius = _innerCircleRadius + 4;
                 var shadowY = _circleCenterY + i;
 
                 canvas.DrawCircle(_circleCenterX,
                     shadowY,
-                    shadwRadius,
+                    shadowRadius,
                     new Paint { Color = shadowColor, AntiAlias = true }
                 );
             }

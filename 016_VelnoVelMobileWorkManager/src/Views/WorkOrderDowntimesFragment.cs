@@ -70,7 +70,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             menu.SetItemVisible(Resource.Id.delete_action, false);
         }
 
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInServestanceState)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             return BindingInflate(Resource.Layout.fragment_downtimes, inflater, container, false);
         }

@@ -34,7 +34,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         {
         }
 
-        private LinearLayout _detaiLayout;
+        private LinearLayout _detailLayout;
 
         public override string ViewModelTag => "WorkOrder_FeedbackTab";
 
@@ -82,7 +82,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
             view.FindViewById<MxpLookupLayout>(Resource.Id.WorkOrderDetails_FeedbackTimeStarted_Layout).Click += OnTimeStartedClick;
             view.FindViewById<MxpLookupLayout>(Resource.Id.WorkOrderDetails_FeedbackTimeCompleted_Layout).Click += OnTimeCompletedClick;
-            _detaiLayout = view.FindViewById<LinearLayout>(Resource.Id.WorkOrderDetails_Parts);
+            _detailLayout = view.FindViewById<LinearLayout>(Resource.Id.WorkOrderDetails_Parts);
 
             return view;
         }
@@ -167,7 +167,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 ((DetailsFragment)ParentFragment).ExitEditMode();
 
                 // Moves focus back onto the parts layout after edit mode ends.
-                _detaiLayout.RequestFocus();
+                _detailLayout.RequestFocus();
             }
         }
 
