@@ -257,7 +257,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                         }
                         else
                         {
-                            AnimateStepRight();
+                            AnimateStepNext();
                         }
                         isPerformed = true;
                     }
@@ -271,7 +271,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         private void NextButton_Click(object sender, EventArgs e)
         {
-            AnimateStepRight();
+            AnimateStepNext();
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
             }
         }
 
-        private void AnimateStepRight()
+        private void AnimateStepNext()
         {
             if (TasksDetailViewModel.EnableStepNext)
             {
