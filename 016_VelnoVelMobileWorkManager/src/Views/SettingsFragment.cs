@@ -97,7 +97,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         private ListPreference _preferenceImageSize;
         private Preference _preferenceSyncDeleteUserData;
         private Preference _preferenceSyncReset;
-        private Preference _preferencePrivacyProfile;
+        private Preference _preferencePrivacyPolicy;
         private Preference _preferenceRateApp;
         private Preference _preferenceRecentChanges;
 
@@ -277,8 +277,8 @@ namespace VelnoVel.Mobile.WorkManager.Views
             _preferenceImageSize.SetValueIndex((int)SettingsViewModel.Settings.ImageSize);
 
             // Privacy Policy preferences
-            _preferencePrivacyProfile = FindPreference("PrivacyPolicy");
-            _preferencePrivacyProfile.PreferenceClick += (sender, args) => SettingsViewModel.ShowPrivacyPolicyCommand.Execute(null);
+            _preferencePrivacyPolicy = FindPreference("PrivacyPolicy");
+            _preferencePrivacyPolicy.PreferenceClick += (sender, args) => SettingsViewModel.ShowPrivacyPolicyCommand.Execute(null);
 
             // Rate this app preferences
             _preferenceRateApp = FindPreference("RateThisApp");
