@@ -27,7 +27,7 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
         {
             // A null arguments value is replaced by an empty Bundle, so the fragment always
             // receives a non-null argument bundle.
-            ShowDialogFragment(activity, tag, () => (DialogFragment)activity.NewFragment<T>(arguments ?? new Bundle()), addToBackStack);
+            ShowDialogFragment(activity, tag, () => activity.NewFragment<T>(arguments ?? new Bundle()), addToBackStack);
         }
 
         public static void ShowDialogFragment(

@@ -50,12 +50,12 @@ namespace VelnoVel.Mobile.Core.Views.Fragments
             var fragmentManager = FindFragmentManager(request.Key);
             if (fragmentManager != null)
             {
-                Mxp.Logger.Debug("MxpFragmentViewPresenter: Navigating back " + ((object)request).ToString() + "...");
+                Mxp.Logger.Debug("MxpFragmentViewPresenter: Navigating back " + request.ToString() + "...");
                 fragmentManager.CloseFragment(request.Key);
                 return true;
             }
 
-            Mxp.Logger.Warn("Cannot find FragmentManager for closing " + ((object)request).ToString());
+            Mxp.Logger.Warn("Cannot find FragmentManager for closing " + request.ToString());
             return false;
         }
 
