@@ -18,7 +18,7 @@ namespace VelnoVel.Mobile.Plugins.Storage
         {
             // Resolves from the container each call, so the registered lifetime decides whether
             // the same store is returned.
-            var result = ((IDependencyContext)IoC).Resolve<IDbStore>();
+            var result = IoC.Resolve<IDbStore>();
             return result;
         }
 
