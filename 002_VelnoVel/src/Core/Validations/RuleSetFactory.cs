@@ -52,7 +52,7 @@ namespace VelnoVel.Core.Validations
 
 			ValidationMetadataItem metadata;
       var target = scope.Target;
-			if (metadataItems.TryGetValue(new ValidationMetaDataItemKey(0, target), out metadata))
+			if (metadataItems.TryGetValue(new ValidationMetaDataItemKey(Validation.GenericProjectId, target), out metadata))
 			{
 				set = CreateRuleSet(scope, metadata);
 			}
