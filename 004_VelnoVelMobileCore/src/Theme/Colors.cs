@@ -11,11 +11,11 @@ namespace VelnoVel.Mobile.Core.Theme
     /// </summary>
     public class Colors
     {
-        public static Color BluSky100 = ColorPalette.BlueSky100.ToNativeColor();
-        public static Color BluSky200 = ColorPalette.BlueSky200.ToNativeColor();
-        public static Color BluSky300 = ColorPalette.BlueSky300.ToNativeColor();
-        public static Color BluSky400 = ColorPalette.BlueSky400.ToNativeColor();
-        public static Color BluSky500 = ColorPalette.BlueSky500.ToNativeColor();
+        public static Color BlueSky100 = ColorPalette.BlueSky100.ToNativeColor();
+        public static Color BlueSky200 = ColorPalette.BlueSky200.ToNativeColor();
+        public static Color BlueSky300 = ColorPalette.BlueSky300.ToNativeColor();
+        public static Color BlueSky400 = ColorPalette.BlueSky400.ToNativeColor();
+        public static Color BlueSky500 = ColorPalette.BlueSky500.ToNativeColor();
         public static Color CovertBlue100 = ColorPalette.CovertBlue100.ToNativeColor();
         public static Color CovertBlue200 = ColorPalette.CovertBlue200.ToNativeColor();
         public static Color CovertBlue300 = ColorPalette.CovertBlue300.ToNativeColor();

@@ -416,7 +416,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
                     break;
                 // NotStarted and any other status fall back to the sky-blue color.
                 default:
-                    color = VelnoVel.Mobile.Core.Theme.Colors.BluSky400;
+                    color = VelnoVel.Mobile.Core.Theme.Colors.BlueSky400;
                     break;
             }
 
