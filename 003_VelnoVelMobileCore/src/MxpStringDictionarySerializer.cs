@@ -53,14 +53,12 @@ namespace VelnoVel.Mobile.Core
 			}
 			StringBuilder stringBuilder = new StringBuilder(input.Length + 32);
 			stringBuilder.Append('\'');
-			string text = input;
-			for (int i = 0; i < text.Length; i++)
+			for (int i = 0; i < input.Length; i++)
 			{
-				char c = text[i];
-				char c2 = c;
-				if (c2 != '\'')
+				char c = input[i];
+				if (c != '\'')
 				{
-					if (c2 != '\\')
+					if (c != '\\')
 					{
 						stringBuilder.Append(c);
 					}
