@@ -82,12 +82,12 @@ namespace VelnoVel.Mobile.Core
 			{
 				return;
 			}
-			object obj = base.ReadValue();
-			if (!(obj is string))
+			object key = base.ReadValue();
+			if (!(key is string))
 			{
 				throw new MxpException("Unexpected {0} object in key at position {1}", new object[]
 				{
-					obj.GetType().Name,
+					key.GetType().Name,
 					base.CurrentIndex
 				});
 			}
@@ -103,19 +103,19 @@ namespace VelnoVel.Mobile.Core
 			// Steps past '='.
 			base.MoveNext(1u);
 			base.SkipWhitespace();
-			object obj2 = base.ReadValue();
+			object value = base.ReadValue();
 			// Values may be null; keys may not.
-			if (obj2 != null && !(obj2 is string))
+			if (value != null && !(value is string))
 			{
 				throw new MxpException("Unexpected {0} object in value for key {1} at position {2}", new object[]
 				{
-					obj2.GetType().Name,
-					obj,
+					value.GetType().Name,
+					key,
 					base.CurrentIndex
 				});
 			}
 			// A repeated key keeps the last value.
-			dictionary[(string)obj] = (string)obj2;
+			dictionary[(string)key] = (string)value;
 		}
 	}
 }
