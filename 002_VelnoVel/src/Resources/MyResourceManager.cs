@@ -142,13 +142,13 @@ namespace VelnoVel.Resources
                     // Localised SQL templates are stored under the "SQL" prefix, so the shown code
                     // is "SQL547: ..." and not "547: ...".
                     messageCode = "SQL" + messageCode;
-                    string str2 = base.GetString(messageCode, culture);
-                    if (str2 == null)
+                    string localisedTemplate = base.GetString(messageCode, culture);
+                    if (localisedTemplate == null)
                     {
                         // No localised template for this code, so the original message is kept.
                         return name;
                     }
-                    message = messageCode + ": " + InsertArguments(name, templateMessage, str2);
+                    message = messageCode + ": " + InsertArguments(name, templateMessage, localisedTemplate);
 
                     resourceString = message;
                 }
