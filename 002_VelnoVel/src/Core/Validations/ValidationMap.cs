@@ -24,9 +24,9 @@ namespace VelnoVel.Core.Validations
         }
         #endregion
         #region public
-        public static void Add(IValidationMap enumerator)
+        public static void Add(IValidationMap validationMap)
         {
-            foreach (var type in enumerator)
+            foreach (var type in validationMap)
                 Add(type, null);
         }
 
