@@ -255,7 +255,7 @@ namespace Mivoza.Pdf
             //bubble sort
             bool hasCompleted = false;
 
-            PaneHelper cc = PaneHelper.ReplaceResource;
+            WinAnsiTableEncoding cc = WinAnsiTableEncoding.ReplaceResource;
             for (int i = 0; i < this.Count; i++)
             {
                 this[i].NameObject.Value = cc.ProcessVector(cc.LoadView(this[i].NameObject.Value));

@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Graphics
 					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as ContextList;
 					if (fontContext != null)
 					{
-						ttFont.NavigateProject = fontContext.PrintNetwork as PackageEventArgs;
+						ttFont.NavigateProject = fontContext.PrintNetwork as TrueTypeFontProgram;
 					}
 				}
 				// The TrueType font is given the text, which must happen before the text is
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Graphics
 					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as Mivoza.Pdf.NetStandard.ContextList;
 					if (tempMaterials != null)
 					{
-						ttFont.NavigateProject = tempMaterials.PrintNetwork as PackageEventArgs;
+						ttFont.NavigateProject = tempMaterials.PrintNetwork as TrueTypeFontProgram;
 					}
 				}
 				ttFont.JoinToolbar(s);

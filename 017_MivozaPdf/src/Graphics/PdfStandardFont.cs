@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
 
 	public class PdfStandardFont : PdfFont
 	{
-		private PartitionTable m_documentFont;
+		private CjkStandardFont m_documentFont;
 
 		private PdfStandardFontFace m_fontFace;
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Only the first encoded byte is looked up, so the width comes from the
 				// single-byte ANSI code of the character.
-				byte[] bytes = PaneHelper.ReplaceResource.LoadView(source.ToString());
+				byte[] bytes = WinAnsiTableEncoding.ReplaceResource.LoadView(source.ToString());
 				return StandardFontData.CharacterWidths[(int)m_fontFace][(int)bytes[0]];
 			}
 			return m_documentFont.FormatSolution(source);
@@ -185,15 +185,15 @@ namespace Mivoza.Pdf.Graphics
 					pdfCosDictionaryContainer[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				}
 				pdfCosDictionaryContainer[PdfNames.BaseFont] = new PdfCosName(StandardFontData.FontNames[fontFace]);
-				encoding = new PaneHelper();
+				encoding = new WinAnsiTableEncoding();
 			}
 			else
 			{
 				// From here on m_documentFont is set, and every width, height, size, encoding and
 				// metrics member defers to it.
-				m_documentFont = new PartitionTable(m_fontFace, Size);
+				m_documentFont = new CjkStandardFont(m_fontFace, Size);
 				pdfCosDictionaryContainer = m_documentFont.ClearBookmark as PdfCosDictionaryContainer;
-				encoding = new FunctionLayout();
+				encoding = new TwoByteEncoding();
 			}
 			// Runs after the branch because metrics come from m_documentFont whenever it was
 			// created just above.
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Graphics
 				// Parentheses and escaping turn the text into a literal string operand for page
 				// content before it is ANSI-encoded.
 				source = "(" + CopyFunction(source) + ")";
-				return PaneHelper.ReplaceResource.LoadView(source);
+				return WinAnsiTableEncoding.ReplaceResource.LoadView(source);
 			}
 			return m_documentFont.CloseTextFile(source, useMask);
 		}

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public class PdfTrueTypeFont : PdfType1Font
     {
-        private PackageEventArgs fontProgram;
+        private TrueTypeFontProgram fontProgram;
 
         internal PdfTrueTypeFont(PdfCosDictionary fontDictionary, bool embedded) : base(fontDictionary)
         {
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The parsed font program, when the font was built from one.
         /// </summary>
-        internal PackageEventArgs NavigateProject
+        internal TrueTypeFontProgram NavigateProject
         {
             get { return fontProgram; }
             set { fontProgram = value; }

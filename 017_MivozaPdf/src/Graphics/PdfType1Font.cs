@@ -95,12 +95,12 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] CloseTextFile(string rootCancel, bool userDataSet)
         {
             // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
-            if (encoding is FunctionLayout)
+            if (encoding is TwoByteEncoding)
             {
                 System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
                 foreach (byte code in encoding.LoadView(rootCancel))
                     hex.Append(code.ToString("X2"));
-                return PaneHelper.ReplaceResource.LoadView(hex.Append(">").ToString());
+                return WinAnsiTableEncoding.ReplaceResource.LoadView(hex.Append(">").ToString());
             }
 
             rootCancel = "(" + CopyFunction(rootCancel) + ")";
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double FormatSolution(char rootCancel)
         {
-            byte[] bytes = PaneHelper.ReplaceResource.LoadView(rootCancel.ToString());
+            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.LoadView(rootCancel.ToString());
             double num = 0;
             if (parentFont != null && bytes[0] < parentFont.Length)
             {

@@ -13,14 +13,14 @@ using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.NetStandard
 {
-internal class PartitionTable : PdfFont
+internal class CjkStandardFont : PdfFont
 {
-    private TextFileToken fontId;
+    private CjkFontIndex fontId;
 
-    internal PartitionTable(PdfStandardFontFace fontId, double size) : base()
+    internal CjkStandardFont(PdfStandardFontFace fontId, double size) : base()
     {
         int index = (int) fontId;
-        this.fontId = (TextFileToken) (index - 100);
+        this.fontId = (CjkFontIndex) (index - 100);
 
         Size = size;
 
@@ -29,7 +29,7 @@ internal class PartitionTable : PdfFont
         LoadFontMetrics();
     }
 
-    internal PartitionTable(PdfCosDictionary fontCosObject) : base()
+    internal CjkStandardFont(PdfCosDictionary fontCosObject) : base()
     {
         ClearBookmark = fontCosObject;
 
@@ -57,46 +57,46 @@ internal class PartitionTable : PdfFont
         int descendantFontIndex = index / 4;
 
         PdfCosDictionary fontStyle = new PdfCosDictionary();
-        fontStyle[PdfNames.Panose] = new PdfCosString(PartitionFactory.userDataSet[descendantFontIndex][3]);
+        fontStyle[PdfNames.Panose] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][3]);
 
         PdfCosDictionaryContainer fontDescriptor = new PdfCosDictionaryContainer();
         fontDescriptor[PdfNames.Type] = PdfNames.FontDescriptor;
-        fontDescriptor[PdfNames.FontName] = new PdfCosName(PartitionFactory.rootCancel[index]);
-        fontDescriptor[PdfNames.Flags] = new PdfCosNumber((double) PartitionFactory.lockInstance[descendantFontIndex]);
-        fontDescriptor[PdfNames.FontBBox] = new PdfCosRawString(PartitionFactory.fontSet[descendantFontIndex]);
-        fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][0]);
-        fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][1]);
-        fontDescriptor[PdfNames.Descent] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][2]);
-        fontDescriptor[PdfNames.Leading] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][3]);
-        fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][4]);
-        fontDescriptor[PdfNames.XHeight] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][5]);
-        fontDescriptor[PdfNames.StemV] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][6]);
-        fontDescriptor[PdfNames.StemH] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][7]);
-        fontDescriptor[PdfNames.AvgWidth] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][8]);
-        fontDescriptor[PdfNames.MaxWidth] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][9]);
-        fontDescriptor[PdfNames.MissingWidth] = new PdfCosNumber(PartitionFactory.currentSyncObject[descendantFontIndex][10]);
+        fontDescriptor[PdfNames.FontName] = new PdfCosName(CjkStandardFontData.rootCancel[index]);
+        fontDescriptor[PdfNames.Flags] = new PdfCosNumber((double) CjkStandardFontData.lockInstance[descendantFontIndex]);
+        fontDescriptor[PdfNames.FontBBox] = new PdfCosRawString(CjkStandardFontData.fontSet[descendantFontIndex]);
+        fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][0]);
+        fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][1]);
+        fontDescriptor[PdfNames.Descent] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][2]);
+        fontDescriptor[PdfNames.Leading] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][3]);
+        fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][4]);
+        fontDescriptor[PdfNames.XHeight] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][5]);
+        fontDescriptor[PdfNames.StemV] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][6]);
+        fontDescriptor[PdfNames.StemH] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][7]);
+        fontDescriptor[PdfNames.AvgWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][8]);
+        fontDescriptor[PdfNames.MaxWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][9]);
+        fontDescriptor[PdfNames.MissingWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][10]);
         fontDescriptor[PdfNames.Style] = fontStyle;
 
         PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
-        cidSystemInfo[PdfNames.Registry] = new PdfCosString(PartitionFactory.userDataSet[descendantFontIndex][0]);
-        cidSystemInfo[PdfNames.Ordering] = new PdfCosString(PartitionFactory.userDataSet[descendantFontIndex][1]);
-        cidSystemInfo[PdfNames.Supplement] = new PdfCosRawString(PartitionFactory.userDataSet[descendantFontIndex][2]);
+        cidSystemInfo[PdfNames.Registry] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][0]);
+        cidSystemInfo[PdfNames.Ordering] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][1]);
+        cidSystemInfo[PdfNames.Supplement] = new PdfCosRawString(CjkStandardFontData.userDataSet[descendantFontIndex][2]);
         
         PdfCosDictionaryContainer descendantFont = new PdfCosDictionaryContainer();
         descendantFont[PdfNames.Type] = PdfNames.Font;
         descendantFont[PdfNames.Subtype] = PdfNames.CIDFontType2;
-        descendantFont[PdfNames.BaseFont] = new PdfCosName(PartitionFactory.rootCancel[index]);
+        descendantFont[PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.rootCancel[index]);
         descendantFont[PdfNames.CIDSystemInfo] = cidSystemInfo;
         descendantFont[PdfNames.FontDescriptor] = fontDescriptor;
-        descendantFont[PdfNames.W]= new PdfCosRawString(PartitionFactory.variableSet[descendantFontIndex]);
+        descendantFont[PdfNames.W]= new PdfCosRawString(CjkStandardFontData.variableSet[descendantFontIndex]);
         descendantFont[PdfNames.DW] = new PdfCosNumber(1000d);
 
         PdfCosDictionaryContainer type0Font = new PdfCosDictionaryContainer
         {
             [PdfNames.Type] = PdfNames.Font,
             [PdfNames.Subtype] = PdfNames.Type0,
-            [PdfNames.Encoding] = new PdfCosName(PartitionFactory.outputCount[descendantFontIndex]),
-            [PdfNames.BaseFont] = new PdfCosName(PartitionFactory.rootCancel[index])
+            [PdfNames.Encoding] = new PdfCosName(CjkStandardFontData.outputCount[descendantFontIndex]),
+            [PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.rootCancel[index])
         };
 
         PdfCosArray arrayCidFonts = new PdfCosArray();
@@ -155,7 +155,7 @@ internal class PartitionTable : PdfFont
         {
             int index = (int) fontId;
             int descendantFontIndex = index / 4;
-            return Size * PartitionFactory.currentSyncObject[descendantFontIndex][4] / 1000;
+            return Size * CjkStandardFontData.currentSyncObject[descendantFontIndex][4] / 1000;
         }
     }
 
@@ -253,7 +253,7 @@ internal class PartitionTable : PdfFont
         }
         
         StringBuilder stringBuilder = textString.Append(">");
-        return PaneHelper.ReplaceResource.LoadView(textString.ToString());
+        return WinAnsiTableEncoding.ReplaceResource.LoadView(textString.ToString());
     }
         
     internal override byte[] QuotePackage(string value, double wordSpacingValue, bool force)
@@ -289,11 +289,11 @@ internal class PartitionTable : PdfFont
         
         StringBuilder stringBuilder2 = textString.Append(">");
 
-        return PaneHelper.ReplaceResource.LoadView(textString.ToString());
+        return WinAnsiTableEncoding.ReplaceResource.LoadView(textString.ToString());
     }
 }
 
-internal class PartitionFactory{
+internal class CjkStandardFontData{
     internal static string[] rootCancel = {
         "/HeiseiKakuGo-W5",
         "/HeiseiKakuGo-W5,Bold",
@@ -574,7 +574,7 @@ public abstract class PdfFont
         }
             
         value = "(" + value + ")";
-        return Mivoza.Pdf.NetStandard.PaneHelper.ReplaceResource.LoadView(value);
+        return Mivoza.Pdf.NetStandard.WinAnsiTableEncoding.ReplaceResource.LoadView(value);
     }
 
     /// <summary>
@@ -866,9 +866,9 @@ public abstract class PdfFont
                 break;
             case "/Type0":
                 baseFont = fontCosObject.IncreaseConnection("/BaseFont", "");
-                if (Array.IndexOf(PartitionFactory.rootCancel, baseFont) != -1)
+                if (Array.IndexOf(CjkStandardFontData.rootCancel, baseFont) != -1)
                 {
-                    result = new PartitionTable(fontCosObject);
+                    result = new CjkStandardFont(fontCosObject);
                     break;
                 }
 
@@ -883,7 +883,7 @@ public abstract class PdfFont
                     }
                     else
                     {
-                        result = new IconManager(fontCosObject);
+                        result = new CidType0Font(fontCosObject);
                     }
                 }
 

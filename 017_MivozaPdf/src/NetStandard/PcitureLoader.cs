@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         else
         {
           // Null input gives a null result, not an empty array.
-          buffer = PaneHelper.ReplaceResource.LoadView(value);
+          buffer = WinAnsiTableEncoding.ReplaceResource.LoadView(value);
         }
       }
 
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
               return Encoding.Unicode.GetString(buffer, offset + 2, length - 2);
             }
           }
-          return PaneHelper.ReplaceResource.ProcessVector(buffer, offset, length);
+          return WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, offset, length);
         }
         else
-          return PaneHelper.ReplaceResource.ProcessVector(buffer, offset, length);
+          return WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, offset, length);
       }
       return "";
     }

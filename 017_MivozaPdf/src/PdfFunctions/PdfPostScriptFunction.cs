@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 if (token == DirectoryToken.activeReason)
                                 {
                                     string ifOperator =
-                                        PaneHelper.ReplaceResource.ProcessVector(buffer, 0, length);
+                                        WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, 0, length);
 
                                     if (ifOperator == "if")
                                     {
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     case DirectoryToken.activeReason:
                         {
                             // operator
-                            string operatorName = PaneHelper.ReplaceResource.ProcessVector(buffer, 0, length);
+                            string operatorName = WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, 0, length);
                             int operatorIndex = Array.IndexOf(operatorNames, operatorName);
 
                             // Names outside the known operator list fail the whole parse instead

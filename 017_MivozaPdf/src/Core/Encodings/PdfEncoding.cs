@@ -35,13 +35,13 @@ namespace Mivoza.Pdf.Core.Encodings
         /// </summary>
         internal static PdfEncoding FormatSolution(string name)
         {
-            PdfEncoding encoding = new PaneHelper();
+            PdfEncoding encoding = new WinAnsiTableEncoding();
             switch (name)
             {
                 case "/WinAnsiEncoding":
                     break;
                 case "/MacRomanEncoding":
-                    encoding = new EditorFactory();
+                    encoding = new MacRomanTableEncoding();
                     break;
                 case "/Identity-H":
                 case "/UniJIS-UCS2-H":
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 case "/UniCNS-UTF16-H":
                 case "/UniGB-UCS2-H":
                 case "/UniGB-UTF16-H":
-                    encoding = new FunctionLayout();
+                    encoding = new TwoByteEncoding();
                     break;
             }
             return encoding;
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// </summary>
         internal static PdfEncoding ExitFunction(PdfCosObject encodingObject)
         {
-            PdfEncoding encoding = new PaneHelper();
+            PdfEncoding encoding = new WinAnsiTableEncoding();
             var encodingName = encodingObject as PdfCosName;
             if (encodingName != null)
             {
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Encodings
             {
                 return false;
             }
-            var encoding = new PaneHelper();
+            var encoding = new WinAnsiTableEncoding();
             int index = 0;
 
             var requests = text.Length;

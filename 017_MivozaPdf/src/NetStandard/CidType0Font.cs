@@ -6,12 +6,12 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class IconManager : PdfFont
+	internal class CidType0Font : PdfFont
 	{
 		System.Collections.Generic.Dictionary<int, int> charWidths;
 		int defaultWidth;
 
-		internal IconManager(PdfCosDictionary fontDictionary)
+		internal CidType0Font(PdfCosDictionary fontDictionary)
 		{
 			ClearBookmark = fontDictionary;
 
@@ -165,10 +165,10 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// The two-byte codes go into a hex string, so no byte of them needs escaping.
 			System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-			foreach (byte code in FunctionLayout.ReplaceResource.LoadView(text))
+			foreach (byte code in TwoByteEncoding.ReplaceResource.LoadView(text))
 				hex.Append(code.ToString("X2"));
 
-			return PaneHelper.ReplaceResource.LoadView(hex.Append(">").ToString());
+			return WinAnsiTableEncoding.ReplaceResource.LoadView(hex.Append(">").ToString());
 		}
 
 		internal override double FormatSolution(char charCode)

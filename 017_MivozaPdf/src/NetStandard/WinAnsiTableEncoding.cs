@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Windows table with the same layout as the Mac one: 256 characters and identity byte codes.
     /// </summary>
-    internal class PaneHelper : TemplateManager
+    internal class WinAnsiTableEncoding : SingleByteEncoding
     {
         #region variables
 
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region constructors
 
-        internal PaneHelper()
+        internal WinAnsiTableEncoding()
         {
             variableSet = "\0\x0001\x0002\x0003\x0004\x0005\x0006\x0007\b\t\n\x000b\f\r\x000e\x000f\x0010\x0011\x0012\x0013\x0014\x0015\x0016\x0017\x0018\x0019\x001a\x001b\x001c\x001d\x001e\x001f !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~\x007f€ ‚ƒ„…†‡ˆ‰Š‹Œ Ž  ‘’“”•–—˜™š›œšžŸ\x00a0¡¢£¤¥¦§¨©ª«¬\x00ad®¯°±²³´µ¶·¸¹º»¼½¾¿ÀÁÂÃÄÅÆÇÈÉÊËÌÍÎÏÐÑÒÓÔÕÖ×ØÙÚÛÜÝÞßàáâãäåæçèéêëìíîïðñòóôõö÷øùúûüýþÿ";
             for (int index = 0; index < lockInstance.Length; index++)
@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.NetStandard
         /// One shared instance. Applying differences to it through CloneProject would change it for
         /// every caller.
         /// </summary>
-        private static PaneHelper instance = new PaneHelper();
-        internal static PaneHelper ReplaceResource
+        private static WinAnsiTableEncoding instance = new WinAnsiTableEncoding();
+        internal static WinAnsiTableEncoding ReplaceResource
         {
             get
             {

@@ -10,7 +10,7 @@ using SysMath = global::System.Math;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class DeploymentTree
+	internal class TrueTypeSubsetter
 	{
 		private string[] allTables;
 		private System.Collections.Generic.Dictionary<int, char> usedGlyphs;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 			0, 0, 1, 1, 2, 2, 2, 2, 3, 3, 3, 3, 3, 3, 3, 3, 4, 4, 4, 4, 4,
 			4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 5};
 
-		internal DeploymentTree(PackageEventArgs fontFile, System.Collections.Generic.Dictionary<int, char> glyphs)
+		internal TrueTypeSubsetter(TrueTypeFontProgram fontFile, System.Collections.Generic.Dictionary<int, char> glyphs)
 		{
 			System.Collections.Generic.List<string> listOfRequiredTables = new System.Collections.Generic.List<string>();
 			System.Collections.Generic.List<string> listOfOptinalTables = new System.Collections.Generic.List<string>();
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		void WriteTag(Stream stream, string tag)
 		{
-			byte[] output = PaneHelper.ReplaceResource.LoadView(tag);
+			byte[] output = WinAnsiTableEncoding.ReplaceResource.LoadView(tag);
 			stream.Write(output, 0, output.Length);
 		}
 

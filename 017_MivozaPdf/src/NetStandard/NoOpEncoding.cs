@@ -4,9 +4,9 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Does nothing: differences are dropped, and every lookup gives -1, null or 0. Derived classes
-    /// such as FunctionLayout keep ignoring Differences unless they override CloneProject.
+    /// such as TwoByteEncoding keep ignoring Differences unless they override CloneProject.
     /// </summary>
-    internal class ClientTable : PdfEncoding
+    internal class NoOpEncoding : PdfEncoding
     {
         #region variables
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region constructors
 
-        public ClientTable()
+        public NoOpEncoding()
         {
 
         }

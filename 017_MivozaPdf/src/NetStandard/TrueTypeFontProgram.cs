@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     /// and cmap tables, the glyphs used so far, and what embedding needs: the subset program, the
     /// CIDSet and a ToUnicode map.
     /// </summary>
-    internal abstract class PackageEventArgs
+    internal abstract class TrueTypeFontProgram
     {
         protected Stream userDataSet;
         protected BinaryReader outputCount;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         private MaxpTable maxp;
         private Dictionary<int, int> characterToGlyph = new Dictionary<int, int>();
         private Dictionary<int, char> usedGlyphs = new Dictionary<int, char>();
-        private DeploymentTree subset;
+        private TrueTypeSubsetter subset;
 
         /// <summary>Reads the table directory.</summary>
         protected abstract void QuotePackage();
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal PdfBlockStream NavigateProject()
         {
-            subset = new DeploymentTree(this, usedGlyphs);
+            subset = new TrueTypeSubsetter(this, usedGlyphs);
             return subset.PrintGroup();
         }
 

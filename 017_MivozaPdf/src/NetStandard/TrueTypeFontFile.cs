@@ -6,14 +6,14 @@ using Mivoza.Pdf.Graphics.Fonts.TrueType;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ClientDictionary : PackageEventArgs
+    internal class TrueTypeFontFile : TrueTypeFontProgram
     {
         private int wrapperCount = 0;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="rootCancel">The stream containing TrueType font data.</param>
-        internal ClientDictionary(Stream rootCancel)
+        internal TrueTypeFontFile(Stream rootCancel)
         {
             userDataSet = rootCancel;
         }

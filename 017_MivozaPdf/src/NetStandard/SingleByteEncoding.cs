@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Single-byte table. variableSet[i] is the character for byte lockInstance[i]. Derived
     /// constructors must fill both with 256 entries so positions line up.
     /// </summary>
-    internal class TemplateManager : PdfEncoding
+    internal class SingleByteEncoding : PdfEncoding
     {
         #region variables
 
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region constructors
 
-        internal TemplateManager()
+        internal SingleByteEncoding()
         {
             lockInstance = new byte[256];
         }

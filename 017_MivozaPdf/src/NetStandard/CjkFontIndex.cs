@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// of wrapperCount, both equal to 21. As a result, ToString on 21 may return either name, and
     /// no switch can list both.
     /// </summary>
-    internal enum TextFileToken
+    internal enum CjkFontIndex
     {
         rootCancel,
         userDataSet,

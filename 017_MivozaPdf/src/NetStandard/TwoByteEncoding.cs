@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Two-byte encoding: each UTF-16 code unit becomes two big-endian bytes. Decoding and reverse
     /// lookup are not provided.
     /// </summary>
-    internal class FunctionLayout : ClientTable
+    internal class TwoByteEncoding : NoOpEncoding
     {
         #region variables
 
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region constructors
 
-        public FunctionLayout()
+        public TwoByteEncoding()
         {
 
         }
@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.NetStandard
 
         #region properties
 
-        private static FunctionLayout instance = new FunctionLayout();
-        internal static FunctionLayout ReplaceResource
+        private static TwoByteEncoding instance = new TwoByteEncoding();
+        internal static TwoByteEncoding ReplaceResource
         {
             get
             {
