@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Actions
                     // stored raw.
                     if (streamBytes.Length > 64)
                     {
-                        cosStream.InternalStream = ServerSettings.LoadView(new MemoryStream(streamBytes));
+                        cosStream.InternalStream = StreamFilters.LoadView(new MemoryStream(streamBytes));
                         cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
                     else

@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Annotations
             // painted.
             DockingPaneContext.CheckDeployment(apStream.InternalStream, lines[paintOperator] + "\n");
 
-            apStream.InternalStream = ServerSettings.LoadView(apStream.InternalStream);
+            apStream.InternalStream = StreamFilters.LoadView(apStream.InternalStream);
 
             // The Filter entry declares the stream's encoding, so it must agree with what LoadView
             // produced.

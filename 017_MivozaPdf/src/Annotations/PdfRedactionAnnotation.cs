@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Annotations
             DockingPaneContext.CheckDeployment(cosStreamData, "re\n");
             DockingPaneContext.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
 
-            cosStream.InternalStream = ServerSettings.LoadView(cosStream.InternalStream);
+            cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Annotations
                 DockingPaneContext.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
             }
 
-            cosStream.InternalStream = ServerSettings.LoadView(cosStream.InternalStream);
+            cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             return cosStream;

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
                 PrintCommand.InternalStream.Position = 0;
             }
             PrintCommand[PdfNames.Filter] = PdfNames.DCTDecode;
-            var jpegHelper = new ConfigHelper(PrintCommand.InternalStream);
+            var jpegHelper = new JpegHeaderReader(PrintCommand.InternalStream);
             
             if (!jpegHelper.SelectQueue())
             {

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 
         private void ReplaceResource(Stream rootCancel)
         {
-            var pngReader = new ComponentResolver();
+            var pngReader = new PngReader();
             pngReader.LoadServer(rootCancel);
             PrintCommand = pngReader.LoadView();
             string str = Guid.NewGuid().ToString("N").ToUpper();

@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.NetStandard
 {
-  internal class TreeNodeResolver
+  internal class DctDecoder
   {
     private Mivoza.Pdf.Core.Cos.PdfCosDictionary parameters;
     private bool isCmyk;
     private int imageHeight;
     private bool lenient;
-    internal TreeNodeResolver(
+    internal DctDecoder(
         Mivoza.Pdf.Core.Cos.PdfCosDictionary parameters)
     {
       this.parameters = parameters;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
         bool firstOption,
         bool secondOption)
     {
-      ConfigHelper configHelper = new ConfigHelper(input);
+      JpegHeaderReader configHelper = new JpegHeaderReader(input);
       configHelper.CleanConnection(this.isCmyk, this.imageHeight);
       configHelper.RemoveTextFile(output, firstOption);
     }
@@ -115,16 +115,16 @@ namespace Mivoza.Pdf.NetStandard
   using Mivoza.Pdf.Core;
   using Mivoza.Pdf.Core.Cos;
 
-  internal class MenuItemSite
+  internal class FlateEncoder
   {
     private System.IO.Stream output;
-    private AddinCollection writer;
+    private FlateCodec writer;
     private byte[] buffer = new byte[16384];
 
-    internal MenuItemSite(System.IO.Stream output)
+    internal FlateEncoder(System.IO.Stream output)
     {
       this.output = output;
-      writer = new AddinCollection(output, NetworkSite.rootCancel, CommandService.optionsHeader);
+      writer = new FlateCodec(output, FlateCodecMode.rootCancel, FlateCompressionLevel.optionsHeader);
     }
 
     internal void JoinToolbox(System.IO.Stream input)
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.NetStandard
     }
   }
 
-  internal class ServerSettings
+  internal class StreamFilters
   {
     internal static void ShowPlugin(System.IO.Stream input, PdfCosArray filters,
         PdfCosArray decodeParms, bool decodeImages, bool lenient, ref PdfBlockStream output, ref int jpxComponents, ref int jpxBitsPerComponent)
@@ -179,28 +179,28 @@ namespace Mivoza.Pdf.NetStandard
 
             if (filterName == "/ASCIIHexDecode" || filterName == "/AHx")
             {
-              ServerSettings.JoinToolbox(width, height);
+              StreamFilters.JoinToolbox(width, height);
               expectChanges = true;
             }
             else if (filterName == "/ASCII85Decode" || filterName == "/A85")
             {
-              ServerSettings.BatchBuildTextFile(width, height);
+              StreamFilters.BatchBuildTextFile(width, height);
               expectChanges = true;
             }
             else if (filterName == "/RunLengthDecode" || filterName == "/RL")
             {
-              ServerSettings.CheckDeployment(width, height);
+              StreamFilters.CheckDeployment(width, height);
               expectChanges = true;
             }
             else if (filterName == "/FlateDecode" || filterName == "/Fl")
             {
               if (lenient)
               {
-                ServerSettings.DecodeFlateLenient(width, height);
+                StreamFilters.DecodeFlateLenient(width, height);
               }
               else
               {
-                ServerSettings.LoadServer(width, height);
+                StreamFilters.LoadServer(width, height);
               }
               PdfCosDictionary parameters = decodeParms[i] as PdfCosDictionary;
               if ((PdfCosDictionary)null != parameters)
@@ -214,13 +214,13 @@ namespace Mivoza.Pdf.NetStandard
                 height = blockStreamTemp;
                 height.SetLength(0L, false);
 
-                ServerSettings.ProcessVector(width, parameters, height);
+                StreamFilters.ProcessVector(width, parameters, height);
               }
               expectChanges = true;
             }
             else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
             {
-              DatabaseDictionary filter = new DatabaseDictionary(decodeParms[i] as PdfCosDictionary);
+              CcittFaxDecoder filter = new CcittFaxDecoder(decodeParms[i] as PdfCosDictionary);
               filter.SearchReference(width, height);
               expectChanges = true;
             }
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
             {
               try
               {
-                StubSerializer filter = new StubSerializer(decodeParms[i] as PdfCosDictionary);
+                Jbig2Decoder filter = new Jbig2Decoder(decodeParms[i] as PdfCosDictionary);
                 filter.CheckDeployment(width, height);
               }
               catch
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.NetStandard
             {
               if (decodeImages)
               {
-                TreeNodeResolver decoder = new TreeNodeResolver(decodeParms[i] as PdfCosDictionary);
+                DctDecoder decoder = new DctDecoder(decodeParms[i] as PdfCosDictionary);
                 decoder.BatchBuildTextFile = lenient;
                 decoder.IncreaseDrive(width, height, false, true);
               }
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
               {
                 try
                 {
-                  ProjectResolver filter = new ProjectResolver();
+                  Jpeg2000Decoder filter = new Jpeg2000Decoder();
                   filter.CheckDeployment(width, height, ref jpxComponents, ref jpxBitsPerComponent);
                 }
                 catch (System.Exception)
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (filterName == "/LZWDecode" || filterName == "/LZW")
             {
-              Assistant filter = new Assistant(decodeParms[i] as PdfCosDictionary);
+              LzwDecoder filter = new LzwDecoder(decodeParms[i] as PdfCosDictionary);
 
               filter.PrintCommand();
               try
@@ -477,13 +477,13 @@ namespace Mivoza.Pdf.NetStandard
       output.Position = 0L;
     }
 
-    private static long RunCodec(System.IO.Stream input, System.IO.Stream output, NetworkSite mode)
+    private static long RunCodec(System.IO.Stream input, System.IO.Stream output, FlateCodecMode mode)
     {
       long beginPosition = output.Position;
 
       int bufferSize = 4096;
       byte[] buffer = new byte[bufferSize];
-      AddinCollection bitWriter = new AddinCollection(output, mode, CommandService.optionsHeader);
+      FlateCodec bitWriter = new FlateCodec(output, mode, FlateCompressionLevel.optionsHeader);
 
       try
       {
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.NetStandard
       int read = 0;
       byte[] buffer = new byte[bufferSize];
 
-      AddinCollection bitWriter = new AddinCollection(output, NetworkSite.userDataSet, CommandService.optionsHeader);
+      FlateCodec bitWriter = new FlateCodec(output, FlateCodecMode.userDataSet, FlateCompressionLevel.optionsHeader);
 
       int size = input.Read(buffer, 0, bufferSize);
 
@@ -540,13 +540,13 @@ namespace Mivoza.Pdf.NetStandard
     internal static PdfBlockStream LoadServer(System.IO.Stream input)
     {
       PdfBlockStream output = new PdfBlockStream();
-      long outputCharactersCount = RunCodec(input, output, NetworkSite.userDataSet);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.userDataSet);
       return output;
     }
 
     internal static void LoadServer(System.IO.Stream input, PdfBlockStream output)
     {
-      long outputCharactersCount = RunCodec(input, output, NetworkSite.userDataSet);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.userDataSet);
     }
 
     internal static PdfBlockStream LoadView(System.IO.Stream input)
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
 
       PdfBlockStream output = new PdfBlockStream();
 
-      long outputCharactersCount = RunCodec(input, output, NetworkSite.rootCancel);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.rootCancel);
 
       return output;
     }

@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// CCITT fax (Group 3/4) decoding is not available; the image data stays encoded.
     /// </summary>
-    internal class DatabaseDictionary
+    internal class CcittFaxDecoder
     {
-        internal DatabaseDictionary(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        internal CcittFaxDecoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
         {
         }
 
@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// JBIG2 decoding is not available; the image data stays encoded.
     /// </summary>
-    internal class StubSerializer
+    internal class Jbig2Decoder
     {
-        internal StubSerializer(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        internal Jbig2Decoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
         {
         }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
     /// JPEG 2000 decoding: the codec is not part of this build, so decoding fails and the caller
     /// leaves the image empty.
     /// </summary>
-    internal class ProjectResolver
+    internal class Jpeg2000Decoder
     {
         internal void CheckDeployment(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet, ref int outputCount, ref int variableSet)
         {

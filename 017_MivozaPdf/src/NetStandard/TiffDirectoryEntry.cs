@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ActionSettings
+    internal class TiffDirectoryEntry
     {
-        private PaneManager tag;
+        private TiffTag tag;
 
-        private PaneList fieldType;
+        private TiffFieldType fieldType;
 
         private uint valueOffset;
 
@@ -12,11 +12,11 @@ namespace Mivoza.Pdf.NetStandard
 
         private int count;
 
-        internal ActionSettings()
+        internal TiffDirectoryEntry()
         {
         }
 
-        internal PaneManager TestPlugin
+        internal TiffTag TestPlugin
         {
             get
             {
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PaneList IncreaseDrive
+        internal TiffFieldType IncreaseDrive
         {
             get
             {

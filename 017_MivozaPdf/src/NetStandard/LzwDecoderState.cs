@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// State of the LZW decoder (Assistant): the 4096-entry string table, code width, EarlyChange,
+    /// State of the LZW decoder (LzwDecoder): the 4096-entry string table, code width, EarlyChange,
     /// the next free code, the previous code and the output buffer of the current string.
     /// </summary>
-    internal class BuilderQueue
+    internal class LzwDecoderState
     {
         /// <summary>
         /// One table entry: last byte, first byte, string length and prefix code (-1 for none).

@@ -4,9 +4,9 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-  internal class Assistant
+  internal class LzwDecoder
   {
-    BuilderQueue rootCancel;
+    LzwDecoderState rootCancel;
     BitStreamReader userDataSet;
     int outputCount;
     int variableSet;
@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.NetStandard
     int currentSyncObject;
     int generatorPosition;
 
-    internal Assistant(PdfCosDictionary rootCancel) : this(rootCancel, false)
+    internal LzwDecoder(PdfCosDictionary rootCancel) : this(rootCancel, false)
     {
     }
 
-    internal Assistant(PdfCosDictionary rootCancel, bool userDataSet)
+    internal LzwDecoder(PdfCosDictionary rootCancel, bool userDataSet)
     {
       this.outputCount = 9;
       this.ProcessVector(rootCancel, userDataSet);
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
     {
       if (this.rootCancel == null)
       {
-        this.rootCancel = new BuilderQueue();
+        this.rootCancel = new LzwDecoderState();
       }
 
       this.rootCancel.CloneProject = false;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 
       if (userDataSet)
       {
-        this.userDataSet = new SolutionLoader();
+        this.userDataSet = new ChainedBitStreamReader();
       }
       else
       {

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     /// explicit value, because an implicit one would take the previous value plus one and could
     /// collide with a member further down.
     /// </summary>
-    internal enum PaneManager
+    internal enum TiffTag
     {
         rootCancel = 254,
         userDataSet = 255,

@@ -2,9 +2,9 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Starts at 2: userDataSet is 3, outputCount 4 and variableSet 5. 0 is not a member, so
-    /// default(PaneList) names nothing.
+    /// default(TiffFieldType) names nothing.
     /// </summary>
-    internal enum PaneList
+    internal enum TiffFieldType
     {
         rootCancel = 2,
         userDataSet = rootCancel + 1,

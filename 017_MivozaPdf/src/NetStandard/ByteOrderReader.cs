@@ -5,12 +5,12 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Reads integers of a given byte order from a stream (TIFF headers, PNG chunks).
     /// </summary>
-    internal abstract class BitmapService
+    internal abstract class ByteOrderReader
     {
         private Stream stream;
         private byte[] buffer = new byte[4];
 
-        protected BitmapService(Stream stream)
+        protected ByteOrderReader(Stream stream)
         {
             this.stream = stream;
         }
@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>Big-endian reader (PNG, "MM" TIFF).</summary>
-    internal class ActionContext : BitmapService
+    internal class BigEndianReader : ByteOrderReader
     {
-        internal ActionContext(Stream stream) : base(stream)
+        internal BigEndianReader(Stream stream) : base(stream)
         {
         }
 
@@ -63,9 +63,9 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>Little-endian reader ("II" TIFF).</summary>
-    internal class ViewType : BitmapService
+    internal class LittleEndianReader : ByteOrderReader
     {
-        internal ViewType(Stream stream) : base(stream)
+        internal LittleEndianReader(Stream stream) : base(stream)
         {
         }
 

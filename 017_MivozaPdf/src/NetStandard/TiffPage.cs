@@ -3,13 +3,13 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class PageManager
+    internal class TiffPage
     {
         private bool skipImageData;
 
-        private BitmapService reader;
+        private ByteOrderReader reader;
 
-        private Dictionary<PaneManager, ActionSettings> entries;
+        private Dictionary<TiffTag, TiffDirectoryEntry> entries;
 
         private uint[] stripOffsets;
         private uint[] stripByteCounts;
@@ -22,29 +22,29 @@ namespace Mivoza.Pdf.NetStandard
         private uint[] primaryTagValues;
         private uint[] secondaryTagValues;
 
-        internal PageManager(BitmapService reader, bool skipImageData)
+        internal TiffPage(ByteOrderReader reader, bool skipImageData)
         {
             this.reader = reader;
             this.skipImageData = skipImageData;
-            entries = new Dictionary<PaneManager, ActionSettings>();
+            entries = new Dictionary<TiffTag, TiffDirectoryEntry>();
             strips = new List<byte[]>();
             tiles = new List<byte[]>();
         }
 
-        internal Dictionary<PaneManager, ActionSettings> UncheckStore
+        internal Dictionary<TiffTag, TiffDirectoryEntry> UncheckStore
         {
             get { return entries; }
         }
 
         internal void JoinToolbar()
         {
-            if (entries.ContainsKey(PaneManager.addressInitialized) && entries.ContainsKey(PaneManager.category))
+            if (entries.ContainsKey(TiffTag.addressInitialized) && entries.ContainsKey(TiffTag.category))
             {
                 GeneratePackage();
             }
             else
             {
-                if (!entries.ContainsKey(PaneManager.parentFont) || !entries.ContainsKey(PaneManager.windowMap))
+                if (!entries.ContainsKey(TiffTag.parentFont) || !entries.ContainsKey(TiffTag.windowMap))
                 {
                     return;
                 }
@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void GeneratePackage()
         {
-            if (!entries.ContainsKey(PaneManager.addressInitialized) || !entries.ContainsKey(PaneManager.category))
+            if (!entries.ContainsKey(TiffTag.addressInitialized) || !entries.ContainsKey(TiffTag.category))
             {
                 return;
             }
-            ActionSettings offsetsEntry = entries[PaneManager.addressInitialized];
+            TiffDirectoryEntry offsetsEntry = entries[TiffTag.addressInitialized];
             uint[] offsets = new uint[offsetsEntry.ProcessVector];
             int index;
             if (offsets.Length == 1)
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
                 reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
                 for (index = 0; index < offsets.Length; index++)
                 {
-                    if (offsetsEntry.IncreaseDrive == PaneList.outputCount)
+                    if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
                     {
                         offsets[index] = reader.TestPlugin();
                     }
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            ActionSettings countsEntry = entries[PaneManager.category];
+            TiffDirectoryEntry countsEntry = entries[TiffTag.category];
             uint[] byteCounts = new uint[countsEntry.ProcessVector];
             if (byteCounts.Length == 1)
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
                 reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
                 for (int i = 0; i < byteCounts.Length; i++)
                 {
-                    if (countsEntry.IncreaseDrive == PaneList.outputCount)
+                    if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
                     {
                         byteCounts[i] = reader.TestPlugin();
                     }
@@ -123,9 +123,9 @@ namespace Mivoza.Pdf.NetStandard
 
         private void ReadStripLayout()
         {
-            if (entries.ContainsKey(PaneManager.parentFont) && entries.ContainsKey(PaneManager.windowMap))
+            if (entries.ContainsKey(TiffTag.parentFont) && entries.ContainsKey(TiffTag.windowMap))
             {
-                ActionSettings offsetsEntry = entries[PaneManager.parentFont];
+                TiffDirectoryEntry offsetsEntry = entries[TiffTag.parentFont];
                 stripOffsets = new uint[offsetsEntry.ProcessVector];
                 int index;
                 if (stripOffsets.Length == 1)
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
                     reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
                     for (index = 0; index < stripOffsets.Length; index++)
                     {
-                        if (offsetsEntry.IncreaseDrive == PaneList.outputCount)
+                        if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
                         {
                             stripOffsets[index] = reader.TestPlugin();
                         }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                ActionSettings countsEntry = entries[PaneManager.windowMap];
+                TiffDirectoryEntry countsEntry = entries[TiffTag.windowMap];
                 stripByteCounts = new uint[countsEntry.ProcessVector];
                 if (stripByteCounts.Length == 1)
                 {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
                     reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
                     for (int i = 0; i < stripByteCounts.Length; i++)
                     {
-                        if (countsEntry.IncreaseDrive == PaneList.outputCount)
+                        if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
                         {
                             stripByteCounts[i] = reader.TestPlugin();
                         }
@@ -200,11 +200,11 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void UncheckConnection()
         {
-            if (!entries.ContainsKey(PaneManager.uriLength))
+            if (!entries.ContainsKey(TiffTag.uriLength))
             {
                 return;
             }
-            ActionSettings entry = entries[PaneManager.uriLength];
+            TiffDirectoryEntry entry = entries[TiffTag.uriLength];
             colorMap = new byte[entry.ProcessVector];
             int colorCount = entry.ProcessVector / 3;
             reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void UpdateServer()
         {
-            if (!entries.ContainsKey(PaneManager.lockInstance))
+            if (!entries.ContainsKey(TiffTag.lockInstance))
             {
                 return;
             }
-            ActionSettings entry = entries[PaneManager.lockInstance];
+            TiffDirectoryEntry entry = entries[TiffTag.lockInstance];
             if (entry.ProcessVector == 1)
             {
                 primaryTagValues = new uint[1];
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.NetStandard
             primaryTagValues = new uint[entry.ProcessVector];
             for (int i = 0; i < entry.ProcessVector; i++)
             {
-                if (entry.IncreaseDrive == PaneList.userDataSet)
+                if (entry.IncreaseDrive == TiffFieldType.userDataSet)
                 {
                     primaryTagValues[i] = reader.JoinToolbox();
                 }
@@ -259,11 +259,11 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void PrintGroup()
         {
-            if (!entries.ContainsKey(PaneManager.timerToken))
+            if (!entries.ContainsKey(TiffTag.timerToken))
             {
                 return;
             }
-            ActionSettings entry = entries[PaneManager.timerToken];
+            TiffDirectoryEntry entry = entries[TiffTag.timerToken];
             if (entry.ProcessVector == 1)
             {
                 secondaryTagValues = new uint[1];
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
             secondaryTagValues = new uint[entry.ProcessVector];
             for (int i = 0; i < entry.ProcessVector; i++)
             {
-                if (entry.IncreaseDrive == PaneList.userDataSet)
+                if (entry.IncreaseDrive == TiffFieldType.userDataSet)
                 {
                     secondaryTagValues[i] = reader.JoinToolbox();
                 }

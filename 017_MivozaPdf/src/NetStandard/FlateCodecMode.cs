@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Implicit values are 0 and 1.
     /// </summary>
-    internal enum NetworkSite
+    internal enum FlateCodecMode
     {
         rootCancel,
         userDataSet,

@@ -6,30 +6,30 @@ using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class XmlFileCollection
+    internal class TiffFile
     {
-        private List<PageManager> pages;
+        private List<TiffPage> pages;
 
         private long currentBaseOffset;
 
-        internal XmlFileCollection()
+        internal TiffFile()
         {
-            pages = new List<PageManager>();
+            pages = new List<TiffPage>();
         }
 
-        internal List<PageManager> CheckDeployment
+        internal List<TiffPage> CheckDeployment
         {
             get { return pages; }
         }
 
         internal void JoinToolbox(Stream stream, long baseOffset, bool loadImageData, bool loadColorMap)
         {
-            BitmapService reader = null;
+            ByteOrderReader reader = null;
             int firstByte = stream.ReadByte();
             int secondByte = stream.ReadByte();
             if (firstByte == 73 && secondByte == 73)
             {
-                reader = new ViewType(stream);
+                reader = new LittleEndianReader(stream);
             }
             else
             {
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new TiffDecodeException("Invalid TIFF marker, unknown byte order");
                 }
-                reader = new ActionContext(stream);
+                reader = new BigEndianReader(stream);
             }
             int marker = reader.CheckDeployment();
             if (marker != 42)
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         break;
                     }
-                    PageManager page = new PageManager(reader, !loadImageData);
+                    TiffPage page = new TiffPage(reader, !loadImageData);
                     pages.Add(page);
                     for (; entryCount > 0; entryCount -= 1)
                     {
-                        ActionSettings entry = ReadDirectoryEntry(reader);
+                        TiffDirectoryEntry entry = ReadDirectoryEntry(reader);
                         if (entry == null)
                         {
                             break;
@@ -98,17 +98,17 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private ActionSettings ReadDirectoryEntry(BitmapService reader)
+        private TiffDirectoryEntry ReadDirectoryEntry(ByteOrderReader reader)
         {
             ushort tag = reader.JoinToolbox();
             if (tag <= 0)
             {
                 return null;
             }
-            PaneList fieldType = (PaneList)reader.CheckDeployment();
+            TiffFieldType fieldType = (TiffFieldType)reader.CheckDeployment();
             int count = reader.BatchBuildTextFile();
             uint value = 0u;
-            if (fieldType == PaneList.userDataSet && count == 1)
+            if (fieldType == TiffFieldType.userDataSet && count == 1)
             {
                 value = reader.JoinToolbox();
                 reader.CheckDeployment();
@@ -117,12 +117,12 @@ namespace Mivoza.Pdf.NetStandard
             {
                 value = reader.TestPlugin();
             }
-            ActionSettings entry = new ActionSettings();
-            entry.TestPlugin = (PaneManager)tag;
+            TiffDirectoryEntry entry = new TiffDirectoryEntry();
+            entry.TestPlugin = (TiffTag)tag;
             entry.IncreaseDrive = fieldType;
             entry.LoadServer = value;
             entry.ProcessVector = count;
-            if (fieldType == PaneList.variableSet)
+            if (fieldType == TiffFieldType.variableSet)
             {
                 long position = reader.LoadServer.Position;
                 reader.LoadServer.Seek(currentBaseOffset + value, SeekOrigin.Begin);

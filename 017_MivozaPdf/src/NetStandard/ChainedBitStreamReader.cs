@@ -8,13 +8,13 @@ namespace Mivoza.Pdf.NetStandard
   /// Reads bits across two streams in a row: when the first stream runs dry, reading goes on in the
   /// second one given to SetStream.
   /// </summary>
-  internal class SolutionLoader : Mivoza.Pdf.Core.BitStreamReader
+  internal class ChainedBitStreamReader : Mivoza.Pdf.Core.BitStreamReader
   {
     private Stream m_NextStream;
     private int m_BitsRead;
     private int m_CurrentByte;
 
-    internal SolutionLoader()
+    internal ChainedBitStreamReader()
       : base()
     { 
     }

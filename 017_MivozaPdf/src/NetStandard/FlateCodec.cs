@@ -7,18 +7,18 @@ namespace Mivoza.Pdf.NetStandard
     /// Push-style zlib (Flate) codec over System.IO.Compression.ZLibStream: bytes given to
     /// ReplaceResource are compressed, or collected and inflated, into the output stream.
     /// </summary>
-    internal class AddinCollection
+    internal class FlateCodec
     {
         private Stream output;
-        private NetworkSite mode;
+        private FlateCodecMode mode;
         private ZLibStream deflater;
         private MemoryStream compressed;
 
-        internal AddinCollection(Stream rootCancel, NetworkSite userDataSet, CommandService outputCount)
+        internal FlateCodec(Stream rootCancel, FlateCodecMode userDataSet, FlateCompressionLevel outputCount)
         {
             output = rootCancel;
             mode = userDataSet;
-            if (mode == NetworkSite.rootCancel)
+            if (mode == FlateCodecMode.rootCancel)
             {
                 CompressionLevel level = (int)outputCount <= 0 ? CompressionLevel.NoCompression : (int)outputCount < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal;
                 deflater = new ZLibStream(output, level, true);

@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads the header of a JPEG stream: size and components from the SOF marker, the Adobe APP14
     /// marker (inverted CMYK) and the EXIF orientation. The stream position is restored.
     /// </summary>
-    internal class ConfigHelper
+    internal class JpegHeaderReader
     {
         private Stream stream;
         private bool isCmyk;
         private int height;
 
-        internal ConfigHelper(Stream stream)
+        internal JpegHeaderReader(Stream stream)
         {
             this.stream = stream;
             PrintNetwork = 1;

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Imaging.Png;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ComponentResolver
+    internal class PngReader
     {
         private int width;
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private PdfBlockStream imageData;
 
-        internal ComponentResolver()
+        internal PngReader()
         {
             imageData = new PdfBlockStream();
         }
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
             decodeParms[PdfNames.Predictor] = new PdfCosNumber(15.0);
             PdfCosNumber colors = new PdfCosNumber(3.0);
             decodeParms[PdfNames.Colors] = colors;
-            ActionContext reader = new ActionContext(stream);
+            BigEndianReader reader = new BigEndianReader(stream);
             int toRead = buffer.Length;
             int bytesRead = 0;
             int interlace = 0;
@@ -132,15 +132,15 @@ namespace Mivoza.Pdf.NetStandard
                 stream.Seek(4L, SeekOrigin.Current);
             }
             imageData.Position = 0L;
-            PdfBlockStream decoded = ServerSettings.LoadServer(imageData);
+            PdfBlockStream decoded = StreamFilters.LoadServer(imageData);
             imageData.SetLength(0L, false);
             if (interlace == 0)
             {
-                ServerSettings.ProcessVector(decoded, decodeParms, imageData);
+                StreamFilters.ProcessVector(decoded, decodeParms, imageData);
                 return;
             }
             int bytesPerPixel = (bitDepth * (int)colors.Value + 7) / 8;
-            ServerSettings.ReplaceResource(decoded, width, height, bytesPerPixel, imageData);
+            StreamFilters.ReplaceResource(decoded, width, height, bytesPerPixel, imageData);
         }
 
         internal PdfCosStream LoadView()
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 3:
                     {
                         PdfCosStream lookup = new PdfCosStream();
-                        lookup.InternalStream = ServerSettings.LoadView(palette);
+                        lookup.InternalStream = StreamFilters.LoadView(palette);
                         lookup[PdfNames.Filter] = PdfNames.FlateDecode;
                         PdfCosArray colorSpace = new PdfCosArray();
                         colorSpace.Add(PdfNames.Indexed);
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
             }
             image[PdfNames.Filter] = PdfNames.FlateDecode;
-            image.InternalStream = ServerSettings.LoadView(imageData);
+            image.InternalStream = StreamFilters.LoadView(imageData);
             if (alpha != null && alpha.Length > 0)
             {
                 PdfCosStream softMask = new PdfCosStream();
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
                 softMask[PdfNames.Filter] = PdfNames.FlateDecode;
                 softMask[PdfNames.Subtype] = PdfNames.Image;
                 softMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                softMask.InternalStream = ServerSettings.LoadView(alpha);
+                softMask.InternalStream = StreamFilters.LoadView(alpha);
                 image[PdfNames.SMask] = softMask;
             }
             return image;

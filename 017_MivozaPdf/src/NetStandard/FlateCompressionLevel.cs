@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// currentWindow = optionsHeader = 6, and activeReason = urlCollection = 9. lockInstance is 2
     /// and fontSet is 3. A switch cannot have case labels for two aliased names.
     /// </summary>
-    internal enum CommandService
+    internal enum FlateCompressionLevel
     {
         rootCancel,
         userDataSet = rootCancel,
