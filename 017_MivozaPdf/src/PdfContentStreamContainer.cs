@@ -323,14 +323,14 @@ namespace Mivoza.Pdf
 				throw new ArgumentNullException(nameof(structureElement));
 			}
 
-			// The array is kept under the key PluginCollection.rootCancel and created on first
+			// The array is kept under the key InternalNames.rootCancel and created on first
 			// use. A value of any other type under that key is replaced with a new empty array.
-			var structParents = contentStreamContainer[PluginCollection.StructureElements] as PdfCosArray;
+			var structParents = contentStreamContainer[InternalNames.StructureElements] as PdfCosArray;
 
 			if (structParents == null)
 			{
 				structParents = new PdfCosArray();
-				contentStreamContainer[PluginCollection.StructureElements] = structParents;
+				contentStreamContainer[InternalNames.StructureElements] = structParents;
 			}
 
 			// The order of these two calls matters: the number must come just before its element

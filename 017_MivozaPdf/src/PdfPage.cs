@@ -481,7 +481,7 @@ namespace Mivoza.Pdf
 				PdfCosStream stream = contents[i] as PdfCosStream;
 				// Reuses a stream marked with the flatten key if one exists, so repeated
 				// flattening appends to one stream; with several marked, the last wins.
-				if (stream != null && stream.GetKeyValueAsString(PluginCollection.Type, "") == PluginCollection.FormFieldsLayer.Value)
+				if (stream != null && stream.GetKeyValueAsString(InternalNames.Type, "") == InternalNames.FormFieldsLayer.Value)
 				{
 					flattenStream = stream;
 					isNewStream = false;
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 			if (flattenStream == null)
 			{
 				flattenStream = new PdfCosStream();
-				flattenStream[PluginCollection.Type] = PluginCollection.FormFieldsLayer;
+				flattenStream[InternalNames.Type] = InternalNames.FormFieldsLayer;
 				flattenStream.InternalStream = new PdfBlockStream();
 			}
 

@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosStream contentStream = contents[i] as PdfCosStream;
 				// A content stream marked with the plugin key is reused, so repeated flattening
 				// appends to one stream; if several are marked, the last one wins.
-				if (contentStream.GetKeyValueAsString(PluginCollection.Type, "") == PluginCollection.AnnotationsLayer.Value)
+				if (contentStream.GetKeyValueAsString(InternalNames.Type, "") == InternalNames.AnnotationsLayer.Value)
 				{
 					flatContentStream = contentStream;
 					isNew = false;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations
 			if (flatContentStream == null)
 			{
 				flatContentStream = new PdfCosStream();
-				flatContentStream[PluginCollection.Type] = PluginCollection.AnnotationsLayer;
+				flatContentStream[InternalNames.Type] = InternalNames.AnnotationsLayer;
 				flatContentStream.InternalStream = new PdfBlockStream();
 			}
 

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class PdfScreenAnnotation : PdfAnnotation
     {
-        StreamStream action;
+        RenditionAction action;
         PdfFormXObject icon;
 
         internal PdfScreenAnnotation(PdfCosDictionary cosDictionary)
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary actionDictionary = cosDictionary[PdfNames.A] as PdfCosDictionary;
             if (actionDictionary != null)
             {
-                action = new StreamStream(actionDictionary);
+                action = new RenditionAction(actionDictionary);
                 action.ProcessVector = this;
             }
 

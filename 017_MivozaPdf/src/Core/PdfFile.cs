@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core
 {
     /// <summary>
     /// A PDF file: its catalog, information dictionary and objects, read through the xref reader
-    /// (ViewDictionary) and written back with header, objects, cross-reference table and trailer.
+    /// (DocumentReader) and written back with header, objects, cross-reference table and trailer.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class PdfFile
@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Core
         private static int savePass;
 
         private Stream source;
-        private ViewDictionary reader;
-        private ToolboxHelper catalog;
+        private DocumentReader reader;
+        private CatalogDictionary catalog;
         private PdfCosDictionaryContainer info;
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core
             pages[PdfNames.Kids] = new PdfCosArray();
             pages[PdfNames.Count] = new PdfCosNumber(0);
 
-            catalog = new ToolboxHelper();
+            catalog = new CatalogDictionary();
             catalog[PdfNames.Type] = PdfNames.Catalog;
             catalog[PdfNames.Pages] = pages;
         }
@@ -58,10 +58,10 @@ namespace Mivoza.Pdf.Core
             }
 
             source = stream;
-            reader = new ViewDictionary(stream);
+            reader = new DocumentReader(stream);
             if (!reader.ViewPackage())
             {
-                reader = new ViewDictionary(stream);
+                reader = new DocumentReader(stream);
                 if (!reader.RemoveStub() || !reader.DisconnectAspect(0))
                 {
                     throw new Exceptions.PdfInvalidDataException("The stream does not hold a PDF file.");
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// The document catalog.
         /// </summary>
-        internal ToolboxHelper PrintCommand => catalog;
+        internal CatalogDictionary PrintCommand => catalog;
 
         /// <summary>
         /// The document information dictionary, or null.
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// The cross-reference reader of an opened file, or null for a new file.
         /// </summary>
-        internal ViewDictionary OpenRegistry => reader;
+        internal DocumentReader OpenRegistry => reader;
 
         /// <summary>
         /// Number of pages.
@@ -221,16 +221,16 @@ namespace Mivoza.Pdf.Core
                 pass = System.Threading.Interlocked.Increment(ref savePass);
             }
 
-            ResourceType saveContext = new ResourceType(pass, stream, handler, incremental);
+            SaveContext saveContext = new SaveContext(pass, stream, handler, incremental);
 
-            List<PcitureSettings> objects = new List<PcitureSettings>(catalog.AttachDialog(saveContext));
+            List<IIndirectObject> objects = new List<IIndirectObject>(catalog.AttachDialog(saveContext));
             if (info != null && info.ProcessObject(saveContext))
             {
                 objects.Add(info);
             }
 
             long number = firstNumber;
-            foreach (PcitureSettings item in objects)
+            foreach (IIndirectObject item in objects)
             {
                 number = item.AssignObjectNumber(saveContext, number);
             }
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Core
             }
 
             long size = number;
-            foreach (PcitureSettings item in objects)
+            foreach (IIndirectObject item in objects)
             {
                 size = Math.Max(size, item.Number + 1);
             }
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core
                 DockingPaneContext.CheckDeployment(stream, "%PDF-1.7\n%\u00E2\u00E3\u00CF\u00D3\n");
             }
 
-            foreach (PcitureSettings item in objects)
+            foreach (IIndirectObject item in objects)
             {
                 item.Write(saveContext, item.Number);
             }

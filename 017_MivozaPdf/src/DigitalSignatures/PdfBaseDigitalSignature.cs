@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.DigitalSignatures
     public abstract class PdfBaseDigitalSignature
     {
         #region fields
-        PackageSettings m_masterList;
+        SignatureDictionary m_masterList;
 
         protected X509Certificate2 certificate;
         /// <summary>
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         protected PdfBaseDigitalSignature() { }
         #endregion
 
-        internal PackageSettings IncreaseDrive
+        internal SignatureDictionary IncreaseDrive
         {
             get { return m_masterList; }
             set { m_masterList = value; }

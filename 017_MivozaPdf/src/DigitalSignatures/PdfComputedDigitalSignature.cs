@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.DigitalSignatures
     {
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureReference)
         {
-            this.IncreaseDrive = new PackageSettings(signatureReference);
+            this.IncreaseDrive = new SignatureDictionary(signatureReference);
             // An existing signature is only read, so its dictionary is not rewritten.
             this.IncreaseDrive.SearchPackage = false;
         }

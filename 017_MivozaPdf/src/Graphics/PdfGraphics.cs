@@ -575,10 +575,10 @@ namespace Mivoza.Pdf.Graphics
 
 			if (ttFont != null)
 			{
-				ContextList fontContext;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] is ContextList)
+				NullCosObject fontContext;
+				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is NullCosObject)
 				{
-					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as ContextList;
+					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as NullCosObject;
 					if (fontContext != null)
 					{
 						ttFont.NavigateProject = fontContext.PrintNetwork as TrueTypeFontProgram;
@@ -705,10 +705,10 @@ namespace Mivoza.Pdf.Graphics
 
 			if (ttFont != null)
 			{
-				ContextList tempMaterials;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] is Mivoza.Pdf.NetStandard.ContextList)
+				NullCosObject tempMaterials;
+				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is Mivoza.Pdf.NetStandard.NullCosObject)
 				{
-					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.PluginCollection.TrueTypeParser] as Mivoza.Pdf.NetStandard.ContextList;
+					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as Mivoza.Pdf.NetStandard.NullCosObject;
 					if (tempMaterials != null)
 					{
 						ttFont.NavigateProject = tempMaterials.PrintNetwork as TrueTypeFontProgram;

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.LogicalStructure
         private PdfCosDictionary treeRoot;
         private PdfFixedDocument document;
 
-        private NetStandard.MethodTable parentTree;
+        private NetStandard.NumberTree parentTree;
 
         internal int PrintCommand
         {
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.LogicalStructure
 
         private void UpdateStructParents(PdfCosDictionary dictionary, ref int nextKey)
         {
-            PdfCosArray markedContent = dictionary[NetStandard.PluginCollection.StructureElements] as PdfCosArray;
+            PdfCosArray markedContent = dictionary[NetStandard.InternalNames.StructureElements] as PdfCosArray;
             if (markedContent != null)
             {
-                dictionary[NetStandard.PluginCollection.StructureElements] = null;
+                dictionary[NetStandard.InternalNames.StructureElements] = null;
                 int key = -1;
                 if (dictionary[PdfNames.StructParents] == null)
                 {

@@ -367,16 +367,16 @@ namespace Mivoza.Pdf.NetStandard
         if (readed < 0)
           break;
 
-        if (MenuQueue.CheckDeployment(readed))
+        if (Tokenizer.CheckDeployment(readed))
         {
           if (!expectChanges)
           {
-            packed = MenuQueue.JoinToolbox(readed);
+            packed = Tokenizer.JoinToolbox(readed);
             expectChanges = true;
           }
           else
           {
-            val = MenuQueue.JoinToolbox(readed);
+            val = Tokenizer.JoinToolbox(readed);
             val = (packed << 4) | val;
             output.WriteByte((byte)val);
             expectChanges = false;

@@ -6,13 +6,13 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-  #region PackageList
+  #region BufferedReadStream
 
   /// <summary>
   /// Read-side buffer over a base stream, holding a 64 KB window starting at m_BufferStartPosition;
   /// writes go straight to the base stream and skip the window.
   /// </summary>
-  internal class PackageList : PdfStream
+  internal class BufferedReadStream : PdfStream
   {
     private Stream m_BaseStream;
     private byte[] m_Buffer;
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
     private int m_BufferPosition;
     private long m_BufferStartPosition;
 
-    internal PackageList(Stream stream)
+    internal BufferedReadStream(Stream stream)
     {
       m_BaseStream = stream;
       m_BufferPosition = 0;
@@ -256,18 +256,18 @@ namespace Mivoza.Pdf.NetStandard
 
   #endregion
 
-  #region PluginCollection
+  #region InternalNames
 
-  internal class PluginCollection
+  internal class InternalNames
   {
     /// <summary>
     /// Name constants used as dictionary keys by the rest of the library.
     /// </summary>
-    internal static PdfCosName StructureElements = new AspectType("/XFSPDF:StructureElements");
-    internal static PdfCosName Type = new AspectType("/XFSPDF:Type");
-    internal static PdfCosName TrueTypeParser = new AspectType("/XFSPDF:TrueTypeParser");
-    internal static PdfCosName AnnotationsLayer = new AspectType("/AnnotationsLayer");
-    internal static PdfCosName FormFieldsLayer = new AspectType("/FormFieldsLayer");
+    internal static PdfCosName StructureElements = new RawCosName("/XFSPDF:StructureElements");
+    internal static PdfCosName Type = new RawCosName("/XFSPDF:Type");
+    internal static PdfCosName TrueTypeParser = new RawCosName("/XFSPDF:TrueTypeParser");
+    internal static PdfCosName AnnotationsLayer = new RawCosName("/AnnotationsLayer");
+    internal static PdfCosName FormFieldsLayer = new RawCosName("/FormFieldsLayer");
   }
 
   #endregion

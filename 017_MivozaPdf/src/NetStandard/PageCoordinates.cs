@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					if (font != null)
 					{
-						ContextList fontSource = font[PluginCollection.TrueTypeParser] as ContextList;
+						NullCosObject fontSource = font[InternalNames.TrueTypeParser] as NullCosObject;
 
 						if (fontSource != null)
 						{
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.NetStandard
 
 							// The source entry is removed so the font is not finalised again and
 							// the helper object is not written out.
-							font[PluginCollection.TrueTypeParser] = null;
+							font[InternalNames.TrueTypeParser] = null;
 						}
 					}
 				}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
   /// Holds encryption settings and cross-reference details for one document; permission flags, key
   /// stream and the crypt-filter flag are fixed when it is built.
   /// </summary>
-  internal class ResourceType
+  internal class SaveContext
   {
     private int m_PermissionFlags;
     private Stream m_EncryptedKey;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
     private long m_Size;
     private bool m_AuthenticatedDefaultCryptFilter;
 
-    internal ResourceType(int permissionFlags, Stream encryptedKey, PdfSecurityHandler securityHandler, bool authenticatedDefaultCryptFilter)
+    internal SaveContext(int permissionFlags, Stream encryptedKey, PdfSecurityHandler securityHandler, bool authenticatedDefaultCryptFilter)
     {
       m_PermissionFlags = permissionFlags;
       m_EncryptedKey = encryptedKey;
@@ -101,21 +101,21 @@ namespace Mivoza.Pdf.NetStandard
   /// Records a stream offset, a number and a letter for one entry; only the stream reference can
   /// change after it is built.
   /// </summary>
-  internal class ConnectionToken
+  internal class XrefEntry
   {
     private long m_StreamOffset;
     private int m_AbsoluteValue;
     private char m_Letter;
     private PdfCosObject m_StreamReference;
 
-    internal ConnectionToken(long streamOffset, int absoluteValue, char letter)
+    internal XrefEntry(long streamOffset, int absoluteValue, char letter)
     {
       m_StreamOffset = streamOffset;
       m_AbsoluteValue = absoluteValue;
       m_Letter = letter;
     }
 
-    internal ConnectionToken(ConnectionToken x)
+    internal XrefEntry(XrefEntry x)
     {
       m_StreamOffset = x.m_StreamOffset;
       m_AbsoluteValue = x.m_AbsoluteValue;

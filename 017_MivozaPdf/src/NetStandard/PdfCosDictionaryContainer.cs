@@ -6,14 +6,14 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class PackageSettings : PdfCosDictionaryContainer
+    internal class SignatureDictionary : PdfCosDictionaryContainer
     {
         private Mivoza.Pdf.DigitalSignatures.PdfBaseDigitalSignature signature;
         private long contentsStart;
         private long contentsEnd;
         private long byteRangePosition;
 
-        internal PackageSettings (PdfCosDictionary dictionary)
+        internal SignatureDictionary (PdfCosDictionary dictionary)
         {
             foreach (string key in dictionary.Keys)
             {
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal long TogglePlugin => byteRangePosition;
 
-        internal override void Save(ResourceType saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             WriteNoCheck(saveContext, objectNumber);
         }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
             // len is the byte length reserved for the signature; Contents becomes that many zero
             // bytes so the real value can be written over it later.
             int len = signature.JoinToolbox();
-            ResourceType saveContext = saveContextObj as ResourceType;
+            SaveContext saveContext = saveContextObj as SaveContext;
 
             // Write object to PDF.
             String hexZeroes = PcitureLoader.ToHexString(new byte[len]);
@@ -100,21 +100,21 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class ToolboxHelper : PdfCosDictionaryContainer
+    internal class CatalogDictionary : PdfCosDictionaryContainer
     {
-        internal ToolboxHelper() : base () { }
+        internal CatalogDictionary() : base () { }
 
-        internal ToolboxHelper(PdfCosDictionary dictionary) : base(dictionary) { }
+        internal CatalogDictionary(PdfCosDictionary dictionary) : base(dictionary) { }
 
         /// <summary>
         /// Collects every indirect object reachable from this one that is first processed in this
         /// context, using a stack instead of recursion.
         /// </summary>
-        internal LinkedList<PcitureSettings> AttachDialog (ResourceType resourceSave)
+        internal LinkedList<IIndirectObject> AttachDialog (SaveContext resourceSave)
         {
             Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
             cosStack.Push(this);
-            LinkedList<PcitureSettings> cosList = new LinkedList<PcitureSettings>();
+            LinkedList<IIndirectObject> cosList = new LinkedList<IIndirectObject>();
 
             while (cosStack.Count > 0)
             {
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
 
-                        OutlineTree pdfCosContainer = cosObject as OutlineTree;
+                        IndirectCosObject pdfCosContainer = cosObject as IndirectCosObject;
                         if (pdfCosContainer.ProcessObject(resourceSave))
                         {
                             cosList.AddLast(pdfCosContainer);
@@ -197,11 +197,11 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every reachable indirect object, ignoring the save context; the dictionary keys
         /// remove duplicates and stop cycles.
         /// </summary>
-        internal Dictionary<PcitureSettings, bool> AttachDialog ()
+        internal Dictionary<IIndirectObject, bool> AttachDialog ()
         {
             Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
             cosStack.Push(this);
-            Dictionary<PcitureSettings, bool> cosDictionary = new Dictionary<PcitureSettings, bool>();
+            Dictionary<IIndirectObject, bool> cosDictionary = new Dictionary<IIndirectObject, bool>();
 
             while (cosStack.Count > 0)
             {
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.CosContainer:
 
-                        OutlineTree pdfCosContainer = cosObject as OutlineTree;
+                        IndirectCosObject pdfCosContainer = cosObject as IndirectCosObject;
                         if (!cosDictionary.ContainsKey(pdfCosContainer))
                         {
                             cosDictionary[pdfCosContainer] = true;

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 // Tokens longer than this buffer are up to the reader; the same buffer is reused
                 // by every nested call.
                 byte[] buffer = new byte[64];
-                MenuQueue reader = new MenuQueue((CosDictionary as PdfCosStream).DecodedStream);
+                Tokenizer reader = new Tokenizer((CosDictionary as PdfCosStream).DecodedStream);
                 ParseProcedure(reader, buffer);
             }
         }
@@ -57,13 +57,13 @@ namespace Mivoza.Pdf.PdfFunctions
         /// <param name="reader">Reader that holds source stream.</param>
         /// <param name="buffer">Buffer that receives the token data.</param>
         /// <returns>True if the data was parsed successfully.</returns>
-        private bool ParseProcedure(MenuQueue reader, byte[] buffer)
+        private bool ParseProcedure(Tokenizer reader, byte[] buffer)
         {
             bool success = true;
             int length = 0;
             // The initial token value is overwritten by the first read and only serves to satisfy
             // definite assignment.
-            DirectoryToken token = DirectoryToken.optionsHeader;
+            TokenType token = TokenType.optionsHeader;
             DataItem item = null;
 
             // remember last if and ifelse operations
@@ -87,12 +87,12 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     // This token stops the parse with failure, so a program must close its outer
                     // block to return true.
-                    case DirectoryToken.propStoreAvailable:
+                    case TokenType.propStoreAvailable:
                         success = false;
                         break;
 
-                    case DirectoryToken.rootCancel:
-                    case DirectoryToken.userDataSet:
+                    case TokenType.rootCancel:
+                    case TokenType.userDataSet:
                         double number = PcitureLoader.ParseNumber(buffer, 0, length);
                         item = new DataItem(DataItemType.Number, number);
                         this.operations.Add(item);
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // jump targets are only known after it. Layout: slot 0 the operator, slot 1
                     // the else-block start, slot 2 the then-block start, slot 3 the index after
                     // both blocks.
-                    case DirectoryToken.uriEnabled:
+                    case TokenType.uriEnabled:
                         // if operator
                         ifIndex = this.operations.Count;
                         // Reset so a nested or earlier block's index cannot make a plain "if" look
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.PdfFunctions
                             {
                                 // A second opening token right after the first block means a
                                 // second block follows, which only "ifelse" accepts.
-                                if (token == DirectoryToken.uriEnabled)
+                                if (token == TokenType.uriEnabled)
                                 {
                                     // second block
                                     secondBlockIndex = this.operations.Count;
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                                 // Only an operator token may follow the block(s); anything else
                                 // fails the parse.
-                                if (token == DirectoryToken.activeReason)
+                                if (token == TokenType.activeReason)
                                 {
                                     string ifOperator =
                                         WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, 0, length);
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // Closing token of a procedure: a return step is appended so the block's end
                     // is marked in the flat list, and the nested call hands success back to its
                     // caller.
-                    case DirectoryToken.wrapperCount:
+                    case TokenType.wrapperCount:
                         item = new DataItem();
                         item.Type = DataItemType.Operator;
                         item.Value = Array.IndexOf(operatorNames, "return");
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         // exit the function
                         return true;
 
-                    case DirectoryToken.activeReason:
+                    case TokenType.activeReason:
                         {
                             // operator
                             string operatorName = WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, 0, length);

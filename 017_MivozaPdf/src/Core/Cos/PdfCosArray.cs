@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Dictionary containers are written as indirect references "n 0 R ", others inline. Every
         /// element is followed by one space before the closing "]".
         /// </summary>
-        internal override void Save(ResourceType saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "[");
             for (int i = 0; i < this.items.Count; i++)

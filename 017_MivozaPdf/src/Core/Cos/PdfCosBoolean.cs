@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Core.Cos
                 return "true";
         }
 
-        internal override void Save(ResourceType saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, (boolValue) ? "true" : "false");
         }

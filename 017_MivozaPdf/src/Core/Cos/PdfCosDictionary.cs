@@ -331,19 +331,19 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <inheritdoc />
-        internal override void Save( ResourceType saveContext, long objectNumber )
+        internal override void Save( SaveContext saveContext, long objectNumber )
         {
             AddMemory(saveContext, objectNumber);
         }
 
-        internal void AddMemory( ResourceType saveContext, long objectNumber )
+        internal void AddMemory( SaveContext saveContext, long objectNumber )
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "<<");
             CopyConnection(saveContext, objectNumber);
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ">>");
         }
 
-        internal void CopyConnection( ResourceType saveContext, long objectNumber )
+        internal void CopyConnection( SaveContext saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Core.Cos
                 saveContext.EncryptedKey.WriteByte(32);
                 // Indirect objects are written as a reference, never inline, so a shared object is
                 // written only once.
-                if (keyValuePair.Value is PcitureSettings pdfCosContainer)
+                if (keyValuePair.Value is IIndirectObject pdfCosContainer)
                 {
                     DockingPaneContext.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.Number);
                     DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R");

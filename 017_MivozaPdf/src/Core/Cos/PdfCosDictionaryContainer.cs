@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Core.Cos
     /// <summary>
     /// Represents a Cos dictionary container.
     /// </summary>
-    public class PdfCosDictionaryContainer : PdfCosDictionary, PcitureSettings
+    public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
     {
         private long assignedNumber;
         private long configValue;
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Cos
             internal set => originalObjectNumber = value;
         }
 
-        internal virtual long DisposeBuilder( ResourceType saveContext, long objectNumber )
+        internal virtual long DisposeBuilder( SaveContext saveContext, long objectNumber )
         {
             // Numbers are assigned at most once per save context; later calls in the same context
             // return objectNumber unchanged.
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <inheritdoc />
         public bool ProcessObject( object saveContext )
         {
-            ResourceType resourceSave = saveContext as ResourceType;
+            SaveContext resourceSave = saveContext as SaveContext;
             // Returns true only the first time in a given context, so each object is collected
             // once per save.
             bool result = processContextID != resourceSave.PermissionFlags;
@@ -146,14 +146,14 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber( object saveContext, long objectNumber )
         {
-            return DisposeBuilder(saveContext as ResourceType, objectNumber);
+            return DisposeBuilder(saveContext as SaveContext, objectNumber);
         }
 
         /// <inheritdoc />
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck( object saveContext, long objectNumber )
         {
-            ResourceType resourceSave = saveContext as ResourceType;
+            SaveContext resourceSave = saveContext as SaveContext;
 
             // Also records the context, so a later DisposeBuilder call in the same context keeps
             // this number.
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <inheritdoc />
-        internal override void Save( ResourceType saveContext, long objectNumber )
+        internal override void Save( SaveContext saveContext, long objectNumber )
         {
             // Skips writing an unchanged object that kept its loaded number when UncheckStore is
             // set.
@@ -183,14 +183,14 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Write( object saveContext, long objectNumber )
         {
-            Save(saveContext as ResourceType, objectNumber);
+            Save(saveContext as SaveContext, objectNumber);
         }
 
         /// <inheritdoc />
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual void WriteNoCheck( object saveContextObj, long objectNumber )
         {
-            ResourceType saveContext = saveContextObj as ResourceType;
+            SaveContext saveContext = saveContextObj as SaveContext;
             saveContextID = saveContext.PermissionFlags;
 
             // Records the byte offset of the object under its number before any bytes are written.

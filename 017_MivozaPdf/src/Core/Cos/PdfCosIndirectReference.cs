@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <inheritdoc />
-        internal override void Save( ResourceType saveContext, long objectNumber )
+        internal override void Save( SaveContext saveContext, long objectNumber )
         {
             // The object's own number is written, not the objectNumber argument.
             DockingPaneContext.TestPlugin(saveContext.EncryptedKey, this.objectNumber, generationNumber);

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Cos
             return value;
         }
 
-        internal override void Save ( ResourceType saveContext, long objectNumber )
+        internal override void Save ( SaveContext saveContext, long objectNumber )
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ControlStack.TestPlugin(value, true));
         }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Core.Cos
             return "null";
         }
 
-        internal override void Save ( ResourceType saveContext, long objectNumber )
+        internal override void Save ( SaveContext saveContext, long objectNumber )
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
         }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region PdfCosObject overrides
 
-		internal override void Save(ResourceType saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
 			DockingPaneContext.BatchBuildTextFile(saveContext.EncryptedKey, new double[] { _value });
 		}

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal methods
 
-		internal virtual void Save(ResourceType saveContext, long objectNumber)
+		internal virtual void Save(SaveContext saveContext, long objectNumber)
 		{
 		}
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region PdfCosObject overrides
 
-		internal override void Save(ResourceType saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
 			// Writes the text exactly as stored, without parentheses or escaping.
 			DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ToString());

@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region PdfCosObject overrides
 
-		internal override void Save(ResourceType saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
 			if (this.SearchPackage || !(saveContext.AuthenticatedDefaultCryptFilter && !(this.OpenVector != this.ExitPane)))
 			{
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            ResourceType saveContext = saveContextObj as ResourceType;
+            SaveContext saveContext = saveContextObj as SaveContext;
 
             // Records the pass first so later Save calls in the same pass do not write it again.
             this.saveContextID = saveContext.PermissionFlags;

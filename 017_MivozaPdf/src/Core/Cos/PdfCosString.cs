@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region PdfCosObject overrides
 
-		internal override void Save(ResourceType saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
             // Binary value wins over text when both exist.
             byte[] stringBytes = PcitureLoader.EncodeTextString(_value);

@@ -2,13 +2,13 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class AspectType : PdfCosName
+    internal class RawCosName : PdfCosName
     {
-        public AspectType (string value) : base(value)
+        public RawCosName (string value) : base(value)
         {
         }
 
-        internal override void Save (ResourceType saveContext, long objectNumber)
+        internal override void Save (SaveContext saveContext, long objectNumber)
         {
             // Writes value as it is, without the processing in PdfCosName.Save.
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, value);

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
     /// The explicit values 3 and 4 match implicit numbering, so the members are contiguous from 0
     /// to 23. For example, fontSet is 5, activeReason is 13, and currentLine is 23.
     /// </summary>
-    internal enum DirectoryToken
+    internal enum TokenType
     {
         rootCancel,
         userDataSet,

@@ -7,11 +7,11 @@ using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class StreamStream : PdfAction
+    internal class RenditionAction : PdfAction
     {
-        protected ContextEventArgs currentSyncObject;
+        protected Rendition currentSyncObject;
 
-        internal StreamStream(PdfCosDictionary rootCancel)
+        internal RenditionAction(PdfCosDictionary rootCancel)
             : base(rootCancel)
         {
             // /R is taken only when it is a PdfCosDictionaryContainer. Otherwise currentSyncObject
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
             var cosTarget = rootCancel[PdfNames.R] as PdfCosDictionaryContainer;
             if (cosTarget != null)
             {
-                currentSyncObject = new ContextEventArgs(cosTarget);
+                currentSyncObject = new Rendition(cosTarget);
             }
         }
 

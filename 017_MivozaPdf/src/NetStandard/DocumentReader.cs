@@ -9,10 +9,10 @@ using Mivoza.Pdf.Core.Exceptions;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ViewDictionary
+    internal class DocumentReader
     {
-        private PackageList rootCancel;
-        private DriveTree userDataSet;
+        private BufferedReadStream rootCancel;
+        private ObjectParser userDataSet;
         private PdfSecurityHandler outputCount;
         private string variableSet;
         private long lockInstance;
@@ -20,19 +20,19 @@ namespace Mivoza.Pdf.NetStandard
         private bool currentSyncObject;
         private byte[] pathCache = new byte[1048576];
         private List<PdfCosStream> generatorPosition;
-        private ToolboxHelper optionsHeader;
+        private CatalogDictionary optionsHeader;
         private PdfCosDictionary currentWindow;
         private PdfCosDictionary valuesAvailable;
         private PdfCosDictionaryContainer messageMap;
-        private ConnectionToken[] urlCollection;
+        private XrefEntry[] urlCollection;
         private List<PdfCosObject> activeReason;
         private List<long> propStoreAvailable;
         private int parentFont;
 
-        internal ViewDictionary(Stream rootCancel)
+        internal DocumentReader(Stream rootCancel)
         {
-            this.rootCancel = new PackageList(rootCancel);
-            userDataSet = new DriveTree(this.rootCancel);
+            this.rootCancel = new BufferedReadStream(rootCancel);
+            userDataSet = new ObjectParser(this.rootCancel);
 
             generatorPosition = new List<PdfCosStream>();
             activeReason = new List<PdfCosObject>();
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
 
-            optionsHeader = new ToolboxHelper(rootDict);
+            optionsHeader = new CatalogDictionary(rootDict);
             optionsHeader.OpenVector = rootDict.OpenVector;
             optionsHeader.OriginalObjectNumber = rootDict.OpenVector;
             urlCollection[rootDict.OpenVector].StreamReference = optionsHeader;
@@ -789,19 +789,19 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PdfCosDictionary[] AllocateMenu(int[] rootCancel, bool userDataSet, bool outputCount)
         {
-            ConnectionToken[] storeOffset = urlCollection;
+            XrefEntry[] storeOffset = urlCollection;
 
             if (userDataSet == true)
             {
                 if (outputCount == false)
                 {
-                    ConnectionToken[] cloneOffset = new ConnectionToken[urlCollection.Length];
+                    XrefEntry[] cloneOffset = new XrefEntry[urlCollection.Length];
 
                     for (int index = 0; index < cloneOffset.Length; index++)
                     {
                         if (urlCollection[index] != null)
                         {
-                            cloneOffset[index] = new ConnectionToken(urlCollection[index]);
+                            cloneOffset[index] = new XrefEntry(urlCollection[index]);
                         }
                     }
 
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        ConnectionToken nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -888,7 +888,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference valueReference = node[userDataSet] as PdfCosIndirectReference;
                             if (valueReference != null)
                             {
-                                ConnectionToken valueToken = urlCollection[valueReference.ObjectNumber];
+                                XrefEntry valueToken = urlCollection[valueReference.ObjectNumber];
                                 if (valueToken == null)
                                     break;
 
@@ -926,7 +926,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        ConnectionToken nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -950,7 +950,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference valueReference = node[PdfNames.Rotate] as PdfCosIndirectReference;
                             if (valueReference != null)
                             {
-                                ConnectionToken valueToken = urlCollection[valueReference.ObjectNumber];
+                                XrefEntry valueToken = urlCollection[valueReference.ObjectNumber];
                                 if (valueToken == null)
                                     break;
 
@@ -988,7 +988,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        ConnectionToken nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -1044,7 +1044,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return currentSyncObject; }
         }
 
-        internal ToolboxHelper IncreaseConfig
+        internal CatalogDictionary IncreaseConfig
         {
             get { return optionsHeader; }
         }
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return messageMap; }
         }
 
-        internal ConnectionToken[] SearchNode
+        internal XrefEntry[] SearchNode
         {
             get { return urlCollection; }
         }
@@ -1124,13 +1124,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (urlCollection == null)
             {
-                urlCollection = new ConnectionToken[rootCancel];
+                urlCollection = new XrefEntry[rootCancel];
             }
             else
             {
                 if (rootCancel > urlCollection.Length)
                 {
-                    ConnectionToken[] temp = new ConnectionToken[rootCancel];
+                    XrefEntry[] temp = new XrefEntry[rootCancel];
                     Array.Copy(urlCollection, 0, temp, 0, urlCollection.Length);
                     urlCollection = temp;
                 }
@@ -1271,7 +1271,7 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
 
             int nextChar;
-            DirectoryToken tokenType;
+            TokenType tokenType;
 
             while (true)
             {
@@ -1327,19 +1327,19 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (urlCollection[objectNumber] == null)
                     {
-                        urlCollection[objectNumber] = new ConnectionToken(objectOffset, genNumber, objectType); //offset in file
+                        urlCollection[objectNumber] = new XrefEntry(objectOffset, genNumber, objectType); //offset in file
                     }
                 }
             }
 
             length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
-            if (tokenType != DirectoryToken.fontSet)
+            if (tokenType != TokenType.fontSet)
                 return false;
 
             length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
-            if (tokenType != DirectoryToken.pathCache)
+            if (tokenType != TokenType.pathCache)
                 return false;
 
             PdfCosDictionary toUserDictionary = userDataSet.LoadServer(rootCancel, 0, 0);
@@ -1450,7 +1450,7 @@ namespace Mivoza.Pdf.NetStandard
                     long field21Number = lockInstance != 0 ? field21 : 0;
                     int field22Number = fontSet != 0 ? field22 : 0;
 
-                    urlCollection[objectNumber] = new ConnectionToken(field21Number, field22Number, objectType); //offset in stream
+                    urlCollection[objectNumber] = new XrefEntry(field21Number, field22Number, objectType); //offset in stream
                 }
             }
 
@@ -1465,7 +1465,7 @@ namespace Mivoza.Pdf.NetStandard
             if (objectNumber <= 0 || objectNumber >= urlCollection.Length)
                 return null;
 
-            ConnectionToken nodeToken = urlCollection[objectNumber];
+            XrefEntry nodeToken = urlCollection[objectNumber];
             if (nodeToken == null)
                 return null;
 
@@ -1537,8 +1537,8 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfBlockStream decodedStream = (rootCancel.DecodedStream as PdfBlockStream);
 
-            DirectoryToken tokenType = DirectoryToken.optionsHeader;
-            DriveTree tokenizer = new DriveTree(decodedStream);
+            TokenType tokenType = TokenType.optionsHeader;
+            ObjectParser tokenizer = new ObjectParser(decodedStream);
             for (int index = 0; index < count; index++)
             {
                 int length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
@@ -1849,7 +1849,7 @@ namespace Mivoza.Pdf.NetStandard
             long objectMinNumber = 0;
             List<long[]> lista = new List<long[]>();
             int length;
-            DirectoryToken enumTokenType;
+            TokenType enumTokenType;
             do
             {
                 long objOffsetPrev = this.rootCancel.Position;
@@ -1864,7 +1864,7 @@ namespace Mivoza.Pdf.NetStandard
                     objGenNumber = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
                 }
 
-                if (enumTokenType == DirectoryToken.currentSyncObject)
+                if (enumTokenType == TokenType.currentSyncObject)
                 {
                     long[] berpo = new long[] { objNumber, objGenNumber, objOffset };
 
@@ -1906,7 +1906,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                if (enumTokenType == DirectoryToken.pathCache)
+                if (enumTokenType == TokenType.pathCache)
                 {
                     var trailer = userDataSet.LoadServer(pathCache, 0, 0) ?? new PdfCosDictionary();
 
@@ -1933,11 +1933,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 }
 
-                if (enumTokenType == DirectoryToken.parentFont)
+                if (enumTokenType == TokenType.parentFont)
                 {
                     this.rootCancel.ReadByte();
                 }
-            } while (enumTokenType != DirectoryToken.propStoreAvailable);
+            } while (enumTokenType != TokenType.propStoreAvailable);
 
             //realloc xreftable
             PrintNetwork(objectMinNumber + 1);
@@ -1950,11 +1950,11 @@ namespace Mivoza.Pdf.NetStandard
                 objGenNumber = nodeKey[1];
                 objOffset = nodeKey[2];
 
-                urlCollection[objNumber] = new ConnectionToken(objOffset, (int)objGenNumber, 'n'); //offset in file
+                urlCollection[objNumber] = new XrefEntry(objOffset, (int)objGenNumber, 'n'); //offset in file
             }
 
             //create default empty object
-            urlCollection[0] = new ConnectionToken(0, 65536, 'f');
+            urlCollection[0] = new XrefEntry(0, 65536, 'f');
 
             return true;
         }
@@ -1966,10 +1966,10 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary xrefDictionary = null;
 
             //read xref table or stream
-            DirectoryToken enumTokenType;
+            TokenType enumTokenType;
             int length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
 
-            if (enumTokenType == DirectoryToken.pathCache)
+            if (enumTokenType == TokenType.pathCache)
             {
                 //read stream dictionary
                 xrefDictionary = this.userDataSet.LoadServer(pathCache, 0, 0);
@@ -1990,12 +1990,12 @@ namespace Mivoza.Pdf.NetStandard
                     streamLength++;
             }
 
-            while (enumTokenType != DirectoryToken.currentWindow && enumTokenType != DirectoryToken.generatorPosition && (enumTokenType != DirectoryToken.parentFont && enumTokenType != DirectoryToken.propStoreAvailable))
+            while (enumTokenType != TokenType.currentWindow && enumTokenType != TokenType.generatorPosition && (enumTokenType != TokenType.parentFont && enumTokenType != TokenType.propStoreAvailable))
             {
                 length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
             }
 
-            if (enumTokenType == DirectoryToken.currentWindow) //stream keyword
+            if (enumTokenType == TokenType.currentWindow) //stream keyword
             {
                 //cross-reference table stream
                 int nextChar = this.rootCancel.ReadByte();
@@ -2015,7 +2015,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     //check if stream is terminated
                     length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
-                    if (enumTokenType != DirectoryToken.valuesAvailable)
+                    if (enumTokenType != TokenType.valuesAvailable)
                     {
                         //declared stream length is false so parse until "endstream" or "endobj" is found
                         this.rootCancel.Position = streamPos;

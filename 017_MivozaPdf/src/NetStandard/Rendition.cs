@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// The rendition (/R) of a rendition action: the media to play, kept as its dictionary.
     /// </summary>
-    internal class ContextEventArgs
+    internal class Rendition
     {
         private PdfCosDictionaryContainer rendition;
 
-        internal ContextEventArgs(PdfCosDictionaryContainer rendition)
+        internal Rendition(PdfCosDictionaryContainer rendition)
         {
             this.rendition = rendition;
         }

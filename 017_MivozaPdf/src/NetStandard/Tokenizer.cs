@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.NetStandard
     /// Tokenizer over a PdfStream. Methods fill a caller-supplied buffer and return the byte count.
     /// Many steps read one byte past a token and seek back one, so the stream must support seeking.
     /// </summary>
-    internal class MenuQueue
+    internal class Tokenizer
     {
         private PdfStream stream;
 
-        internal MenuQueue(PdfStream stream)
+        internal Tokenizer(PdfStream stream)
         {
             this.stream = stream;
         }
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Maps the first length bytes of buffer to a keyword token, using an exact, case-sensitive
         /// whole-word match. Anything else, including length 0, gives activeReason.
         /// </summary>
-        internal static DirectoryToken BatchBuildTextFile(byte[] buffer, int length)
+        internal static TokenType BatchBuildTextFile(byte[] buffer, int length)
         {
             if (length > 0)
             {
@@ -64,66 +64,66 @@ namespace Mivoza.Pdf.NetStandard
                     case 82:
                         if (length == 1 && buffer[0] == 82)
                         {
-                            return DirectoryToken.outputCount;
+                            return TokenType.outputCount;
                         }
                         break;
                     case 116:
                         if (length == 4 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
                         {
-                            return DirectoryToken.variableSet;
+                            return TokenType.variableSet;
                         }
                         if (length == 7 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 && buffer[3] == 105 && buffer[4] == 108 && buffer[5] == 101 && buffer[6] == 114)
                         {
-                            return DirectoryToken.fontSet;
+                            return TokenType.fontSet;
                         }
                         break;
                     case 102:
                         if (length == 5 && buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 && buffer[4] == 101)
                         {
-                            return DirectoryToken.lockInstance;
+                            return TokenType.lockInstance;
                         }
                         break;
                     case 110:
                         if (length == 4 && buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
                         {
-                            return DirectoryToken.optionsHeader;
+                            return TokenType.optionsHeader;
                         }
                         break;
                     case 111:
                         if (length == 3 && buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
                         {
-                            return DirectoryToken.currentSyncObject;
+                            return TokenType.currentSyncObject;
                         }
                         break;
                     case 101:
                         if (length == 6 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
                         {
-                            return DirectoryToken.generatorPosition;
+                            return TokenType.generatorPosition;
                         }
                         if (length == 9 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 && buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
                         {
-                            return DirectoryToken.valuesAvailable;
+                            return TokenType.valuesAvailable;
                         }
                         break;
                     case 115:
                         if (length == 6 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 && buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
                         {
-                            return DirectoryToken.currentWindow;
+                            return TokenType.currentWindow;
                         }
                         if (length == 9 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 && buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 && buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
                         {
-                            return DirectoryToken.messageMap;
+                            return TokenType.messageMap;
                         }
                         break;
                     case 120:
                         if (length == 4 && buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 && buffer[3] == 102)
                         {
-                            return DirectoryToken.urlCollection;
+                            return TokenType.urlCollection;
                         }
                         break;
                 }
             }
-            return DirectoryToken.activeReason;
+            return TokenType.activeReason;
         }
 
         /// <summary>
@@ -168,10 +168,10 @@ namespace Mivoza.Pdf.NetStandard
         /// leading '.' gives userDataSet. Otherwise the type stays rootCancel until a '.' is read.
         /// Input is truncated at buffer.Length.
         /// </summary>
-        internal int LoadServer(byte[] buffer, out DirectoryToken tokenType)
+        internal int LoadServer(byte[] buffer, out TokenType tokenType)
         {
             int length = 0;
-            tokenType = DirectoryToken.rootCancel;
+            tokenType = TokenType.rootCancel;
             bool readFraction = false;
             bool readInteger = false;
             int current = stream.ReadByte();
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 46:
                         // A leading '.' means only the fractional digits follow.
                         buffer[length++] = (byte)current;
-                        tokenType = DirectoryToken.userDataSet;
+                        tokenType = TokenType.userDataSet;
                         readFraction = true;
                         break;
                     case 43:
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case 46:
                             buffer[length++] = (byte)current;
-                            tokenType = DirectoryToken.userDataSet;
+                            tokenType = TokenType.userDataSet;
                             readFraction = true;
                             // After the '.', the integer loop ends and only digits are taken, so
                             // "1.2.3" stops before the second '.'.
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.NetStandard
         /// through tokenType and the number of bytes stored in buffer is returned. Any token with
         /// no bytes returns 0, and an unmatched ')' or '&gt;' returns -1.
         /// </summary>
-        internal int PrintCommand(byte[] buffer, out DirectoryToken tokenType)
+        internal int PrintCommand(byte[] buffer, out TokenType tokenType)
         {
             int result = 0;
             int current = 0;
@@ -623,16 +623,16 @@ namespace Mivoza.Pdf.NetStandard
                 switch (current)
                 {
                     case 91:
-                        tokenType = DirectoryToken.currentData;
+                        tokenType = TokenType.currentData;
                         return result;
                     case 93:
-                        tokenType = DirectoryToken.windowMap;
+                        tokenType = TokenType.windowMap;
                         return result;
                     case 123:
-                        tokenType = DirectoryToken.uriEnabled;
+                        tokenType = TokenType.uriEnabled;
                         return result;
                     case 125:
-                        tokenType = DirectoryToken.wrapperCount;
+                        tokenType = TokenType.wrapperCount;
                         return result;
                     case 60:
                         // A second '<' makes a dictionary opener. Otherwise the peeked byte is
@@ -640,23 +640,23 @@ namespace Mivoza.Pdf.NetStandard
                         current = stream.ReadByte();
                         if (current == 60)
                         {
-                            tokenType = DirectoryToken.pathCache;
+                            tokenType = TokenType.pathCache;
                             return result;
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                         result = CloneProject(buffer);
-                        tokenType = DirectoryToken.currentLine;
+                        tokenType = TokenType.currentLine;
                         return result;
                     case 62:
                         current = stream.ReadByte();
                         if (current == 62)
                         {
-                            tokenType = DirectoryToken.categoryID;
+                            tokenType = TokenType.categoryID;
                             return result;
                         }
                         // A single '>' is rejected. The byte read after it is consumed and not
                         // pushed back.
-                        tokenType = DirectoryToken.parentFont;
+                        tokenType = TokenType.parentFont;
                         reading = false;
                         continue;
                     case 43:
@@ -684,14 +684,14 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case 47:
                         result = LoadView(buffer);
-                        tokenType = DirectoryToken.parentPath;
+                        tokenType = TokenType.parentPath;
                         return result;
                     case 40:
                         result = ProcessVector(buffer);
-                        tokenType = DirectoryToken.currentLine;
+                        tokenType = TokenType.currentLine;
                         return result;
                     case 41:
-                        tokenType = DirectoryToken.parentFont;
+                        tokenType = TokenType.parentFont;
                         reading = false;
                         continue;
                     case 0:
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case -1:
                         {
-                            tokenType = DirectoryToken.propStoreAvailable;
+                            tokenType = TokenType.propStoreAvailable;
                             return result;
                         }
                     default:
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                 }
             }
-            tokenType = DirectoryToken.parentFont;
+            tokenType = TokenType.parentFont;
             return -1;
         }
     }

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Holds the object number given to this object in the current save pass.
     /// </summary>
-    internal class OutlineTree : Core.Cos.PdfCosObject, PcitureSettings
+    internal class IndirectCosObject : Core.Cos.PdfCosObject, IIndirectObject
     {
         private long assignedNumber;
         private int numberSaveId;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
         /// A number is assigned only once per save id. For example, with nextNumber 7 the object
         /// gets 7 and 8 is returned; a second call in the same pass returns 7 unchanged.
         /// </summary>
-        internal long DisposeBuilder(ResourceType context, long nextNumber)
+        internal long DisposeBuilder(SaveContext context, long nextNumber)
         {
             // numberSaveId starts at 0, so a context whose LoadView is 0 never assigns a number
             // here.
@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// True only on the first call for a given save id; later calls in that pass give false.
-        /// saveContext must be a ResourceType, or reading LoadView throws.
+        /// saveContext must be a SaveContext, or reading LoadView throws.
         /// </summary>
         public bool ProcessObject(object saveContext)
         {
-            var data = saveContext as ResourceType;
+            var data = saveContext as SaveContext;
             var result = writeSaveId != data.PermissionFlags;
             writeSaveId = data.PermissionFlags;
             return result;
@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.NetStandard
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public long AssignObjectNumber(object saveContext, long objectNumber)
         {
-            return this.DisposeBuilder(saveContext as ResourceType, objectNumber);
+            return this.DisposeBuilder(saveContext as SaveContext, objectNumber);
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            numberSaveId = (saveContext as ResourceType).PermissionFlags;
+            numberSaveId = (saveContext as SaveContext).PermissionFlags;
             assignedNumber = objectNumber;
             return objectNumber = objectNumber + 1;
         }
@@ -79,13 +79,13 @@ namespace Mivoza.Pdf.NetStandard
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void Write(object saveContext, long objectNumber)
         {
-            this.Save(saveContext as ResourceType, objectNumber);
+            this.Save(saveContext as SaveContext, objectNumber);
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void WriteNoCheck(object saveContext, long objectNumber)
         {
-            this.Save(saveContext as ResourceType, objectNumber);
+            this.Save(saveContext as SaveContext, objectNumber);
         }
 
         #endregion

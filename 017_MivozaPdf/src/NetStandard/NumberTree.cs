@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Inserts and finds number-tree entries keyed by int; each Nums array holds key, value pairs
 	/// in ascending key order.
 	/// </summary>
-	internal class MethodTable
+	internal class NumberTree
 	{
 		#region Private fields
 

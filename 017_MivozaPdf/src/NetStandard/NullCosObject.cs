@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Wraps any object. It is always written as the keyword "null", whatever it wraps.
     /// </summary>
-    internal class ContextList : PdfCosObject
+    internal class NullCosObject : PdfCosObject
     {
         private object wrappedObject;
 
-        internal ContextList(object value)
+        internal NullCosObject(object value)
         {
             wrappedObject = value;
         }
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override void Save(ResourceType saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
         }

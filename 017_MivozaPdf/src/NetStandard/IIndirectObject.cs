@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Number is read-only. Each AssignObjectNumber call takes a caller's object number and returns
     /// a long. The NoCheck variants share the same signatures as their counterparts.
     /// </summary>
-    internal interface PcitureSettings
+    internal interface IIndirectObject
     {
         long Number { get; }
         long AssignObjectNumber(object saveContext, long objectNumber);

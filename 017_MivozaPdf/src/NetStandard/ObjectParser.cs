@@ -8,17 +8,17 @@ using Mivoza.Pdf.Core.Security;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Parses PDF object syntax from tokens that MenuQueue pulls from the source stream. Nested
+    /// Parses PDF object syntax from tokens that Tokenizer pulls from the source stream. Nested
     /// arrays and dictionaries are read by mutual recursion between IncreaseDrive and LoadView.
     /// Every reader reports malformed input by returning null, not by throwing.
     /// </summary>
-    internal class DriveTree
+    internal class ObjectParser
     {
         /// <summary>
         /// Exposes the tokenizer so callers share its position in the source stream with this
         /// parser.
         /// </summary>
-        internal MenuQueue BatchBuildTextFile { get { return order; } }
+        internal Tokenizer BatchBuildTextFile { get { return order; } }
         /// <summary>
         /// Replaces the security handler used for strings and stream data. Objects parsed before
         /// the change keep whatever the previous handler produced.
@@ -29,19 +29,19 @@ namespace Mivoza.Pdf.NetStandard
         private PdfStream source;
 
         // token reader
-        private MenuQueue order;
+        private Tokenizer order;
 
         // security handler
         private PdfSecurityHandler crypto;
 
         // конструктор
-        internal DriveTree(PdfStream source)
+        internal ObjectParser(PdfStream source)
         {
             // сохранить поток
             this.source = source;
 
             // обработчик
-            order = new MenuQueue(source);
+            order = new Tokenizer(source);
 
             // нет расшифровывания
             crypto = new ResourceTable();
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
                 // деталь
-                DirectoryToken detail;
+                TokenType detail;
 
                 // прочитать группу
                 int result = order.PrintCommand(text, out detail);
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // An integer does not flush the held numbers, because it may be part of a
                     // reference.
-                    case DirectoryToken.rootCancel:
+                    case TokenType.rootCancel:
                     // The reference keyword also must not flush them, because it consumes both.
-                    case DirectoryToken.outputCount:
+                    case TokenType.outputCount:
                     {
                         // Any other token, including the closing bracket, first adds the held
                         // numbers so they keep their place before the new element.
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если третье число подряд
-                if (detail == DirectoryToken.rootCancel && dataSize == 2)
+                if (detail == TokenType.rootCancel && dataSize == 2)
                 {
                     // добавить число
                     array.Add(new PdfCosNumber(d1));
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (detail)
                 {
                     // если конец массива
-                    case DirectoryToken.windowMap:
+                    case TokenType.windowMap:
                     {
                         // закрыть массив
                         array.SearchPackage = false;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (detail)
                 {
                     // если число или ссылка
-                    case DirectoryToken.rootCancel:
+                    case TokenType.rootCancel:
                     {
                         // если первое число
                         if (dataSize == 0)
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если ссылка
-                    case DirectoryToken.outputCount:
+                    case TokenType.outputCount:
                     {
                         // если второе число
                         if (dataSize != 2)
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если массив
-                    case DirectoryToken.currentData:
+                    case TokenType.currentData:
                     {
                         // прочитать массив
                         PdfCosArray childrenArray = IncreaseDrive(text, objectNumber, generationNumber);
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если словарь
-                    case DirectoryToken.pathCache:
+                    case TokenType.pathCache:
                     {
                         // прочитать словарь
                         PdfCosDictionary childrenDictionary = LoadServer(text, objectNumber, generationNumber);
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если имя
-                    case DirectoryToken.parentPath:
+                    case TokenType.parentPath:
                     {
                         // положить имя
                         array.Add(PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.ProcessVector(text, 0, result)));
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если число
-                    case DirectoryToken.userDataSet:
+                    case TokenType.userDataSet:
                     {
                         // положить число
                         array.Add(new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result)));
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если строка
-                    case DirectoryToken.currentLine:
+                    case TokenType.currentLine:
                     {
                         // скопировать строку
                         byte[] buffer = new byte[result];
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если true
-                    case DirectoryToken.variableSet:
+                    case TokenType.variableSet:
                     {
                         // положить истину
                         array.Add(new PdfCosBoolean(true));
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если false
-                    case DirectoryToken.lockInstance:
+                    case TokenType.lockInstance:
                     {
                         // положить ложь
                         array.Add(new PdfCosBoolean(false));
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если null
-                    case DirectoryToken.optionsHeader:
+                    case TokenType.optionsHeader:
                     {
                         // положить null
                         array.Add(PdfCosNull.OrderTemplate);
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
                 // деталь
-                DirectoryToken detail;
+                TokenType detail;
 
                 // прочитать группу
                 int result = order.PrintCommand(text, out detail);
@@ -431,21 +431,21 @@ namespace Mivoza.Pdf.NetStandard
                     reset = false;
 
                     // если конец словаря
-                    if (detail == DirectoryToken.categoryID)
+                    if (detail == TokenType.categoryID)
                     {
                         // вывести словарь
                         return dictionary;
                     }
 
                     // если это только конец объекта
-                    if (detail == DirectoryToken.activeReason && result == 2 && text[0] == 73 && text[1] == 68)
+                    if (detail == TokenType.activeReason && result == 2 && text[0] == 73 && text[1] == 68)
                     {
                         // вывести словарь
                         return dictionary;
                     }
 
                     // если начинается не имя
-                    if (detail != DirectoryToken.parentPath)
+                    if (detail != TokenType.parentPath)
                     {
                         // вывести null
                         return null;
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.NetStandard
                     switch (detail)
                     {
                         // если массив
-                        case DirectoryToken.currentData:
+                        case TokenType.currentData:
                         {
                             // прочитать массив
                             value = IncreaseDrive(text, objectNumber, generationNumber);
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если словарь
-                        case DirectoryToken.pathCache:
+                        case TokenType.pathCache:
                         {
                             // прочитать словарь
                             value = LoadServer(text, objectNumber, generationNumber);
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если имя
-                        case DirectoryToken.parentPath:
+                        case TokenType.parentPath:
                         {
                             // получить имя
                             value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.ProcessVector(text, 0, result));
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если число
-                        case DirectoryToken.userDataSet:
+                        case TokenType.userDataSet:
                         {
                             // получить число
                             value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если строка
-                        case DirectoryToken.currentLine:
+                        case TokenType.currentLine:
                         {
                             // скопировать строку
                             byte[] buffer = new byte[result];
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если true
-                        case DirectoryToken.variableSet:
+                        case TokenType.variableSet:
                         {
                             // получить истину
                             value = new PdfCosBoolean(true);
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если false
-                        case DirectoryToken.lockInstance:
+                        case TokenType.lockInstance:
                         {
                             // получить ложь
                             value = new PdfCosBoolean(false);
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если null
-                        case DirectoryToken.optionsHeader:
+                        case TokenType.optionsHeader:
                         {
                             // получить null
                             value = PdfCosNull.OrderTemplate;
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если число или ссылка
-                        case DirectoryToken.rootCancel:
+                        case TokenType.rootCancel:
                         {
                             // сохранить число
                             long v1 = (long)PcitureLoader.ParseNumber(text, 0, result);
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             // если за числом следует конец словаря, имя или данные изображения
-                            if (detail == DirectoryToken.categoryID || detail == DirectoryToken.parentPath || (detail == DirectoryToken.activeReason && result == 2 && text[0] == 73 && text[1] == 68))
+                            if (detail == TokenType.categoryID || detail == TokenType.parentPath || (detail == TokenType.activeReason && result == 2 && text[0] == 73 && text[1] == 68))
                             {
                                 // положить число в словарь
                                 PdfCosName numberName = PdfNames.GetMatchingName("/" + currentName);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             // если ссылка
-                            else if (detail == DirectoryToken.rootCancel)
+                            else if (detail == TokenType.rootCancel)
                             {
                                 // сохранить число
                                 long v2 = (long)PcitureLoader.ParseNumber(text, 0, result);
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                                 // если ссылка
-                                if (detail == DirectoryToken.outputCount)
+                                if (detail == TokenType.outputCount)
                                 {
                                     // ссылка
                                     value = new PdfCosIndirectReference((int)v1, (int)v2);
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosObject value = null;
             // Reads one bare value outside an "obj" wrapper. Unlike the other readers, it does not
             // decrypt strings, and it never builds references.
-            DirectoryToken detail;
+            TokenType detail;
 
             // получить группу
             int result = order.PrintCommand(text, out detail);
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Nested content is parsed with object number 0 and generation 0. Any string
                 // inside an array or dictionary is therefore decrypted with those values, not with
                 // objectNumber.
-                case DirectoryToken.currentData:
+                case TokenType.currentData:
                 {
                     // прочитать массив
                     value = IncreaseDrive(text, 0L, 0);
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если словарь
-                case DirectoryToken.pathCache:
+                case TokenType.pathCache:
                 {
                     // прочитать словарь
                     Dictionary<PdfCosName, PdfCosObject> dictionary = LoadView(text, 0L, 0);
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если имя
-                case DirectoryToken.parentPath:
+                case TokenType.parentPath:
                 {
                     // получить имя
                     value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.ProcessVector(text, 0, result));
@@ -755,10 +755,10 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число
-                case DirectoryToken.rootCancel:
+                case TokenType.rootCancel:
                 // An integer token becomes a plain number here even if it would have started "a b
                 // R" elsewhere.
-                case DirectoryToken.userDataSet:
+                case TokenType.userDataSet:
                 {
                     // получить число
                     value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если строка
-                case DirectoryToken.currentLine:
+                case TokenType.currentLine:
                 {
                     // получить строку
                     value = new PdfCosString(PcitureLoader.DecodeTextString(text, 0, result));
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если true
-                case DirectoryToken.variableSet:
+                case TokenType.variableSet:
                 {
                     // получить истину
                     value = new PdfCosBoolean(true);
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если false
-                case DirectoryToken.lockInstance:
+                case TokenType.lockInstance:
                 {
                     // получить ложь
                     value = new PdfCosBoolean(false);
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если null
-                case DirectoryToken.optionsHeader:
+                case TokenType.optionsHeader:
                 {
                     // получить null
                     value = new PdfCosNull();
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfBlockStream stream = null;
 
             // получить группу
-            DirectoryToken detail;
+            TokenType detail;
             // The object number is read as an integer token and truncated to int, even though it
             // is kept in a long.
             int result = order.PrintCommand(text, out detail);
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не число
-            if (detail != DirectoryToken.rootCancel)
+            if (detail != TokenType.rootCancel)
             {
                 // вывести null
                 return null;
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не число
-            if (detail != DirectoryToken.rootCancel)
+            if (detail != TokenType.rootCancel)
             {
                 // вывести null
                 return null;
@@ -892,7 +892,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не obj
-            if (detail != DirectoryToken.currentSyncObject)
+            if (detail != TokenType.currentSyncObject)
             {
                 // вывести null
                 return null;
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (detail)
             {
                 // если массив
-                case DirectoryToken.currentData:
+                case TokenType.currentData:
                 {
                     // прочитать массив
                     value = IncreaseDrive(text, objectNumber, generationNumber);
@@ -933,7 +933,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если словарь
-                case DirectoryToken.pathCache:
+                case TokenType.pathCache:
                 {
                     // прочитать словарь
                     value = LoadServer(text, objectNumber, generationNumber);
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если имя
-                case DirectoryToken.parentPath:
+                case TokenType.parentPath:
                 {
                     // получить имя
                     value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.ProcessVector(text, 0, result));
@@ -958,7 +958,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число
-                case DirectoryToken.userDataSet:
+                case TokenType.userDataSet:
                 {
                     // получить число
                     value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
@@ -967,7 +967,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если строка
-                case DirectoryToken.currentLine:
+                case TokenType.currentLine:
                 {
                     // скопировать строку
                     byte[] buffer = new byte[result];
@@ -997,7 +997,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если true
-                case DirectoryToken.variableSet:
+                case TokenType.variableSet:
                 {
                     // получить истину
                     value = new PdfCosBoolean(true);
@@ -1006,7 +1006,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если false
-                case DirectoryToken.lockInstance:
+                case TokenType.lockInstance:
                 {
                     // получить ложь
                     value = new PdfCosBoolean(false);
@@ -1015,7 +1015,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если null
-                case DirectoryToken.optionsHeader:
+                case TokenType.optionsHeader:
                 {
                     // получить null
                     value = PdfCosNull.OrderTemplate;
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число, перед потоком
-                case DirectoryToken.rootCancel:
+                case TokenType.rootCancel:
                 {
                     // сохранить число
                     int v1 = (int)PcitureLoader.ParseNumber(text, 0, result);
@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если поток или конец объекта
-                    if (detail == DirectoryToken.currentWindow || detail == DirectoryToken.generatorPosition)
+                    if (detail == TokenType.currentWindow || detail == TokenType.generatorPosition)
                     {
                         // получить число
                         value = new PdfCosNumber(v1);
@@ -1050,7 +1050,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если ссылка
-                    else if (detail == DirectoryToken.rootCancel)
+                    else if (detail == TokenType.rootCancel)
                     {
                         // сохранить число
                         int v2 = (int)PcitureLoader.ParseNumber(text, 0, result);
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если ссылка
-                        if (detail == DirectoryToken.outputCount)
+                        if (detail == TokenType.outputCount)
                         {
                             // ссылка
                             value = new PdfCosIndirectReference(v1, v2);
@@ -1093,7 +1093,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если конец объекта
-                case DirectoryToken.generatorPosition:
+                case TokenType.generatorPosition:
                 {
                     // получить пустой объект
                     value = PdfCosNull.OrderTemplate;
@@ -1128,7 +1128,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если начинается поток
-            if (detail == DirectoryToken.currentWindow)
+            if (detail == TokenType.currentWindow)
             {
                 // начало чтения
                 int peekData = source.ReadByte();
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если конец объекта
-            else if (detail == DirectoryToken.generatorPosition)
+            else if (detail == TokenType.generatorPosition)
             {
                 // не поток
                 streamStartPosition = 0L;
