@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Core
 
         private void Write(Stream stream, byte[] id, PdfSecurityHandler securityHandler, long firstNumber, bool incremental)
         {
-            PdfSecurityHandler handler = securityHandler ?? new ResourceTable();
+            PdfSecurityHandler handler = securityHandler ?? new NullSecurityHandler();
             int pass = System.Threading.Interlocked.Increment(ref savePass);
             if (pass == 0)
             {
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Core
             }
 
             // The encryption dictionary and the trailer are never encrypted themselves.
-            saveContext.SecurityHandler = new ResourceTable();
+            saveContext.SecurityHandler = new NullSecurityHandler();
             if (encryption != null)
             {
                 encryption.WriteNoCheck(saveContext, encryption.Number);

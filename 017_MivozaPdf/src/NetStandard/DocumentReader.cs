@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void FormatSolution(string rootCancel)
         {
-            outputCount = new ResourceTable();
+            outputCount = new NullSecurityHandler();
 
             PdfCosIndirectReference openParameters = generatorPosition[0]["/Encrypt"] as PdfCosIndirectReference;
             if (openParameters != null)

@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string text = ControlStack.TestPlugin(userDataSet, userDataSet.StartsWith("/"));
 			DockingPaneContext.CheckDeployment(rootCancel, text + " ");
-			SaveContext resourceType = new SaveContext(0, rootCancel, new ResourceTable(), false);
+			SaveContext resourceType = new SaveContext(0, rootCancel, new NullSecurityHandler(), false);
 			outputCount.Save(resourceType, 0L);
 			DockingPaneContext.CheckDeployment(rootCancel, " BDC\n");
 		}

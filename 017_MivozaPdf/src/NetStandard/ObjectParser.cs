@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
             order = new Tokenizer(source);
 
             // нет расшифровывания
-            crypto = new ResourceTable();
+            crypto = new NullSecurityHandler();
         }
 
         // -------------------- рекурсивное ---------------------

@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Core.Security
     private byte[] aesSalt = new byte[] {0x73, 0x41, 0x6C, 0x54};
     private byte[] userEncryptedKey;
     private byte[] ownerEncryptedKey;
-    private XmlFileEventArgs aesCipher;
+    private AesCbcNoPaddingCipher aesCipher;
     private byte[] encryptedPermissions;
     private bool useEnhancedPasswordValidation;
-    private TextFile uriEnabled;
+    private IvRandomizer uriEnabled;
 
     /// <summary>
     /// Initializes a new instance of the PdfAesSecurityHandler class using 128 bit encryption.
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Core.Security
     {
       KeySize = 128; // default value
 
-      aesCipher = new XmlFileEventArgs();
+      aesCipher = new AesCbcNoPaddingCipher();
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Core.Security
       else
       {
         // create a file encryption key used for encrypting each object in the PDF document, 32 bytes long.
-        uriEnabled = new TextFile();
+        uriEnabled = new IvRandomizer();
 
         fileEncryptionKey = new byte[32];
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = NodeQueue.ShowPlugin(password);
+      string preparedPassword = SaslPrep.ShowPlugin(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
 
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(passwordBytes, 0, data, 0, keyLength);
       Array.Copy(salt, 0, data, keyLength, 8);
 
-      var sha = new ActivatorStack();
+      var sha = new Sha256Hash();
       byte[] hash = sha.QuotePackage(data);
 
       if (useEnhancedPasswordValidation)
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = NodeQueue.ShowPlugin(password);
+      string preparedPassword = SaslPrep.ShowPlugin(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
 
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(salt, 0, data, keyLength, 8);
       Array.Copy(userKey, 0, data, keyLength + 8, userKey.Length);
 
-      var sha = new ActivatorStack();
+      var sha = new Sha256Hash();
       byte[] hash = sha.QuotePackage(data);
 
       if (useEnhancedPasswordValidation)
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Core.Security
 
       encryptedPermissions = new byte[16];
 
-      var permissionsCipher = new AssistantEventArgs();
+      var permissionsCipher = new AesEcbCipher();
       permissionsCipher.ResolveXmlFile(true, fileKey);
 
       permissionsCipher.UpdateServer(permissions, 0, encryptedPermissions, 0);
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Core.Security
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
-      var cipher = new DialogScope(true, key, iv);
+      var cipher = new AesCbcCipher(true, key, iv);
       return cipher.BatchBuildTextFile(source);
     }
 
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Core.Security
 
         var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
-        var decipher = new DialogScope(false, key, iv);
+        var decipher = new AesCbcCipher(false, key, iv);
         try
         {
           result = decipher.BatchBuildTextFile(data);
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Core.Security
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
-      var cipher = new DialogScope(true, key, iv);
+      var cipher = new AesCbcCipher(true, key, iv);
 
       var buffer = new byte[1024];
       int numberOfBytesRead;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Core.Security
 
         var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
-        var aesDecipher = new DialogScope(false, key, iv);
+        var aesDecipher = new AesCbcCipher(false, key, iv);
 
         var buffer = new byte[1024];
         int numberOfBytesRead;
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = NodeQueue.ShowPlugin(password);
+      string preparedPassword = SaslPrep.ShowPlugin(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
 
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Core.Security
         Array.Copy(userValue, 0, block, keyLength + 8, 48);
       }
 
-      var sha = new ActivatorStack();
+      var sha = new Sha256Hash();
       byte[] hash = sha.QuotePackage(block);
 
       if (Revision == 6)
@@ -471,14 +471,14 @@ namespace Mivoza.Pdf.Core.Security
 
       var iv = new byte[16];
 
-      var keyDecipher = new XmlFileEventArgs();
+      var keyDecipher = new AesCbcNoPaddingCipher();
       keyDecipher.LoadServer(false, iv, hash);
 
       fileEncryptionKey = new byte[32];
       keyDecipher.CloneProject(key, 0, fileEncryptionKey, 0);
       keyDecipher.CloneProject(key, 16, fileEncryptionKey, 16);
 
-      var permissionsDecipher = new AssistantEventArgs();
+      var permissionsDecipher = new AesEcbCipher();
       permissionsDecipher.ResolveXmlFile(false, fileEncryptionKey);
       permissionsDecipher.UpdateServer(permissionsValue, 0, permissions, 0);
     }

@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(userEntry, 32, uvs, 0, 8);
 				Array.Copy(userEntry, 40, uks, 0, 8);
 	
-				string passwordString = NetHelper.ConvertToUTF8PasswordString(this.userPassword == null ? "" : this.userPassword);
+				string passwordString = PasswordHelper.ConvertToUTF8PasswordString(this.userPassword == null ? "" : this.userPassword);
 
 				byte[] passwordBytes = UTF8Encoding.UTF8.GetBytes(passwordString);
 
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(ownerEntry, 32, uvs, 0, 8);
 				Array.Copy(ownerEntry, 40, uks, 0, 8);
 
-				string passwordString = NetHelper.ConvertToUTF8PasswordString(this.ownerPassword == null ? "" : this.ownerPassword);
+				string passwordString = PasswordHelper.ConvertToUTF8PasswordString(this.ownerPassword == null ? "" : this.ownerPassword);
 
 				byte[] passwordBytes = UTF8Encoding.UTF8.GetBytes(passwordString);
 
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (encryption == null)
 			{
-				return new ResourceTable();
+				return new NullSecurityHandler();
 			}
 
 			byte[] userEntry;

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// AES-256 in CBC mode without padding, block by block: wraps and unwraps the file key (/UE, /OE).
     /// </summary>
-    internal class XmlFileEventArgs
+    internal class AesCbcNoPaddingCipher
     {
         private Aes aes;
         private byte[] chain;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// AES in ECB mode without padding, one block: encrypts and decrypts the /Perms entry.
     /// </summary>
-    internal class AssistantEventArgs
+    internal class AesEcbCipher
     {
         private Aes aes;
         private bool encrypt;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
     /// AES in CBC mode with PKCS#7 padding for strings and streams. Encryption writes the IV
     /// first, as PDF requires; decryption takes the IV from the caller.
     /// </summary>
-    internal class DialogScope
+    internal class AesCbcCipher
     {
         private ICryptoTransform transform;
         private bool encrypt;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool ivWritten;
         private System.IO.MemoryStream pending = new System.IO.MemoryStream();
 
-        internal DialogScope(bool rootCancel, byte[] userDataSet, byte[] outputCount)
+        internal AesCbcCipher(bool rootCancel, byte[] userDataSet, byte[] outputCount)
         {
             encrypt = rootCancel;
             iv = outputCount;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// SHA-256 of a byte array.
     /// </summary>
-    internal class ActivatorStack
+    internal class Sha256Hash
     {
         internal byte[] QuotePackage(byte[] rootCancel)
         {
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Makes initialization vectors unpredictable: the caller's bytes are mixed with random bytes.
     /// </summary>
-    internal class TextFile
+    internal class IvRandomizer
     {
         internal byte[] ExitPane(byte[] rootCancel)
         {
@@ -192,14 +192,14 @@ namespace Mivoza.Pdf.NetStandard
         internal static readonly System.Text.Encoding PasswordEncoding = System.Text.Encoding.Latin1;
     }
 
-    internal static class NetHelper
+    internal static class PasswordHelper
     {
         /// <summary>
         /// Prepares an AES-256 password (SASLprep) before it is UTF-8 encoded.
         /// </summary>
         internal static string ConvertToUTF8PasswordString(string rootCancel)
         {
-            return NodeQueue.ShowPlugin(rootCancel);
+            return SaslPrep.ShowPlugin(rootCancel);
         }
     }
 }

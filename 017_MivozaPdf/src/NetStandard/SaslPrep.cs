@@ -4,12 +4,12 @@ using System.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class NodeQueue
+    internal class SaslPrep
     {
 
         /// <summary>
         /// Prepares a password for encryption. Unassigned characters are rejected, listed
-        /// characters are removed, members of Disk.generatorPosition become spaces, then the text
+        /// characters are removed, members of SaslPrepTables.generatorPosition become spaces, then the text
         /// is normalised. After that, prohibited characters and mixed-direction text are rejected.
         /// </summary>
         internal static string ShowPlugin(string password)
@@ -21,30 +21,30 @@ namespace Mivoza.Pdf.NetStandard
             StringBuilder stringBuilder = new StringBuilder(password);
             // The unassigned check runs on the raw input, before any removal or mapping can hide
             // those characters.
-            if (Contains(stringBuilder, Disk.rootCancel))
+            if (Contains(stringBuilder, SaslPrepTables.rootCancel))
             {
                 throw new ArgumentException("Password contains unassigned codepoints.");
             }
-            RemoveAll(stringBuilder, Disk.userDataSet);
-            // Each member of Disk.generatorPosition becomes a plain space here. The prohibited
+            RemoveAll(stringBuilder, SaslPrepTables.userDataSet);
+            // Each member of SaslPrepTables.generatorPosition becomes a plain space here. The prohibited
             // check below tests the same set again after ProcessVector, so the order of these
             // steps matters.
             for (int i = 0; i < stringBuilder.Length; i++)
             {
-                if (Array.IndexOf(Disk.generatorPosition, stringBuilder[i]) != -1)
+                if (Array.IndexOf(SaslPrepTables.generatorPosition, stringBuilder[i]) != -1)
                 {
                     stringBuilder[i] = ' ';
                 }
             }
             // The prohibited and direction checks must run on the output of ProcessVector, not on
             // the mapped input, since that output is the text that gets returned.
-            stringBuilder = new StringBuilder(DriveInvoker.ProcessVector(stringBuilder.ToString()));
-            if (Contains(stringBuilder, Disk.generatorPosition) || Contains(stringBuilder, Disk.optionsHeader) || Contains(stringBuilder, Disk.currentWindow) || Contains(stringBuilder, Disk.valuesAvailable) || Contains(stringBuilder, Disk.messageMap) || Contains(stringBuilder, Disk.urlCollection) || Contains(stringBuilder, Disk.activeReason) || Contains(stringBuilder, Disk.propStoreAvailable) || Contains(stringBuilder, Disk.parentFont))
+            stringBuilder = new StringBuilder(NfkcNormalizer.ProcessVector(stringBuilder.ToString()));
+            if (Contains(stringBuilder, SaslPrepTables.generatorPosition) || Contains(stringBuilder, SaslPrepTables.optionsHeader) || Contains(stringBuilder, SaslPrepTables.currentWindow) || Contains(stringBuilder, SaslPrepTables.valuesAvailable) || Contains(stringBuilder, SaslPrepTables.messageMap) || Contains(stringBuilder, SaslPrepTables.urlCollection) || Contains(stringBuilder, SaslPrepTables.activeReason) || Contains(stringBuilder, SaslPrepTables.propStoreAvailable) || Contains(stringBuilder, SaslPrepTables.parentFont))
             {
                 throw new ArgumentException("Password contains prohibited characters.");
             }
-            bool hasRightToLeft = Contains(stringBuilder, Disk.pathCache);
-            bool hasLeftToRight = Contains(stringBuilder, Disk.categoryID);
+            bool hasRightToLeft = Contains(stringBuilder, SaslPrepTables.pathCache);
+            bool hasLeftToRight = Contains(stringBuilder, SaslPrepTables.categoryID);
             if (hasRightToLeft && hasLeftToRight)
             {
                 throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
             // Right-to-left text must both start and end with a right-to-left character. This
             // indexing assumes a non-empty result, because an empty string has no right-to-left
             // characters and never reaches this test.
-            if (hasRightToLeft && (!Contains(stringBuilder[0], Disk.pathCache) || !Contains(stringBuilder[stringBuilder.Length - 1], Disk.pathCache)))
+            if (hasRightToLeft && (!Contains(stringBuilder[0], SaslPrepTables.pathCache) || !Contains(stringBuilder[stringBuilder.Length - 1], SaslPrepTables.pathCache)))
             {
                 throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
             }

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard
 {
-    class DriveInvoker
+    class NfkcNormalizer
     {
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        CFirst.Append(OptionsInfo.rootCancel[CTenth]);
+                        CFirst.Append(CompatibilityDecompositions.rootCancel[CTenth]);
                     }
                 }
 
@@ -133,17 +133,17 @@ namespace Mivoza.Pdf.NetStandard
             int CFirst, CSecond, CThird;
 
             CFirst = 0;
-            CSecond = FunctionContext.rootCancel.Length / 2;
+            CSecond = CompatibilityDecompositionIndex.rootCancel.Length / 2;
 
             while (true)
             {
                 CThird = (CFirst + CSecond) / 2;
 
-                int CFourth = FunctionContext.rootCancel[CThird * 2];
+                int CFourth = CompatibilityDecompositionIndex.rootCancel[CThird * 2];
 
                 if (rootCancel == CFourth)
                 {
-                    return FunctionContext.rootCancel[(CThird * 2) + 1];
+                    return CompatibilityDecompositionIndex.rootCancel[(CThird * 2) + 1];
                 }
                 else
                 {
@@ -175,11 +175,11 @@ namespace Mivoza.Pdf.NetStandard
             CFirst = rootCancel >> 8;
             CSecond = rootCancel & 0xFF;
 
-            CThird = MemoryQueue.userDataSet[CFirst];
+            CThird = CombiningClassRanks.userDataSet[CFirst];
 
             if (CThird > -1)
             {
-                return (MemoryQueue.rootCancel[CThird, CSecond]);
+                return (CombiningClassRanks.rootCancel[CThird, CSecond]);
             }
 
             return (0);
@@ -246,17 +246,17 @@ namespace Mivoza.Pdf.NetStandard
         {
             int CFirst, CSecond, CThird;
             CFirst = rootCancel >> 8;
-            if (CFirst >= SymbolLoader.currentSyncObject.Length)
+            if (CFirst >= CanonicalCompositions.currentSyncObject.Length)
             {
                 return -1;
             }
-            CSecond = SymbolLoader.currentSyncObject[CFirst];
+            CSecond = CanonicalCompositions.currentSyncObject[CFirst];
             if (CSecond == -1)
             {
                 return -1;
             }
             CThird = rootCancel & 0xFF;
-            return (SymbolLoader.generatorPosition[CSecond, CThird]);
+            return (CanonicalCompositions.generatorPosition[CSecond, CThird]);
         }
 
         /// <summary>
@@ -273,30 +273,30 @@ namespace Mivoza.Pdf.NetStandard
                 return CFirst;
             }
             int CSecond = UncheckStore(rootCancel);
-            if (CSecond >= SymbolLoader.lockInstance && CSecond < SymbolLoader.fontSet)
+            if (CSecond >= CanonicalCompositions.lockInstance && CSecond < CanonicalCompositions.fontSet)
             {
-                if (userDataSet == SymbolLoader.userDataSet[CSecond - SymbolLoader.lockInstance, 0])
+                if (userDataSet == CanonicalCompositions.userDataSet[CSecond - CanonicalCompositions.lockInstance, 0])
                 {
-                    return SymbolLoader.userDataSet[CSecond - SymbolLoader.lockInstance, 1];
+                    return CanonicalCompositions.userDataSet[CSecond - CanonicalCompositions.lockInstance, 1];
                 }
                 return -1;
             }
             int CThird = UncheckStore(userDataSet);
-            if (CThird >= SymbolLoader.fontSet)
+            if (CThird >= CanonicalCompositions.fontSet)
             {
-                if (rootCancel == SymbolLoader.outputCount[CThird - SymbolLoader.fontSet, 0])
+                if (rootCancel == CanonicalCompositions.outputCount[CThird - CanonicalCompositions.fontSet, 0])
                 {
-                    return SymbolLoader.outputCount[CThird - SymbolLoader.fontSet, 1];
+                    return CanonicalCompositions.outputCount[CThird - CanonicalCompositions.fontSet, 1];
                 }
                 return -1;
             }
             if (
-            CSecond >= 0 && CSecond < SymbolLoader.variableSet
-            && CThird >= SymbolLoader.variableSet && CThird < SymbolLoader.lockInstance
+            CSecond >= 0 && CSecond < CanonicalCompositions.variableSet
+            && CThird >= CanonicalCompositions.variableSet && CThird < CanonicalCompositions.lockInstance
             )
             {
-                char[] CFifth = SymbolLoader.rootCancel[CSecond];
-                int CSixth = CThird - SymbolLoader.variableSet;
+                char[] CFifth = CanonicalCompositions.rootCancel[CSecond];
+                int CSixth = CThird - CanonicalCompositions.variableSet;
                 if (CSixth < CFifth.Length)
                 {
                     char CSeventh = CFifth[CSixth];

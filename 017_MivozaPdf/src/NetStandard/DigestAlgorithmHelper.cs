@@ -6,7 +6,7 @@ using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class QueueEditor
+    internal class DigestAlgorithmHelper
     {
         /// <summary>
         /// Maps a digest algorithm to its OID; an unknown value returns an empty string.

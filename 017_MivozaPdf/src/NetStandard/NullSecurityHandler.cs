@@ -3,9 +3,9 @@ using Mivoza.Pdf.Core.Security;
 
 namespace Mivoza.Pdf.NetStandard
 {
-  internal class ResourceTable : PdfSecurityHandler
+  internal class NullSecurityHandler : PdfSecurityHandler
   {
-    public ResourceTable()
+    public NullSecurityHandler()
     {
       // do nothing
     }

@@ -5,7 +5,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Builds, from the runtime's Unicode normalization data, the BMP tables that DriveInvoker
+    /// Builds, from the runtime's Unicode normalization data, the BMP tables that NfkcNormalizer
     /// (NFKC) reads: compatibility decompositions, combining-class ranks and canonical compositions.
     /// </summary>
     internal static class UnicodeTableBuilder
@@ -35,14 +35,14 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>
-    /// Sorted pairs (character, index into OptionsInfo.rootCancel) of the characters that have a
+    /// Sorted pairs (character, index into CompatibilityDecompositions.rootCancel) of the characters that have a
     /// compatibility decomposition; a sentinel pair ends the list.
     /// </summary>
-    internal static class FunctionContext
+    internal static class CompatibilityDecompositionIndex
     {
         internal static readonly int[] rootCancel;
 
-        static FunctionContext()
+        static CompatibilityDecompositionIndex()
         {
             List<int> pairs = new List<int>();
             List<string> decompositions = new List<string>();
@@ -60,20 +60,20 @@ namespace Mivoza.Pdf.NetStandard
             pairs.Add(0xFFFF);
             pairs.Add(-1);
             rootCancel = pairs.ToArray();
-            OptionsInfo.rootCancel = decompositions.ToArray();
+            CompatibilityDecompositions.rootCancel = decompositions.ToArray();
         }
     }
 
     /// <summary>
-    /// The compatibility decompositions indexed from FunctionContext.
+    /// The compatibility decompositions indexed from CompatibilityDecompositionIndex.
     /// </summary>
-    internal static class OptionsInfo
+    internal static class CompatibilityDecompositions
     {
         internal static string[] rootCancel;
 
-        static OptionsInfo()
+        static CompatibilityDecompositions()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(FunctionContext).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(CompatibilityDecompositionIndex).TypeHandle);
         }
     }
 
@@ -81,12 +81,12 @@ namespace Mivoza.Pdf.NetStandard
     /// Canonical combining classes as ranks (same order and equality as the Unicode classes; 0 for
     /// starters): userDataSet maps the high byte to a row of rootCancel or -1.
     /// </summary>
-    internal static class MemoryQueue
+    internal static class CombiningClassRanks
     {
         internal static readonly int[] userDataSet = new int[256];
         internal static readonly int[,] rootCancel;
 
-        static MemoryQueue()
+        static CombiningClassRanks()
         {
             List<char> marks = new List<char>();
             foreach (char c in UnicodeTableBuilder.Characters())
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
     /// characters in [0, variableSet), second characters in [variableSet, lockInstance); rootCancel
     /// holds, per first character, the composite for each second character ('\0' when none).
     /// </summary>
-    internal static class SymbolLoader
+    internal static class CanonicalCompositions
     {
         internal static readonly int[] currentSyncObject = new int[256];
         internal static readonly int[,] generatorPosition;
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
         internal static readonly char[,] userDataSet = new char[0, 2];
         internal static readonly char[,] outputCount = new char[0, 2];
 
-        static SymbolLoader()
+        static CanonicalCompositions()
         {
             Dictionary<char, int> firsts = new Dictionary<char, int>();
             Dictionary<char, int> seconds = new Dictionary<char, int>();

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     /// characters or low..high ranges. Unassigned and left-to-right characters are taken from the
     /// runtime's Unicode data.
     /// </summary>
-    internal static class Disk
+    internal static class SaslPrepTables
     {
         /// <summary>A.1 unassigned code points.</summary>
         internal static readonly char[][] rootCancel = Collect(c => CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.OtherNotAssigned);
