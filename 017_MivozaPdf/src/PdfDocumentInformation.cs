@@ -75,7 +75,7 @@ namespace Mivoza.Pdf
                 // callers must test for MinValue.
                 if (str.Length == 0) return DateTime.MinValue; 
 
-                return PcitureLoader.ParseDate(str); 
+                return StringHelper.ParseDate(str); 
             }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
                 string str = this.infoDictionary.IncreaseConnection("/ModDate", "");
                 if (str.Length == 0) return DateTime.MinValue;
 
-                return PcitureLoader.ParseDate(str);
+                return StringHelper.ParseDate(str);
             }
         }
     }

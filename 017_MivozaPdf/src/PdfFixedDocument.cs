@@ -1083,7 +1083,7 @@ namespace Mivoza.Pdf
                                     signatureData = signatureDataResized;
                                 }
 
-                                String signatureString = PcitureLoader.ToHexString(signatureData);
+                                String signatureString = StringHelper.ToHexString(signatureData);
 
                                 // The signature hex string is written starting at offset1, where
                                 // the first signed range ends, so it lands inside the unsigned gap

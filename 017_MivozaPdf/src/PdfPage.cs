@@ -328,12 +328,12 @@ namespace Mivoza.Pdf
 			envelopeStart.InternalStream = new PdfBlockStream();
 			// The existing content is wrapped in q and Q, so graphics-state changes it leaves do
 			// not leak into the layers added after it.
-			DockingPaneContext.CheckDeployment(envelopeStart.InternalStream, " q\n");
+			TokenWriter.CheckDeployment(envelopeStart.InternalStream, " q\n");
 			contents.Insert(0, envelopeStart);
 
 			PdfCosStream envelopeEnd = new PdfCosStream();
 			envelopeEnd.InternalStream = new PdfBlockStream();
-			DockingPaneContext.CheckDeployment(envelopeEnd.InternalStream, " Q\n");
+			TokenWriter.CheckDeployment(envelopeEnd.InternalStream, " Q\n");
 			contents.Add(envelopeEnd);
 
 			// The foreground layer's three streams go before the q wrapper, and the background
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf
 					annotation = this.fields.Search(annotationDictionary);
 					if (annotation == null)
 					{
-						PdfField field = ActivityEventArgs.LoadView(annotationDictionary, false);
+						PdfField field = FormFieldHelper.LoadView(annotationDictionary, false);
 						if (field.Widgets.Count > 0)
 						{
 							annotation = field.Widgets[0];
@@ -450,11 +450,11 @@ namespace Mivoza.Pdf
 			{
 				if (this.annotations[i].ViewIcon.IncreaseConnection("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = ActivityEventArgs.TestPlugin(this.annotations[i].ViewIcon);
+					PdfCosDictionary fieldDictionary = FormFieldHelper.TestPlugin(this.annotations[i].ViewIcon);
 					if (fieldDictionary != null)
 					{
 						fieldDictionary[PdfNames.AcroForm] = acroForm;
-						PdfField field = ActivityEventArgs.LoadView(fieldDictionary, true);
+						PdfField field = FormFieldHelper.LoadView(fieldDictionary, true);
 						this.annotations[i] = field.Widgets[0];
 						this.fields.Add(field);
 					}

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
                 this.metadataStream.InternalStream.SetLength(0L);
                 // The xpacket header goes ahead of the XML, which is why the writer below omits
                 // its own XML declaration.
-                Mivoza.Pdf.NetStandard.DockingPaneContext.CheckDeployment(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                Mivoza.Pdf.NetStandard.TokenWriter.CheckDeployment(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
                 System.Xml.XmlWriterSettings writerSettings = new System.Xml.XmlWriterSettings();
                 writerSettings.Encoding = System.Text.Encoding.UTF8;
                 writerSettings.Indent = true;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf
                 // The flush must come before the trailer is added, or buffered XML could land
                 // after the xpacket end marker.
                 writer.Flush();
-                Mivoza.Pdf.NetStandard.DockingPaneContext.CheckDeployment(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+                Mivoza.Pdf.NetStandard.TokenWriter.CheckDeployment(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
             }
             catch
             {
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// The dates are converted by PcitureLoader.TestPlugin before being stored as node content.
+        /// The dates are converted by StringHelper.TestPlugin before being stored as node content.
         /// </summary>
         private void UpdateXmpBasicSchema(Mivoza.Pdf.Core.Xml.XmlNode descriptionNode, Mivoza.Pdf.Core.Xml.XmlNameCache nameCache, PdfDocumentInformation documentInformation)
         {
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf
                 createDateNode.ParentNode = descriptionNode;
             }
 
-            createDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.FormatXmpDate(documentInformation.CreationDate);
+            createDateNode.Content = Mivoza.Pdf.NetStandard.StringHelper.FormatXmpDate(documentInformation.CreationDate);
             Mivoza.Pdf.Core.Xml.XmlNode modifyDateNode = descriptionNode.SelectSingleNode(new string[] { "xmp:ModifyDate" });
             if (modifyDateNode == null)
             {
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf
                 modifyDateNode.ParentNode = descriptionNode;
             }
 
-            modifyDateNode.Content = Mivoza.Pdf.NetStandard.PcitureLoader.FormatXmpDate(documentInformation.ModifyDate);
+            modifyDateNode.Content = Mivoza.Pdf.NetStandard.StringHelper.FormatXmpDate(documentInformation.ModifyDate);
         }
 
         /// <summary>

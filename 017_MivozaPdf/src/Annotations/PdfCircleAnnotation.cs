@@ -192,12 +192,12 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, width, height };
             apStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = Node.JoinToolbox(bBox, rotationValue);
+            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotationValue);
             apStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             apStream.InternalStream = new PdfBlockStream();
 
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, graphicsStateStart);
+            TokenWriter.CheckDeployment(apStream.InternalStream, graphicsStateStart);
 
             double borderWidth = BorderWidth;
             // Indexed by paintOperator: 0 leaves the path unpainted, 1 fills only, 2 strokes only,
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Annotations
                 // Both colours share doubleBuffer, so each one is written to the stream before the
                 // buffer is reused.
                 int borderSetLength = this.BorderColor.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, borderSetLength, true);
+                TokenWriter.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, borderSetLength, true);
 
                 paintOperator = 2;
             }
@@ -221,15 +221,15 @@ namespace Mivoza.Pdf.Annotations
             if (InteriorColor != null)
             {
                 int interiorSetLength = this.InteriorColor.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, interiorSetLength, false);
+                TokenWriter.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, interiorSetLength, false);
 
                 ++paintOperator;
             }
 
             if (borderWidth > 0)
             {
-                DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, borderWidth);
-                DockingPaneContext.CheckDeployment(apStream.InternalStream, "w\n");
+                TokenWriter.BatchBuildTextFile(apStream.InternalStream, borderWidth);
+                TokenWriter.CheckDeployment(apStream.InternalStream, "w\n");
             }
 
             // This is the usual Bezier control-point factor for approximating a quarter ellipse
@@ -245,26 +245,26 @@ namespace Mivoza.Pdf.Annotations
             double radiusX = (width - borderWidth) / 2 - 1;
             double radiusY = (height - borderWidth) / 2 - 1;
 
-            DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), centerY);
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, "m\n");
+            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), centerY);
+            TokenWriter.CheckDeployment(apStream.InternalStream, "m\n");
 
             // The four curves run counterclockwise from the rightmost point through top, left and
             // bottom, and end back at the start point.
-            DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), (centerY + (radiusY * kappa)), (centerX + (radiusX * kappa)), (centerY + radiusY), centerX, (centerY + radiusY));
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), (centerY + (radiusY * kappa)), (centerX + (radiusX * kappa)), (centerY + radiusY), centerX, (centerY + radiusY));
+            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
 
-            DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, (centerX - (radiusX * kappa)), centerY + radiusY, centerX - radiusX, (centerY + (radiusY * kappa)), centerX - radiusX, centerY);
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX - (radiusX * kappa)), centerY + radiusY, centerX - radiusX, (centerY + (radiusY * kappa)), centerX - radiusX, centerY);
+            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
 
-            DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, (centerX - radiusX), (centerY - (radiusY * kappa)), centerX - (radiusX * kappa), centerY - radiusY, centerX, centerY - radiusY);
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX - radiusX), (centerY - (radiusY * kappa)), centerX - (radiusX * kappa), centerY - radiusY, centerX, centerY - radiusY);
+            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
 
-            DockingPaneContext.BatchBuildTextFile(apStream.InternalStream, (centerX + (radiusX * kappa)), centerY - radiusY, centerX + radiusX, (centerY - (radiusY * kappa)), centerX + radiusX, centerY);
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + (radiusX * kappa)), centerY - radiusY, centerX + radiusX, (centerY - (radiusY * kappa)), centerX + radiusX, centerY);
+            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
 
             // When paintOperator is 0 this writes a blank line, so the path is built but never
             // painted.
-            DockingPaneContext.CheckDeployment(apStream.InternalStream, lines[paintOperator] + "\n");
+            TokenWriter.CheckDeployment(apStream.InternalStream, lines[paintOperator] + "\n");
 
             apStream.InternalStream = StreamFilters.LoadView(apStream.InternalStream);
 

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				string da = ActivityEventArgs.JoinToolbox(ViewIcon);
+				string da = FormFieldHelper.JoinToolbox(ViewIcon);
 
 				if (da != "")
 				{
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Annotations
 			string fontName = "";
 			double fontSize = 0;
 
-			string da = ActivityEventArgs.JoinToolbox(ViewIcon);
+			string da = FormFieldHelper.JoinToolbox(ViewIcon);
 
 			if (da != "")
 			{
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontName != "")
 			{
-				PdfCosDictionary fontContainer = ActivityEventArgs.BatchBuildTextFile(ViewIcon, fontName);
+				PdfCosDictionary fontContainer = FormFieldHelper.BatchBuildTextFile(ViewIcon, fontName);
 
 				if (fontContainer != null)
 				{
@@ -417,16 +417,16 @@ namespace Mivoza.Pdf.Annotations
 
 				resources[PdfNames.ExtGState] = states;
 
-				DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Opacity gs\r\n");
+				TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Opacity gs\r\n");
 			}
 
 			// The offsets come back as left, bottom, right, top and are all zero when no border is
 			// drawn. The call below uses them to get the rectangle inside the border. Example:
 			// width 100 with a border of 2 gives an inner width of 96.
 			double[] borderOffsets = DrawBorder(appearance, false);
-            Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, borderOffsets[0],
+            GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, borderOffsets[0],
                 borderOffsets[1], width - borderOffsets[0] - borderOffsets[2], height - borderOffsets[1] - borderOffsets[3], 0);
-            Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
 			
 			PdfColor ic = this.InteriorColor;
 
@@ -503,11 +503,11 @@ namespace Mivoza.Pdf.Annotations
 			}
 			font2[font.ChangeAction] = font.ClearBookmark;
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
 
 			string fontAndColor2 = BuildDefaultAppearance(font, this.TextColor);
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontAndColor2);
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontAndColor2);
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
 
 			List<string> lines = null;
 			double y = 0;
@@ -538,18 +538,18 @@ namespace Mivoza.Pdf.Annotations
 
                 // Td is relative to the previous line. The first line moves by (offsetX, y). Later
                 // lines move by (0, -size × 1.2); for example, size 10 gives -12.
-                DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
-                DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
+                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 				// Line breaks are trimmed so they are not encoded as glyphs.
 				byte[] textBytes = font.CloseTextFile(lines[i].TrimEnd('\r', '\n'), false);
 				appearance.Graphics.IncreaseDrive.InternalStream.Write(textBytes, 0, textBytes.Length);
-                DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
 
 				lastOffsetX = offsetX;
 				offsetY = -font.Size * lineGap;
 			}
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
 
 			appearance.Graphics.CompressAndClose();
 		}
@@ -576,20 +576,20 @@ namespace Mivoza.Pdf.Annotations
 					// The stroke path is inset by half the border width so that the whole stroke
 					// stays inside the box. Example: width 2 gives a path from (1, 1) to (w-1,
 					// h-1).
-					Node.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, borderWidth / 2);
-					Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, borderWidth / 2);
-					Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-					Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                    Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+					GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                    GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
 
-					Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
+					GraphicsHelper.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
 
 					int c = borderColor.Encode(doubleBuffer, 0);
-					Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
+					GraphicsHelper.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
 
-                    Node.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
+                    GraphicsHelper.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
 
-                    Node.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
+                    GraphicsHelper.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
 
 					bottomOffset = borderWidth;
 					rightOffset = borderWidth;
@@ -608,19 +608,19 @@ namespace Mivoza.Pdf.Annotations
 
             // The fill covers the whole box. It is drawn after the border, so it paints over the
             // inner half of the stroke.
-            Node.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, 0, 0);
-            Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, 0);
-            Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, height);
-            Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
-            Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, 0, 0);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, 0);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, height);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
+            GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
 
-            Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace.Name);
+            GraphicsHelper.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace.Name);
 
 			int c = interiorColor.Encode(doubleBuffer, 0);
 
-            Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
+            GraphicsHelper.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
 
-            Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
 		}
 
         #endregion // Methods.

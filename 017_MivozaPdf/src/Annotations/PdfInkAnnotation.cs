@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 			xObject[PdfNames.Resources] = resources;
 			xObject.InternalStream = new PdfBlockStream();
 
-			DockingPaneContext.CheckDeployment(xObject.InternalStream, content);
+			TokenWriter.CheckDeployment(xObject.InternalStream, content);
 
 			PdfStandardRectangle imageRectangle = this.FormatImage;
 			double imageWidth = imageRectangle.Width;
@@ -192,14 +192,14 @@ namespace Mivoza.Pdf.Annotations
 				double scaleX = imageRectangle.Width / imageWidth;
 				double scaleY = imageRectangle.Height / imageHeight;
 
-				DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-				DockingPaneContext.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
+				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+				TokenWriter.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, imageWidth, imageHeight };
 
 			xObject[PdfNames.BBox] = new PdfCosArray(bbox);
-			double[] matrix = Node.JoinToolbox(bbox, rotation);
+			double[] matrix = GraphicsHelper.JoinToolbox(bbox, rotation);
 			xObject[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			double lineWidth = this.InkWidth;
@@ -208,12 +208,12 @@ namespace Mivoza.Pdf.Annotations
 			if (this.InkColor != null && lineWidth > 0)
 			{
 				int colorNumbers = this.InkColor.Encode(doubleBuffer, 0);
-				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
+				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 
-				DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
-				DockingPaneContext.CheckDeployment(xObject.InternalStream, "w\n");
+				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
+				TokenWriter.CheckDeployment(xObject.InternalStream, "w\n");
 				// Round joins and caps make freehand strokes look smooth at corners and ends.
-				DockingPaneContext.CheckDeployment(xObject.InternalStream, "1 j 1 J\n");
+				TokenWriter.CheckDeployment(xObject.InternalStream, "1 j 1 J\n");
 
 				PdfCosArray inkList = ViewIcon[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
@@ -234,8 +234,8 @@ namespace Mivoza.Pdf.Annotations
 									double X = xyBuff[0] - imageRectangle.LLX;
 									double Y = xyBuff[1] - imageRectangle.LLY;
 
-									DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
-									DockingPaneContext.CheckDeployment(xObject.InternalStream, "m\n");
+									TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
+									TokenWriter.CheckDeployment(xObject.InternalStream, "m\n");
 								}
 
 								for (int j = 2; j < xyBuff.Length; j += 2)
@@ -243,14 +243,14 @@ namespace Mivoza.Pdf.Annotations
 									double X = xyBuff[j] - imageRectangle.LLX;
 									double Y = xyBuff[j + 1] - imageRectangle.LLY;
 
-									DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
-									DockingPaneContext.CheckDeployment(xObject.InternalStream, "l\n");
+									TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
+									TokenWriter.CheckDeployment(xObject.InternalStream, "l\n");
 								}
 								// The path is stroked only when it has at least two points, so a
 								// single point produces no mark.
 								if (xyBuff.Length > 3)
 								{
-									DockingPaneContext.CheckDeployment(xObject.InternalStream, "S\n");
+									TokenWriter.CheckDeployment(xObject.InternalStream, "S\n");
 								}
 							}
 						}

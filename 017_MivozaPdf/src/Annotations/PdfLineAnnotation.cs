@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
 
 			xObject.InternalStream = new PdfBlockStream();
 
-			DockingPaneContext.CheckDeployment(xObject.InternalStream, content);
+			TokenWriter.CheckDeployment(xObject.InternalStream, content);
 
 			PdfStandardRectangle imageRectangle = this.FormatImage;
 			double imageWidth = imageRectangle.Width;
@@ -235,14 +235,14 @@ namespace Mivoza.Pdf.Annotations
 				double scaleX = imageRectangle.Width / imageWidth;
 				double scaleY = imageRectangle.Height / imageHeight;
 
-				DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-				DockingPaneContext.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
+				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+				TokenWriter.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, imageWidth, imageHeight };
 
 			xObject[PdfNames.BBox] = new PdfCosArray(bbox);
-			double[] matrix = Node.JoinToolbox(bbox, rotation);
+			double[] matrix = GraphicsHelper.JoinToolbox(bbox, rotation);
 			xObject[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			double lineWidth = this.LineWidth;
@@ -257,21 +257,21 @@ namespace Mivoza.Pdf.Annotations
 			if (this.LineColor != null && lineWidth > 0)
 			{
 				int colorNumbers = this.LineColor.Encode(doubleBuffer, 0);
-				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
+				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 				lineCommandIndex = 2;
 			}
 
 			if (this.InteriorColor != null)
 			{
 				int colorNumbers = this.InteriorColor.Encode(doubleBuffer, 0);
-				DockingPaneContext.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, false);
+				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, false);
 				lineCommandIndex++;
 			}
 
 			if (lineWidth > 0)
 			{
-				DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
-				DockingPaneContext.CheckDeployment(xObject.InternalStream, "w\n");
+				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
+				TokenWriter.CheckDeployment(xObject.InternalStream, "w\n");
 			}
 
 			PdfCosArray linePoints = this.ViewIcon[PdfNames.L] as PdfCosArray;
@@ -289,11 +289,11 @@ namespace Mivoza.Pdf.Annotations
 					PdfPoint newPnt1 = CreateStartSymbol(xObject.InternalStream, pnt1, pnt2);
 					PdfPoint newPnt2 = CreateEndSymbol(xObject.InternalStream, pnt1, pnt2);
 
-					DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt1.X, newPnt1.Y });
-					DockingPaneContext.CheckDeployment(xObject.InternalStream, "m\n");
+					TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt1.X, newPnt1.Y });
+					TokenWriter.CheckDeployment(xObject.InternalStream, "m\n");
 
-					DockingPaneContext.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt2.X, newPnt2.Y });
-					DockingPaneContext.CheckDeployment(xObject.InternalStream, "l " + lineCommandTable[lineCommandIndex] + "\n");
+					TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt2.X, newPnt2.Y });
+					TokenWriter.CheckDeployment(xObject.InternalStream, "l " + lineCommandTable[lineCommandIndex] + "\n");
 				}
 			}
 
@@ -378,16 +378,16 @@ namespace Mivoza.Pdf.Annotations
 			double x3 = x2 + (pieceLength / 2 * Math.Sin(coefficient));
 			double y3 = y2 + (pieceLength / 2 * Math.Cos(coefficient));
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { x1, y1 });
-			DockingPaneContext.CheckDeployment(xObjectStream, "m ");
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X, pt.Y });
-			DockingPaneContext.CheckDeployment(xObjectStream, "l ");
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { x3, y3 });
-			DockingPaneContext.CheckDeployment(xObjectStream, "l ");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { x1, y1 });
+			TokenWriter.CheckDeployment(xObjectStream, "m ");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X, pt.Y });
+			TokenWriter.CheckDeployment(xObjectStream, "l ");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { x3, y3 });
+			TokenWriter.CheckDeployment(xObjectStream, "l ");
 
 			if (!open)
 			{
-				DockingPaneContext.CheckDeployment(xObjectStream, "h ");
+				TokenWriter.CheckDeployment(xObjectStream, "h ");
 			}
 
 			if (!open)
@@ -416,20 +416,20 @@ namespace Mivoza.Pdf.Annotations
 			// cubic Bézier curve.
 			double kappa = 0.552299976348877;
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y });
-			DockingPaneContext.CheckDeployment(xObjectStream, "m\n");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y });
+			TokenWriter.CheckDeployment(xObjectStream, "m\n");
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y + pieceLength * kappa, pt.X + pieceLength * kappa, pt.Y + pieceLength, pt.X, pt.Y + pieceLength });
-			DockingPaneContext.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y + pieceLength * kappa, pt.X + pieceLength * kappa, pt.Y + pieceLength, pt.X, pt.Y + pieceLength });
+			TokenWriter.CheckDeployment(xObjectStream, "c\n");
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength * kappa, pt.Y + pieceLength, pt.X - pieceLength, pt.Y + pieceLength * kappa, pt.X - pieceLength, pt.Y });
-			DockingPaneContext.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength * kappa, pt.Y + pieceLength, pt.X - pieceLength, pt.Y + pieceLength * kappa, pt.X - pieceLength, pt.Y });
+			TokenWriter.CheckDeployment(xObjectStream, "c\n");
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength, pt.Y - pieceLength * kappa, pt.X - pieceLength * kappa, pt.Y - pieceLength, pt.X, pt.Y - pieceLength });
-			DockingPaneContext.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength, pt.Y - pieceLength * kappa, pt.X - pieceLength * kappa, pt.Y - pieceLength, pt.X, pt.Y - pieceLength });
+			TokenWriter.CheckDeployment(xObjectStream, "c\n");
 
-			DockingPaneContext.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength * kappa, pt.Y - pieceLength, pt.X + pieceLength, pt.Y - pieceLength * kappa, pt.X + pieceLength, pt.Y });
-			DockingPaneContext.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength * kappa, pt.Y - pieceLength, pt.X + pieceLength, pt.Y - pieceLength * kappa, pt.X + pieceLength, pt.Y });
+			TokenWriter.CheckDeployment(xObjectStream, "c\n");
 
 			return new PdfPoint(x2, y2);
 		}

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
             }
             double[] bBox = { 0, 0, w, h };
             aPStream[PdfNames.BBox] = new PdfCosArray(bBox);
-            double[] matrix = Node.JoinToolbox(bBox, rotation);
+            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotation);
             aPStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             aPStream.InternalStream = new PdfBlockStream();
             double wd = BorderWidth;
@@ -198,13 +198,13 @@ namespace Mivoza.Pdf.Annotations
             if (BorderColor != null && wd > 0)
             {
                 int count = BorderColor.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
-                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd });
-                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "w\n");
+                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
+                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd });
+                TokenWriter.CheckDeployment(aPStream.InternalStream, "w\n");
                 // The rectangle is inset by half the line width so the stroke stays inside the
                 // box, e.g. width 2 on a 100x20 box gives 1 1 98 18.
-                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd / 2, wd / 2, w - wd, h - wd });
-                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "re S\n");
+                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd / 2, wd / 2, w - wd, h - wd });
+                TokenWriter.CheckDeployment(aPStream.InternalStream, "re S\n");
             }
             // The content is compressed, which is why the Flate filter entry is set on the stream
             // afterwards.

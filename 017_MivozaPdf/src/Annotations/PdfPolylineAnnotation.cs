@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Annotations
 
             aPStream[PdfNames.Resources] = resources;
             aPStream.InternalStream = new PdfBlockStream();
-            DockingPaneContext.CheckDeployment(aPStream.InternalStream, extGState);
+            TokenWriter.CheckDeployment(aPStream.InternalStream, extGState);
 
             PdfStandardRectangle r = FormatImage;
 
@@ -146,13 +146,13 @@ namespace Mivoza.Pdf.Annotations
                 // 100 = 2 and sy = 100 / 200 = 0.5.
                 sx = r.Width / w;
                 sy = r.Height / h;
-                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { sy, 0, 0, sx });
-                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "0 0 cm\n");
+                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { sy, 0, 0, sx });
+                TokenWriter.CheckDeployment(aPStream.InternalStream, "0 0 cm\n");
             }
 
             double[] bBox = { 0, 0, w, h };
             aPStream[PdfNames.BBox] = new PdfCosArray(bBox);
-            double[] matrix = Node.JoinToolbox(bBox, rotation);
+            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotation);
             aPStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             double lineWidth = LineWidth;
             // Paint operator chosen by index: 0 none, 1 fill, 2 stroke, 3 fill and stroke.
@@ -164,14 +164,14 @@ namespace Mivoza.Pdf.Annotations
             if (LineColor != null && lineWidth > 0)
             {
                 int count = LineColor.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
+                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
                 opIndex = 2;
             }
 
             if (InteriorColor != null)
             {
                 int count = InteriorColor.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, false);
+                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, false);
                 opIndex++;
             }
 
@@ -179,8 +179,8 @@ namespace Mivoza.Pdf.Annotations
             // width in the content.
             if (lineWidth > 0)
             {
-                DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { lineWidth });
-                DockingPaneContext.CheckDeployment(aPStream.InternalStream, "w\n");
+                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { lineWidth });
+                TokenWriter.CheckDeployment(aPStream.InternalStream, "w\n");
             }
 
             PdfCosArray vertices = ViewIcon[PdfNames.Vertices] as PdfCosArray;
@@ -195,8 +195,8 @@ namespace Mivoza.Pdf.Annotations
                         // corner into form space.
                         double x = points[0] - r.LLX;
                         double y = points[1] - r.LLY;
-                        DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
-                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, "m\n");
+                        TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
+                        TokenWriter.CheckDeployment(aPStream.InternalStream, "m\n");
                     }
                     // Points are read in x, y pairs; an odd trailing value would index past the
                     // end.
@@ -205,8 +205,8 @@ namespace Mivoza.Pdf.Annotations
                         double x = points[i] - r.LLX;
                         double y = points[i + 1] - r.LLY;
 
-                        DockingPaneContext.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
-                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, "l\n");
+                        TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
+                        TokenWriter.CheckDeployment(aPStream.InternalStream, "l\n");
                     }
 
                     // Painting needs at least two points, so a single vertex produces only a move
@@ -216,11 +216,11 @@ namespace Mivoza.Pdf.Annotations
                         // Only a polygon closes its path back to the first vertex before painting.
                         if (this.annotationType == PdfAnnotationType.Polygon)
                         {
-                            DockingPaneContext.CheckDeployment(aPStream.InternalStream, "h ");
+                            TokenWriter.CheckDeployment(aPStream.InternalStream, "h ");
                         }
                         // With index 0, meaning neither stroke nor fill, the path is ended with no
                         // paint operator and nothing shows.
-                        DockingPaneContext.CheckDeployment(aPStream.InternalStream, ops[opIndex] + "\n");
+                        TokenWriter.CheckDeployment(aPStream.InternalStream, ops[opIndex] + "\n");
                     }
                 }
             }

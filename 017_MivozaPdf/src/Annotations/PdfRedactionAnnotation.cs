@@ -195,13 +195,13 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] tm = Node.JoinToolbox(bbox, rotation);
+            double[] tm = GraphicsHelper.JoinToolbox(bbox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(tm);
 
             cosStream.InternalStream = new PdfBlockStream();
 
             PdfBlockStream cosStreamData = (PdfBlockStream)cosStream.InternalStream;
-            DockingPaneContext.CheckDeployment(cosStreamData, code);
+            TokenWriter.CheckDeployment(cosStreamData, code);
 
             double borderWidth = BorderWidth;
 
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Annotations
             if (color != null && borderWidth > 0)
             {
                 int len = color.Encode(doubleBuffer, 0);
-                DockingPaneContext.ShowPlugin(cosStreamData, doubleBuffer, 0, len, true);
+                TokenWriter.ShowPlugin(cosStreamData, doubleBuffer, 0, len, true);
                 operatorIndex = 2;
             }
 
             if (borderWidth > 0)
             {
-                DockingPaneContext.BatchBuildTextFile(cosStreamData, new double[] { borderWidth });
-                DockingPaneContext.CheckDeployment(cosStreamData, "w\n");
+                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth });
+                TokenWriter.CheckDeployment(cosStreamData, "w\n");
             }
 
             // The rectangle is inset by half the line width so the stroke stays inside the box.
             // With width 2 on a 100x50 box this gives 1 1 98 48.
-            DockingPaneContext.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-            DockingPaneContext.CheckDeployment(cosStreamData, "re\n");
-            DockingPaneContext.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
+            TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+            TokenWriter.CheckDeployment(cosStreamData, "re\n");
+            TokenWriter.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
 
             cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] tm = Node.JoinToolbox(bbox, rotation);
+            double[] tm = GraphicsHelper.JoinToolbox(bbox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(tm);
 
             PdfBlockStream cosStreamData = (PdfBlockStream)(cosStream.InternalStream = new PdfBlockStream());
@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.Annotations
 
                 // The form is stretched to the box, e.g. a 50-wide form in a 100-wide box gives an
                 // x scale of 2. A form of zero width or height would make this divide by zero.
-                DockingPaneContext.BatchBuildTextFile(cosStreamData, new double[] { width / this.form.Width, 0, 0, height / this.form.Height, 0, 0 });
-                DockingPaneContext.CheckDeployment(cosStreamData, " cm\n/OverlayAppearance Do");
+                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { width / this.form.Width, 0, 0, height / this.form.Height, 0, 0 });
+                TokenWriter.CheckDeployment(cosStreamData, " cm\n/OverlayAppearance Do");
             }
             else
             {
@@ -310,15 +310,15 @@ namespace Mivoza.Pdf.Annotations
                 if (color != null)
                 {
                     int len = color.Encode(doubleBuffer, 0);
-                    DockingPaneContext.ShowPlugin(cosStreamData, doubleBuffer, 0, len, false); //non-stroking operator
+                    TokenWriter.ShowPlugin(cosStreamData, doubleBuffer, 0, len, false); //non-stroking operator
                     // With an interior color the index becomes 1 (fill). Without one the path is
                     // built but not painted.
                     operatorIndex++;
                 }
 
-                DockingPaneContext.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-                DockingPaneContext.CheckDeployment(cosStreamData, "re\n");
-                DockingPaneContext.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
+                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+                TokenWriter.CheckDeployment(cosStreamData, "re\n");
+                TokenWriter.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
             }
 
             cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);

@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.Annotations
 
 			contentStream.InternalStream = new PdfBlockStream();
 
-			DockingPaneContext.CheckDeployment(contentStream.InternalStream, streamStart);
+			TokenWriter.CheckDeployment(contentStream.InternalStream, streamStart);
 
 			// The outline colour is always written, with black as the default. It comes before the
 			// icon path so the path's stroke and fill operators use it.
 			int i = this.OutlineColor.Encode(doubleBuffer, 0);
-			DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, true);
+			TokenWriter.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, true);
 
 			// With no interior colour, the icon's filled areas keep whatever fill colour is
 			// current, unless the icon string sets one itself.
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				i = InteriorColor.Encode(doubleBuffer, 0);
 
-				DockingPaneContext.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, false);
+				TokenWriter.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, false);
 			}
 
 			// Matching is exact and case-sensitive. An unknown or empty name matches no case, so
@@ -111,49 +111,49 @@ namespace Mivoza.Pdf.Annotations
 			switch (IconName)
 			{
 				case "Check":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, checkIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, checkIcon);
 					break;
 				case "Circle":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, circleIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, circleIcon);
 					break;
 				case "Comment":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, commentIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, commentIcon);
 					break;
 				case "Cross":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, crossIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, crossIcon);
 					break;
 				case "Help":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, helpIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, helpIcon);
 					break;
 				case "Insert":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, insertIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, insertIcon);
 					break;
 				case "Key":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, keyIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, keyIcon);
 					break;
 				case "NewParagraph":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, newParagraphIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, newParagraphIcon);
 					break;
 				case "Note":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, noteIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, noteIcon);
 					break;
 				case "Paragraph":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, paragraphIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, paragraphIcon);
 					break;
 				case "RightArrow":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, rightArrowIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, rightArrowIcon);
 					break;
 				case "RightPointer":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, rightPointerIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, rightPointerIcon);
 					break;
 				case "Star":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, starIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, starIcon);
 					break;
 				case "UpArrow":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, upArrowIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, upArrowIcon);
 					break;
 				case "UpLeftArrow":
-					DockingPaneContext.CheckDeployment(contentStream.InternalStream, upLeftArrowIcon);
+					TokenWriter.CheckDeployment(contentStream.InternalStream, upLeftArrowIcon);
 					break;
 			}
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Annotations
 				// The name is read with "/" as the default. Substring(1) drops the leading slash,
 				// so a missing /Name gives an empty string, which matches no icon.
 				string nme = ViewIcon.IncreaseConnection("/Name", "/").Substring(1);
-				return ControlStack.IncreaseDrive(nme);
+				return SyntaxHelper.IncreaseDrive(nme);
 			}
 		}
 

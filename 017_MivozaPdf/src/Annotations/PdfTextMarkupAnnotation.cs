@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
 
             appearanceStream[PdfNames.BBox] = new PdfCosArray(bBox2);
 
-            double[] matrix = Node.JoinToolbox(bBox2, rotation);
+            double[] matrix = GraphicsHelper.JoinToolbox(bBox2, rotation);
 
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The gs operator is written first so the blend or opacity applies to everything drawn
             // after it; it is empty when no graphics state was added.
-            DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, extGStateName);
+            TokenWriter.CheckDeployment(appearanceStream.InternalStream, extGStateName);
 
             PdfColor color = TextMarkupColor;
 
@@ -201,35 +201,35 @@ namespace Mivoza.Pdf.Annotations
                     case PdfTextMarkupAnnotationType.Highlight:
                         // The last argument selects fill colour here and stroke colour for the
                         // line-based types below.
-                        DockingPaneContext.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "0 0 ");
-                        DockingPaneContext.BatchBuildTextFile(appearanceStream.InternalStream, width, height);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "re f");
+                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0 ");
+                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width, height);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "re f");
                         break;
                     case PdfTextMarkupAnnotationType.Underline:
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "1 w ");
-                        DockingPaneContext.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "1 w ");
+                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
                         // The underline is a 1-unit line at y = 0.5, so it sits fully inside the
                         // bottom of the box.
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "0 0.5 m ");
-                        DockingPaneContext.BatchBuildTextFile(appearanceStream.InternalStream, width);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "0.5 l S");
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0.5 m ");
+                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0.5 l S");
                         break;
                     case PdfTextMarkupAnnotationType.StrikeOut:
-                        DockingPaneContext.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "0 ");
+                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 ");
                         // The strike-out line runs at half height; for a height of 12 it is drawn
                         // at y = 6.
-                        DockingPaneContext.BatchBuildTextFile(appearanceStream.InternalStream, height / 2);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "m ");
-                        DockingPaneContext.BatchBuildTextFile(appearanceStream.InternalStream, width, height / 2);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, " l S");
+                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, height / 2);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "m ");
+                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width, height / 2);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, " l S");
                         break;
                     case PdfTextMarkupAnnotationType.Squiggly:
                         const double segmentSize = 2;
 
-                        DockingPaneContext.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "0 0 m ");
+                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0 m ");
 
                         bool isTop = true;
 
@@ -237,12 +237,12 @@ namespace Mivoza.Pdf.Annotations
                         // it visits x = 2, 4, 6 and stops short of the right edge.
                         for (double i = segmentSize; i < width; i += segmentSize)
                         {
-                            DockingPaneContext.BatchBuildTextFile(appearanceStream.InternalStream, i, isTop ? segmentSize : 0d);
-                            DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "l ");
+                            TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, i, isTop ? segmentSize : 0d);
+                            TokenWriter.CheckDeployment(appearanceStream.InternalStream, "l ");
                             isTop = !isTop;
                         }
 
-                        DockingPaneContext.CheckDeployment(appearanceStream.InternalStream, "S");
+                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "S");
                         break;
                 }
             }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         internal virtual void QuotePackage()
         {
-            IncreaseDrive[PdfNames.M] = new PdfCosString(PcitureLoader.FormatPdfDate(DateTime.Now));
+            IncreaseDrive[PdfNames.M] = new PdfCosString(StringHelper.FormatPdfDate(DateTime.Now));
         }
     }
 

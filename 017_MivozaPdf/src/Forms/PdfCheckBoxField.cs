@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Forms
             if (fromDocument)
             {
                 name = fieldName;
-                ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
+                ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
             }
 
             AddWidgets();

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Forms
                             continue;
 
                         // get export value from appearance first.
-                        exportValue = ControlStack.IncreaseDrive(key.Substring(1));
+                        exportValue = SyntaxHelper.IncreaseDrive(key.Substring(1));
 
                         // if got index, find export value for radio button widget.
                         // Opt array can be located in widget or widget parent (field).
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Forms
                 string ret = "";
 
                 if (m_index == -1)
-                    ret = "/" + ControlStack.TestPlugin(ExportValue);
+                    ret = "/" + SyntaxHelper.TestPlugin(ExportValue);
                 else
                     ret = "/" + m_index.ToString();
 
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Forms
                         // value turn on together, and every other widget in the field turns off.
                         if (widget.ExportValue == this.ExportValue)
                         {
-                            widget.AppearanceState = ControlStack.IncreaseDrive(widget.CheckedStateName);
+                            widget.AppearanceState = SyntaxHelper.IncreaseDrive(widget.CheckedStateName);
                             parent[PdfNames.V] = new PdfCosName(widget.AppearanceState);
                         }
                         else
@@ -296,14 +296,14 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// State keys are re-encoded through ControlStack.TestPlugin so they match the keys written
+        /// State keys are re-encoded through SyntaxHelper.TestPlugin so they match the keys written
         /// into the appearance dictionary; for example "/1" becomes "/" plus the encoded "1".
         /// </summary>
         private void SetStateAppearance(string sectionType, string state, PdfAnnotationAppearance pdfAnnotationAppearance)
         {
             // get state key.
             state = state.Substring(1);
-            state = ControlStack.TestPlugin(state);
+            state = SyntaxHelper.TestPlugin(state);
             state = "/" + state;
 
             // A null appearance removes that state's stream, and removes the whole section once it
@@ -501,86 +501,86 @@ namespace Mivoza.Pdf.Forms
                 int inComponentCount = color.Encode(this.doubleBuffer, 0);
 
                 // set color spaces and colors.
-                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
-                Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
-                Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
-                Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
 
                 switch (this.CheckStyle)
                 {
                     case PdfCheckStyle.Check:
                         // translate to the upper left corner
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to check
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
 
                         // translate
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
 
                         // flip vertically
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string checkCommand = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
-                        DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, checkCommand);
+                        TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, checkCommand);
                         break;
 
                     case PdfCheckStyle.Circle:
-                        Node.ShowComponent(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.ShowComponent(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
                         break;
 
                     case PdfCheckStyle.Cross:
                         // set line width.
-                        Node.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, 1);
+                        GraphicsHelper.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, 1);
 
                         // first diagonal
-                        Node.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
+                        GraphicsHelper.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
 
                         // second diagonal
-                        Node.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
+                        GraphicsHelper.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
 
                         // apply
-                        Node.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
                         break;
 
                     case PdfCheckStyle.Diamond:
                         // move
-                        Node.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
 
                         // line
-                        Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
 
                         // line
-                        Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
 
                         // line
-                        Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
 
                         // apply
-                        Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
                         break;
 
                     case PdfCheckStyle.Square:
-                        Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
                         break;
 
                     case PdfCheckStyle.Star:
                         // translate
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to star
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
 
                         // translate
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
 
                         // flip vertically
-                        Node.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string startCommand = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-                        DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, startCommand);
+                        TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, startCommand);
                         break;
 
                     default:

@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Forms
                 double[] bb = DrawBorder(appearance, false);
 
                 // set clipping path
-                Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
-                Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+                GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
+                GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
 
                 // draw the selected item only when a font and a selection are set.
                 if ((this.Font != null) && (ComboBoxField.SelectedIndex != -1))
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
                     resource[PdfNames.ProcSet] = procSet;
 
                     // begin bound.
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
 
                     // set text setting.
                     string command = BuildDefaultAppearance(appearanceAppearanceFont, this.TextColor);
@@ -150,10 +150,10 @@ namespace Mivoza.Pdf.Forms
                         appearanceAppearanceFont.Size = 0;
                     }
 
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, command);
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, command);
 
                     // end line.
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
 
                     // calculate text coordinate.
                     double sx = height - appearanceAppearanceFont.ExitFunction;
@@ -167,16 +167,16 @@ namespace Mivoza.Pdf.Forms
                     double sy = System.Math.Max(bb[0] * 2, 2);
 
                     // move to drawing location
-                    DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { sy, sx });
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                    TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { sy, sx });
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 
                     // draw text.
                     byte[] textBytes = appearanceAppearanceFont.CloseTextFile(commandpackage, false);
                     appearance.Graphics.IncreaseDrive.InternalStream.Write(textBytes, 0, textBytes.Length);
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
 
                     // end text
-                    DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+                    TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
                 }
 
                 // compress appearance stream.

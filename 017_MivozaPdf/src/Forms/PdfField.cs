@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Forms
 						position = widgets[0].Page.Annotations.IndexOf(widgets[0]);
 					}
 				}
-				PdfCosDictionary mergedField = ActivityEventArgs.ShowPlugin(dictionary);
+				PdfCosDictionary mergedField = FormFieldHelper.ShowPlugin(dictionary);
 				if (mergedField != null)
 				{
 					widgets[0].ViewIcon = mergedField;

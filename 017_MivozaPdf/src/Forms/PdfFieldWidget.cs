@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Forms
                 PdfColor color = null;
                 // The default appearance string is scanned from the end so the last colour
                 // operator wins.
-                string da = ActivityEventArgs.JoinToolbox(this.ViewIcon);
+                string da = FormFieldHelper.JoinToolbox(this.ViewIcon);
                 if (da != "")
                 {
                     string[] parts = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Forms
             base.RemoveContext();
             string fontDictionaryName = "";
             double fontSize = 0;
-            string da = ActivityEventArgs.JoinToolbox(this.ViewIcon);
+            string da = FormFieldHelper.JoinToolbox(this.ViewIcon);
             if (da != "")
             {
                 string[] parts = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Forms
             // Without a font name in /DA the font stays null.
             if (fontDictionaryName != "")
             {
-                PdfCosDictionary resourcesDictionary = ActivityEventArgs.BatchBuildTextFile(this.ViewIcon, fontDictionaryName);
+                PdfCosDictionary resourcesDictionary = FormFieldHelper.BatchBuildTextFile(this.ViewIcon, fontDictionaryName);
                 if (resourcesDictionary != null)
                 {
                     this.font = PdfFont.AllocateMenu(resourcesDictionary);
@@ -462,17 +462,17 @@ namespace Mivoza.Pdf.Forms
 
                 // Fills the whole appearance box with the background colour; nothing is drawn when
                 // /BG is absent.
-                Node.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, 0, 0);
-                Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, 0);
-                Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, height);
-                Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
+                GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, 0, 0);
+                GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, 0);
+                GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, height);
+                GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
 
-                Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
-                Node.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace.Name);
+                GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+                GraphicsHelper.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace.Name);
 
                 int colorComponentsCount = backgroundColor.Encode(doubleBuffer, 0);
-                Node.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
-                Node.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                GraphicsHelper.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, backgroundColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
+                GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
             }
         }
 
@@ -493,20 +493,20 @@ namespace Mivoza.Pdf.Forms
                     double h = appearance.Height;
                     // The stroke path is inset by half the width so the full line stays inside the
                     // box, e.g. width 2 on a 100 by 20 box runs from 1,1 to 99,19.
-                    Node.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, borderWidth / 2);
-                    Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, w - borderWidth / 2, borderWidth / 2);
-                    Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, w - borderWidth / 2, h - borderWidth / 2);
-                    Node.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, h - borderWidth / 2);
+                    GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, borderWidth / 2);
+                    GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, w - borderWidth / 2, borderWidth / 2);
+                    GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, w - borderWidth / 2, h - borderWidth / 2);
+                    GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, h - borderWidth / 2);
 
-                    Node.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
-                    Node.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
+                    GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+                    GraphicsHelper.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
 
                     int colorComponentsCount = borderColor.Encode(doubleBuffer, 0);
-                    Node.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
+                    GraphicsHelper.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
 
-                    Node.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
+                    GraphicsHelper.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
 
-                    Node.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
+                    GraphicsHelper.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
                     // The returned insets are left, top, right, bottom, each the full border
                     // width, or all zero when no border is drawn.
                     left = borderWidth;

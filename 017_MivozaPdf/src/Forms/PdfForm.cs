@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.Forms
                         // under the existing terminal dictionary.
                         if (loop + 1 == widgetTree.Count)
                         {
-                            ActivityEventArgs.ShowPlugin(lastDict);
+                            FormFieldHelper.ShowPlugin(lastDict);
 
-                            ActivityEventArgs.ShowPlugin(widgetTree[loop]);
+                            FormFieldHelper.ShowPlugin(widgetTree[loop]);
 
                             PdfCosArray array = lastDict[PdfNames.Kids] as PdfCosArray;
                             PdfCosArray kidsArray = widgetTree[loop][PdfNames.Kids] as PdfCosArray;
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
 
             if (fields != null)
             {
-                ActivityEventArgs.IncreaseDrive(fields, mFields);
+                FormFieldHelper.IncreaseDrive(fields, mFields);
             }
 
 

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
             if (originalCreation)
             {
                 this.name = name;
-                ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
+                ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
             }
 
             AddWidgets();

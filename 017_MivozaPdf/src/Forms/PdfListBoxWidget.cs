@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Forms
             // Margins are ordered left, bottom, right, top, as their use in the clip below shows.
             double[] margins = DrawBorder(appearance, false);
 
-            Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream,
+            GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream,
                 margins[0], margins[1], x - margins[0] - margins[2], y - margins[1] - margins[3], 0.0);
-            Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
 
             // Without a font only the background and border are drawn, with no text or /DA.
             if (Font == null)
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\n");
 
             //highlight the selected items
             int[] selectedItems = ListBoxField.SelectedIndexes;
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
 
             string fontStyle = BuildDefaultAppearance(Font, TextColor);
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontStyle);
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontStyle);
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
 
             //Item printing begin here
             double ypos = fontYPos;
@@ -201,21 +201,21 @@ namespace Mivoza.Pdf.Forms
             // down one row each time.
             for (int loop = firstShown; loop <= lastShown; ++loop)
             {
-                DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { xpos, ypos });
-                DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { xpos, ypos });
+                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 
                 byte[] output = Font.CloseTextFile(ListBoxField.Items[loop].Name, false);
 
                 appearance.Graphics.IncreaseDrive.InternalStream.Write(output, 0, output.Length);
 
-                DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
 
                 xpos = 0.0;
                 ypos = -Font.Size * lineSpacing;
             }
 
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
-            DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "EMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "EMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Forms
 				// Only a field that can have kids takes its name and its activator from the
 				// dictionary.
 				this.name = name;
-				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
 			}
 
 			AddWidgets();
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Forms
 			// The returned insets are left, bottom, right, top, and the next call uses the area
 			// inside them.
 			var width = DrawBorder(yAppearance, appearanceState == "/D");
-			Node.SearchPackage(yAppearance.Graphics.IncreaseDrive.InternalStream,
+			GraphicsHelper.SearchPackage(yAppearance.Graphics.IncreaseDrive.InternalStream,
 				width[0], width[1],
 				rectInternalW - width[0] - width[2],
 				rectInternalH - width[1] - width[3], 0);
-			Node.JoinToolbar(yAppearance.Graphics.IncreaseDrive.InternalStream);
+			GraphicsHelper.JoinToolbar(yAppearance.Graphics.IncreaseDrive.InternalStream);
 
 			var caption = Caption;
 			// The background and border are still drawn when there is no font or caption; only the
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Forms
 			procSets.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSets;
 
-			DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
+			TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
 
 			var fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			// here applies rule: text size equals rectangle size (style.size = 0)
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
 				captionFont.Size = 10;
 				fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			}
-			DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, fontCommand + "\n");
+			TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, fontCommand + "\n");
 
 			// calculate text position
 			var posy = (rectInternalH - Font.ExitFunction) / 2;
@@ -414,14 +414,14 @@ namespace Mivoza.Pdf.Forms
 			// IconOnly draws no text; every other layout, including overlay, writes the caption.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				DockingPaneContext.BatchBuildTextFile(yAppearance.Graphics.IncreaseDrive.InternalStream, new double[] { posx, posy });
-				DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+				TokenWriter.BatchBuildTextFile(yAppearance.Graphics.IncreaseDrive.InternalStream, new double[] { posx, posy });
+				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 
 				var textCommand = captionFont.CloseTextFile(caption, false);
 				yAppearance.Graphics.IncreaseDrive.InternalStream.Write(textCommand, 0, textCommand.Length);
 
-				DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
-				DockingPaneContext.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
+				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
 			}
 
 			// Compresses the content stream and closes drawing, so nothing can be added to this

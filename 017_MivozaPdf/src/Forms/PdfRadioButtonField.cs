@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Forms
 			if (fieldCanHaveKids)
 			{
 				this.name = name;
-				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
 			}
 
 			AddWidgets();

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (fieldCanHaveKids)
 			{
-				ParentCosDictionary = ActivityEventArgs.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
 			}
 
 			// get signature value dictionary

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The signing time line comes from the /M entry and is formatted with the
                 // invariant culture, so the output does not vary with the machine's locale.
-                d3 = string.Format(CultureInfo.InvariantCulture, "{0}", PcitureLoader.ParseDate(signingTime.Value));
+                d3 = string.Format(CultureInfo.InvariantCulture, "{0}", StringHelper.ParseDate(signingTime.Value));
             }
 
             double d0Width = font.GeneratePackage(d0);

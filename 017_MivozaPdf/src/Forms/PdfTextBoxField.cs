@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Forms
             if (isKid)
             {
                 this.name = name;
-                ParentCosDictionary = NCas.ActivityEventArgs.LoadServer(CosDictionary);
+                ParentCosDictionary = NCas.FormFieldHelper.LoadServer(CosDictionary);
                 ParentCosDictionary[PdfNames.Parent] = cosDictionary[PdfNames.AcroForm];
             }
 

@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Forms
             // to the area inside them.
             double[] rect = DrawBorder(appearance, false);
 
-            NCas.Node.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
-            NCas.Node.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            NCas.GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
+            NCas.GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
             #endregion
 
             #region border comb
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Forms
             resourceDictionary[PdfNames.ProcSet] = procSet;
 
             {
-                NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
 
                 String at = BuildDefaultAppearance(font, TextColor);
 
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Forms
                     at = BuildDefaultAppearance(font, TextColor);                    
                 }
 
-                NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, at);
-                NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, at);
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
 
                 bool isXFA = (Field.Form != null) ? Field.Form.CosDictionary[PdfNames.XFA] != null : false;
 
@@ -351,12 +351,12 @@ namespace Mivoza.Pdf.Forms
 
                         // Td moves relative to the previous line start, so the previous x is
                         // subtracted to reach an absolute margin.
-                        NCas.DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { leftMargin - tmpContentX, leading });
-                        NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { leftMargin - tmpContentX, leading });
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 
                         byte[] bytesEx = font.CloseTextFile(lineList[i].TrimEnd(new char[] { '\r', '\n' }), false);
                         appearance.Graphics.IncreaseDrive.InternalStream.Write(bytesEx, 0, bytesEx.Length);
-                        NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
 
                         tmpContentX = leftMargin;
                         // Each later line moves down by 1.2 times the font size.
@@ -390,12 +390,12 @@ namespace Mivoza.Pdf.Forms
                         // the previous character's position.
                         double jump = (initposition + i) * combWidth + (combWidth - width0) / 2;
                         double newjump = jump - lastlong;
-                        NCas.DockingPaneContext.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { newjump, leading });
-                        NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { newjump, leading });
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
 
                         byte[] by = font.CloseTextFile(contentText.Substring(i, 1), false);
                         appearance.Graphics.IncreaseDrive.InternalStream.Write(by, 0, by.Length);
-                        NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
 
                         lastlong = jump;
                         // After the first character, later characters stay on the same baseline.
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
             }
             #endregion
             // Closes the text object and the /Tx marked-content section opened above.
-            NCas.DockingPaneContext.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+            NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

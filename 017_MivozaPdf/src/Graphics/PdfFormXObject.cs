@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             graphics = new PdfGraphics(this);
             graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
             graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-            Node.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+            GraphicsHelper.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
         }
 
         ///<summary>
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
             graphics = new PdfGraphics(this);
             graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
             graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-            Node.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+            GraphicsHelper.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
             PdfImageOrientation g = rootCancel.Orientation;
             rootCancel.Orientation = PdfImageOrientation.TopLeft;
             switch (g)

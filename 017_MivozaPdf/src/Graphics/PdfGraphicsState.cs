@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Graphics
 					// operator always follows it.
 					if (!pen.Color.ColorSpace.Equals(strokeColorSpace))
 					{
-						Node.ResolveXmlFile(stream, colorSpaceName);
+						GraphicsHelper.ResolveXmlFile(stream, colorSpaceName);
 					}
 					strokeColor = pen.Color.ColorComponents;
 					strokeColorSpace = pen.Color.ColorSpace;
@@ -345,32 +345,32 @@ namespace Mivoza.Pdf.Graphics
 					// with paint components only when the pattern is uncolored.
 					if (patternName == null)
 					{
-						Node.UncheckConnection(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+						GraphicsHelper.UncheckConnection(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
 					}
 					else if (paintColor == null)
 					{
-						Node.UpdateServer(stream, strokeColorSpace, patternName, null, 0, 0);
+						GraphicsHelper.UpdateServer(stream, strokeColorSpace, patternName, null, 0, 0);
 					}
 					else
 					{
-						Node.UpdateServer(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
+						GraphicsHelper.UpdateServer(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
 					}
 				}
 			}
 			if (pen.Width != lineWidth)
 			{
 				lineWidth = pen.Width;
-				Node.EditActivator(stream, lineWidth);
+				GraphicsHelper.EditActivator(stream, lineWidth);
 			}
 			if (pen.LineCap != lineCap)
 			{
 				lineCap = pen.LineCap;
-				Node.ExitFunction(stream, (int)lineCap);
+				GraphicsHelper.ExitFunction(stream, (int)lineCap);
 			}
 			if (pen.LineJoin != lineJoin)
 			{
 				lineJoin = pen.LineJoin;
-				Node.ReplaceSelection(stream, (int)lineJoin);
+				GraphicsHelper.ReplaceSelection(stream, (int)lineJoin);
 			}
 			// Dash arrays are compared by reference, so an equal but distinct array is written
 			// again. The array is cloned so later changes to the pen do not alter this state.
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				dashPhase = pen.DashOffset;
 				dashPattern = ((pen.DashPattern != null) ? ((double[])pen.DashPattern.Clone()) : null);
-				Node.SortDockingPane(stream, dashPattern, dashPhase);
+				GraphicsHelper.SortDockingPane(stream, dashPattern, dashPhase);
 			}
 		}
 
@@ -423,21 +423,21 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (!brush.Color.ColorSpace.Equals(fillColorSpace))
 					{
-						Node.DetachProject(stream, colorSpaceName);
+						GraphicsHelper.DetachProject(stream, colorSpaceName);
 					}
 					fillColor = brush.Color.ColorComponents;
 					fillColorSpace = brush.Color.ColorSpace;
 					if (patternName == null)
 					{
-						Node.PrintGroup(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+						GraphicsHelper.PrintGroup(stream, fillColorSpace, fillColor, 0, fillColor.Length);
 					}
 					else if (paintColor == null)
 					{
-						Node.ClearBookmark(stream, fillColorSpace, patternName, null, 0, 0);
+						GraphicsHelper.ClearBookmark(stream, fillColorSpace, patternName, null, 0, 0);
 					}
 					else
 					{
-						Node.ClearBookmark(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
+						GraphicsHelper.ClearBookmark(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
 					}
 				}
 			}

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics
 			suffixStream.Buffered = true;
 			// The suffix ends with the restore operator, to pair with the save written to the
 			// prefix.
-			DockingPaneContext.CheckDeployment(suffixStream.InternalStream, " Q\n");
+			TokenWriter.CheckDeployment(suffixStream.InternalStream, " Q\n");
 		}
 
 		/// <summary>
@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Graphics
 		{
 			prefixStream.InternalStream.Position = 0L;
 			prefixStream.InternalStream.SetLength(0L);
-			DockingPaneContext.CheckDeployment(prefixStream.InternalStream, " q\n");
+			TokenWriter.CheckDeployment(prefixStream.InternalStream, " q\n");
 			int rotation = (graphicsContainer as PdfPage).Rotation;
-			Node.BatchBuildFile(prefixStream.InternalStream, clipPath.LLX, clipPath.LLY, clipPath.URX, clipPath.URY, rotation);
+			GraphicsHelper.BatchBuildFile(prefixStream.InternalStream, clipPath.LLX, clipPath.LLY, clipPath.URX, clipPath.URY, rotation);
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
-                string name = ControlStack.IncreaseDrive(pdfCosDictionary.IncreaseConnection("/FontName", "/").Substring(1));
+                string name = SyntaxHelper.IncreaseDrive(pdfCosDictionary.IncreaseConnection("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (pdfCosArray == null)
                 {

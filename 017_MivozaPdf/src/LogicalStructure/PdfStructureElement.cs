@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					sType = sType.Substring(1);
 				}
 
-				sType = ControlStack.IncreaseDrive(sType);
+				sType = SyntaxHelper.IncreaseDrive(sType);
 
 				return sType;
 			}

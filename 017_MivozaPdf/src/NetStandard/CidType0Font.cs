@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fontDescriptor != null)
 			{
-				string fontName = ControlStack.IncreaseDrive(fontDescriptor.IncreaseConnection("/FontName", "/").Substring(1));
+				string fontName = SyntaxHelper.IncreaseDrive(fontDescriptor.IncreaseConnection("/FontName", "/").Substring(1));
 
 				PdfCosArray fontBBoxArray = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 

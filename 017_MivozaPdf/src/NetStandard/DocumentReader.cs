@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long objectNumber = (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
 
-                    pageDict = DatabaseService.ClonePageDictionary(pageDict);
+                    pageDict = PageDictionaryCloner.ClonePageDictionary(pageDict);
 
                     (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
                     OpenVector(pageDict, true);
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.NetStandard
             int readLength = rootCancel.Read(pathCache, 0, 1024);
 
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
-            int signatureOffset = ControlStack.ShowPlugin(pathCache, 0, signature);
+            int signatureOffset = SyntaxHelper.ShowPlugin(pathCache, 0, signature);
             if (signatureOffset >= 0)
             {
                 variableSet = WinAnsiTableEncoding.ReplaceResource.ProcessVector(pathCache, signatureOffset + 5, 3);
@@ -1167,10 +1167,10 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int chunkIndex = readLength - startXrefKey.Length; chunkIndex >= 0; chunkIndex--)
                 {
-                    if (ControlStack.CheckDeployment(chunk, chunkIndex, startXrefKey, 0, startXrefKey.Length))
+                    if (SyntaxHelper.CheckDeployment(chunk, chunkIndex, startXrefKey, 0, startXrefKey.Length))
                     {
                         chunkIndex += 9;
-                        while (chunkIndex < readLength && ControlStack.JoinToolbox(chunk[chunkIndex]))
+                        while (chunkIndex < readLength && SyntaxHelper.JoinToolbox(chunk[chunkIndex]))
                         {
                             chunkIndex++;
                         }
@@ -1181,7 +1181,7 @@ namespace Mivoza.Pdf.NetStandard
                             chunkIndex++;
                         }
 
-                        xrefOffset = (long)PcitureLoader.ParseNumber(chunk, number, chunkIndex - number);
+                        xrefOffset = (long)StringHelper.ParseNumber(chunk, number, chunkIndex - number);
                         break;
                     }
                 }
@@ -1232,7 +1232,7 @@ namespace Mivoza.Pdf.NetStandard
 
             int b = this.rootCancel.ReadByte();
 
-            while (ControlStack.JoinToolbox(b))
+            while (SyntaxHelper.JoinToolbox(b))
             {
                 b = this.rootCancel.ReadByte();
             }
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.NetStandard
 
             int length = this.rootCancel.ReadLine(rootCancel);
 
-            if (ControlStack.ShowPlugin(rootCancel, 0, xref) == -1)
+            if (SyntaxHelper.ShowPlugin(rootCancel, 0, xref) == -1)
                 return false;
 
             int nextChar;
@@ -1286,14 +1286,14 @@ namespace Mivoza.Pdf.NetStandard
                 if (tokenType != 0)
                     return false;
 
-                int startObjNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
+                int startObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
                 length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
-                int lastObjNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
+                int lastObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
                 if (startObjNumber < 0 || lastObjNumber < 0 || (long)startObjNumber + lastObjNumber > int.MaxValue)
                     return false;
@@ -1308,7 +1308,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (tokenType != 0)
                         return false;
 
-                    long objectOffset = (long)PcitureLoader.ParseNumber(rootCancel, 0, length);
+                    long objectOffset = (long)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read generation number
                     length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
@@ -1316,7 +1316,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (tokenType != 0)
                         return false;
 
-                    int genNumber = (int)PcitureLoader.ParseNumber(rootCancel, 0, length);
+                    int genNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read in-use keyword
                     length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
@@ -1543,11 +1543,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
                 if (tokenType == 0)
-                    objectNumbers[index] = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
+                    objectNumbers[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
 
                 length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
                 if (tokenType == 0)
-                    objectOffsets[index] = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
+                    objectOffsets[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
             }
 
             for (int index = 0; index < count; index++)
@@ -1830,7 +1830,7 @@ namespace Mivoza.Pdf.NetStandard
 
             byte[] mpdfHeader = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
 
-            signatureOffset = ControlStack.ShowPlugin(pathCache, 0, mpdfHeader);
+            signatureOffset = SyntaxHelper.ShowPlugin(pathCache, 0, mpdfHeader);
             if (signatureOffset >= 0)
             {
                 this.rootCancel.Position = fileOffset + signatureOffset + 8;
@@ -1861,7 +1861,7 @@ namespace Mivoza.Pdf.NetStandard
                     objNumber = objGenNumber;
 
                     objOffsetLast = objOffsetPrev;
-                    objGenNumber = (int)PcitureLoader.ParseNumber(pathCache, 0, length);
+                    objGenNumber = (int)StringHelper.ParseNumber(pathCache, 0, length);
                 }
 
                 if (enumTokenType == TokenType.currentSyncObject)
@@ -2025,7 +2025,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         int bytesRead = this.rootCancel.Read(pathCache, 0, keywordLength);
 
-                        while (!ControlStack.CheckDeployment(pathCache, 0, streamKeyword, 0, keywordLength) && !ControlStack.CheckDeployment(pathCache, 0, objectKeyword, 0, keywordLength))
+                        while (!SyntaxHelper.CheckDeployment(pathCache, 0, streamKeyword, 0, keywordLength) && !SyntaxHelper.CheckDeployment(pathCache, 0, objectKeyword, 0, keywordLength))
                         {
                             nextChar = this.rootCancel.ReadByte();
                             if (nextChar == -1)

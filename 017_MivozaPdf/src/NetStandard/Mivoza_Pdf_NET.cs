@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             break;
           }
-          else if (!ControlStack.JoinToolbox(readed))
+          else if (!SyntaxHelper.JoinToolbox(readed))
             break;
         }
       }
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             break;
           }
-          else if (!ControlStack.JoinToolbox(readed))
+          else if (!SyntaxHelper.JoinToolbox(readed))
             break;
         }
       }

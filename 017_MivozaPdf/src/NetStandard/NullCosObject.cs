@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "null");
         }
     }
 }

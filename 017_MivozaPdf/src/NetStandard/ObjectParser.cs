@@ -193,14 +193,14 @@ namespace Mivoza.Pdf.NetStandard
                         if (dataSize == 0)
                         {
                             // получить число
-                            d1 = (int)PcitureLoader.ParseNumber(text, 0, result);
+                            d1 = (int)StringHelper.ParseNumber(text, 0, result);
                         }
 
                         // если второе число
                         if (dataSize == 1)
                         {
                             // получить число
-                            d2 = (int)PcitureLoader.ParseNumber(text, 0, result);
+                            d2 = (int)StringHelper.ParseNumber(text, 0, result);
                         }
 
                         // увеличить
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.userDataSet:
                     {
                         // положить число
-                        array.Add(new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result)));
+                        array.Add(new PdfCosNumber(StringHelper.ParseNumber(text, 0, result)));
 
                         // userDataSet numbers are stored without the int cast used for integer
                         // tokens.
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // положить строку
-                        PdfCosString stringData = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
+                        PdfCosString stringData = new PdfCosString(StringHelper.DecodeTextString(buffer, 0, buffer.Length));
                         // BinaryValue keeps the decrypted raw bytes next to the converted string.
                         // A null decryption result was replaced with an empty array, so this is
                         // never null.
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.userDataSet:
                         {
                             // получить число
-                            value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
+                            value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
 
                             break;
                         }
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (buffer != null)
                             {
                                 // получить строку
-                                value = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
+                                value = new PdfCosString(StringHelper.DecodeTextString(buffer, 0, buffer.Length));
 
                                 // установить бинарное представление
                                 (value as PdfCosString).BinaryValue = buffer;
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.rootCancel:
                         {
                             // сохранить число
-                            long v1 = (long)PcitureLoader.ParseNumber(text, 0, result);
+                            long v1 = (long)StringHelper.ParseNumber(text, 0, result);
 
                             // получить группу
                             result = order.PrintCommand(text, out detail);
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.NetStandard
                             else if (detail == TokenType.rootCancel)
                             {
                                 // сохранить число
-                                long v2 = (long)PcitureLoader.ParseNumber(text, 0, result);
+                                long v2 = (long)StringHelper.ParseNumber(text, 0, result);
 
                                 // получить группу
                                 result = order.PrintCommand(text, out detail);
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.userDataSet:
                 {
                     // получить число
-                    value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
+                    value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
 
                     // Only the dictionary branch records objectNumber on the result.
                     break;
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.currentLine:
                 {
                     // получить строку
-                    value = new PdfCosString(PcitureLoader.DecodeTextString(text, 0, result));
+                    value = new PdfCosString(StringHelper.DecodeTextString(text, 0, result));
 
                     // The string is converted straight from the token bytes, without decryption
                     // and without BinaryValue.
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить номер
-            objectNumber = (int)PcitureLoader.ParseNumber(text, 0, result);
+            objectNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
             result = order.PrintCommand(text, out detail);
@@ -879,7 +879,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить номер
-            generationNumber = (int)PcitureLoader.ParseNumber(text, 0, result);
+            generationNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
             result = order.PrintCommand(text, out detail);
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.userDataSet:
                 {
                     // получить число
-                    value = new PdfCosNumber(PcitureLoader.ParseNumber(text, 0, result));
+                    value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
 
                     break;
                 }
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (buffer != null)
                     {
                         // получить строку
-                        value = new PdfCosString(PcitureLoader.DecodeTextString(buffer, 0, buffer.Length));
+                        value = new PdfCosString(StringHelper.DecodeTextString(buffer, 0, buffer.Length));
 
                         // установить бинарное представление
                         (value as PdfCosString).BinaryValue = buffer;
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.rootCancel:
                 {
                     // сохранить число
-                    int v1 = (int)PcitureLoader.ParseNumber(text, 0, result);
+                    int v1 = (int)StringHelper.ParseNumber(text, 0, result);
 
                     // получить группу
                     result = order.PrintCommand(text, out detail);
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.NetStandard
                     else if (detail == TokenType.rootCancel)
                     {
                         // сохранить число
-                        int v2 = (int)PcitureLoader.ParseNumber(text, 0, result);
+                        int v2 = (int)StringHelper.ParseNumber(text, 0, result);
 
                         // получить группу
                         result = order.PrintCommand(text, out detail);

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (dictionary[PdfNames.Contents] is PdfCosString pdfCosString)
             {
-                string binaryValue = PcitureLoader.ToHexString(pdfCosString.BinaryValue);
+                string binaryValue = StringHelper.ToHexString(pdfCosString.BinaryValue);
                 this[PdfNames.Contents] = new PdfCosRawString(binaryValue);
             }
         }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
             SaveContext saveContext = saveContextObj as SaveContext;
 
             // Write object to PDF.
-            String hexZeroes = PcitureLoader.ToHexString(new byte[len]);
+            String hexZeroes = StringHelper.ToHexString(new byte[len]);
             this[PdfNames.Contents] = new PdfCosRawString(hexZeroes);
             // Reserves fixed space for ByteRange, to be overwritten in place after the offsets are
             // known.
@@ -58,22 +58,22 @@ namespace Mivoza.Pdf.NetStandard
             // Writes without the checks in the base Save, so the signature dictionary is written
             // on every save.
             saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
-            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, this.ExitPane);
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 obj\n");
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "<<\n");
+            TokenWriter.TestPlugin(saveContext.EncryptedKey, this.ExitPane);
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 obj\n");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "<<\n");
 
             // Keys and values are written on the same line, separated by one space.
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in FormatEditor)
             {
                 if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
                 {
-                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
-                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.ExitPane);
-                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R\n");
+                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
+                    TokenWriter.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.ExitPane);
+                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R\n");
                     continue;
                 }
 
-                DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
+                TokenWriter.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
 
                 if( keyValuePair.Key.Equals( PdfNames.ByteRange ) )
                 {
@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ">>");
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "\nendobj\r\n");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, ">>");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "\nendobj\r\n");
         }
     }
 

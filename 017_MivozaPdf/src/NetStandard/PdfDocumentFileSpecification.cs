@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.stream[PdfNames.Params] = paramsDictionary;
                 }
 
-                paramsDictionary[PdfNames.CreationDate] = new PdfCosString(PcitureLoader.FormatPdfDate(value));
+                paramsDictionary[PdfNames.CreationDate] = new PdfCosString(StringHelper.FormatPdfDate(value));
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.stream[PdfNames.Params] = paramsDictionary;
                 }
 
-                paramsDictionary[PdfNames.ModDate] = new PdfCosString(PcitureLoader.FormatPdfDate(value));
+                paramsDictionary[PdfNames.ModDate] = new PdfCosString(StringHelper.FormatPdfDate(value));
             }
         }
     }

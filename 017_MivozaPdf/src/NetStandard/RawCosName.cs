@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
         internal override void Save (SaveContext saveContext, long objectNumber)
         {
             // Writes value as it is, without the processing in PdfCosName.Save.
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, value);
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, value);
         }
     }
 }

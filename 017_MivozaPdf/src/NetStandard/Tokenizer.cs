@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Skips bytes that ControlStack.JoinToolbox accepts. The first rejected byte is pushed
+        /// Skips bytes that SyntaxHelper.JoinToolbox accepts. The first rejected byte is pushed
         /// back so the next read sees it, but nothing is pushed back at end of stream.
         /// </summary>
         internal void TestPlugin()
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 current = stream.ReadByte();
-                isWhiteSpace = ControlStack.JoinToolbox(current);
+                isWhiteSpace = SyntaxHelper.JoinToolbox(current);
             }
             while (isWhiteSpace);
             if (current != -1)

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case TokenType.rootCancel:
                     case TokenType.userDataSet:
-                        double number = PcitureLoader.ParseNumber(buffer, 0, length);
+                        double number = StringHelper.ParseNumber(buffer, 0, length);
                         item = new DataItem(DataItemType.Number, number);
                         this.operations.Add(item);
                         break;

@@ -324,22 +324,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "[");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "[");
             for (int i = 0; i < this.items.Count; i++)
             {
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, new long[] { dictionary.ExitPane });
-                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R ");
+                    TokenWriter.TestPlugin(saveContext.EncryptedKey, new long[] { dictionary.ExitPane });
+                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R ");
                 }
                 else
                 {
                     this.items[i].Save(saveContext, objectNumber);
-                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, " ");
+                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, " ");
                 }
             }
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "]");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "]");
         }
 
         /// <summary>

@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void AddMemory( SaveContext saveContext, long objectNumber )
         {
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "<<");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "<<");
             CopyConnection(saveContext, objectNumber);
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ">>");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, ">>");
         }
 
         internal void CopyConnection( SaveContext saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
-                DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ControlStack.TestPlugin(keyValuePair.Key.Value, true));
+                TokenWriter.CheckDeployment(saveContext.EncryptedKey, SyntaxHelper.TestPlugin(keyValuePair.Key.Value, true));
                 // A space (byte 32) separates the key from its value.
                 saveContext.EncryptedKey.WriteByte(32);
                 // Indirect objects are written as a reference, never inline, so a shared object is
                 // written only once.
                 if (keyValuePair.Value is IIndirectObject pdfCosContainer)
                 {
-                    DockingPaneContext.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.Number);
-                    DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "0 R");
+                    TokenWriter.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.Number);
+                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R");
                 }
                 else
                 {

@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core.Cos
             // Records the byte offset of the object under its number before any bytes are written.
             saveContext.XrefOffsets[assignedNumber] = saveContext.EncryptedKey.Position;
 
-            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, assignedNumber);
+            TokenWriter.TestPlugin(saveContext.EncryptedKey, assignedNumber);
             saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
             // The body is written with the assigned number as the owning object number.
             base.Save(saveContext, assignedNumber);

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save ( SaveContext saveContext, long objectNumber )
         {
-            DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, "null");
+            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "null");
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
 			// Writes the text exactly as stored, without parentheses or escaping.
-			DockingPaneContext.CheckDeployment(saveContext.EncryptedKey, ToString());
+			TokenWriter.CheckDeployment(saveContext.EncryptedKey, ToString());
 		}
 		#endregion
 	}

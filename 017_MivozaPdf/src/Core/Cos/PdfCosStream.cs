@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Core.Cos
             // written.
             saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
 
-            DockingPaneContext.TestPlugin(saveContext.EncryptedKey, new long[] { this.ExitPane });
+            TokenWriter.TestPlugin(saveContext.EncryptedKey, new long[] { this.ExitPane });
             saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
             AddMemory(saveContext, this.ExitPane);
 

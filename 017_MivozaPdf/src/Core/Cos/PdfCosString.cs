@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
             // Binary value wins over text when both exist.
-            byte[] stringBytes = PcitureLoader.EncodeTextString(_value);
+            byte[] stringBytes = StringHelper.EncodeTextString(_value);
 
 			if (_binaryValue != null)
 			{

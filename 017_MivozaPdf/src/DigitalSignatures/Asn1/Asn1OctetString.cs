@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
 
 		public override string ToString()
 		{
-			string text = PcitureLoader.ToHexString(value);
+			string text = StringHelper.ToHexString(value);
 
 			if (text != string.Empty)
 			{

@@ -50,8 +50,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			bool is_height_percents = false;
 			// A missing or zero width falls back to the viewBox extent below; a percentage width
 			// is taken as a fraction of that extent.
-			double concurrency = ViewContext.BatchBuildFile( rootCancel, currentLine.GetName("width"), 0, out is_width_percents );
-			double bitmapChild = ViewContext.BatchBuildFile( rootCancel, currentLine.GetName("height"), 0, out is_height_percents );
+			double concurrency = SvgAttributeHelper.BatchBuildFile( rootCancel, currentLine.GetName("width"), 0, out is_width_percents );
+			double bitmapChild = SvgAttributeHelper.BatchBuildFile( rootCancel, currentLine.GetName("height"), 0, out is_height_percents );
 			string viewbox_string = "";
 			bool viewbox_exists = rootCancel.Attributes.TryGetValue( currentLine.GetName("viewBox"), out viewbox_string );
 			if ( viewbox_string != null )
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfCosArray bbox = new PdfCosArray(new double[]{ 0, 0, concurrency, bitmapChild } );
 				base.contentStreamContainer[ PdfNames.BBox ] = bbox;
 				this.Graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-				Mivoza.Pdf.NetStandard.Node.BatchBuildFile( this.Graphics.IncreaseDrive.InternalStream, 0, 0, concurrency, bitmapChild,0 );
+				Mivoza.Pdf.NetStandard.GraphicsHelper.BatchBuildFile( this.Graphics.IncreaseDrive.InternalStream, 0, 0, concurrency, bitmapChild,0 );
 				PdfGraphics graphics = this.Graphics;
 				PdfSize original_size = new PdfSize( concurrency, bitmapChild );
 				// When a usable viewBox exists, content is drawn into a nested form sized to the
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
                 // A use element is replaced by the node it references. If the lookup returns null,
                 // the element is skipped entirely.
-                userDataSet = Mivoza.Pdf.NetStandard.ViewContext.ShowPlugin( userDataSet, currentLine.GetName("xlink:href"));
+                userDataSet = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ShowPlugin( userDataSet, currentLine.GetName("xlink:href"));
 			}
 			if ( userDataSet != null )
 			{
@@ -308,12 +308,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void UncheckBitmap( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
 			rootCancel.SaveGraphicsState();
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.ViewContext.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
 			if ( pdfMatrix != null )
 			{
 				rootCancel.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
-			XmlNode clip_path = Mivoza.Pdf.NetStandard.ViewContext.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+			XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
 			if ( clip_path != null )
 			{
 				FreeAssistant( rootCancel, userDataSet, clip_path );
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void ReplaceActivity( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
 			rootCancel.SaveGraphicsState();
-            XmlNode clip_path = Mivoza.Pdf.NetStandard.ViewContext.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+            XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
 			if ( clip_path != null )
 			{
 				FreeAssistant( rootCancel, userDataSet, clip_path );
@@ -346,8 +346,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private PdfSize FormatEditor( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-            double concurrency = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("width"), 0 );
-            double bitmapChild = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0 );
+            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("width"), 0 );
+            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0 );
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, concurrency, bitmapChild );
 			rootCancel.SetClip( pdfPath );
@@ -519,34 +519,34 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void OpenVector( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
 		{
 			bool x_percents = false;
-            double click = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents);
+            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents);
 			if ( x_percents )
 			{
 				click = click * outputCount.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
 				y = y * outputCount.Height / 100;
 			}
 			bool width_percents = false;
-            double concurrency = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile ( userDataSet, currentLine.GetName("width"), 0, out width_percents );
+            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile ( userDataSet, currentLine.GetName("width"), 0, out width_percents );
 			if ( width_percents )
 			{
 				concurrency = concurrency * outputCount.Width / 100;
 			}
 			bool height_percents = false;
-            double bitmapChild = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0, out height_percents );
+            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0, out height_percents );
 			if ( height_percents )
 			{
 				bitmapChild = bitmapChild * outputCount.Height / 100;
 			}
-            double startBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
+            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
+            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
 			PdfPen activePath = null;
 			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( click, y, concurrency, bitmapChild ), out activePath, out nextPath );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( click, y, concurrency, bitmapChild ), out activePath, out nextPath );
 			// A rectangle with a zero or negative width or height draws nothing, but the pen and
 			// brush are still resolved first.
 			if ( concurrency > 0 && bitmapChild > 0 )
@@ -592,12 +592,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void SelectQueue( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-            double x = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
-            double r = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("r"), 0 );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
+            double r = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("r"), 0 );
 			PdfPen activePath = null;
 			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out activePath, out nextPath );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out activePath, out nextPath );
 			if ( r > 0 )
 			{
 				// The bounding square is passed as its top-left corner and diameter. Example:
@@ -618,13 +618,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void OpenAssembly( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-            double x = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
-            double startBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
+            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
+            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
 			PdfPen foundProductPath = null;
 			PdfBrush endProductPath = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - startBlock, y - endBlock, 2 * startBlock, 2 * endBlock ), out foundProductPath, out endProductPath );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - startBlock, y - endBlock, 2 * startBlock, 2 * endBlock ), out foundProductPath, out endProductPath );
 			// Only rx is checked, so an ellipse whose ry is zero is still drawn.
 			if ( startBlock > 0 )
 			{
@@ -644,10 +644,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void ViewIcon( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-            double startBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("x1"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("y1"), 0 );
-            double foundProduct = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("x2"), 0 );
-            double endProduct = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("y2"), 0 );
+            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x1"), 0 );
+            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y1"), 0 );
+            double foundProduct = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x2"), 0 );
+            double endProduct = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y2"), 0 );
 			// The line's bounding box is normalised to minimum and maximum values so that paint
 			// sizing never sees a negative width or height.
 			double foundBlock = Math.Min( startBlock, foundProduct );
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			double endProduct2 = Math.Max( endBlock, endProduct );
 			PdfPen activePath = null;
 			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( foundBlock, foundProduct2, endBlock2 - foundBlock, endProduct2 - foundProduct2 ), out activePath, out nextPath );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( foundBlock, foundProduct2, endBlock2 - foundBlock, endProduct2 - foundProduct2 ), out activePath, out nextPath );
 			rootCancel.DrawLine( activePath, startBlock, endBlock, foundProduct, endProduct );
 		}
 
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath.CloneProject, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath.CloneProject, out line_pen, out fill_brush );
 			rootCancel.DrawPath( line_pen, fill_brush, pdfPath );
 		}
 
@@ -725,25 +725,25 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void UpdateOutline( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-            string strOpacity = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("stroke-opacity"));
+            string strOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("stroke-opacity"));
 			double opacity = 1;
 			// The opacity is only parsed when the attribute is present; a percentage value is
 			// divided by 100, so "50%" gives 0.5.
 			if ( strOpacity.Length > 0 )
 			{
 				bool isRelative = false;
-                opacity = Mivoza.Pdf.NetStandard.ViewContext.OpenRegistry( strOpacity, opacity, out isRelative );
+                opacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( strOpacity, opacity, out isRelative );
 				if ( isRelative )
 				{
 					opacity /= 100;
 				}
 			}
-            string text2 = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("fill-opacity"));
+            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("fill-opacity"));
 			double opacity2 = 1;
 			if ( text2.Length > 0 )
 			{
 				bool isRelative = false;
-                opacity2 = Mivoza.Pdf.NetStandard.ViewContext.OpenRegistry( text2, opacity2, out isRelative );
+                opacity2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( text2, opacity2, out isRelative );
 				if ( isRelative )
 				{
 					opacity2 /= 100;
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			HideXmlFile( pdfPath2, text3 );
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath2.CloneProject, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath2.CloneProject, out line_pen, out fill_brush );
 			if ( extendedGraphicsState != null )
 			{
 				rootCancel.SaveGraphicsState();
@@ -1151,14 +1151,14 @@ namespace Mivoza.Pdf.Graphics.Svg
                                 toArray.X = rootCancel.ProcessVector.X + toArray.X;
                                 toArray.Y = rootCancel.ProcessVector.Y + toArray.Y;
                             }
-                            points_array = Mivoza.Pdf.NetStandard.ViewContext.CloseTextFile(rootCancel.ProcessVector, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
+                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(rootCancel.ProcessVector, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
                             x = points_array[2]-points_array[0];
                             y = points_array[3]-points_array[1];
                             double cx = points_array[0]*2;
                             double cy = points_array[1]*2;
                             double cx_=-points_array[4];
                             double cy_=-points_array[5];
-                            bezier_points_array = Mivoza.Pdf.NetStandard.Node.OpenRegistry( x, y, cx, cy, cx_, cy_ );
+                            bezier_points_array = Mivoza.Pdf.NetStandard.GraphicsHelper.OpenRegistry( x, y, cx, cy, cx_, cy_ );
                             PdfMatrix txm = new PdfMatrix();
                             // The Bezier points are rotated about the point stored at indexes 2
                             // and 3: translate there, apply the rotation, then translate back. The
@@ -1199,15 +1199,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
             // The width and height default to 1 when missing. They form the clip box and, without
             // preserveAspectRatio, the size the image is stretched to.
-            double concurrency = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("width"), 1 );
-            double bitmapChild = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("height"), 1 );
+            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("width"), 1 );
+            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 1 );
 			double num = concurrency;
 			double num2 = bitmapChild;
 			rootCancel.SaveGraphicsState();
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, concurrency, bitmapChild );
 			rootCancel.SetClip( pdfPath );
-            PdfImage pdfImage = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildTextFile(userDataSet, currentLine.GetName("xlink:href"), colorList);
+            PdfImage pdfImage = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildTextFile(userDataSet, currentLine.GetName("xlink:href"), colorList);
 			if ( pdfImage != null )
 			{
 				double width = pdfImage.Width;
@@ -1332,13 +1332,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void TogglePackage( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
 		{
 			bool x_percents = false;
-            double click = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents );
+            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents );
 			if ( x_percents )
 			{
 				click = click * outputCount.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
 				y = y*outputCount.Height / 100;
@@ -1365,7 +1365,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private PdfSize BuildClient( PdfGraphics rootCancel, XmlNode userDataSet, double outputCount, double variableSet )
 		{
-            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.ViewContext.ReplaceSelection(userDataSet, currentLine.GetName("transform"));
+            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection(userDataSet, currentLine.GetName("transform"));
 			if ( pdfMatrix != null )
 			{
 				// State is saved only when a transform parses, but it is restored whenever the
@@ -1374,23 +1374,23 @@ namespace Mivoza.Pdf.Graphics.Svg
 				rootCancel.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
 			PdfSize pdfSize = new PdfSize( 0, 0 );
-            outputCount = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("x"), outputCount );
-            variableSet = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("y"), variableSet );
-            double click = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("dx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( userDataSet, currentLine.GetName("dy"), 0 );
+            outputCount = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), outputCount );
+            variableSet = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), variableSet );
+            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("dx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("dy"), 0 );
 			outputCount += click;
 			variableSet += y;
-			string font_size_string = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("font-size"));
+			string font_size_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-size"));
 			double font_size = 0;
 			if ( font_size_string.Length > 0 )
 			{
-				font_size = Mivoza.Pdf.NetStandard.ViewContext.OpenRegistry( font_size_string, font_size );
+				font_size = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( font_size_string, font_size );
 			}
 			// A missing or non-positive font size skips drawing, and the advance stays zero.
 			if ( font_size > 0 )
 			{
 				PdfStringHorizontalAlign pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
-                string text_anchor_string = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("text-anchor"));
+                string text_anchor_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("text-anchor"));
 				if ( text_anchor_string == "start" ) 
 				{
 					 pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -1404,10 +1404,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringHorizontalAlign = PdfStringHorizontalAlign.Right;
 				}
 				PdfStringVerticalAlign pdfStringVerticalAlign = PdfStringVerticalAlign.Bottom;
-                string text = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("dominant-baseline"));
+                string text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("dominant-baseline"));
 				if ( text == "" )
 				{
-                    text = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("alignment-baseline"));
+                    text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("alignment-baseline"));
 				}
 				if ( text == "baseline" )
 				{
@@ -1422,9 +1422,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringVerticalAlign = PdfStringVerticalAlign.Top;
 				}
 				PdfFont pdfFont = activePath;
-                string text2 = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("font-style"));
+                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-style"));
 				bool flag = text2 == "italic" || text2 == "oblique";
-                string text3 = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("font-weight"));
+                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-weight"));
 				bool flag2 = text3 == "bold" || text3 == "bolder" || text3 == "600" || text3 == "700" || text3 == "800" || text3 == "900";
 				if ( flag2 && flag )
 				{
@@ -1442,7 +1442,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// restored after drawing.
 				double size = pdfFont.Size;
 				pdfFont.Size = font_size;
-                string value = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("text-decoration"));
+                string value = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("text-decoration"));
 				if ( value == "underline" )
 				{
 					pdfFont.Underline = true;
@@ -1453,7 +1453,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				PdfPen activePath2 = null;
 				PdfBrush nextPath2 = null;
-                Mivoza.Pdf.NetStandard.ViewContext.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle(outputCount, variableSet, pdfFont.GeneratePackage( userDataSet.Content ), font_size ), out activePath2, out nextPath2);
+                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle(outputCount, variableSet, pdfFont.GeneratePackage( userDataSet.Content ), font_size ), out activePath2, out nextPath2);
 				PdfStringLayoutOptions pdfStringLayoutOptions = new PdfStringLayoutOptions();
 				pdfStringLayoutOptions.X = outputCount;
 				pdfStringLayoutOptions.Y = variableSet;
@@ -1486,8 +1486,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private void ConnectGroup( PdfGraphics rootCancel, XmlNode userDataSet )
 		{
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.ViewContext.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
-			XmlNode xmlNode = Mivoza.Pdf.NetStandard.ViewContext.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
+			XmlNode xmlNode = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
 			if ( pdfMatrix != null || xmlNode != null )
 			{
 				rootCancel.SaveGraphicsState();
@@ -1537,12 +1537,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 				} 
                 else if ( xmlNode.Name.Value == "rect" )
 				{
-                    double x = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("x"), 0 );
-                    double y = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("y"), 0 );
-                    double width = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("width"), 0 );
-                    double height = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("height"), 0 );
-                    double rx = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("rx"), 0 );
-                    double ry = Mivoza.Pdf.NetStandard.ViewContext.BatchBuildFile( xmlNode, currentLine.GetName("ry"), 0 );
+                    double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("x"), 0 );
+                    double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("y"), 0 );
+                    double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("width"), 0 );
+                    double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("height"), 0 );
+                    double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("rx"), 0 );
+                    double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("ry"), 0 );
 					if ( width > 0 && height > 0 )
 					{
 						if ( (rx > 0)|(ry > 0) )
@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// Anything other than "evenodd" uses the nonzero winding rule.
 			if ( text3 == null )
 			{
-                text3 = Mivoza.Pdf.NetStandard.ViewContext.SortDockingPane(userDataSet, currentLine.GetName("clip-rule"));
+                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("clip-rule"));
 			}
 			rootCancel.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
 		}

@@ -6,7 +6,7 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class Node
+	internal class GraphicsHelper
 	{
 		
 		/// <summary>
@@ -165,79 +165,79 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (fontSet == 0)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 1 ");
-				DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
+				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 				{
 					userDataSet,
 					lockInstance
 				});
-				DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (fontSet == 90)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 1 ");
-				DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
+				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 				{
 					userDataSet,
 					outputCount
 				});
-				DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
-				DockingPaneContext.CheckDeployment(rootCancel, "0 1 -1 0 0 0 cm\n");
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "0 1 -1 0 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (fontSet == 180)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 1 ");
-				DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
+				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 				{
 					variableSet,
 					outputCount
 				});
-				DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "cm\n");
 				// At 180 the translation already lands on the far corner, so a single x mirror
 				// gives the y-down orientation.
-				DockingPaneContext.CheckDeployment(rootCancel, "-1 0 0 1 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "-1 0 0 1 0 0 cm\n");
 			}
 			if (fontSet == 270 || fontSet == -90)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 1 ");
-				DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
+				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 				{
 					variableSet,
 					lockInstance
 				});
-				DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
-				DockingPaneContext.CheckDeployment(rootCancel, "0 -1 1 0 0 0 cm\n");
-				DockingPaneContext.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "0 -1 1 0 0 0 cm\n");
+				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 		
 		internal static void EditActivator(Stream rootCancel, double userDataSet)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "w\n");
+			TokenWriter.CheckDeployment(rootCancel, "w\n");
 		}
 		
 		internal static void ExitFunction(Stream rootCancel, int userDataSet)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "J\n");
+			TokenWriter.CheckDeployment(rootCancel, "J\n");
 		}
 		
 		internal static void ReplaceSelection(Stream rootCancel, int userDataSet)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "j\n");
+			TokenWriter.CheckDeployment(rootCancel, "j\n");
 		}
 		
 		/// <summary>
@@ -247,17 +247,17 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (userDataSet == null)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, "[] 0 d\n");
+				TokenWriter.CheckDeployment(rootCancel, "[] 0 d\n");
 				return;
 			}
-			DockingPaneContext.CheckDeployment(rootCancel, "[");
-			DockingPaneContext.BatchBuildTextFile(rootCancel, userDataSet);
-			DockingPaneContext.CheckDeployment(rootCancel, "] ");
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.CheckDeployment(rootCancel, "[");
+			TokenWriter.BatchBuildTextFile(rootCancel, userDataSet);
+			TokenWriter.CheckDeployment(rootCancel, "] ");
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				outputCount
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "d\n");
+			TokenWriter.CheckDeployment(rootCancel, "d\n");
 		}
 		
 		/// <summary>
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CloseTextFile(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
@@ -274,13 +274,13 @@ namespace Mivoza.Pdf.NetStandard
 				fontSet,
 				currentSyncObject
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
+			TokenWriter.CheckDeployment(rootCancel, "cm\n");
 		}
 		
 		internal static void QuotePackage(Stream rootCancel, string userDataSet)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet);
-			DockingPaneContext.CheckDeployment(rootCancel, " gs\n");
+			TokenWriter.CheckDeployment(rootCancel, userDataSet);
+			TokenWriter.CheckDeployment(rootCancel, " gs\n");
 		}
 		
 		/// <summary>
@@ -288,12 +288,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AllocateTextFile(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "q\n");
+			TokenWriter.CheckDeployment(rootCancel, "q\n");
 		}
 		
 		internal static void CopyFunction(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "Q\n");
+			TokenWriter.CheckDeployment(rootCancel, "Q\n");
 		}
 		
 		/// <summary>
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void JoinToolbar(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "W\nn\n");
+			TokenWriter.CheckDeployment(rootCancel, "W\nn\n");
 		}
 		
 		/// <summary>
@@ -310,19 +310,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void GeneratePackage(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "W*\nn\n");
+			TokenWriter.CheckDeployment(rootCancel, "W*\nn\n");
 		}
 		
 		internal static void ResolveXmlFile(Stream rootCancel, string userDataSet)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet);
-			DockingPaneContext.CheckDeployment(rootCancel, " CS\n");
+			TokenWriter.CheckDeployment(rootCancel, userDataSet);
+			TokenWriter.CheckDeployment(rootCancel, " CS\n");
 		}
 		
 		internal static void DetachProject(Stream rootCancel, string userDataSet)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet);
-			DockingPaneContext.CheckDeployment(rootCancel, " cs\n");
+			TokenWriter.CheckDeployment(rootCancel, userDataSet);
+			TokenWriter.CheckDeployment(rootCancel, " cs\n");
 		}
 		
 		/// <summary>
@@ -331,8 +331,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void UncheckConnection(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.StrokeColorOperator + "\n");
+			TokenWriter.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
+			TokenWriter.CheckDeployment(rootCancel, userDataSet.StrokeColorOperator + "\n");
 		}
 		
 		/// <summary>
@@ -343,13 +343,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (variableSet != null)
 			{
-				DockingPaneContext.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
 			}
 			if (outputCount != null)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, outputCount + " ");
+				TokenWriter.CheckDeployment(rootCancel, outputCount + " ");
 			}
-			DockingPaneContext.CheckDeployment(rootCancel, "SCN\n");
+			TokenWriter.CheckDeployment(rootCancel, "SCN\n");
 		}
 
 		/// <summary>
@@ -358,8 +358,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void PrintGroup(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.FillColorOperator + "\n");
+			TokenWriter.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
+			TokenWriter.CheckDeployment(rootCancel, userDataSet.FillColorOperator + "\n");
 		}
 		
 		/// <summary>
@@ -369,68 +369,68 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (variableSet != null)
 			{
-				DockingPaneContext.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
 			}
 			if (outputCount != null)
 			{
-				DockingPaneContext.CheckDeployment(rootCancel, outputCount + " ");
+				TokenWriter.CheckDeployment(rootCancel, outputCount + " ");
 			}
-			DockingPaneContext.CheckDeployment(rootCancel, "scn\n");
+			TokenWriter.CheckDeployment(rootCancel, "scn\n");
 		}
 		
 		internal static void ChangeAction(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "S\n");
+			TokenWriter.CheckDeployment(rootCancel, "S\n");
 		}
 		
 		internal static void SaveWindow(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "f\n");
+			TokenWriter.CheckDeployment(rootCancel, "f\n");
 		}
 		
 		internal static void AllocateMenu(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "f*\n");
+			TokenWriter.CheckDeployment(rootCancel, "f*\n");
 		}
 		
 		internal static void NavigateProject(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "B\n");
+			TokenWriter.CheckDeployment(rootCancel, "B\n");
 		}
 		
 		internal static void RebuildCommand(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "B*\n");
+			TokenWriter.CheckDeployment(rootCancel, "B*\n");
 		}
 		
 		internal static void CleanSelection(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "h\n");
+			TokenWriter.CheckDeployment(rootCancel, "h\n");
 		}
 		
 		internal static void RebuildFile(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "m\n");
+			TokenWriter.CheckDeployment(rootCancel, "m\n");
 		}
 
 		internal static void DisposeBuilder(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "l\n");
+			TokenWriter.CheckDeployment(rootCancel, "l\n");
 		}
 		
 		internal static void PrintProcess(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
@@ -439,19 +439,19 @@ namespace Mivoza.Pdf.NetStandard
 				fontSet,
 				currentSyncObject
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "c\n");
+			TokenWriter.CheckDeployment(rootCancel, "c\n");
 		}
 		
 		internal static void IncreaseConfig(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
 				variableSet,
 				lockInstance
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "y\n");
+			TokenWriter.CheckDeployment(rootCancel, "y\n");
 		}
 		
 		/// <summary>
@@ -459,8 +459,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void FormatServer(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance)
 		{
-			Node.RebuildFile(rootCancel, userDataSet, outputCount);
-			Node.DisposeBuilder(rootCancel, variableSet, lockInstance);
+			GraphicsHelper.RebuildFile(rootCancel, userDataSet, outputCount);
+			GraphicsHelper.DisposeBuilder(rootCancel, variableSet, lockInstance);
 		}
 		
 		/// <summary>
@@ -481,11 +481,11 @@ namespace Mivoza.Pdf.NetStandard
 			ShowPlugin(userDataSet, outputCount, userDataSet + variableSet, outputCount, fontSet, out x1, out y1);
 			ShowPlugin(userDataSet, outputCount, userDataSet + variableSet, outputCount + lockInstance, fontSet, out x2, out y2);
 			ShowPlugin(userDataSet, outputCount, userDataSet, outputCount + lockInstance, fontSet, out x3, out y3);
-			Node.RebuildFile(rootCancel, userDataSet, outputCount);
-			Node.DisposeBuilder(rootCancel, x1, y1);
-			Node.DisposeBuilder(rootCancel, x2, y2);
-			Node.DisposeBuilder(rootCancel, x3, y3);
-			Node.CleanSelection(rootCancel);
+			GraphicsHelper.RebuildFile(rootCancel, userDataSet, outputCount);
+			GraphicsHelper.DisposeBuilder(rootCancel, x1, y1);
+			GraphicsHelper.DisposeBuilder(rootCancel, x2, y2);
+			GraphicsHelper.DisposeBuilder(rootCancel, x3, y3);
+			GraphicsHelper.CleanSelection(rootCancel);
 		}
 		
 		/// <summary>
@@ -533,15 +533,15 @@ namespace Mivoza.Pdf.NetStandard
 			ShowPlugin(userDataSet, outputCount, p6X, p6Y, generatorPosition, out p6X, out p6Y);
 			ShowPlugin(userDataSet, outputCount, p7X, p7Y, generatorPosition, out p7X, out p7Y);
 			ShowPlugin(userDataSet, outputCount, p8X, p8Y, generatorPosition, out p8X, out p8Y);
-			Node.RebuildFile(rootCancel, p1X, p1Y);
-			Node.DisposeBuilder(rootCancel, p2X, p2Y);
-			Node.IncreaseConfig(rootCancel, corner2X, corner2Y, p3X, p3Y);
-			Node.DisposeBuilder(rootCancel, p4X, p4Y);
-			Node.IncreaseConfig(rootCancel, corner3X, corner3Y, p5X, p5Y);
-			Node.DisposeBuilder(rootCancel, p6X, p6Y);
-			Node.IncreaseConfig(rootCancel, corner4X, corner4Y, p7X, p7Y);
-			Node.DisposeBuilder(rootCancel, p8X, p8Y);
-			Node.IncreaseConfig(rootCancel, corner1X, corner1Y, p1X, p1Y);
+			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p2X, p2Y);
+			GraphicsHelper.IncreaseConfig(rootCancel, corner2X, corner2Y, p3X, p3Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p4X, p4Y);
+			GraphicsHelper.IncreaseConfig(rootCancel, corner3X, corner3Y, p5X, p5Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p6X, p6Y);
+			GraphicsHelper.IncreaseConfig(rootCancel, corner4X, corner4Y, p7X, p7Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p8X, p8Y);
+			GraphicsHelper.IncreaseConfig(rootCancel, corner1X, corner1Y, p1X, p1Y);
 		}
 		
 		/// <summary>
@@ -606,15 +606,15 @@ namespace Mivoza.Pdf.NetStandard
 			ShowPlugin(userDataSet, outputCount, p15X, p15Y, generatorPosition, out p15X, out p15Y);
 			ShowPlugin(userDataSet, outputCount, p16X, p16Y, generatorPosition, out p16X, out p16Y);
 			ShowPlugin(userDataSet, outputCount, p17X, p17Y, generatorPosition, out p17X, out p17Y);
-			Node.RebuildFile(rootCancel, p1X, p1Y);
-			Node.DisposeBuilder(rootCancel, p2X, p2Y);
-			Node.PrintProcess(rootCancel, p3X, p3Y, p4X, p4Y, p5X, p5Y);
-			Node.DisposeBuilder(rootCancel, p6X, p6Y);
-			Node.PrintProcess(rootCancel, p7X, p7Y, p8X, p8Y, p9X, p9Y);
-			Node.DisposeBuilder(rootCancel, p10X, p10Y);
-			Node.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
-			Node.DisposeBuilder(rootCancel, p14X, p14Y);
-			Node.PrintProcess(rootCancel, p15X, p15Y, p16X, p16Y, p17X, p17Y);
+			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p2X, p2Y);
+			GraphicsHelper.PrintProcess(rootCancel, p3X, p3Y, p4X, p4Y, p5X, p5Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p6X, p6Y);
+			GraphicsHelper.PrintProcess(rootCancel, p7X, p7Y, p8X, p8Y, p9X, p9Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p10X, p10Y);
+			GraphicsHelper.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			GraphicsHelper.DisposeBuilder(rootCancel, p14X, p14Y);
+			GraphicsHelper.PrintProcess(rootCancel, p15X, p15Y, p16X, p16Y, p17X, p17Y);
 		}
 		
 		/// <summary>
@@ -666,11 +666,11 @@ namespace Mivoza.Pdf.NetStandard
 			ShowPlugin(userDataSet, outputCount, p11X, p11Y, fontSet, out p11X, out p11Y);
 			ShowPlugin(userDataSet, outputCount, p12X, p12Y, fontSet, out p12X, out p12Y);
 			ShowPlugin(userDataSet, outputCount, p13X, p13Y, fontSet, out p13X, out p13Y);
-			Node.RebuildFile(rootCancel, p1X, p1Y);
-			Node.PrintProcess(rootCancel, p2X, p2Y, p3X, p3Y, p4X, p4Y);
-			Node.PrintProcess(rootCancel, p5X, p5Y, p6X, p6Y, p7X, p7Y);
-			Node.PrintProcess(rootCancel, p8X, p8Y, p9X, p9Y, p10X, p10Y);
-			Node.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
+			GraphicsHelper.PrintProcess(rootCancel, p2X, p2Y, p3X, p3Y, p4X, p4Y);
+			GraphicsHelper.PrintProcess(rootCancel, p5X, p5Y, p6X, p6Y, p7X, p7Y);
+			GraphicsHelper.PrintProcess(rootCancel, p8X, p8Y, p9X, p9Y, p10X, p10Y);
+			GraphicsHelper.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
 		}
 		
 		/// <summary>
@@ -702,8 +702,8 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				ShowPlugin(outputCount, variableSet, outputCount + lockInstance, variableSet + fontSet, -currentSyncObject, out originX, out originY);
 			}
-			DockingPaneContext.CheckDeployment(rootCancel, "q\n");
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.CheckDeployment(rootCancel, "q\n");
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				cos,
 				sin,
@@ -712,10 +712,10 @@ namespace Mivoza.Pdf.NetStandard
 				originX,
 				originY
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
+			TokenWriter.CheckDeployment(rootCancel, "cm\n");
 			// The negative height undoes the page-level y flip so the image is not drawn upside
 			// down. The ±1 factors then apply any requested mirroring.
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				generatorPosition * valuesAvailable,
 				0.0,
@@ -724,8 +724,8 @@ namespace Mivoza.Pdf.NetStandard
 				0.0,
 				0.0
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "cm\n");
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet + " Do\nQ\n");
+			TokenWriter.CheckDeployment(rootCancel, "cm\n");
+			TokenWriter.CheckDeployment(rootCancel, userDataSet + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -734,10 +734,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void RemoveTextFile(Stream rootCancel, byte[] userDataSet, string outputCount, double variableSet, int lockInstance, double fontSet, double currentSyncObject, double generatorPosition)
 		{
-			Node.RemoveContext(rootCancel, lockInstance, fontSet, currentSyncObject, generatorPosition);
-			Node.UncheckBitmap(rootCancel, outputCount, variableSet);
-			Node.DisconnectDrive(rootCancel, userDataSet);
-			Node.FormatImage(rootCancel);
+			GraphicsHelper.RemoveContext(rootCancel, lockInstance, fontSet, currentSyncObject, generatorPosition);
+			GraphicsHelper.UncheckBitmap(rootCancel, outputCount, variableSet);
+			GraphicsHelper.DisconnectDrive(rootCancel, userDataSet);
+			GraphicsHelper.FormatImage(rootCancel);
 		}
 
 		/// <summary>
@@ -749,8 +749,8 @@ namespace Mivoza.Pdf.NetStandard
 			lockInstance = -lockInstance;
 			double sin = Math.Sin(3.1415926535897931 * lockInstance / 180.0);
 			double cos = Math.Cos(3.1415926535897931 * lockInstance / 180.0);
-			DockingPaneContext.CheckDeployment(rootCancel, "BT\n");
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.CheckDeployment(rootCancel, "BT\n");
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				cos,
 				sin,
@@ -759,8 +759,8 @@ namespace Mivoza.Pdf.NetStandard
 				outputCount,
 				variableSet
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "Tm\n");
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet.ToString() + " Tr\n");
+			TokenWriter.CheckDeployment(rootCancel, "Tm\n");
+			TokenWriter.CheckDeployment(rootCancel, userDataSet.ToString() + " Tr\n");
 		}
 
 		/// <summary>
@@ -771,47 +771,47 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			rootCancel.WriteByte(91);
 			rootCancel.Write(userDataSet, 0, userDataSet.Length);
-			DockingPaneContext.CheckDeployment(rootCancel, "] TJ\n");
+			TokenWriter.CheckDeployment(rootCancel, "] TJ\n");
 		}
 
 		internal static void SelectServer(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "Td\n");
+			TokenWriter.CheckDeployment(rootCancel, "Td\n");
 		}
 
 		internal static void UncheckBitmap(Stream rootCancel, string userDataSet, double outputCount)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, userDataSet + " ");
-			DockingPaneContext.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.CheckDeployment(rootCancel, userDataSet + " ");
+			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
 			{
 				outputCount
 			});
-			DockingPaneContext.CheckDeployment(rootCancel, "Tf\n");
+			TokenWriter.CheckDeployment(rootCancel, "Tf\n");
 		}
 		
 		internal static void FormatImage(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "ET\n");
+			TokenWriter.CheckDeployment(rootCancel, "ET\n");
 		}
 		
 		/// <summary>
 		/// Opens a marked-content sequence whose properties dictionary is serialised inline. It
 		/// goes between the tag and BDC, so it must stay between those two writes. The tag name is
-		/// passed through ControlStack.TestPlugin, along with whether it already starts with a
+		/// passed through SyntaxHelper.TestPlugin, along with whether it already starts with a
 		/// slash.
 		/// </summary>
 		internal static void AddMemory(Stream rootCancel, string userDataSet, PdfCosDictionary outputCount)
 		{
-			string text = ControlStack.TestPlugin(userDataSet, userDataSet.StartsWith("/"));
-			DockingPaneContext.CheckDeployment(rootCancel, text + " ");
+			string text = SyntaxHelper.TestPlugin(userDataSet, userDataSet.StartsWith("/"));
+			TokenWriter.CheckDeployment(rootCancel, text + " ");
 			SaveContext resourceType = new SaveContext(0, rootCancel, new NullSecurityHandler(), false);
 			outputCount.Save(resourceType, 0L);
-			DockingPaneContext.CheckDeployment(rootCancel, " BDC\n");
+			TokenWriter.CheckDeployment(rootCancel, " BDC\n");
 		}
 		
 		/// <summary>
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void OpenVector(Stream rootCancel)
 		{
-			DockingPaneContext.CheckDeployment(rootCancel, "EMC\n");
+			TokenWriter.CheckDeployment(rootCancel, "EMC\n");
 		}
 	}
 }

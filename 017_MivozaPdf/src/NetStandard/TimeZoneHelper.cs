@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Offset of the local time zone from UTC at a given time (for PDF and XMP dates).
     /// </summary>
-    internal static class ServerScope
+    internal static class TimeZoneHelper
     {
         internal static TimeSpan ShowPlugin(DateTime rootCancel)
         {

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Byte search and compare, PDF white-space test, and escaping of PDF names (#xx).
     /// </summary>
-    internal static class ControlStack
+    internal static class SyntaxHelper
     {
         /// <summary>
         /// Index of the first occurrence of the pattern in the buffer at or after the start, or -1.

@@ -8,7 +8,7 @@ using Mivoza.Pdf.PdfFunctions;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ViewContext
+    internal class SvgAttributeHelper
     {
         /// <summary>
         /// Finds a node in a defs element by the id that the attribute references, searching the

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Writes PDF tokens to a stream: ASCII text, numbers followed by a space, and colour operators.
     /// </summary>
-    internal static class DockingPaneContext
+    internal static class TokenWriter
     {
         /// <summary>
         /// Writes the text one byte per character.

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	class ActivityEventArgs
+	class FormFieldHelper
 	{
 		internal static PdfCosDictionary ShowPlugin(PdfCosDictionary field)
 		{

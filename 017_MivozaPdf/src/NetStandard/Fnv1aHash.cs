@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Computes FNV-1a hashes of strings.
     /// </summary>
-    internal sealed class ControlList
+    internal sealed class Fnv1aHash
     {
         #region Methods
         /// <summary>

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 	using Mivoza.Pdf.Core;
 	using Mivoza.Pdf.Core.Cos;
 
-	internal class DatabaseService
+	internal class PageDictionaryCloner
 	{
 		/// <summary>
 		/// Makes a shallow copy of the page, with its own Annots and Contents arrays so the copy
