@@ -41,9 +41,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             // numberSaveId starts at 0, so a context whose LoadView is 0 never assigns a number
             // here.
-            if (context.PermissionFlags != numberSaveId)
+            if (context.SaveId != numberSaveId)
             {
-                numberSaveId = context.PermissionFlags;
+                numberSaveId = context.SaveId;
                 this.assignedNumber = nextNumber;
                 ++nextNumber;
             }
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
         public bool ProcessObject(object saveContext)
         {
             var data = saveContext as SaveContext;
-            var result = writeSaveId != data.PermissionFlags;
-            writeSaveId = data.PermissionFlags;
+            var result = writeSaveId != data.SaveId;
+            writeSaveId = data.SaveId;
             return result;
         }
     
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            numberSaveId = (saveContext as SaveContext).PermissionFlags;
+            numberSaveId = (saveContext as SaveContext).SaveId;
             assignedNumber = objectNumber;
             return objectNumber = objectNumber + 1;
         }

@@ -14,34 +14,34 @@ namespace Mivoza.Pdf.NetStandard
   /// </summary>
   internal class SaveContext
   {
-    private int m_PermissionFlags;
-    private Stream m_EncryptedKey;
+    private int m_SaveId;
+    private Stream m_OutputStream;
     private PdfSecurityHandler m_SecurityHandler;
     private long[] m_XrefOffsets;
     private long m_Size;
-    private bool m_AuthenticatedDefaultCryptFilter;
+    private bool m_IsIncremental;
 
-    internal SaveContext(int permissionFlags, Stream encryptedKey, PdfSecurityHandler securityHandler, bool authenticatedDefaultCryptFilter)
+    internal SaveContext(int saveId, Stream outputStream, PdfSecurityHandler securityHandler, bool isIncremental)
     {
-      m_PermissionFlags = permissionFlags;
-      m_EncryptedKey = encryptedKey;
-      m_AuthenticatedDefaultCryptFilter = authenticatedDefaultCryptFilter;
+      m_SaveId = saveId;
+      m_OutputStream = outputStream;
+      m_IsIncremental = isIncremental;
       m_SecurityHandler = securityHandler;
     }
 
-    internal int PermissionFlags
+    internal int SaveId
     {
       get
       {
-        return m_PermissionFlags;
+        return m_SaveId;
       }
     }
 
-    internal Stream EncryptedKey
+    internal Stream OutputStream
     {
       get
       {
-        return m_EncryptedKey;
+        return m_OutputStream;
       }
     }
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal bool AuthenticatedDefaultCryptFilter
+    internal bool IsIncremental
     {
       get
       {
-        return m_AuthenticatedDefaultCryptFilter;
+        return m_IsIncremental;
       }
     }
 

@@ -57,46 +57,46 @@ namespace Mivoza.Pdf.NetStandard
 
             // Writes without the checks in the base Save, so the signature dictionary is written
             // on every save.
-            saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
-            TokenWriter.TestPlugin(saveContext.EncryptedKey, this.ExitPane);
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 obj\n");
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "<<\n");
+            saveContext.XrefOffsets[this.ExitPane] = saveContext.OutputStream.Position;
+            TokenWriter.TestPlugin(saveContext.OutputStream, this.ExitPane);
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "0 obj\n");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "<<\n");
 
             // Keys and values are written on the same line, separated by one space.
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in FormatEditor)
             {
                 if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
                 {
-                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
-                    TokenWriter.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.ExitPane);
-                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R\n");
+                    TokenWriter.CheckDeployment(saveContext.OutputStream, keyValuePair.Key.Value + " ");
+                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.ExitPane);
+                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R\n");
                     continue;
                 }
 
-                TokenWriter.CheckDeployment(saveContext.EncryptedKey, keyValuePair.Key.Value + " ");
+                TokenWriter.CheckDeployment(saveContext.OutputStream, keyValuePair.Key.Value + " ");
 
                 if( keyValuePair.Key.Equals( PdfNames.ByteRange ) )
                 {
                     // The position is taken after the key and its space, so it is the start of the
                     // value placeholder.
-                    this.byteRangePosition = saveContext.EncryptedKey.Position;
+                    this.byteRangePosition = saveContext.OutputStream.Position;
                 }
                 if( keyValuePair.Key.Equals( PdfNames.Contents ) )
                 {
                     // contentsStart and contentsEnd enclose exactly the written Contents value.
-                    this.contentsStart = saveContext.EncryptedKey.Position;
+                    this.contentsStart = saveContext.OutputStream.Position;
                 }
 
                 keyValuePair.Value.Save(saveContext, objectNumber);
 
                 if( keyValuePair.Key.Equals( PdfNames.Contents ) )
                 {
-                    this.contentsEnd = saveContext.EncryptedKey.Position;
+                    this.contentsEnd = saveContext.OutputStream.Position;
                 }
             }
 
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, ">>");
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "\nendobj\r\n");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, ">>");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "\nendobj\r\n");
         }
     }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject cosObject = cosStack.Pop();
                 // Skips containers that were already processed in this context, which also stops
                 // cycles.
-                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.PermissionFlags))
+                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.SaveId))
                 {
                     continue;
                 }

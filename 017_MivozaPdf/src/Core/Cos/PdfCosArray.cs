@@ -324,22 +324,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "[");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "[");
             for (int i = 0; i < this.items.Count; i++)
             {
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    TokenWriter.TestPlugin(saveContext.EncryptedKey, new long[] { dictionary.ExitPane });
-                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R ");
+                    TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { dictionary.ExitPane });
+                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R ");
                 }
                 else
                 {
                     this.items[i].Save(saveContext, objectNumber);
-                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, " ");
+                    TokenWriter.CheckDeployment(saveContext.OutputStream, " ");
                 }
             }
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "]");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "]");
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, (boolValue) ? "true" : "false");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, (boolValue) ? "true" : "false");
         }
 
         internal override PdfCosObject CleanSelection()

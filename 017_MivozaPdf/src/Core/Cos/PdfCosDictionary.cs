@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void AddMemory( SaveContext saveContext, long objectNumber )
         {
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, "<<");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, "<<");
             CopyConnection(saveContext, objectNumber);
-            TokenWriter.CheckDeployment(saveContext.EncryptedKey, ">>");
+            TokenWriter.CheckDeployment(saveContext.OutputStream, ">>");
         }
 
         internal void CopyConnection( SaveContext saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
-                TokenWriter.CheckDeployment(saveContext.EncryptedKey, SyntaxHelper.TestPlugin(keyValuePair.Key.Value, true));
+                TokenWriter.CheckDeployment(saveContext.OutputStream, SyntaxHelper.TestPlugin(keyValuePair.Key.Value, true));
                 // A space (byte 32) separates the key from its value.
-                saveContext.EncryptedKey.WriteByte(32);
+                saveContext.OutputStream.WriteByte(32);
                 // Indirect objects are written as a reference, never inline, so a shared object is
                 // written only once.
                 if (keyValuePair.Value is IIndirectObject pdfCosContainer)
                 {
-                    TokenWriter.TestPlugin(saveContext.EncryptedKey, pdfCosContainer.Number);
-                    TokenWriter.CheckDeployment(saveContext.EncryptedKey, "0 R");
+                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.Number);
+                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R");
                 }
                 else
                 {

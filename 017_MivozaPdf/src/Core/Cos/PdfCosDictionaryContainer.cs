@@ -98,11 +98,11 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Numbers are assigned at most once per save context; later calls in the same context
             // return objectNumber unchanged.
-            if (saveContext.PermissionFlags != setObjectNumberContextID)
+            if (saveContext.SaveId != setObjectNumberContextID)
             {
-                setObjectNumberContextID = saveContext.PermissionFlags;
+                setObjectNumberContextID = saveContext.SaveId;
 
-                if (!saveContext.AuthenticatedDefaultCryptFilter)
+                if (!saveContext.IsIncremental)
                 {
                     assignedNumber = objectNumber;
                     objectNumber += 1;
@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.Core.Cos
             SaveContext resourceSave = saveContext as SaveContext;
             // Returns true only the first time in a given context, so each object is collected
             // once per save.
-            bool result = processContextID != resourceSave.PermissionFlags;
-            processContextID = resourceSave.PermissionFlags;
+            bool result = processContextID != resourceSave.SaveId;
+            processContextID = resourceSave.SaveId;
             return result;
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Also records the context, so a later DisposeBuilder call in the same context keeps
             // this number.
-            setObjectNumberContextID = resourceSave.PermissionFlags;
+            setObjectNumberContextID = resourceSave.SaveId;
 
             assignedNumber = objectNumber;
             return objectNumber + 1;
@@ -168,12 +168,12 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Skips writing an unchanged object that kept its loaded number when UncheckStore is
             // set.
-            if (!SearchPackage && saveContext.AuthenticatedDefaultCryptFilter && OpenVector == ExitPane)
+            if (!SearchPackage && saveContext.IsIncremental && OpenVector == ExitPane)
             {
                 return;
             }
 
-            if (saveContext.PermissionFlags != saveContextID)
+            if (saveContext.SaveId != saveContextID)
             {
                 WriteNoCheck(saveContext, objectNumber);
             }
@@ -191,16 +191,16 @@ namespace Mivoza.Pdf.Core.Cos
         public virtual void WriteNoCheck( object saveContextObj, long objectNumber )
         {
             SaveContext saveContext = saveContextObj as SaveContext;
-            saveContextID = saveContext.PermissionFlags;
+            saveContextID = saveContext.SaveId;
 
             // Records the byte offset of the object under its number before any bytes are written.
-            saveContext.XrefOffsets[assignedNumber] = saveContext.EncryptedKey.Position;
+            saveContext.XrefOffsets[assignedNumber] = saveContext.OutputStream.Position;
 
-            TokenWriter.TestPlugin(saveContext.EncryptedKey, assignedNumber);
-            saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
+            TokenWriter.TestPlugin(saveContext.OutputStream, assignedNumber);
+            saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
             // The body is written with the assigned number as the owning object number.
             base.Save(saveContext, assignedNumber);
-            saveContext.EncryptedKey.Write(ObjectFooter, 0, ObjectFooterLength);
+            saveContext.OutputStream.Write(ObjectFooter, 0, ObjectFooterLength);
         }
     }
 }

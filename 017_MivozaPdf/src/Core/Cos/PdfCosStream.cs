@@ -254,10 +254,10 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			if (this.SearchPackage || !(saveContext.AuthenticatedDefaultCryptFilter && !(this.OpenVector != this.ExitPane)))
+			if (this.SearchPackage || !(saveContext.IsIncremental && !(this.OpenVector != this.ExitPane)))
 			{
 				// Skips the object if it was already written during this save pass.
-				if (saveContext.PermissionFlags != this.saveContextID)
+				if (saveContext.SaveId != this.saveContextID)
 				{
 					this.WriteNoCheck(saveContext, objectNumber);
 				}
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Core.Cos
             SaveContext saveContext = saveContextObj as SaveContext;
 
             // Records the pass first so later Save calls in the same pass do not write it again.
-            this.saveContextID = saveContext.PermissionFlags;
+            this.saveContextID = saveContext.SaveId;
 
             PdfStream clonedRawStream = _rawStream;
 
@@ -291,22 +291,22 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Stores the file offset of this object under its number before any byte of it is
             // written.
-            saveContext.XrefOffsets[this.ExitPane] = saveContext.EncryptedKey.Position;
+            saveContext.XrefOffsets[this.ExitPane] = saveContext.OutputStream.Position;
 
-            TokenWriter.TestPlugin(saveContext.EncryptedKey, new long[] { this.ExitPane });
-            saveContext.EncryptedKey.Write(ObjectHeader, 0, ObjectHeaderLength);
+            TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { this.ExitPane });
+            saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
             AddMemory(saveContext, this.ExitPane);
 
             if (clonedRawStream != null)
             {
-                saveContext.EncryptedKey.Write(StreamHeader, 0, StreamHeaderLength);
+                saveContext.OutputStream.Write(StreamHeader, 0, StreamHeaderLength);
                 // The transformed data is written between the stream markers, and the dictionary
                 // comes before it.
-                clonedRawStream.WriteTo(saveContext.EncryptedKey);
-                saveContext.EncryptedKey.Write(StreamFooter, 0, StreamFooterLength);
+                clonedRawStream.WriteTo(saveContext.OutputStream);
+                saveContext.OutputStream.Write(StreamFooter, 0, StreamFooterLength);
             }
 
-            saveContext.EncryptedKey.Write(ObjectFooter, 0, ObjectFooterLength);
+            saveContext.OutputStream.Write(ObjectFooter, 0, ObjectFooterLength);
         }
 
         #endregion

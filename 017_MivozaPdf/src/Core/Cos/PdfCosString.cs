@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 
 			// A null value is written as empty parentheses, "()".
-			QuoteDeployment(saveContext.EncryptedKey, stringBytes);
+			QuoteDeployment(saveContext.OutputStream, stringBytes);
 		}
 
 		/// <summary>
