@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal long DisposeBuilder(SaveContext context, long nextNumber)
         {
-            // numberSaveId starts at 0, so a context whose LoadView is 0 never assigns a number
+            // numberSaveId starts at 0, so a context whose SaveId is 0 never assigns a number
             // here.
             if (context.SaveId != numberSaveId)
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// True only on the first call for a given save id; later calls in that pass give false.
-        /// saveContext must be a SaveContext, or reading LoadView throws.
+        /// saveContext must be a SaveContext, or reading SaveId throws.
         /// </summary>
         public bool ProcessObject(object saveContext)
         {

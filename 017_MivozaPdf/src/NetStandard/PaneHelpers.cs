@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.NetStandard
   #region Custom Collection
 
   /// <summary>
-  /// Holds encryption settings and cross-reference details for one document; permission flags, key
-  /// stream and the crypt-filter flag are fixed when it is built.
+  /// Holds what one save pass of a document needs: the save id, the output stream and the
+  /// incremental flag, fixed when it is built, plus the security handler and cross-reference offsets.
   /// </summary>
   internal class SaveContext
   {
