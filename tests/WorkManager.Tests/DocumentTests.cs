@@ -21,11 +21,11 @@ using Xunit;
 namespace WorkManagerTests
 {
     [Collection(AppCollection.Name)]
-    public class Jobs18to21DocumentTests
+    public class DocumentTests
     {
         private readonly WorkManagerHost _host;
 
-        public Jobs18to21DocumentTests(WorkManagerHost host)
+        public DocumentTests(WorkManagerHost host)
         {
             _host = host;
             TestDevice.Install();

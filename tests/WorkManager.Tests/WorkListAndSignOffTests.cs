@@ -15,7 +15,7 @@ using VelnoVel.Mobile.WorkManager.Resources;
 using VelnoVel.Mobile.WorkManager.ViewModels;
 using Xunit;
 using ZXing.Mobile;
-using static WorkManagerTests.Jobs11to17Tests;
+using static WorkManagerTests.WorkRecordingTests;
 
 namespace WorkManagerTests
 {
@@ -25,11 +25,11 @@ namespace WorkManagerTests
     /// WO1024 submitted, WO1025 started without a scan.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Jobs4to10Tests
+    public class WorkListAndSignOffTests
     {
         private readonly WorkManagerHost _host;
 
-        public Jobs4to10Tests(WorkManagerHost host)
+        public WorkListAndSignOffTests(WorkManagerHost host)
         {
             _host = host;
             Ui.Clear();

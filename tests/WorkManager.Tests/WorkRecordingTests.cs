@@ -22,11 +22,11 @@ namespace WorkManagerTests
     /// downtimes; WO1006: spares.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Jobs11to17Tests
+    public class WorkRecordingTests
     {
         private readonly WorkManagerHost _host;
 
-        public Jobs11to17Tests(WorkManagerHost host)
+        public WorkRecordingTests(WorkManagerHost host)
         {
             _host = host;
             Ui.Clear();
@@ -296,18 +296,18 @@ namespace WorkManagerTests
     /// manual labour prompt and its defaults, the spare wizard's steps, and editing a downtime.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Jobs13to17RuleTests
+    public class WorkRecordingRuleTests
     {
         private readonly WorkManagerHost _host;
         private WorkOrder _workOrder;
 
-        public Jobs13to17RuleTests(WorkManagerHost host)
+        public WorkRecordingRuleTests(WorkManagerHost host)
         {
             _host = host;
-            Jobs11to17Tests.Ui.Clear();
+            WorkRecordingTests.Ui.Clear();
         }
 
-        private static TestUi Ui => Jobs11to17Tests.Ui;
+        private static TestUi Ui => WorkRecordingTests.Ui;
 
         private async Task<IMxpBundle> WorkOrder1007Async()
         {
@@ -322,10 +322,10 @@ namespace WorkManagerTests
         [Fact]
         public async Task CompleteAllCompletesTheTasksAndLeavesATaskWithoutItsMeterReadingWithAnError()
         {
-            var tasks = await Jobs11to17Tests.OpenAsync<TasksViewModel>(await WorkOrder1007Async());
+            var tasks = await WorkRecordingTests.OpenAsync<TasksViewModel>(await WorkOrder1007Async());
             tasks.CompleteAllCommand.Execute();
             var hours = tasks.Tasks.Single(x => x.WorkTask?.ServerId == 2010).WorkTask;
-            await Jobs11to17Tests.UntilAsync(async () => await ErrorOfAsync(x => x.WorkTaskId == hours.Id) != null);
+            await WorkRecordingTests.UntilAsync(async () => await ErrorOfAsync(x => x.WorkTaskId == hours.Id) != null);
 
             var saved = await _host.Store.WorkTasks.FetchTasksAsync(_workOrder.Id.Value, new Notification(), false);
             Assert.Equal(new bool?[] { true, false }, saved.OrderBy(x => x.ServerId).Select(x => x.IsComplete ?? false).Cast<bool?>());
@@ -337,16 +337,16 @@ namespace WorkManagerTests
         [Fact]
         public async Task ApproveAndIssueAllSetTheQuantitiesAndRefuseASpareWithNoQuantityRequired()
         {
-            var spares = await Jobs11to17Tests.OpenAsync<SparesViewModel>(await WorkOrder1007Async());
+            var spares = await WorkRecordingTests.OpenAsync<SparesViewModel>(await WorkOrder1007Async());
             Assert.True(spares.CanApproveAll && spares.CanIssueAll); // material manager without requisitions
             var empty = spares.Spares.Single(x => x.Spare.ServerId == 3104).Spare;
             spares.FilterTags.SelectTag(WorkTaskSpareFilter.Stock); // the stock view puts a warehouse heading row above its spares
             Assert.Contains(spares.Spares, x => x.Spare == null);
             spares.ApproveAllSparesCommand.Execute();
-            await Jobs11to17Tests.UntilAsync(async () => await ErrorOfAsync(x => x.WorkTaskSpareId == empty.Id) != null);
-            await Jobs11to17Tests.UntilAsync(() => Task.FromResult(!spares.IsBusyWithApproveAllBackgroundTask));
+            await WorkRecordingTests.UntilAsync(async () => await ErrorOfAsync(x => x.WorkTaskSpareId == empty.Id) != null);
+            await WorkRecordingTests.UntilAsync(() => Task.FromResult(!spares.IsBusyWithApproveAllBackgroundTask));
             spares.IssueAllSparesCommand.Execute();
-            await Jobs11to17Tests.UntilAsync(() => Task.FromResult(!spares.IsBusyWithIssueAllBackgroundTask));
+            await WorkRecordingTests.UntilAsync(() => Task.FromResult(!spares.IsBusyWithIssueAllBackgroundTask));
 
             var saved = await _host.Store.WorkTaskSpares.FetchWorkTaskSparesByWorkOrderIdAsync(_workOrder.Id.Value, new Notification());
             Assert.Equal((1.0, 0.0), (saved.Single(x => x.ServerId == 3104).QuantityApproved.Value, saved.Single(x => x.ServerId == 3104).QuantityUsed.Value));
@@ -357,14 +357,14 @@ namespace WorkManagerTests
         [Fact]
         public async Task ManualLabourIsAskedForAndANewItemIsBookedOnTheUsersOwnStaffMember()
         {
-            var labour = await Jobs11to17Tests.OpenAsync<WorkOrderLabourViewModel>(await WorkOrder1007Async());
+            var labour = await WorkRecordingTests.OpenAsync<WorkOrderLabourViewModel>(await WorkOrder1007Async());
             Ui.Confirm = false; // labour is created from start/pause/stop, so the user is asked first
             await ((IMvxAsyncCommand)labour.AddLabourCommand).ExecuteAsync();
             Assert.DoesNotContain(Ui.Requests, x => x.Key == "AddLabourDetails");
 
             Ui.Confirm = true;
             await ((IMvxAsyncCommand)labour.AddLabourCommand).ExecuteAsync();
-            var added = await Jobs11to17Tests.OpenAsync<LabourDetailViewModel>("AddLabourDetails");
+            var added = await WorkRecordingTests.OpenAsync<LabourDetailViewModel>("AddLabourDetails");
             added.Model.NormalTime = 20;
             await added.SaveLabourCommand.ExecuteAsync();
 
@@ -377,17 +377,17 @@ namespace WorkManagerTests
         [Fact]
         public async Task TheStockItemWizardMovesOnOnlyWithAWarehouseAnItemAndAQuantity()
         {
-            var spares = await Jobs11to17Tests.OpenAsync<SparesViewModel>(await WorkOrder1007Async());
+            var spares = await WorkRecordingTests.OpenAsync<SparesViewModel>(await WorkOrder1007Async());
             spares.AddSpareCommand.Execute((int)WorkTaskSpareItemType.StockItem);
-            var wizard = await Jobs11to17Tests.OpenAsync<StockItemWizardViewModel>("StockItemWizard");
+            var wizard = await WorkRecordingTests.OpenAsync<StockItemWizardViewModel>("StockItemWizard");
             wizard.StepNextCommand.Execute(null);
             Assert.Equal((0, AppResources.CanStepNextWarehouseRequired), (wizard.CurrentStepIndex, Ui.Toasts.Last()));
             wizard.LookupWarehouseCommand.Execute();
-            await Jobs11to17Tests.PickAsync<WarehouseLookupViewModel>("MAIN");
+            await WorkRecordingTests.PickAsync<WarehouseLookupViewModel>("MAIN");
             wizard.StepNextCommand.Execute(null);
             Assert.Equal(1, wizard.CurrentStepIndex);
             wizard.LookupStockItemCommand.Execute();
-            await Jobs11to17Tests.PickAsync<StockItemLookupViewModel>("SEAL-32");
+            await WorkRecordingTests.PickAsync<StockItemLookupViewModel>("SEAL-32");
             wizard.QuantityRequired = 0;
             await wizard.CompleteWizardCommand.ExecuteAsync();
 
@@ -398,11 +398,11 @@ namespace WorkManagerTests
         [Fact]
         public async Task AnEditedDowntimeIsPatchedWithItsNewReasonAndTimes()
         {
-            var downtimes = await Jobs11to17Tests.OpenAsync<WorkOrderDowntimesViewModel>(await WorkOrder1007Async());
+            var downtimes = await WorkRecordingTests.OpenAsync<WorkOrderDowntimesViewModel>(await WorkOrder1007Async());
             downtimes.ViewWorkOrderDowntimeCommand.Execute(downtimes.WorkOrderDowntimes.Single(x => x.WorkOrderDowntime.ServerId == 3203));
-            var detail = await Jobs11to17Tests.OpenAsync<WorkOrderDowntimeDetailViewModel>("ViewWorkOrderDowntime");
+            var detail = await WorkRecordingTests.OpenAsync<WorkOrderDowntimeDetailViewModel>("ViewWorkOrderDowntime");
             detail.LookupTimeLossReasonCommand.Execute();
-            await Jobs11to17Tests.PickAsync<TimeLossReasonLookupViewModel>("BRKDN");
+            await WorkRecordingTests.PickAsync<TimeLossReasonLookupViewModel>("BRKDN");
             detail.Model.DownTo = detail.Model.DownFrom.Value.AddMinutes(45);
             await detail.SaveDowntimeCommand.ExecuteAsync();
             Assert.Empty(Ui.Alerts);

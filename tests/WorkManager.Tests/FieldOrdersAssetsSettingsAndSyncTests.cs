@@ -20,11 +20,11 @@ using Xunit;
 namespace WorkManagerTests
 {
     [Collection(AppCollection.Name)]
-    public class Jobs22to31Tests
+    public class FieldOrdersAssetsSettingsAndSyncTests
     {
         private readonly WorkManagerHost _host;
 
-        public Jobs22to31Tests(WorkManagerHost host)
+        public FieldOrdersAssetsSettingsAndSyncTests(WorkManagerHost host)
         {
             _host = host;
             TestDevice.Install();
