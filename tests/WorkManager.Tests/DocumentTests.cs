@@ -32,7 +32,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job18_WorkOrderDocumentsAreDownloadedEditedRenamedCopiedLockedMailedAndDeleted()
+        public async Task WorkOrderDocumentsAreDownloadedEditedRenamedCopiedLockedMailedAndDeleted()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1011");
@@ -77,7 +77,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job19_PhotoFileAndVoiceNoteAreAttachedToTheWorkOrderAndUploaded()
+        public async Task PhotoFileAndVoiceNoteAreAttachedToTheWorkOrderAndUploaded()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1012");
@@ -108,7 +108,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job20_TemplateIsFilledWithTheWorkOrderAndAttached_WebFormOpensSignedIn()
+        public async Task TemplateIsFilledWithTheWorkOrderAndAttached_WebFormOpensSignedIn()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1013");
@@ -139,7 +139,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job21_StartWaitsUntilTheMandatoryPermitIsAttachedThenGoesAhead()
+        public async Task StartWaitsUntilTheMandatoryPermitIsAttachedThenGoesAhead()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1014");

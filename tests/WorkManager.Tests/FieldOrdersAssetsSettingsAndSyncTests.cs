@@ -31,7 +31,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job22_WorkOrderCreatedInTheFieldIsInsertedOnTheServerAndGetsItsId()
+        public async Task WorkOrderCreatedInTheFieldIsInsertedOnTheServerAndGetsItsId()
         {
             await _host.SyncWhenIdleAsync();
             const string required = "Compressor C-301 trips on overload.";
@@ -66,7 +66,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job23_AssetsAreFoundOnThePhoneAndComponentInfoWithItsTreePathOnTheServer()
+        public async Task AssetsAreFoundOnThePhoneAndComponentInfoWithItsTreePathOnTheServer()
         {
             await _host.SyncWhenIdleAsync();
             var search = await JobSteps.OpenAsync<AssetLookupSearchViewModel>(("SearchOnlineOnly", false));
@@ -86,7 +86,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job24_SiteContactIsCalledAndMailedAndTheMapsAppNavigatesThere()
+        public async Task SiteContactIsCalledAndMailedAndTheMapsAppNavigatesThere()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1012");
@@ -105,7 +105,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job25_SharedDocumentsAreSearchedAndOpenedAsFileOrWebPage()
+        public async Task SharedDocumentsAreSearchedAndOpenedAsFileOrWebPage()
         {
             await _host.SyncWhenIdleAsync();
             Mxp.IoC.Resolve<MainViewModel>().ShowSharedDocumentsCommand.Execute(null);
@@ -125,7 +125,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job26_ErrorOfAnOrderCreatedWithoutAssetIsShownAndUndoDeletesTheOrder()
+        public async Task ErrorOfAnOrderCreatedWithoutAssetIsShownAndUndoDeletesTheOrder()
         {
             const string required = "Water on the workshop floor; source unknown.";
             var wizard = await JobSteps.OpenAsync<WorkOrderCreateViewModel>();
@@ -148,7 +148,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job27_SettingsChangeTheSyncScheduleAndAResetSyncProfileIsRecreatedOnTheServer()
+        public async Task SettingsChangeTheSyncScheduleAndAResetSyncProfileIsRecreatedOnTheServer()
         {
             await _host.SyncWhenIdleAsync();
             var settings = await JobSteps.OpenAsync<SettingsViewModel>();
@@ -170,7 +170,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job28_HelpPagesOpenFromTheDrawerAndSettingsAndFirstTimeHelpShowsOnce()
+        public async Task HelpPagesOpenFromTheDrawerAndSettingsAndFirstTimeHelpShowsOnce()
         {
             Mxp.IoC.Resolve<MainViewModel>().ShowHelpCommand.Execute(null);
             Assert.Equal("file:///android_asset/help/default.html", (await JobSteps.OpenRequestedAsync<HelpViewModel>("HelpView")).HtmlPage);
@@ -186,7 +186,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job29_DeviceConnectivityIsFollowedAndTheServerIsPingedBeforeGoingOnline()
+        public async Task DeviceConnectivityIsFollowedAndTheServerIsPingedBeforeGoingOnline()
         {
             var monitor = Mxp.Platform.NetworkMonitor();
             var operation = new WorkManagerOperation(Mxp.App.State().ActiveUserProfileConnection.ToWorkManagerContext());
@@ -213,7 +213,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job31_SyncProgressIsCountedPublishedAndSummarised()
+        public async Task SyncProgressIsCountedPublishedAndSummarised()
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1014");

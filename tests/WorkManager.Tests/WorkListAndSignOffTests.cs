@@ -61,7 +61,7 @@ namespace WorkManagerTests
             await _host.Store.Settings.FetchSystemOptionsAsync(_host.ConnectionId(), new VelnoVel.Core.Notification());
 
         [Fact]
-        public async Task Job4_ConnectionCopiedInTheListIsAddedSwitchedToAndBackAndDeleted()
+        public async Task ConnectionCopiedInTheListIsAddedSwitchedToAndBackAndDeleted()
         {
             var list = await OpenAsync<UserProfileConnectionListViewModel>(new MxpBundle());
             list.CopyUserProfileConnectionCommand.Execute(list.UserProfileConnections.Single(x => x.Name == "Main"));
@@ -100,7 +100,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job5_WorkListIsSearchedSortedFilteredAndKeepsItsSettings()
+        public async Task WorkListIsSearchedSortedFilteredAndKeepsItsSettings()
         {
             await _host.SyncWhenIdleAsync();
             var list = await OpenAsync<WorkOrderCollectionViewModel>(new MxpBundle());
@@ -151,7 +151,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job6_OpeningANewWorkOrderMarksItReadWhereTheUserIsAndUploadsTheRead()
+        public async Task OpeningANewWorkOrderMarksItReadWhereTheUserIsAndUploadsTheRead()
         {
             var workOrder = await ReadyAsync("WO1021");
             Assert.Equal(MobileStatus.NotRead, workOrder.MobileStatus);
@@ -175,7 +175,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job9_SignOffWithBothSignaturesUploadsTheFilledSignOffFormAndTheSignOff()
+        public async Task SignOffWithBothSignaturesUploadsTheFilledSignOffFormAndTheSignOff()
         {
             var workOrder = await ReadyAsync("WO1022", ChangeType.Read, ChangeType.Start, ChangeType.Stop);
             workOrder.ContractorWorkPerformed = "Intake filter replaced.";
@@ -215,7 +215,7 @@ namespace WorkManagerTests
         [InlineData(SignOff.Maybe, true, true)]
         [InlineData(SignOff.Maybe, false, false)]
         [InlineData(SignOff.No, true, false)]
-        public async Task Job9_SignOffOptionChoosesBetweenTheSignOffWizardAndSubmitting(SignOff option, bool userSaysYes, bool wizard)
+        public async Task SignOffOptionChoosesBetweenTheSignOffWizardAndSubmitting(SignOff option, bool userSaysYes, bool wizard)
         {
             var workOrder = await ReadyAsync("WO1024", ChangeType.Read, ChangeType.Start, ChangeType.Stop);
             workOrder.ContractorWorkPerformed = "Condensate drained.";
@@ -244,7 +244,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job10_TheCameraMustSeeTheAssetLabelBeforeTheWorkOrderStarts()
+        public async Task TheCameraMustSeeTheAssetLabelBeforeTheWorkOrderStarts()
         {
             var workOrder = await ReadyAsync("WO1023", ChangeType.Read);
             await Mxp.IoC.Resolve<IActionLauncher>().StartAsync(new StartActionContext(workOrder.Id.Value, await OptionsAsync()));
@@ -275,7 +275,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job10_ScanSkippedWithAPreconfiguredReasonStartsTheWorkOrderAndTheReasonIsUploaded()
+        public async Task ScanSkippedWithAPreconfiguredReasonStartsTheWorkOrderAndTheReasonIsUploaded()
         {
             var workOrder = await ReadyAsync("WO1025", ChangeType.Read);
             await Mxp.IoC.Resolve<IActionLauncher>().StartAsync(new StartActionContext(workOrder.Id.Value, await OptionsAsync()));

@@ -88,7 +88,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job11_FeedbackWithTypeOfWorkIsSavedOfflineAndPatchedToTheServer()
+        public async Task FeedbackWithTypeOfWorkIsSavedOfflineAndPatchedToTheServer()
         {
             var workOrder = await SyncAndFetchAsync(1004);
             var feedback = await OpenAsync<WorkOrderFeedbackViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -114,7 +114,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job12_FailureAnalysisPickedFromLookupsIsUploaded()
+        public async Task FailureAnalysisPickedFromLookupsIsUploaded()
         {
             var workOrder = await SyncAndFetchAsync(1004);
             var analysis = await OpenAsync<FailureAnalysisViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -141,7 +141,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job13_TaskIsCompletedWithAReadingAndAnotherStartedByScan()
+        public async Task TaskIsCompletedWithAReadingAndAnotherStartedByScan()
         {
             var workOrder = await SyncAndFetchAsync(1005);
             var tasks = await OpenAsync<TasksViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -168,7 +168,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job14_LabourIsAddedForAStaffMemberAndAnotherItemEdited()
+        public async Task LabourIsAddedForAStaffMemberAndAnotherItemEdited()
         {
             var workOrder = await SyncAndFetchAsync(1005);
             var labour = await OpenAsync<WorkOrderLabourViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -194,7 +194,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job15_SparesAreApprovedIssuedEditedAndDeleted()
+        public async Task SparesAreApprovedIssuedEditedAndDeleted()
         {
             var workOrder = await SyncAndFetchAsync(1006);
             var spares = await OpenAsync<SparesViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -226,7 +226,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job16_SparesAreAddedThroughTheStockItemAndDirectPurchaseWizards()
+        public async Task SparesAreAddedThroughTheStockItemAndDirectPurchaseWizards()
         {
             var workOrder = await SyncAndFetchAsync(1006);
             var spares = await OpenAsync<SparesViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
@@ -266,7 +266,7 @@ namespace WorkManagerTests
         }
 
         [Fact]
-        public async Task Job17_DowntimeIsRecordedAndAnotherDeleted()
+        public async Task DowntimeIsRecordedAndAnotherDeleted()
         {
             var workOrder = await SyncAndFetchAsync(1005);
             var downtimes = await OpenAsync<WorkOrderDowntimesViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
