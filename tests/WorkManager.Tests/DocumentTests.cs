@@ -36,7 +36,7 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1011");
-            var screen = await JobSteps.OpenAsync<DocumentsViewModel>(("WorkOrderId", workOrder.Id.Value));
+            var screen = await TestSteps.OpenAsync<DocumentsViewModel>(("WorkOrderId", workOrder.Id.Value));
             screen.UnsubscribeEvents(); // refreshed by hand below: list reloads on events would race the steps
             DocumentItemViewModel Item(string name) => screen.Documents.Single(x => x.Document.Name == name);
 
@@ -44,7 +44,7 @@ namespace WorkManagerTests
             await screen.EditDocumentCommand.ExecuteAsync(Item("site-notes.txt"));
             await screen.ViewDocumentCommand.ExecuteAsync(Item("inspection.pdf"));
             await screen.ViewDocumentCommand.ExecuteAsync(Item("WorkOrderForm.pdf")); // a document link
-            await JobSteps.UntilAsync(async () => (await _host.DocumentsAsync(workOrder)).All(x => x.HasContent));
+            await TestSteps.UntilAsync(async () => (await _host.DocumentsAsync(workOrder)).All(x => x.HasContent));
             await screen.RefreshDocumentsCommand.ExecuteAsync();
 
             // Edited in the phone's app: what was saved there comes back.
@@ -81,16 +81,16 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1012");
-            var details = await JobSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
+            var details = await TestSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
 
-            CrossMedia.NextPhotoPath = JobSteps.Write("pump.jpg", "JPEG pump photo");
+            CrossMedia.NextPhotoPath = TestSteps.Write("pump.jpg", "JPEG pump photo");
             await details.TakePhotoCommand.ExecuteAsync();
-            TestDevice.Instance.NextPickedFile = JobSteps.Write("readings.txt", "Bearing temperature 71 C\n");
+            TestDevice.Instance.NextPickedFile = TestSteps.Write("readings.txt", "Bearing temperature 71 C\n");
             await details.AttachDocumentCommand.ExecuteAsync();
 
             await details.AttachVoiceRecordingCommand.ExecuteAsync();
             Mxp.IoC.Register<ISoundRecord, SoundRecord>();
-            var recorder = await JobSteps.OpenRequestedAsync<SoundRecordViewModel>("SoundRecordView");
+            var recorder = await TestSteps.OpenRequestedAsync<SoundRecordViewModel>("SoundRecordView");
             await recorder.InitializeFileAndMedia();
             recorder.StartSoundRecordCommand.Execute(null);
             await Task.Delay(200);
@@ -98,7 +98,7 @@ namespace WorkManagerTests
             TestUi.Instance.InputText = "bearing-noise";
             await ((IMvxAsyncCommand)recorder.SaveSoundRecordingCommand).ExecuteAsync();
 
-            await JobSteps.UntilAsync(async () => (await _host.DocumentsAsync(workOrder)).Count == 3);
+            await TestSteps.UntilAsync(async () => (await _host.DocumentsAsync(workOrder)).Count == 3);
             Assert.Empty(TestUi.Instance.Alerts);
             await _host.SyncWhenIdleAsync();
             var names = _host.ServerFiles(1012).Select(x => (string)x["FileName"]).OrderBy(x => x, StringComparer.Ordinal).ToList();
@@ -112,10 +112,10 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1013");
-            var details = await JobSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
+            var details = await TestSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
 
             details.AttachTemplateCommand.Execute(null);
-            var templates = await JobSteps.OpenRequestedAsync<SharedDocumentsLookupViewModel>("ViewSharedDocumentsLookup");
+            var templates = await TestSteps.OpenRequestedAsync<SharedDocumentsLookupViewModel>("ViewSharedDocumentsLookup");
             await templates.LaunchDocumentCommand.ExecuteAsync(templates.Documents.Single(x => x.Code == "WOFORM"));
             Assert.Empty(TestUi.Instance.Alerts);
             var form = Assert.Single(await _host.DocumentsAsync(workOrder), x => x.Name.StartsWith("WO1013_WOFORM_"));
@@ -146,16 +146,16 @@ namespace WorkManagerTests
             var permit = await SaveSharedDocumentAsync(4019, "PERMIT", "permit.txt", null, ExpressFeedbackDocumentMandatoryOption.OnStart);
             try
             {
-                await JobSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value)); // opened: read
+                await TestSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value)); // opened: read
                 await Mxp.IoC.Resolve<IActionLauncher>().StartAsync(new StartActionContext(workOrder.Id.Value, null));
                 Assert.Equal(MobileStatus.NotStarted, (await _host.WorkOrderAsync("WO1014")).MobileStatus);
 
-                var screen = await JobSteps.OpenRequestedAsync<MandatoryDocumentsViewModel>("ViewMandatoryDocuments");
+                var screen = await TestSteps.OpenRequestedAsync<MandatoryDocumentsViewModel>("ViewMandatoryDocuments");
                 await screen.LaunchDocumentCommand.ExecuteAsync(Assert.Single(screen.Documents, x => x.Code == "PERMIT"));
                 Assert.Empty(screen.Documents);
                 screen.OnBackPressed();
 
-                await JobSteps.UntilAsync(async () => (await _host.WorkOrderAsync("WO1014")).MobileStatus == MobileStatus.Started);
+                await TestSteps.UntilAsync(async () => (await _host.WorkOrderAsync("WO1014")).MobileStatus == MobileStatus.Started);
                 var attached = Assert.Single(await _host.DocumentsAsync(workOrder));
                 Assert.Equal(permit.Id, attached.MandatorySharedDocumentId);
                 await _host.SyncWhenIdleAsync();
@@ -223,7 +223,7 @@ namespace WorkManagerTests
         }
 
         private Task<MandatoryDocumentsViewModel> PauseDocumentsAsync(WorkOrder workOrder) =>
-            JobSteps.OpenAsync<MandatoryDocumentsViewModel>(("ActionContext", new ActionContext(workOrder.Id.Value, null)), ("ChangeType", ChangeType.Pause));
+            TestSteps.OpenAsync<MandatoryDocumentsViewModel>(("ActionContext", new ActionContext(workOrder.Id.Value, null)), ("ChangeType", ChangeType.Pause));
 
         /// <summary>A template as the sync stores it (from the server's WorkManagerDocument), mandatory at one step; removed again by the test.</summary>
         private async Task<SharedDocument> SaveSharedDocumentAsync(long serverId, string code, string name, string url, ExpressFeedbackDocumentMandatoryOption mandatory)

@@ -35,20 +35,20 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             const string required = "Compressor C-301 trips on overload.";
-            var wizard = await JobSteps.OpenAsync<WorkOrderCreateViewModel>();
-            var assetStep = await JobSteps.OpenAsync<AssetLookupViewModel>();
+            var wizard = await TestSteps.OpenAsync<WorkOrderCreateViewModel>();
+            var assetStep = await TestSteps.OpenAsync<AssetLookupViewModel>();
             wizard.CurrentStep = assetStep; // the wizard's view sets the step it shows
             assetStep.SearchCommand.Execute(true);
-            var search = await JobSteps.OpenRequestedAsync<AssetLookupSearchViewModel>("AssetLookupSearch");
+            var search = await TestSteps.OpenRequestedAsync<AssetLookupSearchViewModel>("AssetLookupSearch");
             search.SearchPhrase = "compressor";
             await search.SubmitSearchCommand.ExecuteAsync();
             search.SelectAssetCommand.Execute(Assert.Single(search.Assets));
-            await JobSteps.UntilAsync(() => Task.FromResult(wizard.CurrentStepIndex == WorkOrderCreateWizardStepsRegistry.StepWorkRequired));
+            await TestSteps.UntilAsync(() => Task.FromResult(wizard.CurrentStepIndex == WorkOrderCreateWizardStepsRegistry.StepWorkRequired));
 
             wizard.CurrentStep = wizard;
             wizard.WorkOrder.WorkRequired = required;
             wizard.StepNextCommand.Execute(null);
-            CrossMedia.NextPhotoPath = JobSteps.Write("c301.jpg", "JPEG compressor photo");
+            CrossMedia.NextPhotoPath = TestSteps.Write("c301.jpg", "JPEG compressor photo");
             await wizard.TakePhotoCommand.ExecuteAsync();
             wizard.StepNextCommand.Execute(null);
             wizard.AllocateCommand.Execute(false);
@@ -69,18 +69,18 @@ namespace WorkManagerTests
         public async Task AssetsAreFoundOnThePhoneAndComponentInfoWithItsTreePathOnTheServer()
         {
             await _host.SyncWhenIdleAsync();
-            var search = await JobSteps.OpenAsync<AssetLookupSearchViewModel>(("SearchOnlineOnly", false));
+            var search = await TestSteps.OpenAsync<AssetLookupSearchViewModel>(("SearchOnlineOnly", false));
             search.SearchPhrase = "standby";
             search.FilterCommand.Execute(null);
             Assert.Equal("P-102", Assert.Single(search.Assets).Asset.Code);
 
-            var info = await JobSteps.OpenAsync<AssetComponentInfoViewModel>(("AssetComponentServerId", 5101L));
+            var info = await TestSteps.OpenAsync<AssetComponentInfoViewModel>(("AssetComponentServerId", 5101L));
             Assert.Equal("Mechanical seal", info.AssetComponent.Description);
             Assert.Equal(new[] { "PLANT1", "COOL", "P-101" }, info.AssetPathCollection.Select(x => x.Code));
             Assert.Equal("SEAL", info.LastPathComponent.Code);
 
             info.ViewAssetPathCommand.Execute(null);
-            var tree = await JobSteps.OpenRequestedAsync<AssetPathViewModel>("AssetPath");
+            var tree = await TestSteps.OpenRequestedAsync<AssetPathViewModel>("AssetPath");
             Assert.Equal(new[] { ("Plant 1", AssetPathPosition.First), ("Cooling", AssetPathPosition.Middle), ("P-101", AssetPathPosition.Last) },
                 tree.AssetPathCollection.Select(x => (x.Description, x.Position)));
         }
@@ -90,14 +90,14 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             var workOrder = await _host.WorkOrderAsync("WO1012");
-            var details = await JobSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
+            var details = await TestSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", workOrder.Id.Value));
             await details.EmailContactCommand.ExecuteAsync();
             Assert.StartsWith("E-mail to: mary.jones@plant.example;", CrossMessaging.Outbox.Last());
             await details.ViewWorkOrderGeoLocationCommand.ExecuteAsync();
             Assert.Equal("Navigate (Default) to Main plant: -26.2041, 28.0473", CrossExternalMaps.Requests.Last());
 
             details.ViewContact1DetailsCommand.Execute(null);
-            var contact = await JobSteps.OpenRequestedAsync<ContactDetailsViewModel>("Contacts1");
+            var contact = await TestSteps.OpenRequestedAsync<ContactDetailsViewModel>("Contacts1");
             contact.PhoneSiteContactCommand.Execute(contact.WorkOrder.SiteContact1Phone);
             Assert.Equal("Call: +27 11 555 0101 (Peter Brown)", CrossMessaging.Outbox.Last());
             await contact.NavigateToSiteCommand.ExecuteAsync();
@@ -109,7 +109,7 @@ namespace WorkManagerTests
         {
             await _host.SyncWhenIdleAsync();
             Mxp.IoC.Resolve<MainViewModel>().ShowSharedDocumentsCommand.Execute(null);
-            var library = await JobSteps.OpenRequestedAsync<SharedDocumentsViewModel>("SharedDocuments");
+            var library = await TestSteps.OpenRequestedAsync<SharedDocumentsViewModel>("SharedDocuments");
             Assert.Contains(library.Documents, x => x.Code == "WOFORM");
 
             library.SearchText = "sign-off";
@@ -128,17 +128,17 @@ namespace WorkManagerTests
         public async Task ErrorOfAnOrderCreatedWithoutAssetIsShownAndUndoDeletesTheOrder()
         {
             const string required = "Water on the workshop floor; source unknown.";
-            var wizard = await JobSteps.OpenAsync<WorkOrderCreateViewModel>();
+            var wizard = await TestSteps.OpenAsync<WorkOrderCreateViewModel>();
             wizard.CurrentStep = wizard;
             wizard.CurrentStepIndex = WorkOrderCreateWizardStepsRegistry.StepDone; // asset step skipped
             wizard.WorkOrder.WorkRequired = required;
             await wizard.CompleteWizardCommand.ExecuteAsync();
             var created = (await _host.Store.WorkOrders.FetchWorkOrdersAsync(_host.ConnectionId())).Single(x => x.WorkRequired == required);
 
-            var details = await JobSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", created.Id.Value));
+            var details = await TestSteps.OpenAsync<DetailsViewModel>(("WorkOrderId", created.Id.Value));
             Assert.True(details.HasErrors);
             await details.ShowErrorsCommand.ExecuteAsync();
-            var errors = await JobSteps.OpenRequestedAsync<WorkOrderErrorsViewModel>("WorkOrderErrors");
+            var errors = await TestSteps.OpenRequestedAsync<WorkOrderErrorsViewModel>("WorkOrderErrors");
             Assert.Equal(1, errors.ErrorCount);
             Assert.Equal(AppResources.AssetNotSpecified, errors.Errors.Single(x => x.GroupType == null).Error.Error);
 
@@ -151,7 +151,7 @@ namespace WorkManagerTests
         public async Task SettingsChangeTheSyncScheduleAndAResetSyncProfileIsRecreatedOnTheServer()
         {
             await _host.SyncWhenIdleAsync();
-            var settings = await JobSteps.OpenAsync<SettingsViewModel>();
+            var settings = await TestSteps.OpenAsync<SettingsViewModel>();
             var interval = settings.Settings.SyncIntervalMinutes;
             settings.Settings.SyncIntervalMinutes = interval + 15;
             settings.SaveSettingChanges();
@@ -173,15 +173,15 @@ namespace WorkManagerTests
         public async Task HelpPagesOpenFromTheDrawerAndSettingsAndFirstTimeHelpShowsOnce()
         {
             Mxp.IoC.Resolve<MainViewModel>().ShowHelpCommand.Execute(null);
-            Assert.Equal("file:///android_asset/help/default.html", (await JobSteps.OpenRequestedAsync<HelpViewModel>("HelpView")).HtmlPage);
-            (await JobSteps.OpenAsync<SettingsViewModel>()).ShowRecentChangesCommand.Execute(null);
-            Assert.Equal("file:///android_asset/help/recentchanges.html", (await JobSteps.OpenRequestedAsync<HelpViewModel>("HelpViewPage")).HtmlPage);
+            Assert.Equal("file:///android_asset/help/default.html", (await TestSteps.OpenRequestedAsync<HelpViewModel>("HelpView")).HtmlPage);
+            (await TestSteps.OpenAsync<SettingsViewModel>()).ShowRecentChangesCommand.Execute(null);
+            Assert.Equal("file:///android_asset/help/recentchanges.html", (await TestSteps.OpenRequestedAsync<HelpViewModel>("HelpViewPage")).HtmlPage);
 
             var app = (App)Mxp.App;
             app.MarkHelpPage(HelpPage.GettingStarted, false);
             TestUi.Instance.Clear();
             Mxp.App.NavigationService().ShowHelpPage(HelpPage.GettingStarted, HelpPageMode.FirstTimeUse);
-            await JobSteps.UntilAsync(() => Task.FromResult(app.HasShownHelpPage(HelpPage.GettingStarted)));
+            await TestSteps.UntilAsync(() => Task.FromResult(app.HasShownHelpPage(HelpPage.GettingStarted)));
             Assert.Equal(HelpPage.GettingStarted, Assert.Single(TestUi.Instance.Requests).Context.Parameters.Read<HelpPage>("HelpPage"));
         }
 

@@ -85,7 +85,7 @@ namespace WorkManagerTests
         }
     }
 
-    public static class JobSteps
+    public static class TestSteps
     {
         public static int ConnectionId(this WorkManagerHost host) => host.Connection.Id.Value;
 
