@@ -50,7 +50,7 @@ namespace StartTests
             return screen;
         }
 
-        /// <summary>Job 1: the first screen asks for the profile; Next saves it and opens the connection screen.</summary>
+        /// <summary>The first screen asks for the profile; Next saves it and opens the connection screen.</summary>
         public void Profile()
         {
             if (_jobsDone >= 1)
@@ -63,7 +63,7 @@ namespace StartTests
             _jobsDone = 1;
         }
 
-        /// <summary>Job 2: the server's connections are fetched from the address typed; Next saves the connection and asks to log on.</summary>
+        /// <summary>The server's connections are fetched from the address typed; Next saves the connection and asks to log on.</summary>
         public void Connection()
         {
             Profile();
@@ -81,7 +81,7 @@ namespace StartTests
             _jobsDone = 2;
         }
 
-        /// <summary>Job 3: offline the log-on is refused with a toast and stays usable; a wrong password is refused with the server's message; the right one opens the work list.</summary>
+        /// <summary>Offline the log-on is refused with a toast and stays usable; a wrong password is refused with the server's message; the right one opens the work list.</summary>
         public void LogOn()
         {
             Connection();

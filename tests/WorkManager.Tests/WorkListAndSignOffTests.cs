@@ -20,9 +20,9 @@ using static WorkManagerTests.WorkRecordingTests;
 namespace WorkManagerTests
 {
     /// <summary>
-    /// Jobs 4, 5, 6, 9 and 10 through the screens' own view models. WO1021-WO1025 (assets C-301 and C-302) are
-    /// this file's: WO1021 is browsed and read, WO1022 signed off, WO1023 started by scanning its asset label,
-    /// WO1024 submitted, WO1025 started without a scan.
+    /// The connection list, the work list, opening, signing off and starting work orders through the screens' own
+    /// view models. WO1021-WO1025 (assets C-301 and C-302) are this file's: WO1021 is browsed and read, WO1022 signed
+    /// off, WO1023 started by scanning its asset label, WO1024 submitted, WO1025 started without a scan.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class WorkListAndSignOffTests

@@ -16,10 +16,10 @@ using Xunit;
 namespace WorkManagerTests
 {
     /// <summary>
-    /// Jobs 11 to 17 through the screens' own view models: each screen is opened with the parameters its navigation
-    /// request carries (as the views do), the user's edits go into the model, and its commands save; then a sync pass
-    /// must bring the change to the server stand-in. WO1004: feedback and failure analysis; WO1005: tasks, labour and
-    /// downtimes; WO1006: spares.
+    /// Feedback, failure analysis, tasks, labour, spares and downtimes through the screens' own view models: each
+    /// screen is opened with the parameters its navigation request carries (as the views do), the user's edits go into
+    /// the model, and its commands save; then a sync pass must bring the change to the server stand-in. WO1004:
+    /// feedback and failure analysis; WO1005: tasks, labour and downtimes; WO1006: spares.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class WorkRecordingTests
@@ -292,8 +292,9 @@ namespace WorkManagerTests
     }
 
     /// <summary>
-    /// Rules jobs 13 to 17 rest on, on WO1007: completing tasks in bulk, approving and issuing spares in bulk, the
-    /// manual labour prompt and its defaults, the spare wizard's steps, and editing a downtime.
+    /// Rules the task, labour, spare and downtime screens rest on, on WO1007: completing tasks in bulk, approving and
+    /// issuing spares in bulk, the manual labour prompt and its defaults, the spare wizard's steps, and editing a
+    /// downtime.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class WorkRecordingRuleTests
