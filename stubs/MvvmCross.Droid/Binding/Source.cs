@@ -119,7 +119,7 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
                 {
                     var close = name.IndexOf(']', bracket);
                     var key = name.Substring(bracket + 1, close - bracket - 1).Trim().Trim('\'', '"');
-                    _tokens.Add(int.TryParse(key, NumberStyles.Integer, CultureInfo.InvariantCulture, out var index) ? (object)new Indexer(index) : new Indexer(key));
+                    _tokens.Add(int.TryParse(key, NumberStyles.Integer, CultureInfo.InvariantCulture, out var index) ? new Indexer(index) : new Indexer(key));
                     bracket = name.IndexOf('[', close);
                 }
             }
