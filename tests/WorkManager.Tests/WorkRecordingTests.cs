@@ -159,6 +159,7 @@ namespace WorkManagerTests
             scan.Barcode = "P101-BC";
             await scan.CompleteScanCommand.ExecuteAsync();
             await UntilAsync(async () => (await _host.Store.ChangeLog.FetchWorkOrderChangeLogAsync(workOrder.Id.Value)).Any(x => x.Change == ChangeType.StartTask));
+            scan.UnsubscribeEvents(); // the scan screen is gone: a later test's scan must not reach it
             Assert.Empty(Ui.Alerts);
             await SyncAndCheckUploadedAsync(workOrder);
 
