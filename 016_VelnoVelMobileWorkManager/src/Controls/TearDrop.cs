@@ -26,7 +26,7 @@ namespace VelnoVel.Mobile.WorkManager.Controls
         {
         }
 
-        public TearDrop(Context context) : this(context, (IAttributeSet) null)
+        public TearDrop(Context context) : this(context, null)
         {
         }
 

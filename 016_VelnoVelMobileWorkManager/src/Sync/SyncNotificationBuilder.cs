@@ -183,7 +183,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 		public Notification BuildSyncResultAlert(Context context)
 		{
 			// Lights, vibrate and sound defaults are each added only when their setting is on.
-			NotificationDefaults defaults = ShouldShowLights ? NotificationDefaults.Lights : (NotificationDefaults)0;
+			NotificationDefaults defaults = ShouldShowLights ? NotificationDefaults.Lights : 0;
 			if (ShouldVibrate)
 				defaults = defaults | NotificationDefaults.Vibrate;
 

@@ -180,7 +180,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 // Only one action mode is started, even when the hint arrives again.
                 if (_actionMode == null)
                 {
-                    _actionMode = ((Activity) Activity).StartActionMode(this);
+                    _actionMode = Activity.StartActionMode(this);
                 }
 
                 // Navigation in the parent details screen is held while the action bar is open;
