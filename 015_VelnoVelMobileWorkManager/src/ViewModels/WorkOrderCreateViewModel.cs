@@ -417,10 +417,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             ChangePresentation(new WorkOrderCreateWizardStepHint(this, CurrentStepIndex));
             UpdateStateRules();
 
-            // Step 3 is the allocation step. Its defaults are applied only while the user has not
-            // yet chosen SyneDex or a staff member, so going back and forth keeps an explicit
-            // choice.
-            if (CurrentStepIndex == 3)
+            // The done step is where the work order is allocated. Its defaults are applied only
+            // while the user has not yet chosen SyneDex or a staff member, so going back and forth
+            // keeps an explicit choice.
+            if (CurrentStepIndex == WorkOrderCreateWizardStepsRegistry.StepDone)
             {
                 if (CanAddWorkOrderTypeOfWork)
                 {
@@ -460,8 +460,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 }
             }
 
-            // Step 1 keeps the keyboard open. Every other step hides it.
-            if (CurrentStepIndex != 1)
+            // The work required step keeps the keyboard open. Every other step hides it.
+            if (CurrentStepIndex != WorkOrderCreateWizardStepsRegistry.StepWorkRequired)
                 ChangePresentation(new HideKeyboardHint(this));
         }
 
