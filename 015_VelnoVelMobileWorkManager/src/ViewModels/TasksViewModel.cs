@@ -685,14 +685,12 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // narrow whichever status filter is active.
             if (HasAtLeastOneActivated)
             {
-                var foo = _filteredWorkTasks.Where(x => x.IsActivated).ToList();
-                _filteredWorkTasks = foo;
+                _filteredWorkTasks = _filteredWorkTasks.Where(x => x.IsActivated).ToList();
             }
 
             if (!string.IsNullOrEmpty(ListSettings.SearchString))
             {
-                var foo2 = _filteredWorkTasks.Where(x => Match(x, ListSettings.SearchString)).ToList();
-                _filteredWorkTasks = foo2;
+                _filteredWorkTasks = _filteredWorkTasks.Where(x => Match(x, ListSettings.SearchString)).ToList();
             }
 
             // Tag counts are taken over all main tasks before the scan and search narrowing.
