@@ -122,11 +122,11 @@ namespace VelnoVel.Mobile.WorkManager.Services
                             // then reported, so progress advances in steps of up to 32 KB. For
                             // example, a 100,000-byte file gives reports at 32768, 65536, 98304
                             // and 100000.
-                            const int took32Kb = 32768;
+                            const int chunkSize = 32768;
                             byte[] bytes;
                             // ReadBytes returns a shorter array near the end and an empty one at
                             // end of stream, and the empty array ends the loop.
-                            while ((bytes = source.ReadBytes(took32Kb)).Length > 0)
+                            while ((bytes = source.ReadBytes(chunkSize)).Length > 0)
                             {
                                 // Cancellation is checked once per chunk, after the chunk is read
                                 // and before it is written. Stopping leaves whatever was already
