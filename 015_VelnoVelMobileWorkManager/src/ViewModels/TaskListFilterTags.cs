@@ -1,7 +1,6 @@
 using VelnoVel.Mobile.WorkManager.Models;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Input;
 
 namespace VelnoVel.Mobile.WorkManager.ViewModels
 {
@@ -34,7 +33,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // Base selection runs before the tag's command, so the filtering action sees this tag
             // already selected.
             base.SelectTag(tag);
-            ((ICommand)tag.SelectCommand).Execute(null);
+            tag.SelectCommand.Execute(null);
         }
 
         public FilterTag FindFilterTag(TasksFilter filterTag)
