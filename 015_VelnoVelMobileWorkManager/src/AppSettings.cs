@@ -14,7 +14,7 @@ namespace VelnoVel.Mobile.WorkManager
     /// </summary>
     public class AppSettings : MxpAppSettings, IAppSettings
     {
-        private bool _alertOff;
+        private bool _alertsOn;
         private bool _alertSound;
         private bool _alertVibrate;
 
@@ -35,9 +35,8 @@ namespace VelnoVel.Mobile.WorkManager
 
         public bool AlertsOn
         {
-            // The field is named _alertOff but holds the AlertsOn value.
-            get => _alertOff = ReadSetting(nameof(AlertsOn), false);
-            set => WriteSetting(ref _alertOff, value);
+            get => _alertsOn = ReadSetting(nameof(AlertsOn), false);
+            set => WriteSetting(ref _alertsOn, value);
         }
 
         public bool AlertsPlaySound
