@@ -990,13 +990,12 @@ namespace VelnoVel.Mobile.WorkManager.Services
                     // Obtain the hyperlink data.
                     var link = await this._hypermedia.ReadAction(context.Data.ServerUrl,
                         context.Data.ServerConnectionName);
-                    // This variable is named after resume but carries the read DTO.
-                    var resumeDto = new ReadWorkOrderDto { WorkReadOn = workReadOn, GpsPosition = gpsPosition };
+                    var readDto = new ReadWorkOrderDto { WorkReadOn = workReadOn, GpsPosition = gpsPosition };
                     // region - Pass on the request (value) to the http request builder.
 
                     var request = (RestRequest) RequestBuilder.CreateFor(link)
                         .AddUrlSegment("id", id)
-                        .WithContent(resumeDto); // object is posted to the http request for the hyperlink.
+                        .WithContent(readDto); // object is posted to the http request for the hyperlink.
 
                     // endregion
 
@@ -1038,13 +1037,12 @@ namespace VelnoVel.Mobile.WorkManager.Services
                     // Obtain the hyperlink data.
                     var link = await this._hypermedia.SubmitAction(context.Data.ServerUrl,
                         context.Data.ServerConnectionName);
-                    // This variable is named after signoff but carries the submit DTO.
-                    var signoffDto = new SubmitWorkOrderDto { WorkSubmittedOn = workSubmittedOn, GpsPosition = gpsPosition };
+                    var submitDto = new SubmitWorkOrderDto { WorkSubmittedOn = workSubmittedOn, GpsPosition = gpsPosition };
                     // region - Pass on the request (value) to the http request builder.
 
                     var request = (RestRequest) RequestBuilder.CreateFor(link)
                         .AddUrlSegment("id", id)
-                        .WithContent(signoffDto); // object is posted to the http request for the hyperlink.
+                        .WithContent(submitDto); // object is posted to the http request for the hyperlink.
 
                     // endregion
                     var container = await restClient.Post(request);
