@@ -898,7 +898,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                 IsRefreshing = true;
                 // The sync is started without being awaited. The local documents are read
                 // immediately, and any synced changes arrive later through the update events.
-                StartSyncAsync(force: false);
+                StartSync(force: false);
 
                 var results = new Notification();
                 _originalDocuments =
@@ -1059,10 +1059,10 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         }
 
         /// <summary>
-        /// Despite the name, this returns void and does not wait. With no network it only shows a
-        /// toast. It also does not start a second sync while one is running.
+        /// Starts a sync and does not wait for it. With no network it only shows a toast. It also
+        /// does not start a second sync while one is running.
         /// </summary>
-        private void StartSyncAsync(bool force)
+        private void StartSync(bool force)
         {
             if (Platform.NetworkDevice().GetNetworkStatus() == ConnectivityState.NotConnected)
             {
