@@ -35,7 +35,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
         private string _contractorWorkPerformed;
         private string _costCentreCode;
         private string _costCentreDescription;
-        private string _documentWaiverSummary;
+        private string _documentsWaiverSummary;
         private int? _durationInDays;
         private string _email;
         private int _errorCount;
@@ -386,14 +386,13 @@ namespace VelnoVel.Mobile.WorkManager.Models
 
 
         /// <summary>
-        /// DocumentsWaiverSummary is not stored. Its backing field is named _documentWaiverSummary,
-        /// without the "s".
+        /// DocumentsWaiverSummary is not stored.
         /// </summary>
         [Ignore]
         public string DocumentsWaiverSummary
         {
-            get => _documentWaiverSummary;
-            set => SetProperty(ref _documentWaiverSummary, value);
+            get => _documentsWaiverSummary;
+            set => SetProperty(ref _documentsWaiverSummary, value);
         }
 
         public int? DurationInDays
