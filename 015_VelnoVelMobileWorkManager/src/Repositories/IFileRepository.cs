@@ -56,9 +56,6 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         Task<DocumentContent> OpenTempPhotoFileAsync(int userProfileConnectionId, FileLocation location, string filename, Notification results);
 
         Task<SaveFileResult> SaveFileAsync(int userProfileConnectionId, FileLocation location, long fileId, Stream content);
-        /// <summary>
-        /// The location parameter is named temp, but the caller still passes it.
-        /// </summary>
-        Task<SaveFileResult> SaveFileTempMediaAsync(int userProfileConnectionId, FileLocation temp, string filename, Stream content);
+        Task<SaveFileResult> SaveFileTempMediaAsync(int userProfileConnectionId, FileLocation location, string filename, Stream content);
     }
 }
