@@ -573,30 +573,30 @@ namespace VelnoVel.Mobile.WorkManager
             // The work order is read fresh from the offline store so the checks below use its
             // stored status and counts.
             var workOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(context.WorkOrderId);
-            var alloweChange = false;
+            var allowChange = false;
 
             switch (changeType)
             {
                 case ChangeType.Start:
-                    alloweChange = CanStart(workOrder);
+                    allowChange = CanStart(workOrder);
                     break;
                 case ChangeType.Pause:
-                    alloweChange = CanPause(workOrder);
+                    allowChange = CanPause(workOrder);
                     break;
                 case ChangeType.Resume:
-                    alloweChange = CanResume(workOrder);
+                    allowChange = CanResume(workOrder);
                     break;
                 case ChangeType.Stop:
-                    alloweChange = CanStop(workOrder);
+                    allowChange = CanStop(workOrder);
                     break;
                 case ChangeType.Submit:
-                    alloweChange = CanSubmit(workOrder);
+                    allowChange = CanSubmit(workOrder);
                     break;
             }
 
             // When feedback cannot be edited, the Can* check has already shown a warning, so the
             // method returns without loading documents.
-            if (!alloweChange)
+            if (!allowChange)
                 return;
 
             // Shared documents are reloaded on every action so the mandatory checks use the

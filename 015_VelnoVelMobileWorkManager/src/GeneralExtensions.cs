@@ -86,14 +86,14 @@ namespace VelnoVel.Mobile.WorkManager
 				userProfileConnection.AuthTokenType = operation.Data.AuthTokenType;
 				userProfileConnection.SyncProfileUrl = operation.Data.UserProfileConnectionSyncProfileUrl;
 
-				var setupProfileCommmandResult = await Mxp.IoC.Resolve<ISaveUserProfileConnectionCommand>().ExecuteAsync(
+				var setupProfileCommandResult = await Mxp.IoC.Resolve<ISaveUserProfileConnectionCommand>().ExecuteAsync(
 					new SaveUserProfileCommandContext(
 						userProfileConnection, 
 						false, 
 						false, 
 						operation.Data.ProfileUpdated, 
 						operation.Data.InitialSync));
-				results.AddRange(setupProfileCommmandResult.Notification);
+				results.AddRange(setupProfileCommandResult.Notification);
 
 				// Runs after the connection save so the error check sees the final validity flag.
 				results.AddRange(await operation.SaveAuthenticationErrorsAsync());

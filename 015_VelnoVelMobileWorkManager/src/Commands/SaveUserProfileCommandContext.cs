@@ -11,9 +11,9 @@ namespace VelnoVel.Mobile.WorkManager.Commands
         /// Defaults: not made the active connection, login on, profile not marked updated, not an
         /// initial sync.
         /// </summary>
-        public SaveUserProfileCommandContext(UserProfileConnection userProfileConneciton, bool makeThisMyActiveConnection = false, bool login = true, bool profileUpdated = false, bool initialSync = false)
+        public SaveUserProfileCommandContext(UserProfileConnection userProfileConnection, bool makeThisMyActiveConnection = false, bool login = true, bool profileUpdated = false, bool initialSync = false)
         {
-            UserProfileConnection = userProfileConneciton;
+            UserProfileConnection = userProfileConnection;
             MakeThisMyActiveConnection = makeThisMyActiveConnection;
             Login = login;
             ProfileUpdated = profileUpdated;

@@ -548,7 +548,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
                 // figure out if we should redownload the actual file, based on the server id and version provided
                 // this helps avoid downloading the entire set each time we sync on large files
-                var alreadySyncedDownlodedDocuments = this._offlineStore.Documents.FetchDocumentVersionsForServerIds(
+                var alreadySyncedDownloadedDocuments = this._offlineStore.Documents.FetchDocumentVersionsForServerIds(
                     context.OperationContext.Data.UserProfileConnectionId,
                     mappedSharedDocuments.Select(x => x.ServerId.Value).ToList(),
                     results);
@@ -560,7 +560,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                     // downloaded one, so if the downloaded Version equals that default, no
                     // download is triggered even for a new document.
                     var latestVersion =
-                        alreadySyncedDownlodedDocuments
+                        alreadySyncedDownloadedDocuments
                             .Where(x => x.DocumentServerId == downloadedSharedDocument.ServerId.Value)
                             .Select(x => x.Version)
                             .FirstOrDefault();
@@ -877,17 +877,17 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
                 // ToList lets the assertion, the mapping and the dictionary below read one fixed
                 // list.
-                var insertOrUpateTasks = context.SyncBatch.ExtractUpdates<ServerWorkTask>("WorkOrderTask").ToList();
-                if (insertOrUpateTasks.Count > 0)
+                var insertOrUpdateTasks = context.SyncBatch.ExtractUpdates<ServerWorkTask>("WorkOrderTask").ToList();
+                if (insertOrUpdateTasks.Count > 0)
                 {
-                    Mxp.Logger.Debug("Sync: Found {0} work task updates from sync service", insertOrUpateTasks.Count);
+                    Mxp.Logger.Debug("Sync: Found {0} work task updates from sync service", insertOrUpdateTasks.Count);
                     // The assertion must pass before Id.Value and ParentWorkOrderId.Value are read
                     // in the next lines.
-                    Check.Assert(insertOrUpateTasks.All(x => x.Id.HasValue && x.ParentWorkOrderId.HasValue), () => "Downloaded task records must all have a value for Id and ParentWorkOrderId.");
-                    var taskRecords = insertOrUpateTasks.Select(task => task.AsWorkTask(context.OperationContext.Data.UserProfileConnectionId)).ToList();
+                    Check.Assert(insertOrUpdateTasks.All(x => x.Id.HasValue && x.ParentWorkOrderId.HasValue), () => "Downloaded task records must all have a value for Id and ParentWorkOrderId.");
+                    var taskRecords = insertOrUpdateTasks.Select(task => task.AsWorkTask(context.OperationContext.Data.UserProfileConnectionId)).ToList();
                     // The map is keyed by server task Id. ToDictionary throws ArgumentException if
                     // two downloaded tasks share an Id.
-                    var serverTaskIds = insertOrUpateTasks.ToDictionary(x => x.Id.Value, x => new ServerTaskData(x.Id.Value, x.ParentWorkOrderId.Value));
+                    var serverTaskIds = insertOrUpdateTasks.ToDictionary(x => x.Id.Value, x => new ServerTaskData(x.Id.Value, x.ParentWorkOrderId.Value));
                     var saveResult = await this._offlineStore.SyncTaskDownloads.SaveDownloadedTasksAsync(context.OperationContext.Data.UserProfileConnectionId, taskRecords, serverTaskIds);
                     if (!saveResult.IsValid())
                     {
@@ -896,7 +896,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
                     // The set of parent work order ids lets the sync result mark those work orders
                     // as updated. Duplicates collapse, so 4 tasks under 2 work orders give 2 ids.
-                    var updatedWos = new HashSet<long>(insertOrUpateTasks.Select(y => y.ParentWorkOrderId.Value));
+                    var updatedWos = new HashSet<long>(insertOrUpdateTasks.Select(y => y.ParentWorkOrderId.Value));
                     this.LogDownloadProgress(
                         SyncProgressRecordType.Tasks,
                         saveResult,

@@ -16,19 +16,18 @@ namespace VelnoVel.Mobile.WorkManager.Events
     }
 
     /// <summary>
-    /// Holds the connection ids before and after the switch; the old id's property name is spelled
-    /// OldUserProfileConnectioId.
+    /// Holds the connection ids before and after the switch.
     /// </summary>
     public class SyncDataDeletedEventArgs
     {
-        public SyncDataDeletedEventArgs(int oldUserProfileConnectioId, int newUserProfileConnectionId)
+        public SyncDataDeletedEventArgs(int oldUserProfileConnectionId, int newUserProfileConnectionId)
         {
-            OldUserProfileConnectioId = oldUserProfileConnectioId;
+            OldUserProfileConnectionId = oldUserProfileConnectionId;
             NewUserProfileConnectionId = newUserProfileConnectionId;
         }
 
         public int NewUserProfileConnectionId { get; }
 
-        public int OldUserProfileConnectioId { get; }
+        public int OldUserProfileConnectionId { get; }
     }
 }

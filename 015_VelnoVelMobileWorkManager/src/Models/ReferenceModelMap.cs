@@ -10,10 +10,10 @@ namespace VelnoVel.Mobile.WorkManager.Models
 	/// </summary>
 	public static class ReferenceModelMap
 	{
-		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _labourAsRefenceModelMap =
+		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _labourAsReferenceModelMap =
 			new Dictionary<Type, Func<IDownloadModel, IReferenceModel>> { { typeof(StaffMember), w => ((WorkTaskLabour)w).AsStaffMember() }, };
 
-		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _workOrderAsRefenceModelMap = new Dictionary<Type, Func<IDownloadModel, IReferenceModel>>
+		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _workOrderAsReferenceModelMap = new Dictionary<Type, Func<IDownloadModel, IReferenceModel>>
 		{
 			{ typeof(StaffMember), w => ((WorkOrder)w).AsStaffMember() },
 			{ typeof(Component), w => ((WorkOrder)w).AsComponent() },
@@ -24,14 +24,14 @@ namespace VelnoVel.Mobile.WorkManager.Models
 			{ typeof(TypeOfWork), w => ((WorkOrder)w).AsTypeOfWork() }
 		};
 
-		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _spareAsRefenceModelMap = new Dictionary<Type, Func<IDownloadModel, IReferenceModel>>
+		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _spareAsReferenceModelMap = new Dictionary<Type, Func<IDownloadModel, IReferenceModel>>
 		{
 			{ typeof(Warehouse), w => ((WorkTaskSpare)w).AsWarehouse() },
 			{ typeof(Supplier), w => ((WorkTaskSpare)w).AsSupplier() },
 			{ typeof(UnitOfMeasurement), w => ((WorkTaskSpare)w).AsUnitOfMeasurement() }
 		};
 
-		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _downtimeAsRefenceModelMap =
+		private static readonly Dictionary<Type, Func<IDownloadModel, IReferenceModel>> _downtimeAsReferenceModelMap =
 			new Dictionary<Type, Func<IDownloadModel, IReferenceModel>> { { typeof(TimeLossReason), w => ((WorkOrderDowntime)w).AsTimeLossReason() } };
 
 		/// <summary>
@@ -41,10 +41,10 @@ namespace VelnoVel.Mobile.WorkManager.Models
 		private static readonly Dictionary<Type, Dictionary<Type, Func<IDownloadModel, IReferenceModel>>> _headerAsReferenceModelMap = new Dictionary<Type, Dictionary<Type,
 			Func<IDownloadModel, IReferenceModel>>>
 		{
-			{ typeof(WorkOrder), _workOrderAsRefenceModelMap },
-			{ typeof(WorkTaskLabour), _labourAsRefenceModelMap },
-			{ typeof(WorkTaskSpare), _spareAsRefenceModelMap },
-			{ typeof(WorkOrderDowntime), _downtimeAsRefenceModelMap }
+			{ typeof(WorkOrder), _workOrderAsReferenceModelMap },
+			{ typeof(WorkTaskLabour), _labourAsReferenceModelMap },
+			{ typeof(WorkTaskSpare), _spareAsReferenceModelMap },
+			{ typeof(WorkOrderDowntime), _downtimeAsReferenceModelMap }
 		};
 
 		/// <summary>

@@ -112,7 +112,7 @@ DELETE FROM WorkOrderChangeLog
         /// Returns the log for every work order of the connection profile, in insertion order;
         /// orders with no log rows add nothing.
         /// </summary>
-        public List<WorkOrderChangeLogEntry> FetchChangeLog(IDbConnection connection, int userProfileConnectioId)
+        public List<WorkOrderChangeLogEntry> FetchChangeLog(IDbConnection connection, int userProfileConnectionId)
         {
             const string cmd = @"
 SELECT 
@@ -132,7 +132,7 @@ ORDER BY
             {
                 // A SQLite failure is logged and rethrown as DbStoreException, so callers only
                 // deal with the store's exception type.
-                var entries = connection.Query<WorkOrderChangeLogEntry>(cmd, userProfileConnectioId);
+                var entries = connection.Query<WorkOrderChangeLogEntry>(cmd, userProfileConnectionId);
                 return entries;
             }
             catch (SQLite.SQLiteException ex)

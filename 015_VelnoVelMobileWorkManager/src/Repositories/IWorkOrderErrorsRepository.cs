@@ -29,7 +29,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// <summary>
         /// The connection overload lets sync check errors inside its own transaction.
         /// </summary>
-        bool HasDownloadErrors(IDbConnection connnection, int workOrderId, Notification results);
+        bool HasDownloadErrors(IDbConnection connection, int workOrderId, Notification results);
         Task<bool> HasErrorsForUserProfileConnection(int userProfileConnectionId, Notification results);
         /// <summary>
         /// Records an error message against a path and type; the async form opens its own

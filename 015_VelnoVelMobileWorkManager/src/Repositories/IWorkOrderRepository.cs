@@ -31,7 +31,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// Reads the stored base record rather than a cached copy.
         /// </summary>
         Task<WorkOrder> FetchWorkOrderFromBaseAsync(int workOrderId);
-        Task<WorkOrdersListSettings> FetchWorkOrderListSettingsAsync(int userProfileConnfectionId, Notification results);
+        Task<WorkOrdersListSettings> FetchWorkOrderListSettingsAsync(int userProfileConnectionId, Notification results);
         Task<List<WorkOrder>> FetchWorkOrdersAsync(int userProfileConnectionId);
         /// <summary>
         /// A preconfigured reason id, free text or both may be given; null means none chosen.

@@ -321,13 +321,13 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                     MobileSettingPaths.PathFileStoreSettingModifiedOn)
             };
 
-            var settingsBasedfileTypes = connection.Query<MobileSetting>(SqlConstants.SqlFetchSettings, userProfileConnectionId,
+            var settingsBasedFileTypes = connection.Query<MobileSetting>(SqlConstants.SqlFetchSettings, userProfileConnectionId,
                 MobileSettingPaths.PathFileStoreSettingFileTypes);
 
             // Rows are grouped by the third backslash-separated segment of the path, so
             // "FileStoreSetting\FileType\3\MimeType" belongs to the group with key "3". Each group
             // becomes exactly one FileType.
-            foreach(var settingsBasedFileType in settingsBasedfileTypes.GroupBy(x => MobileSettingPaths.ExtractFileTypeId(x.Path)).ToList())
+            foreach(var settingsBasedFileType in settingsBasedFileTypes.GroupBy(x => MobileSettingPaths.ExtractFileTypeId(x.Path)).ToList())
             {
                 var fileType = new FileType
                 {

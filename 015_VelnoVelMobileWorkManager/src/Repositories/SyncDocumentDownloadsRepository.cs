@@ -37,14 +37,14 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
 
                     // The deletes and conflict handling run between this save point and its
                     // release, so they are grouped as one unit on the connection.
-                    var transactionAtBeginingOfLoop = connection.SaveTransactionPoint();
+                    var transactionAtBeginningOfLoop = connection.SaveTransactionPoint();
 
                     // Rows with no change log entry are deleted directly. All rows, including
                     // these, then go to the conflict handler below, which receives the
                     // HasOfflineChanges flag for each.
                     DeleteRecords(connection, "WorkOrderDocuments", deleteData.Where(x => x.Value.HasOfflineChanges == false).Select(x => x.Value.MobileId));
                     HandleDeletesWithOfflineChanges(connection, useProfileConnectionId, deleteData, results);
-                    connection.Release(transactionAtBeginingOfLoop);
+                    connection.Release(transactionAtBeginningOfLoop);
 
                     return results;
                 },
@@ -113,7 +113,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                     var newDocumentSqlResults = _sqlBuilder.CreateWorkOrderDocumentInsertStatements(newDocs);
                     var updatedDocumentSqlResults = _sqlBuilder.CreateWorkOrderDocumentUpdateStatements(updatedDocs);
 
-                    var transactionAtBeginingOfLoop = connection.SaveTransactionPoint();
+                    var transactionAtBeginningOfLoop = connection.SaveTransactionPoint();
                     foreach (var sqlResult in newDocumentSqlResults)
                     {
                         connection.Execute(sqlResult.Statement, sqlResult.Parameters);
@@ -127,7 +127,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                     // Only updated documents already have mobile ids at this point. New rows have
                     // no earlier errors to clear.
                     ClearDocumentDownloadErrors(connection, updatedDocs.Select(x => x.Id.Value));
-                    connection.Release(transactionAtBeginingOfLoop);
+                    connection.Release(transactionAtBeginningOfLoop);
 
                     // Inserted rows get their ids back by reading them through server id after the
                     // release. For example, server ids 7 and 9 map to the new local Id values.

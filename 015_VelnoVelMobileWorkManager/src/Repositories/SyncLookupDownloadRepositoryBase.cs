@@ -80,7 +80,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         private void RefreshWorkOrderReferences(IDbConnection connection, int userProfileConnectionId, List<TLookup> lookupRecords)
         {
             var existingReferenceRecordsByServerId = FetchReferenceDataByServerId(connection, userProfileConnectionId);
-            var refrencesToUpdate = new List<TReference>();
+            var referencesToUpdate = new List<TReference>();
             foreach (var lookupRecord in lookupRecords) {
                 TReference referenceRecord;
                 if (!existingReferenceRecordsByServerId.TryGetValue(lookupRecord.ServerId, out referenceRecord)) {
@@ -89,14 +89,14 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 }
                 if (referenceRecord.IsDifferent(lookupRecord)) {
                     MergeReferenceFromLookup(referenceRecord, lookupRecord);
-                    refrencesToUpdate.Add(referenceRecord);
+                    referencesToUpdate.Add(referenceRecord);
                 }
             }
-            if (refrencesToUpdate.Count <= 0) {
+            if (referencesToUpdate.Count <= 0) {
                 return;
             }
             // Only the references that changed are rewritten.
-            foreach (var sql in _referenceModelSqlBuilder.CreateReferenceDataUpdateStatements(refrencesToUpdate)) {
+            foreach (var sql in _referenceModelSqlBuilder.CreateReferenceDataUpdateStatements(referencesToUpdate)) {
                 connection.Execute(sql.Statement, sql.Parameters);
             }
             // Cached work orders hold the old lookup copies, so the cache is cleared after the

@@ -131,7 +131,7 @@ WHERE t.ServerId IN ({0})  AND t.UserProfileConnectionId = {1}",
                     // Parent work orders are resolved to mobile Ids once so each task can be
                     // linked by local ParentId.
                     var parentWorkOrderServerIdFilter = string.Join(",", serverIdsByServerTaskId.Select(x=>x.Value.WorkOrderId));
-                    var mobileIdsByWorkOderServerId = FetchMobileIdsForServerIds(connection, userProfileConnectionId, "WorkOrders", parentWorkOrderServerIdFilter);
+                    var mobileIdsByWorkOrderServerId = FetchMobileIdsForServerIds(connection, userProfileConnectionId, "WorkOrders", parentWorkOrderServerIdFilter);
 
                     foreach (var task in downloadedTasks)
                     {
@@ -143,11 +143,11 @@ WHERE t.ServerId IN ({0})  AND t.UserProfileConnectionId = {1}",
                         {
                             updatedWorkTasks.Add(task);
                             task.Id = mobileId;
-                            task.ParentId = mobileIdsByWorkOderServerId[parentTaskData.WorkOrderId];
+                            task.ParentId = mobileIdsByWorkOrderServerId[parentTaskData.WorkOrderId];
                             continue;
                         }
                         newWorkTasks.Add(task);
-                        task.ParentId = mobileIdsByWorkOderServerId[parentTaskData.WorkOrderId];
+                        task.ParentId = mobileIdsByWorkOrderServerId[parentTaskData.WorkOrderId];
                     }
 
                     var savePoint = connection.SaveTransactionPoint();
@@ -196,7 +196,7 @@ WHERE t.ServerId IN ({0})  AND t.UserProfileConnectionId = {1}",
                     }
 
                     // Task caches are invalidated once per parent work order, hence Distinct.
-                    foreach (var changedData in mobileIdsByWorkOderServerId.Values.Distinct())
+                    foreach (var changedData in mobileIdsByWorkOrderServerId.Values.Distinct())
                     {
                         _cache.WorkTasks.Remove(_cache.WorkTasks.ResolveKey(changedData));
                     }

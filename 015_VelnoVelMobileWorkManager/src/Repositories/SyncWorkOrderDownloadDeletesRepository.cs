@@ -17,22 +17,22 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
 	    private readonly IOfflineCache _cache;
 	    private readonly IDocumentsRepository _documentsRepository;
 	    private readonly IWorkOrderErrorsRepository _workOrderErrorsRepository;
-        private readonly ISyncRecordConflictHandlerForWorkOrder _syncRecordConflictHander;
+        private readonly ISyncRecordConflictHandlerForWorkOrder _syncRecordConflictHandler;
 
 		public SyncWorkOrderDownloadDeletesRepository(IDbStore dbStore, IOfflineCache cache, 
             IWorkOrderErrorsRepository workOrderErrorsRepository, IDocumentsRepository documentsRepository, 
-            ISyncRecordConflictHandlerForWorkOrder syncRecordConflictHander)
+            ISyncRecordConflictHandlerForWorkOrder syncRecordConflictHandler)
 			: base(dbStore)
 		{
 		    Check.ArgumentNotNull(cache);
 		    Check.ArgumentNotNull(workOrderErrorsRepository);
 		    Check.ArgumentNotNull(documentsRepository);
-            Check.ArgumentNotNull(syncRecordConflictHander);
+            Check.ArgumentNotNull(syncRecordConflictHandler);
 
 		    _cache = cache;
 			_workOrderErrorsRepository = workOrderErrorsRepository;
 			_documentsRepository = documentsRepository;
-		    _syncRecordConflictHander = syncRecordConflictHander;
+		    _syncRecordConflictHandler = syncRecordConflictHandler;
 		}
 
 		public async Task<Notification> RemoveServerDeletedWorkOrdersAsync(IOperationContext<WorkManagerContext> operation, IEnumerable<long> serverIds)
@@ -160,7 +160,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 var conflictContext =
                     WorkOrderConflictContext.CreateForWorkOrder(operation.Data.UserProfileConnectionId, kvp.Value.MobileId, kvp.Value.HasOfflineChanges, kvp.Key);
-                results.AddRange(_syncRecordConflictHander.ForDelete(connection, conflictContext));
+                results.AddRange(_syncRecordConflictHandler.ForDelete(connection, conflictContext));
             }
         }
 	}

@@ -104,7 +104,7 @@ WHERE UserProfileConnectionId = {userProfileConnectionId} AND ServerId IN ({work
                 // must already be stored locally, or the indexers below throw
                 // KeyNotFoundException.
                 var workOrderServerIds = String.Join(",", serverIdsByServerWorkOrderDowntimeId.Select(x => x.Value.WorkOrderId));
-                var workOrderMobileIdsByserverIds = FetchMobileIdsForServerIds(connection, userProfileConnectionId, "WorkOrders", workOrderServerIds);
+                var workOrderMobileIdsByServerIds = FetchMobileIdsForServerIds(connection, userProfileConnectionId, "WorkOrders", workOrderServerIds);
                 
                 foreach (var downloadedWorkOrderDowntime in downloadedWorkOrderDowntimes)
                 {
@@ -116,12 +116,12 @@ WHERE UserProfileConnectionId = {userProfileConnectionId} AND ServerId IN ({work
                     {
                         toUpdate.Add(downloadedWorkOrderDowntime);
                         downloadedWorkOrderDowntime.Id = mobileId;
-                        downloadedWorkOrderDowntime.ParentId = workOrderMobileIdsByserverIds[extraData.WorkOrderId];
+                        downloadedWorkOrderDowntime.ParentId = workOrderMobileIdsByServerIds[extraData.WorkOrderId];
                     }
                     else
                     {
                         toInsert.Add(downloadedWorkOrderDowntime);
-                        downloadedWorkOrderDowntime.ParentId = workOrderMobileIdsByserverIds[extraData.WorkOrderId];
+                        downloadedWorkOrderDowntime.ParentId = workOrderMobileIdsByServerIds[extraData.WorkOrderId];
                     }
                 }
 

@@ -175,7 +175,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             return errors;
         }
 
-        public List<WorkOrderError> FetchErrors(IDbConnection connnection, int workOrderId, Notification results)
+        public List<WorkOrderError> FetchErrors(IDbConnection connection, int workOrderId, Notification results)
         {
             var taskName = $"Errors Repository: Fetch WorkOrder Errors for {workOrderId}";
 
@@ -183,7 +183,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 const string sql = SqlConstants.FetchWorkOrderErrors;
 
-                var queryResult = connnection.Query<WorkOrderError>(sql, workOrderId);
+                var queryResult = connection.Query<WorkOrderError>(sql, workOrderId);
 
                 return queryResult;
             }, results, taskName);

@@ -373,10 +373,10 @@ WHERE ServerAssetId IS NOT NULL AND (UserProfileConnectionId = ?)";
 		}
 
 		public Task<WorkOrdersListSettings> FetchWorkOrderListSettingsAsync(
-			int userProfileConnfectionId,
+			int userProfileConnectionId,
 			Notification results)
 		{
-			string logMessage = $"Work Order Repository: Fetching WorkOrder ListSettings for UserProfileConnectionId: {userProfileConnfectionId}";
+			string logMessage = $"Work Order Repository: Fetching WorkOrder ListSettings for UserProfileConnectionId: {userProfileConnectionId}";
 
 			return this.RunRepositoryTaskAsync(
 				(IDbConnection connection, Notification notification) =>
@@ -393,7 +393,7 @@ FROM
     WorkOrdersListSettings WS 
 WHERE (WS.UserProfileConnectionId = ?)";
 
-					var list = connection.Query<WorkOrdersListSettings>(sql, userProfileConnfectionId);
+					var list = connection.Query<WorkOrdersListSettings>(sql, userProfileConnectionId);
 
 					// With no settings row, FirstOrDefault gives null, so callers must handle a
 					// null result.

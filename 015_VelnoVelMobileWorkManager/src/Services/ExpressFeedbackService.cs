@@ -200,12 +200,12 @@ namespace VelnoVel.Mobile.WorkManager.Services
                         .AddUrlSegment("recordId", workOrderId)
                         .AddUrlSegment("fileId", recordFileId);
                     // endregion
-                    var addtionalResult = await restClient.Delete(request);
+                    var additionalResult = await restClient.Delete(request);
                     // Server notifications are only collected on failure. A successful delete adds
                     // nothing, so an empty result means success.
-                    if (!addtionalResult.IsValid())
+                    if (!additionalResult.IsValid())
                     {
-                        results.AddRange(addtionalResult.Data.Extract());
+                        results.AddRange(additionalResult.Data.Extract());
                     }
                 }
             }
@@ -242,10 +242,10 @@ namespace VelnoVel.Mobile.WorkManager.Services
                         .AddUrlSegment("workOrderId", workOrderDowntime.ParentServerId)
                         .AddUrlSegment("downtimeId", workOrderDowntime.ServerId);
                     // endregion
-                    var addtionalResult = await restClient.Delete(request);
-                    if (!addtionalResult.IsValid())
+                    var additionalResult = await restClient.Delete(request);
+                    if (!additionalResult.IsValid())
                     {
-                        results.AddRange(addtionalResult.Data.Extract());
+                        results.AddRange(additionalResult.Data.Extract());
                     }
                 }
             }
@@ -288,10 +288,10 @@ namespace VelnoVel.Mobile.WorkManager.Services
                         .AddUrlSegment("workTaskId", spare.ParentServerId)
                         .AddUrlSegment("workTaskSpareId", spare.ServerId);
                     // endregion
-                    var addtionalResult = await restClient.Delete(request);
-                    if (!addtionalResult.IsValid())
+                    var additionalResult = await restClient.Delete(request);
+                    if (!additionalResult.IsValid())
                     {
-                        results.AddRange(addtionalResult.Data.Extract());
+                        results.AddRange(additionalResult.Data.Extract());
                     }
                 }
             }
@@ -1473,11 +1473,11 @@ namespace VelnoVel.Mobile.WorkManager.Services
 
                     // endregion
 
-                    var addtionalResult = await restClient.Put(request);
+                    var additionalResult = await restClient.Put(request);
                     // Messages are added only on failure, as in the delete methods.
-                    if (!addtionalResult.IsValid())
+                    if (!additionalResult.IsValid())
                     {
-                        results.AddRange(addtionalResult.Data.Extract());
+                        results.AddRange(additionalResult.Data.Extract());
                     }
                 }
             }

@@ -26,7 +26,7 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
         public DocumentDownloadManager(ISaveServerDocumentContentHandler saveDocumentContentHandler)
         {
             _downloadTasks = new List<DocumentDownloadTask>();
-            _saveconContentHandler = saveDocumentContentHandler;
+            _saveDocumentContentHandler = saveDocumentContentHandler;
             // The token is kept in a field because the messenger holds subscriptions weakly;
             // without the reference the subscription could be collected and finished tasks never
             // removed.
@@ -77,7 +77,7 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
 
             // Called outside the lock; the task's own status check makes a second Start on a
             // running download do nothing.
-            downloadTask.Start(_saveconContentHandler, context);
+            downloadTask.Start(_saveDocumentContentHandler, context);
         }
 
         #endregion
@@ -119,7 +119,7 @@ namespace VelnoVel.Mobile.WorkManager.Tasks
 
         private readonly List<DocumentDownloadTask> _downloadTasks;
         private MvxSubscriptionToken _downloadStatusUpdate;
-        private readonly ISaveServerDocumentContentHandler _saveconContentHandler;
+        private readonly ISaveServerDocumentContentHandler _saveDocumentContentHandler;
 
         #endregion
     }

@@ -144,7 +144,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private void UpdateStaffMemberOrderAndGrouping(IList<LookupStaffMember> list)
         {
-            var userProfileConenction = Mxp.App.State().ActiveUserProfileConnection;
+            var userProfileConnection = Mxp.App.State().ActiveUserProfileConnection;
             // Team members come first because true sorts before false in descending order. Within
             // each group the list is sorted by first name.
             var orderedList = list.OrderByDescending(x => x.MyTeam)
@@ -153,7 +153,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
             // The current user is moved to the top, ahead of their own team, even if that breaks
             // the name order.
-            var currentStaffMember = orderedList.FirstOrDefault(x => x.ServerId == userProfileConenction.StaffMemberId);
+            var currentStaffMember = orderedList.FirstOrDefault(x => x.ServerId == userProfileConnection.StaffMemberId);
             if (currentStaffMember != null)
             {
                 orderedList.Remove(currentStaffMember);

@@ -33,7 +33,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         private readonly IAppPermissions _appPermissions;
 
         public SettingsViewModel(IOfflineStore offlineStore, ISyncMonitor syncMonitor, IWorkOrderCache workOrderCache,
-            IWorkTasksCache workTaskCache, ISparesCache sparesesCache,
+            IWorkTasksCache workTaskCache, ISparesCache sparesCache,
             ISaveUserProfileConnectionCommand saveUserProfileConnectionCommand,
             IAppPermissions appPermissions)
         {
@@ -41,7 +41,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             _syncMonitor = syncMonitor;
             _workOrderCache = workOrderCache;
             _workTasksCache = workTaskCache;
-            _sparesCache = sparesesCache;
+            _sparesCache = sparesCache;
             _saveUserProfileConnectionCommand = saveUserProfileConnectionCommand;
             _appPermissions = appPermissions;
 

@@ -29,7 +29,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
 		#endregion Fields
 
-		#region Instance contructors
+		#region Instance constructors
 
 		/// <summary>
 		/// Initialises a new instance of the <see cref="WarehousesItemViewModel" /> class.

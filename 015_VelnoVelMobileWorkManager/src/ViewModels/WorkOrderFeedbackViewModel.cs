@@ -347,8 +347,8 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 
         private async Task FetchSystemOptionAsync()
         {
-            var notifocation = Notification.Success();
-            SystemOption = WorkOrder != null ? await _offlineStore.Settings.FetchSystemOptionsAsync(WorkOrder.UserProfileConnectionId, notifocation) : null;
+            var notification = Notification.Success();
+            SystemOption = WorkOrder != null ? await _offlineStore.Settings.FetchSystemOptionsAsync(WorkOrder.UserProfileConnectionId, notification) : null;
         }
 
         private async Task FetchWorkOrderAsync()
