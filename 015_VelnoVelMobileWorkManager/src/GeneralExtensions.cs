@@ -127,7 +127,7 @@ namespace VelnoVel.Mobile.WorkManager
 			return results;
 		}
 
-		public static string ReplaceUrlParamenters(this string url, Dictionary<string, string> parameters)
+		public static string ReplaceUrlParameters(this string url, Dictionary<string, string> parameters)
 		{
 			var resultUrl = url;
 			foreach (var parameter in parameters)

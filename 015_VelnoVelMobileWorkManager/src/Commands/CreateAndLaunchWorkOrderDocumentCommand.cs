@@ -61,7 +61,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
                         // carries it for automatic sign-in.
                         if (results.IsValid() && !string.IsNullOrEmpty(autoLoginToken))
                         {
-                            string url = context.SharedDocument.Url.ReplaceUrlParamenters(new System.Collections.Generic.Dictionary<string, string>
+                            string url = context.SharedDocument.Url.ReplaceUrlParameters(new System.Collections.Generic.Dictionary<string, string>
                             {
                                 { "ServerConnectionName", Mxp.App.State().ActiveUserProfileConnection.ServerConnectionName },
                                 { "UserName", Mxp.App.State().ActiveUserProfileConnection.UserName },

@@ -41,7 +41,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 
             // Clears download errors for every labour record now known on the device, since
             // LabourMobileIds was refreshed after inserts.
-            _errorsRepository.ClearWorkOrderDowloadErrors(connection, mobileData.LabourMobileIds.Select(x => x.Value));
+            _errorsRepository.ClearWorkOrderDownloadErrors(connection, mobileData.LabourMobileIds.Select(x => x.Value));
 
             // The event carries the server records, which by now hold mobile Ids and resolved
             // parent and staff references.

@@ -39,7 +39,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             var results = new Notification();
             if (context.Login)
             {
-                var logonResult = await _authService.LogonAsync(CreateLogonCrendentials(context), CreateServerConnection(context));
+                var logonResult = await _authService.LogonAsync(CreateLogonCredentials(context), CreateServerConnection(context));
                 results.AddRange(logonResult.Notification);
                 // Token and identity are copied only after a successful sign-in; a failed sign-in
                 // leaves the connection unsaved.
@@ -113,7 +113,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             };
         }
 
-        private LogonCredentials CreateLogonCrendentials(SaveUserProfileCommandContext context)
+        private LogonCredentials CreateLogonCredentials(SaveUserProfileCommandContext context)
         {
             return new LogonCredentials
             {

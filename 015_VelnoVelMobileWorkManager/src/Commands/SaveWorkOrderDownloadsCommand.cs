@@ -60,7 +60,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
             // This reads MobileData.WorkOrders, so it clears errors only for orders that the last
             // refresh found in the database. Downloaded orders missing from that map are not
             // covered.
-            _errorsRepository.ClearWorkOrderDowloadErrors(connection, ((MobileData)executionContext.MobileData).WorkOrders.Select(x => x.Value.MobileId));
+            _errorsRepository.ClearWorkOrderDownloadErrors(connection, ((MobileData)executionContext.MobileData).WorkOrders.Select(x => x.Value.MobileId));
 
             // Stale cache entries are dropped by local Id. This relies on every server record
             // already having Id set, either in FindHeadersToSave or after the insert. Otherwise

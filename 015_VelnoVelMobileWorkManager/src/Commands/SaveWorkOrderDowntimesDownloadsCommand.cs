@@ -48,7 +48,7 @@ namespace VelnoVel.Mobile.WorkManager.Commands
 			var mobileIds = mobileData.DowntimeMobileIds.Select(x => x.Value);
 			// Runs after the save, so the ids are the refreshed set and include newly inserted
 			// downtimes.
-			_errorsRepository.ClearWorkOrderDowloadErrors(connection, mobileIds);
+			_errorsRepository.ClearWorkOrderDownloadErrors(connection, mobileIds);
 
 			Messenger.Publish(new WorkOrderDowntimesUpdatedEvent(this, new CollectionUpdatedEventArgs<WorkOrderDowntime>(executionContext.ServerRecords, true)));
 		}

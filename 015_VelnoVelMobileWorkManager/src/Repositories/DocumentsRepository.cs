@@ -298,9 +298,9 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 }, results, taskName).ConfigureAwait(false);
         }
 
-        public async Task<IFile> CreateTemporyFileAsync()
+        public async Task<IFile> CreateTemporaryFileAsync()
         {
-            return await _fileRepository.CreateTemporyFileAsync().ConfigureAwait(false);
+            return await _fileRepository.CreateTemporaryFileAsync().ConfigureAwait(false);
         }
 
         /// <summary>

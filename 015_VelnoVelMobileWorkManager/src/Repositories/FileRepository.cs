@@ -30,7 +30,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// outside any user folder. No lock is taken, so this can be called from inside the locked
         /// open methods.
         /// </summary>
-        public async Task<VelnoVel.Mobile.Core.Platform.IFile> CreateTemporyFileAsync()
+        public async Task<VelnoVel.Mobile.Core.Platform.IFile> CreateTemporaryFileAsync()
         {
             Guid outputFileName = Guid.NewGuid();
 
@@ -47,7 +47,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             FileLocation location = FileLocation.Temp;
 
             Notification results = new Notification();
-            // Targets the user's Temp folder, not the root Temp folder that CreateTemporyFileAsync
+            // Targets the user's Temp folder, not the root Temp folder that CreateTemporaryFileAsync
             // writes copies into, so those copies are not removed here.
             IFolder folder = await CreateLocalFolder(userProfileConnectionId, location.GetEnumEntityValue<string>());
 
@@ -191,7 +191,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                         IFile file = await folder.GetFileAsync(fileId.ToString(CultureInfo.InvariantCulture));
                         // The copy goes to the shared root Temp folder. Nothing in this method
                         // deletes it later, so the caller owns it once it is returned.
-                        temporaryFile = await CreateTemporyFileAsync();
+                        temporaryFile = await CreateTemporaryFileAsync();
 
                         //Stream content copied to temporary file 
                         using (Stream source = await file.OpenAsync(FileAccess.Read))
@@ -246,7 +246,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                         ExistenceCheckResult.FileExists)
                     {
                         IFile file = await folder.GetFileAsync(filename);
-                        temporaryFile = await CreateTemporyFileAsync();
+                        temporaryFile = await CreateTemporaryFileAsync();
 
                         //Stream content copied to temporary file 
                         using (Stream source = await file.OpenAsync(FileAccess.Read))

@@ -21,7 +21,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// </summary>
         Task<WorkOrderDocument> CopyWorkOrderDocumentAsync(int documentId, string filename, Notification results);
 
-        Task<IFile> CreateTemporyFileAsync();
+        Task<IFile> CreateTemporaryFileAsync();
 
         // spec: share to workorder save
         Task<WorkOrderDocument> CreateWorkOrderDocumentAsync(WorkOrder workOrder, string fileNameWithExtension, Stream content, Notification results, bool withChangeLog = true);

@@ -36,7 +36,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
     /// </summary>
     public interface IFileRepository
     {
-        Task<IFile> CreateTemporyFileAsync();
+        Task<IFile> CreateTemporaryFileAsync();
 
         Task<Notification> DeleteFileAsync(int userProfileConnectionId, FileLocation location, long fileId);
 

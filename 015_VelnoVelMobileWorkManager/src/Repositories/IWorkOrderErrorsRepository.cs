@@ -11,8 +11,8 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// <summary>
         /// Clears download errors for the given labour ids on the caller's connection.
         /// </summary>
-        Notification ClearLabourDowloadErrors(IDbConnection connection, IEnumerable<int> labourIds);
-        Notification ClearWorkOrderDowloadErrors(IDbConnection connection, IEnumerable<int> workOrderIds);
+        Notification ClearLabourDownloadErrors(IDbConnection connection, IEnumerable<int> labourIds);
+        Notification ClearWorkOrderDownloadErrors(IDbConnection connection, IEnumerable<int> workOrderIds);
         /// <summary>
         /// Removes only errors of the given type at the given path.
         /// </summary>

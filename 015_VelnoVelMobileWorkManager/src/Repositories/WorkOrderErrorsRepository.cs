@@ -46,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// list as text, so labourIds {3, 7} gives "IN (3, 7)". No event is raised and no cache is
         /// cleared.
         /// </summary>
-        public Notification ClearLabourDowloadErrors(IDbConnection connection, IEnumerable<int> labourIds)
+        public Notification ClearLabourDownloadErrors(IDbConnection connection, IEnumerable<int> labourIds)
         {
             const string sqlFormat = "DELETE FROM WorkOrderErrors WHERE WorkTaskLabourId IN ({0}) AND ErrorType = ?";
 
@@ -76,7 +76,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         /// or labour id stay, because the null checks restrict the delete to errors raised against
         /// the work order itself.
         /// </summary>
-        public Notification ClearWorkOrderDowloadErrors(IDbConnection connection, IEnumerable<int> workOrderIds)
+        public Notification ClearWorkOrderDownloadErrors(IDbConnection connection, IEnumerable<int> workOrderIds)
         {
             const string sqlFormat = "DELETE FROM WorkOrderErrors WHERE WorkOrderId IN ({0}) AND ErrorType = ? AND DocumentId IS NULL AND WorkTaskId IS NULL AND WorkTaskLabourId IS NULL";
 

@@ -186,7 +186,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// A null item means the search closed with nothing chosen. The current Asset is kept and
         /// the user is told.
         /// </summary>
-        private void OnSeachOnlineCompleted(AssetOnlineSearchCompletedEvent @event)
+        private void OnSearchOnlineCompleted(AssetOnlineSearchCompletedEvent @event)
         {
             Messenger.Unsubscribe<AssetOnlineSearchCompletedEvent>(_searchOnlineToken);
             if (@event.Args.Item != null)
@@ -219,7 +219,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// </summary>
         private void Search(bool? searchOnlineOnly)
         {
-            _searchOnlineToken = Messenger.SubscribeOnMainThread<AssetOnlineSearchCompletedEvent>(OnSeachOnlineCompleted);
+            _searchOnlineToken = Messenger.SubscribeOnMainThread<AssetOnlineSearchCompletedEvent>(OnSearchOnlineCompleted);
             Mxp.App.NavigationService().ShowAssetLookupSearch(searchOnlineOnly ?? false);
         }
 

@@ -9,7 +9,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
         /// Each step index must match the position of its entry in WizardSteps below, which is not
         /// the declaration order here: Supplier is 1 and ItemCost is 3.
         /// </summary>
-        public const int StepDirectPurchaseItemWizardDescrption = 0;
+        public const int StepDirectPurchaseItemWizardDescription = 0;
         public const int StepDirectPurchaseItemWizardItemCost = 3;
         public const int StepDirectPurchaseItemWizardQuantityRequired = 2;
         public const int StepDirectPurchaseItemWizardSupplier = 1;

@@ -173,7 +173,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             string notCanStepNextMessage = null;
             // Only the first three steps block moving on, and each one pairs its test with the
             // toast shown on failure.
-            if (CurrentStepIndex == DirectPurchaseItemWizardStepRegistry.StepDirectPurchaseItemWizardDescrption)
+            if (CurrentStepIndex == DirectPurchaseItemWizardStepRegistry.StepDirectPurchaseItemWizardDescription)
             {
                 canStepNext = !string.IsNullOrEmpty(Spare.ItemDescription);
                 notCanStepNextMessage = Resources.AppResources.CanStepNextDirectPurchaseDescriptionRequired;

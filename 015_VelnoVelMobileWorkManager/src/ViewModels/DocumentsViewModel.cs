@@ -682,7 +682,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
                             if (results.IsValid())
                             {
                                 await using var inputStream = await content.OpenAsync(FileAccess.Read);
-                                tempFile = await OfflineStore.Documents.CreateTemporyFileAsync();
+                                tempFile = await OfflineStore.Documents.CreateTemporaryFileAsync();
 
                                 await using var outputStream = await tempFile.OpenAsync(FileAccess.ReadWrite);
                                 var options = new PdfSecurityOptions();
