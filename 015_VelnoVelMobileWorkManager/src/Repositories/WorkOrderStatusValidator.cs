@@ -43,9 +43,9 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             Validate(changeType == ChangeType.Read, currentMobileStatus == MobileStatus.NotStarted, AppResources.MessageCreateChangeLogEntryFailedMustBeWorkNotStarted, results);
             Validate(changeType == ChangeType.Start, currentMobileStatus == MobileStatus.Started, AppResources.MessageCreateChangeLogEntryFailedMustBeWorkStarted, results);
             Validate(changeType == ChangeType.Stop, currentMobileStatus == MobileStatus.AwaitingCompletion, AppResources.MessageCreateChangeLogEntryFailedMustBeAwaitingSignOff, results);
-            // Save is allowed only while the status's numeric value is below 50, so this depends
-            // on the enum's underlying numbers rather than its names.
-            Validate(changeType == ChangeType.Save, (int)currentMobileStatus < 50, AppResources.MessageCreateChangeLogEntryFailedSaveNotAllowed, results);
+            // Save is allowed only while the status comes before Completed, so this depends on the
+            // enum's underlying numbers staying ordered by progress.
+            Validate(changeType == ChangeType.Save, currentMobileStatus < MobileStatus.Completed, AppResources.MessageCreateChangeLogEntryFailedSaveNotAllowed, results);
             Validate(changeType == ChangeType.SignOff, currentMobileStatus == MobileStatus.Completed, AppResources.MessageCreateChangeLogEntryFailedMustBeSignedOff, results);
             Validate(changeType == ChangeType.Submit, currentMobileStatus == MobileStatus.Completed, AppResources.MessageCreateChangeLogEntryFailedMustBeCompleted, results);
             
