@@ -27,7 +27,7 @@ namespace VelnoVel.Mobile.WorkManager.Updates
             var application = (App)app;
             // Assumes the app passed in is this App; another IMxpApp throws an
             // InvalidCastException here.
-            application.Settings.SyncIntervalMinutes = 15;
+            application.Settings.SyncIntervalMinutes = AppSettingsDefaults.DefaultSyncIntervalMinutes;
         }
     }
 }
