@@ -24,7 +24,7 @@ namespace VelnoVel.Mobile.WorkManager.Sync
 		/// Relies on the enum order: every status declared at or before Downloading counts as
 		/// running, so reordering the enum changes this.
 		/// </summary>
-		public bool IsRunning => (int) Status <= (int) SyncProgressStatus.Downloading;
+		public bool IsRunning => Status <= SyncProgressStatus.Downloading;
 
 		public SyncProgressRecord this[SyncProgressRecordType recordType] => Progress[recordType];
 
