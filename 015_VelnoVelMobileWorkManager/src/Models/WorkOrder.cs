@@ -814,7 +814,7 @@ namespace VelnoVel.Mobile.WorkManager.Models
                         // For example, 3 hours of an 8-hour window gives 37.5, not the integer 37
                         // or 0.
                         var completedElapsedTicks = (decimal)(CompleteBy.Value.Ticks - WorkStartedOn.Value.Ticks);
-                        progress = completedElapsedTicks == 0 ? 100 : ((decimal)(currentTicks - WorkStartedOn.Value.Ticks) / completedElapsedTicks) * 100;
+                        progress = completedElapsedTicks == 0 ? 100 : ((currentTicks - WorkStartedOn.Value.Ticks) / completedElapsedTicks) * 100;
                     }
                 }
 

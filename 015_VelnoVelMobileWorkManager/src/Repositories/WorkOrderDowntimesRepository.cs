@@ -321,7 +321,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         {
             // With no server id for the time loss reason, the local id is cleared instead of
             // keeping a stale one.
-            downtimeRecord.TimeLossReasonId = !downtimeRecord.TimeLossReasonServerId.HasValue ? null : (int?) MergeReferenceData<TimeLossReason>(connection, downtimeRecord);
+            downtimeRecord.TimeLossReasonId = !downtimeRecord.TimeLossReasonServerId.HasValue ? null : MergeReferenceData<TimeLossReason>(connection, downtimeRecord);
         }
 
 

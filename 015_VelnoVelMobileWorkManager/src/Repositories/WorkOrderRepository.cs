@@ -873,37 +873,37 @@ GROUP BY W.Id";
 		{
 			workOrder.FailedComponentId = workOrder.FailedComponentServerId == null
 				? null
-				: (int?)this.MergeReferenceData<Component>(connection, workOrder);
+				: this.MergeReferenceData<Component>(connection, workOrder);
 
 			workOrder.FailureTypeId = workOrder.FailureTypeServerId == null
 				? null
-				: (int?)this.MergeReferenceData<FailureType>(connection, workOrder);
+				: this.MergeReferenceData<FailureType>(connection, workOrder);
 
 			workOrder.FailureId = workOrder.FailureServerId == null
 				? null
-				: (int?)this.MergeReferenceData<Failure>(connection, workOrder);
+				: this.MergeReferenceData<Failure>(connection, workOrder);
 
 			workOrder.RootCauseId = workOrder.RootCauseServerId == null
 				? null
-				: (int?)this.MergeReferenceData<RootCause>(connection, workOrder);
+				: this.MergeReferenceData<RootCause>(connection, workOrder);
 
 			workOrder.RepairTypeId = workOrder.RepairTypeServerId == null
 				? null
-				: (int?)this.MergeReferenceData<RepairType>(connection, workOrder);
+				: this.MergeReferenceData<RepairType>(connection, workOrder);
 		}
 
 		private void PrepareTypeOfWorkForSaving(IDbConnection connection, WorkOrder workOrder)
 		{
 			workOrder.TypeOfWorkId = workOrder.TypeOfWorkServerId == null
 				? null
-				: (int?)this.MergeReferenceData<TypeOfWork>(connection, workOrder);
+				: this.MergeReferenceData<TypeOfWork>(connection, workOrder);
 		}
 
 		private void PrepareStaffMemberForSaving(IDbConnection connection, WorkOrder workOrder)
 		{
 			workOrder.StaffId = workOrder.ServerStaffId == null
 				? null
-				: (int?)this.MergeReferenceData<StaffMember>(connection, workOrder);
+				: this.MergeReferenceData<StaffMember>(connection, workOrder);
 		}
 
 		/// <summary>

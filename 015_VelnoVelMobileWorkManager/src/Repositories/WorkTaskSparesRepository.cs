@@ -387,9 +387,9 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
         {
             // A reference id is set only when the matching server id is present. Otherwise it is
             // cleared to null.
-            workTaskSpare.WarehouseId = workTaskSpare.WarehouseServerId.HasValue ? this.MergeReferenceData<Warehouse>(connection, workTaskSpare) : (int?) null;
-            workTaskSpare.SupplierId = workTaskSpare.SupplierServerId.HasValue ? this.MergeReferenceData<Supplier>(connection, workTaskSpare) : (int?)null;
-            workTaskSpare.UnitId = workTaskSpare.UnitServerId.HasValue ? this.MergeReferenceData<UnitOfMeasurement>(connection, workTaskSpare) : (int?)null;
+            workTaskSpare.WarehouseId = workTaskSpare.WarehouseServerId.HasValue ? this.MergeReferenceData<Warehouse>(connection, workTaskSpare) : null;
+            workTaskSpare.SupplierId = workTaskSpare.SupplierServerId.HasValue ? this.MergeReferenceData<Supplier>(connection, workTaskSpare) : null;
+            workTaskSpare.UnitId = workTaskSpare.UnitServerId.HasValue ? this.MergeReferenceData<UnitOfMeasurement>(connection, workTaskSpare) : null;
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             if (currentLogLevel != (LogLevel?)newSettingLogLevel)
             {
                 Logger.Warn("Settings: LogLevel changed [Setting={0}]", newSettingLogLevel);
-                LoggerBase.RunTimeLogLevel = (LogLevel)newSettingLogLevel;
+                LoggerBase.RunTimeLogLevel = newSettingLogLevel;
             }
         }
 

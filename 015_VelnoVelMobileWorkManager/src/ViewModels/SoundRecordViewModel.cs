@@ -694,7 +694,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				{
 					var currentPositionInMilliSeconds = _soundRecord.GetCurrentPositionInMilliSeconds;
 					var currentPositionAsPercentage = (double) currentPositionInMilliSeconds/
-					                                  (double) _totalFileDurationInMilliSeconds;
+					                                  _totalFileDurationInMilliSeconds;
 					PlaybackDuration = (int) (100.0*currentPositionAsPercentage);
 					DurationTimeString = DurationStringFromMilliseconds(currentPositionInMilliSeconds);
 				}

@@ -504,7 +504,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             IsAllocatedToSyneDex = allocateToSyneDex ?? false;
             WorkOrder.IsMine = !IsAllocatedToSyneDex;
             IsAllocatedToMe = !IsAllocatedToSyneDex;
-            WorkOrder.ServerStaffId = WorkOrder.IsMine ? UserProfileConnection.StaffMemberId : (long?) null;
+            WorkOrder.ServerStaffId = WorkOrder.IsMine ? UserProfileConnection.StaffMemberId : null;
             WorkOrderAssignToUserMessage = AppResources.AssignToUserDescription;
         }
 
