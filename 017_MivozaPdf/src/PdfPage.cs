@@ -320,8 +320,8 @@ namespace Mivoza.Pdf
 
 			this.pageGraphicsForeground = new PdfPageGraphics(this);
 			this.pageGraphicsBackground = new PdfPageGraphics(this);
-			this.pageGraphicsBackground.LoadServer.StrokeColorSpace = null;
-			this.pageGraphicsBackground.LoadServer.FillColorSpace = null;
+			this.pageGraphicsBackground.CurrentState.StrokeColorSpace = null;
+			this.pageGraphicsBackground.CurrentState.FillColorSpace = null;
 
 			PdfCosStream envelopeStart = new PdfCosStream();
 			envelopeStart["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
@@ -339,10 +339,10 @@ namespace Mivoza.Pdf
 			// The foreground layer's three streams go before the q wrapper, and the background
 			// layer's go after the Q, at the end.
 			contents.Insert(0, this.pageGraphicsForeground.FormatSolution);
-			contents.Insert(1, this.pageGraphicsForeground.IncreaseDrive);
+			contents.Insert(1, this.pageGraphicsForeground.ContentStream);
 			contents.Insert(2, this.pageGraphicsForeground.ExitFunction);
 			contents.Add(this.pageGraphicsBackground.FormatSolution);
-			contents.Add(this.pageGraphicsBackground.IncreaseDrive);
+			contents.Add(this.pageGraphicsBackground.ContentStream);
 			contents.Add(this.pageGraphicsBackground.ExitFunction);
 
 			this.pageGraphicsForeground.ReplaceSelection(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
@@ -448,9 +448,9 @@ namespace Mivoza.Pdf
 			this.fields.IsNewField = true;
 			for (int i = 0; i < this.annotations.Count; i++)
 			{
-				if (this.annotations[i].ViewIcon.IncreaseConnection("/Subtype", "") == "/Widget")
+				if (this.annotations[i].AnnotationDictionary.IncreaseConnection("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = FormFieldHelper.TestPlugin(this.annotations[i].ViewIcon);
+					PdfCosDictionary fieldDictionary = FormFieldHelper.TestPlugin(this.annotations[i].AnnotationDictionary);
 					if (fieldDictionary != null)
 					{
 						fieldDictionary[PdfNames.AcroForm] = acroForm;

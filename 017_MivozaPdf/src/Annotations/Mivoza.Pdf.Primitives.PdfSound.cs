@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Annotations
             // Reuse an existing stream so the embedded recording read from the file is kept; a
             // fresh empty stream is created only when the key is missing or holds something other
             // than a stream.
-            soundStream = ViewIcon[PdfNames.Sound] as PdfCosStream;
+            soundStream = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
             if (soundStream == null)
             {
                 soundStream = new PdfCosStream();
-                ViewIcon[PdfNames.Sound] = soundStream;
+                AnnotationDictionary[PdfNames.Sound] = soundStream;
             }
             // The Type entry is always overwritten, including on a stream loaded from the file.
             soundStream[PdfNames.Type] = PdfNames.Sound;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
                         // normal state N survives; other appearance states are dropped.
                         PdfCosDictionary parent = new PdfCosDictionary();
                         parent[PdfNames.N] = appearance.ContentStreamContainer;
-                        ViewIcon[PdfNames.AP] = parent;
+                        AnnotationDictionary[PdfNames.AP] = parent;
                         isStandardAppearance = false;
                         Mivoza.Pdf.Graphics.PdfVisualRectangle visualRect = VisualRectangle;
                         if (visualRect != null)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 Mivoza.Pdf.Graphics.PdfStandardRectangle screen = NetStandard.PageCoordinates.VisualRectangleToStandard(visualRect, page);
-                                ViewIcon[PdfNames.Rect] = screen.CheckDeployment;
+                                AnnotationDictionary[PdfNames.Rect] = screen.CheckDeployment;
                             }
                         }
                     }
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Clearing the appearance removes the AP entry entirely, but
                         // isStandardAppearance is left unchanged.
-                        ViewIcon[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }

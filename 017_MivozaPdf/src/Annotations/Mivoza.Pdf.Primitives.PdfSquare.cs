@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Mivoza.Pdf.Graphics.PdfColor result = null;
-                PdfCosArray iC = ViewIcon[PdfNames.IC] as PdfCosArray;
+                PdfCosArray iC = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 
                 if (iC != null)
                 {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                PdfCosArray color = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray color = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
                 if (color != null)
                 {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Annotations
 
                     double[] array = color.ViewPackage();
 
-                    // A null result means no border colour, and DisposeAssembly then draws no
+                    // A null result means no border colour, and CreateAppearance then draws no
                     // stroke.
                     switch (array.Length)
                     {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Defaults to a width of 1 when there is no BS dictionary or it has no W entry.
                 double result = 1;
-                PdfCosDictionary bs = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                 if (bs != null)
                 {
@@ -114,22 +114,22 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle FormatImage
+        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.FormatImage;
+                return base.Rectangle;
             }
             set
             {
                 // Changing the rectangle immediately regenerates the appearance stream so it
                 // matches the new size.
-                base.FormatImage = value;
-                DisposeAssembly();
+                base.Rectangle = value;
+                CreateAppearance();
             }
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             PdfCosStream cos = new PdfCosStream();
             cos[PdfNames.Type] = PdfNames.XObject;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Annotations
 
             cos[PdfNames.Resources] = resources;
 
-            Mivoza.Pdf.Graphics.PdfStandardRectangle rect = FormatImage;
+            Mivoza.Pdf.Graphics.PdfStandardRectangle rect = Rectangle;
 
             double w = rect.Width;
             double h = rect.Height;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary aDictionary = new PdfCosDictionary();
             aDictionary[PdfNames.N] = cos;
-            ViewIcon[PdfNames.AP] = aDictionary;
+            AnnotationDictionary[PdfNames.AP] = aDictionary;
             appearance = new PdfAnnotationAppearance(cos);
         }
     }

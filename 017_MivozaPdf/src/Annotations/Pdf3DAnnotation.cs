@@ -22,14 +22,14 @@ namespace Mivoza.Pdf.Annotations
 		{
             // The stream and the activation are only wrapped when their entries are dictionaries;
             // otherwise the fields stay null.
-            if (this.ViewIcon[PdfNames._3DD] is PdfCosDictionary)
+            if (this.AnnotationDictionary[PdfNames._3DD] is PdfCosDictionary)
 			{
-                this._3DStream = new Pdf3DStream(this.ViewIcon[PdfNames._3DD] as PdfCosDictionary);
+                this._3DStream = new Pdf3DStream(this.AnnotationDictionary[PdfNames._3DD] as PdfCosDictionary);
 			}
 
-            if (this.ViewIcon[PdfNames._3DA] is PdfCosDictionary)
+            if (this.AnnotationDictionary[PdfNames._3DA] is PdfCosDictionary)
 			{
-                this._3DActivation = new Pdf3DActivation(this.ViewIcon[PdfNames._3DA] as PdfCosDictionary);
+                this._3DActivation = new Pdf3DActivation(this.AnnotationDictionary[PdfNames._3DA] as PdfCosDictionary);
 			}
 
 			annotationType = PdfAnnotationType._3D;

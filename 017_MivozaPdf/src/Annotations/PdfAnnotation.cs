@@ -54,8 +54,8 @@ namespace Mivoza.Pdf.Annotations
 			// Scratch buffer of 32 values kept for subclasses.
 			this.doubleBuffer = new double[32];
 
-			RemoveContext();
-			IncreaseConnection();
+			LoadAppearance();
+			LoadActions();
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 			get { return this.annotationType; }
 		}
 
-		internal PdfCosDictionary ViewIcon
+		internal PdfCosDictionary AnnotationDictionary
 		{
 			get { return this.annotationDictionary; }
 			set { this.annotationDictionary = value; }
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
 					if (this.visualRectangle != null)
 					{
 						//update rectangle with new space.
-						this.FormatImage = PageCoordinates.VisualRectangleToStandard(this.visualRectangle, this.page);
+						this.Rectangle = PageCoordinates.VisualRectangleToStandard(this.visualRectangle, this.page);
 					}
 					// Page rotation is inherited only when the annotation has no rotation of its
 					// own and is not yet tied to a page by a "/P" entry, so reloaded annotations
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets rectangle of the annotation on the page.
 		/// </summary>
-		internal virtual PdfStandardRectangle FormatImage
+		internal virtual PdfStandardRectangle Rectangle
 		{
 			get
 			{
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					return this.visualRectangle;
 				}
-				return PageCoordinates.StandardRectangleToVisual(this.FormatImage, this.Page);
+				return PageCoordinates.StandardRectangleToVisual(this.Rectangle, this.Page);
 			}
 		}
 
@@ -426,13 +426,13 @@ namespace Mivoza.Pdf.Annotations
 		/// Returns the normal appearance form; if no "/AP" exists a subclass may build one first.
 		/// When "/AS" names a state, the state sub-entry under "/N" is used.
 		/// </summary>
-		internal virtual PdfCosStream ReplaceActivity()
+		internal virtual PdfCosStream GetNormalAppearanceForm()
 		{
 			PdfCosStream apForm = null;
 			PdfCosDictionary apDictionary = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apDictionary == null)
 			{
-				this.DisposeAssembly();
+				this.CreateAppearance();
 				apDictionary = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			}
 			if (apDictionary != null)
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
 			return apForm;
 		}
 
-		internal virtual void DisposeAssembly()
+		internal virtual void CreateAppearance()
 		{
 		}
 
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Only a normal appearance stored directly as a stream is wrapped; state dictionaries
 		/// under "/N" leave the appearance null.
 		/// </summary>
-		internal virtual void RemoveContext()
+		internal virtual void LoadAppearance()
 		{
 			PdfCosDictionary apDictionary = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apDictionary != null)
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal virtual void IncreaseConnection()
+		internal virtual void LoadActions()
 		{
 			PdfCosDictionary aaDictionary = this.annotationDictionary[PdfNames.AA] as PdfCosDictionary;
 			if (aaDictionary != null)
@@ -528,13 +528,13 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal void QuoteDeployment(Stream stream)
 		{
-			PdfStandardRectangle rect = this.FormatImage;
+			PdfStandardRectangle rect = this.Rectangle;
 			double left = Math.Min(rect.LLX, rect.URX);
 			double bottom = Math.Min(rect.LLY, rect.URY);
 			double width = rect.Width;
 			double height = rect.Height;
 
-			PdfCosStream xObjectCosStream = this.ReplaceActivity();
+			PdfCosStream xObjectCosStream = this.GetNormalAppearanceForm();
 			if (xObjectCosStream != null)
 			{
 				// A zero-width or zero-height rectangle writes nothing.
@@ -616,15 +616,15 @@ namespace Mivoza.Pdf.Annotations
 			{
 				case 90:
 				case -270:
-					invertArray = new PdfCosArray(new double[] { 0d, 1d, -1d, 0d, this.FormatImage.Width, 0d });
+					invertArray = new PdfCosArray(new double[] { 0d, 1d, -1d, 0d, this.Rectangle.Width, 0d });
 					break;
 				case 180:
 				case -180:
-					invertArray = new PdfCosArray(new double[] { -1d, 0d, 0d, -1d, this.FormatImage.Width, this.FormatImage.Height });
+					invertArray = new PdfCosArray(new double[] { -1d, 0d, 0d, -1d, this.Rectangle.Width, this.Rectangle.Height });
 					break;
 				case 270:
 				case -90:
-					invertArray = new PdfCosArray(new double[] { 0d, -1d, 1d, 0d, 0d, this.FormatImage.Height });
+					invertArray = new PdfCosArray(new double[] { 0d, -1d, 1d, 0d, 0d, this.Rectangle.Height });
 					break;
 			}
 			return invertArray;

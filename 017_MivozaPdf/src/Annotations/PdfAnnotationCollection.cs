@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.Annotations
 				// against this page.
 				base.InsertItem(index, newItem);
 				newItem.Page = this.page;
-				if (annotsArray.IndexOf(newItem.ViewIcon) == -1)
+				if (annotsArray.IndexOf(newItem.AnnotationDictionary) == -1)
 				{
-					annotsArray.Insert(index, newItem.ViewIcon);
+					annotsArray.Insert(index, newItem.AnnotationDictionary);
 					// The page back-reference is set only when the dictionary is newly added to
 					// "/Annots".
-					newItem.ViewIcon[PdfNames.P] = this.page.ContentStreamContainer;
+					newItem.AnnotationDictionary[PdfNames.P] = this.page.ContentStreamContainer;
 				}
 			}
 		}
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.Annotations
 				annotsArray = new PdfCosArray();
 				this.page.ContentStreamContainer[PdfNames.Annots] = annotsArray;
 			}
-			annotsArray[index] = newItem.ViewIcon;
-			newItem.ViewIcon[PdfNames.P] = this.page.ContentStreamContainer;
+			annotsArray[index] = newItem.AnnotationDictionary;
+			newItem.AnnotationDictionary[PdfNames.P] = this.page.ContentStreamContainer;
 		}
 
 		protected override void RemoveItem(int index)
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Back-references are cleared before "/Annots" is dropped, leaving the
 				// dictionaries detached from the page.
-				this[i].ViewIcon[PdfNames.P] = null;
+				this[i].AnnotationDictionary[PdfNames.P] = null;
 			}
 			this.page.ContentStreamContainer[PdfNames.Annots] = null;
 			base.ClearItems();

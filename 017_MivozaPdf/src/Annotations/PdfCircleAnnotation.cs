@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray colorArray = ViewIcon[PdfNames.IC] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray colorArray = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
                 if (colorArray != null)
                 {
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
                 // The width defaults to 1 when there is no /BS dictionary, and the lookup also
                 // falls back to 1 when /W is absent.
                 double returnValue = 1;
-                PdfCosDictionary borderStyle = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                 if (borderStyle != null)
                 {
@@ -119,26 +119,26 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Gets or sets the annotation's bounding box.
         /// </summary>
-        internal override PdfStandardRectangle FormatImage
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.FormatImage;
+                return base.Rectangle;
             }
 
             set
             {
-                // The base value must be stored first, because DisposeAssembly reads FormatImage
+                // The base value must be stored first, because CreateAppearance reads Rectangle
                 // to size the new appearance.
-                base.FormatImage = value;
-                DisposeAssembly();
+                base.Rectangle = value;
+                CreateAppearance();
             }
         }
 
         /// <summary>
         /// Generates annotation appearance.
         /// </summary>
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             PdfCosStream apStream = new PdfCosStream();
             apStream[PdfNames.Type] = PdfNames.XObject;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Annotations
 
             apStream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle rectangle = FormatImage;
+            PdfStandardRectangle rectangle = Rectangle;
             double width = rectangle.Width;
             double height = rectangle.Height;
             int rotationValue = Rotation;
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Annotations
             appearanceDictionary[PdfNames.N] = apStream;
 
             // Any existing /AP entry is replaced, so only the normal appearance remains.
-            ViewIcon[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 
             appearance = new PdfAnnotationAppearance(apStream);
         }

@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.Annotations
         #region Construction
 
         /// <summary>
-        /// RemoveContext reads the font from /DA, so it must run after the base constructor has set
+        /// LoadAppearance reads the font from /DA, so it must run after the base constructor has set
         /// up the dictionary.
         /// </summary>
         internal PdfFreeTextAnnotation(PdfCosDictionary annotationDictionary) : base(annotationDictionary)
 		{
 			annotationType = PdfAnnotationType.FreeText;
 
-			RemoveContext();
+			LoadAppearance();
 		}
 
         #endregion // Construction code.
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray c = ViewIcon[PdfNames.C] as PdfCosArray;
+				PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
 					double[] values = c.ViewPackage();
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosDictionary bs = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bs != null)
 				{
 					PdfCosArray c = bs[PdfNames.BC] as PdfCosArray;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// /W defaults to 1 when /BS is missing, or when /BS has no /W entry.
 				double borderWidth = 1;
-				PdfCosDictionary bs = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bs != null)
 				{
 					borderWidth = bs.DisposeAssembly("/W", 1);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				string da = FormFieldHelper.JoinToolbox(ViewIcon);
+				string da = FormFieldHelper.JoinToolbox(AnnotationDictionary);
 
 				if (da != "")
 				{
@@ -264,30 +264,30 @@ namespace Mivoza.Pdf.Annotations
 
         #region Methods
 
-        internal override PdfStandardRectangle FormatImage
+        internal override PdfStandardRectangle Rectangle
 		{
 			get
 			{
-				return base.FormatImage;
+				return base.Rectangle;
 			}
 			set
 			{
-				base.FormatImage = value;
+				base.Rectangle = value;
 
 				// Changing the rectangle rebuilds the appearance stream so the drawn box matches
 				// the new size.
-				DisposeAssembly();
+				CreateAppearance();
 			}
 		}
 
-        internal override void RemoveContext()
+        internal override void LoadAppearance()
 		{
-			base.RemoveContext();
+			base.LoadAppearance();
 
 			string fontName = "";
 			double fontSize = 0;
 
-			string da = FormFieldHelper.JoinToolbox(ViewIcon);
+			string da = FormFieldHelper.JoinToolbox(AnnotationDictionary);
 
 			if (da != "")
 			{
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontName != "")
 			{
-				PdfCosDictionary fontContainer = FormFieldHelper.BatchBuildTextFile(ViewIcon, fontName);
+				PdfCosDictionary fontContainer = FormFieldHelper.BatchBuildTextFile(AnnotationDictionary, fontName);
 
 				if (fontContainer != null)
 				{
@@ -358,14 +358,14 @@ namespace Mivoza.Pdf.Annotations
 			return content + color_string;
 		}
 
-		internal override void DisposeAssembly()
+		internal override void CreateAppearance()
 		{
-			if (FormatImage.BatchBuildTextFile)
+			if (Rectangle.BatchBuildTextFile)
 			{
 				return;
 			}
 
-			PdfStandardRectangle r = FormatImage;
+			PdfStandardRectangle r = Rectangle;
 			int rotation = Rotation;
 
 			double width = r.Width;
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Annotations
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
 
-			NormalAppearance.Graphics.JoinToolbox();
+			NormalAppearance.Graphics.Reset();
 
 			PdfCosArray matrix = PrintEditor();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
@@ -417,16 +417,16 @@ namespace Mivoza.Pdf.Annotations
 
 				resources[PdfNames.ExtGState] = states;
 
-				TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Opacity gs\r\n");
+				TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
 			}
 
 			// The offsets come back as left, bottom, right, top and are all zero when no border is
 			// drawn. The call below uses them to get the rectangle inside the border. Example:
 			// width 100 with a border of 2 gives an inner width of 96.
 			double[] borderOffsets = DrawBorder(appearance, false);
-            GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, borderOffsets[0],
+            GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, borderOffsets[0],
                 borderOffsets[1], width - borderOffsets[0] - borderOffsets[2], height - borderOffsets[1] - borderOffsets[3], 0);
-            GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
 			
 			PdfColor ic = this.InteriorColor;
 
@@ -443,11 +443,11 @@ namespace Mivoza.Pdf.Annotations
 				return;
 			}
 
-			PdfCosDictionary dr = ViewIcon[PdfNames.DR] as PdfCosDictionary;
+			PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 			if (dr == null)
 			{
 				dr = new PdfCosDictionary();
-				ViewIcon[PdfNames.DR] = dr;
+				AnnotationDictionary[PdfNames.DR] = dr;
 			}
 
 			// /DR gets a new font dictionary that holds only the current font.
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Annotations
 			fonts[this.Font.ChangeAction] = this.Font.ClearBookmark;
 
 			string fontAndColor = BuildDefaultAppearance(this.Font, this.TextColor);
-			ViewIcon[PdfNames.DA] = new PdfCosString(fontAndColor);
+			AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontAndColor);
 
 			string contents = this.Contents;
 			PdfFont font = this.appearanceFont;
@@ -503,11 +503,11 @@ namespace Mivoza.Pdf.Annotations
 			}
 			font2[font.ChangeAction] = font.ClearBookmark;
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			string fontAndColor2 = BuildDefaultAppearance(font, this.TextColor);
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontAndColor2);
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, fontAndColor2);
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			List<string> lines = null;
 			double y = 0;
@@ -538,18 +538,18 @@ namespace Mivoza.Pdf.Annotations
 
                 // Td is relative to the previous line. The first line moves by (offsetX, y). Later
                 // lines move by (0, -size × 1.2); for example, size 10 gives -12.
-                TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
-                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
+                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 				// Line breaks are trimmed so they are not encoded as glyphs.
 				byte[] textBytes = font.CloseTextFile(lines[i].TrimEnd('\r', '\n'), false);
-				appearance.Graphics.IncreaseDrive.InternalStream.Write(textBytes, 0, textBytes.Length);
-                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+				appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
+                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
 				lastOffsetX = offsetX;
 				offsetY = -font.Size * lineGap;
 			}
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
 			appearance.Graphics.CompressAndClose();
 		}
@@ -576,20 +576,20 @@ namespace Mivoza.Pdf.Annotations
 					// The stroke path is inset by half the border width so that the whole stroke
 					// stays inside the box. Example: width 2 gives a path from (1, 1) to (w-1,
 					// h-1).
-					GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                    GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+					GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                    GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
 
-					GraphicsHelper.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace.Name);
+					GraphicsHelper.ResolveXmlFile(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.Name);
 
 					int c = borderColor.Encode(doubleBuffer, 0);
-					GraphicsHelper.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
+					GraphicsHelper.UncheckConnection(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
 
-                    GraphicsHelper.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, borderWidth);
+                    GraphicsHelper.EditActivator(appearance.Graphics.ContentStream.InternalStream, borderWidth);
 
-                    GraphicsHelper.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
+                    GraphicsHelper.ChangeAction(appearance.Graphics.ContentStream.InternalStream);
 
 					bottomOffset = borderWidth;
 					rightOffset = borderWidth;
@@ -608,19 +608,19 @@ namespace Mivoza.Pdf.Annotations
 
             // The fill covers the whole box. It is drawn after the border, so it paints over the
             // inner half of the stroke.
-            GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, 0, 0);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, 0);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, width, height);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, 0, height);
-            GraphicsHelper.CleanSelection(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, 0);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, height);
+            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, 0, height);
+            GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
 
-            GraphicsHelper.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace.Name);
+            GraphicsHelper.DetachProject(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace.Name);
 
 			int c = interiorColor.Encode(doubleBuffer, 0);
 
-            GraphicsHelper.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
+            GraphicsHelper.PrintGroup(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
 
-            GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
 		}
 
         #endregion // Methods.

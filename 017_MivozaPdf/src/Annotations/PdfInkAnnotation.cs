@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray colorArray = this.ViewIcon[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] doubleArray = colorArray.ViewPackage();
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The default width is 1 when /BS or its /W entry is absent.
 				double width = 1;
-				PdfCosDictionary borderStyle = this.ViewIcon[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					width = borderStyle.DisposeAssembly("/W", 1);
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 
 			bool inLinePresent = false;
 
-			PdfCosArray inkList = ViewIcon[PdfNames.InkList] as PdfCosArray;
+			PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 
 			if (inkList != null && inkList.Length > 0)
 			{
@@ -132,19 +132,19 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			PdfStandardRectangle rectangle = this.FormatImage;
+			PdfStandardRectangle rectangle = this.Rectangle;
 
 			if (inLinePresent && (!rectangle.IsPointInRectangle(minX, minY) || !rectangle.IsPointInRectangle(maxX, maxY)))
 			{
 				// For example, points (100,200) and (300,50) give a /Rect of 75 25 325 225.
-				this.ViewIcon[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+				this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
 			}
 		}
 
 		/// <summary>
 		/// Creates an apearance for the ink annotation based on the ink color and ink width.
 		/// </summary>
-		internal override void DisposeAssembly()
+		internal override void CreateAppearance()
 		{
 			PdfCosStream xObject = new PdfCosStream();
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Annotations
 
 			TokenWriter.CheckDeployment(xObject.InternalStream, content);
 
-			PdfStandardRectangle imageRectangle = this.FormatImage;
+			PdfStandardRectangle imageRectangle = this.Rectangle;
 			double imageWidth = imageRectangle.Width;
 			double imageHeight = imageRectangle.Height;
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Annotations
 				// Round joins and caps make freehand strokes look smooth at corners and ends.
 				TokenWriter.CheckDeployment(xObject.InternalStream, "1 j 1 J\n");
 
-				PdfCosArray inkList = ViewIcon[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
 				{
 					for (int i = 0; i < inkList.Length; i++)
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = xObject;
 
-			this.ViewIcon[PdfNames.AP] = appearanceDictionary;
+			this.AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 
 			appearance = new PdfAnnotationAppearance(xObject);
 		}

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray colorArray = this.ViewIcon[PdfNames.IC] as PdfCosArray;
+				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] doubleArray = colorArray.ViewPackage();
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray colorArray = this.ViewIcon[PdfNames.C] as PdfCosArray;
+				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
 					double[] doubleArray = colorArray.ViewPackage();
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double width = 1;
-				PdfCosDictionary borderStyle = this.ViewIcon[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					width = borderStyle.DisposeAssembly("/W", 1);
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lineSymbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = this.ViewIcon.RemoveTextFile("/LE", null);
+				PdfCosArray lineEndings = this.AnnotationDictionary.RemoveTextFile("/LE", null);
 				if (lineEndings != null)
 				{
 					// The first entry of /LE is the start symbol. Names that are not recognised
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lineSymbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = this.ViewIcon.RemoveTextFile("/LE", null);
+				PdfCosArray lineEndings = this.AnnotationDictionary.RemoveTextFile("/LE", null);
 				if (lineEndings != null)
 				{
 					// The second entry of /LE is the end symbol. Names that are not recognised
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Creates an apearance for the line annotation based on the line color, interior color and line width.
 		/// </summary>
-		internal override void DisposeAssembly()
+		internal override void CreateAppearance()
 		{
 			PdfCosStream xObject = new PdfCosStream();
 
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
 
 			TokenWriter.CheckDeployment(xObject.InternalStream, content);
 
-			PdfStandardRectangle imageRectangle = this.FormatImage;
+			PdfStandardRectangle imageRectangle = this.Rectangle;
 			double imageWidth = imageRectangle.Width;
 			double imageHeight = imageRectangle.Height;
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 				TokenWriter.CheckDeployment(xObject.InternalStream, "w\n");
 			}
 
-			PdfCosArray linePoints = this.ViewIcon[PdfNames.L] as PdfCosArray;
+			PdfCosArray linePoints = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 			if (linePoints != null)
 			{
 				// Only a four-number /L array (x1 y1 x2 y2) is drawn. Points are shifted so that
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = xObject;
 
-			this.ViewIcon[PdfNames.AP] = appearanceDictionary;
+			this.AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 
 			appearance = new PdfAnnotationAppearance(xObject);
 		}

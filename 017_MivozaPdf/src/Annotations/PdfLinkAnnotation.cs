@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             : base(dictionary)
         {
 
-            PdfCosDictionary actionDictionary = ViewIcon[PdfNames.A] as PdfCosDictionary;
+            PdfCosDictionary actionDictionary = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
             if (actionDictionary != null)
             {
                 action = PdfAction.CreateAction(actionDictionary);
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The destination entry may be an array, a string or a name; each form maps to a
             // different destination type, and any other form leaves the destination null.
-            PdfCosArray destArray = ViewIcon[PdfNames.Dest] as PdfCosArray;
+            PdfCosArray destArray = AnnotationDictionary[PdfNames.Dest] as PdfCosArray;
             if (destArray != null)
             {
                 // An array whose first item is a number addresses the page by number; otherwise
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
             }
             else
             {
-                PdfCosString destString = ViewIcon[PdfNames.Dest] as PdfCosString;
+                PdfCosString destString = AnnotationDictionary[PdfNames.Dest] as PdfCosString;
                 if (destString != null)
                 {
                     destination = new PdfNamedDestination();
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    PdfCosName destName = ViewIcon[PdfNames.Dest] as PdfCosName;
+                    PdfCosName destName = AnnotationDictionary[PdfNames.Dest] as PdfCosName;
                     if (destName != null)
                     {
                         destination = new PdfNamedDestination();
@@ -90,13 +90,13 @@ namespace Mivoza.Pdf.Annotations
                     // earlier is kept.
                     if (destination == null)
                     {
-                        ViewIcon[PdfNames.Dest] = null;
+                        AnnotationDictionary[PdfNames.Dest] = null;
                         return;
                     }
-                    ViewIcon[PdfNames.Dest] = destination.CosArray;
+                    AnnotationDictionary[PdfNames.Dest] = destination.CosArray;
                     // A destination and an action are exclusive here, so setting a destination
                     // drops the stored action entry and the cached action.
-                    ViewIcon[PdfNames.A] = null;
+                    AnnotationDictionary[PdfNames.A] = null;
                     action = null;
                 }
             }
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // A colour array of 1, 3 or 4 numbers gives gray, RGB or CMYK; any other length,
                 // including empty, yields null.
-                PdfCosArray cElem = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray cElem = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cElem != null)
                 {
                     double[] values = cElem.ViewPackage();
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Defaults to 1 when there is no border-style dictionary or it has no width entry.
                 double width = 1.0;
-                PdfCosDictionary bSDict = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bSDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bSDict != null)
                 {
                     width = bSDict.DisposeAssembly("/W", 1.0);
@@ -148,21 +148,21 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override Graphics.PdfStandardRectangle FormatImage
+        internal override Graphics.PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.FormatImage;
+                return base.Rectangle;
             }
             set
             {
-                base.FormatImage = value;
+                base.Rectangle = value;
                 // Changing the rectangle rebuilds the appearance so the drawing matches the new
                 // size.
-                DisposeAssembly();
+                CreateAppearance();
             }
         }
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             PdfCosStream aPStream = new PdfCosStream();
             aPStream[PdfNames.Type] = PdfNames.XObject;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Annotations
             resources[PdfNames.ProcSet] = procSet;
             aPStream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle r = FormatImage;
+            PdfStandardRectangle r = Rectangle;
 
             double w = r.Width;
             double h = r.Height;
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
             aPStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = aPStream;
-            ViewIcon[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             appearance = new PdfAnnotationAppearance(aPStream);
         }
     }

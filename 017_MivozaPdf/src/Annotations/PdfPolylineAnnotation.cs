@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor interiorColor = null;
 
-                PdfCosArray icElem = ViewIcon[PdfNames.IC] as PdfCosArray;
+                PdfCosArray icElem = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (icElem != null)
                 {
                     double[] values = icElem.ViewPackage();
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray cElem = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray cElem = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cElem != null)
                 {
                     double[] values = cElem.ViewPackage();
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double width = 1.0;
-                PdfCosDictionary bSDict = ViewIcon[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bSDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bSDict != null)
                 {
                     width = bSDict.DisposeAssembly("/W", 1.0);
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             PdfCosStream aPStream = new PdfCosStream();
             aPStream[PdfNames.Type] = PdfNames.XObject;
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Annotations
             aPStream.InternalStream = new PdfBlockStream();
             TokenWriter.CheckDeployment(aPStream.InternalStream, extGState);
 
-            PdfStandardRectangle r = FormatImage;
+            PdfStandardRectangle r = Rectangle;
 
             double w = r.Width;
             double h = r.Height;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
                 TokenWriter.CheckDeployment(aPStream.InternalStream, "w\n");
             }
 
-            PdfCosArray vertices = ViewIcon[PdfNames.Vertices] as PdfCosArray;
+            PdfCosArray vertices = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
             if (vertices != null)
             {
                 if (vertices.Length > 0)
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
             aPStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = aPStream;
-            ViewIcon[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             appearance = new PdfAnnotationAppearance(aPStream);
 
         }

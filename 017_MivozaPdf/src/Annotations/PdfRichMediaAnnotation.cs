@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary richMediaSettingsDictionary = ViewIcon[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary richMediaSettingsDictionary = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (richMediaSettingsDictionary != null)
             {
                 this.richMediaSettings = new PdfRichMediaSettings(richMediaSettingsDictionary);
@@ -28,16 +28,16 @@ namespace Mivoza.Pdf.Annotations
                 // When the dictionary has no settings, default settings are created and written
                 // back, so the dictionary always ends up holding them.
                 this.richMediaSettings = new PdfRichMediaSettings();
-                ViewIcon[PdfNames.RichMediaSettings] = this.richMediaSettings.JoinToolbox;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.richMediaSettings.JoinToolbox;
             }
 
-            PdfCosDictionary richMediaContentDictionary = ViewIcon[PdfNames.RichMediaContent] as PdfCosDictionary;
+            PdfCosDictionary richMediaContentDictionary = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (richMediaContentDictionary != null)
             {
                 this.richMediaContent = new PdfRichMediaContent(richMediaContentDictionary);
             }
 
-            PdfCosDictionary mkDictionary = ViewIcon[PdfNames.MK] as PdfCosDictionary;
+            PdfCosDictionary mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
             if (mkDictionary != null)
             {
                 PdfCosStream iconStreamContainer = mkDictionary[PdfNames.I] as PdfCosStream;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // For a standard appearance, the /MK icon is drawn stretched over the rectangle. With
             // no icon, the normal appearance is cleared.
@@ -67,10 +67,10 @@ namespace Mivoza.Pdf.Annotations
                     double height = 0;
 
                     // Falls back to the visual rectangle. If both are null, the size stays 0 by 0.
-                    if (FormatImage != null)
+                    if (Rectangle != null)
                     {
-                        width = FormatImage.Width;
-                        height = FormatImage.Height;
+                        width = Rectangle.Width;
+                        height = Rectangle.Height;
                     }
                     else if (VisualRectangle != null)
                     {

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
             this.annotationType = PdfAnnotationType.RubberStamp;
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // Stamps are always redrawn from their name and color, whatever appearance was loaded.
             this.isStandardAppearance = true;
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
             PdfBlockStream cosStreamData = (PdfBlockStream)(cosStream.InternalStream = new PdfBlockStream());
             TokenWriter.CheckDeployment(cosStreamData, code);
 
-            double[] ctm = this.FormatImage.JoinToolbox();
+            double[] ctm = this.Rectangle.JoinToolbox();
             // Absolute differences keep the box size positive even when the rectangle corners are
             // stored in reverse order.
             double[] bbox = new double[] { 0, 0, Math.Abs(ctm[2] - ctm[0]), Math.Abs(ctm[3] - ctm[1]) };
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = cosStream;
-            ViewIcon[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 
             this.appearance = new PdfAnnotationAppearance(cosStream);
         }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
 	        {
                 // A missing /Name reads as "/", which becomes an empty string after the leading
                 // slash is removed.
-                return SyntaxHelper.IncreaseDrive(ViewIcon.IncreaseConnection("/Name", "/").Substring(1));
+                return SyntaxHelper.IncreaseDrive(AnnotationDictionary.IncreaseConnection("/Name", "/").Substring(1));
 	        }
         }
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray cArray = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
                     double[] c = cArray.ViewPackage();
@@ -199,21 +199,21 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override PdfStandardRectangle FormatImage
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.FormatImage;
+                return base.Rectangle;
             }
             set
             {
-                base.FormatImage = value;
+                base.Rectangle = value;
 
                 // Only stamps with a standard name are redrawn on resize. Other stamps keep their
                 // existing appearance.
                 if (PdfRubberStampAnnotationName.IsStandardName(this.StampName))
                 {
-                    this.DisposeAssembly();
+                    this.CreateAppearance();
                 }
             }
         }

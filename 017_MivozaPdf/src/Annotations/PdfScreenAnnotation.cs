@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // For a standard appearance, the /MK icon is stretched to the rectangle. With no icon,
             // the normal appearance is removed.
@@ -56,10 +56,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // Falls back to the visual rectangle. If both are null, the appearance is 0 by
                     // 0.
-                    if (FormatImage != null)
+                    if (Rectangle != null)
                     {
-                        width = FormatImage.Width;
-                        height = FormatImage.Height;
+                        width = Rectangle.Width;
+                        height = Rectangle.Height;
                     }
                     else if (VisualRectangle != null)
                     {

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Builds the standard-icon appearance as a 20 x 20 form XObject and stores it as the
 		/// annotation's normal appearance (/AP /N), replacing any appearance already there.
 		/// </summary>
-		internal override void DisposeAssembly()
+		internal override void CreateAppearance()
 		{
 			PdfCosStream contentStream = new PdfCosStream();
 			contentStream[PdfNames.Type] = PdfNames.XObject;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The appearance dictionary holds only a normal (/N) entry, so rollover and down
 			// appearances are dropped.
-			ViewIcon[PdfNames.AP] = normalAppSrc;
+			AnnotationDictionary[PdfNames.AP] = normalAppSrc;
 			appearance = new PdfAnnotationAppearance(contentStream);
 		}
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The name is read with "/" as the default. Substring(1) drops the leading slash,
 				// so a missing /Name gives an empty string, which matches no icon.
-				string nme = ViewIcon.IncreaseConnection("/Name", "/").Substring(1);
+				string nme = AnnotationDictionary.IncreaseConnection("/Name", "/").Substring(1);
 				return SyntaxHelper.IncreaseDrive(nme);
 			}
 		}
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The interior colour is read from the /C entry. An array whose length is not 1, 3
 				// or 4, including an empty one, leaves the result null.
-				PdfCosArray ic = ViewIcon[PdfNames.C] as PdfCosArray;
+				PdfCosArray ic = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (ic != null)
 				{
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Annotations
 				// so callers never get null.
 				PdfColor clr = new PdfRgbColor(0, 0, 0);
 
-				PdfCosArray icc = ViewIcon["/XFPDF:OC"] as PdfCosArray;
+				PdfCosArray icc = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 				if (icc != null)
 				{
 					double[] icn = icc.ViewPackage();
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						PdfCosDictionary apdict = new PdfCosDictionary();
 						apdict[PdfNames.N] = appearance.ContentStreamContainer;
-						ViewIcon[PdfNames.AP] = apdict;
+						AnnotationDictionary[PdfNames.AP] = apdict;
 						// Once a custom appearance is set, the annotation no longer counts as
 						// using the standard icon.
 						isStandardAppearance = false;
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
 							{
 								PdfStandardRectangle srcRect = PageCoordinates.VisualRectangleToStandard(rec, page);
 
-								ViewIcon[PdfNames.Rect] = srcRect.CheckDeployment;
+								AnnotationDictionary[PdfNames.Rect] = srcRect.CheckDeployment;
 							}
 						}
 					}
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Clearing the appearance removes /AP but leaves /Rect and the
 						// standard-appearance flag as they were.
-						ViewIcon[PdfNames.AP] = null;
+						AnnotationDictionary[PdfNames.AP] = null;
 					}
 				}
 			}

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfTextMarkupAnnotationType textMarkupType = PdfTextMarkupAnnotationType.Highlight;
-                string subType = ViewIcon.IncreaseConnection("/Subtype", "");
+                string subType = AnnotationDictionary.IncreaseConnection("/Subtype", "");
 
                 if (subType == "/Highlight")
                 {
@@ -54,23 +54,23 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle FormatImage
+        internal override Mivoza.Pdf.Graphics.PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.FormatImage;
+                return base.Rectangle;
             }
 
             set
             {
-                base.FormatImage = value;
+                base.Rectangle = value;
                 // QuadPoints are written in the order upper-left, upper-right, lower-left,
                 // lower-right of the new rectangle, so the markup always covers the whole
                 // rectangle as one quadrilateral.
-                ViewIcon[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+                AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
                 // The appearance stream is rebuilt after every rectangle change so its BBox and
                 // drawing follow the new size.
-                DisposeAssembly();
+                CreateAppearance();
             }
         }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The C entry decides the colour space by its length: 1 is gray, 3 is RGB, 4 is
                 // CMYK. Any other length, or no array, gives null.
-                PdfCosArray cArray = ViewIcon[PdfNames.C] as PdfCosArray;
+                PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
                     double[] data = cArray.ViewPackage();
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds a Form XObject for the normal appearance from the markup type, opacity,
         /// rectangle, rotation and colour, and stores it under /AP /N.
         /// </summary>
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
 
             appearanceStream[PdfNames.Resources] = resourcesDictionary;
 
-            PdfStandardRectangle bBox = FormatImage;
+            PdfStandardRectangle bBox = Rectangle;
             double width = bBox.Width;
             double height = bBox.Height;
             int rotation = Rotation;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Annotations
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;
-            ViewIcon[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
     }

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
             exportValue = "Yes";
             m_index = -1;
 
-            PdfCosDictionary ap = ViewIcon[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary ap = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (ap != null)
             {
                 PdfCosDictionary n = ap[PdfNames.N] as PdfCosDictionary;
@@ -52,10 +52,10 @@ namespace Mivoza.Pdf.Forms
 
                         // if got index, find export value for radio button widget.
                         // Opt array can be located in widget or widget parent (field).
-                        m_optArray = ViewIcon[PdfNames.Opt] as PdfCosArray;
+                        m_optArray = AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
                         if (m_optArray == null)
                         {
-                            PdfCosDictionary d = ViewIcon[PdfNames.Parent] as PdfCosDictionary;
+                            PdfCosDictionary d = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
                             if (d != null)
                                 m_optArray = d[PdfNames.Opt] as PdfCosArray;
                         }
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return ViewIcon.IncreaseConnection("/AS", "/Off");
+                return AnnotationDictionary.IncreaseConnection("/AS", "/Off");
             }
             set
             {
@@ -127,11 +127,11 @@ namespace Mivoza.Pdf.Forms
                 if (value != this.AppearanceState)
                 {
                     // set widget state.
-                    ViewIcon[PdfNames.AS] = new PdfCosName(value);
+                    AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
                     // update field value.
-                    if (ViewIcon.IncreaseConnection("/V", "") != "")
-                        ViewIcon[PdfNames.V] = new PdfCosName(value);
+                    if (AnnotationDictionary.IncreaseConnection("/V", "") != "")
+                        AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCheckStyle ret = PdfCheckStyle.Unknown;
 
                 // get checkbox style from appearance characteristic dictionary.
-                PdfCosDictionary mk = ViewIcon[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
                     string ca = mk.IncreaseConnection("/CA", "");
@@ -310,11 +310,11 @@ namespace Mivoza.Pdf.Forms
             // has no states left.
             if (pdfAnnotationAppearance != null)
             {
-                PdfCosDictionary ap = ViewIcon[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary ap = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 if (ap == null)
                 {
                     ap = new PdfCosDictionary();
-                    ViewIcon[PdfNames.AP] = ap;
+                    AnnotationDictionary[PdfNames.AP] = ap;
                 }
 
                 PdfCosDictionary n = ap[sectionType] as PdfCosDictionary;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                PdfCosDictionary ap = ViewIcon[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary ap = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 if (ap != null)
                 {
                     PdfCosDictionary n = ap[sectionType] as PdfCosDictionary;
@@ -346,10 +346,10 @@ namespace Mivoza.Pdf.Forms
         /// Loads existing /N, /R and /D streams into the per-state fields; any key other than
         /// "/Off" counts as the checked state, so with several "on" keys the last one read wins.
         /// </summary>
-        internal override void RemoveContext()
+        internal override void LoadAppearance()
         {
             // fills field with existed data.
-            PdfCosDictionary ap = ViewIcon[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary ap = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (ap != null)
             {
                 PdfCosDictionary n = ap[PdfNames.N] as PdfCosDictionary;
@@ -432,11 +432,11 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
-            if (!FormatImage.BatchBuildTextFile)
+            if (!Rectangle.BatchBuildTextFile)
             {
-                PdfStandardRectangle bounds = this.FormatImage;
+                PdfStandardRectangle bounds = this.Rectangle;
                 int rotation = this.Rotation;
                 double width = bounds.Width;
                 double height = bounds.Height;
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Forms
                 // The setter stores the stream under CheckedStateName, so the export value or
                 // index must already be final when this runs.
                 CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
-                CheckedStateNormalAppearance.Graphics.JoinToolbox();
+                CheckedStateNormalAppearance.Graphics.Reset();
 
                 // One matrix is shared by both state streams so the checked and unchecked drawings
                 // line up.
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Forms
                 DrawAppearance(appearance, "/N", true);
 
                 UncheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
-                UncheckedStateNormalAppearance.Graphics.JoinToolbox();
+                UncheckedStateNormalAppearance.Graphics.Reset();
                 normalAppearanceOfStateOff.ContentStreamContainer[PdfNames.Matrix] = matrix;
                 DrawAppearance(this.normalAppearanceOfStateOff, "/N", false);
             }
@@ -501,86 +501,86 @@ namespace Mivoza.Pdf.Forms
                 int inComponentCount = color.Encode(this.doubleBuffer, 0);
 
                 // set color spaces and colors.
-                GraphicsHelper.DetachProject(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
-                GraphicsHelper.PrintGroup(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
-                GraphicsHelper.ResolveXmlFile(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace.Name);
-                GraphicsHelper.UncheckConnection(appearance.Graphics.IncreaseDrive.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.DetachProject(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.PrintGroup(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.ResolveXmlFile(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.UncheckConnection(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
 
                 switch (this.CheckStyle)
                 {
                     case PdfCheckStyle.Check:
                         // translate to the upper left corner
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to check
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
 
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
 
                         // flip vertically
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string checkCommand = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
-                        TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, checkCommand);
+                        TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, checkCommand);
                         break;
 
                     case PdfCheckStyle.Circle:
-                        GraphicsHelper.ShowComponent(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.ShowComponent(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Cross:
                         // set line width.
-                        GraphicsHelper.EditActivator(appearance.Graphics.IncreaseDrive.InternalStream, 1);
+                        GraphicsHelper.EditActivator(appearance.Graphics.ContentStream.InternalStream, 1);
 
                         // first diagonal
-                        GraphicsHelper.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
+                        GraphicsHelper.FormatServer(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
 
                         // second diagonal
-                        GraphicsHelper.FormatServer(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
+                        GraphicsHelper.FormatServer(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
 
                         // apply
-                        GraphicsHelper.ChangeAction(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.ChangeAction(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Diamond:
                         // move
-                        GraphicsHelper.RebuildFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
+                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
 
                         // apply
-                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Square:
-                        GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        GraphicsHelper.SaveWindow(appearance.Graphics.IncreaseDrive.InternalStream);
+                        GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Star:
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to star
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
 
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
 
                         // flip vertically
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.IncreaseDrive.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string startCommand = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-                        TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, startCommand);
+                        TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, startCommand);
                         break;
 
                     default:

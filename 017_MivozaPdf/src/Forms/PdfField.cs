@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mergedField = FormFieldHelper.ShowPlugin(dictionary);
 				if (mergedField != null)
 				{
-					widgets[0].ViewIcon = mergedField;
+					widgets[0].AnnotationDictionary = mergedField;
 					if (position != -1)
 					{
 						(widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray)[position] = mergedField;

@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Forms
                 PdfFieldWidgetCollection widgets = this[i].Widgets;
                 for (int j = 0; j < widgets.Count; j++)
                 {
-                    if (widgets[j].ViewIcon == fieldWidgetDictionary)
+                    if (widgets[j].AnnotationDictionary == fieldWidgetDictionary)
                     {
                         return widgets[j];
                     }

@@ -95,11 +95,11 @@ namespace Mivoza.Pdf.Forms
 
                 if (kids != null)
                 {
-                    if (kids.IndexOf(newItem.ViewIcon) == -1)
+                    if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
-                        kids.Add(newItem.ViewIcon);
+                        kids.Add(newItem.AnnotationDictionary);
 
-                        newItem.ViewIcon[PdfNames.Parent] = mOwner.CosDictionary;
+                        newItem.AnnotationDictionary[PdfNames.Parent] = mOwner.CosDictionary;
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Forms
 
                 // When the widget dictionary is the field dictionary itself, the field and widget
                 // are merged and there is no Kids entry to add.
-                if (newItem.ViewIcon != mOwner.CosDictionary)
+                if (newItem.AnnotationDictionary != mOwner.CosDictionary)
                 {
                     // Called before Kids is read, on the expectation that it leaves a Kids array
                     // in place; the cast result is used without a null check.
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.Forms
 
                     PdfCosArray kids = mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray;
 
-                    if (kids.IndexOf(newItem.ViewIcon) == -1)
+                    if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
-                        kids.Add(newItem.ViewIcon);
+                        kids.Add(newItem.AnnotationDictionary);
 
-                        newItem.ViewIcon[PdfNames.Parent] = mOwner.CosDictionary;
+                        newItem.AnnotationDictionary[PdfNames.Parent] = mOwner.CosDictionary;
                     }
                 }
 
@@ -168,9 +168,9 @@ namespace Mivoza.Pdf.Forms
             // is dropped so the widget no longer points at this field.
             widget.Field = null;
 
-            (mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray).Remove(widget.ViewIcon);
+            (mOwner.CosDictionary[PdfNames.Kids] as PdfCosArray).Remove(widget.AnnotationDictionary);
 
-            widget.ViewIcon[PdfNames.Parent] = null;
+            widget.AnnotationDictionary[PdfNames.Parent] = null;
 
             // A widget that was never placed on a page has no annotation entry to remove.
             if (widget.Page != null)

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Forms
 
                         if (annots != null)
                         {
-                            if (annots.IndexOf(field.Widgets[i].ViewIcon) != -1)
+                            if (annots.IndexOf(field.Widgets[i].AnnotationDictionary) != -1)
                             {
                                 pageIndex = p;
                             }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Forms
                             {
                                 // A widget not found as an object is matched by object number
                                 // against indirect references in Annots.
-                                var widgetContainer = field.Widgets[i].ViewIcon as PdfCosDictionaryContainer;
+                                var widgetContainer = field.Widgets[i].AnnotationDictionary as PdfCosDictionaryContainer;
                                 if (widgetContainer != null)
                                 {
                                     PdfCosIndirectReference widgetRef = null;

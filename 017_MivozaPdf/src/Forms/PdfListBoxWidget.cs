@@ -28,14 +28,14 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Builds the normal appearance of the current widget.
         /// </summary>
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // Nothing is drawn when the widget rectangle's flag reports it as unusable.
-            if (FormatImage.BatchBuildTextFile)
+            if (Rectangle.BatchBuildTextFile)
             {
                 return;
             }
-            PdfStandardRectangle rect = FormatImage;
+            PdfStandardRectangle rect = Rectangle;
 
             int rotation = Rotation;
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(x, y);
-            NormalAppearance.Graphics.JoinToolbox();
+            NormalAppearance.Graphics.Reset();
 
             PdfCosArray matrix = PrintEditor();
 
@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Forms
             // Margins are ordered left, bottom, right, top, as their use in the clip below shows.
             double[] margins = DrawBorder(appearance, false);
 
-            GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream,
+            GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream,
                 margins[0], margins[1], x - margins[0] - margins[2], y - margins[1] - margins[3], 0.0);
-            GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
 
             // Without a font only the background and border are drawn, with no text or /DA.
             if (Font == null)
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.Forms
             }
 
             // For compabilities: always built DA field content.
-            PdfCosDictionary defaultResource = ViewIcon[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResource = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (defaultResource == null)
             {
                 defaultResource = new PdfCosDictionary();
-                ViewIcon[PdfNames.DR] = defaultResource;
+                AnnotationDictionary[PdfNames.DR] = defaultResource;
             }
 
             // The /DR font dictionary is replaced each time, so it holds only the current font.
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
             defaultFont[Font.ChangeAction] = Font.ClearBookmark;
 
             string defaultAppearance = BuildDefaultAppearance(Font, TextColor);
-            ViewIcon[PdfNames.DA] = new PdfCosString(defaultAppearance);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
             PdfCosDictionary appearanceResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (appearanceResources == null)
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
             //highlight the selected items
             int[] selectedItems = ListBoxField.SelectedIndexes;
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
             string fontStyle = BuildDefaultAppearance(Font, TextColor);
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, fontStyle);
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, fontStyle);
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             //Item printing begin here
             double ypos = fontYPos;
@@ -201,21 +201,21 @@ namespace Mivoza.Pdf.Forms
             // down one row each time.
             for (int loop = firstShown; loop <= lastShown; ++loop)
             {
-                TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { xpos, ypos });
-                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { xpos, ypos });
+                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                 byte[] output = Font.CloseTextFile(ListBoxField.Items[loop].Name, false);
 
-                appearance.Graphics.IncreaseDrive.InternalStream.Write(output, 0, output.Length);
+                appearance.Graphics.ContentStream.InternalStream.Write(output, 0, output.Length);
 
-                TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                 xpos = 0.0;
                 ypos = -Font.Size * lineSpacing;
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
-            TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "EMC\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\n");
+            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "EMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

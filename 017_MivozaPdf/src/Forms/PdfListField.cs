@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
 					{
 						// Dropping each widget's assembled appearance forces it to be redrawn with
 						// the new value.
-						Widgets[i].DisposeAssembly();
+						Widgets[i].CreateAppearance();
 					}
 				}
 			}
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Forms
 				// update field widgets appearance
 				for (int i = 0; i < Widgets.Count; i++)
 				{
-					Widgets[i].DisposeAssembly();
+					Widgets[i].CreateAppearance();
 				}
 			}
 		}

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				var a = "";
-				var mkDictionary = ViewIcon[PdfNames.MK] as PdfCosDictionary;
+				var mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDictionary != null)
 				{
 					// Caption and icon data come from the widget's /MK dictionary; with no /MK the
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				var a = PdfPushButtonIconLayout.NoIcon;
-				var mkDictionary = ViewIcon[PdfNames.MK] as PdfCosDictionary;
+				var mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDictionary != null)
 				{
 					a = (PdfPushButtonIconLayout)mkDictionary.DisconnectDrive("/TP", (int)0);
@@ -129,18 +129,18 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// /Q defaults to 1 when absent.
-				return (Graphics.PdfStringHorizontalAlign)ViewIcon.DisconnectDrive("/Q", 1);
+				return (Graphics.PdfStringHorizontalAlign)AnnotationDictionary.DisconnectDrive("/Q", 1);
 			}
 		}
 		#endregion
 
 		#region internal methods
 
-		internal override void RemoveContext()
+		internal override void LoadAppearance()
 		{
-			base.RemoveContext();
+			base.LoadAppearance();
 			// load additional reference XObjects
-			var appearanceGeneratorDictionary = ViewIcon[PdfNames.AP] as PdfCosDictionary;
+			var appearanceGeneratorDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (appearanceGeneratorDictionary != null)
 			{
 				// /N is stored as the normal appearance, /R as rollover and /D as down.
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Forms
 					downAppearance = new PdfAnnotationAppearance(normalStream);
 				}
 			}
-			var mkDictionary = ViewIcon[PdfNames.MK] as PdfCosDictionary;
+			var mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 			if (mkDictionary != null)
 			{
 				var iconResource = mkDictionary[PdfNames.I] as PdfCosStream;
@@ -171,16 +171,16 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void DisposeAssembly()
+		internal override void CreateAppearance()
 		{
 			// No appearance is built when this condition holds on the widget rectangle.
-			if (FormatImage.BatchBuildTextFile)
+			if (Rectangle.BatchBuildTextFile)
 			{
 				return;
 			}
 
 			// create reference XObject even if it contains no graphics
-			var rect = FormatImage;
+			var rect = Rectangle;
 			var rot = Rotation;
 			var w = rect.Width;
 			var h = rect.Height;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
 				h = temporary;
 			}
 			NormalAppearance = new PdfAnnotationAppearance(w, h);
-			NormalAppearance.Graphics.JoinToolbox();
+			NormalAppearance.Graphics.Reset();
 			var matrix = PrintEditor();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			DrawAppearance(appearance, "/N");
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Forms
 			// The returned insets are left, bottom, right, top, and the next call uses the area
 			// inside them.
 			var width = DrawBorder(yAppearance, appearanceState == "/D");
-			GraphicsHelper.SearchPackage(yAppearance.Graphics.IncreaseDrive.InternalStream,
+			GraphicsHelper.SearchPackage(yAppearance.Graphics.ContentStream.InternalStream,
 				width[0], width[1],
 				rectInternalW - width[0] - width[2],
 				rectInternalH - width[1] - width[3], 0);
-			GraphicsHelper.JoinToolbar(yAppearance.Graphics.IncreaseDrive.InternalStream);
+			GraphicsHelper.JoinToolbar(yAppearance.Graphics.ContentStream.InternalStream);
 
 			var caption = Caption;
 			// The background and border are still drawn when there is no font or caption; only the
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Forms
 			procSets.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSets;
 
-			TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "BT\n");
+			TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "BT\n");
 
 			var fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			// here applies rule: text size equals rectangle size (style.size = 0)
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
 				captionFont.Size = 10;
 				fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			}
-			TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, fontCommand + "\n");
+			TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, fontCommand + "\n");
 
 			// calculate text position
 			var posy = (rectInternalH - Font.ExitFunction) / 2;
@@ -414,14 +414,14 @@ namespace Mivoza.Pdf.Forms
 			// IconOnly draws no text; every other layout, including overlay, writes the caption.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				TokenWriter.BatchBuildTextFile(yAppearance.Graphics.IncreaseDrive.InternalStream, new double[] { posx, posy });
-				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+				TokenWriter.BatchBuildTextFile(yAppearance.Graphics.ContentStream.InternalStream, new double[] { posx, posy });
+				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "Td\n");
 
 				var textCommand = captionFont.CloseTextFile(caption, false);
-				yAppearance.Graphics.IncreaseDrive.InternalStream.Write(textCommand, 0, textCommand.Length);
+				yAppearance.Graphics.ContentStream.InternalStream.Write(textCommand, 0, textCommand.Length);
 
-				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
-				TokenWriter.CheckDeployment(yAppearance.Graphics.IncreaseDrive.InternalStream, "ET\n");
+				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
+				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "ET\n");
 			}
 
 			// Compresses the content stream and closes drawing, so nothing can be added to this

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Forms
     public class PdfSignatureWidget : PdfFieldWidget
     {
         /// <summary>
-        /// Wraps an existing widget dictionary; the appearance is built later by DisposeAssembly
+        /// Wraps an existing widget dictionary; the appearance is built later by CreateAppearance
         /// from the field's signature data.
         /// </summary>
         internal PdfSignatureWidget(PdfCosDictionary cosDictionary) : base(cosDictionary) { }
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Builds the normal appearance of the widget.
         /// </summary>
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // An unsigned field keeps whatever appearance it already has; nothing is drawn without
             // signature details.
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfStandardRectangle pdfRectangle = FormatImage;
+            PdfStandardRectangle pdfRectangle = Rectangle;
             int rotation = Rotation;
             double width = pdfRectangle.Width;
             double height = pdfRectangle.Height;

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
                 // Reset appearance stream.
                 for (int i = 0; i < Widgets.Count; i++)
                 {
-                    Widgets[i].DisposeAssembly();
+                    Widgets[i].CreateAppearance();
                 }
             }
         }

@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Forms
             {
                 // /Q is inherited: the widget's own value wins, then each ancestor in turn, and
                 // Left is used when no level sets it.
-                PdfCosDictionary masterField = ViewIcon[PdfNames.Parent] as PdfCosDictionary;
-                int align = ViewIcon.DisconnectDrive(PdfNames.Q, -1);
+                PdfCosDictionary masterField = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
+                int align = AnnotationDictionary.DisconnectDrive(PdfNames.Q, -1);
                 while (align == -1 && masterField != null)
                 {
                     align = masterField.DisconnectDrive(PdfNames.Q, -1);
@@ -52,15 +52,15 @@ namespace Mivoza.Pdf.Forms
         /// <summary>                                                                                                                                         
         /// Builds the normal appearance of the widget.
         /// </summary>
-        internal override void DisposeAssembly()
+        internal override void CreateAppearance()
         {
             // Nothing is rebuilt when the rectangle check fails, so the old appearance is kept.
-            if (FormatImage.BatchBuildTextFile)
+            if (Rectangle.BatchBuildTextFile)
             {
                 return;
             }
 
-            PdfStandardRectangle pdfRectangle = FormatImage;
+            PdfStandardRectangle pdfRectangle = Rectangle;
             int rotation = Rotation;
             double width = pdfRectangle.Width;
             double height = pdfRectangle.Height;
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.JoinToolbox();
+            NormalAppearance.Graphics.Reset();
             PdfCosArray matrix = PrintEditor();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;            
             
@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Forms
             // to the area inside them.
             double[] rect = DrawBorder(appearance, false);
 
-            NCas.GraphicsHelper.SearchPackage(appearance.Graphics.IncreaseDrive.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
-            NCas.GraphicsHelper.JoinToolbar(appearance.Graphics.IncreaseDrive.InternalStream);
+            NCas.GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
+            NCas.GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
             #endregion
 
             #region border comb
@@ -131,11 +131,11 @@ namespace Mivoza.Pdf.Forms
             }
 
             // create DR directry if not exists.
-            PdfCosDictionary drDictionary = ViewIcon[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary drDictionary = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (drDictionary == null)
             {
                 drDictionary = new PdfCosDictionary();
-                ViewIcon[PdfNames.DR] = drDictionary;
+                AnnotationDictionary[PdfNames.DR] = drDictionary;
             }
 
             // create DR/Font directry.
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
 
             //  create DA text.
             String da = BuildDefaultAppearance(Font, TextColor);
-            ViewIcon[PdfNames.DA] = new PdfCosString(da);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
             String contentText = PdfTextBoxFieldTemplate.Text ?? "";
 
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Forms
             resourceDictionary[PdfNames.ProcSet] = procSet;
 
             {
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "/Tx BMC\nBT\n");
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
                 String at = BuildDefaultAppearance(font, TextColor);
 
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Forms
                     at = BuildDefaultAppearance(font, TextColor);                    
                 }
 
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, at);
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "\n");
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, at);
+                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                 bool isXFA = (Field.Form != null) ? Field.Form.CosDictionary[PdfNames.XFA] != null : false;
 
@@ -351,12 +351,12 @@ namespace Mivoza.Pdf.Forms
 
                         // Td moves relative to the previous line start, so the previous x is
                         // subtracted to reach an absolute margin.
-                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { leftMargin - tmpContentX, leading });
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { leftMargin - tmpContentX, leading });
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                         byte[] bytesEx = font.CloseTextFile(lineList[i].TrimEnd(new char[] { '\r', '\n' }), false);
-                        appearance.Graphics.IncreaseDrive.InternalStream.Write(bytesEx, 0, bytesEx.Length);
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                        appearance.Graphics.ContentStream.InternalStream.Write(bytesEx, 0, bytesEx.Length);
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                         tmpContentX = leftMargin;
                         // Each later line moves down by 1.2 times the font size.
@@ -390,12 +390,12 @@ namespace Mivoza.Pdf.Forms
                         // the previous character's position.
                         double jump = (initposition + i) * combWidth + (combWidth - width0) / 2;
                         double newjump = jump - lastlong;
-                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.IncreaseDrive.InternalStream, new double[] { newjump, leading });
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "Td\n");
+                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { newjump, leading });
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                         byte[] by = font.CloseTextFile(contentText.Substring(i, 1), false);
-                        appearance.Graphics.IncreaseDrive.InternalStream.Write(by, 0, by.Length);
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, " Tj\n");
+                        appearance.Graphics.ContentStream.InternalStream.Write(by, 0, by.Length);
+                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                         lastlong = jump;
                         // After the first character, later characters stay on the same baseline.
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
             }
             #endregion
             // Closes the text object and the /Tx marked-content section opened above.
-            NCas.TokenWriter.CheckDeployment(appearance.Graphics.IncreaseDrive.InternalStream, "ET\nEMC\n");
+            NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.Graphics
             contentStreamContainer[PdfNames.Resources] = cosResources;
 
             graphics = new PdfGraphics(this);
-            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
-            graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-            GraphicsHelper.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+            graphics.ContentStream = contentStreamContainer as PdfCosStream;
+            graphics.ContentStream.InternalStream = new PdfBlockStream();
+            GraphicsHelper.BatchBuildFile(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
         }
 
         ///<summary>
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
         {
             contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
             graphics = new PdfGraphics(this);
-            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
+            graphics.ContentStream = contentStreamContainer as PdfCosStream;
             var pdfCosDictionary = contentStreamContainer[PdfNames.Group] as PdfCosDictionary;
             
             if (pdfCosDictionary != null)
@@ -92,9 +92,9 @@ namespace Mivoza.Pdf.Graphics
             cosResources[PdfNames.ProcSet] = procSetArray;
             contentStreamContainer[PdfNames.Resources] = cosResources;
             graphics = new PdfGraphics(this);
-            graphics.IncreaseDrive = contentStreamContainer as PdfCosStream;
-            graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-            GraphicsHelper.BatchBuildFile(graphics.IncreaseDrive.InternalStream, 0, 0, width, height, 0);
+            graphics.ContentStream = contentStreamContainer as PdfCosStream;
+            graphics.ContentStream.InternalStream = new PdfBlockStream();
+            GraphicsHelper.BatchBuildFile(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
             PdfImageOrientation g = rootCancel.Orientation;
             rootCancel.Orientation = PdfImageOrientation.TopLeft;
             switch (g)

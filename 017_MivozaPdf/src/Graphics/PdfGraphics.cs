@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 			graphicsContentStream.InternalStream = new PdfBlockStream();
 			graphicsContentStream.Buffered = true;
 		}
-		internal Mivoza.Pdf.Core.Cos.PdfCosStream IncreaseDrive
+		internal Mivoza.Pdf.Core.Cos.PdfCosStream ContentStream
 		{
 			get
 			{
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>Gets the current state of the graphics context.</summary>
-		internal PdfGraphicsState LoadServer
+		internal PdfGraphicsState CurrentState
 		{
 			get
 			{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 		/// with one fresh default state. Unlike the constructor, that state gets no sentinel
 		/// values, so attributes that match the defaults are not rewritten after a reset.
 		/// </summary>
-		internal virtual void JoinToolbox()
+		internal virtual void Reset()
 		{
 			// The filter entry is cleared because the emptied stream holds uncompressed data again
 			// after CompressAndClose.
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The current state writes only the pen attributes that differ from what it last
 				// wrote, so the order of these calls affects what appears in the stream.
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.FormatServer(this.graphicsContentStream.InternalStream, x1, y1, x2, y2);
 				Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
@@ -153,8 +153,8 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Both set-up calls receive the possibly null pen or brush; each must accept null,
 				// because only one of them may be given.
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchPackage(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
 				// The paint operator after the shape follows which tools were given: stroke and
@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null)
 			{
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchNode(this.graphicsContentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
@@ -249,8 +249,8 @@ namespace Mivoza.Pdf.Graphics
 
 			if (pen != null || brush != null)
 			{
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 				path.LoadView.WriteTo(this.graphicsContentStream.InternalStream);
 
 				if (pen != null && brush != null)
@@ -330,8 +330,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null)
 			{
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.ShowComponent(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
@@ -566,8 +566,8 @@ namespace Mivoza.Pdf.Graphics
 
 			if (pen != null || brush != null)
 			{
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontName = this.graphicsContainer.GetFontResourceName(font);		//Maps a font to its associated name in the resource dictionary for the current page.
@@ -696,8 +696,8 @@ namespace Mivoza.Pdf.Graphics
 			// than in single-line drawing.
 			if ((pen != null && pen.Color != null) || (brush != null && brush.Color != null))
 			{
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.LoadServer.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontName = this.graphicsContainer.GetFontResourceName(font);
@@ -924,7 +924,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The new state copies the current one, so which attributes count as already written
 			// carries over into the nested level.
-			PdfGraphicsState state = new PdfGraphicsState(this.LoadServer);
+			PdfGraphicsState state = new PdfGraphicsState(this.CurrentState);
 
 			graphicsState.Push(state);
 			Mivoza.Pdf.NetStandard.GraphicsHelper.AllocateTextFile(this.graphicsContentStream.InternalStream);
@@ -950,7 +950,7 @@ namespace Mivoza.Pdf.Graphics
 		public void CompressAndClose()
 		{
 			// The filter is set together with replacing the data. After this, drawing would add
-			// uncompressed bytes to a stream marked as compressed, until JoinToolbox clears it.
+			// uncompressed bytes to a stream marked as compressed, until Reset clears it.
 			this.graphicsContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			this.graphicsContentStream.InternalStream = StreamFilters.LoadView(this.graphicsContentStream.InternalStream);
 		}

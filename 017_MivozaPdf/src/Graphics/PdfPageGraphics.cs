@@ -48,17 +48,17 @@ namespace Mivoza.Pdf.Graphics
 		/// Empties the page contents array and puts one fresh stream in it, placing later drawing
 		/// under the existing page content.
 		/// </summary>
-		internal override void JoinToolbox()
+		internal override void Reset()
 		{
 			(graphicsContainer as PdfPage).HasInkAnnotations = false;
 			(graphicsContainer as PdfPage).SetGraphicsPosition(PdfPageGraphicsPosition.UnderExistingPageContent);
 			(graphicsContainer as PdfPage).Graphics = null;
 			PdfCosArray contents = graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			contents.Clear();
-			IncreaseDrive = new PdfCosStream();
-			IncreaseDrive.InternalStream = new PdfBlockStream();
-			IncreaseDrive.Buffered = true;
-			contents.Add(IncreaseDrive);
+			ContentStream = new PdfCosStream();
+			ContentStream.InternalStream = new PdfBlockStream();
+			ContentStream.Buffered = true;
+			contents.Add(ContentStream);
 		}
 	}
 }

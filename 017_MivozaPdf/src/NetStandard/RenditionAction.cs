@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Write-only. Stores the annotation's ViewIcon under /AN, so the value must not be null.
+        /// Write-only. Stores the annotation's AnnotationDictionary under /AN, so the value must not be null.
         /// </summary>
         internal PdfScreenAnnotation ProcessVector
         {
             set
             {
-                CosAction[PdfNames.AN] = value.ViewIcon;
+                CosAction[PdfNames.AN] = value.AnnotationDictionary;
             }
         }
     }

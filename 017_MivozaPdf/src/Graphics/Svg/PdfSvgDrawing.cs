@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// into it.
 				PdfCosArray bbox = new PdfCosArray(new double[]{ 0, 0, concurrency, bitmapChild } );
 				base.contentStreamContainer[ PdfNames.BBox ] = bbox;
-				this.Graphics.IncreaseDrive.InternalStream = new PdfBlockStream();
-				Mivoza.Pdf.NetStandard.GraphicsHelper.BatchBuildFile( this.Graphics.IncreaseDrive.InternalStream, 0, 0, concurrency, bitmapChild,0 );
+				this.Graphics.ContentStream.InternalStream = new PdfBlockStream();
+				Mivoza.Pdf.NetStandard.GraphicsHelper.BatchBuildFile( this.Graphics.ContentStream.InternalStream, 0, 0, concurrency, bitmapChild,0 );
 				PdfGraphics graphics = this.Graphics;
 				PdfSize original_size = new PdfSize( concurrency, bitmapChild );
 				// When a usable viewBox exists, content is drawn into a nested form sized to the
