@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
 
 			// Reuses the existing name when this exact object is already registered. The == test
 			// compares references, so an equal but separate dictionary gets a new name.
-			foreach (var element in xObject.FormatEditor)
+			foreach (var element in xObject.Items)
 			{
 				if (element.Value == formXObject)
 				{
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf
 
             var pdfName = "";
 
-            foreach (var element in colorSpace.FormatEditor)
+            foreach (var element in colorSpace.Items)
             {
                 // The identity check runs against the object from CloseTextFile, which is also the
                 // value stored under a new name below. Both must refer to the same instance for a
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf
 
             var pdfName = "";
 
-            foreach (var element in fonts.FormatEditor)
+            foreach (var element in fonts.Items)
             {
                 // The value looked up here must be the same one stored below, so that a font used
                 // again maps to its earlier name.
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
 
             var pdfName = "";
 
-            foreach (var element in exGraphicStates.FormatEditor)
+            foreach (var element in exGraphicStates.Items)
             {
                 // Graphic states and patterns are matched by reference to the object from
                 // CheckDeployment, the same value that is stored under a new name.
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf
 
             var pdfName = "";
 
-            foreach (var element in patterns.FormatEditor)
+            foreach (var element in patterns.Items)
             {
                 if (element.Value == pattern.CheckDeployment)
                 {

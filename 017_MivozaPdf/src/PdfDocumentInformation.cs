@@ -22,7 +22,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Title", "");
+                return this.infoDictionary.GetKeyValueAsString("/Title", "");
             }
         }
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Author", "");
+                return this.infoDictionary.GetKeyValueAsString("/Author", "");
             }
         }
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Subject", "");
+                return this.infoDictionary.GetKeyValueAsString("/Subject", "");
             }
         }
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Keywords", "");
+                return this.infoDictionary.GetKeyValueAsString("/Keywords", "");
             }
         }
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Creator", "");
+                return this.infoDictionary.GetKeyValueAsString("/Creator", "");
             }
         }
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.infoDictionary.IncreaseConnection("/Producer", "");
+                return this.infoDictionary.GetKeyValueAsString("/Producer", "");
             }
         }
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                string str  = this.infoDictionary.IncreaseConnection("/CreationDate", "");
+                string str  = this.infoDictionary.GetKeyValueAsString("/CreationDate", "");
                 // A missing or empty date gives DateTime.MinValue instead of an exception, so
                 // callers must test for MinValue.
                 if (str.Length == 0) return DateTime.MinValue; 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                string str = this.infoDictionary.IncreaseConnection("/ModDate", "");
+                string str = this.infoDictionary.GetKeyValueAsString("/ModDate", "");
                 if (str.Length == 0) return DateTime.MinValue;
 
                 return StringHelper.ParseDate(str);

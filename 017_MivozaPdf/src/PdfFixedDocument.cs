@@ -619,11 +619,11 @@ namespace Mivoza.Pdf
 
                             if (fieldDict != null)
                             {
-                                bool savedModStatus = fieldDict.SearchPackage;
+                                bool savedModStatus = fieldDict.IsModified;
 
                                 fieldDict[PdfNames.Parent] = null;
 
-                                fieldDict.SearchPackage = savedModStatus;
+                                fieldDict.IsModified = savedModStatus;
 
                                 PdfCosDictionary fieldDefaultResourceDictionary = fieldDict[PdfNames.DR] as PdfCosDictionary;
 
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf
                 // added; the catalog flag is restored so this cleanup does not count as an edit.
                 if (oulinesDict["/Source:MIVOZA.Pdf"] != null)
                 {
-                    bool modStatus = pdfFile.PrintCommand.SearchPackage;
+                    bool modStatus = pdfFile.PrintCommand.IsModified;
 
                     if (this.Outline.Count == 0)
                     {
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf
 
                     oulinesDict["/Source:MIVOZA.Pdf"] = null;
 
-                    pdfFile.PrintCommand.SearchPackage = modStatus;
+                    pdfFile.PrintCommand.IsModified = modStatus;
                 }
             }
         }
@@ -766,11 +766,11 @@ namespace Mivoza.Pdf
             // as it was.
             if (this.activeReason.Count == 0)
             {
-                bool modStatus = pdfFile.PrintCommand.SearchPackage;
+                bool modStatus = pdfFile.PrintCommand.IsModified;
 
                 RebuildFile.PrintCommand[PdfNames.PageLabels] = null;
 
-                pdfFile.PrintCommand.SearchPackage = modStatus;
+                pdfFile.PrintCommand.IsModified = modStatus;
             }
         }
 
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void RemoveStub()
         {
-            bool modStatus = pdfFile.PrintCommand.SearchPackage;
+            bool modStatus = pdfFile.PrintCommand.IsModified;
 
             if (this.propStoreAvailable != null)
             {
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf
 
             pdfFile.PrintCommand[PdfNames.OCProperties] = null;
 
-            pdfFile.PrintCommand.SearchPackage = modStatus;
+            pdfFile.PrintCommand.IsModified = modStatus;
         }
 
         /// <summary>
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf
             }
 
             // Loading clears the catalog's modified flag, so only later edits mark it changed.
-            pdfFile.PrintCommand.SearchPackage = false;
+            pdfFile.PrintCommand.IsModified = false;
 
             this.outputCount = 1;
 
@@ -1316,7 +1316,7 @@ namespace Mivoza.Pdf
 
                 this.DisconnectDrive(nodeDict, this.generatorPosition, outlineSet);
 
-                outlineDict.SearchPackage = false;
+                outlineDict.IsModified = false;
             }
             else
             {
@@ -1326,7 +1326,7 @@ namespace Mivoza.Pdf
                 outlineDict[PdfNames.Count] = new PdfCosNumber((double)0);
                 outlineDict["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 
-                outlineDict.SearchPackage = false;
+                outlineDict.IsModified = false;
 
                 RebuildFile.PrintCommand[PdfNames.Outlines] = outlineDict;
             }
@@ -1366,7 +1366,7 @@ namespace Mivoza.Pdf
 
                 if (userDataSet.Parent != null)
                 {
-                    userDataSet.Parent.Dictionary.SearchPackage = false;
+                    userDataSet.Parent.Dictionary.IsModified = false;
                 }
 
                 PdfPageDirectDestination pdd = f.Destination as PdfPageDirectDestination;
@@ -1418,7 +1418,7 @@ namespace Mivoza.Pdf
 
                 rootCancel = nextItemDict;
 
-                f.Dictionary.SearchPackage = false;
+                f.Dictionary.IsModified = false;
 
                 if (rootCancel != null)
                 {
@@ -1543,7 +1543,7 @@ namespace Mivoza.Pdf
                     {
                         // A named destination's page is found by its object number in the file's
                         // page registry; a negative index leaves it unbound.
-                        int idx = pdfFile.OpenRegistry.AddMemory(cancelCosDocument.OpenVector);
+                        int idx = pdfFile.OpenRegistry.AddMemory(cancelCosDocument.LoadedNumber);
 
                         if (idx >= 0)
                         {

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.outline.IncreaseConnection("/Title", null); 
+                return this.outline.GetKeyValueAsString("/Title", null); 
             }
         }
 

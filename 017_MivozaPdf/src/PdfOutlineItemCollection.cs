@@ -140,7 +140,7 @@ namespace Mivoza.Pdf
             // either way: 3 becomes 4, -3 becomes -4, and 0 becomes -1.
             if (itemsCountChanging == false)
             {
-                int itemsCount = dictionary.DisconnectDrive("/Count", 0);
+                int itemsCount = dictionary.GetKeyValueAsInt("/Count", 0);
 
                 if (itemsCount > 0)
 
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf
 
             // The magnitude shrinks while the sign stays: 4 becomes 3, -4 becomes -3; an existing
             // 0 becomes 1.
-            int itemsCount = dictionary.DisconnectDrive("/Count", 0);
+            int itemsCount = dictionary.GetKeyValueAsInt("/Count", 0);
 
             if (itemsCount > 0)
 
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf
                     this.Items[1].Dictionary[PdfNames.Prev] = newItem.Dictionary;
                     // Neighbours are marked unchanged after relinking, so only the new item's
                     // dictionary counts as modified.
-                    this.Items[1].Dictionary.SearchPackage = false;
+                    this.Items[1].Dictionary.IsModified = false;
                 }
                 else
                 {
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf
                     newItem.Dictionary[PdfNames.Prev] = this.Items[index - 1].Dictionary;
 
                     this.Items[index - 1].Dictionary[PdfNames.Next] = newItem.Dictionary;
-                    this.Items[index - 1].Dictionary.SearchPackage = false;
+                    this.Items[index - 1].Dictionary.IsModified = false;
                 }
                 else
                 {
@@ -455,14 +455,14 @@ namespace Mivoza.Pdf
                     newItem.Dictionary[PdfNames.Prev] = this.Items[index - 1].Dictionary;
 
                     this.Items[index - 1].Dictionary[PdfNames.Next] = newItem.Dictionary;
-                    this.Items[index - 1].Dictionary.SearchPackage = false;
+                    this.Items[index - 1].Dictionary.IsModified = false;
 
 
 
                     newItem.Dictionary[PdfNames.Next] = this.Items[index + 1].Dictionary;
 
                     this.Items[index + 1].Dictionary[PdfNames.Prev] = newItem.Dictionary;
-                    this.Items[index + 1].Dictionary.SearchPackage = false;
+                    this.Items[index + 1].Dictionary.IsModified = false;
                 }
         }
     }

@@ -437,7 +437,7 @@ namespace Mivoza.Pdf
 				}
 
 				this.annotations.Add(annotation);
-				annotationDictionary.SearchPackage = false;
+				annotationDictionary.IsModified = false;
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf
 			this.fields.IsNewField = true;
 			for (int i = 0; i < this.annotations.Count; i++)
 			{
-				if (this.annotations[i].AnnotationDictionary.IncreaseConnection("/Subtype", "") == "/Widget")
+				if (this.annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
 					PdfCosDictionary fieldDictionary = FormFieldHelper.TestPlugin(this.annotations[i].AnnotationDictionary);
 					if (fieldDictionary != null)

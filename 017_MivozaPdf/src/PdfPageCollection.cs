@@ -27,7 +27,7 @@ namespace Mivoza.Pdf
 			this.document = document;
 			this.pageTreeRootDictionary = document.RebuildFile.PrintCommand[PdfNames.Pages] as PdfCosDictionaryContainer;
 
-			int count = this.pageTreeRootDictionary.DisconnectDrive("/Count", 0);
+			int count = this.pageTreeRootDictionary.GetKeyValueAsInt("/Count", 0);
 
 			PdfCosArray kidsArray = this.pageTreeRootDictionary[PdfNames.Kids] as PdfCosArray;
 
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf
 			{
 				PdfPage page = new PdfPage(document.RebuildFile.OpenRegistry.EnableEmulator[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
 				page.Document = document;
-				page.ContentStreamContainer.SearchPackage = false;
+				page.ContentStreamContainer.IsModified = false;
 				// The base insert is used so the page tree is not rewritten for pages it already
 				// holds.
 				base.InsertItem(i, page);

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf
 
                 for (int i = 0; i < numsPdfCosArray.Length - 1; i += 2)
                 {
-                    int pageNumber = numsPdfCosArray.EnableEmulator(i);
+                    int pageNumber = numsPdfCosArray.GetElementAsInt(i);
 
                     PdfCosDictionary labeDictionary = numsPdfCosArray[i + 1] as PdfCosDictionary;
 

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Actions
 
             if (cosAction != null)
             {
-                var actionTypeName = cosAction.IncreaseConnection("/S", "");
+                var actionTypeName = cosAction.GetKeyValueAsString("/S", "");
 
                 if (actionTypeName == "/GoTo")
                 {

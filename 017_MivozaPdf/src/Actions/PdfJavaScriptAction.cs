@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Actions
             {
                 cosStream = new PdfCosStream();
 
-                var stringContents = rootCancel.IncreaseConnection("/JS", string.Empty);
+                var stringContents = rootCancel.GetKeyValueAsString("/JS", string.Empty);
 
                 if (stringContents != string.Empty)
                 {

@@ -13,12 +13,12 @@ namespace Mivoza.Pdf.Actions
             fields = new List<string>();
             // Only string entries of /Fields are collected, in order; other entries are skipped.
             // Without a /Fields array the list stays empty.
-            var cosFields = rootCancel.RemoveTextFile("/Fields", null) as PdfCosArray;
+            var cosFields = rootCancel.GetKeyValueAsArray("/Fields", null) as PdfCosArray;
             if (cosFields != null)
             {
                 for (int fieldIndex = 0; fieldIndex < cosFields.Length; fieldIndex++)
                 {
-                    var cosFieldName = cosFields.SearchNode(fieldIndex) as PdfCosString;
+                    var cosFieldName = cosFields.GetElement(fieldIndex) as PdfCosString;
                     if (cosFieldName != null)
                     {
                         fields.Add(cosFieldName.Value);

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
                     //array of the color components appropriate to the color space (0 - 1.0 range);
                     //zero numbers for no color (transparent) or one for DeviceGray, three for DeviceRGB, or four for DeviceCMYK
 
-                    double[] array = iC.ViewPackage();
+                    double[] array = iC.ToDoubleArray();
 
                     // Any other component count, including zero for a transparent colour, leaves
                     // the result null.
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
                     //array of the color components appropriate to the color space (0 - 1.0 range);
                     //zero numbers for no color (transparent) or one for DeviceGray, three for DeviceRGB, or four for DeviceCMYK
 
-                    double[] array = color.ViewPackage();
+                    double[] array = color.ToDoubleArray();
 
                     // A null result means no border colour, and CreateAppearance then draws no
                     // stroke.
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (bs != null)
                 {
-                    result = bs.DisposeAssembly("/W", 1);
+                    result = bs.GetKeyValueAsDouble("/W", 1);
                 }
 
                 return result;

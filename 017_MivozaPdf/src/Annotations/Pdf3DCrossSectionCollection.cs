@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
             
             // Reads the existing /SA array and wraps only its dictionary items; other items are
             // skipped.
-            PdfCosArray rawCrossSections = this._cosDictionary.RemoveTextFile("/SA", null);
+            PdfCosArray rawCrossSections = this._cosDictionary.GetKeyValueAsArray("/SA", null);
 
             if (rawCrossSections != null)
 			{
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void InsertItem(int index, Pdf3DCrossSection newItem)
 		{
-            PdfCosArray rawCrossSections = this._cosDictionary.RemoveTextFile("/SA", null);
+            PdfCosArray rawCrossSections = this._cosDictionary.GetKeyValueAsArray("/SA", null);
 
             if (rawCrossSections == null)
             {
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void SetItem(int index, Pdf3DCrossSection newItem)
 		{
-            PdfCosArray rawCrossSections = this._cosDictionary.RemoveTextFile("/SA", null);
+            PdfCosArray rawCrossSections = this._cosDictionary.GetKeyValueAsArray("/SA", null);
 
 			if (rawCrossSections == null)
 			{

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
             _cosDictionary = cosDictionary;
             
             // Wraps only the dictionary items of /NA; other items are skipped.
-            PdfCosArray rawNodes = this._cosDictionary.RemoveTextFile("/NA", null);
+            PdfCosArray rawNodes = this._cosDictionary.GetKeyValueAsArray("/NA", null);
 
 			if (rawNodes != null)
 			{
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void InsertItem(int index, Pdf3DNode newItem)
 		{
-            PdfCosArray rawNodes = this._cosDictionary.RemoveTextFile("/NA", null);
+            PdfCosArray rawNodes = this._cosDictionary.GetKeyValueAsArray("/NA", null);
 
 			if (rawNodes == null)
 			{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void SetItem(int index, Pdf3DNode newItem)
 		{
-            PdfCosArray rawNodes = this._cosDictionary.RemoveTextFile("/NA", null);
+            PdfCosArray rawNodes = this._cosDictionary.GetKeyValueAsArray("/NA", null);
 
 			if (rawNodes == null)
 			{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
 
 			base.RemoveItem(index);
 
-            PdfCosArray rawNodes = this._cosDictionary.RemoveTextFile("/NA", null);
+            PdfCosArray rawNodes = this._cosDictionary.GetKeyValueAsArray("/NA", null);
 
 			if (rawNodes != null)
 			{

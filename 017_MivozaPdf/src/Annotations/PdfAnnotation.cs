@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Negative stored angles are normalised, for example -90 becomes 270.
-				int angle = this.annotationDictionary.DisconnectDrive("/Rotate", 0);
+				int angle = this.annotationDictionary.GetKeyValueAsInt("/Rotate", 0);
 				if (angle < 0)
 				{
 					angle = 360 + angle;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
 		public virtual string Contents
 		{
 			// A missing "/Contents" entry yields an empty string rather than null.
-			get { return this.annotationDictionary.IncreaseConnection("/Contents", ""); }
+			get { return this.annotationDictionary.GetKeyValueAsString("/Contents", ""); }
 		}
 
 		/// <summary>
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					this.appearance = new PdfAnnotationAppearance(apFormCosStream);
 					//form belongs to annotation.
-					apFormCosStream.SearchPackage = false;
+					apFormCosStream.IsModified = false;
 				}
 			}
 		}
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Annotations
 					PdfCosArray xObjectMatrixArray = xObjectCosStream[PdfNames.Matrix] as PdfCosArray;
 					if (xObjectMatrixArray != null)
 					{
-						matrixArray = xObjectMatrixArray.ViewPackage();
+						matrixArray = xObjectMatrixArray.ToDoubleArray();
 						xObjectCosStreamMatrix = new PdfMatrix(matrixArray[0], matrixArray[1], matrixArray[2], matrixArray[3], matrixArray[4], matrixArray[5]);
 					}
 
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Annotations
 						array = new PdfCosArray(new double[] { 0d, 0d, 1d, 1d });
 						xObjectCosStream[PdfNames.BBox] = array;
 					}
-					matrixArray = array.ViewPackage();
+					matrixArray = array.ToDoubleArray();
 					// The BBox is transformed by the form matrix so scaling maps the rendered
 					// extent, not the raw box.
 					matrixArray = xObjectCosStreamMatrix.TransformRectangle(matrixArray[0], matrixArray[1], matrixArray[2], matrixArray[3]);

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				// The BBox must exist; a missing one fails here.
-				double[] bbox = (this.ContentStreamContainer[PdfNames.BBox] as PdfCosArray).ViewPackage();
+				double[] bbox = (this.ContentStreamContainer[PdfNames.BBox] as PdfCosArray).ToDoubleArray();
 				double[] matrix = null;
 
 				switch (value)

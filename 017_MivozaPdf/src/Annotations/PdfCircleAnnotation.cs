@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.ViewPackage();
+                    double[] components = colorArray.ToDoubleArray();
 
                     // Only 1, 3 or 4 components map to gray, RGB or CMYK. Any other count,
                     // including an empty array, yields null.
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (colorArray != null)
                 {
-                    double[] components = colorArray.ViewPackage();
+                    double[] components = colorArray.ToDoubleArray();
 
                     // Same mapping as InteriorColor. A missing /C entry or an unsupported
                     // component count yields null, and then no border is drawn.
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (borderStyle != null)
                 {
-                    returnValue = borderStyle.DisposeAssembly("/W", 1);
+                    returnValue = borderStyle.GetKeyValueAsDouble("/W", 1);
                 }
 
                 return returnValue;

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string Icon
         {
-            get { return AnnotationDictionary.IncreaseConnection("/Name", "/PushPin").Substring(1); }
+            get { return AnnotationDictionary.GetKeyValueAsString("/Name", "/PushPin").Substring(1); }
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (c != null)
 				{
-					double[] values = c.ViewPackage();
+					double[] values = c.ToDoubleArray();
 
 					switch (values.Length)
 					{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
 					PdfCosArray c = bs[PdfNames.BC] as PdfCosArray;
 					if (c != null)
 					{
-						double[] values = c.ViewPackage();
+						double[] values = c.ToDoubleArray();
 
 						switch (values.Length)
 						{
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (bs != null)
 				{
-					borderWidth = bs.DisposeAssembly("/W", 1);
+					borderWidth = bs.GetKeyValueAsDouble("/W", 1);
 				}
 				return borderWidth;
 			}

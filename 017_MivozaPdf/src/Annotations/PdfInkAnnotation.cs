@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] doubleArray = colorArray.ViewPackage();
+					double[] doubleArray = colorArray.ToDoubleArray();
 
 					switch (doubleArray.Length)
 					{
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
-					width = borderStyle.DisposeAssembly("/W", 1);
+					width = borderStyle.GetKeyValueAsDouble("/W", 1);
 				}
 				return width;
 			}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							if (inkXY.Length > 0)
 							{
-								double[] xyBuff = inkXY.ViewPackage();
+								double[] xyBuff = inkXY.ToDoubleArray();
 
 								// A path needs at least one x,y pair for its move-to. Every later
 								// pair becomes a line segment.

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] doubleArray = colorArray.ViewPackage();
+					double[] doubleArray = colorArray.ToDoubleArray();
 
 					switch (doubleArray.Length)
 					{
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (colorArray != null)
 				{
-					double[] doubleArray = colorArray.ViewPackage();
+					double[] doubleArray = colorArray.ToDoubleArray();
 
 					switch (doubleArray.Length)
 					{
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
-					width = borderStyle.DisposeAssembly("/W", 1);
+					width = borderStyle.GetKeyValueAsDouble("/W", 1);
 				}
 				return width;
 			}
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lineSymbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = this.AnnotationDictionary.RemoveTextFile("/LE", null);
+				PdfCosArray lineEndings = this.AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					// The first entry of /LE is the start symbol. Names that are not recognised
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lineSymbol = PdfLineEndSymbol.None;
-				PdfCosArray lineEndings = this.AnnotationDictionary.RemoveTextFile("/LE", null);
+				PdfCosArray lineEndings = this.AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 				if (lineEndings != null)
 				{
 					// The second entry of /LE is the end symbol. Names that are not recognised

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cElem = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cElem != null)
                 {
-                    double[] values = cElem.ViewPackage();
+                    double[] values = cElem.ToDoubleArray();
                     switch (values.Length)
                     {
                         case 1:
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bSDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bSDict != null)
                 {
-                    width = bSDict.DisposeAssembly("/W", 1.0);
+                    width = bSDict.GetKeyValueAsDouble("/W", 1.0);
                 }
                 return width;
             }

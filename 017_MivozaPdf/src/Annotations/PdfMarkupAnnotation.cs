@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Missing opacity means fully opaque; values outside 0..1 are clamped, e.g. 1.5
                 // gives 1 and -0.2 gives 0.
-                double opacity = AnnotationDictionary.DisposeAssembly("/CA", 1.0);
+                double opacity = AnnotationDictionary.GetKeyValueAsDouble("/CA", 1.0);
 
                 if (opacity > 1.0)
                 {

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray icElem = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (icElem != null)
                 {
-                    double[] values = icElem.ViewPackage();
+                    double[] values = icElem.ToDoubleArray();
                     switch (values.Length)
                     {
                         case 1:
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cElem = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cElem != null)
                 {
-                    double[] values = cElem.ViewPackage();
+                    double[] values = cElem.ToDoubleArray();
                     switch (values.Length)
                     {
                         case 1:
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bSDict = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bSDict != null)
                 {
-                    width = bSDict.DisposeAssembly("/W", 1.0);
+                    width = bSDict.GetKeyValueAsDouble("/W", 1.0);
                 }
                 return width;
             }
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (vertices.Length > 0)
                 {
-                    double[] points = vertices.ViewPackage();
+                    double[] points = vertices.ToDoubleArray();
                     if (points.Length > 1)
                     {
                         // Vertices are in page space and are shifted by the rectangle's lower-left

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (cArray != null)
                 {
-                    double[] c = cArray.ViewPackage();
+                    double[] c = cArray.ToDoubleArray();
 
                     // Lengths other than 1, 3 or 4 leave the color null. A 4-component value takes
                     // only its first three components, so it is not converted from CMYK.
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
-                    double[] c = cArray.ViewPackage();
+                    double[] c = cArray.ToDoubleArray();
 
                     // The array length selects the color space: 1 is gray, 3 is RGB, 4 is CMYK.
                     // Any other length gives null, and then no border is stroked.
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary appearanceCharacteristicsDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-	                borderWidth = appearanceCharacteristicsDictionary.DisposeAssembly("/W", 1);
+	                borderWidth = appearanceCharacteristicsDictionary.GetKeyValueAsDouble("/W", 1);
                 }
 
                 return borderWidth;

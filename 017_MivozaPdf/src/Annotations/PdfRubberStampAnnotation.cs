@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
 	        {
                 // A missing /Name reads as "/", which becomes an empty string after the leading
                 // slash is removed.
-                return SyntaxHelper.IncreaseDrive(AnnotationDictionary.IncreaseConnection("/Name", "/").Substring(1));
+                return SyntaxHelper.IncreaseDrive(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
 	        }
         }
 
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
-                    double[] c = cArray.ViewPackage();
+                    double[] c = cArray.ToDoubleArray();
 
                     // Any array length other than 1, 3 or 4 gives null, and then no border,
                     // background or text is drawn.

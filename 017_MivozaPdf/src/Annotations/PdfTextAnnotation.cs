@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The name is read with "/" as the default. Substring(1) drops the leading slash,
 				// so a missing /Name gives an empty string, which matches no icon.
-				string nme = AnnotationDictionary.IncreaseConnection("/Name", "/").Substring(1);
+				string nme = AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1);
 				return SyntaxHelper.IncreaseDrive(nme);
 			}
 		}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (ic != null)
 				{
-					double[] icc = ic.ViewPackage();
+					double[] icc = ic.ToDoubleArray();
 
 					switch (icc.Length)
 					{
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray icc = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 				if (icc != null)
 				{
-					double[] icn = icc.ViewPackage();
+					double[] icn = icc.ToDoubleArray();
 
 					switch (icn.Length)
 					{

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfTextMarkupAnnotationType textMarkupType = PdfTextMarkupAnnotationType.Highlight;
-                string subType = AnnotationDictionary.IncreaseConnection("/Subtype", "");
+                string subType = AnnotationDictionary.GetKeyValueAsString("/Subtype", "");
 
                 if (subType == "/Highlight")
                 {
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cArray != null)
                 {
-                    double[] data = cArray.ViewPackage();
+                    double[] data = cArray.ToDoubleArray();
 
                     switch (data.Length)
                     {

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Core
                     return reader.EnableEmulator.Count;
                 }
                 PdfCosDictionary pages = catalog[PdfNames.Pages] as PdfCosDictionary;
-                return pages != null ? pages.DisconnectDrive("/Count", 0) : 0;
+                return pages != null ? pages.GetKeyValueAsInt("/Count", 0) : 0;
             }
         }
 

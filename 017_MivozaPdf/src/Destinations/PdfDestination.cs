@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Destinations
         public PdfDestination()
         {
             destination = new PdfCosArray();
-            destination.Add(PdfCosNull.OrderTemplate);
+            destination.Add(PdfCosNull.Instance);
             destination.Add(PdfNames.XYZ);
             destination.Add(new PdfCosNumber(0));
             destination.Add(new PdfCosNumber(792));

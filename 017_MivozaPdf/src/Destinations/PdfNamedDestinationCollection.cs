@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 destArray = new PdfCosArray();
 
-                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in destCosDict.FormatEditor)
+                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in destCosDict.Items)
                 {
                     destArray.Add(new PdfCosString(entry.Key.Value));
                     destArray.Add(entry.Value);

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             this.IncreaseDrive = new SignatureDictionary(signatureReference);
             // An existing signature is only read, so its dictionary is not rewritten.
-            this.IncreaseDrive.SearchPackage = false;
+            this.IncreaseDrive.IsModified = false;
         }
 
         /// <summary>

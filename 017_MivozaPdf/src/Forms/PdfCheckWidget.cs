@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return AnnotationDictionary.IncreaseConnection("/AS", "/Off");
+                return AnnotationDictionary.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Forms
                     AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
                     // update field value.
-                    if (AnnotationDictionary.IncreaseConnection("/V", "") != "")
+                    if (AnnotationDictionary.GetKeyValueAsString("/V", "") != "")
                         AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                 }
             }
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
-                    string ca = mk.IncreaseConnection("/CA", "");
+                    string ca = mk.GetKeyValueAsString("/CA", "");
                     if (ca == "4")
                         // check
                         ret = PdfCheckStyle.Check;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary parent = this.Field.CosDictionary;
                 // A widget merged into its field has no /T of its own, so the dictionary that
                 // carries /T and /V is one level up.
-                if (parent.IncreaseConnection("/T", "") == "")
+                if (parent.GetKeyValueAsString("/T", "") == "")
                     // get root
                     parent = parent[PdfNames.Parent] as PdfCosDictionary;
 
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // /V is cleared only when it names this widget's current state, so
                             // unchecking one export value leaves another checked value in place.
-                            if (parent.IncreaseConnection("/V", "") == widget.AppearanceState)
+                            if (parent.GetKeyValueAsString("/V", "") == widget.AppearanceState)
                                 parent[PdfNames.V] = PdfNames.Off;
                             widget.AppearanceState = "/Off";
                         }
@@ -334,9 +334,9 @@ namespace Mivoza.Pdf.Forms
                     PdfCosDictionary n = ap[sectionType] as PdfCosDictionary;
                     if (n != null)
                     {
-                        n.UncheckBitmap(state);
+                        n.RemoveKey(state);
                         if (n.Count == 0)
-                            ap.UncheckBitmap(sectionType);
+                            ap.RemoveKey(sectionType);
                     }
                 }
             }
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.normalAppearanceOfStateOff = new PdfAnnotationAppearance(state);
-                                this.normalAppearanceOfStateOff.ContentStreamContainer.SearchPackage = false;
+                                this.normalAppearanceOfStateOff.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.appearance = new PdfAnnotationAppearance(state);
-                                this.appearance.ContentStreamContainer.SearchPackage = false;
+                                this.appearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.variableAppearanceOfStateOff = new PdfAnnotationAppearance(state);
-                                this.variableAppearanceOfStateOff.ContentStreamContainer.SearchPackage = false;
+                                this.variableAppearanceOfStateOff.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.variableAppearance = new PdfAnnotationAppearance(state);
-                                this.variableAppearance.ContentStreamContainer.SearchPackage = false;
+                                this.variableAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.downAppearanceOfStateOff = new PdfAnnotationAppearance(state);
-                                this.downAppearanceOfStateOff.ContentStreamContainer.SearchPackage = false;
+                                this.downAppearanceOfStateOff.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Forms
                             if (state != null)
                             {
                                 this.downAppearance = new PdfAnnotationAppearance(state);
-                                this.downAppearance.ContentStreamContainer.SearchPackage = false;
+                                this.downAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Forms
 				// ends the walk.
 				while (true)
 				{
-                    string name = field.IncreaseConnection("/T", "");
+                    string name = field.GetKeyValueAsString("/T", "");
                     if (name == "" && !checkParent) break;
 
                     if (fieldClassName != "")
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return this.dictionary.DisconnectDrive("/Ff", 0);
+                return this.dictionary.GetKeyValueAsInt("/Ff", 0);
             }
         }
 		#endregion Private properties.
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return dictionary.IncreaseConnection("/TU", null);
+				return dictionary.GetKeyValueAsString("/TU", null);
 			}
 		}
 		/// <summary>
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return dictionary.IncreaseConnection("/TM", null);
+				return dictionary.GetKeyValueAsString("/TM", null);
 			}
 		}
 		/// <summary>
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Forms
 
 		protected virtual object GetFieldValue()
 		{
-			return dictionary.IncreaseConnection("/V", "");
+			return dictionary.GetKeyValueAsString("/V", "");
 		}
 
 		protected virtual void SetFieldValue(object value)
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void SeparateWidget()
 		{
-			if (dictionary.IncreaseConnection("/Subtype", "") == "/Widget")
+			if (dictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 			{
 				// The position in the page /Annots array is found before the split so the new
 				// widget dictionary can replace the old entry in place.
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Forms
 
 			// A dictionary with /Subtype /Widget is both field and widget, so it yields one
 			// widget; otherwise each /Kids entry becomes a widget.
-			if (dictionary.IncreaseConnection("/Subtype", "") == "/Widget")
+			if (dictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 			{
 				widget = CreateWidget(dictionary);
 				widgets.Add(widget);

@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary appearanceCharacteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    PdfCosArray colorArray = appearanceCharacteristicsDictionary.RemoveTextFile("/BC", null);
+                    PdfCosArray colorArray = appearanceCharacteristicsDictionary.GetKeyValueAsArray("/BC", null);
                     if (colorArray != null)
                     {
                         // One value is gray, three RGB, four CMYK; any other count returns null.
-                        double[] componentsBorder = colorArray.ViewPackage();
+                        double[] componentsBorder = colorArray.ToDoubleArray();
                         switch (componentsBorder.Length)
                         {
                             case 1:
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
-                    width = borderStyleDictionary.DisposeAssembly("/W", 1);   
+                    width = borderStyleDictionary.GetKeyValueAsDouble("/W", 1);   
                 }
                 return width;
             }
@@ -123,10 +123,10 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary appearanceCharacteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    PdfCosArray colorArray = appearanceCharacteristicsDictionary.RemoveTextFile("/BG", null);
+                    PdfCosArray colorArray = appearanceCharacteristicsDictionary.GetKeyValueAsArray("/BG", null);
                     if (colorArray != null)
                     {
-                        double[] componentsBackground = colorArray.ViewPackage();
+                        double[] componentsBackground = colorArray.ToDoubleArray();
                         switch (componentsBackground.Length)
                         {
                             case 1:
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary appearanceCharacteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    rotation = appearanceCharacteristicsDictionary.DisconnectDrive("/R", 0);
+                    rotation = appearanceCharacteristicsDictionary.GetKeyValueAsInt("/R", 0);
                 }
                 return rotation;
             }

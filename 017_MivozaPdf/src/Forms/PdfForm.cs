@@ -97,12 +97,12 @@ namespace Mivoza.Pdf.Forms
                     bool hasSame = false;
                     // Walks down the existing tree by partial name /T, descending into the Kids of
                     // each match; an entry without /T compares as an empty string.
-                    string partialName = widgetTree[loop].IncreaseConnection("/T", string.Empty);
+                    string partialName = widgetTree[loop].GetKeyValueAsString("/T", string.Empty);
                     for (int i = 0; i < kids.Length; i++)
                     {
                         PdfCosDictionary kidDict = kids[i] as PdfCosDictionary;
 
-                        if (kidDict.IncreaseConnection("/T", string.Empty) == partialName)
+                        if (kidDict.GetKeyValueAsString("/T", string.Empty) == partialName)
                         {
                             hasSame = true;
                             lastDict = kidDict;
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         dictionary[PdfNames.Parent] = mAcroForm;
 
-                        dictionary.SearchPackage = false;
+                        dictionary.IsModified = false;
                     }
                 }
             }
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Forms
                                         widgetRef = annots[k] as PdfCosIndirectReference;
                                         if (widgetRef != null)
                                         {
-                                            if (widgetRef.ObjectNumber == widgetContainer.OpenVector)
+                                            if (widgetRef.ObjectNumber == widgetContainer.LoadedNumber)
                                             {
                                                 pageIndex = p;
                                             }
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (!additionalFields.ContainsKey(field))
                     {
-                        field.SearchPackage = search;
+                        field.IsModified = search;
                         additionalFields[field] = true;
 
                         PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
@@ -351,13 +351,13 @@ namespace Mivoza.Pdf.Forms
                         PdfCosDictionary normalAppearance = field[PdfNames.AP] as PdfCosDictionary;
                         if (normalAppearance != null)
                         {
-                            normalAppearance.SearchReference(search, cacheId);
+                            normalAppearance.SetModifiedDeep(search, cacheId);
 
                             PdfCosDictionary normalContainer = normalAppearance[PdfNames.N] as PdfCosDictionary;
                             if (normalContainer != null)
                             {
-                                normalContainer.SearchPackage = search;
-                                normalContainer.SearchReference(search, cacheId);
+                                normalContainer.IsModified = search;
+                                normalContainer.SetModifiedDeep(search, cacheId);
                             }
                         }
                     }

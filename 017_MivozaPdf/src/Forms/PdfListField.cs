@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Forms
 			if (I != null)
 			{
 				isSingle = false;
-				selectedIndexesList.AddRange(I.ShowComponent());
+				selectedIndexesList.AddRange(I.ToIntArray());
 			}
 
 			// Indexes are trusted only when they pair one-to-one with /V values; otherwise
@@ -332,17 +332,17 @@ namespace Mivoza.Pdf.Forms
 				for (var i = 0; i < arrayOptions.Length; i++)
 				{
 					var item = (PdfListItem)null;
-					var node = arrayOptions.SearchNode(i) as PdfCosArray;
+					var node = arrayOptions.GetElement(i) as PdfCosArray;
 					if (node != null)
 					{
 						var cosExportValue = (string)null;
 						var cosDefaultValue = (string)null;
-						var exportValue = node.SearchNode(0) as PdfCosString;
+						var exportValue = node.GetElement(0) as PdfCosString;
 						if (exportValue != null)
 						{
 							cosExportValue = exportValue.Value;
 						}
-						var defaultValue = node.SearchNode(1) as PdfCosString;
+						var defaultValue = node.GetElement(1) as PdfCosString;
 						if (defaultValue != null)
 						{
 							cosDefaultValue = defaultValue.Value;
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 					}
 					else
 					{
-						var value = arrayOptions.SearchNode(i) as PdfCosString;
+						var value = arrayOptions.GetElement(i) as PdfCosString;
 						if (value != null)
 						{
 							item = new PdfListItem(value.Value, value.Value);

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Caption and icon data come from the widget's /MK dictionary; with no /MK the
 					// caption is empty.
-					a = mkDictionary.IncreaseConnection("/CA", "");
+					a = mkDictionary.GetKeyValueAsString("/CA", "");
 				}
 				return a;
 			}
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
 				var mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDictionary != null)
 				{
-					a = (PdfPushButtonIconLayout)mkDictionary.DisconnectDrive("/TP", (int)0);
+					a = (PdfPushButtonIconLayout)mkDictionary.GetKeyValueAsInt("/TP", (int)0);
 				}
 				return a;
 			}
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// /Q defaults to 1 when absent.
-				return (Graphics.PdfStringHorizontalAlign)AnnotationDictionary.DisconnectDrive("/Q", 1);
+				return (Graphics.PdfStringHorizontalAlign)AnnotationDictionary.GetKeyValueAsInt("/Q", 1);
 			}
 		}
 		#endregion

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public string Text
         {
-            get { return CosDictionary.IncreaseConnection("/V", null); }
+            get { return CosDictionary.GetKeyValueAsString("/V", null); }
             set { SetFieldValue(value); }
         }
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
         public int MaxLength
         {
             // Returns 0 when /MaxLen is absent; comb layout divides by this value.
-            get { return CosDictionary.DisconnectDrive("/MaxLen", 0); }
+            get { return CosDictionary.GetKeyValueAsInt("/MaxLen", 0); }
         }
 
         protected override void SetFieldValue(object value)

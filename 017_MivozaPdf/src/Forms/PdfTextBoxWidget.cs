@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Forms
                 // /Q is inherited: the widget's own value wins, then each ancestor in turn, and
                 // Left is used when no level sets it.
                 PdfCosDictionary masterField = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
-                int align = AnnotationDictionary.DisconnectDrive(PdfNames.Q, -1);
+                int align = AnnotationDictionary.GetKeyValueAsInt(PdfNames.Q, -1);
                 while (align == -1 && masterField != null)
                 {
-                    align = masterField.DisconnectDrive(PdfNames.Q, -1);
+                    align = masterField.GetKeyValueAsInt(PdfNames.Q, -1);
                     masterField = masterField[PdfNames.Parent] as PdfCosDictionary;
                 }
 

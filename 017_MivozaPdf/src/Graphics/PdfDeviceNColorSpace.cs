@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 			// receives null.
 			PdfCosArray colorantNames = this.CosArray[1] as PdfCosArray;
 			this._colorantNames = new PdfDeviceNColorantNameCollection(colorantNames);
-			PdfCosObject alternateColorSpace = this.CosArray.SearchNode(2);
+			PdfCosObject alternateColorSpace = this.CosArray.GetElement(2);
 			this._alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alternateColorSpace);
 			// The function stays null when element 3 is not a dictionary.
 			PdfCosDictionary function = this.CosArray[3] as PdfCosDictionary;

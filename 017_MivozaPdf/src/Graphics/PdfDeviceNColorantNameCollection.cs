@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
 			// the array has elements.
 			for(int i = 0; i < cosArray.Length; ++i)
 			{
-				PdfCosName name = cosArray.SearchNode(i) as PdfCosName;
+				PdfCosName name = cosArray.GetElement(i) as PdfCosName;
 				if(name != null)
 				{
 					// Strips the leading "/" and decodes escape sequences in the name.

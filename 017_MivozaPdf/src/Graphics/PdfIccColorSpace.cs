@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 			// 3 gives RGB and 4 gives CMYK. Any other /N leaves the alternate null.
 			if(this._alternateColorSpace == null)
 			{
-				switch(stream.DisconnectDrive("/N", 0))
+				switch(stream.GetKeyValueAsInt("/N", 0))
 				{
 					case 1:
 						this._alternateColorSpace = new PdfGrayColorSpace();
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfCosStream stream = this.CosArray[1] as PdfCosStream;
 				// Read from the stream on each call. Returns 0 when /N is absent.
-				return stream.DisconnectDrive("/N", 0);
+				return stream.GetKeyValueAsInt("/N", 0);
 			}
 		}
 #region PdfColorSpace Members

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return cosImage.DisconnectDrive("/Width", 0);
+                return cosImage.GetKeyValueAsInt("/Width", 0);
             }
             set
             {
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return cosImage.DisconnectDrive("/Height", 0);
+                return cosImage.GetKeyValueAsInt("/Height", 0);
             }
             set
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.DisconnectDrive("/BitsPerComponent", 0);
+                return PrintCommand.GetKeyValueAsInt("/BitsPerComponent", 0);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfIndexedColorSpace(PdfCosArray cosArray)
 			: base(cosArray)
 		{
-			PdfCosObject @base = cosArray.SearchNode(1);
+			PdfCosObject @base = cosArray.GetElement(1);
 			this._base = PdfColorSpace.CreateFromCosColorSpace(@base);
 			// An ICC base is replaced by the device space that matches its alternate's type. Any
 			// other alternate type, or no alternate, keeps the ICC space as the base.

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.DisconnectDrive("/Width", 0);
+                return PrintCommand.GetKeyValueAsInt("/Width", 0);
             }
             set
             {
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.DisconnectDrive("/Height", 0);
+                return PrintCommand.GetKeyValueAsInt("/Height", 0);
             }
             set
             {

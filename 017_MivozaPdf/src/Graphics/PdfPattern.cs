@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Graphics
 
 		public double StrokeAlpha
 		{
-			get { return dictionary.DisposeAssembly("/CA", 1); }
+			get { return dictionary.GetKeyValueAsDouble("/CA", 1); }
 			set { dictionary[PdfNames.CA] = new PdfCosNumber(value); }
 		}
 
 		public double FillAlpha
 		{
-			get { return dictionary.DisposeAssembly("/ca", 1); }
+			get { return dictionary.GetKeyValueAsDouble("/ca", 1); }
 			set { dictionary[PdfNames.ca] = new PdfCosNumber(value); }
 		}
 	}

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.DisconnectDrive("/Width", 0);
+                return PrintCommand.GetKeyValueAsInt("/Width", 0);
             }
             set
             {
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.DisconnectDrive("/Height", 0);
+                return PrintCommand.GetKeyValueAsInt("/Height", 0);
             }
             set
             {

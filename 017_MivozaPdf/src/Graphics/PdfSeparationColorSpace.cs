@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
 			: base(cosArray)
 		{
 			// Element 2 must exist. If it is an unrecognized object, the alternate is null.
-			PdfCosObject alternateColorSpace = this.CosArray.SearchNode(2);
+			PdfCosObject alternateColorSpace = this.CosArray.GetElement(2);
 			this._alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(alternateColorSpace);
 			PdfCosDictionary function = this.CosArray[3] as PdfCosDictionary;
 			// The function stays null when element 3 is not a dictionary.

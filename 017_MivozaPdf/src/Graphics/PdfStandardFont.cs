@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
 			ClearBookmark = dictionary;
 			// A missing or unlisted /BaseFont matches no branch, so m_fontFace stays at its
 			// default enum value and the metrics of that face are used.
-			string a = dictionary.IncreaseConnection("/BaseFont", null);
+			string a = dictionary.GetKeyValueAsString("/BaseFont", null);
 			if (a == "/Helvetica")
 			{
 				m_fontFace = PdfStandardFontFace.Helvetica;

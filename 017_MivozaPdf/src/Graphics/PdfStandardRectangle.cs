@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal PdfStandardRectangle(PdfCosArray array)
 		{
-			double[] numbers = array.ViewPackage();
+			double[] numbers = array.ToDoubleArray();
 			if (numbers[0] > numbers[2])
 			{
 				PdfCosObject temp = array[0];
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal double[] JoinToolbox()
 		{
-			return coordinates.ViewPackage();
+			return coordinates.ToDoubleArray();
 		}
 
 		/// <summary>

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray pdfCosArray = rootCancel[PdfNames.Widths] as PdfCosArray;
             if (pdfCosArray != null)
             {
-                double[] c = pdfCosArray.ViewPackage();
-                int firstChar = rootCancel.DisconnectDrive("/FirstChar", 0);
-                int lastChar = rootCancel.DisconnectDrive("/LastChar", 0xff);
+                double[] c = pdfCosArray.ToDoubleArray();
+                int firstChar = rootCancel.GetKeyValueAsInt("/FirstChar", 0);
+                int lastChar = rootCancel.GetKeyValueAsInt("/LastChar", 0xff);
                 parentFont = new double[256];
                 int start = firstChar < 0 ? 0 : firstChar;
                 int end = lastChar < parentFont.Length ? lastChar : parentFont.Length - 1;
@@ -38,22 +38,22 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
-                string name = SyntaxHelper.IncreaseDrive(pdfCosDictionary.IncreaseConnection("/FontName", "/").Substring(1));
+                string name = SyntaxHelper.IncreaseDrive(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (pdfCosArray == null)
                 {
                     pdfCosArray = new PdfCosArray(new[] {0.0, 0.00, 0.00, 0.00});
                 }
-                double ascent = pdfCosDictionary.DisposeAssembly("/Ascent", 0);
-                double descent = pdfCosDictionary.DisposeAssembly("/Descent", 0);
-                double leading = pdfCosDictionary.DisposeAssembly("/Leading", 0);
-                double capHeight = pdfCosDictionary.DisposeAssembly("/CapHeight", 0);
-                double xHeight = pdfCosDictionary.DisposeAssembly("/XHeight", 0);
-                double stemV = pdfCosDictionary.DisposeAssembly("/StemV", 0);
-                double stemH = pdfCosDictionary.DisposeAssembly("/StemH", 0);
-                double avgWidth = pdfCosDictionary.DisposeAssembly("/AvgWidth", 0);
-                double maxWidth = pdfCosDictionary.DisposeAssembly("/MaxWidth", 0);
-                fontMetrics = new PdfFontMetrics(name, ascent, descent,  leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.ViewPackage());
+                double ascent = pdfCosDictionary.GetKeyValueAsDouble("/Ascent", 0);
+                double descent = pdfCosDictionary.GetKeyValueAsDouble("/Descent", 0);
+                double leading = pdfCosDictionary.GetKeyValueAsDouble("/Leading", 0);
+                double capHeight = pdfCosDictionary.GetKeyValueAsDouble("/CapHeight", 0);
+                double xHeight = pdfCosDictionary.GetKeyValueAsDouble("/XHeight", 0);
+                double stemV = pdfCosDictionary.GetKeyValueAsDouble("/StemV", 0);
+                double stemH = pdfCosDictionary.GetKeyValueAsDouble("/StemH", 0);
+                double avgWidth = pdfCosDictionary.GetKeyValueAsDouble("/AvgWidth", 0);
+                double maxWidth = pdfCosDictionary.GetKeyValueAsDouble("/MaxWidth", 0);
+                fontMetrics = new PdfFontMetrics(name, ascent, descent,  leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, pdfCosArray.ToDoubleArray());
             }
         }
 
@@ -63,10 +63,10 @@ namespace Mivoza.Pdf.Graphics
             {
                 double num = 750;
                 PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
-                num = pdfCosDictionary != null ? pdfCosDictionary.DisposeAssembly("/CapHeight", -1d) : 750;
+                num = pdfCosDictionary != null ? pdfCosDictionary.GetKeyValueAsDouble("/CapHeight", -1d) : 750;
                 if (num < 0)
                 {
-                    num = pdfCosDictionary.DisposeAssembly("/Ascent", -1d);
+                    num = pdfCosDictionary.GetKeyValueAsDouble("/Ascent", -1d);
                     if (num < 0)
                     {
                         num = 750;

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             get
             {
-                return treeRoot.DisconnectDrive(PdfNames.ParentTreeNextKey, 0);
+                return treeRoot.GetKeyValueAsInt(PdfNames.ParentTreeNextKey, 0);
             }
             set
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
                 else
                 {
-                    key = dictionary.DisconnectDrive(PdfNames.StructParents, 0);
+                    key = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
                 }
                 PdfCosArray parents = parentTree.TestPlugin(key) as PdfCosArray;
                 if (parents == null)
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 for (int i = 0; i < markedContent.Length; i += 2)
                 {
                     PdfCosNumber contentId = markedContent[i] as PdfCosNumber;
-                    parents.OrderActivity((int)contentId.Value, markedContent[i + 1], true);
+                    parents.SetElement((int)contentId.Value, markedContent[i + 1], true);
                 }
                 parentTree.JoinToolbox(key, parents);
             }

@@ -30,11 +30,11 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosArray descendantFonts = ClearBookmark[PdfNames.DescendantFonts] as PdfCosArray;
 				PdfCosDictionary font = descendantFonts[0] as PdfCosDictionary;
 				PdfCosDictionary fontDescriptor = font[PdfNames.FontDescriptor] as PdfCosDictionary;
-				capHeight = fontDescriptor.DisposeAssembly("/CapHeight", -1);
+				capHeight = fontDescriptor.GetKeyValueAsDouble("/CapHeight", -1);
 
 				if (capHeight < 0)
 				{
-					capHeight = fontDescriptor.DisposeAssembly("/Ascent", -1);
+					capHeight = fontDescriptor.GetKeyValueAsDouble("/Ascent", -1);
 
 					if (capHeight < 0)
 						capHeight = 750;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (font != null)
 				{
-					defaultWidth = font.DisconnectDrive(PdfNames.DW, 1000);
+					defaultWidth = font.GetKeyValueAsInt(PdfNames.DW, 1000);
 
 					PdfCosArray W = font[PdfNames.W] as PdfCosArray;
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fontDescriptor != null)
 			{
-				string fontName = SyntaxHelper.IncreaseDrive(fontDescriptor.IncreaseConnection("/FontName", "/").Substring(1));
+				string fontName = SyntaxHelper.IncreaseDrive(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
 
 				PdfCosArray fontBBoxArray = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 
@@ -136,15 +136,15 @@ namespace Mivoza.Pdf.NetStandard
 
 				double ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth;
 
-				ascent = fontDescriptor.DisposeAssembly("/Ascent", 0);
-				descent = fontDescriptor.DisposeAssembly("/Descent", 0);
-				leading = fontDescriptor.DisposeAssembly("/Leading", 0);
-				capHeight = fontDescriptor.DisposeAssembly("/CapHeight", 0);
-				xHeight = fontDescriptor.DisposeAssembly("/XHeight", 0);
-				stemV = fontDescriptor.DisposeAssembly("/StemV", 0);
-				stemH = fontDescriptor.DisposeAssembly("/StemH", 0);
-				avgWidth = fontDescriptor.DisposeAssembly("/AvgWidth", 0);
-				maxWidth = fontDescriptor.DisposeAssembly("/MaxWidth", 0);
+				ascent = fontDescriptor.GetKeyValueAsDouble("/Ascent", 0);
+				descent = fontDescriptor.GetKeyValueAsDouble("/Descent", 0);
+				leading = fontDescriptor.GetKeyValueAsDouble("/Leading", 0);
+				capHeight = fontDescriptor.GetKeyValueAsDouble("/CapHeight", 0);
+				xHeight = fontDescriptor.GetKeyValueAsDouble("/XHeight", 0);
+				stemV = fontDescriptor.GetKeyValueAsDouble("/StemV", 0);
+				stemH = fontDescriptor.GetKeyValueAsDouble("/StemH", 0);
+				avgWidth = fontDescriptor.GetKeyValueAsDouble("/AvgWidth", 0);
+				maxWidth = fontDescriptor.GetKeyValueAsDouble("/MaxWidth", 0);
 
 				fontMetrics = new PdfFontMetrics(
 					fontName,
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
 					stemH,
 					avgWidth,
 					maxWidth,
-					fontBBoxArray.ViewPackage());
+					fontBBoxArray.ToDoubleArray());
 			}
 		}
 

@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             optionsHeader = new CatalogDictionary(rootDict);
-            optionsHeader.OpenVector = rootDict.OpenVector;
-            optionsHeader.OriginalObjectNumber = rootDict.OpenVector;
-            urlCollection[rootDict.OpenVector].StreamReference = optionsHeader;
+            optionsHeader.LoadedNumber = rootDict.LoadedNumber;
+            optionsHeader.OriginalObjectNumber = rootDict.LoadedNumber;
+            urlCollection[rootDict.LoadedNumber].StreamReference = optionsHeader;
         }
 
         internal void SortDockingPane()
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObject.Type == PdfCosObjectType.Dictionary)
             {
                 pagesDict = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
-                pagesDict.OpenVector = pagesReference.ObjectNumber;
+                pagesDict.LoadedNumber = pagesReference.ObjectNumber;
                 pagesDict.OriginalObjectNumber = pagesReference.ObjectNumber;
             }
             else
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            parentFont = pagesDict.DisconnectDrive("/Count", 0);
+            parentFont = pagesDict.GetKeyValueAsInt("/Count", 0);
 
             return pagesDict;
         }
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootCancel["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.OrderTemplate; //mark as alerady processed
+            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
             PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
 
-            int count = rootCancel.DisconnectDrive(PdfNames.Count, 0);
+            int count = rootCancel.GetKeyValueAsInt(PdfNames.Count, 0);
 
             if (kidsArray != null)
             {
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    kidsArray.SearchPackage = false;
+                    kidsArray.IsModified = false;
                 }
                 else
                 {
@@ -319,8 +319,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            rootCancel.UncheckBitmap("/Visited");
-            rootCancel.SearchPackage = false;
+            rootCancel.RemoveKey("/Visited");
+            rootCancel.IsModified = false;
         }
 
         private void GeneratePackage(PdfCosDictionary rootCancel)
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootCancel["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.OrderTemplate; //mark as alerady processed
+            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
             PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary node = rootCancel;
                         while (node != null)
                         {
-                            int count = node.DisconnectDrive(PdfNames.Count, 0);
+                            int count = node.GetKeyValueAsInt(PdfNames.Count, 0);
                             if (count != 0)
                             {
                                 count -= 1;
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsArray.SearchPackage = false;
+                kidsArray.IsModified = false;
             }
             else
             {
@@ -400,8 +400,8 @@ namespace Mivoza.Pdf.NetStandard
                 propStoreAvailable.Add((rootCancel as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            rootCancel.UncheckBitmap("/Visited");
-            rootCancel.SearchPackage = false;
+            rootCancel.RemoveKey("/Visited");
+            rootCancel.IsModified = false;
         }
 
         internal void ResolveXmlFile()
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootCancel["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.OrderTemplate; //mark as alerady processed
+            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
             PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
@@ -446,15 +446,15 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                kidsArray.SearchPackage = false;
+                kidsArray.IsModified = false;
             }
             else
             {
                 propStoreAvailable.Add((rootCancel as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            rootCancel.UncheckBitmap("/Visited");
-            rootCancel.SearchPackage = false;
+            rootCancel.RemoveKey("/Visited");
+            rootCancel.IsModified = false;
         }
 
         internal void DetachProject()
@@ -481,14 +481,14 @@ namespace Mivoza.Pdf.NetStandard
                                             PdfCosNumber lengthNumber = SelectServer(lengthReference, outputCount) as PdfCosNumber;
                                             if (lengthNumber == null)
                                             {
-                                                int width = stream.DisconnectDrive(PdfNames.Width, 0);
-                                                int height = stream.DisconnectDrive(PdfNames.Height, 0);
+                                                int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
+                                                int height = stream.GetKeyValueAsInt(PdfNames.Height, 0);
                                                 lengthNumber = new PdfCosNumber(width * height * 3);
                                             }
                                             if (lengthNumber != null)
                                             {
                                                 seekPos = rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                                stream.InternalStream = userDataSet.PrintCommand((int)lengthNumber.Value, (int)stream.OpenVector, (int)stream.IncreaseConfig, outputCount, pathCache);
+                                                stream.InternalStream = userDataSet.PrintCommand((int)lengthNumber.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, outputCount, pathCache);
                                             }
                                         }
                                     }
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             break;
                         case 'f': // free object
-                            urlCollection[index].StreamReference = PdfCosNull.OrderTemplate;
+                            urlCollection[index].StreamReference = PdfCosNull.Instance;
                             break;
                     }
                 }
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.NetStandard
                             resourcesDict[PdfNames.Properties] = SelectServer(properties, this.outputCount);
                         }
 
-                        resourcesDict.SearchPackage = false;
+                        resourcesDict.IsModified = false;
                     }
                 }
                 else
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pageDict.SearchPackage = false;
+            pageDict.IsModified = false;
 
             return pageDict;
         }
@@ -1201,14 +1201,14 @@ namespace Mivoza.Pdf.NetStandard
             if (RemoveContext(rootCancel, userDataSet))
             {
                 PdfCosStream trailer = generatorPosition[generatorPosition.Count - 1];
-                long xrefStreamOffset = (long)trailer.DisposeAssembly("/XRefStm", -1);
+                long xrefStreamOffset = (long)trailer.GetKeyValueAsDouble("/XRefStm", -1);
                 if (xrefStreamOffset > 0)
                 {
                     if (!RemoveTextFile(rootCancel, xrefStreamOffset, visitedOffsets))
                         return false;
                 }
 
-                long previousOffset = (long)trailer.DisposeAssembly("/Prev", -1);
+                long previousOffset = (long)trailer.GetKeyValueAsDouble("/Prev", -1);
                 if (previousOffset > 0)
                 {
                     if (visitedOffsets.Contains(previousOffset)) //next already read
@@ -1347,7 +1347,7 @@ namespace Mivoza.Pdf.NetStandard
             if (toUserDictionary == null)
                 return false;
 
-            PdfCosStream trailerStream = toUserDictionary.ReplaceActivity();
+            PdfCosStream trailerStream = toUserDictionary.AsStream();
 
             generatorPosition.Add(trailerStream);
 
@@ -1363,23 +1363,23 @@ namespace Mivoza.Pdf.NetStandard
             {
                 generatorPosition.Add(xrefStream);
 
-                int size = xrefStream.DisconnectDrive("/Size", 0);
+                int size = xrefStream.GetKeyValueAsInt("/Size", 0);
                 if (size < 0)
                     return false;
 
                 PrintNetwork(size);
 
-                if (xrefStream.OpenVector >= urlCollection.Length)
+                if (xrefStream.LoadedNumber >= urlCollection.Length)
                 {
-                    PrintNetwork(xrefStream.OpenVector + 1);
+                    PrintNetwork(xrefStream.LoadedNumber + 1);
                 }
 
                 PdfCosArray wArray = xrefStream["/W"] as PdfCosArray;
                 if (wArray != null)
                 {
-                    int typeFieldSize = wArray.EnableEmulator(0);
-                    int field21Size = wArray.EnableEmulator(1);
-                    int field22Size = wArray.EnableEmulator(2);
+                    int typeFieldSize = wArray.GetElementAsInt(0);
+                    int field21Size = wArray.GetElementAsInt(1);
+                    int field22Size = wArray.GetElementAsInt(2);
 
                     PdfBlockStream decodedStream = xrefStream.DecodedStream as PdfBlockStream;
                     PdfCosArray indexArray = xrefStream["/Index"] as PdfCosArray;
@@ -1391,8 +1391,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int index = 0; index < indexArray.Length; index += 2)
                         {
-                            int start = indexArray.EnableEmulator(index);
-                            int count = indexArray.EnableEmulator(index + 1);
+                            int start = indexArray.GetElementAsInt(index);
+                            int count = indexArray.GetElementAsInt(index + 1);
 
                             result = IncreaseConnection(decodedStream, start, count, typeFieldSize, field21Size, field22Size);
                         }
@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.NetStandard
                                     if (lengthStreamSize != null)
                                     {
                                         this.rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                        stream.InternalStream = this.userDataSet.PrintCommand((int)lengthStreamSize.Value, (int)stream.OpenVector, (int)stream.IncreaseConfig, userDataSet, pathCache);
+                                        stream.InternalStream = this.userDataSet.PrintCommand((int)lengthStreamSize.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, userDataSet, pathCache);
                                     }
                                 }
                             }
@@ -1508,7 +1508,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (dictResult != null)
                                 {
                                     var dictContainer = new PdfCosDictionaryContainer(dictResult);
-                                    dictContainer.OpenVector = objectNumber;
+                                    dictContainer.LoadedNumber = objectNumber;
                                     dictContainer.OriginalObjectNumber = objectNumber;
                                     urlCollection[objectNumber].StreamReference = dictContainer;
                                     result = dictContainer;
@@ -1517,7 +1517,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     case 'f': // free object
-                        result = PdfCosNull.OrderTemplate;
+                        result = PdfCosNull.Instance;
                         break;
                 }
 
@@ -1529,8 +1529,8 @@ namespace Mivoza.Pdf.NetStandard
 
         private void UncheckBitmap(PdfCosStream rootCancel, int userDataSet)
         {
-            int count = rootCancel.DisconnectDrive("/N", 0);
-            int first = rootCancel.DisconnectDrive("/First", 0);
+            int count = rootCancel.GetKeyValueAsInt("/N", 0);
+            int first = rootCancel.GetKeyValueAsInt("/First", 0);
 
             int[] objectNumbers = new int[count];
             int[] objectOffsets = new int[count];
@@ -1560,7 +1560,7 @@ namespace Mivoza.Pdf.NetStandard
                 var cosObject = tokenizer.ProcessVector(pathCache, objectNumbers[index]);
                 if (urlCollection[objectNumbers[index]].Letter == 'o')
                 {
-                    if (urlCollection[objectNumbers[index]].StreamOffset == rootCancel.OpenVector)
+                    if (urlCollection[objectNumbers[index]].StreamOffset == rootCancel.LoadedNumber)
                     {
                         urlCollection[objectNumbers[index]].StreamReference = cosObject;
                     }
@@ -1600,7 +1600,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosObject swap = SelectServer(rootCancel[key] as PdfCosIndirectReference, outputCount);
                     if (swap == null)
                     {
-                        swap = PdfCosNull.OrderTemplate;
+                        swap = PdfCosNull.Instance;
                     }
                     rootCancel[key] = swap;
                 }
@@ -1626,7 +1626,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosObject seg = SelectServer(rootCancel[index] as PdfCosIndirectReference, outputCount);
                     if (seg == null)
                     {
-                        seg = PdfCosNull.OrderTemplate;
+                        seg = PdfCosNull.Instance;
                     }
                     rootCancel[index] = seg;
                 }
@@ -1668,7 +1668,7 @@ namespace Mivoza.Pdf.NetStandard
                     return rootCancel;
             }
 
-            int count = rootCancel.DisconnectDrive(PdfNames.Count, 1);
+            int count = rootCancel.GetKeyValueAsInt(PdfNames.Count, 1);
 
             if (userDataSet >= outputCount && userDataSet < outputCount + count)
             {
@@ -1726,8 +1726,8 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (cosObject.Type == PdfCosObjectType.Cos && userDataSet == true)
                     {
-                        (cosObject as PdfCosDictionaryContainer).OpenVector = 0;
-                        (cosObject as PdfCosDictionaryContainer).SearchPackage = true;
+                        (cosObject as PdfCosDictionaryContainer).LoadedNumber = 0;
+                        (cosObject as PdfCosDictionaryContainer).IsModified = true;
                     }
 
                     PdfCosDictionary dictObject = cosObject as PdfCosDictionary;
@@ -1770,7 +1770,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    dictObject.SearchPackage = false;
+                    dictObject.IsModified = false;
                 }
                 else if (objectType == PdfCosObjectType.Array)
                 {
@@ -1809,7 +1809,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    arrObject.SearchPackage = false;
+                    arrObject.IsModified = false;
                 }
             }
         }
@@ -1984,7 +1984,7 @@ namespace Mivoza.Pdf.NetStandard
                         userDataSet = xrefDictionary[PdfNames.ID];
                 }
 
-                streamLength = xrefDictionary.DisconnectDrive(PdfNames.Length, 0);
+                streamLength = xrefDictionary.GetKeyValueAsInt(PdfNames.Length, 0);
                 //ignore stream length errors and parse until specified keyword is found
                 if (streamLength == 0 && xrefDictionary[PdfNames.Length] is PdfCosIndirectReference)
                     streamLength++;

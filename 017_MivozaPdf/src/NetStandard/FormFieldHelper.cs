@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.NetStandard
 			 * into a single object, to serve simultaneously as a widget annotation
 			 * and field dictionary;
 			 */
-			string subtype = field.IncreaseConnection("/Subtype", "");
-			string ft = field.IncreaseConnection("/FT", "");
+			string subtype = field.GetKeyValueAsString("/Subtype", "");
+			string ft = field.GetKeyValueAsString("/FT", "");
 			PdfCosDictionaryContainer widget = null;
 			PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
 			if (kids == null && subtype == "/Widget" && ft == "")
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// Look for da in the current field first
 			PdfCosDictionary parent = field[PdfNames.Parent] as PdfCosDictionary;
-			string da = field.IncreaseConnection("/DA", "");
+			string da = field.GetKeyValueAsString("/DA", "");
 			// if there is no default appearence attribute we try look up the hierarchy to the nearest parent field with DA
 			while (da == "" && parent != null)
 			{
-				da = parent.IncreaseConnection("/DA", "");
+				da = parent.GetKeyValueAsString("/DA", "");
 				parent = parent[PdfNames.Parent] as PdfCosDictionary;
 			}
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								PdfCosDictionary fonts = acroForm[PdfNames.Font] as PdfCosDictionary;
 								if (fonts != null)
-									font = fonts.RemoveContext(fontAliases[i], null);
+									font = fonts.GetKeyValueAsContainer(fontAliases[i], null);
 							}
 							if (font != null)
 								break;
@@ -169,21 +169,21 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosDictionaryContainer fieldReference = new PdfCosDictionaryContainer(field);
 			fieldReference[PdfNames.Parent] = null;
 
-			string t = field.IncreaseConnection("/T", "");
-			string ft = field.IncreaseConnection("/FT", "");
+			string t = field.GetKeyValueAsString("/T", "");
+			string ft = field.GetKeyValueAsString("/FT", "");
 			// FT attribute must inherited from fields ontology,T attributes combine
 			PdfCosDictionary parent = field[PdfNames.Parent] as PdfCosDictionary;
 			while (parent != null)
 			{
 				if (ft == "")
-					ft = parent.IncreaseConnection("/FT", "");
+					ft = parent.GetKeyValueAsString("/FT", "");
 
-				string pft = parent.IncreaseConnection("/T", "");
+				string pft = parent.GetKeyValueAsString("/T", "");
 				if (pft == "")
 					break;
 
 				if (ft == "")
-					ft = parent.IncreaseConnection("/FT", "");
+					ft = parent.GetKeyValueAsString("/FT", "");
 
 				t = t != "" ? pft + "." + t : pft;
 				// merge dictionary attributes
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.NetStandard
 						continue;
 
 					if (fieldReference[key] == null)
-						fieldReference[key] = parent[key].CleanSelection();
+						fieldReference[key] = parent[key].DeepCopy();
 					else if (key == "/AA")
 					{
 						PdfCosDictionary aa = fieldReference[PdfNames.AA] as PdfCosDictionary;
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary newAA = parent[PdfNames.AA] as PdfCosDictionary;
 						foreach (string akey in newAA.Keys)
 							if (aa[akey] == null)
-								aa[akey] = newAA[akey].CleanSelection();
+								aa[akey] = newAA[akey].DeepCopy();
 						if (aa.Count > 0)
 							fieldReference[PdfNames.AA] = aa;
 					}
@@ -241,8 +241,8 @@ namespace Mivoza.Pdf.NetStandard
 					if (isKidAndFieldSibling)
 					{
 						PdfCosDictionary kid = kids[0] as PdfCosDictionary;
-						string subtype = kid.IncreaseConnection("/Subtype", "");
-						string t = kid.IncreaseConnection("/T", "");
+						string subtype = kid.GetKeyValueAsString("/Subtype", "");
+						string t = kid.GetKeyValueAsString("/T", "");
 						// the bad thing is that unified approach has ambiguities in reading, so we try to remove them
 						if (subtype == "/Widget" && t.Length == 0)
 							isKidAndFieldSibling = false;
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static PdfCosDictionary LoadServer(PdfCosDictionary field)
 		{
-			string[] names = field.IncreaseConnection("/T", "").Split(new char[] { '.' });
+			string[] names = field.GetKeyValueAsString("/T", "").Split(new char[] { '.' });
 			PdfCosDictionary d = field;
 			field[PdfNames.T] = new PdfCosString(names[names.Length - 1]);
 
@@ -291,10 +291,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static PdfField LoadView(PdfCosDictionary fieldDictionary, bool isNew)
 		{
-			string ft = fieldDictionary.IncreaseConnection("/FT", "");
-			int ffv = fieldDictionary.DisconnectDrive("/Ff", 0);
+			string ft = fieldDictionary.GetKeyValueAsString("/FT", "");
+			int ffv = fieldDictionary.GetKeyValueAsInt("/Ff", 0);
 			PdfFieldType type = GetFieldType(ft, ffv);
-			string name = fieldDictionary.IncreaseConnection("/T", "");
+			string name = fieldDictionary.GetKeyValueAsString("/T", "");
 			if (name == "")
 			{
 				Guid guid = System.Guid.NewGuid();

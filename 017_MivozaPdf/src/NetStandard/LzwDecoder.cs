@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 
       this.rootCancel.CloneProject = false;
       // EarlyChange defaults to 1 when there is no dictionary.
-      this.rootCancel.PrintCommand = (int)(rootCancel == null ? 1 : rootCancel.DisconnectDrive("/EarlyChange", 1));
+      this.rootCancel.PrintCommand = (int)(rootCancel == null ? 1 : rootCancel.GetKeyValueAsInt("/EarlyChange", 1));
 
       int InitValue;
       for (InitValue = 0; InitValue < 256; InitValue++)

@@ -109,7 +109,7 @@ internal class CjkStandardFont : PdfFont
     void LoadFontMetrics()
     {
         PdfCosDictionary descendantFontDictionary = ((((ClearBookmark[PdfNames.DescendantFonts] as PdfCosArray)[0]) as PdfCosDictionary)[PdfNames.FontDescriptor]) as PdfCosDictionary;
-        string name = SyntaxHelper.IncreaseDrive(descendantFontDictionary.IncreaseConnection("/FontName", @"/").Substring(1));
+        string name = SyntaxHelper.IncreaseDrive(descendantFontDictionary.GetKeyValueAsString("/FontName", @"/").Substring(1));
 
         PdfCosArray fontBBox = descendantFontDictionary[PdfNames.FontBBox] as PdfCosArray;
         if (fontBBox == null)
@@ -136,17 +136,17 @@ internal class CjkStandardFont : PdfFont
             fontBBox = new PdfCosArray(new double[] {0, 0, 1000, 1000});    
         }
 
-        double ascent = descendantFontDictionary.DisposeAssembly("/Ascent", 0); 
-        double descent = descendantFontDictionary.DisposeAssembly("/Descent", 0);
-        double leading = descendantFontDictionary.DisposeAssembly("/Leading", 0); 
-        double capHeight = descendantFontDictionary.DisposeAssembly("/CapHeight", 0);  
-        double xHeight = descendantFontDictionary.DisposeAssembly("/XHeight", 0); 
-        double stemV = descendantFontDictionary.DisposeAssembly("/StemV", 0);  
-        double stemH = descendantFontDictionary.DisposeAssembly("/StemH", 0);
-        double avgWidth = descendantFontDictionary.DisposeAssembly("/AvgWidth", 0); 
-        double maxWidth = descendantFontDictionary.DisposeAssembly("/MaxWidth", 0); 
+        double ascent = descendantFontDictionary.GetKeyValueAsDouble("/Ascent", 0); 
+        double descent = descendantFontDictionary.GetKeyValueAsDouble("/Descent", 0);
+        double leading = descendantFontDictionary.GetKeyValueAsDouble("/Leading", 0); 
+        double capHeight = descendantFontDictionary.GetKeyValueAsDouble("/CapHeight", 0);  
+        double xHeight = descendantFontDictionary.GetKeyValueAsDouble("/XHeight", 0); 
+        double stemV = descendantFontDictionary.GetKeyValueAsDouble("/StemV", 0);  
+        double stemH = descendantFontDictionary.GetKeyValueAsDouble("/StemH", 0);
+        double avgWidth = descendantFontDictionary.GetKeyValueAsDouble("/AvgWidth", 0); 
+        double maxWidth = descendantFontDictionary.GetKeyValueAsDouble("/MaxWidth", 0); 
 
-        fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ViewPackage());
+        fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
     }
 
     internal override double ExitFunction
@@ -518,7 +518,7 @@ public abstract class PdfFont
     {
         get
         {
-            return fontDictionary.IncreaseConnection("/BaseFont", String.Empty);
+            return fontDictionary.GetKeyValueAsString("/BaseFont", String.Empty);
         }
     }
 
@@ -831,7 +831,7 @@ public abstract class PdfFont
     {
         PdfFont result = null;
 
-        string subtype = fontCosObject.IncreaseConnection("/Subtype", String.Empty);
+        string subtype = fontCosObject.GetKeyValueAsString("/Subtype", String.Empty);
 
         switch (subtype)
         {
@@ -849,7 +849,7 @@ public abstract class PdfFont
                     break;
                 }
 
-                string baseFont = fontCosObject.IncreaseConnection("/BaseFont", "");
+                string baseFont = fontCosObject.GetKeyValueAsString("/BaseFont", "");
                 if (Array.IndexOf(StandardFontData.FontNames, baseFont) != -1)
                 {
                     if (fontCosObject[PdfNames.Widths] == null)
@@ -865,17 +865,17 @@ public abstract class PdfFont
                 result = new PdfTrueTypeFont(fontCosObject, false);
                 break;
             case "/Type0":
-                baseFont = fontCosObject.IncreaseConnection("/BaseFont", "");
+                baseFont = fontCosObject.GetKeyValueAsString("/BaseFont", "");
                 if (Array.IndexOf(CjkStandardFontData.rootCancel, baseFont) != -1)
                 {
                     result = new CjkStandardFont(fontCosObject);
                     break;
                 }
 
-                PdfCosArray arrayDescendantFonts = fontCosObject.RemoveTextFile("/DescendantFonts", null);
+                PdfCosArray arrayDescendantFonts = fontCosObject.GetKeyValueAsArray("/DescendantFonts", null);
                 if (arrayDescendantFonts != null)
                 {
-                    subtype = (arrayDescendantFonts[0] as PdfCosDictionary).IncreaseConnection("/Subtype", "");
+                    subtype = (arrayDescendantFonts[0] as PdfCosDictionary).GetKeyValueAsString("/Subtype", "");
 
                     if (subtype == "/CIDFontType2")
                     {

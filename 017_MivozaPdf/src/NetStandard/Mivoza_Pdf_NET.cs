@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.NetStandard
       this.parameters = parameters;
       if ((Mivoza.Pdf.Core.Cos.PdfCosDictionary) null != this.parameters)
       {
-        this.parameters.IncreaseConnection("/ColorSpace", "");
+        this.parameters.GetKeyValueAsString("/ColorSpace", "");
         isCmyk = IsCmykColorSpace(this.parameters);
-        imageHeight = this.parameters.DisconnectDrive(Mivoza.Pdf.Core.PdfNames.Height, -1);
+        imageHeight = this.parameters.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.Height, -1);
       }
     }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
               Mivoza.Pdf.Core.Cos.PdfCosStream stream = colorSpaceArray[1] as Mivoza.Pdf.Core.Cos.PdfCosStream;
               if ((Mivoza.Pdf.Core.Cos.PdfCosStream) null != stream)
               {
-                done = stream.DisconnectDrive(Mivoza.Pdf.Core.PdfNames.N, 0) == 4;
+                done = stream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.N, 0) == 4;
               }
             }
           }
@@ -562,10 +562,10 @@ namespace Mivoza.Pdf.NetStandard
 
     internal static void ProcessVector(System.IO.Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
     {
-      int predictor = decodeParms.DisconnectDrive("/Predictor", 0);
-      int bitsPerComponent = decodeParms.DisconnectDrive("/BitsPerComponent", 8);
-      int colors = decodeParms.DisconnectDrive("/Colors", 1);
-      int columns = decodeParms.DisconnectDrive("/Columns", 1);
+      int predictor = decodeParms.GetKeyValueAsInt("/Predictor", 0);
+      int bitsPerComponent = decodeParms.GetKeyValueAsInt("/BitsPerComponent", 8);
+      int colors = decodeParms.GetKeyValueAsInt("/Colors", 1);
+      int columns = decodeParms.GetKeyValueAsInt("/Columns", 1);
       int bytesPerRowInput = 0;
       int bytesPerRowOutput = 0;
       bool validRow = bitsPerComponent >= 1 && colors >= 1 && columns >= 1;

@@ -174,13 +174,13 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					(limits[0] as PdfCosNumber).Value = catalogPageNumberReference;
 					// Marks the changed limits array so it is written again.
-					limits.SearchPackage = true;
+					limits.IsModified = true;
 				}
 
 				if (catalogPageNumberReference > upperLimit)
 				{
 					(limits[1] as PdfCosNumber).Value = catalogPageNumberReference;
-					limits.SearchPackage = true;
+					limits.IsModified = true;
 				}
 			}
 		}

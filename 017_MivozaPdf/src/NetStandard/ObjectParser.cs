@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.windowMap:
                     {
                         // закрыть массив
-                        array.SearchPackage = false;
+                        array.IsModified = false;
 
                         // вывести массив
                         return array;
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.optionsHeader:
                     {
                         // положить null
-                        array.Add(PdfCosNull.OrderTemplate);
+                        array.Add(PdfCosNull.Instance);
 
                         break;
                     }
@@ -578,9 +578,9 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.optionsHeader:
                         {
                             // получить null
-                            value = PdfCosNull.OrderTemplate;
+                            value = PdfCosNull.Instance;
 
-                            // The shared null instance PdfCosNull.OrderTemplate is used here,
+                            // The shared null instance PdfCosNull.Instance is used here,
                             // while ProcessVector creates a new PdfCosNull.
                             break;
                         }
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     // получить словарь
                     value = new PdfCosDictionaryContainer(dictionary);
-                    (value as PdfCosDictionaryContainer).OpenVector = objectNumber;
+                    (value as PdfCosDictionaryContainer).LoadedNumber = objectNumber;
                     (value as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
 
                     break;
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.NetStandard
                     else
                     {
                         // получить null
-                        value = PdfCosNull.OrderTemplate;
+                        value = PdfCosNull.Instance;
                     }
 
                     break;
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.optionsHeader:
                 {
                     // получить null
-                    value = PdfCosNull.OrderTemplate;
+                    value = PdfCosNull.Instance;
 
                     break;
                 }
@@ -1096,7 +1096,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.generatorPosition:
                 {
                     // получить пустой объект
-                    value = PdfCosNull.OrderTemplate;
+                    value = PdfCosNull.Instance;
 
                     // завершающее слово получено
                     isIndirectReference = true;
@@ -1165,7 +1165,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // длина потока
-                int streamLength = (value as PdfCosDictionary).DisconnectDrive("/Length", -1);
+                int streamLength = (value as PdfCosDictionary).GetKeyValueAsInt("/Length", -1);
 
                 // если длина известна и её нужно проверить
                 if (streamLength >= 0 && checkLength == true)
@@ -1199,7 +1199,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamStartPosition > 0L)
                 {
                     // получить контейнер
-                    valueDictionary = (value as PdfCosDictionary).ReplaceActivity();
+                    valueDictionary = (value as PdfCosDictionary).AsStream();
 
                     // установить поток
                     (valueDictionary as PdfCosStream).InternalStream = stream;
@@ -1213,12 +1213,12 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     // получить контейнер
-                    valueDictionary = (value as PdfCosDictionary).FormatImage();
+                    valueDictionary = (value as PdfCosDictionary).AsContainer();
                 }
 
                 // установить координаты объекта
-                valueDictionary.OpenVector = objectNumber;
-                // OpenVector and OriginalObjectNumber both start as the parsed object number.
+                valueDictionary.LoadedNumber = objectNumber;
+                // LoadedNumber and OriginalObjectNumber both start as the parsed object number.
                 valueDictionary.OriginalObjectNumber = objectNumber;
                 // The generation is stored only on dictionary results. Other value kinds drop the
                 // object number and generation.

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
 
 							// Identity-H fonts index glyphs by CID, so a ToUnicode map is added to
 							// keep the text extractable.
-							if (font.IncreaseConnection("/Encoding", "") == "/Identity-H")
+							if (font.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
 							{
 								font["/ToUnicode"] = trueTypeFont.RebuildCommand();
 							}
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
 
 							PdfBlockStream cidSetStream = trueTypeFont.ChangeAction;
 
-							string fontName = font.IncreaseConnection("/BaseFont", "");
+							string fontName = font.GetKeyValueAsString("/BaseFont", "");
 
 							// A subset font name carries a 6-letter tag followed by "+" and a
 							// leading "/", so 8 characters are dropped. Example: "/ABCDEF+Arial"
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (xObject != null)
 						{
-							if (xObject.IncreaseConnection("/Subtype", "") == "/Form")
+							if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
 							{
 								PdfCos.PdfCosDictionary formResources = xObject[PdfNames.Resources] as PdfCos.PdfCosDictionary;
 

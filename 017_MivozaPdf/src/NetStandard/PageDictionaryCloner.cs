@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Keeps the container kind; values are shared with the source, not copied.
 			PdfCosDictionary newDict = dictionary is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in dictionary.FormatEditor)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in dictionary.Items)
 			{
 				newDict[pair.Key] = pair.Value;
 			}

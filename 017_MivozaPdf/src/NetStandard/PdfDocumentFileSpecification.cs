@@ -152,10 +152,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The unicode name /UF is preferred; /F is the fallback, and an empty string is
                 // returned when neither is set.
-                string result = this.filespecificationDictionary.IncreaseConnection("/UF", null);
+                string result = this.filespecificationDictionary.GetKeyValueAsString("/UF", null);
 
                 if (result == null)
-                    result = this.filespecificationDictionary.IncreaseConnection("/F", "");
+                    result = this.filespecificationDictionary.GetKeyValueAsString("/F", "");
 
                 return result; 
             }

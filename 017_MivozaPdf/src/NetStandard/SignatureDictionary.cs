@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             foreach (string key in dictionary.Keys)
             {
-                // Copies each value with CleanSelection, so the signature dictionary keeps its own
+                // Copies each value with DeepCopy, so the signature dictionary keeps its own
                 // values.
-                this[key] = dictionary[key].CleanSelection();
+                this[key] = dictionary[key].DeepCopy();
             }
 
             if (dictionary[PdfNames.Contents] is PdfCosString pdfCosString)
@@ -57,18 +57,18 @@ namespace Mivoza.Pdf.NetStandard
 
             // Writes without the checks in the base Save, so the signature dictionary is written
             // on every save.
-            saveContext.XrefOffsets[this.ExitPane] = saveContext.OutputStream.Position;
-            TokenWriter.TestPlugin(saveContext.OutputStream, this.ExitPane);
+            saveContext.XrefOffsets[this.AssignedNumber] = saveContext.OutputStream.Position;
+            TokenWriter.TestPlugin(saveContext.OutputStream, this.AssignedNumber);
             TokenWriter.CheckDeployment(saveContext.OutputStream, "0 obj\n");
             TokenWriter.CheckDeployment(saveContext.OutputStream, "<<\n");
 
             // Keys and values are written on the same line, separated by one space.
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in FormatEditor)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in Items)
             {
                 if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
                 {
                     TokenWriter.CheckDeployment(saveContext.OutputStream, keyValuePair.Key.Value + " ");
-                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.ExitPane);
+                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.AssignedNumber);
                     TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R\n");
                     continue;
                 }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject cosObject = cosStack.Pop();
                 // Skips containers that were already processed in this context, which also stops
                 // cycles.
-                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).DisconnectAspect(resourceSave.SaveId))
+                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).IsProcessedInContext(resourceSave.SaveId))
                 {
                     continue;
                 }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (pdfCosContainer2.ProcessObject(resourceSave))
                         {
                             _ = cosList.AddLast(pdfCosContainer2);
-                            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in pdfCosContainer2.FormatEditor)
+                            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in pdfCosContainer2.Items)
                             {
                                 cosObject = keyValuePair.Value;
                                 PdfCosObjectType cosObjectType = cosObject.Type;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     case PdfCosObjectType.Dictionary:
 
-                        foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in (cosObject as PdfCosDictionary).FormatEditor)
+                        foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in (cosObject as PdfCosDictionary).Items)
                         {
                             cosObject = keyValuePair.Value;
                             PdfCosObjectType cosObjectType = cosObject.Type;

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.PdfFunctions
         public static PdfFunction CreateFromCosFunction(PdfCosDictionary cosFunction)
         {
             PdfFunction function = null;
-            switch (cosFunction.DisconnectDrive(PdfNames.FunctionType, -1))
+            switch (cosFunction.GetKeyValueAsInt(PdfNames.FunctionType, -1))
             {
                 case 0:
                     function = new PdfSampleFunction(cosFunction);

@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     // When an entry is not a direct dictionary, it is resolved through its
                     // indirect node.
-                    var cosIndirectFunction = cosArray.SearchNode(i) as PdfCosDictionary;
+                    var cosIndirectFunction = cosArray.GetElement(i) as PdfCosDictionary;
                     if (cosIndirectFunction != null)
-                        cosFunction = cosIndirectFunction.FormatImage();
+                        cosFunction = cosIndirectFunction.AsContainer();
                 }
 
                 if (cosFunction != null)

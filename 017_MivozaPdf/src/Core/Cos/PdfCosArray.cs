@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         #region methods
 
-        internal void SearchReference(bool modified, int saveId)
+        internal void SetModifiedDeep(bool modified, int saveId)
         {
             // Each save pass reaches this array only once, which stops repeated work on shared
             // arrays. lastSaveId starts at 0, so a pass numbered 0 returns at once.
@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.Core.Cos
                 var dictionary = items[index] as PdfCosDictionary;
                 if (dictionary != null)
                 {
-                    dictionary.SearchReference(modified, saveId);
+                    dictionary.SetModifiedDeep(modified, saveId);
                 }
                 else
                 {
                     var array = items[index] as PdfCosArray;
                     if (array != null)
                     {
-                        array.SearchReference(modified, saveId);
+                        array.SetModifiedDeep(modified, saveId);
                     }
                 }
             }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Core.Cos
             return items.IndexOf(obj);
         }
 
-        internal PdfCosObject SearchNode(int index)
+        internal PdfCosObject GetElement(int index)
         {
             if (index < 0 || index >= items.Count)
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public double GetElementAsNumber(int index)
         {
-            var number = SearchNode(index) as PdfCosNumber;
+            var number = GetElement(index) as PdfCosNumber;
             if (number == null)
             {
                 return 0;
@@ -161,9 +161,9 @@ namespace Mivoza.Pdf.Core.Cos
             return number.Value;
         }
 
-        internal int EnableEmulator(int index)
+        internal int GetElementAsInt(int index)
         {
-            var number = SearchNode(index) as PdfCosNumber;
+            var number = GetElement(index) as PdfCosNumber;
             if (number == null)
             {
                 return 0;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public string GetElementAsString(int index)
         {
-            PdfCosObject str = SearchNode(index);
+            PdfCosObject str = GetElement(index);
             if (str != null)
             {
                 return str.ToString();
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Sets index, growing the array with null objects as needed. For example, with Length 2
         /// and index 4, nulls go into 2, 3 and 4, then 4 is replaced.
         /// </summary>
-        internal void OrderActivity(int index, PdfCosObject item, bool option)
+        internal void SetElement(int index, PdfCosObject item, bool option)
         {
             if (item == null)
             {
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
             for (int position = items.Count; position <= index; position++)
             {
-                this.Add(PdfCosNull.OrderTemplate);
+                this.Add(PdfCosNull.Instance);
             }
             this[index] = item;
         }
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// True if this array or any nested dictionary or array is modified. The setter changes
         /// only this array's own flag.
         /// </summary>
-        internal bool SearchPackage
+        internal bool IsModified
         {
             get
             {
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.Core.Cos
                     {
                         if (dictionary.Type == PdfCosObjectType.Dictionary)
                         {
-                            if (dictionary.SearchPackage)
+                            if (dictionary.IsModified)
                             {
-                                return dictionary.SearchPackage;
+                                return dictionary.IsModified;
                             }
                         }
                     }
@@ -239,9 +239,9 @@ namespace Mivoza.Pdf.Core.Cos
                         var array = items[index] as PdfCosArray;
                         if (array != null)
                         {
-                            if (array.SearchPackage)
+                            if (array.IsModified)
                             {
-                                return array.SearchPackage;
+                                return array.IsModified;
                             }
                         }
                     }  
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// The setter rejects index == Length. Use Add or OrderActivity to append.
+        /// The setter rejects index == Length. Use Add or SetElement to append.
         /// </summary>
         public PdfCosObject this[int index]
         {
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Every element must be a PdfCosNumber, or reading Value throws NullReferenceException.
         /// Values are truncated to int.
         /// </summary>
-        internal int[] ShowComponent()
+        internal int[] ToIntArray()
         {
             var intArray = new int[items.Count];
             for (int index = 0; index < intArray.Length; index++)
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Non-number elements stay 0.
         /// </summary>
-        internal double[] ViewPackage()
+        internal double[] ToDoubleArray()
         {
             var numArray = new double[items.Count];
             for (int index = 0; index < numArray.Length; index++)
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Core.Cos
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { dictionary.ExitPane });
+                    TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { dictionary.AssignedNumber });
                     TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R ");
                 }
                 else
@@ -343,15 +343,15 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// Deep copy: each element is copied through its own CleanSelection. The new array starts
+        /// Deep copy: each element is copied through its own DeepCopy. The new array starts
         /// modified.
         /// </summary>
-        internal override PdfCosObject CleanSelection()
+        internal override PdfCosObject DeepCopy()
         {
             var array = new PdfCosArray();
             for (int i = 0; i < this.items.Count; i++)
             {
-                array.Add(this.items[i].CleanSelection());
+                array.Add(this.items[i].DeepCopy());
             }
             return array;
         }
@@ -365,8 +365,8 @@ namespace Mivoza.Pdf.Core.Cos
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    // When ExitPane is 0, OpenVector is printed instead.
-                    builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (dictionary.ExitPane != 0L) ? dictionary.ExitPane : dictionary.OpenVector);
+                    // When AssignedNumber is 0, LoadedNumber is printed instead.
+                    builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0} 0 R ", (dictionary.AssignedNumber != 0L) ? dictionary.AssignedNumber : dictionary.LoadedNumber);
                 }
                 else
                 {

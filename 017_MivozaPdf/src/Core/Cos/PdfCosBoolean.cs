@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Core.Cos
             TokenWriter.CheckDeployment(saveContext.OutputStream, (boolValue) ? "true" : "false");
         }
 
-        internal override PdfCosObject CleanSelection()
+        internal override PdfCosObject DeepCopy()
         {
             // Returns a new object, never one of the shared instances.
             return new PdfCosBoolean(boolValue);

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
     public class PdfCosDictionary : PdfCosObject
     {
         /// <summary>
-        /// Remembers the hash of the last SearchReference pass, so a pass over a graph with cycles
+        /// Remembers the hash of the last SetModifiedDeep pass, so a pass over a graph with cycles
         /// visits each dictionary only once.
         /// </summary>
         private int referenceSearchHash;
@@ -86,45 +86,45 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        internal byte[] CleanConnection( string key, byte[] defaultValue )
+        internal byte[] GetKeyValueAsBytes( string key, byte[] defaultValue )
         {
             PdfCosString pdfCosString = this[key] as PdfCosString;
 
             return pdfCosString != null ? pdfCosString.BinaryValue : defaultValue;
         }
 
-        internal PdfCosArray RemoveTextFile( string key, PdfCosArray defaultValue )
+        internal PdfCosArray GetKeyValueAsArray( string key, PdfCosArray defaultValue )
         {
             PdfCosArray pdfCosArray = this[key] as PdfCosArray;
             return pdfCosArray != null ? pdfCosArray : defaultValue;
         }
 
-        internal PdfCosDictionaryContainer RemoveContext( string key, PdfCosDictionaryContainer defaultValue )
+        internal PdfCosDictionaryContainer GetKeyValueAsContainer( string key, PdfCosDictionaryContainer defaultValue )
         {
             PdfCosDictionaryContainer pdfCosDictionary = this[key] as PdfCosDictionaryContainer;
             return pdfCosDictionary != null ? pdfCosDictionary : defaultValue;
         }
 
-        internal double DisposeAssembly( string key, double defaultValue )
+        internal double GetKeyValueAsDouble( string key, double defaultValue )
         {
             PdfCosNumber pdfCosNumber = this[key] as PdfCosNumber;
             return pdfCosNumber != null ? pdfCosNumber.Value : defaultValue;
         }
 
-        internal int DisconnectDrive( string key, int defaultValue )
+        internal int GetKeyValueAsInt( string key, int defaultValue )
         {
             PdfCosNumber pdfCosNumber = this[key] as PdfCosNumber;
             // Casts the double with truncation toward zero, so 3.9 gives 3 and -3.9 gives -3.
             return pdfCosNumber != null ? (int)pdfCosNumber.Value : defaultValue;
         }
 
-        internal int DisconnectDrive( PdfCosName key, int defaultValue )
+        internal int GetKeyValueAsInt( PdfCosName key, int defaultValue )
         {
             PdfCosNumber pdfCosNumber = this[key] as PdfCosNumber;
             return pdfCosNumber != null ? (int)pdfCosNumber.Value : defaultValue;
         }
 
-        internal string IncreaseConnection( string key, string defaultValue )
+        internal string GetKeyValueAsString( string key, string defaultValue )
         {
             PdfCosObject pdfCosObject = this[key];
             return pdfCosObject != null ? pdfCosObject.ToString() : defaultValue;
@@ -139,13 +139,13 @@ namespace Mivoza.Pdf.Core.Cos
             return pdfCosName != null ? pdfCosName.ToString() : defaultValue;
         }
 
-        internal bool SelectServer( string key, bool defaultValue )
+        internal bool GetKeyValueAsBool( string key, bool defaultValue )
         {
             PdfCosBoolean pdfCosBoolean = this[key] as PdfCosBoolean;
             return pdfCosBoolean != null ? pdfCosBoolean.Value : defaultValue;
         }
 
-        internal void UncheckBitmap( string key )
+        internal void RemoveKey( string key )
         {
             RemoveStub(key);
             PdfCosName pdfKey = PdfNames.GetMatchingName(key);
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Gets the reference to PdfCosDictionary of the PdfCosContainer.
         /// </summary>
         /// <returns>Reference to PdfCosDictionary of the PdfCosContainer.</returns>
-        internal PdfCosDictionaryContainer FormatImage()
+        internal PdfCosDictionaryContainer AsContainer()
         {
             // The new container shares this items dictionary rather than copying it, so later
             // edits through either object show up in both.
@@ -168,13 +168,13 @@ namespace Mivoza.Pdf.Core.Cos
         /// Gets the reference to PdfCosDictionary of the PdfCosStream.
         /// </summary>
         /// <returns>Reference to PdfCosDictionary of the PdfCosStream.</returns>
-        internal PdfCosStream ReplaceActivity()
+        internal PdfCosStream AsStream()
         {
             // The stream also shares the same items dictionary.
             return new PdfCosStream(items);
         }
 
-        internal bool SearchPackage
+        internal bool IsModified
         {
             get
             {
@@ -191,17 +191,17 @@ namespace Mivoza.Pdf.Core.Cos
                     // skipped and only direct children report changes.
                     if (keyValuePair.Value is PdfCosDictionary pdfCosDictionary && pdfCosDictionary.Type == PdfCosObjectType.Dictionary)
                     {
-                        if (!pdfCosDictionary.SearchPackage)
+                        if (!pdfCosDictionary.IsModified)
                         {
                             continue;
                         }
 
-                        return pdfCosDictionary.SearchPackage;
+                        return pdfCosDictionary.IsModified;
                     }
 
-                    if (keyValuePair.Value is PdfCosArray pdfCosArray && pdfCosArray.SearchPackage)
+                    if (keyValuePair.Value is PdfCosArray pdfCosArray && pdfCosArray.IsModified)
                     {
-                        return pdfCosArray.SearchPackage;
+                        return pdfCosArray.IsModified;
                     }
                 }
 
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        internal Dictionary<PdfCosName, PdfCosObject> FormatEditor => items;
+        internal Dictionary<PdfCosName, PdfCosObject> Items => items;
 
         /// <summary>
         /// Gets the number of key-value pairs in the PdfCosDictionary object.
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // A nested container is written as a reference, using its assigned number or
                     // its loaded number when none has been assigned yet, e.g. "/Font 12 0 R".
-                    _ = stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", item.Key, pdfCosContainer.ExitPane == 0 ? pdfCosContainer.OpenVector : pdfCosContainer.ExitPane);
+                    _ = stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", item.Key, pdfCosContainer.AssignedNumber == 0 ? pdfCosContainer.LoadedNumber : pdfCosContainer.AssignedNumber);
 
                     continue;
                 }
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Core.Cos
             return stringBuilder.ToString();
         }
 
-        internal void SearchReference( bool value, int hash )
+        internal void SetModifiedDeep( bool value, int hash )
         {
             // A repeated hash means this node was already visited in this pass, which also stops
             // the recursion on cycles.
@@ -319,13 +319,13 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // Containers derive from PdfCosDictionary, so the flag also reaches the
                     // dictionaries of nested indirect objects.
-                    pdfCosDictionary.SearchReference(value, hash);
+                    pdfCosDictionary.SetModifiedDeep(value, hash);
                     continue;
                 }
 
                 if (keyValuePair.Value is PdfCosArray pdfCosArray)
                 {
-                    pdfCosArray.SearchReference(value, hash);
+                    pdfCosArray.SetModifiedDeep(value, hash);
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Cos
                 this[key] = dictionary[key];
             }
 
-            SearchPackage = false;
+            IsModified = false;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long Number => assignedNumber;
 
-        internal long ExitPane => assignedNumber;
+        internal long AssignedNumber => assignedNumber;
 
         internal long IncreaseConfig
         {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
             set => configValue = value;
         }
 
-        internal long OpenVector
+        internal long LoadedNumber
         {
             get => loadedNumber;
             set => loadedNumber = value;
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Cos
             internal set => originalObjectNumber = value;
         }
 
-        internal virtual long DisposeBuilder( SaveContext saveContext, long objectNumber )
+        internal virtual long SetObjectNumber( SaveContext saveContext, long objectNumber )
         {
             // Numbers are assigned at most once per save context; later calls in the same context
             // return objectNumber unchanged.
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Core.Cos
             return result;
         }
 
-        internal bool DisconnectAspect( int aspect )
+        internal bool IsProcessedInContext( int aspect )
         {
             return processContextID == aspect;
         }
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber( object saveContext, long objectNumber )
         {
-            return DisposeBuilder(saveContext as SaveContext, objectNumber);
+            return SetObjectNumber(saveContext as SaveContext, objectNumber);
         }
 
         /// <inheritdoc />
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             SaveContext resourceSave = saveContext as SaveContext;
 
-            // Also records the context, so a later DisposeBuilder call in the same context keeps
+            // Also records the context, so a later SetObjectNumber call in the same context keeps
             // this number.
             setObjectNumberContextID = resourceSave.SaveId;
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Skips writing an unchanged object that kept its loaded number when UncheckStore is
             // set.
-            if (!SearchPackage && saveContext.IsIncremental && OpenVector == ExitPane)
+            if (!IsModified && saveContext.IsIncremental && LoadedNumber == AssignedNumber)
             {
                 return;
             }

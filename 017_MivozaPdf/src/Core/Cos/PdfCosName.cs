@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Cos
             TokenWriter.CheckDeployment(saveContext.OutputStream, SyntaxHelper.TestPlugin(value, true));
         }
 
-        internal override PdfCosObject CleanSelection()
+        internal override PdfCosObject DeepCopy()
         {
             return new PdfCosName(value);
         }

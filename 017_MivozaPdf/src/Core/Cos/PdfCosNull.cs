@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Cos
             _objectType = PdfCosObjectType.Null;
         }
 
-        internal static PdfCosNull OrderTemplate
+        internal static PdfCosNull Instance
         {
             get
             {

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Returns a new number with the same value, so changing the copy leaves this instance
 		/// unchanged.
 		/// </summary>
-		internal override PdfCosObject CleanSelection()
+		internal override PdfCosObject DeepCopy()
 		{
 			return new PdfCosNumber(_value);
 		}

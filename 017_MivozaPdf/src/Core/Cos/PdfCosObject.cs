@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Base behaviour returns the same instance; subclasses that hold a value return an
 		/// independent copy.
 		/// </summary>
-		internal virtual PdfCosObject CleanSelection()
+		internal virtual PdfCosObject DeepCopy()
 		{
 			return this;
 		}

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Core.Cos
 				// when DecodeParms was missing or shorter.
 				for (int i = 0; i < filter.Length; i++)
 				{
-                    decodeParms.Add(PdfCosNull.OrderTemplate);
+                    decodeParms.Add(PdfCosNull.Instance);
 				}
 
 				for (int i = 0; i < filter.Length; i++)
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", 
-				this.ExitPane, 
+				this.AssignedNumber, 
 				this.IncreaseConfig, 
 				base.ToString()
 				);
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			if (this.SearchPackage || !(saveContext.IsIncremental && !(this.OpenVector != this.ExitPane)))
+			if (this.IsModified || !(saveContext.IsIncremental && !(this.LoadedNumber != this.AssignedNumber)))
 			{
 				// Skips the object if it was already written during this save pass.
 				if (saveContext.SaveId != this.saveContextID)
@@ -284,18 +284,18 @@ namespace Mivoza.Pdf.Core.Cos
 
                 // The data goes through the save context's transform before writing, and Length is
                 // set from the transformed size, not the original size.
-                clonedRawStream = saveContext.SecurityHandler.JoinToolbar(clonedRawStream, (int)this.ExitPane, 0) as PdfStream;
+                clonedRawStream = saveContext.SecurityHandler.JoinToolbar(clonedRawStream, (int)this.AssignedNumber, 0) as PdfStream;
 
                 this["/Length"] = new PdfCosNumber(clonedRawStream.Length);
             }
 
             // Stores the file offset of this object under its number before any byte of it is
             // written.
-            saveContext.XrefOffsets[this.ExitPane] = saveContext.OutputStream.Position;
+            saveContext.XrefOffsets[this.AssignedNumber] = saveContext.OutputStream.Position;
 
-            TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { this.ExitPane });
+            TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { this.AssignedNumber });
             saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
-            AddMemory(saveContext, this.ExitPane);
+            AddMemory(saveContext, this.AssignedNumber);
 
             if (clonedRawStream != null)
             {

@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Cos
 			stream.WriteByte((byte)')');
 		}
 
-		internal override PdfCosObject CleanSelection()
+		internal override PdfCosObject DeepCopy()
 		{
 			// The copy keeps both the text value and the binary value.
 			PdfCosString copy = new PdfCosString(_value);

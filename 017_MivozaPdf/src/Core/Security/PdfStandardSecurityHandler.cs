@@ -856,15 +856,15 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal static PdfStandardSecurityHandler CreateHandler(Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer encryption, byte[] documentID, string password, out byte[] userEntry, out byte[] ownerEntry, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] encryptedPermissions)
 		{
-			string filter = encryption.IncreaseConnection("/Filter", "");
+			string filter = encryption.GetKeyValueAsString("/Filter", "");
 
 			if (filter != "/Standard")
 			{
 				throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("Unknown encryption filter.");
 			}
 
-			int version = encryption.DisconnectDrive("/V", -1);
-			int revision = encryption.DisconnectDrive("/R", -1);
+			int version = encryption.GetKeyValueAsInt("/V", -1);
+			int revision = encryption.GetKeyValueAsInt("/R", -1);
 
 			if (((version == 1 && revision == 2) ||
 				 (version == 1 && revision == 3) ||
@@ -878,26 +878,26 @@ namespace Mivoza.Pdf.Core.Security
 			}
 			
 			// /P is read as a float and then cast to long, so a negative value such as -4 is kept.
-			long permissions = (long)encryption.DisposeAssembly("/P", -1);
-			int length = encryption.DisconnectDrive("/Length", -1);
+			long permissions = (long)encryption.GetKeyValueAsDouble("/P", -1);
+			int length = encryption.GetKeyValueAsInt("/Length", -1);
 
-			userEntry = encryption.CleanConnection("/U", null);
+			userEntry = encryption.GetKeyValueAsBytes("/U", null);
 
 			if (userEntry == null)
 			{
 				throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("/U key is mising.");
 			}
 
-			ownerEntry = encryption.CleanConnection("/O", null);
+			ownerEntry = encryption.GetKeyValueAsBytes("/O", null);
 
 			if (ownerEntry == null)
 			{
 				throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("/O key is missing.");
 			}
 
-			userEncryptionKey = encryption.CleanConnection("/UE", null);
-			ownerEncryptionKey = encryption.CleanConnection("/OE", null);
-			encryptedPermissions = encryption.CleanConnection("/Perms", null);
+			userEncryptionKey = encryption.GetKeyValueAsBytes("/UE", null);
+			ownerEncryptionKey = encryption.GetKeyValueAsBytes("/OE", null);
+			encryptedPermissions = encryption.GetKeyValueAsBytes("/Perms", null);
 		
 			PdfStandardSecurityHandler result = null;
 
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Core.Security
 				(revision == 6 && version == 5) ||
 				(revision == 5 && version == 5))
 			{
-				string streamFilterName = encryption.IncreaseConnection("/StmF", "");
+				string streamFilterName = encryption.GetKeyValueAsString("/StmF", "");
 
 				Mivoza.Pdf.Core.Cos.PdfCosDictionary cryptFilters = encryption[PdfNames.CF] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
 
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.Core.Security
 
 					if (cryptFilter != null)
 					{
-						string cryptFilterMethod = cryptFilter.IncreaseConnection("/CFM", "");
+						string cryptFilterMethod = cryptFilter.GetKeyValueAsString("/CFM", "");
 
 						// AES filters get the AES handler and any other filter gets RC4. Revision
 						// 6 also turns on the stronger hash.
@@ -940,7 +940,7 @@ namespace Mivoza.Pdf.Core.Security
 					throw new Mivoza.Pdf.Core.Exceptions.PdfEncryptionException("Unknown encryption algorithm.");
 				}
 
-				result.EncryptMetadata = encryption.SelectServer("/EncryptMetadata", true);
+				result.EncryptMetadata = encryption.GetKeyValueAsBool("/EncryptMetadata", true);
 
 
 			}

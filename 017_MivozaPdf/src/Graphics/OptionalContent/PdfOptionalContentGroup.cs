@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     {
                         // The state is compared as a name string with its leading slash, so "/ON"
                         // and "/OFF" match exactly and are case-sensitive.
-                        string viewState = cosView.IncreaseConnection("/ViewState", "");
+                        string viewState = cosView.GetKeyValueAsString("/ViewState", "");
                         if (viewState == "/ON")
                             visibilityState = PdfOptionalContentGroupVisibilityState.AlwaysVisible;
                         else if (viewState == "/OFF")
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     PdfCosDictionary cosPrint = usage[PdfNames.Print] as PdfCosDictionary;
                     if (cosPrint != null)
                     {
-                        string ed = cosPrint.IncreaseConnection("/PrintState", "");
+                        string ed = cosPrint.GetKeyValueAsString("/PrintState", "");
                         if (ed == "/ON")
                             printState = PdfOptionalContentGroupPrintState.AlwaysPrint;
                         else if (ed == "/OFF")
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     PdfCosDictionary cosExport = usage[PdfNames.Export] as PdfCosDictionary;
                     if (cosExport != null)
                     {
-                        string ed = cosExport.IncreaseConnection("/ExportState", "");
+                        string ed = cosExport.GetKeyValueAsString("/ExportState", "");
                         if (ed == "/ON")
                             exportState = PdfOptionalContentGroupExportState.AlwaysExport;
                         else if (ed == "/OFF")
