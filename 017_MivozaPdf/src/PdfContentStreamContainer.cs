@@ -165,7 +165,7 @@ namespace Mivoza.Pdf
             {
                 // The value looked up here must be the same one stored below, so that a font used
                 // again maps to its earlier name.
-                if (element.Value == font.ClearBookmark)
+                if (element.Value == font.FontDictionary)
                 {
                     pdfName = element.Key.Value;
                     break;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf
                     pdfName = string.Format("/F{0}", index);
                 }
 
-                fonts[pdfName] = font.ClearBookmark;
+                fonts[pdfName] = font.FontDictionary;
             }    
             
             return pdfName;

@@ -258,7 +258,7 @@ namespace Mivoza.Pdf
             WinAnsiTableEncoding cc = WinAnsiTableEncoding.ReplaceResource;
             for (int i = 0; i < this.Count; i++)
             {
-                this[i].NameObject.Value = cc.ProcessVector(cc.LoadView(this[i].NameObject.Value));
+                this[i].NameObject.Value = cc.GetString(cc.GetBytes(this[i].NameObject.Value));
             }
 
             while (!hasCompleted)

@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (fontContainer != null)
 				{
-					freeTextFont = PdfFont.AllocateMenu(fontContainer);
+					freeTextFont = PdfFont.FromDictionary(fontContainer);
 
 					if (freeTextFont != null)
 					{
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (font != null)
 			{
-				content = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ChangeAction, font.Size);
+				content = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.BaseFontWithoutSubsetTag, font.Size);
 			}
 
 			string color_string = "";
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary fonts = new PdfCosDictionary();
 			dr[PdfNames.Font] = fonts;
 
-			fonts[this.Font.ChangeAction] = this.Font.ClearBookmark;
+			fonts[this.Font.BaseFontWithoutSubsetTag] = this.Font.FontDictionary;
 
 			string fontAndColor = BuildDefaultAppearance(this.Font, this.TextColor);
 			AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontAndColor);
@@ -480,17 +480,17 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					if (isUnicode || !ttfFont.PrintGroup.PrintCommand(contents))
+					if (isUnicode || !ttfFont.Encoding.CanEncode(contents))
 					{						
 						font = ttfFont.CleanSelection();
 					}
 
-					font.JoinToolbar(contents);
+					font.RecordUsedGlyphs(contents);
 				}
 			}
 			else
 			{
-				font.JoinToolbar(contents);
+				font.RecordUsedGlyphs(contents);
 			}
 
 			// The font used for the text must be listed in the stream's own resources under the
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Annotations
 				font2 = new PdfCosDictionary();
 				resources[PdfNames.Font] = font2;
 			}
-			font2[font.ChangeAction] = font.ClearBookmark;
+			font2[font.BaseFontWithoutSubsetTag] = font.FontDictionary;
 
             TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Annotations
                 TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
                 TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 				// Line breaks are trimmed so they are not encoded as glyphs.
-				byte[] textBytes = font.CloseTextFile(lines[i].TrimEnd('\r', '\n'), false);
+				byte[] textBytes = font.EncodeString(lines[i].TrimEnd('\r', '\n'), false);
 				appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
                 TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 

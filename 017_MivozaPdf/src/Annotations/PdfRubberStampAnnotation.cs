@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
             PdfStandardFont textFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
             // The text is drawn into its own form sized to the string at 10 pt. The main stream
             // later scales that form to fill the box.
-            PdfFormXObject textForm = new PdfFormXObject(textFont.GeneratePackage(text), textFont.Size);
+            PdfFormXObject textForm = new PdfFormXObject(textFont.GetTextWidth(text), textFont.Size);
 
             PdfStringAppearanceOptions strAppearOptions = new PdfStringAppearanceOptions();
             strAppearOptions.Font = textFont;

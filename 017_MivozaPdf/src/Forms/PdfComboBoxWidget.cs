@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
                     // This replaces any existing /DR font dictionary, so only the current font
                     // stays in the widget resources.
                     dr[PdfNames.Font] = font;
-                    font[Font.ChangeAction] = Font.ClearBookmark;
+                    font[Font.BaseFontWithoutSubsetTag] = Font.FontDictionary;
 
                     // gets widget default appearance string.
                     string defaultCommand = BuildDefaultAppearance(Font, this.TextColor);
@@ -98,17 +98,17 @@ namespace Mivoza.Pdf.Forms
                             }
 
                             // The substitute is also used when the font cannot encode the string;
-                            // CleanSelection is called first, then JoinToolbar with the item text.
-                            if (characterNotInWinAnsiEncoding || (false == trueTypeFont.PrintGroup.PrintCommand(commandpackage)))
+                            // CleanSelection is called first, then RecordUsedGlyphs with the item text.
+                            if (characterNotInWinAnsiEncoding || (false == trueTypeFont.Encoding.CanEncode(commandpackage)))
                             {
                                 appearanceAppearanceFont = trueTypeFont.CleanSelection();
-                                appearanceAppearanceFont.JoinToolbar(commandpackage);
+                                appearanceAppearanceFont.RecordUsedGlyphs(commandpackage);
                             }
                         }
                     }
                     else
                     {
-                        appearanceAppearanceFont.JoinToolbar(commandpackage);
+                        appearanceAppearanceFont.RecordUsedGlyphs(commandpackage);
                     }
 
                     // set resource.
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
                         resource[PdfNames.Font] = df;
                     }
 
-                    df[appearanceAppearanceFont.ChangeAction] = appearanceAppearanceFont.ClearBookmark;
+                    df[appearanceAppearanceFont.BaseFontWithoutSubsetTag] = appearanceAppearanceFont.FontDictionary;
                     PdfCosArray procSet = new PdfCosArray();
                     procSet.Add(PdfNames.PDF);
                     procSet.Add(PdfNames.Text);
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Forms
                     TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                     // calculate text coordinate.
-                    double sx = height - appearanceAppearanceFont.ExitFunction;
+                    double sx = height - appearanceAppearanceFont.CapHeight;
                     sx = (sx / 2d);
                     if (sx < 0)
                     {
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
                     TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     // draw text.
-                    byte[] textBytes = appearanceAppearanceFont.CloseTextFile(commandpackage, false);
+                    byte[] textBytes = appearanceAppearanceFont.EncodeString(commandpackage, false);
                     appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
                     TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 

@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary resourcesDictionary = FormFieldHelper.BatchBuildTextFile(this.AnnotationDictionary, fontDictionaryName);
                 if (resourcesDictionary != null)
                 {
-                    this.font = PdfFont.AllocateMenu(resourcesDictionary);
+                    this.font = PdfFont.FromDictionary(resourcesDictionary);
                     if (this.font != null)
                     {
                         this.font.Size = fontSize;
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Forms
                 // 12 Tf " for a font named /Helv.
                 fontPart = string.Format(CultureInfo.InvariantCulture,
                            "{0} {1:0.######} Tf ",
-                           font.ChangeAction,
+                           font.BaseFontWithoutSubsetTag,
                            font.Size);
             }
 

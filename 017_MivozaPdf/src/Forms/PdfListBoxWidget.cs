@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Forms
             // The /DR font dictionary is replaced each time, so it holds only the current font.
             PdfCosDictionary defaultFont = new PdfCosDictionary();
             defaultResource[PdfNames.Font] = defaultFont;
-            defaultFont[Font.ChangeAction] = Font.ClearBookmark;
+            defaultFont[Font.BaseFontWithoutSubsetTag] = Font.FontDictionary;
 
             string defaultAppearance = BuildDefaultAppearance(Font, TextColor);
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Forms
                 appearanceResources[PdfNames.Font] = resourceFont;
             }
 
-            resourceFont[Font.ChangeAction] = Font.ClearBookmark;
+            resourceFont[Font.BaseFontWithoutSubsetTag] = Font.FontDictionary;
 
             PdfCosArray procset = new PdfCosArray();
             procset.Add(PdfNames.PDF);
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Forms
                 TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { xpos, ypos });
                 TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                byte[] output = Font.CloseTextFile(ListBoxField.Items[loop].Name, false);
+                byte[] output = Font.EncodeString(ListBoxField.Items[loop].Name, false);
 
                 appearance.Graphics.ContentStream.InternalStream.Write(output, 0, output.Length);
 

@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			var captionFont = appearanceFont ?? Font;
-			captionFont.JoinToolbar(caption);
+			captionFont.RecordUsedGlyphs(caption);
 
 			var resources = yAppearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 			if (resources == null)
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// add only dictionary without font glyphs, it is not embedded into appearance font
-			fonts[captionFont.ChangeAction] = captionFont.ClearBookmark;
+			fonts[captionFont.BaseFontWithoutSubsetTag] = captionFont.FontDictionary;
 
 			var procSets = new PdfCosArray();
 			procSets.Add(PdfNames.PDF);
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Forms
 			TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, fontCommand + "\n");
 
 			// calculate text position
-			var posy = (rectInternalH - Font.ExitFunction) / 2;
+			var posy = (rectInternalH - Font.CapHeight) / 2;
 			// Text taller than the box would give a negative baseline, so it is set to 1.
 			if (posy < 0)
 			{
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// This centred default is used only when Align matches no case below.
-			var posx = (rectInternalW - width[0] - 2 - width[1] - 2 - Font.GeneratePackage(caption)) / 2;
+			var posx = (rectInternalW - width[0] - 2 - width[1] - 2 - Font.GetTextWidth(caption)) / 2;
 
 			switch (Align)
 			{
@@ -284,10 +284,10 @@ namespace Mivoza.Pdf.Forms
 					posx = System.Math.Max(width[0] * 2, 2);
 					break;
 				case Graphics.PdfStringHorizontalAlign.Center:
-					posx = (rectInternalW - Font.GeneratePackage(caption)) / 2;
+					posx = (rectInternalW - Font.GetTextWidth(caption)) / 2;
 					break;
 				case Graphics.PdfStringHorizontalAlign.Right:
-					posx = rectInternalW - width[2] - 2 - Font.GeneratePackage(caption);
+					posx = rectInternalW - width[2] - 2 - Font.GetTextWidth(caption);
 					break;
 				default:
 					break;
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Forms
 				switch (IconLayout)
 				{
 					case PdfPushButtonIconLayout.IconTop:
-						var posyTop = (rectInternalH - Font.ExitFunction - iconSize.Height) / 2;
+						var posyTop = (rectInternalH - Font.CapHeight - iconSize.Height) / 2;
 						yAppearance.Graphics.DrawFormXObject(
 							iconXObject,
 							(yAppearance.Width - iconSize.Width) / 2,
@@ -309,10 +309,10 @@ namespace Mivoza.Pdf.Forms
 						// With the icon on top, the text goes one unit above the icon; for a
 						// 40-unit box, 10-unit text and 16-unit icon, the icon sits at 7 and the
 						// text at 34.
-						posy = posyTop + iconSize.Height + Font.ExitFunction + 1;
+						posy = posyTop + iconSize.Height + Font.CapHeight + 1;
 						break;
 					case PdfPushButtonIconLayout.IconBottom:
-						var posyBottom = (rectInternalH - Font.ExitFunction - iconSize.Height) / 2 + Font.ExitFunction + 1;
+						var posyBottom = (rectInternalH - Font.CapHeight - iconSize.Height) / 2 + Font.CapHeight + 1;
 						yAppearance.Graphics.DrawFormXObject(
 							iconXObject,
 							(yAppearance.Width - iconSize.Width) / 2,
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
 							iconSize.Width,
 							iconSize.Height);
 
-						posy = posyBottom - Font.ExitFunction;
+						posy = posyBottom - Font.CapHeight;
 						break;
 					case PdfPushButtonIconLayout.IconLeft:
 						var y = (rectInternalH - iconSize.Height) / 2;
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Forms
 								{
 									yAppearance.Graphics.DrawFormXObject(
 										iconXObject,
-										posx + Font.GeneratePackage(caption) + 1,
+										posx + Font.GetTextWidth(caption) + 1,
 										yr,
 										iconSize.Width,
 										iconSize.Height);
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Forms
 								posx = posx - iconSize.Width / 2;
 								yAppearance.Graphics.DrawFormXObject(
 									iconXObject,
-									posx + Font.GeneratePackage(caption) + 1,
+									posx + Font.GetTextWidth(caption) + 1,
 									yr,
 									iconSize.Width,
 									iconSize.Height);
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Forms
 								posx = posx - iconSize.Width;
 								yAppearance.Graphics.DrawFormXObject(
 									iconXObject,
-									posx + Font.GeneratePackage(caption) + 1,
+									posx + Font.GetTextWidth(caption) + 1,
 									yr,
 									iconSize.Width,
 									iconSize.Height);
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Forms
 				TokenWriter.BatchBuildTextFile(yAppearance.Graphics.ContentStream.InternalStream, new double[] { posx, posy });
 				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-				var textCommand = captionFont.CloseTextFile(caption, false);
+				var textCommand = captionFont.EncodeString(caption, false);
 				yAppearance.Graphics.ContentStream.InternalStream.Write(textCommand, 0, textCommand.Length);
 
 				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, " Tj\n");

@@ -93,10 +93,10 @@ namespace Mivoza.Pdf.Forms
                 d3 = string.Format(CultureInfo.InvariantCulture, "{0}", StringHelper.ParseDate(signingTime.Value));
             }
 
-            double d0Width = font.GeneratePackage(d0);
-            double d1Width = font.GeneratePackage(d1);
-            double d2Width = font.GeneratePackage(d2);
-            double d3Width = font.GeneratePackage(d3);
+            double d0Width = font.GetTextWidth(d0);
+            double d1Width = font.GetTextWidth(d1);
+            double d2Width = font.GetTextWidth(d2);
+            double d3Width = font.GetTextWidth(d3);
             // The text block is as wide as the widest line plus 2 points of padding; with lines of
             // 120, 80 and 95 points it is 122 wide.
             double n0n2Width = Math.Max(Math.Max(Math.Max(d0Width, d1Width), d2Width), d3Width) + 2;

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
             drDictionary[PdfNames.Font] = fontDictionary;
 
             //  Font/AbbreviatedName.
-            fontDictionary[Font.ChangeAction] = Font.ClearBookmark;
+            fontDictionary[Font.BaseFontWithoutSubsetTag] = Font.FontDictionary;
 
             //  create DA text.
             String da = BuildDefaultAppearance(Font, TextColor);
@@ -179,16 +179,16 @@ namespace Mivoza.Pdf.Forms
                             break;
                         }
                     }
-                    if (requireFontReplace || !trueTypeFont.PrintGroup.PrintCommand(contentText))
+                    if (requireFontReplace || !trueTypeFont.Encoding.CanEncode(contentText))
                     {
                         font = trueTypeFont.CleanSelection();
-                        font.JoinToolbar(contentText);
+                        font.RecordUsedGlyphs(contentText);
                     }
                 }
             }
             else
             {
-                font.JoinToolbar(contentText);
+                font.RecordUsedGlyphs(contentText);
             }
 
             //  create resource dictionary if not exists.
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Forms
 
             // The font used for drawing is registered in the appearance's own resources under its
             // resource name, so the Tf operator in the stream resolves.
-            appearanceFd[font.ChangeAction] = font.ClearBookmark;
+            appearanceFd[font.BaseFontWithoutSubsetTag] = font.FontDictionary;
 
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(PdfNames.PDF);
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         if (contentText != "")
                         {
-                            double contentWidth = font.GeneratePackage(contentText);
+                            double contentWidth = font.GetTextWidth(contentText);
                             // The scale makes the single line fill the width minus 4 points of
                             // padding; 10-point text 200 wide in a 104-point box becomes 5 point.
                             double newSize = ((width - 4) / contentWidth);
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         // It seems that Adobe draws text just below top
                         // edge of PDF widget area. 
-                        leading = height - 1 - font.ExitFunction;
+                        leading = height - 1 - font.CapHeight;
                     }
 
                 }
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Forms
                     lineList.Add(contentText);
                     // A single line is centered vertically, then raised if its descender would
                     // cross the bottom edge.
-                    leading = (height - font.ExitFunction) / 2;
+                    leading = (height - font.CapHeight) / 2;
 
                     // Adjust the initial leading so that no text goes past the bottom of the border.
                     if (font.Metrics != null)
@@ -341,11 +341,11 @@ namespace Mivoza.Pdf.Forms
                                 break;
 
                             case PdfStringHorizontalAlign.Center:
-                                leftMargin = (width - font.GeneratePackage(lineList[i])) / 2;
+                                leftMargin = (width - font.GetTextWidth(lineList[i])) / 2;
                                 break;
 
                             case PdfStringHorizontalAlign.Right:
-                                leftMargin = width - (rect[2] + 2) - font.GeneratePackage(lineList[i]);
+                                leftMargin = width - (rect[2] + 2) - font.GetTextWidth(lineList[i]);
                                 break;
                         }
 
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Forms
                         NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { leftMargin - tmpContentX, leading });
                         NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                        byte[] bytesEx = font.CloseTextFile(lineList[i].TrimEnd(new char[] { '\r', '\n' }), false);
+                        byte[] bytesEx = font.EncodeString(lineList[i].TrimEnd(new char[] { '\r', '\n' }), false);
                         appearance.Graphics.ContentStream.InternalStream.Write(bytesEx, 0, bytesEx.Length);
                         NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < contentText.Length; i++)
                     {
                         String tmp = PdfTextBoxFieldTemplate.Text.Substring(i, 1);
-                        double width0 = font.GeneratePackage(tmp);
+                        double width0 = font.GetTextWidth(tmp);
                         // Each character is centered in its cell, and the move is made relative to
                         // the previous character's position.
                         double jump = (initposition + i) * combWidth + (combWidth - width0) / 2;
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Forms
                         NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { newjump, leading });
                         NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                        byte[] by = font.CloseTextFile(contentText.Substring(i, 1), false);
+                        byte[] by = font.EncodeString(contentText.Substring(i, 1), false);
                         appearance.Graphics.ContentStream.InternalStream.Write(by, 0, by.Length);
                         NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 

@@ -576,9 +576,9 @@ namespace Mivoza.Pdf.Graphics
 			if (ttFont != null)
 			{
 				NullCosObject fontContext;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is NullCosObject)
+				if (font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is NullCosObject)
 				{
-					fontContext = font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as NullCosObject;
+					fontContext = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as NullCosObject;
 					if (fontContext != null)
 					{
 						ttFont.NavigateProject = fontContext.PrintNetwork as TrueTypeFontProgram;
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				// The TrueType font is given the text, which must happen before the text is
 				// encoded below.
-				ttFont.JoinToolbar(s);
+				ttFont.RecordUsedGlyphs(s);
 			}
 
 			int renderMode = (int)font.TextRenderingMode;
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Graphics
 				renderMode = TextLayout.GetTextRenderingMode(pen, brush);
 			}
 
-			byte[] data = font.CloseTextFile(s, font.AllocateTextFile);
+			byte[] data = font.EncodeString(s, font.AllocateTextFile);
 
 			// Moves x and y according to the alignment, so the decorations below start from the
 			// aligned position.
@@ -623,8 +623,8 @@ namespace Mivoza.Pdf.Graphics
 					this.BeginArtifactMarkedContent();
 				}
 
-				double hightCapitalI = font.GeneratePackage("i");
-				double widthM = font.GeneratePackage("m");
+				double hightCapitalI = font.GetTextWidth("i");
+				double widthM = font.GetTextWidth("m");
 				double lineWidth;
 
 				// Decoration thickness is a fraction of the measured width of "i": a tenth when
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					double x1 = x;
 					double y1 = y + lineWidth;
-					double x2 = x1 + font.GeneratePackage(s);
+					double x2 = x1 + font.GetTextWidth(s);
 					double y2 = y + lineWidth;
 					// Each end point is turned about the text origin by the text rotation, so the
 					// line follows rotated text.
@@ -659,15 +659,15 @@ namespace Mivoza.Pdf.Graphics
 				if (font.Strikethrough)
 				{
 					double x1 = x;
-					double x2 = x1 + font.GeneratePackage(s);
+					double x2 = x1 + font.GetTextWidth(s);
 					double y1 = y;
 					double y2 = y;
 					// A zero strikethrough offset means the position is derived from the font:
-					// half of ExitFunction plus the line thickness below the baseline position.
+					// half of CapHeight plus the line thickness below the baseline position.
 					if (font.StrikethroughOffset == 0)
 					{
-						y1 = y1 - font.ExitFunction / 2 + lineWidth;
-						y2 = y2 - font.ExitFunction / 2 + lineWidth;
+						y1 = y1 - font.CapHeight / 2 + lineWidth;
+						y2 = y2 - font.CapHeight / 2 + lineWidth;
 					}
 					else
 					{
@@ -706,15 +706,15 @@ namespace Mivoza.Pdf.Graphics
 			if (ttFont != null)
 			{
 				NullCosObject tempMaterials;
-				if (font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is Mivoza.Pdf.NetStandard.NullCosObject)
+				if (font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] is Mivoza.Pdf.NetStandard.NullCosObject)
 				{
-					tempMaterials = font.ClearBookmark[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as Mivoza.Pdf.NetStandard.NullCosObject;
+					tempMaterials = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as Mivoza.Pdf.NetStandard.NullCosObject;
 					if (tempMaterials != null)
 					{
 						ttFont.NavigateProject = tempMaterials.PrintNetwork as TrueTypeFontProgram;
 					}
 				}
-				ttFont.JoinToolbar(s);
+				ttFont.RecordUsedGlyphs(s);
 			}
 
 			int renderMode = (int)font.TextRenderingMode;
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics
 					//set x position
 					double vectorAxisX = 0;
 
-					double lineWidth = stringAppearanceOptions.Font.GeneratePackage(tempLine);
+					double lineWidth = stringAppearanceOptions.Font.GetTextWidth(tempLine);
 					if (stringLayoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Left)
 					{
 						vectorAxisX = 0;
@@ -793,11 +793,11 @@ namespace Mivoza.Pdf.Graphics
 					// the last line, which are drawn as normal text.
 					if (stringLayoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Justified && isLineFeed == false && i != lines.Count - 1)
 					{
-						wordsData = stringAppearanceOptions.Font.QuotePackage(tempLine, stringLayoutOptions.Width, stringAppearanceOptions.Font.AllocateTextFile);
+						wordsData = stringAppearanceOptions.Font.EncodeJustifiedString(tempLine, stringLayoutOptions.Width, stringAppearanceOptions.Font.AllocateTextFile);
 					}
 					else
 					{
-						wordsData = stringAppearanceOptions.Font.CloseTextFile(tempLine, stringAppearanceOptions.Font.AllocateTextFile);
+						wordsData = stringAppearanceOptions.Font.EncodeString(tempLine, stringAppearanceOptions.Font.AllocateTextFile);
 					}
 
 					Mivoza.Pdf.NetStandard.GraphicsHelper.DisconnectDrive(this.graphicsContentStream.InternalStream, wordsData);
@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.Graphics
 					textDecorationSegments.Add(lineWidth);
 					// The step to the next line is the font's line advance plus the extra line
 					// spacing, negated because it moves downward.
-					previousAxesY = -(stringAppearanceOptions.Font.ReplaceSelection + stringLayoutOptions.LineSpacingAdjustment);
+					previousAxesY = -(stringAppearanceOptions.Font.LineHeight + stringLayoutOptions.LineSpacingAdjustment);
 					previousAxesX = vectorAxisX;
 					accumulatedVectorY = accumulatedVectorY - previousAxesY;
 				}
@@ -830,8 +830,8 @@ namespace Mivoza.Pdf.Graphics
 						this.BeginArtifactMarkedContent();
 					}
 
-					double hightCapitalI = font.GeneratePackage("i");
-					double widthM = font.GeneratePackage("m");
+					double hightCapitalI = font.GetTextWidth("i");
+					double widthM = font.GetTextWidth("m");
 					double lineWidth;
 
 					if (hightCapitalI == widthM)
@@ -844,7 +844,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// Unlike single-line drawing, this pen uses the full thickness, and
-					// strikethrough always uses half of ExitFunction and ignores
+					// strikethrough always uses half of CapHeight and ignores
 					// StrikethroughOffset.
 					PdfPen tempPen = new PdfPen(brush != null ? brush.Color : pen.Color, lineWidth);
 
@@ -865,9 +865,9 @@ namespace Mivoza.Pdf.Graphics
 						if (font.Strikethrough)
 						{
 							double vectorAxisX1 = textDecorationSegments[i];
-							double vectorAxisY1 = textDecorationSegments[i + 1] - font.ExitFunction / 2;
+							double vectorAxisY1 = textDecorationSegments[i + 1] - font.CapHeight / 2;
 							double vectorAxisX2 = vectorAxisX1 + textDecorationSegments[i + 2];
-							double vecotrAxisY2 = textDecorationSegments[i + 1] - font.ExitFunction / 2;
+							double vecotrAxisY2 = textDecorationSegments[i + 1] - font.CapHeight / 2;
 							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX1, vectorAxisY1, stringLayoutOptions.Rotation, out vectorAxisX1, out vectorAxisY1);
 							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX2, vecotrAxisY2, stringLayoutOptions.Rotation, out vectorAxisX2, out vecotrAxisY2);
 							this.DrawLine(tempPen, vectorAxisX1, vectorAxisY1, vectorAxisX2, vecotrAxisY2);

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
-			ClearBookmark = dictionary;
+			FontDictionary = dictionary;
 			// A missing or unlisted /BaseFont matches no branch, so m_fontFace stays at its
 			// default enum value and the metrics of that face are used.
 			string a = dictionary.GetKeyValueAsString("/BaseFont", null);
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 			m_fontFace = fontFace;
 			Underline = false;
 			Strikethrough = false;
-			ClearBookmark = Create();
+			FontDictionary = Create();
 		}
 
 		/// <summary>
@@ -117,19 +117,19 @@ namespace Mivoza.Pdf.Graphics
 			_ => true, 
 		};
 
-		internal override double FormatSolution(char source)
+		internal override double GetCharWidth(char source)
 		{
 			if (m_documentFont == null)
 			{
 				// Only the first encoded byte is looked up, so the width comes from the
 				// single-byte ANSI code of the character.
-				byte[] bytes = WinAnsiTableEncoding.ReplaceResource.LoadView(source.ToString());
+				byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(source.ToString());
 				return StandardFontData.CharacterWidths[(int)m_fontFace][(int)bytes[0]];
 			}
-			return m_documentFont.FormatSolution(source);
+			return m_documentFont.GetCharWidth(source);
 		}
 
-		internal override double ExitFunction
+		internal override double CapHeight
 		{
 			get
 			{
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf.Graphics
 					// height 718 gives 12 * 718 / 1000 = 8.616.
 					return Size * StandardFontData.Heights[(int)m_fontFace] / 1000.0;
 				}
-				return m_documentFont.ExitFunction;
+				return m_documentFont.CapHeight;
 			}
 		}
 
-		internal override double ReplaceSelection
+		internal override double LineHeight
 		{
 			get
 			{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					return Size;
 				}
-				return m_documentFont.ReplaceSelection;
+				return m_documentFont.LineHeight;
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
 				// From here on m_documentFont is set, and every width, height, size, encoding and
 				// metrics member defers to it.
 				m_documentFont = new CjkStandardFont(m_fontFace, Size);
-				pdfCosDictionaryContainer = m_documentFont.ClearBookmark as PdfCosDictionaryContainer;
+				pdfCosDictionaryContainer = m_documentFont.FontDictionary as PdfCosDictionaryContainer;
 				encoding = new TwoByteEncoding();
 			}
 			// Runs after the branch because metrics come from m_documentFont whenever it was
@@ -226,16 +226,16 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override byte[] CloseTextFile(string source, bool useMask)
+		internal override byte[] EncodeString(string source, bool useMask)
 		{
 			if (m_documentFont == null)
 			{
 				// Parentheses and escaping turn the text into a literal string operand for page
 				// content before it is ANSI-encoded.
-				source = "(" + CopyFunction(source) + ")";
-				return WinAnsiTableEncoding.ReplaceResource.LoadView(source);
+				source = "(" + EscapeString(source) + ")";
+				return WinAnsiTableEncoding.ReplaceResource.GetBytes(source);
 			}
-			return m_documentFont.CloseTextFile(source, useMask);
+			return m_documentFont.EncodeString(source, useMask);
 		}
 	}
 }

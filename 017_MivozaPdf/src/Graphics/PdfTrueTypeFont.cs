@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Records the glyphs the text uses, for the embedded subset.
         /// </summary>
-        internal override void JoinToolbar(string value)
+        internal override void RecordUsedGlyphs(string value)
         {
             if (fontProgram != null)
             {

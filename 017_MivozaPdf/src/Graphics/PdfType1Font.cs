@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfType1Font(PdfCosDictionary rootCancel)
         {
-            ClearBookmark = rootCancel;
+            FontDictionary = rootCancel;
             PdfCosArray pdfCosArray = rootCancel[PdfNames.Widths] as PdfCosArray;
             if (pdfCosArray != null)
             {
@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.Graphics
                     parentFont[i] = c[i - firstChar];
                 }
             }
-            encoding = PdfEncoding.ExitFunction(rootCancel[PdfNames.Encoding]);
+            encoding = PdfEncoding.FromCosObject(rootCancel[PdfNames.Encoding]);
             UpdateServer();
         }
 
         private void UpdateServer()
         {
-            PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary pdfCosDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
                 string name = SyntaxHelper.IncreaseDrive(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
@@ -57,12 +57,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double ExitFunction
+        internal override double CapHeight
         {
             get
             {
                 double num = 750;
-                PdfCosDictionary pdfCosDictionary = ClearBookmark[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary pdfCosDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 num = pdfCosDictionary != null ? pdfCosDictionary.GetKeyValueAsDouble("/CapHeight", -1d) : 750;
                 if (num < 0)
                 {
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double ReplaceSelection
+        internal override double LineHeight
         {
             get
             {
@@ -92,24 +92,24 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] CloseTextFile(string rootCancel, bool userDataSet)
+        internal override byte[] EncodeString(string rootCancel, bool userDataSet)
         {
             // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
             if (encoding is TwoByteEncoding)
             {
                 System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-                foreach (byte code in encoding.LoadView(rootCancel))
+                foreach (byte code in encoding.GetBytes(rootCancel))
                     hex.Append(code.ToString("X2"));
-                return WinAnsiTableEncoding.ReplaceResource.LoadView(hex.Append(">").ToString());
+                return WinAnsiTableEncoding.ReplaceResource.GetBytes(hex.Append(">").ToString());
             }
 
-            rootCancel = "(" + CopyFunction(rootCancel) + ")";
-            return encoding.LoadView(rootCancel);
+            rootCancel = "(" + EscapeString(rootCancel) + ")";
+            return encoding.GetBytes(rootCancel);
         }
 
-        internal override double FormatSolution(char rootCancel)
+        internal override double GetCharWidth(char rootCancel)
         {
-            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.LoadView(rootCancel.ToString());
+            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(rootCancel.ToString());
             double num = 0;
             if (parentFont != null && bytes[0] < parentFont.Length)
             {

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal CidType0Font(PdfCosDictionary fontDictionary)
 		{
-			ClearBookmark = fontDictionary;
+			FontDictionary = fontDictionary;
 
 			charWidths = new System.Collections.Generic.Dictionary<int, int>();
 			defaultWidth = 1000;
@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.NetStandard
 			LoadFontInfo();
 		}
 
-		internal override double ExitFunction
+		internal override double CapHeight
 		{
 			get
 			{
 				double capHeight = 750;
 
-				PdfCosArray descendantFonts = ClearBookmark[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				PdfCosDictionary font = descendantFonts[0] as PdfCosDictionary;
 				PdfCosDictionary fontDescriptor = font[PdfNames.FontDescriptor] as PdfCosDictionary;
 				capHeight = fontDescriptor.GetKeyValueAsDouble("/CapHeight", -1);
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override double ReplaceSelection
+		internal override double LineHeight
 		{
 			get
 			{
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfCosDictionary fontDescriptor = null;
 
-			PdfCosArray descendantFonts = ClearBookmark[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 
 			if (descendantFonts != null)
 			{
@@ -161,17 +161,17 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override byte[] CloseTextFile(string text, bool flag)
+		internal override byte[] EncodeString(string text, bool flag)
 		{
 			// The two-byte codes go into a hex string, so no byte of them needs escaping.
 			System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-			foreach (byte code in TwoByteEncoding.ReplaceResource.LoadView(text))
+			foreach (byte code in TwoByteEncoding.ReplaceResource.GetBytes(text))
 				hex.Append(code.ToString("X2"));
 
-			return WinAnsiTableEncoding.ReplaceResource.LoadView(hex.Append(">").ToString());
+			return WinAnsiTableEncoding.ReplaceResource.GetBytes(hex.Append(">").ToString());
 		}
 
-		internal override double FormatSolution(char charCode)
+		internal override double GetCharWidth(char charCode)
 		{
 			int width = defaultWidth;
 

@@ -1147,7 +1147,7 @@ namespace Mivoza.Pdf.NetStandard
             int signatureOffset = SyntaxHelper.ShowPlugin(pathCache, 0, signature);
             if (signatureOffset >= 0)
             {
-                variableSet = WinAnsiTableEncoding.ReplaceResource.ProcessVector(pathCache, signatureOffset + 5, 3);
+                variableSet = WinAnsiTableEncoding.ReplaceResource.GetString(pathCache, signatureOffset + 5, 3);
             }
 
             return signatureOffset >= 0;

@@ -24,19 +24,19 @@ internal class CjkStandardFont : PdfFont
 
         Size = size;
 
-        ClearBookmark = CreateFontDictionary();
+        FontDictionary = CreateFontDictionary();
         
         LoadFontMetrics();
     }
 
     internal CjkStandardFont(PdfCosDictionary fontCosObject) : base()
     {
-        ClearBookmark = fontCosObject;
+        FontDictionary = fontCosObject;
 
         LoadFontMetrics();
     }
 
-    internal override double FormatSolution(char value)
+    internal override double GetCharWidth(char value)
     {
         return DetachProject(value);
     }
@@ -108,7 +108,7 @@ internal class CjkStandardFont : PdfFont
 
     void LoadFontMetrics()
     {
-        PdfCosDictionary descendantFontDictionary = ((((ClearBookmark[PdfNames.DescendantFonts] as PdfCosArray)[0]) as PdfCosDictionary)[PdfNames.FontDescriptor]) as PdfCosDictionary;
+        PdfCosDictionary descendantFontDictionary = ((((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0]) as PdfCosDictionary)[PdfNames.FontDescriptor]) as PdfCosDictionary;
         string name = SyntaxHelper.IncreaseDrive(descendantFontDictionary.GetKeyValueAsString("/FontName", @"/").Substring(1));
 
         PdfCosArray fontBBox = descendantFontDictionary[PdfNames.FontBBox] as PdfCosArray;
@@ -149,7 +149,7 @@ internal class CjkStandardFont : PdfFont
         fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, fontBBox.ToDoubleArray());
     }
 
-    internal override double ExitFunction
+    internal override double CapHeight
     {
         get
         {
@@ -159,7 +159,7 @@ internal class CjkStandardFont : PdfFont
         }
     }
 
-    internal override double ReplaceSelection
+    internal override double LineHeight
     {
         get
         {
@@ -198,7 +198,7 @@ internal class CjkStandardFont : PdfFont
                 break;
             }
 
-            double symbolWidth = FormatSolution(text[index]) * Size / 1000;
+            double symbolWidth = GetCharWidth(text[index]) * Size / 1000;
             if (currentWidth + symbolWidth > width)
             {
                 break;
@@ -243,7 +243,7 @@ internal class CjkStandardFont : PdfFont
         return actualLineLength;
     }
 
-    internal override byte[] CloseTextFile(string value, bool force)
+    internal override byte[] EncodeString(string value, bool force)
     {
         StringBuilder textString = new StringBuilder("<");
         for (int index = 0; index < value.Length; index++)
@@ -253,10 +253,10 @@ internal class CjkStandardFont : PdfFont
         }
         
         StringBuilder stringBuilder = textString.Append(">");
-        return WinAnsiTableEncoding.ReplaceResource.LoadView(textString.ToString());
+        return WinAnsiTableEncoding.ReplaceResource.GetBytes(textString.ToString());
     }
         
-    internal override byte[] QuotePackage(string value, double wordSpacingValue, bool force)
+    internal override byte[] EncodeJustifiedString(string value, double wordSpacingValue, bool force)
     {
         int wordsCount = 0;
         int index;
@@ -271,7 +271,7 @@ internal class CjkStandardFont : PdfFont
         string wordSpaceOperator = "";
         if (wordsCount > 0)
         {
-            double wordSpaceAdjustmentValue = 1000 * (wordSpacingValue - GeneratePackage(value)) / wordsCount / Size;
+            double wordSpaceAdjustmentValue = 1000 * (wordSpacingValue - GetTextWidth(value)) / wordsCount / Size;
             wordSpaceOperator = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", wordSpaceAdjustmentValue);
         }
 
@@ -289,7 +289,7 @@ internal class CjkStandardFont : PdfFont
         
         StringBuilder stringBuilder2 = textString.Append(">");
 
-        return WinAnsiTableEncoding.ReplaceResource.LoadView(textString.ToString());
+        return WinAnsiTableEncoding.ReplaceResource.GetBytes(textString.ToString());
     }
 }
 
@@ -470,7 +470,7 @@ public abstract class PdfFont
         }
     }
 
-    internal PdfEncoding PrintGroup
+    internal PdfEncoding Encoding
     {
         get
         {
@@ -486,7 +486,7 @@ public abstract class PdfFont
         }
     }
     
-    internal PdfCosDictionary ClearBookmark {
+    internal PdfCosDictionary FontDictionary {
         get { return fontDictionary; }
         set { fontDictionary = value; }
     }
@@ -499,11 +499,11 @@ public abstract class PdfFont
         }
     }
 
-    internal string ChangeAction
+    internal string BaseFontWithoutSubsetTag
     {
         get
         {
-            var fontName = SaveWindow;
+            var fontName = BaseFont;
             var label = fontName.IndexOf(@"+");
             if (label >= 0)
             {
@@ -514,7 +514,7 @@ public abstract class PdfFont
         }
     }
 
-    internal string SaveWindow
+    internal string BaseFont
     {
         get
         {
@@ -522,7 +522,7 @@ public abstract class PdfFont
         }
     }
 
-    internal virtual double ExitFunction
+    internal virtual double CapHeight
     {
         get
         {
@@ -530,7 +530,7 @@ public abstract class PdfFont
         }
     }
 
-    internal virtual double ReplaceSelection
+    internal virtual double LineHeight
     {
         get
         {
@@ -546,12 +546,12 @@ public abstract class PdfFont
         }
     }
 
-    internal virtual byte[] CloseTextFile(string value, bool force)
+    internal virtual byte[] EncodeString(string value, bool force)
     {
         throw new NotSupportedException();
     }
 
-    internal virtual byte[] QuotePackage(string value, double wordSpacingValue, bool force)
+    internal virtual byte[] EncodeJustifiedString(string value, double wordSpacingValue, bool force)
     {
         int wordsCount = 0, i;
       
@@ -563,18 +563,18 @@ public abstract class PdfFont
             }
         }
 
-        value = CopyFunction(value);
+        value = EscapeString(value);
 
         double wordSpaceAdjustmentValue = 0;
         if (wordsCount > 0)
         {
-            wordSpaceAdjustmentValue = (1000 * (wordSpacingValue - GeneratePackage(value))) / wordsCount / Size;
+            wordSpaceAdjustmentValue = (1000 * (wordSpacingValue - GetTextWidth(value))) / wordsCount / Size;
             string wordSpaceOperator = string.Format(CultureInfo.InvariantCulture, ")-{0:0.######}( ", wordSpaceAdjustmentValue);
             value = value.Replace(" ", wordSpaceOperator);
         }
             
         value = "(" + value + ")";
-        return Mivoza.Pdf.NetStandard.WinAnsiTableEncoding.ReplaceResource.LoadView(value);
+        return Mivoza.Pdf.NetStandard.WinAnsiTableEncoding.ReplaceResource.GetBytes(value);
     }
 
     /// <summary>
@@ -582,7 +582,7 @@ public abstract class PdfFont
     /// </summary>
     /// <param name="value">String that contains text.</param>
     /// <returns>String with escaped chars.</returns>
-    internal virtual string CopyFunction(string value)
+    internal virtual string EscapeString(string value)
     {
         var sb = new StringBuilder(value);
         
@@ -598,7 +598,7 @@ public abstract class PdfFont
         return sb.ToString();
     }
 
-    internal virtual void JoinToolbar(string value)
+    internal virtual void RecordUsedGlyphs(string value)
     {
     }
 
@@ -662,7 +662,7 @@ public abstract class PdfFont
                 isPartialText = true;
             }
                
-            double lineWidth = GeneratePackage(lineText);
+            double lineWidth = GetTextWidth(lineText);
 
             if (isPartialText && currentWidth + lineWidth > width && !isFirstLine)
             {
@@ -689,7 +689,7 @@ public abstract class PdfFont
                             result = 0;
                             while (result < lineText.Length)
                             {
-                                oneSymbolWidth = GeneratePackage(lineText.Substring(result, 1));
+                                oneSymbolWidth = GetTextWidth(lineText.Substring(result, 1));
                                 if (lineWidthSmall + oneSymbolWidth > width)
                                 {
                                     break;
@@ -799,14 +799,14 @@ public abstract class PdfFont
 
     double strikethroughOffset;
 
-    internal virtual double GeneratePackage(String value)
+    internal virtual double GetTextWidth(String value)
     {
         double textWidth = 0;
         if (value != null)
         {
             for (int index = 0; index < value.Length; index++)
             {
-                textWidth += FormatSolution(value[index]);
+                textWidth += GetCharWidth(value[index]);
             }
         }
 
@@ -822,12 +822,12 @@ public abstract class PdfFont
         return textWidth * Size / 1000 + italicKoeff;
     }
 
-    internal virtual double FormatSolution(Char value)
+    internal virtual double GetCharWidth(Char value)
     {
         throw new NotSupportedException();
     }
 
-    internal static PdfFont AllocateMenu(PdfCosDictionary fontCosObject)
+    internal static PdfFont FromDictionary(PdfCosDictionary fontCosObject)
     {
         PdfFont result = null;
 

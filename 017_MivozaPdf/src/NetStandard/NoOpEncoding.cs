@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Does nothing: differences are dropped, and every lookup gives -1, null or 0. Derived classes
-    /// such as TwoByteEncoding keep ignoring Differences unless they override CloneProject.
+    /// such as TwoByteEncoding keep ignoring Differences unless they override AddDifference.
     /// </summary>
     internal class NoOpEncoding : PdfEncoding
     {
@@ -23,32 +23,32 @@ namespace Mivoza.Pdf.NetStandard
 
         #region methods
 
-        internal override void CloneProject(int code, string text)
+        internal override void AddDifference(int code, string text)
         {
 
         }
 
-        internal override int IncreaseDrive(char ch)
+        internal override int GetCode(char ch)
         {
             return (-1);
         }
 
-        internal override char[] LoadServer(int code)
+        internal override char[] GetChars(int code)
         {
             return null;
         }
 
-        internal override byte[] LoadView(string text)
+        internal override byte[] GetBytes(string text)
         {
             return null;
         }
 
-        internal override int LoadView(string text, byte[] buffer)
+        internal override int GetBytes(string text, byte[] buffer)
         {
             return 0;
         }
 
-        internal override string ProcessVector(byte[] data, int offset, int count)
+        internal override string GetString(byte[] data, int offset, int count)
         {
             return null;
         }

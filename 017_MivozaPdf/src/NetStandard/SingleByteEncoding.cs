@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region methods
 
-        internal override void CloneProject(int code, string text)
+        internal override void AddDifference(int code, string text)
         {
             // code is cast to byte, so 300 acts as 44. Passing one character keeps variableSet the
             // same length. Longer text would shift every later position away from lockInstance.
@@ -41,21 +41,21 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override int IncreaseDrive(char ch)
+        internal override int GetCode(char ch)
         {
             // Gives the first matching position, or -1. With an identity table this is the byte
             // code.
             return variableSet.IndexOf(ch);
         }
 
-        internal override char[] LoadServer(int code)
+        internal override char[] GetChars(int code)
         {
             // A code that matches no byte makes index -1, and indexing then throws.
             var index = Array.IndexOf<byte>(lockInstance, (byte)code);
             return new char[] { variableSet[index] };
         }
 
-        internal override byte[] LoadView(string text)
+        internal override byte[] GetBytes(string text)
         {
             if (text == null)
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
             return viewKey;
         }
 
-        internal override int LoadView(string text, byte[] buffer)
+        internal override int GetBytes(string text, byte[] buffer)
         {
             if (string.IsNullOrEmpty(text))
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
             return num1;
         }
 
-        internal override string ProcessVector(byte[] data, int offset, int count)
+        internal override string GetString(byte[] data, int offset, int count)
         {
             if (data == null)
             {
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True only if every character is in the table. Null text gives true.
         /// </summary>
-        internal override bool PrintCommand(string text)
+        internal override bool CanEncode(string text)
         {
             if (text != null)
             {

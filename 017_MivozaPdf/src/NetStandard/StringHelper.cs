@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
       {
         // When this returns true the text is written as UTF-16BE with a byte order mark; otherwise
         // the other encoder is used.
-        if (PdfEncoding.SortDockingPane(value))
+        if (PdfEncoding.HasCharsOutsideWinAnsi(value))
         {
           // Two bytes per UTF-16 unit plus the FE FF byte order mark.
           buffer = new byte[value.Length * 2 + 2];
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         else
         {
           // Null input gives a null result, not an empty array.
-          buffer = WinAnsiTableEncoding.ReplaceResource.LoadView(value);
+          buffer = WinAnsiTableEncoding.ReplaceResource.GetBytes(value);
         }
       }
 
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
               return Encoding.Unicode.GetString(buffer, offset + 2, length - 2);
             }
           }
-          return WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, offset, length);
+          return WinAnsiTableEncoding.ReplaceResource.GetString(buffer, offset, length);
         }
         else
-          return WinAnsiTableEncoding.ReplaceResource.ProcessVector(buffer, offset, length);
+          return WinAnsiTableEncoding.ReplaceResource.GetString(buffer, offset, length);
       }
       return "";
     }

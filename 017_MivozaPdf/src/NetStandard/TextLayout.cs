@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static void AlignTextPosition(string text, Graphics.PdfFont font, Graphics.PdfStringHorizontalAlign horizontalAlign, Graphics.PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
 		{
-			AlignTextPosition(font.GeneratePackage(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+			AlignTextPosition(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
 		}
 
 		/// <summary>
@@ -56,12 +56,12 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (verticalAlign == Graphics.PdfStringVerticalAlign.Top)
 			{
-				offsetY = font.ExitFunction;
+				offsetY = font.CapHeight;
 			}
 
 			if (verticalAlign == Graphics.PdfStringVerticalAlign.Middle)
 			{
-				offsetY = font.ExitFunction / 2;
+				offsetY = font.CapHeight / 2;
 			}
 
 			if (verticalAlign == Graphics.PdfStringVerticalAlign.Bottom)
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			firstLineY = double.NaN;
 
-			double lineHeight = appearance.Font.ReplaceSelection;
+			double lineHeight = appearance.Font.LineHeight;
 
 			bool isMultiline = layout.Height <= 0;
 
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (layout.VerticalAlign == Graphics.PdfStringVerticalAlign.Top)
 			{
-				firstLineY = appearance.Font.ExitFunction;
+				firstLineY = appearance.Font.CapHeight;
 				double usedHeight = 0;
 
 				for (int i = 0; i < lines.Count; i++)
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.NetStandard
 					// The spacing adjustment is applied only from the third line on, because
 					// lineHeight changes after the line at index 1 has been placed.
 					if (i > 0)
-						lineHeight = appearance.Font.ReplaceSelection + layout.LineSpacingAdjustment;
+						lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
 				}
 			}
 
 			if (layout.VerticalAlign == Graphics.PdfStringVerticalAlign.Middle)
 			{
-				double widthOfLines = appearance.Font.ExitFunction;
+				double widthOfLines = appearance.Font.CapHeight;
 
 				widthOfLines += ((lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
 
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (i == 0)
 					{
-						currentLineHeight = appearance.Font.ExitFunction;
+						currentLineHeight = appearance.Font.CapHeight;
 					}
 					else
 					{
@@ -211,18 +211,18 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (double.IsNaN(firstLineY))
 						{
-							firstLineY = yOffset + appearance.Font.ExitFunction;
+							firstLineY = yOffset + appearance.Font.CapHeight;
 						}
 
 						visibleLines.Add(lines[i]);
 						continue;
 					}
 
-					if (yOffset + lineHeight > appearance.Font.ExitFunction)
+					if (yOffset + lineHeight > appearance.Font.CapHeight)
 					{
 						if (double.IsNaN(firstLineY))
 						{
-							firstLineY = yOffset + appearance.Font.ExitFunction;
+							firstLineY = yOffset + appearance.Font.CapHeight;
 						}
 
 						if (yOffset + currentLineHeight > layout.Height)
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.NetStandard
 					yOffset += currentLineHeight;
 
 					if (i > 0)
-						lineHeight = appearance.Font.ReplaceSelection + layout.LineSpacingAdjustment;
+						lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
 				}
 			}
 
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
 						continue;
 					}
 
-					if (yCoord - appearance.Font.ExitFunction > 0)
+					if (yCoord - appearance.Font.CapHeight > 0)
 					{
 						visibleLines.Insert(0, lines[i]);
 						yCoord -= lineHeight;
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					if (i > 0)
-						lineHeight = appearance.Font.ReplaceSelection + layout.LineSpacingAdjustment;
+						lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
 				}
 			}
 

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		void WriteTag(Stream stream, string tag)
 		{
-			byte[] output = WinAnsiTableEncoding.ReplaceResource.LoadView(tag);
+			byte[] output = WinAnsiTableEncoding.ReplaceResource.GetBytes(tag);
 			stream.Write(output, 0, output.Length);
 		}
 

@@ -41,25 +41,25 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Every character is reported as not found.
         /// </summary>
-        internal override int IncreaseDrive(char ch)
+        internal override int GetCode(char ch)
         {
             return (-1);
         }
 
-        internal override char[] LoadServer(int code)
+        internal override char[] GetChars(int code)
         {
             // The int is cast to char, so only its low 16 bits survive.
             return new char[] { (char)code };
         }
 
-        internal override byte[] LoadView(string text)
+        internal override byte[] GetBytes(string text)
         {
             byte[] result = null;
             if (text != null)
             {
                 // Two bytes per code unit, e.g. "AB" gives 00 41 00 42.
                 result = new byte[text.Length * 2];
-                var count = this.LoadView(text, result);
+                var count = this.GetBytes(text, result);
             }
             return result;
         }
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
         /// The buffer must hold at least 2 * text.Length bytes, or indexing throws
         /// IndexOutOfRangeException. Returns the number of bytes written.
         /// </summary>
-        internal override int LoadView(string text, byte[] buffer)
+        internal override int GetBytes(string text, byte[] buffer)
         {
 
             var result = 0;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal override string ProcessVector(byte[] data, int offset, int count)
+        internal override string GetString(byte[] data, int offset, int count)
         {
             return null;
         }

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
         #region properties
 
         /// <summary>
-        /// One shared instance. Applying differences to it through CloneProject would change it for
+        /// One shared instance. Applying differences to it through AddDifference would change it for
         /// every caller.
         /// </summary>
         private static WinAnsiTableEncoding instance = new WinAnsiTableEncoding();

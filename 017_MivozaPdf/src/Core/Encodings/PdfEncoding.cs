@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
         #region methods       
 
-        internal virtual void CloneProject(int code, string text)
+        internal virtual void AddDifference(int code, string text)
         {
         }
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// table. Each call returns a new instance, so differences applied later change only that
         /// one object.
         /// </summary>
-        internal static PdfEncoding FormatSolution(string name)
+        internal static PdfEncoding FromName(string name)
         {
             PdfEncoding encoding = new WinAnsiTableEncoding();
             switch (name)
@@ -62,13 +62,13 @@ namespace Mivoza.Pdf.Core.Encodings
         /// Accepts either a name or a dictionary with optional BaseEncoding and Differences. Any
         /// other object, including null, gives the Windows table.
         /// </summary>
-        internal static PdfEncoding ExitFunction(PdfCosObject encodingObject)
+        internal static PdfEncoding FromCosObject(PdfCosObject encodingObject)
         {
             PdfEncoding encoding = new WinAnsiTableEncoding();
             var encodingName = encodingObject as PdfCosName;
             if (encodingName != null)
             {
-                encoding = PdfEncoding.FormatSolution(encodingName.Value);
+                encoding = PdfEncoding.FromName(encodingName.Value);
             }
             else
             {
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Core.Encodings
                     encodingName = dictionary[PdfNames.BaseEncoding] as PdfCosName;
                     if (encodingName != null)
                     {
-                        encoding = PdfEncoding.FormatSolution(encodingName.Value);
+                        encoding = PdfEncoding.FromName(encodingName.Value);
                     }
                     // A number sets the current code, and each name is assigned to it and then
                     // moves it up by one. For example, [32 /space /exclam 65 /A] maps 32, 33 and
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Core.Encodings
                                     // Unknown glyph names give 0, so '\0' is assigned. The cast to
                                     // char keeps only the low 16 bits.
                                     var glypthChar = (char)PdfAdobeGlyphList.LookupGlyphCode(glypthName.Value.Substring(1));                                   
-                                    encoding.CloneProject(startCode, glypthChar.ToString());
+                                    encoding.AddDifference(startCode, glypthChar.ToString());
                                 }
                                 startCode++;
                             }
@@ -116,22 +116,22 @@ namespace Mivoza.Pdf.Core.Encodings
             return encoding;
         }
 
-        internal virtual int IncreaseDrive(char ch)
+        internal virtual int GetCode(char ch)
         {
             return (-1);
         }
 
-        internal virtual char[] LoadServer(int code)
+        internal virtual char[] GetChars(int code)
         {
             return null;
         }
 
-        internal virtual byte[] LoadView(string text)
+        internal virtual byte[] GetBytes(string text)
         {
             return null;
         }
 
-        internal virtual int LoadView(string text, byte[] buffer)
+        internal virtual int GetBytes(string text, byte[] buffer)
         {
             return 0;
         }
@@ -139,16 +139,16 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// Null data gives null; otherwise the whole array is decoded.
         /// </summary>
-        internal string ProcessVector(byte[] data)
+        internal string GetString(byte[] data)
         {
             if (data == null)
             {
                 return null;
             }
-            return this.ProcessVector(data, 0, data.Length);
+            return this.GetString(data, 0, data.Length);
         }
 
-        internal virtual string ProcessVector(byte[] data, int offset, int count)
+        internal virtual string GetString(byte[] data, int offset, int count)
         {
             return null;
         }
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// By default any text is accepted.
         /// </summary>
-        internal virtual bool PrintCommand(string text)
+        internal virtual bool CanEncode(string text)
         {
             return true;
         }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Core.Encodings
         /// True when some character of text has no place in the Windows table. Null and empty text
         /// give false.
         /// </summary>
-        internal static bool SortDockingPane(string text)
+        internal static bool HasCharsOutsideWinAnsi(string text)
         {
             if (text == null)
             {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Core.Encodings
             var requests = text.Length;
             while (index < requests)
             {
-                if (encoding.IncreaseDrive(text[index]) == (-1))
+                if (encoding.GetCode(text[index]) == (-1))
                 {
                     return true;
                 }

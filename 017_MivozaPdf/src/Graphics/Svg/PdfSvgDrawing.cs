@@ -1453,7 +1453,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				PdfPen activePath2 = null;
 				PdfBrush nextPath2 = null;
-                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle(outputCount, variableSet, pdfFont.GeneratePackage( userDataSet.Content ), font_size ), out activePath2, out nextPath2);
+                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle(outputCount, variableSet, pdfFont.GetTextWidth( userDataSet.Content ), font_size ), out activePath2, out nextPath2);
 				PdfStringLayoutOptions pdfStringLayoutOptions = new PdfStringLayoutOptions();
 				pdfStringLayoutOptions.X = outputCount;
 				pdfStringLayoutOptions.Y = variableSet;
@@ -1466,7 +1466,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// A trailing space is added to the text, and the same padded text is measured for
 				// the advance, so the next run starts after a gap.
 				rootCancel.DrawString( userDataSet.Content + " ", pdfStringAppearanceOptions, pdfStringLayoutOptions );
-				double num = pdfFont.GeneratePackage( userDataSet.Content + " " );
+				double num = pdfFont.GetTextWidth( userDataSet.Content + " " );
                 pdfSize.Width = click + num;
 				pdfSize.Height = y;
 				pdfFont.Size = size;
