@@ -10,30 +10,30 @@ namespace Mivoza.Pdf.Graphics
     ///</summary>
     public class PdfType1Font : PdfFont
     {
-        private double[] parentFont;
+        private double[] widths;
 
-        internal PdfType1Font(PdfCosDictionary rootCancel)
+        internal PdfType1Font(PdfCosDictionary dictionary)
         {
-            FontDictionary = rootCancel;
-            PdfCosArray pdfCosArray = rootCancel[PdfNames.Widths] as PdfCosArray;
+            FontDictionary = dictionary;
+            PdfCosArray pdfCosArray = dictionary[PdfNames.Widths] as PdfCosArray;
             if (pdfCosArray != null)
             {
                 double[] c = pdfCosArray.ToDoubleArray();
-                int firstChar = rootCancel.GetKeyValueAsInt("/FirstChar", 0);
-                int lastChar = rootCancel.GetKeyValueAsInt("/LastChar", 0xff);
-                parentFont = new double[256];
+                int firstChar = dictionary.GetKeyValueAsInt("/FirstChar", 0);
+                int lastChar = dictionary.GetKeyValueAsInt("/LastChar", 0xff);
+                widths = new double[256];
                 int start = firstChar < 0 ? 0 : firstChar;
-                int end = lastChar < parentFont.Length ? lastChar : parentFont.Length - 1;
+                int end = lastChar < widths.Length ? lastChar : widths.Length - 1;
                 for (int i = start; i <= end && (long) i - firstChar < c.Length; i++)
                 {
-                    parentFont[i] = c[i - firstChar];
+                    widths[i] = c[i - firstChar];
                 }
             }
-            encoding = PdfEncoding.FromCosObject(rootCancel[PdfNames.Encoding]);
-            UpdateServer();
+            encoding = PdfEncoding.FromCosObject(dictionary[PdfNames.Encoding]);
+            LoadMetrics();
         }
 
-        private void UpdateServer()
+        private void LoadMetrics()
         {
             PdfCosDictionary pdfCosDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (pdfCosDictionary != null)
@@ -92,28 +92,28 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] EncodeString(string rootCancel, bool userDataSet)
+        internal override byte[] EncodeString(string text, bool force)
         {
             // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
             if (encoding is TwoByteEncoding)
             {
                 System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-                foreach (byte code in encoding.GetBytes(rootCancel))
+                foreach (byte code in encoding.GetBytes(text))
                     hex.Append(code.ToString("X2"));
                 return WinAnsiTableEncoding.ReplaceResource.GetBytes(hex.Append(">").ToString());
             }
 
-            rootCancel = "(" + EscapeString(rootCancel) + ")";
-            return encoding.GetBytes(rootCancel);
+            text = "(" + EscapeString(text) + ")";
+            return encoding.GetBytes(text);
         }
 
-        internal override double GetCharWidth(char rootCancel)
+        internal override double GetCharWidth(char character)
         {
-            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(rootCancel.ToString());
+            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(character.ToString());
             double num = 0;
-            if (parentFont != null && bytes[0] < parentFont.Length)
+            if (widths != null && bytes[0] < widths.Length)
             {
-                num = parentFont[bytes[0]];
+                num = widths[bytes[0]];
             }
             return num;
         }
