@@ -23,7 +23,7 @@ namespace Mivoza.Pdf
             this.pdfFile = new PdfFile();
         }
 
-        internal PdfFile RebuildFile
+        internal PdfFile PdfFile
         {
             get
             {
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf
         /// </summary>
         public virtual void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
         {
-            this.pdfFile.ReplaceSelection(stream, this.id, securityHandler, enableObjectCompression);
+            this.pdfFile.WriteFull(stream, this.id, securityHandler, enableObjectCompression);
         }
     }
 }

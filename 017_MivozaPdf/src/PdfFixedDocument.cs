@@ -154,7 +154,7 @@ namespace Mivoza.Pdf
             for (int i = 0; i < otherFile.PageCount; i++)
             {
                 p[0] = i;
-                page = otherFile.LoadView(p, true)[0];
+                page = otherFile.ExtractPages(p, true)[0];
 
                 Pages.Insert(pageIndex + i, page);
             }
@@ -239,9 +239,9 @@ namespace Mivoza.Pdf
             // properties; otherwise the other file's layer tree is dropped.
             if (propStoreAvailable != null)
             {
-                if (otherFile.OpenRegistry.FormatServer != null)
+                if (otherFile.Reader.FormatServer != null)
                 {
-                    PdfCosDictionary ocDict = otherFile.OpenRegistry.FormatServer[PdfNames.D] as PdfCosDictionary;
+                    PdfCosDictionary ocDict = otherFile.Reader.FormatServer[PdfNames.D] as PdfCosDictionary;
 
                     if (ocDict != null)
                     {
@@ -571,12 +571,12 @@ namespace Mivoza.Pdf
 
                 if (this.propStoreAvailable != null)
                 {
-                    pdfFile.PrintCommand[PdfNames.OCProperties] = this.propStoreAvailable.CosOCPropertiesDictionary;
+                    pdfFile.Catalog[PdfNames.OCProperties] = this.propStoreAvailable.CosOCPropertiesDictionary;
 
                     return;
                 }
 
-                pdfFile.PrintCommand[PdfNames.OCProperties] = null;
+                pdfFile.Catalog[PdfNames.OCProperties] = null;
             }
         }
 
@@ -646,12 +646,12 @@ namespace Mivoza.Pdf
             {
                 if (this.valuesAvailable.Count > 0)
                 {
-                    PdfCosDictionary nameDict = pdfFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+                    PdfCosDictionary nameDict = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                     if (nameDict == null)
                     {
                         nameDict = new PdfCosDictionary();
-                        pdfFile.PrintCommand[PdfNames.Names] = nameDict;
+                        pdfFile.Catalog[PdfNames.Names] = nameDict;
                     }
 
                     PdfCosDictionary jsDict = nameDict[PdfNames.JavaScript] as PdfCosDictionary;
@@ -677,12 +677,12 @@ namespace Mivoza.Pdf
             {
                 if (this.currentWindow.Count > 0)
                 {
-                    PdfCosDictionary nameDict = pdfFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+                    PdfCosDictionary nameDict = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                     if (nameDict == null)
                     {
                         nameDict = new PdfCosDictionary();
-                        pdfFile.PrintCommand[PdfNames.Names] = nameDict;
+                        pdfFile.Catalog[PdfNames.Names] = nameDict;
                     }
 
                     PdfCosDictionary nameTreeDict = nameDict[PdfNames.Dests] as PdfCosDictionary;
@@ -710,12 +710,12 @@ namespace Mivoza.Pdf
             {
                 if (this.messageMap.Count > 0)
                 {
-                    PdfCosDictionary nameDict = RebuildFile.PrintCommand[PdfNames.Names] as PdfCosDictionary;
+                    PdfCosDictionary nameDict = PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
                     if (nameDict == null)
                     {
                         nameDict = new PdfCosDictionary();
-                        RebuildFile.PrintCommand[PdfNames.Names] = nameDict;
+                        PdfFile.Catalog[PdfNames.Names] = nameDict;
                     }
 
                     PdfCosDictionary nameTreeDict = nameDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf
 
         private void ShowComponent()
         {
-            PdfCosDictionary oulinesDict = pdfFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary oulinesDict = pdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (oulinesDict != null)
             {
@@ -746,16 +746,16 @@ namespace Mivoza.Pdf
                 // added; the catalog flag is restored so this cleanup does not count as an edit.
                 if (oulinesDict["/Source:MIVOZA.Pdf"] != null)
                 {
-                    bool modStatus = pdfFile.PrintCommand.IsModified;
+                    bool modStatus = pdfFile.Catalog.IsModified;
 
                     if (this.Outline.Count == 0)
                     {
-                        pdfFile.PrintCommand[PdfNames.Outlines] = null;
+                        pdfFile.Catalog[PdfNames.Outlines] = null;
                     }
 
                     oulinesDict["/Source:MIVOZA.Pdf"] = null;
 
-                    pdfFile.PrintCommand.IsModified = modStatus;
+                    pdfFile.Catalog.IsModified = modStatus;
                 }
             }
         }
@@ -766,11 +766,11 @@ namespace Mivoza.Pdf
             // as it was.
             if (this.activeReason.Count == 0)
             {
-                bool modStatus = pdfFile.PrintCommand.IsModified;
+                bool modStatus = pdfFile.Catalog.IsModified;
 
-                RebuildFile.PrintCommand[PdfNames.PageLabels] = null;
+                PdfFile.Catalog[PdfNames.PageLabels] = null;
 
-                pdfFile.PrintCommand.IsModified = modStatus;
+                pdfFile.Catalog.IsModified = modStatus;
             }
         }
 
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void RemoveStub()
         {
-            bool modStatus = pdfFile.PrintCommand.IsModified;
+            bool modStatus = pdfFile.Catalog.IsModified;
 
             if (this.propStoreAvailable != null)
             {
@@ -896,9 +896,9 @@ namespace Mivoza.Pdf
                 }
             }
 
-            pdfFile.PrintCommand[PdfNames.OCProperties] = null;
+            pdfFile.Catalog[PdfNames.OCProperties] = null;
 
-            pdfFile.PrintCommand.IsModified = modStatus;
+            pdfFile.Catalog.IsModified = modStatus;
         }
 
         /// <summary>
@@ -945,20 +945,20 @@ namespace Mivoza.Pdf
             // tied to this file.
             if (securityHandler != null)
             {
-                securityHandler.BuildPane = id;
-                securityHandler.ClearBookmark();
+                securityHandler.DocumentId = id;
+                securityHandler.InitializeKeys();
             }
 
             if (this.userDataSet == null)
             {
-                pdfFile.ReplaceSelection(stream, id, securityHandler, enableObjectCompression);
+                pdfFile.WriteFull(stream, id, securityHandler, enableObjectCompression);
             }
             else
             {
                 // With features supplied at open, the file is written through a different path
                 // that takes the count gathered at open; otherwise it is fully rewritten with
                 // optional object compression.
-                pdfFile.GeneratePackage(stream, id, securityHandler, this.outputCount);
+                pdfFile.WriteIncremental(stream, id, securityHandler, this.outputCount);
             }
 
             // Signatures are finalized only after the whole file is on the stream, because their
@@ -1121,7 +1121,7 @@ namespace Mivoza.Pdf
 
             // Perms is always removed, since permission entries from the opened file do not hold
             // once it is edited.
-            file.PrintCommand[PdfNames.Perms] = null;
+            file.Catalog[PdfNames.Perms] = null;
 
             if (f.EnablePages == true)
             {
@@ -1142,7 +1142,7 @@ namespace Mivoza.Pdf
             {
                 if (f.EnableDocumentFormFields == true)
                 {
-                    this.IncreaseConnection(file.PrintCommand);
+                    this.IncreaseConnection(file.Catalog);
                 }
             }
 
@@ -1175,7 +1175,7 @@ namespace Mivoza.Pdf
             this.CopyConnection();
             UncheckBitmap();
 
-            PdfCosDictionary documentSecurityStoreDict = pdfFile.PrintCommand[PdfNames.DSS] as PdfCosDictionary;
+            PdfCosDictionary documentSecurityStoreDict = pdfFile.Catalog[PdfNames.DSS] as PdfCosDictionary;
 
             if (documentSecurityStoreDict != null)
             {
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf
             }
 
             // Loading clears the catalog's modified flag, so only later edits mark it changed.
-            pdfFile.PrintCommand.IsModified = false;
+            pdfFile.Catalog.IsModified = false;
 
             this.outputCount = 1;
 
@@ -1191,20 +1191,20 @@ namespace Mivoza.Pdf
             // or default-opened document keeps 1.
             if (this.userDataSet != null)
             {
-                this.outputCount = pdfFile.OpenRegistry.ShowComponent;
+                this.outputCount = pdfFile.Reader.ShowComponent;
             }
 
             // This snapshot keeps the loaded objects as they were at open time, one slot per
             // registry entry; empty entries stay null.
-            if (pdfFile.OpenRegistry != null)
+            if (pdfFile.Reader != null)
             {
-                this.variableSet = new PdfCosObject[pdfFile.OpenRegistry.SearchNode.Length];
+                this.variableSet = new PdfCosObject[pdfFile.Reader.SearchNode.Length];
 
                 for (int i = 0; i < this.variableSet.Length; i++)
                 {
-                    if (pdfFile.OpenRegistry.SearchNode[i] != null)
+                    if (pdfFile.Reader.SearchNode[i] != null)
                     {
-                        this.variableSet[i] = pdfFile.OpenRegistry.SearchNode[i].StreamReference;
+                        this.variableSet[i] = pdfFile.Reader.SearchNode[i].StreamReference;
                     }
                 }
             }
@@ -1212,7 +1212,7 @@ namespace Mivoza.Pdf
 
         private void RemoveContext()
         {
-            PdfCosDictionary extensionDict = RebuildFile.PrintCommand[PdfNames.Extensions] as PdfCosDictionary;
+            PdfCosDictionary extensionDict = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
             if (extensionDict != null)
             {
@@ -1304,7 +1304,7 @@ namespace Mivoza.Pdf
             this.generatorPosition = new PdfOutlineItemCollection(null);
             this.generatorPosition.Document = this;
 
-            PdfCosDictionary outlineDict = RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outlineDict = PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
             if (outlineDict != null)
             {
@@ -1328,7 +1328,7 @@ namespace Mivoza.Pdf
 
                 outlineDict.IsModified = false;
 
-                RebuildFile.PrintCommand[PdfNames.Outlines] = outlineDict;
+                PdfFile.Catalog[PdfNames.Outlines] = outlineDict;
             }
         }
 
@@ -1452,14 +1452,14 @@ namespace Mivoza.Pdf
 
         private void SelectServer()
         {
-            PdfCosDictionary openActionDict = RebuildFile.PrintCommand[PdfNames.OpenAction] as PdfCosDictionary;
+            PdfCosDictionary openActionDict = PdfFile.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
 
             if (openActionDict != null)
             {
                 this.pathCache = PdfAction.CreateAction(openActionDict);
             }
 
-            PdfCosDictionary addDict = RebuildFile.PrintCommand[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary addDict = PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
 
             if (addDict != null)
             {
@@ -1502,19 +1502,19 @@ namespace Mivoza.Pdf
 
         private void UncheckBitmap()
         {
-            if (RebuildFile.ReplaceResource != null)
+            if (PdfFile.Info != null)
             {
-                this.parentPath = new PdfDocumentInformation(RebuildFile.ReplaceResource);
+                this.parentPath = new PdfDocumentInformation(PdfFile.Info);
             }
 
-            PdfCosDictionary viewerPreferencesDict = RebuildFile.PrintCommand[PdfNames.ViewerPreferences] as PdfCosDictionary;
+            PdfCosDictionary viewerPreferencesDict = PdfFile.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
 
             if (viewerPreferencesDict != null)
             {
                 this.currentLine = new PdfViewerPreferences(viewerPreferencesDict);
             }
 
-            PdfCosStream metadataStream = RebuildFile.PrintCommand[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = PdfFile.Catalog[PdfNames.Metadata] as PdfCosStream;
 
             if (metadataStream != null)
             {
@@ -1524,12 +1524,12 @@ namespace Mivoza.Pdf
 
         private void FormatImage()
         {
-            this.valuesAvailable = new PdfJavaScriptBlockCollection(pdfFile.PrintCommand);
+            this.valuesAvailable = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
         }
 
         private void ReplaceActivity()
         {
-            this.currentWindow = new PdfNamedDestinationCollection(pdfFile.PrintCommand, false);
+            this.currentWindow = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 
             for (int i = 0; i < this.currentWindow.Count; i++)
             {
@@ -1543,7 +1543,7 @@ namespace Mivoza.Pdf
                     {
                         // A named destination's page is found by its object number in the file's
                         // page registry; a negative index leaves it unbound.
-                        int idx = pdfFile.OpenRegistry.AddMemory(cancelCosDocument.LoadedNumber);
+                        int idx = pdfFile.Reader.AddMemory(cancelCosDocument.LoadedNumber);
 
                         if (idx >= 0)
                         {
@@ -1558,17 +1558,17 @@ namespace Mivoza.Pdf
         {
             // An empty AF array is placed in the catalog when attachments are loaded and the
             // file has no AF yet.
-            if (pdfFile.PrintCommand["/AF"] == null)
+            if (pdfFile.Catalog["/AF"] == null)
             {
-                pdfFile.PrintCommand["/AF"] = new PdfCosArray();
+                pdfFile.Catalog["/AF"] = new PdfCosArray();
             }
 
-            this.messageMap = new PdfDocumentFileAttachmentCollection(pdfFile.PrintCommand);
+            this.messageMap = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
         }
 
         private void AddMemory()
         {
-            PdfCosArray outputIntentsDictArray = RebuildFile.PrintCommand[PdfNames.OutputIntents] as PdfCosArray;
+            PdfCosArray outputIntentsDictArray = PdfFile.Catalog[PdfNames.OutputIntents] as PdfCosArray;
 
             if (outputIntentsDictArray != null)
             {
@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf
 
         private void CopyConnection()
         {
-            PdfCosDictionary optionalContentPropertiesDict = pdfFile.PrintCommand[PdfNames.OCProperties] as PdfCosDictionary;
+            PdfCosDictionary optionalContentPropertiesDict = pdfFile.Catalog[PdfNames.OCProperties] as PdfCosDictionary;
 
             if (optionalContentPropertiesDict != null)
             {
@@ -1625,7 +1625,7 @@ namespace Mivoza.Pdf
 
         private void OpenVector()
         {
-            this.activeReason = new PdfPageLabelingRangeCollection(pdfFile.PrintCommand);
+            this.activeReason = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
         }
 
         #endregion

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf
             // than at an outline item.
             if (parent == null)
             {
-                PdfCosDictionary outlinesDictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                PdfCosDictionary outlinesDictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
                 if (outlinesDictionary != null)
 
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf
 
             else
 
-                dictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                dictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
 
 
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf
 
             else
 
-                dictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                dictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
 
 
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf
 
             else
 
-                dictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                dictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
 
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf
 
                 else
 
-                    pdfCosDictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                    pdfCosDictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
 
 
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf
 
                 else
 
-                    pdfCosDictionary = document.RebuildFile.PrintCommand[PdfNames.Outlines] as PdfCosDictionary;
+                    pdfCosDictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
 
 

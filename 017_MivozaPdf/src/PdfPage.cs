@@ -361,7 +361,7 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference annotsReference = ContentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 				if (annotsReference != null)
 				{
-					annots = this.document.RebuildFile.OpenRegistry.SelectServer(annotsReference, this.document.RebuildFile.OpenRegistry.RebuildFile, true) as PdfCosArray;
+					annots = this.document.PdfFile.Reader.SelectServer(annotsReference, this.document.PdfFile.Reader.RebuildFile, true) as PdfCosArray;
 				}
 			}
 
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf
 					PdfCosIndirectReference annotationReference = annots[i] as PdfCosIndirectReference;
 					if (annotationReference != null)
 					{
-						annotationDictionary = this.document.RebuildFile.OpenRegistry.SelectServer(annotationReference, this.document.RebuildFile.OpenRegistry.RebuildFile, true) as PdfCosDictionary;
+						annotationDictionary = this.document.PdfFile.Reader.SelectServer(annotationReference, this.document.PdfFile.Reader.RebuildFile, true) as PdfCosDictionary;
 					}
 				}
 

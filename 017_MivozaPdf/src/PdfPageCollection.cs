@@ -25,7 +25,7 @@ namespace Mivoza.Pdf
 		internal PdfPageCollection(PdfFixedDocument document, bool streamParsingEnabled, bool countRefreshEnabled, bool byteStreamProcessing)
 		{
 			this.document = document;
-			this.pageTreeRootDictionary = document.RebuildFile.PrintCommand[PdfNames.Pages] as PdfCosDictionaryContainer;
+			this.pageTreeRootDictionary = document.PdfFile.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
 			int count = this.pageTreeRootDictionary.GetKeyValueAsInt("/Count", 0);
 
@@ -42,14 +42,14 @@ namespace Mivoza.Pdf
 
 			// The flattened page tree, when present, overrides the root's Count; without it the
 			// loop below would read a null page tree if Count is above zero.
-			if (document.RebuildFile.OpenRegistry != null)
+			if (document.PdfFile.Reader != null)
 			{
-				count = document.RebuildFile.OpenRegistry.EnableEmulator.Count;
+				count = document.PdfFile.Reader.EnableEmulator.Count;
 			}
 
 			for (int i = 0; i < count; i++)
 			{
-				PdfPage page = new PdfPage(document.RebuildFile.OpenRegistry.EnableEmulator[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
+				PdfPage page = new PdfPage(document.PdfFile.Reader.EnableEmulator[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
 				page.Document = document;
 				page.ContentStreamContainer.IsModified = false;
 				// The base insert is used so the page tree is not rewritten for pages it already

@@ -83,12 +83,12 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// The document catalog.
         /// </summary>
-        internal CatalogDictionary PrintCommand => catalog;
+        internal CatalogDictionary Catalog => catalog;
 
         /// <summary>
         /// The document information dictionary, or null.
         /// </summary>
-        internal PdfCosDictionaryContainer ReplaceResource => info;
+        internal PdfCosDictionaryContainer Info => info;
 
         /// <summary>
         /// The security handler that decrypted the file (the pass-through handler for plain files), or null for a new file.
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// The cross-reference reader of an opened file, or null for a new file.
         /// </summary>
-        internal DocumentReader OpenRegistry => reader;
+        internal DocumentReader Reader => reader;
 
         /// <summary>
         /// Number of pages.
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Builds detached copies of the given pages (0-based), ready to be inserted in another document.
         /// </summary>
-        internal PdfPage[] LoadView(int[] pageNumbers, bool copy)
+        internal PdfPage[] ExtractPages(int[] pageNumbers, bool copy)
         {
             PdfCosDictionary[] dictionaries = reader.AllocateMenu(pageNumbers, copy, false);
             PdfPage[] pages = new PdfPage[dictionaries.Length];
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Core
         /// Writes the whole file: every object reachable from the catalog and the information
         /// dictionary gets a new number.
         /// </summary>
-        internal void ReplaceSelection(Stream stream, byte[] id, PdfSecurityHandler securityHandler, bool enableObjectCompression)
+        internal void WriteFull(Stream stream, byte[] id, PdfSecurityHandler securityHandler, bool enableObjectCompression)
         {
             Write(stream, id, securityHandler, 1, false);
         }
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core
         /// new ones, numbered from objectCount on) follow with their own xref section and a trailer
         /// that points back to the original one.
         /// </summary>
-        internal void GeneratePackage(Stream stream, byte[] id, PdfSecurityHandler securityHandler, long objectCount)
+        internal void WriteIncremental(Stream stream, byte[] id, PdfSecurityHandler securityHandler, long objectCount)
         {
             if (reader == null)
             {
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Core
                 number = item.AssignObjectNumber(saveContext, number);
             }
 
-            PdfCosDictionaryContainer encryption = securityHandler != null ? securityHandler.PrintGroup() : null;
+            PdfCosDictionaryContainer encryption = securityHandler != null ? securityHandler.GetEncryptionDictionary() : null;
             if (encryption != null)
             {
                 number = encryption.AssignObjectNumberNoCheck(saveContext, number);

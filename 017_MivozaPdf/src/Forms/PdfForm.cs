@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Forms
                             PdfCosIndirectReference annotsRef = pageDict[PdfNames.Annots] as PdfCosIndirectReference;
                             if (annotsRef != null)
                             {
-                                annots = mDocument.RebuildFile.OpenRegistry.SelectServer(annotsRef, mDocument.RebuildFile.OpenRegistry.RebuildFile, true) as PdfCosArray;
+                                annots = mDocument.PdfFile.Reader.SelectServer(annotsRef, mDocument.PdfFile.Reader.RebuildFile, true) as PdfCosArray;
                             }
                         }
 
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Forms
             mAcroForm = new PdfCosDictionaryContainer();
             mAcroForm[PdfNames.Fields] = new PdfCosArray();
 
-            mDocument.RebuildFile.PrintCommand[PdfNames.AcroForm] = mAcroForm;
+            mDocument.PdfFile.Catalog[PdfNames.AcroForm] = mAcroForm;
         }
 
         /// <summary>

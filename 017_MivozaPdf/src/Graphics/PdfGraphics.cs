@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Graphics
 			// wrapped in a form XObject so the form drawing can apply the flip and rotation.
 			if (image.Orientation == PdfImageOrientation.TopLeft)
 			{
-				string resourceName = this.graphicsContainer.GetXObjectResourceName(image.PrintCommand);
+				string resourceName = this.graphicsContainer.GetXObjectResourceName(image.CosImage);
 				int verticalFlipFactor = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
 				int horizontalFlipFactor = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 				// For a direct image the scale arguments are the drawn width and height

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics
             orientation = PdfImageOrientation.TopLeft;
         }
 
-        internal PdfCosStream PrintCommand
+        internal PdfCosStream CosImage
         {
             get
             {
@@ -128,11 +128,11 @@ namespace Mivoza.Pdf.Graphics
                 colorSpace = value;
                 if (colorSpace != null)
                 {
-                    PrintCommand[PdfNames.ColorSpace] = colorSpace.CosColorSpace;
+                    CosImage[PdfNames.ColorSpace] = colorSpace.CosColorSpace;
                 }
                 else
                 {
-                    PrintCommand[PdfNames.ColorSpace] = null;
+                    CosImage[PdfNames.ColorSpace] = null;
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.GetKeyValueAsInt("/BitsPerComponent", 0);
+                return CosImage.GetKeyValueAsInt("/BitsPerComponent", 0);
             }
         }
 

@@ -22,26 +22,26 @@ namespace Mivoza.Pdf.Graphics
 
         private void ReplaceResource(Stream rootCancel)
         {
-            PrintCommand = new PdfCosStream();
-            PrintCommand[PdfNames.Subtype] = PdfNames.Image;
+            CosImage = new PdfCosStream();
+            CosImage[PdfNames.Subtype] = PdfNames.Image;
             PdfBlockStream pdfBlockStream = rootCancel as PdfBlockStream;
             if (pdfBlockStream != null)
             {
-                PrintCommand.InternalStream = pdfBlockStream;
+                CosImage.InternalStream = pdfBlockStream;
             }
             else
             {
                 var array = new byte[0x10000];
-                PrintCommand.InternalStream = new PdfBlockStream();
+                CosImage.InternalStream = new PdfBlockStream();
                 int count;
                 while ((count = rootCancel.Read(array, 0, array.Length)) > 0)
                 {
-                    PrintCommand.InternalStream.Write(array, 0, count);
+                    CosImage.InternalStream.Write(array, 0, count);
                 }
-                PrintCommand.InternalStream.Position = 0;
+                CosImage.InternalStream.Position = 0;
             }
-            PrintCommand[PdfNames.Filter] = PdfNames.DCTDecode;
-            var jpegHelper = new JpegHeaderReader(PrintCommand.InternalStream);
+            CosImage[PdfNames.Filter] = PdfNames.DCTDecode;
+            var jpegHelper = new JpegHeaderReader(CosImage.InternalStream);
             
             if (!jpegHelper.SelectQueue())
             {
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Graphics
                 pdfCosArray.Add(new PdfCosNumber(dmin));
                 pdfCosArray.Add(new PdfCosNumber(dmax));
             }
-            PrintCommand[PdfNames.Decode] = pdfCosArray;
+            CosImage[PdfNames.Decode] = pdfCosArray;
             Orientation = (PdfImageOrientation) jpegHelper.PrintNetwork; 
             Width = jpegHelper.OrderActivity;
             Height = jpegHelper.ShowComponent;
-            PrintCommand[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+            CosImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
             switch (jpegHelper.ViewPackage)
             {
                 case 1:
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.GetKeyValueAsInt("/Width", 0);
+                return CosImage.GetKeyValueAsInt("/Width", 0);
             }
             set
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new System.ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
                 }
-                PrintCommand[PdfNames.Width] = new PdfCosNumber(value);
+                CosImage[PdfNames.Width] = new PdfCosNumber(value);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.GetKeyValueAsInt("/Height", 0);
+                return CosImage.GetKeyValueAsInt("/Height", 0);
             }
             set
             {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new System.ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
                 }
-                PrintCommand[PdfNames.Height] = new PdfCosNumber(value);
+                CosImage[PdfNames.Height] = new PdfCosNumber(value);
             }
         }
 

@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Graphics
         {
             var pngReader = new PngReader();
             pngReader.LoadServer(rootCancel);
-            PrintCommand = pngReader.LoadView();
+            CosImage = pngReader.LoadView();
             string str = Guid.NewGuid().ToString("N").ToUpper();
-            colorSpace = PdfColorSpace.CreateFromCosColorSpace(PrintCommand[PdfNames.ColorSpace]);
+            colorSpace = PdfColorSpace.CreateFromCosColorSpace(CosImage[PdfNames.ColorSpace]);
         }
 
         ///<summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.GetKeyValueAsInt("/Width", 0);
+                return CosImage.GetKeyValueAsInt("/Width", 0);
             }
             set
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new System.ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
                 }
-                PrintCommand[PdfNames.Width] = new Core.Cos.PdfCosNumber(value);
+                CosImage[PdfNames.Width] = new Core.Cos.PdfCosNumber(value);
             }
         }
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return PrintCommand.GetKeyValueAsInt("/Height", 0);
+                return CosImage.GetKeyValueAsInt("/Height", 0);
             }
             set
             {
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new System.ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
                 }
-                PrintCommand[PdfNames.Height] = new Core.Cos.PdfCosNumber(value);
+                CosImage[PdfNames.Height] = new Core.Cos.PdfCosNumber(value);
             }
         }
     }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentOutOfRangeException("sourceImage", "Soft masks can be created only from 8bpp images.");
             }
             sourceImage.ColorSpace = new PdfGrayColorSpace();
-            maskObject = sourceImage.PrintCommand;
+            maskObject = sourceImage.CosImage;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Returns the data unchanged.
     /// </summary>
-    internal override byte[] JoinToolbar(byte[] source, int objectNumber, int generationNumber)
+    internal override byte[] Encrypt(byte[] source, int objectNumber, int generationNumber)
     {
       return source;
     }
@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Returns the data unchanged.
     /// </summary>
-    internal override byte[] GeneratePackage(byte[] source, int objectNumber, int generationNumber) { return source; }
+    internal override byte[] Decrypt(byte[] source, int objectNumber, int generationNumber) { return source; }
 
     /// <summary>
     /// Copies the source data to the destination unchanged.
     /// </summary>
-    internal override void UpdateServer(Stream source, Stream destination, int objectNumber, int generationNumber)
+    internal override void Encrypt(Stream source, Stream destination, int objectNumber, int generationNumber)
     {
       var buffer = new byte[65536];
       {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Returns the source stream unchanged.
     /// </summary>
-    internal override Stream JoinToolbar(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Encrypt(Stream source, int objectNumber, int generationNumber)
     {
       return source;
     }
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Returns the source stream unchanged.
     /// </summary>
-    internal override Stream GeneratePackage(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Decrypt(Stream source, int objectNumber, int generationNumber)
     {
       return source;
     }

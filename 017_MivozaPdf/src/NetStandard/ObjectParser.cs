@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
                         Array.Copy(text, buffer, result);
 
                         // расшифровать строку
-                        buffer = crypto.GeneratePackage(buffer, (int)objectNumber, generationNumber);
+                        buffer = crypto.Decrypt(buffer, (int)objectNumber, generationNumber);
 
                         // если результат пустой
                         if (buffer == null)
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
                             Array.Copy(text, buffer, result);
 
                             // расшифровать строку
-                            buffer = crypto.GeneratePackage(buffer, (int)objectNumber, generationNumber);
+                            buffer = crypto.Decrypt(buffer, (int)objectNumber, generationNumber);
 
                             // если результат не пуст
                             if (buffer != null)
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf.NetStandard
                     Array.Copy(text, buffer, result);
 
                     // расшифровать строку
-                    buffer = crypto.GeneratePackage(buffer, (int)objectNumber, generationNumber);
+                    buffer = crypto.Decrypt(buffer, (int)objectNumber, generationNumber);
 
                     // если данные не пусты
                     if (buffer != null)
@@ -1290,7 +1290,7 @@ namespace Mivoza.Pdf.NetStandard
             stream.Position = 0L;
 
             // расшифровать поток
-            stream = crypto.GeneratePackage(stream, objectNumber, generationNumber) as PdfBlockStream;
+            stream = crypto.Decrypt(stream, objectNumber, generationNumber) as PdfBlockStream;
 
             // вернуть расшифрованный поток
             return stream;

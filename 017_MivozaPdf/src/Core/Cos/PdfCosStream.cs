@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Core.Cos
 
                 // The data goes through the save context's transform before writing, and Length is
                 // set from the transformed size, not the original size.
-                clonedRawStream = saveContext.SecurityHandler.JoinToolbar(clonedRawStream, (int)this.AssignedNumber, 0) as PdfStream;
+                clonedRawStream = saveContext.SecurityHandler.Encrypt(clonedRawStream, (int)this.AssignedNumber, 0) as PdfStream;
 
                 this["/Length"] = new PdfCosNumber(clonedRawStream.Length);
             }

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if (stringBytes != null)
 			{
 				// Bytes are transformed with the object number before escaping.
-				stringBytes = saveContext.SecurityHandler.JoinToolbar(stringBytes, (int)objectNumber, 0);
+				stringBytes = saveContext.SecurityHandler.Encrypt(stringBytes, (int)objectNumber, 0);
 			}
 
 			// A null value is written as empty parentheses, "()".

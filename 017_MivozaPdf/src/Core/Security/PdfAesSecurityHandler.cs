@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Core.Security
       permissionsCipher.UpdateServer(permissions, 0, encryptedPermissions, 0);
     }
 
-    internal override byte[] JoinToolbar(byte[] source, int objectNumber, int generationNumber)
+    internal override byte[] Encrypt(byte[] source, int objectNumber, int generationNumber)
     {
       var totalMemory = GC.GetTotalMemory(false);
       var now = DateTime.Now;
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Core.Security
       return cipher.BatchBuildTextFile(source);
     }
 
-    internal override byte[] GeneratePackage(byte[] source, int objectNumber, int generationNumber)
+    internal override byte[] Decrypt(byte[] source, int objectNumber, int generationNumber)
     {
       byte[] result = null;
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Core.Security
       return result;
     }
 
-    internal override void UpdateServer(System.IO.Stream source, System.IO.Stream destination, int objectNumber, int generationNumber)
+    internal override void Encrypt(System.IO.Stream source, System.IO.Stream destination, int objectNumber, int generationNumber)
     {
       var totalMemory = GC.GetTotalMemory(false);
       var now = DateTime.Now;
@@ -356,14 +356,14 @@ namespace Mivoza.Pdf.Core.Security
       }
     }
 
-    internal override Stream JoinToolbar(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Encrypt(Stream source, int objectNumber, int generationNumber)
     {
       var cipher = new PdfBlockStream();
-      UpdateServer(source, cipher, objectNumber, generationNumber);
+      Encrypt(source, cipher, objectNumber, generationNumber);
       return cipher;
     }
 
-    internal override Stream GeneratePackage(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Decrypt(Stream source, int objectNumber, int generationNumber)
     {
       var decipher = new PdfBlockStream();
 
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Core.Security
       permissionsDecipher.UpdateServer(permissionsValue, 0, permissions, 0);
     }
 
-    internal override PdfCosDictionaryContainer PrintGroup()
+    internal override PdfCosDictionaryContainer GetEncryptionDictionary()
     {
       int revisionValue, versionValue;
       string cryptFilterMethod;
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Core.Security
         cryptFilterMethod = "/AESV2";
       }
 
-      var dictionary = base.PrintGroup();
+      var dictionary = base.GetEncryptionDictionary();
 
       if (ownerEncryptedKey != null)
         dictionary["/OE"] = new PdfCosString(ownerEncryptedKey);

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Core.Security
       return pdfStream;
     }
 
-    internal override byte[] JoinToolbar(byte[] source, int objectNumber, int generationNumber)
+    internal override byte[] Encrypt(byte[] source, int objectNumber, int generationNumber)
     {
       byte[] objectKey = GetObjectEncryptionKey(objectNumber, generationNumber, null);
       SetupRC4(objectKey, 0, objectKey.Length);
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Core.Security
       return buffer;
     }
 
-    internal override byte[] GeneratePackage(byte[] source, int objectNumber, int generationNumber)
+    internal override byte[] Decrypt(byte[] source, int objectNumber, int generationNumber)
     {
       byte[] objectKey = GetObjectEncryptionKey(objectNumber, generationNumber, null);
       SetupRC4(objectKey, 0, objectKey.Length);
@@ -90,28 +90,28 @@ namespace Mivoza.Pdf.Core.Security
       return buffer;
     }
 
-    internal override void UpdateServer(Stream source, Stream destination, int objectNumber, int generationNumber)
+    internal override void Encrypt(Stream source, Stream destination, int objectNumber, int generationNumber)
     {
       byte[] objectKey = GetObjectEncryptionKey(objectNumber, generationNumber, null);
       SetupRC4(objectKey, 0, objectKey.Length);
       ApplyRC4(source, destination);
     }
 
-    internal override Stream JoinToolbar(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Encrypt(Stream source, int objectNumber, int generationNumber)
     {
       byte[] objectKey = GetObjectEncryptionKey(objectNumber, generationNumber, null);
       SetupRC4(objectKey, 0, objectKey.Length);
       return ApplyRC4(source);
     }
 
-    internal override Stream GeneratePackage(Stream source, int objectNumber, int generationNumber)
+    internal override Stream Decrypt(Stream source, int objectNumber, int generationNumber)
     {
       var objectKey = GetObjectEncryptionKey(objectNumber, generationNumber, null);
       SetupRC4(objectKey, 0, objectKey.Length);
       return ApplyRC4(source);
     }
 
-    internal override PdfCosDictionaryContainer PrintGroup()
+    internal override PdfCosDictionaryContainer GetEncryptionDictionary()
     {
       var length = KeySize;
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core.Security
         }
       }
 
-      var funcs = base.PrintGroup();
+      var funcs = base.GetEncryptionDictionary();
 
       funcs["/O"] = new PdfCosString(ownerKey);
       funcs["/U"] = new PdfCosString(userKey);

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Sets the document ID.
     /// </summary>
-    internal byte[] BuildPane
+    internal byte[] DocumentId
     {
       set
       {
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Security
       }
     }
 
-    internal virtual void ClearBookmark()
+    internal virtual void InitializeKeys()
     {
       // do nothing
     }
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Encrypts data using specific key for the object.
     /// </summary>
-    internal virtual byte[] JoinToolbar(byte[] source, int objectNumber, int generationNumber)
+    internal virtual byte[] Encrypt(byte[] source, int objectNumber, int generationNumber)
     {
       // do nothing
       return null;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Decrypts data using specific key for the object.
     /// </summary>
-    internal virtual byte[] GeneratePackage(byte[] source, int objectNumber, int generationNumber)
+    internal virtual byte[] Decrypt(byte[] source, int objectNumber, int generationNumber)
     {
       // do nothing
       return null;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Encrypts data using specific key for the object.
     /// </summary>
-    internal virtual void UpdateServer(Stream source, Stream destination, int objectNumber, int generationNumber)
+    internal virtual void Encrypt(Stream source, Stream destination, int objectNumber, int generationNumber)
     {
       throw new NotSupportedException();
     }
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Encrypts data using specific key for the object.
     /// </summary>
-    internal virtual Stream JoinToolbar(Stream source, int objectNumber, int generationNumber)
+    internal virtual Stream Encrypt(Stream source, int objectNumber, int generationNumber)
     {
       // do nothing
       return null;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Decrypts data using specific key for the object.
     /// </summary>
-    internal virtual Stream GeneratePackage(Stream source, int objectNumber, int generationNumber)
+    internal virtual Stream Decrypt(Stream source, int objectNumber, int generationNumber)
     {
       // do nothing
       return null;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Security
     /// <summary>
     /// Gets the encryption dictionary of the security handler.
     /// </summary>
-    internal virtual PdfCosDictionaryContainer PrintGroup()
+    internal virtual PdfCosDictionaryContainer GetEncryptionDictionary()
     {
       // do nothing
       return null;

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal override void ClearBookmark()
+		internal override void InitializeKeys()
 		{
 			this.Initialize(null);
 		}
@@ -795,17 +795,17 @@ namespace Mivoza.Pdf.Core.Security
 			return k;
 		}
 
-		internal override byte[] JoinToolbar(byte[] data, int objectID, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectID, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override byte[] GeneratePackage(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer PrintGroup()
+		internal override Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer GetEncryptionDictionary()
 		{
 			Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer encryptionDictionary = new Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer();
 			encryptionDictionary[PdfNames.Filter] = PdfNames.Standard;
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Core.Security
 			// A single password from the caller is tried both as the user and as the owner
 			// password.
 			result.OwnerPassword = password;
-			result.BuildPane = documentID;
+			result.DocumentId = documentID;
 
 			if (version == 1)
 			{
