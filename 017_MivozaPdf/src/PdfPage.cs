@@ -338,15 +338,15 @@ namespace Mivoza.Pdf
 
 			// The foreground layer's three streams go before the q wrapper, and the background
 			// layer's go after the Q, at the end.
-			contents.Insert(0, this.pageGraphicsForeground.FormatSolution);
+			contents.Insert(0, this.pageGraphicsForeground.PrefixStream);
 			contents.Insert(1, this.pageGraphicsForeground.ContentStream);
-			contents.Insert(2, this.pageGraphicsForeground.ExitFunction);
-			contents.Add(this.pageGraphicsBackground.FormatSolution);
+			contents.Insert(2, this.pageGraphicsForeground.SuffixStream);
+			contents.Add(this.pageGraphicsBackground.PrefixStream);
 			contents.Add(this.pageGraphicsBackground.ContentStream);
-			contents.Add(this.pageGraphicsBackground.ExitFunction);
+			contents.Add(this.pageGraphicsBackground.SuffixStream);
 
-			this.pageGraphicsForeground.ReplaceSelection(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
-			this.pageGraphicsBackground.ReplaceSelection(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
+			this.pageGraphicsForeground.SetClipRectangle(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
+			this.pageGraphicsBackground.SetClipRectangle(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
 
 			// The background layer, drawn after the existing content, is the default drawing
 			// target.
@@ -618,19 +618,19 @@ namespace Mivoza.Pdf
 				if (this.mediaBoxPrivate != value)
 				{
 					this.mediaBoxPrivate = value;
-					ContentStreamContainer[PdfNames.MediaBox] = this.mediaBoxPrivate.CheckDeployment;
+					ContentStreamContainer[PdfNames.MediaBox] = this.mediaBoxPrivate.CosArray;
 				}
 
 				if (this.cropBoxPrivate == null)
 				{
 					if (this.pageGraphicsForeground != null)
 					{
-						this.pageGraphicsForeground.ReplaceSelection(this.mediaBoxPrivate);
+						this.pageGraphicsForeground.SetClipRectangle(this.mediaBoxPrivate);
 					}
 
 					if (this.pageGraphicsBackground != null)
 					{
-						this.pageGraphicsBackground.ReplaceSelection(this.mediaBoxPrivate);
+						this.pageGraphicsBackground.SetClipRectangle(this.mediaBoxPrivate);
 					}
 				}				
 			}
@@ -686,12 +686,12 @@ namespace Mivoza.Pdf
 
 					if (this.pageGraphicsForeground != null)
 					{
-						this.pageGraphicsForeground.ReplaceSelection(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
+						this.pageGraphicsForeground.SetClipRectangle(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
 					}
 					
 					if (this.pageGraphicsBackground != null)
 					{
-						this.pageGraphicsBackground.ReplaceSelection(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
+						this.pageGraphicsBackground.SetClipRectangle(this.cropBoxPrivate != null ? this.cropBoxPrivate : this.mediaBoxPrivate);
 					}
 				}				
 			}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 Mivoza.Pdf.Graphics.PdfStandardRectangle screen = NetStandard.PageCoordinates.VisualRectangleToStandard(visualRect, page);
-                                AnnotationDictionary[PdfNames.Rect] = screen.CheckDeployment;
+                                AnnotationDictionary[PdfNames.Rect] = screen.CosArray;
                             }
                         }
                     }

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Annotations
 					value.LLY = value.URY;
 					value.URY = temp;
 				}
-				annotationDictionary[PdfNames.Rect] = value.CheckDeployment;
+				annotationDictionary[PdfNames.Rect] = value.CosArray;
 			}
 		}
 

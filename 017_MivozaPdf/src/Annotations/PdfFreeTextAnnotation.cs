@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Annotations
 
 		internal override void CreateAppearance()
 		{
-			if (Rectangle.BatchBuildTextFile)
+			if (Rectangle.IsEmpty)
 			{
 				return;
 			}

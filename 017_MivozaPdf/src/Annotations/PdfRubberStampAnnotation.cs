@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
             PdfBlockStream cosStreamData = (PdfBlockStream)(cosStream.InternalStream = new PdfBlockStream());
             TokenWriter.CheckDeployment(cosStreamData, code);
 
-            double[] ctm = this.Rectangle.JoinToolbox();
+            double[] ctm = this.Rectangle.ToArray();
             // Absolute differences keep the box size positive even when the rectangle corners are
             // stored in reverse order.
             double[] bbox = new double[] { 0, 0, Math.Abs(ctm[2] - ctm[0]), Math.Abs(ctm[3] - ctm[1]) };

@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
 							{
 								PdfStandardRectangle srcRect = PageCoordinates.VisualRectangleToStandard(rec, page);
 
-								AnnotationDictionary[PdfNames.Rect] = srcRect.CheckDeployment;
+								AnnotationDictionary[PdfNames.Rect] = srcRect.CosArray;
 							}
 						}
 					}

@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Forms
 
         internal override void CreateAppearance()
         {
-            if (!Rectangle.BatchBuildTextFile)
+            if (!Rectangle.IsEmpty)
             {
                 PdfStandardRectangle bounds = this.Rectangle;
                 int rotation = this.Rotation;

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearance()
         {
             // set widget appearance
-            if (!Rectangle.BatchBuildTextFile)
+            if (!Rectangle.IsEmpty)
             {
                 PdfStandardRectangle bounds = this.Rectangle;
                 int rotation = this.Rotation;

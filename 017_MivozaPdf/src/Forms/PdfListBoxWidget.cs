@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearance()
         {
             // Nothing is drawn when the widget rectangle's flag reports it as unusable.
-            if (Rectangle.BatchBuildTextFile)
+            if (Rectangle.IsEmpty)
             {
                 return;
             }

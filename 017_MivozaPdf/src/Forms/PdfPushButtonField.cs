@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void CreateAppearance()
 		{
 			// No appearance is built when this condition holds on the widget rectangle.
-			if (Rectangle.BatchBuildTextFile)
+			if (Rectangle.IsEmpty)
 			{
 				return;
 			}

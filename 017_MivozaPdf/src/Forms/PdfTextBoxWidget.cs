@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
         internal override void CreateAppearance()
         {
             // Nothing is rebuilt when the rectangle check fails, so the old appearance is kept.
-            if (Rectangle.BatchBuildTextFile)
+            if (Rectangle.IsEmpty)
             {
                 return;
             }

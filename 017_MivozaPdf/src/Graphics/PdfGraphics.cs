@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// The current state writes only the pen attributes that differ from what it last
 				// wrote, so the order of these calls affects what appears in the stream.
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.FormatServer(this.graphicsContentStream.InternalStream, x1, y1, x2, y2);
 				Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
@@ -153,8 +153,8 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Both set-up calls receive the possibly null pen or brush; each must accept null,
 				// because only one of them may be given.
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchPackage(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
 				// The paint operator after the shape follows which tools were given: stroke and
@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null)
 			{
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchNode(this.graphicsContentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
@@ -249,9 +249,9 @@ namespace Mivoza.Pdf.Graphics
 
 			if (pen != null || brush != null)
 			{
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
-				path.LoadView.WriteTo(this.graphicsContentStream.InternalStream);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				path.Operators.WriteTo(this.graphicsContentStream.InternalStream);
 
 				if (pen != null && brush != null)
 				{
@@ -330,8 +330,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null)
 			{
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
 				Mivoza.Pdf.NetStandard.GraphicsHelper.ShowComponent(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
@@ -566,8 +566,8 @@ namespace Mivoza.Pdf.Graphics
 
 			if (pen != null || brush != null)
 			{
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontName = this.graphicsContainer.GetFontResourceName(font);		//Maps a font to its associated name in the resource dictionary for the current page.
@@ -696,8 +696,8 @@ namespace Mivoza.Pdf.Graphics
 			// than in single-line drawing.
 			if ((pen != null && pen.Color != null) || (brush != null && brush.Color != null))
 			{
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentState.PrintProcess(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontName = this.graphicsContainer.GetFontResourceName(font);
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.Graphics
 			// The path is written and then marked as a clip. The clip holds until the enclosing
 			// saved state is restored, so wrap clipping in SaveGraphicsState and
 			// RestoreGraphicsState to limit it.
-			path.LoadView.WriteTo(this.graphicsContentStream.InternalStream);
+			path.Operators.WriteTo(this.graphicsContentStream.InternalStream);
 
 			if (fillMode == PdfFillMode.NonZeroWinding)
 			{

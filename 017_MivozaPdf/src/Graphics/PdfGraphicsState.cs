@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Writes stroke settings for the pen into the stream, updating this state as it goes. A
 		/// null pen writes nothing.
 		/// </summary>
-		internal void PrintProcess(Stream stream, PdfPen pen, PdfContentStreamContainer currentContainer)
+		internal void WritePenSettings(Stream stream, PdfPen pen, PdfContentStreamContainer currentContainer)
 		{
 			if (pen == null)
 			{
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Fill counterpart of the pen overload; a null brush or null brush color writes nothing,
 		/// and only the fill color fields change.
 		/// </summary>
-		internal void PrintProcess(Stream stream, PdfBrush brush, PdfContentStreamContainer currentContainer)
+		internal void WriteBrushSettings(Stream stream, PdfBrush brush, PdfContentStreamContainer currentContainer)
 		{
 			if (brush != null && brush.Color != null)
 			{

@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Graphics
 
 		private PdfCosStream suffixStream;
 
-		internal PdfCosStream FormatSolution => prefixStream;
+		internal PdfCosStream PrefixStream => prefixStream;
 
-		internal PdfCosStream ExitFunction => suffixStream;
+		internal PdfCosStream SuffixStream => suffixStream;
 
 		internal PdfPageGraphics(PdfPage page)
 			: base(page)
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Rebuilds the prefix from scratch on each call, so repeated calls do not stack saves.
 		/// </summary>
-		internal void ReplaceSelection(PdfStandardRectangle clipPath)
+		internal void SetClipRectangle(PdfStandardRectangle clipPath)
 		{
 			prefixStream.InternalStream.Position = 0L;
 			prefixStream.InternalStream.SetLength(0L);

@@ -18,10 +18,10 @@ namespace Mivoza.Pdf.Graphics
 		private double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
 
 		/// <summary>The path operators.</summary>
-		internal PdfStream LoadView => operators;
+		internal PdfStream Operators => operators;
 
 		/// <summary>The current point.</summary>
-		internal PdfPoint ProcessVector => current;
+		internal PdfPoint CurrentPoint => current;
 
 		public void StartSubpath(double x, double y)
 		{
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>Starts a subpath relative to the current point.</summary>
-		internal void ReplaceResource(double dx, double dy)
+		internal void StartSubpathRelative(double dx, double dy)
 		{
 			StartSubpath(current.X + dx, current.Y + dy);
 		}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>Line relative to the current point.</summary>
-		internal void UncheckStore(double dx, double dy)
+		internal void AddLineToRelative(double dx, double dy)
 		{
 			AddLineTo(current.X + dx, current.Y + dy);
 		}
@@ -61,27 +61,27 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>Cubic curve relative to the current point.</summary>
-		internal void OpenRegistry(double dx1, double dy1, double dx2, double dy2, double dx3, double dy3)
+		internal void AddBezierToRelative(double dx1, double dy1, double dx2, double dy2, double dx3, double dy3)
 		{
 			double x = current.X, y = current.Y;
 			AddBezierTo(x + dx1, y + dy1, x + dx2, y + dy2, x + dx3, y + dy3);
 		}
 
 		/// <summary>Smooth cubic curve: the first control point mirrors the previous curve's second one.</summary>
-		internal void BatchBuildFile(double x2, double y2, double x3, double y3)
+		internal void AddSmoothBezierTo(double x2, double y2, double x3, double y3)
 		{
 			PdfPoint control = lastCubicControl != null ? new PdfPoint(2 * current.X - lastCubicControl.X, 2 * current.Y - lastCubicControl.Y) : new PdfPoint(current.X, current.Y);
 			AddBezierTo(control.X, control.Y, x2, y2, x3, y3);
 		}
 
 		/// <summary>Smooth cubic curve relative to the current point.</summary>
-		internal void EditActivator(double dx2, double dy2, double dx3, double dy3)
+		internal void AddSmoothBezierToRelative(double dx2, double dy2, double dx3, double dy3)
 		{
-			BatchBuildFile(current.X + dx2, current.Y + dy2, current.X + dx3, current.Y + dy3);
+			AddSmoothBezierTo(current.X + dx2, current.Y + dy2, current.X + dx3, current.Y + dy3);
 		}
 
 		/// <summary>Quadratic curve, drawn as the equivalent cubic.</summary>
-		internal void FormatSolution(double x1, double y1, double x, double y)
+		internal void AddQuadraticTo(double x1, double y1, double x, double y)
 		{
 			double x0 = current.X, y0 = current.Y;
 			AddBezierTo(x0 + 2.0 / 3 * (x1 - x0), y0 + 2.0 / 3 * (y1 - y0), x + 2.0 / 3 * (x1 - x), y + 2.0 / 3 * (y1 - y), x, y);
@@ -89,22 +89,22 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>Quadratic curve relative to the current point.</summary>
-		internal void ExitFunction(double dx1, double dy1, double dx, double dy)
+		internal void AddQuadraticToRelative(double dx1, double dy1, double dx, double dy)
 		{
-			FormatSolution(current.X + dx1, current.Y + dy1, current.X + dx, current.Y + dy);
+			AddQuadraticTo(current.X + dx1, current.Y + dy1, current.X + dx, current.Y + dy);
 		}
 
 		/// <summary>Smooth quadratic curve: the control point mirrors the previous one.</summary>
-		internal void ReplaceSelection(double x, double y)
+		internal void AddSmoothQuadraticTo(double x, double y)
 		{
 			PdfPoint control = lastQuadraticControl != null ? new PdfPoint(2 * current.X - lastQuadraticControl.X, 2 * current.Y - lastQuadraticControl.Y) : new PdfPoint(current.X, current.Y);
-			FormatSolution(control.X, control.Y, x, y);
+			AddQuadraticTo(control.X, control.Y, x, y);
 		}
 
 		/// <summary>Smooth quadratic curve relative to the current point.</summary>
-		internal void SortDockingPane(double dx, double dy)
+		internal void AddSmoothQuadraticToRelative(double dx, double dy)
 		{
-			ReplaceSelection(current.X + dx, current.Y + dy);
+			AddSmoothQuadraticTo(current.X + dx, current.Y + dy);
 		}
 
 		public void AddRectangle(double x, double y, double width, double height)
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The bounding box of the points of the path.
 		/// </summary>
-		internal PdfVisualRectangle CloneProject
+		internal PdfVisualRectangle Bounds
 		{
 			get
 			{

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		private PdfCosArray coordinates;
 
-		internal PdfCosArray CheckDeployment
+		internal PdfCosArray CosArray
 		{
 			get
 			{
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 			return false;
 		}
 
-		internal double[] JoinToolbox()
+		internal double[] ToArray()
 		{
 			return coordinates.ToDoubleArray();
 		}
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True when there are no coordinates or all four are zero.
 		/// </summary>
-		internal bool BatchBuildTextFile
+		internal bool IsEmpty
 		{
 			get
 			{

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				this.boundingBox = new PdfStandardRectangle();
 
-				this.boundingBox.CheckDeployment = cosBoundingBox;
+				this.boundingBox.CosArray = cosBoundingBox;
 			}
 
 			PdfCosDictionary cosMeasure = cosViewport[PdfNames.Measure] as PdfCosDictionary;

@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath.CloneProject, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath.Bounds, out line_pen, out fill_brush );
 			rootCancel.DrawPath( line_pen, fill_brush, pdfPath );
 		}
 
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			HideXmlFile( pdfPath2, text3 );
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath2.CloneProject, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
 			if ( extendedGraphicsState != null )
 			{
 				rootCancel.SaveGraphicsState();
@@ -996,11 +996,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int l = 0; l<variableSet-1; l += variableSet )
 					{
-						rootCancel.ReplaceResource( outputCount[l], outputCount[l + 1] );
+						rootCancel.StartSubpathRelative( outputCount[l], outputCount[l + 1] );
 					}
 					for ( int i = 2; i<variableSet-1; i += 2 )
 					{
-						rootCancel.UncheckStore( outputCount[i], outputCount[i + 1] );
+						rootCancel.AddLineToRelative( outputCount[i], outputCount[i + 1] );
 					}
 					break;
 				}
@@ -1016,7 +1016,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int m = 0; m<variableSet-1; m+=2 )
 					{
-						rootCancel.UncheckStore(  outputCount[m], outputCount[m + 1] );
+						rootCancel.AddLineToRelative(  outputCount[m], outputCount[m + 1] );
 					}
 					break;
 				}
@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					{
 						// A horizontal line keeps the current Y value, and a vertical line keeps
 						// the current X value.
-						rootCancel.AddLineTo(  outputCount[o], rootCancel.ProcessVector.Y );
+						rootCancel.AddLineTo(  outputCount[o], rootCancel.CurrentPoint.Y );
 					}
 					break;
 				}
@@ -1034,7 +1034,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet; o++ )
 					{
-						rootCancel.UncheckStore(  outputCount[o], 0 );
+						rootCancel.AddLineToRelative(  outputCount[o], 0 );
 					}
 					break;
 				}
@@ -1042,7 +1042,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet; o++ )
 					{
-						rootCancel.AddLineTo( rootCancel.ProcessVector.X, outputCount[o] );
+						rootCancel.AddLineTo( rootCancel.CurrentPoint.X, outputCount[o] );
 					}
 					break;
 				}
@@ -1050,7 +1050,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet; o++ )
 					{
-						rootCancel.UncheckStore(  0, outputCount[o] );
+						rootCancel.AddLineToRelative(  0, outputCount[o] );
 					}
 					break;
 				}
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-5; o += 6 )
 					{
-						rootCancel.OpenRegistry(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3], outputCount[o + 4], outputCount[o + 5] );
+						rootCancel.AddBezierToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3], outputCount[o + 4], outputCount[o + 5] );
 					}
 					break;
 				}
@@ -1074,7 +1074,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-3; o += 4 )
 					{
-						rootCancel.BatchBuildFile(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3]);
+						rootCancel.AddSmoothBezierTo(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3]);
 					}
 					break;
 				}
@@ -1082,7 +1082,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-3; o += 4 )
 					{
-						rootCancel.EditActivator(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						rootCancel.AddSmoothBezierToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
 					}
 					break;
 				}
@@ -1090,7 +1090,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-3; o+= 4 )
 					{
-						rootCancel.FormatSolution(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						rootCancel.AddQuadraticTo(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
 					}
 					break;
 				}
@@ -1098,7 +1098,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-3; o+= 4 )
 					{
-						rootCancel.ExitFunction(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						rootCancel.AddQuadraticToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
 					}
 					break;
 				}
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-1; o+= 2 )
 					{
-						rootCancel.ReplaceSelection(  outputCount[o], outputCount[o + 1] );
+						rootCancel.AddSmoothQuadraticTo(  outputCount[o], outputCount[o + 1] );
 					}
 					break;
 				}
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					for ( int o = 0; o<variableSet-1; o+= 2 )
 					{
-						rootCancel.SortDockingPane(  outputCount[ o], outputCount[o + 1] );
+						rootCancel.AddSmoothQuadraticToRelative(  outputCount[ o], outputCount[o + 1] );
 					}
 					break;
 				}
@@ -1148,10 +1148,10 @@ namespace Mivoza.Pdf.Graphics.Svg
                             // absolute endpoints.
                             if ( userDataSet=='a' )// for 'a' we will add current point to convert this relative value to absoulte
                             {
-                                toArray.X = rootCancel.ProcessVector.X + toArray.X;
-                                toArray.Y = rootCancel.ProcessVector.Y + toArray.Y;
+                                toArray.X = rootCancel.CurrentPoint.X + toArray.X;
+                                toArray.Y = rootCancel.CurrentPoint.Y + toArray.Y;
                             }
-                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(rootCancel.ProcessVector, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
+                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(rootCancel.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
                             x = points_array[2]-points_array[0];
                             y = points_array[3]-points_array[1];
                             double cx = points_array[0]*2;
