@@ -113,7 +113,7 @@ namespace Mivoza.Pdf
 
             foreach (var element in colorSpace.Items)
             {
-                // The identity check runs against the object from CloseTextFile, which is also the
+                // The identity check runs against the object from CosColorSpace, which is also the
                 // value stored under a new name below. Both must refer to the same instance for a
                 // later call to find the existing name.
                 if (element.Value == pdfColorSpace.CosColorSpace)
@@ -212,8 +212,8 @@ namespace Mivoza.Pdf
             foreach (var element in exGraphicStates.Items)
             {
                 // Graphic states and patterns are matched by reference to the object from
-                // CheckDeployment, the same value that is stored under a new name.
-                if (element.Value == graphicState.CheckDeployment)
+                // CosDictionary or CosPattern, the same value that is stored under a new name.
+                if (element.Value == graphicState.CosDictionary)
                 {
                     pdfName = element.Key.Value;
                     break;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf
                     pdfName = string.Format("/GS{0}", index);
                 }
 
-                exGraphicStates[pdfName] = graphicState.CheckDeployment;
+                exGraphicStates[pdfName] = graphicState.CosDictionary;
             }
 
             return pdfName;
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf
 
             foreach (var element in patterns.Items)
             {
-                if (element.Value == pattern.CheckDeployment)
+                if (element.Value == pattern.CosPattern)
                 {
                     pdfName = element.Key.Value;
                     break;
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf
                     pdfName = string.Format("/PAT{0}", index);
                 }
 
-                patterns[pdfName] = pattern.CheckDeployment;
+                patterns[pdfName] = pattern.CosPattern;
             }
 
             return pdfName;

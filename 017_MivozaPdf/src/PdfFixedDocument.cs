@@ -927,7 +927,7 @@ namespace Mivoza.Pdf
             // before writing; signature preparation runs last because it reads the completed form.
             if (this.categoryEnabled != null)
             {
-                this.categoryEnabled.ReplaceResource();
+                this.categoryEnabled.AssignStructParents();
             }
 
             this.SearchNode();
@@ -1447,7 +1447,7 @@ namespace Mivoza.Pdf
         {
             this.optionsHeader = new PdfForm(this, rootCancel);
 
-            this.optionsHeader.PrintCommand();
+            this.optionsHeader.LoadFields();
         }
 
         private void SelectServer()

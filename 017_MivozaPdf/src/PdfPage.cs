@@ -508,7 +508,7 @@ namespace Mivoza.Pdf
 					// every widget is removed either way.
 					if (widget.Visibility == PdfFieldWidgetVisibility.Visible || widget.Visibility == default(PdfFieldWidgetVisibility))
 					{
-						widget.QuoteDeployment(flattenStream.InternalStream);
+						widget.WriteFlattenedAppearance(flattenStream.InternalStream);
 						hasFlattenedWidgets = true;
 					}
 					this.annotations.Remove(widget);

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Annotations
 						annotationDictionary[PdfNames.Rotate] = new PdfCosNumber(value);
 						if (this.appearance != null)
 						{
-							this.appearance.SaveWindow = value;
+							this.appearance.Rotation = value;
 						}
 						break;
 					default:
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Annotations
 				this.Page.Graphics.BeginStructureElement(structureElement);
 			}
 
-			this.QuoteDeployment(flatContentStream.InternalStream);
+			this.WriteFlattenedAppearance(flatContentStream.InternalStream);
 
 			if (structureElement != null)
 			{
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Writes q, clip to the rectangle, scale-and-translate, Do, Q, and registers the form
 		/// under a new unique name in the page resources.
 		/// </summary>
-		internal void QuoteDeployment(Stream stream)
+		internal void WriteFlattenedAppearance(Stream stream)
 		{
 			PdfStandardRectangle rect = this.Rectangle;
 			double left = Math.Min(rect.LLX, rect.URX);
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Builds a matrix that undoes rotation inside the rectangle; for example 90 degrees with
 		/// width 100 gives [0 1 -1 0 100 0]. Unlisted angles keep the identity.
 		/// </summary>
-		internal PdfCosArray PrintEditor()
+		internal PdfCosArray GetUnrotateMatrix()
 		{
 			//check Rotate and BBox of appearance stream.
 			PdfCosArray invertArray = new PdfCosArray(new double[] { 1d, 0d, 0d, 1d, 0d, 0d });

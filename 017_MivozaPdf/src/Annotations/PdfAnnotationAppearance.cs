@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 		}
 
-		internal virtual int SaveWindow
+		internal virtual int Rotation
 		{
 			set
 			{

@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Annotations
 
 			NormalAppearance.Graphics.Reset();
 
-			PdfCosArray matrix = PrintEditor();
+			PdfCosArray matrix = GetUnrotateMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 			PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A custom appearance keeps its content, and only its matrix is recomputed for the
                 // current rectangle and rotation.
-                PdfCosArray matrix = this.PrintEditor();
+                PdfCosArray matrix = this.GetUnrotateMatrix();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

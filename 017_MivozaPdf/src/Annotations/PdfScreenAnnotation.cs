@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Only the matrix of a custom appearance is refreshed, so its drawn content is
                 // kept.
-                PdfCosArray matrix = this.PrintEditor();
+                PdfCosArray matrix = this.GetUnrotateMatrix();
                 this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Forms
 
                 // One matrix is shared by both state streams so the checked and unchecked drawings
                 // line up.
-                PdfCosArray matrix = PrintEditor();
+                PdfCosArray matrix = GetUnrotateMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
                 DrawAppearance(appearance, "/N", true);
 

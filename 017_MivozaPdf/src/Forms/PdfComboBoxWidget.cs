@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
                 NormalAppearance = new PdfAnnotationAppearance(width, height);
                 NormalAppearance.Graphics.Reset();
 
-                PdfCosArray matrix = PrintEditor();
+                PdfCosArray matrix = GetUnrotateMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
                 FillAppearanceStream(appearance);

@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Forms
         /// Rebuilds the field collection from the AcroForm Fields array, then links each widget to
         /// the page whose Annots lists it.
         /// </summary>
-        internal void PrintCommand()
+        internal void LoadFields()
         {
             if (mAcroForm == null)
             {
@@ -309,13 +309,13 @@ namespace Mivoza.Pdf.Forms
             // dictionaries.
             var uniqueCacheId = new Random();
 
-            UncheckStore(fields, false, additionalFields, uniqueCacheId.Next());
+            SetFieldsModified(fields, false, additionalFields, uniqueCacheId.Next());
         }
 
         /// <summary>
         /// Drops all fields and installs a fresh empty AcroForm in the catalog.
         /// </summary>
-        internal void ReplaceResource()
+        internal void ResetAcroForm()
         {
             mFields.Clear();
 
@@ -326,10 +326,10 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Recursively sets the search flag on every field dictionary under fields and on its
+        /// Recursively sets the modified flag on every field dictionary under fields and on its
         /// appearance dictionaries; non-dictionary entries are skipped.
         /// </summary>
-        internal void UncheckStore(PdfCosArray fields, bool search, Dictionary<PdfCosDictionary, bool> additionalFields, int cacheId)
+        internal void SetFieldsModified(PdfCosArray fields, bool modified, Dictionary<PdfCosDictionary, bool> additionalFields, int cacheId)
         {
             int loop2 = 0;
             while (loop2 < fields.Length)
@@ -339,25 +339,25 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (!additionalFields.ContainsKey(field))
                     {
-                        field.IsModified = search;
+                        field.IsModified = modified;
                         additionalFields[field] = true;
 
                         PdfCosArray kids = field[PdfNames.Kids] as PdfCosArray;
                         if (kids != null)
                         {
-                            UncheckStore(kids, search, additionalFields, cacheId);
+                            SetFieldsModified(kids, modified, additionalFields, cacheId);
                         }
 
                         PdfCosDictionary normalAppearance = field[PdfNames.AP] as PdfCosDictionary;
                         if (normalAppearance != null)
                         {
-                            normalAppearance.SetModifiedDeep(search, cacheId);
+                            normalAppearance.SetModifiedDeep(modified, cacheId);
 
                             PdfCosDictionary normalContainer = normalAppearance[PdfNames.N] as PdfCosDictionary;
                             if (normalContainer != null)
                             {
-                                normalContainer.IsModified = search;
-                                normalContainer.SetModifiedDeep(search, cacheId);
+                                normalContainer.IsModified = modified;
+                                normalContainer.SetModifiedDeep(modified, cacheId);
                             }
                         }
                     }
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Forms
                 mDocument.Pages[loop].FlattenFormFields();
             }
 
-            ReplaceResource();
+            ResetAcroForm();
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(x, y);
             NormalAppearance.Graphics.Reset();
 
-            PdfCosArray matrix = PrintEditor();
+            PdfCosArray matrix = GetUnrotateMatrix();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			NormalAppearance = new PdfAnnotationAppearance(w, h);
 			NormalAppearance.Graphics.Reset();
-			var matrix = PrintEditor();
+			var matrix = GetUnrotateMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 			DrawAppearance(appearance, "/N");
 

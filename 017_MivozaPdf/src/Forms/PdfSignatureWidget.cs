@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             // apply matrix
-            PdfCosArray matrix = PrintEditor();
+            PdfCosArray matrix = GetUnrotateMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             
             // create font.

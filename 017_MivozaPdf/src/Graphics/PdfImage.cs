@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
                 imageMask = value;
                 if (imageMask != null)
                 {
-                    PdfCosObject pdfCosObject = imageMask.CheckDeployment();
+                    PdfCosObject pdfCosObject = imageMask.ToCosObject();
                     if (pdfCosObject != null)
                     {
                         if (imageMask is PdfSoftMask)

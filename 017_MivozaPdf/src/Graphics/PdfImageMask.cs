@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
         {
         }
 
-        internal virtual PdfCosObject CheckDeployment()
+        internal virtual PdfCosObject ToCosObject()
         {
             return null;
         }

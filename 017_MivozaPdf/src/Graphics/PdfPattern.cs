@@ -4,13 +4,13 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Graphics
 {
 	/// <summary>
-	/// Base of the patterns a pattern color paints with; CheckDeployment is the pattern object.
+	/// Base of the patterns a pattern color paints with; CosPattern is the pattern object.
 	/// </summary>
 	public abstract class PdfPattern
 	{
 		protected PdfCosDictionaryContainer cosPattern;
 
-		internal PdfCosDictionaryContainer CheckDeployment => cosPattern;
+		internal PdfCosDictionaryContainer CosPattern => cosPattern;
 	}
 
 	/// <summary>
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 			dictionary[PdfNames.Type] = new PdfCosName("/ExtGState");
 		}
 
-		internal PdfCosDictionaryContainer CheckDeployment => dictionary;
+		internal PdfCosDictionaryContainer CosDictionary => dictionary;
 
 		public double StrokeAlpha
 		{

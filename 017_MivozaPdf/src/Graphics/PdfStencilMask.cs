@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
         {
         }
 
-        internal override PdfCosObject CheckDeployment()
+        internal override PdfCosObject ToCosObject()
         {
             return maskObject;
         }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         private NetStandard.NumberTree parentTree;
 
-        internal int PrintCommand
+        internal int ParentTreeNextKey
         {
             get
             {
@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal void ReplaceResource()
+        internal void AssignStructParents()
         {
-            int nextKey = PrintCommand;
+            int nextKey = ParentTreeNextKey;
             foreach (KeyValuePair<PdfCosDictionary, PdfStructureElement> pair in structParentElements)
             {
                 pair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 UpdateStructParents(document.Pages[i].CosDictionary, ref nextKey);
             }
-            PrintCommand = nextKey;
+            ParentTreeNextKey = nextKey;
         }
 
         private void UpdateStructParents(PdfCosDictionary dictionary, ref int nextKey)

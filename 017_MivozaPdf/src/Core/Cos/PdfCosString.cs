@@ -118,14 +118,14 @@ namespace Mivoza.Pdf.Core.Cos
 			}
 
 			// A null value is written as empty parentheses, "()".
-			QuoteDeployment(saveContext.OutputStream, stringBytes);
+			WriteLiteralString(saveContext.OutputStream, stringBytes);
 		}
 
 		/// <summary>
 		/// Writes a literal string in parentheses; newline, return, tab, backspace, form feed,
 		/// backslash and both parentheses are escaped, e.g. a(b becomes (a\(b).
 		/// </summary>
-		internal void QuoteDeployment(Stream stream, byte[] value)
+		internal void WriteLiteralString(Stream stream, byte[] value)
 		{
 			stream.WriteByte((byte)'(');
 			if (value != null)
