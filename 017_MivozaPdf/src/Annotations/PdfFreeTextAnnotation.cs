@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					bool isUnicode = false;
 					// Any character above 255, or text the font's encoding cannot take, switches
-					// to the font returned by CleanSelection.
+					// to the font returned by GetFallbackFont.
 					for (int i = 0; i < contents.Length; i++)
 					{
 						if (contents[i] > 255)
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Annotations
 
 					if (isUnicode || !ttfFont.Encoding.CanEncode(contents))
 					{						
-						font = ttfFont.CleanSelection();
+						font = ttfFont.GetFallbackFont();
 					}
 
 					font.RecordUsedGlyphs(contents);

@@ -98,10 +98,10 @@ namespace Mivoza.Pdf.Forms
                             }
 
                             // The substitute is also used when the font cannot encode the string;
-                            // CleanSelection is called first, then RecordUsedGlyphs with the item text.
+                            // GetFallbackFont is called first, then RecordUsedGlyphs with the item text.
                             if (characterNotInWinAnsiEncoding || (false == trueTypeFont.Encoding.CanEncode(commandpackage)))
                             {
-                                appearanceAppearanceFont = trueTypeFont.CleanSelection();
+                                appearanceAppearanceFont = trueTypeFont.GetFallbackFont();
                                 appearanceAppearanceFont.RecordUsedGlyphs(commandpackage);
                             }
                         }

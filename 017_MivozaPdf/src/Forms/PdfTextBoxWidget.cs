@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
                     for (int i = 0; i < contentText.Length; i++)
                     {
                         // Any character above 255 cannot be held in a single-byte encoding, so the
-                        // TrueType font is replaced by the one CleanSelection returns and loaded
+                        // TrueType font is replaced by the one GetFallbackFont returns and loaded
                         // with the text.
                         if (contentText[i] > 255)
                         {
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     if (requireFontReplace || !trueTypeFont.Encoding.CanEncode(contentText))
                     {
-                        font = trueTypeFont.CleanSelection();
+                        font = trueTypeFont.GetFallbackFont();
                         font.RecordUsedGlyphs(contentText);
                     }
                 }

@@ -549,14 +549,14 @@ namespace Mivoza.Pdf.Graphics
 			// width turns on wrapping and alignment within that width.
 			if (stringLayoutOptions.Width <= 0)		//if want shortcut
 			{
-				this.LoadView(s, stringAppearanceOptions.Font, stringAppearanceOptions.Pen, stringAppearanceOptions.Brush, stringLayoutOptions.X, stringLayoutOptions.Y, stringLayoutOptions.Rotation, stringLayoutOptions.HorizontalAlign, stringLayoutOptions.VerticalAlign, structureElement);
+				this.DrawStringAtPoint(s, stringAppearanceOptions.Font, stringAppearanceOptions.Pen, stringAppearanceOptions.Brush, stringLayoutOptions.X, stringLayoutOptions.Y, stringLayoutOptions.Rotation, stringLayoutOptions.HorizontalAlign, stringLayoutOptions.VerticalAlign, structureElement);
 				return;
 
 			}
-			this.ProcessVector(s, stringAppearanceOptions, stringLayoutOptions, structureElement);
+			this.DrawStringInWidth(s, stringAppearanceOptions, stringLayoutOptions, structureElement);
 		}
 
-		private void LoadView(string s, Mivoza.Pdf.Graphics.PdfFont font, Mivoza.Pdf.Graphics.PdfPen pen, Mivoza.Pdf.Graphics.PdfBrush brush, double x, double y, double rotation, Mivoza.Pdf.Graphics.PdfStringHorizontalAlign horizontalAlign, Mivoza.Pdf.Graphics.PdfStringVerticalAlign verticalAlign, Mivoza.Pdf.LogicalStructure.PdfStructureElement structureElement)
+		private void DrawStringAtPoint(string s, Mivoza.Pdf.Graphics.PdfFont font, Mivoza.Pdf.Graphics.PdfPen pen, Mivoza.Pdf.Graphics.PdfBrush brush, double x, double y, double rotation, Mivoza.Pdf.Graphics.PdfStringHorizontalAlign horizontalAlign, Mivoza.Pdf.Graphics.PdfStringVerticalAlign verticalAlign, Mivoza.Pdf.LogicalStructure.PdfStructureElement structureElement)
 		{
 			// An empty string or a null font returns silently without writing anything.
 			if (font == null || s == null || s == "")
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Graphics
 					fontContext = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as NullCosObject;
 					if (fontContext != null)
 					{
-						ttFont.NavigateProject = fontContext.PrintNetwork as TrueTypeFontProgram;
+						ttFont.FontProgram = fontContext.PrintNetwork as TrueTypeFontProgram;
 					}
 				}
 				// The TrueType font is given the text, which must happen before the text is
@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		private void ProcessVector(string s, PdfStringAppearanceOptions stringAppearanceOptions, PdfStringLayoutOptions stringLayoutOptions, Mivoza.Pdf.LogicalStructure.PdfStructureElement structureElement)
+		private void DrawStringInWidth(string s, PdfStringAppearanceOptions stringAppearanceOptions, PdfStringLayoutOptions stringLayoutOptions, Mivoza.Pdf.LogicalStructure.PdfStructureElement structureElement)
 		{
 			PdfFont font = stringAppearanceOptions.Font;
 			PdfPen pen = stringAppearanceOptions.Pen;
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Graphics
 					tempMaterials = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as Mivoza.Pdf.NetStandard.NullCosObject;
 					if (tempMaterials != null)
 					{
-						ttFont.NavigateProject = tempMaterials.PrintNetwork as TrueTypeFontProgram;
+						ttFont.FontProgram = tempMaterials.PrintNetwork as TrueTypeFontProgram;
 					}
 				}
 				ttFont.RecordUsedGlyphs(s);

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The parsed font program, when the font was built from one.
         /// </summary>
-        internal TrueTypeFontProgram NavigateProject
+        internal TrueTypeFontProgram FontProgram
         {
             get { return fontProgram; }
             set { fontProgram = value; }
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
         /// The font to draw text the encoding cannot hold: without a font program this font
         /// itself, whose encoding then stands in for the characters it lacks.
         /// </summary>
-        internal PdfFont CleanSelection()
+        internal PdfFont GetFallbackFont()
         {
             return this;
         }
