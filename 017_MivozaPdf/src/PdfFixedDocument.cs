@@ -1067,16 +1067,16 @@ namespace Mivoza.Pdf
                             // The reader is given the same two ranges written into the byte range,
                             // so the digest covers exactly the signed bytes.
                             ConditionManager sc = new ConditionManager(rootCancel, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
-                            byte[] signatureData = signature.CheckDeployment(sc);
+                            byte[] signatureData = signature.ComputeSignatureData(sc);
 
                             if (signatureData != null)
                             {
                                 // Short signature data is zero-padded to the reserved size so the
                                 // hex string written back fills the whole contents placeholder and
                                 // leaves no stale bytes.
-                                if (signatureData.Length < signature.LoadServer)
+                                if (signatureData.Length < signature.ContentsLength)
                                 {
-                                    byte[] signatureDataResized = new byte[signature.LoadServer];
+                                    byte[] signatureDataResized = new byte[signature.ContentsLength];
 
                                     Array.Copy(signatureData, signatureDataResized, signatureData.Length);
 

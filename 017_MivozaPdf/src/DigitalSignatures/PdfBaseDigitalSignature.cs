@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             get { return certificate; }
         }
 
-        internal int LoadServer
+        internal int ContentsLength
         {
             get { return contentsLength; }
         }
@@ -88,12 +88,12 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// Base implementation produces no signature bytes; subclasses return the encoded
         /// signature.
         /// </summary>
-        internal virtual byte[] CheckDeployment(ConditionManager cosNameTable)
+        internal virtual byte[] ComputeSignatureData(ConditionManager cosNameTable)
         {
             return null;
         }
 
-        internal virtual int JoinToolbox()
+        internal virtual int GetReservedContentsLength()
         {
             // Default reserved size for the signature contents.
             return 0x1000;

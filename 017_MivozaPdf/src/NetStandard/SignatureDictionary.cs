@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // len is the byte length reserved for the signature; Contents becomes that many zero
             // bytes so the real value can be written over it later.
-            int len = signature.JoinToolbox();
+            int len = signature.GetReservedContentsLength();
             SaveContext saveContext = saveContextObj as SaveContext;
 
             // Write object to PDF.
