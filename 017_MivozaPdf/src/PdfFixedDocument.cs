@@ -987,7 +987,7 @@ namespace Mivoza.Pdf
                         {
                             // SigFlags is added only when absent, so a value already present in
                             // the form is kept.
-                            this.Form.CosDictionary[PdfNames.SigFlags] = new PdfCosNumber((double)3);
+                            this.Form.CosDictionary[PdfNames.SigFlags] = new PdfCosNumber(3);
                         }
 
                         // Only signatures that can be computed here, those with a certificate or
@@ -1323,7 +1323,7 @@ namespace Mivoza.Pdf
                 outlineDict = new PdfCosDictionaryContainer();
 
                 outlineDict[PdfNames.Type] = PdfNames.Outlines;
-                outlineDict[PdfNames.Count] = new PdfCosNumber((double)0);
+                outlineDict[PdfNames.Count] = new PdfCosNumber(0);
                 outlineDict["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 
                 outlineDict.IsModified = false;

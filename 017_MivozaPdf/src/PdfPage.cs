@@ -682,7 +682,7 @@ namespace Mivoza.Pdf
 				// is not rewritten.
 				if (Rotation != value)
 				{
-					ContentStreamContainer[PdfNames.Rotate] = new PdfCosNumber((double)value);
+					ContentStreamContainer[PdfNames.Rotate] = new PdfCosNumber(value);
 
 					if (this.pageGraphicsForeground != null)
 					{

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Actions
             fields = new List<string>();
             // Only string entries of /Fields are collected, in order; other entries are skipped.
             // Without a /Fields array the list stays empty.
-            var cosFields = rootCancel.GetKeyValueAsArray("/Fields", null) as PdfCosArray;
+            var cosFields = rootCancel.GetKeyValueAsArray("/Fields", null);
             if (cosFields != null)
             {
                 for (int fieldIndex = 0; fieldIndex < cosFields.Length; fieldIndex++)

@@ -216,13 +216,13 @@ namespace Mivoza.Pdf.Annotations
             // A zero or negative width writes no w operator, leaving the viewer default.
             if (borderWidth > 0)
             {
-                NetStandard.TokenWriter.BatchBuildTextFile((System.IO.Stream)cos.InternalStream, new double[] { borderWidth });
+                NetStandard.TokenWriter.BatchBuildTextFile(cos.InternalStream, new double[] { borderWidth });
                 NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the box;
             // e.g. width 2 on 100x50 gives 1 1 98 48.
-            NetStandard.TokenWriter.BatchBuildTextFile((System.IO.Stream)cos.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, w - borderWidth, h - borderWidth });
+            NetStandard.TokenWriter.BatchBuildTextFile(cos.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, w - borderWidth, h - borderWidth });
             NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, "re\n");
             // With index 0 an empty operator is written and the path is left unpainted.
             NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, ops[opIndex] + "\n");

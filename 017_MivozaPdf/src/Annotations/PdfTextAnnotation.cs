@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Reference comparison is used so that assigning the same instance again does
 				// nothing and any overloaded equality is bypassed.
-				if ((object)appearance != (object)value)
+				if (appearance != value)
 				{
 					appearance = value;
 

@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.Forms
             Type = PdfFieldType.ListBox;
 
             // The container cast is redundant; the parameter is already a PdfCosDictionary.
-            PdfCosArray options = (container as PdfCosDictionary)[PdfNames.Opt] as PdfCosArray;
+            PdfCosArray options = container[PdfNames.Opt] as PdfCosArray;
 
             // For compabilities: even in selection field, the Opt array is requiered to be present.
             if (options == null)
             {
                 options = new PdfCosArray();
-                (container as PdfCosDictionary)[PdfNames.Opt] = options;
+                container[PdfNames.Opt] = options;
             }
 
             CosDictionary = container;

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
 				var mkDictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDictionary != null)
 				{
-					a = (PdfPushButtonIconLayout)mkDictionary.GetKeyValueAsInt("/TP", (int)0);
+					a = (PdfPushButtonIconLayout)mkDictionary.GetKeyValueAsInt("/TP", 0);
 				}
 				return a;
 			}

@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     for (int i = 0; i < lineList.Count; ++i)
                     {
-                        a = (PdfStringHorizontalAlign)Align;
+                        a = Align;
                         switch (a)
                         {
                             case PdfStringHorizontalAlign.Left:
@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Forms
                 else
                 {
                     int initposition = 0;
-                    a = (PdfStringHorizontalAlign)Align;
+                    a = Align;
                     switch (a)
                     {
                         case PdfStringHorizontalAlign.Left:

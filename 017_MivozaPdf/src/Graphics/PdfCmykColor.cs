@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 			// Weights the components by 1000, 100, 10 and 1 so that different channel orders tend
 			// to give different sums. For example, c = 1, k = 0 gives 1000, while c = 0, k = 1
 			// gives 1.
-			return (int)(((((this.c * 1000f) + (this.m * 100f) + (this.y * 10f) + this.k))).GetHashCode());
+			return ((((this.c * 1000f) + (this.m * 100f) + (this.y * 10f) + this.k))).GetHashCode();
 		}
 		#endregion
 		#region PdfColor Methods

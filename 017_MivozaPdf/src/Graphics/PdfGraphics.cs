@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
 			double fixedWidth;
 			double scaleFactor;
 			//get ratio of components
-			scaleFactor = (double)image.LogicalWidth / (double)image.LogicalHeight;
+			scaleFactor = image.LogicalWidth / (double)image.LogicalHeight;
 			//FIX WIDTH OR HEIGHT ACCORDINGLY
 
 			//MODE:SHRINK
@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// If no page is set yet, or the page is this one, the marked content is added as a
 			// bare identifier. Content on another page needs a reference that names the page.
-			if (structureElement.Page == null || (object)structureElement.Page == (object)this.graphicsContainer)
+			if (structureElement.Page == null || structureElement.Page == graphicsContainer)
 			{
 				structureElement.Page = this.graphicsContainer as PdfPage;
 				structureElement.AppendChild(new PdfMarkedContentSequenceIdentifier(mcidCount));

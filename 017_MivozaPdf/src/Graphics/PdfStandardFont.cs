@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
 				// Only the first encoded byte is looked up, so the width comes from the
 				// single-byte ANSI code of the character.
 				byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(source.ToString());
-				return StandardFontData.CharacterWidths[(int)m_fontFace][(int)bytes[0]];
+				return StandardFontData.CharacterWidths[(int)m_fontFace][bytes[0]];
 			}
 			return m_documentFont.GetCharWidth(source);
 		}

@@ -104,14 +104,14 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             bool longForm = (buffer[position] & 0x80) != 0;
-            int count = longForm ? ((int)buffer[position] & 0x1F) : 0;
+            int count = longForm ? (buffer[position] & 0x1F) : 0;
 
             if (count > 4 || count > end - position - 1)
             {
                 throw new FormatException("Invalid ASN1 length.");
             }
 
-            int length = longForm ? ReadValue(buffer, position + 1, count) : (int)buffer[position];
+            int length = longForm ? ReadValue(buffer, position + 1, count) : buffer[position];
             position += count + 1;
 
             if (length < 0 || length > end - position)

@@ -108,8 +108,8 @@ namespace Mivoza.Pdf.NetStandard
 								int lastCode = (int)W.GetElementAsNumber(i + 1);
 								charWidt = (int)W.GetElementAsNumber(i + 2);
 
-								int rangeStart = System.Math.Max(firstCode, (int)char.MinValue);
-								int rangeEnd = System.Math.Min(lastCode, (int)char.MaxValue);
+								int rangeStart = System.Math.Max(firstCode, char.MinValue);
+								int rangeEnd = System.Math.Min(lastCode, char.MaxValue);
 
 								for (j = rangeStart; j <= rangeEnd; j++)
 								{

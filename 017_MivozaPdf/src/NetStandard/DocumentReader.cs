@@ -1894,7 +1894,7 @@ namespace Mivoza.Pdf.NetStandard
                                 fileprev = xrefDictionary[PdfNames.Prev];
 
                             PdfCosStream streamTrailer = new PdfCosStream();
-                            streamTrailer[PdfNames.Size] = new PdfCosNumber((double)(objectMinNumber + 1));
+                            streamTrailer[PdfNames.Size] = new PdfCosNumber(objectMinNumber + 1);
                             streamTrailer[PdfNames.Root] = rootDict;
                             streamTrailer[PdfNames.Encrypt] = fileEncryptDict;
                             streamTrailer[PdfNames.Info] = infoDict;
@@ -1922,7 +1922,7 @@ namespace Mivoza.Pdf.NetStandard
                         fileprev = trailer[PdfNames.Prev];
 
                     var streamTrailer2 = new PdfCosStream();
-                    streamTrailer2[PdfNames.Size] = new PdfCosNumber((double)(objectMinNumber + 1));
+                    streamTrailer2[PdfNames.Size] = new PdfCosNumber(objectMinNumber + 1);
                     streamTrailer2[PdfNames.Root] = rootDict;
                     streamTrailer2[PdfNames.Encrypt] = fileEncryptDict;
                     streamTrailer2[PdfNames.Info] = infoDict;

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 
       this.rootCancel.CloneProject = false;
       // EarlyChange defaults to 1 when there is no dictionary.
-      this.rootCancel.PrintCommand = (int)(rootCancel == null ? 1 : rootCancel.GetKeyValueAsInt("/EarlyChange", 1));
+      this.rootCancel.PrintCommand = rootCancel == null ? 1 : rootCancel.GetKeyValueAsInt("/EarlyChange", 1);
 
       int InitValue;
       for (InitValue = 0; InitValue < 256; InitValue++)
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
         this.rootCancel.EditActivator[InitValue].IncreaseDrive = (byte)InitValue;
         this.rootCancel.EditActivator[InitValue].LoadServer = (byte)InitValue;
         // Single-byte entries have length 1 and no prefix.
-        this.rootCancel.EditActivator[InitValue].TestPlugin = (ushort)1;
+        this.rootCancel.EditActivator[InitValue].TestPlugin = 1;
         this.rootCancel.EditActivator[InitValue].BatchBuildTextFile = -1;
       }
 

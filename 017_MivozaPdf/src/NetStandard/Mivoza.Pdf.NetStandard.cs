@@ -62,7 +62,7 @@ internal class CjkStandardFont : PdfFont
         PdfCosDictionaryContainer fontDescriptor = new PdfCosDictionaryContainer();
         fontDescriptor[PdfNames.Type] = PdfNames.FontDescriptor;
         fontDescriptor[PdfNames.FontName] = new PdfCosName(CjkStandardFontData.rootCancel[index]);
-        fontDescriptor[PdfNames.Flags] = new PdfCosNumber((double) CjkStandardFontData.lockInstance[descendantFontIndex]);
+        fontDescriptor[PdfNames.Flags] = new PdfCosNumber(CjkStandardFontData.lockInstance[descendantFontIndex]);
         fontDescriptor[PdfNames.FontBBox] = new PdfCosRawString(CjkStandardFontData.fontSet[descendantFontIndex]);
         fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][0]);
         fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][1]);

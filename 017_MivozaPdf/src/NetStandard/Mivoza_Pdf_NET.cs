@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
         Mivoza.Pdf.Core.Cos.PdfCosDictionary parameters)
     {
       this.parameters = parameters;
-      if ((Mivoza.Pdf.Core.Cos.PdfCosDictionary) null != this.parameters)
+      if (null != this.parameters)
       {
         this.parameters.GetKeyValueAsString("/ColorSpace", "");
         isCmyk = IsCmykColorSpace(this.parameters);
@@ -30,22 +30,22 @@ namespace Mivoza.Pdf.NetStandard
     {
       bool done = false;
       Mivoza.Pdf.Core.Cos.PdfCosName cosName = parameters[Mivoza.Pdf.Core.PdfNames.ColorSpace] as Mivoza.Pdf.Core.Cos.PdfCosName;
-      if ((Mivoza.Pdf.Core.Cos.PdfCosName) null != cosName)
+      if (null != cosName)
       {
         done = cosName.Value == "/DeviceCMYK" || cosName.Value == "/CMYK";
       }
       else
       {
         Mivoza.Pdf.Core.Cos.PdfCosArray colorSpaceArray = parameters[Mivoza.Pdf.Core.PdfNames.ColorSpace] as Mivoza.Pdf.Core.Cos.PdfCosArray;
-        if ((Mivoza.Pdf.Core.Cos.PdfCosArray) null != colorSpaceArray)
+        if (null != colorSpaceArray)
         {
           if (colorSpaceArray.Length > 0)
           {
             cosName = colorSpaceArray[0] as Mivoza.Pdf.Core.Cos.PdfCosName;
-            if ((Mivoza.Pdf.Core.Cos.PdfCosName) null != cosName && cosName.Value == "/ICCBased")
+            if (null != cosName && cosName.Value == "/ICCBased")
             {
               Mivoza.Pdf.Core.Cos.PdfCosStream stream = colorSpaceArray[1] as Mivoza.Pdf.Core.Cos.PdfCosStream;
-              if ((Mivoza.Pdf.Core.Cos.PdfCosStream) null != stream)
+              if (null != stream)
               {
                 done = stream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.N, 0) == 4;
               }
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
         PdfCosArray decodeParms, bool decodeImages, bool lenient, ref PdfBlockStream output, ref int jpxComponents, ref int jpxBitsPerComponent)
     {
       System.IO.Stream result = input;
-      if ((PdfCosArray)null != filters)
+      if (null != filters)
       {
         if (filters.Length > 0)
         {
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
                 StreamFilters.LoadServer(width, height);
               }
               PdfCosDictionary parameters = decodeParms[i] as PdfCosDictionary;
-              if ((PdfCosDictionary)null != parameters)
+              if (null != parameters)
               {
                 if (width == input)
                 {
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.NetStandard
       if (validRow)
       {
         long bitsPerPixel = (long)bitsPerComponent * colors;
-        if (bitsPerPixel > ((long)int.MaxValue * 8L - 7L) / columns)
+        if (bitsPerPixel > (int.MaxValue * 8L - 7L) / columns)
         {
           validRow = false;
         }

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			tree.Insert(i, new PdfCosNumber((double)catalogPageNumberReference));
+			tree.Insert(i, new PdfCosNumber(catalogPageNumberReference));
 			// Key and value are inserted as an adjacent pair, which keeps the array even-length.
 			tree.Insert(i + 1, pageReference);
 		}

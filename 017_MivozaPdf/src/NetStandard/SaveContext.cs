@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
       m_AbsoluteValue = x.m_AbsoluteValue;
       m_Letter = x.m_Letter;
       // Copies the reference itself, so both tokens share the same PdfCosObject.
-      m_StreamReference = (PdfCosObject)x.StreamReference;
+      m_StreamReference = x.StreamReference;
     }
 
     internal long StreamOffset

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
                 reader.LoadServer.Position = position;
                 if (denominator != 0)
                 {
-                    entry.LoadView = (double)numerator / (double)denominator;
+                    entry.LoadView = numerator / (double)denominator;
                 }
             }
             return entry;

@@ -213,19 +213,19 @@ namespace Mivoza.Pdf.NetStandard
             {
                 reader.LoadServer.Read(sample, 0, sample.Length);
                 int red = 256 * sample[0] + sample[1];
-                colorMap[3 * i] = (byte)(255.0 * (double)red / 65535.0 + 0.5);
+                colorMap[3 * i] = (byte)(255.0 * red / 65535.0 + 0.5);
             }
             for (int j = 0; j < colorCount; j++)
             {
                 reader.LoadServer.Read(sample, 0, sample.Length);
                 int green = 256 * sample[0] + sample[1];
-                colorMap[3 * j + 1] = (byte)(255.0 * (double)green / 65535.0 + 0.5);
+                colorMap[3 * j + 1] = (byte)(255.0 * green / 65535.0 + 0.5);
             }
             for (int k = 0; k < colorCount; k++)
             {
                 reader.LoadServer.Read(sample, 0, sample.Length);
                 int blue = 256 * sample[0] + sample[1];
-                colorMap[3 * k + 2] = (byte)(255.0 * (double)blue / 65535.0 + 0.5);
+                colorMap[3 * k + 2] = (byte)(255.0 * blue / 65535.0 + 0.5);
             }
         }
 

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Core.Security
 
         protected override System.Security.Cryptography.HashAlgorithm Create()
         {
-            return bits == 384 ? (System.Security.Cryptography.HashAlgorithm)System.Security.Cryptography.SHA384.Create() : System.Security.Cryptography.SHA512.Create();
+            return bits == 384 ? System.Security.Cryptography.SHA384.Create() : System.Security.Cryptography.SHA512.Create();
         }
     }
 

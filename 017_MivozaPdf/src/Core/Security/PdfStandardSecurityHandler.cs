@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Core.Security
 			MemoryStream ms = new MemoryStream();
 			ms.Write(this.paddedUserPassword, 0, this.paddedUserPassword.Length);
 			ms.Write(this.ownerKey, 0, this.ownerKey.Length);
-			long localPermissions = (long)this.Permissions;
+			long localPermissions = Permissions;
 			// Only the low 32 bits of the permissions go in, least significant byte first; for
 			// example 0xFFFFFFFC is written as FC FF FF FF.
 			byte[] buffer = new byte[4] { (byte)localPermissions, (byte)(localPermissions >> 8), (byte)(localPermissions >> 16), (byte)(localPermissions >> 24) };
