@@ -13,7 +13,7 @@ namespace Android.App
     {
         private readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
 
-        public Application() : base((Context)null)
+        public Application() : base(null)
         {
         }
 
