@@ -248,7 +248,7 @@ namespace StartTests
             _app.Host.Do("tap viewMobileStatus_imageButtonRight"); // stop
             _app.Host.Do("tap viewMobileStatus_buttonCenter");
             _app.Host.Do("dialog Yes"); // sign off rather than submit
-            var signature = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../016_VelnoVelMobileWorkManager/Resources/drawable/ic_assets.png"));
+            var signature = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../VelnoVel.Mobile.WorkManager.Android/Resources/drawable/ic_assets.png"));
             foreach (var step in new[] { "type sign_off_contractor_name John Smith", "sign " + signature, "tap imageViewContractorSignature", "tap buttonNext",
                          "tap buttonNext", "tap buttonNext", "type sign_off_client_name Peter Brown", "sign " + signature, "tap imageViewClientSignature", "tap buttonComplete" })
                 _app.Host.Do(step);
