@@ -148,6 +148,8 @@ namespace WorkManagerTests
             await again.GiveWorkOrderFeedbackCommand.ExecuteAsync();
             var feedback = Ui.Requests.Last(x => x.Key == "DetailsView").Context.Parameters;
             Assert.Equal((again.WorkOrders[1].WorkOrder.Id, 1), (feedback.Read<int>("WorkOrderId"), feedback.Read<int>("SelectedTab")));
+            list.UnsubscribeEvents(); // both work lists are gone: a later test's sync events must not reach them
+            again.UnsubscribeEvents();
         }
 
         [Fact]
