@@ -40,7 +40,7 @@ namespace VelnoVel.Mobile.WorkManager.Views
         protected override void OnChangePresentation(IMxpPresentationHint hint)
         {
             // Step 1 is this page's index in the wizard order.
-            if (hint.TryCast<WorkOrderCreateWizardStepHint>(out var vmHint) && vmHint.Step == 1)
+            if (hint.TryCast<WorkOrderCreateWizardStepHint>(out var vmHint) && vmHint.Step == WorkOrderCreateWizardStepsRegistry.StepWorkRequired)
             {
                 // Focuses the field and opens the keyboard only when nothing has been entered yet,
                 // so existing text is not disturbed.
