@@ -169,7 +169,7 @@ namespace VelnoVel.Mobile.WorkManager.Database
             // latest id. The migration runner then has nothing to apply. The registry is resolved
             // from the IoC container at call time, so it must be registered before the database is
             // created.
-            int mId = ((IDependencyContext)Mxp.IoC).Resolve<IDataMigrationRegistry>().LatestMigrationId;
+            int mId = Mxp.IoC.Resolve<IDataMigrationRegistry>().LatestMigrationId;
                 
             // The id is bound to the "?" placeholder as a parameter. It is not formatted into the
             // SQL text.
