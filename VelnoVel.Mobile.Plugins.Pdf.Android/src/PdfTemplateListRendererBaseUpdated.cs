@@ -38,7 +38,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
                     {
                         // The template is saved once to a scratch file so that each copy can be
                         // parsed again from it, giving every copy its own independent form fields.
-                        tempOutputFileX = await CreateTemporyFileAsync();
+                        tempOutputFileX = await CreateTemporaryFileAsync();
                         await using (var outputStreamX = await tempOutputFileX.OpenAsync(FileAccess.ReadWrite))
                         {
                             document.Save(outputStreamX);
@@ -137,7 +137,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
 
                         // The output file is created only after all copies are built, so a failure
                         // before this point leaves no output file.
-                        tempOutputFile = await CreateTemporyFileAsync();
+                        tempOutputFile = await CreateTemporaryFileAsync();
                         await using (var outputStream = await tempOutputFile.OpenAsync(FileAccess.ReadWrite))
                         {
                             if (options.SecurityOptions != null)
@@ -231,7 +231,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
             return count;
         }
 
-        protected async Task<IFile> CreateTemporyFileAsync()
+        protected async Task<IFile> CreateTemporaryFileAsync()
         {
             var fileGuid = Guid.NewGuid();
             // Each call gets a new GUID name inside the shared "Temp" folder, so concurrent

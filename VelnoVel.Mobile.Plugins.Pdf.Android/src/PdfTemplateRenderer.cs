@@ -60,7 +60,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
                     }
 
                     // Get file writer
-                    tempFile = await CreateTemporyFileAsync();
+                    tempFile = await CreateTemporaryFileAsync();
                     await using (var outputStream = await tempFile.OpenAsync(FileAccess.ReadWrite))
                     {
                         // Save the file
@@ -95,7 +95,7 @@ namespace VelnoVel.Mobile.Plugins.Pdf
 
         #region Private Methods
 
-        private async Task<IFile> CreateTemporyFileAsync()
+        private async Task<IFile> CreateTemporaryFileAsync()
         {
             var outputFileName = Guid.NewGuid();
             // The file name is a new GUID, so ReplaceExisting only matters on a collision, and

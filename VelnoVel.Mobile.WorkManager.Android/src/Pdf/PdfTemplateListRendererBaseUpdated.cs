@@ -60,7 +60,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
         /// Each call makes a new file named by a GUID in a shared "Temp" folder, creating the
         /// folder if it is missing.
         /// </summary>
-        protected async Task<IFile> CreateTemporyFileAsync()
+        protected async Task<IFile> CreateTemporaryFileAsync()
         {
             var outputFileName = Guid.NewGuid();
             var outputFolder = await global::VelnoVel.Mobile.Core.Mxp.Platform.FileSystem.LocalStorage.CreateFolderAsync("Temp", CreationCollisionOption.OpenIfExists);
@@ -94,7 +94,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
                     {
                         // The template is saved once to a temp file and reopened for each page, so
                         // that each page starts from its own unfilled copy of the template.
-                        var mainTempOutputFile = await CreateTemporyFileAsync();
+                        var mainTempOutputFile = await CreateTemporaryFileAsync();
                         mainTempFile = mainTempOutputFile;
                         await using (var mainOutputFileStream = await mainTempFile.OpenAsync(System.IO.FileAccess.ReadWrite))
                         {
@@ -155,7 +155,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
                         // that file, so the merge reads finished, saved documents.
                         foreach (var document in documents)
                         {
-                            var tempOutputFile = await CreateTemporyFileAsync();
+                            var tempOutputFile = await CreateTemporaryFileAsync();
                             await using (var outputFileStream = await tempOutputFile.OpenAsync(System.IO.FileAccess.ReadWrite))
                             {
                                 document.Save(outputFileStream);
@@ -186,7 +186,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
                             resultDocument.FlattenFormFields();
                         }
 
-                        resultTempFile = await CreateTemporyFileAsync();
+                        resultTempFile = await CreateTemporaryFileAsync();
                         await using (var outputFileStream = await resultTempFile.OpenAsync(System.IO.FileAccess.ReadWrite))
                         {
                             // When security options are set, SecurePdf writes to the stream in

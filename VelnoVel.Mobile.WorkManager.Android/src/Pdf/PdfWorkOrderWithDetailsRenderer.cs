@@ -193,7 +193,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
     /// A new GUID name keeps concurrent renders apart. The file stays in the Temp folder until the
     /// caller deletes it.
     /// </summary>
-    private async Task<IFile> CreateTemporyFileAsync()
+    private async Task<IFile> CreateTemporaryFileAsync()
     {
       // Generate unique template filename
       var outputFileName = Guid.NewGuid();
@@ -233,7 +233,7 @@ namespace VelnoVel.Mobile.WorkManager.Pdf
       if (options.FlattenFields)
         document.FlattenFormFields();
 
-      var mergedDocument = await CreateTemporyFileAsync();
+      var mergedDocument = await CreateTemporaryFileAsync();
 
       using var outputStream = await mergedDocument.OpenAsync(FileAccess.ReadWrite);
       {
