@@ -97,10 +97,7 @@ namespace Mivoza.Pdf.Graphics
             // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
             if (encoding is TwoByteEncoding)
             {
-                System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-                foreach (byte code in encoding.GetBytes(text))
-                    hex.Append(code.ToString("X2"));
-                return WinAnsiTableEncoding.ReplaceResource.GetBytes(hex.Append(">").ToString());
+                return WinAnsiTableEncoding.ReplaceResource.GetBytes(StringHelper.ToHexString(encoding.GetBytes(text)));
             }
 
             text = "(" + EscapeString(text) + ")";

@@ -164,11 +164,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal override byte[] EncodeString(string text, bool flag)
 		{
 			// The two-byte codes go into a hex string, so no byte of them needs escaping.
-			System.Text.StringBuilder hex = new System.Text.StringBuilder("<");
-			foreach (byte code in TwoByteEncoding.ReplaceResource.GetBytes(text))
-				hex.Append(code.ToString("X2"));
-
-			return WinAnsiTableEncoding.ReplaceResource.GetBytes(hex.Append(">").ToString());
+			return WinAnsiTableEncoding.ReplaceResource.GetBytes(StringHelper.ToHexString(TwoByteEncoding.ReplaceResource.GetBytes(text)));
 		}
 
 		internal override double GetCharWidth(char charCode)
