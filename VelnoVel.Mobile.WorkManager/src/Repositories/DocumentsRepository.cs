@@ -46,7 +46,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
                 WHERE Id = ?
                 ";
 
-            public const string SqlCountWorkOrdersUsingStandardDocument = @"SELECT COUNT(Id) FROM WorkOrderDocuments WHERE (ParentId = ?) AND (UserProfileConnectionId = ?) AND (ServerStandardDocumentId = ?)";
+            public const string SqlCountWorkOrdersUsingStandardDocument = @"SELECT COUNT(Id) FROM WorkOrderDocuments WHERE (UserProfileConnectionId = ?) AND (ServerStandardDocumentId = ?)";
 
             public const string SqlDeleteFromWorkOrderChangeLogAllDocumentChanges =
                 "DELETE FROM WorkOrderChangeLog WHERE  (WorkOrderId = ?) AND (DocumentId == ?) AND (Change IN (?,?,?))";
@@ -457,7 +457,7 @@ namespace VelnoVel.Mobile.WorkManager.Repositories
             {
                 // The count runs after this document's row is deleted, so a result of 0 means no
                 // other document of this user profile connection uses the link file.
-                if (connection.ExecuteScalar<int>("SELECT COUNT(Id) FROM WorkOrderDocuments WHERE (UserProfileConnectionId = ?) AND (ServerStandardDocumentId = ?)", document.UserProfileConnectionId, document.ServerStandardDocumentId.Value) == 0)
+                if (connection.ExecuteScalar<int>(SqlConstants.SqlCountWorkOrdersUsingStandardDocument, document.UserProfileConnectionId, document.ServerStandardDocumentId.Value) == 0)
                 {
                     results.AddRange(await _fileRepository.DeleteFileAsync(document.UserProfileConnectionId.Value, FileLocation.WorkOrderDocumentLinks, document.ServerStandardDocumentId.Value).ConfigureAwait(false));
                 }
