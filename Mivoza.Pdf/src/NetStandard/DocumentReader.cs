@@ -1334,12 +1334,12 @@ namespace Mivoza.Pdf.NetStandard
 
             length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
-            if (tokenType != TokenType.fontSet)
+            if (tokenType != TokenType.Trailer)
                 return false;
 
             length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
 
-            if (tokenType != TokenType.pathCache)
+            if (tokenType != TokenType.DictionaryStart)
                 return false;
 
             PdfCosDictionary toUserDictionary = userDataSet.LoadServer(rootCancel, 0, 0);
@@ -1537,7 +1537,7 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfBlockStream decodedStream = (rootCancel.DecodedStream as PdfBlockStream);
 
-            TokenType tokenType = TokenType.optionsHeader;
+            TokenType tokenType = TokenType.Null;
             ObjectParser tokenizer = new ObjectParser(decodedStream);
             for (int index = 0; index < count; index++)
             {
@@ -1864,7 +1864,7 @@ namespace Mivoza.Pdf.NetStandard
                     objGenNumber = (int)StringHelper.ParseNumber(pathCache, 0, length);
                 }
 
-                if (enumTokenType == TokenType.currentSyncObject)
+                if (enumTokenType == TokenType.Obj)
                 {
                     long[] berpo = new long[] { objNumber, objGenNumber, objOffset };
 
@@ -1906,7 +1906,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                if (enumTokenType == TokenType.pathCache)
+                if (enumTokenType == TokenType.DictionaryStart)
                 {
                     var trailer = userDataSet.LoadServer(pathCache, 0, 0) ?? new PdfCosDictionary();
 
@@ -1933,11 +1933,11 @@ namespace Mivoza.Pdf.NetStandard
 
                 }
 
-                if (enumTokenType == TokenType.parentFont)
+                if (enumTokenType == TokenType.Error)
                 {
                     this.rootCancel.ReadByte();
                 }
-            } while (enumTokenType != TokenType.propStoreAvailable);
+            } while (enumTokenType != TokenType.EndOfFile);
 
             //realloc xreftable
             PrintNetwork(objectMinNumber + 1);
@@ -1969,7 +1969,7 @@ namespace Mivoza.Pdf.NetStandard
             TokenType enumTokenType;
             int length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
 
-            if (enumTokenType == TokenType.pathCache)
+            if (enumTokenType == TokenType.DictionaryStart)
             {
                 //read stream dictionary
                 xrefDictionary = this.userDataSet.LoadServer(pathCache, 0, 0);
@@ -1990,12 +1990,12 @@ namespace Mivoza.Pdf.NetStandard
                     streamLength++;
             }
 
-            while (enumTokenType != TokenType.currentWindow && enumTokenType != TokenType.generatorPosition && (enumTokenType != TokenType.parentFont && enumTokenType != TokenType.propStoreAvailable))
+            while (enumTokenType != TokenType.Stream && enumTokenType != TokenType.EndObj && (enumTokenType != TokenType.Error && enumTokenType != TokenType.EndOfFile))
             {
                 length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
             }
 
-            if (enumTokenType == TokenType.currentWindow) //stream keyword
+            if (enumTokenType == TokenType.Stream) //stream keyword
             {
                 //cross-reference table stream
                 int nextChar = this.rootCancel.ReadByte();
@@ -2015,7 +2015,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     //check if stream is terminated
                     length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
-                    if (enumTokenType != TokenType.valuesAvailable)
+                    if (enumTokenType != TokenType.EndStream)
                     {
                         //declared stream length is false so parse until "endstream" or "endobj" is found
                         this.rootCancel.Position = streamPos;

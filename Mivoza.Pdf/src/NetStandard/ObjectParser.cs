@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // An integer does not flush the held numbers, because it may be part of a
                     // reference.
-                    case TokenType.rootCancel:
+                    case TokenType.Integer:
                     // The reference keyword also must not flush them, because it consumes both.
-                    case TokenType.outputCount:
+                    case TokenType.Reference:
                     {
                         // Any other token, including the closing bracket, first adds the held
                         // numbers so they keep their place before the new element.
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если третье число подряд
-                if (detail == TokenType.rootCancel && dataSize == 2)
+                if (detail == TokenType.Integer && dataSize == 2)
                 {
                     // добавить число
                     array.Add(new PdfCosNumber(d1));
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (detail)
                 {
                     // если конец массива
-                    case TokenType.windowMap:
+                    case TokenType.ArrayEnd:
                     {
                         // закрыть массив
                         array.IsModified = false;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
                 switch (detail)
                 {
                     // если число или ссылка
-                    case TokenType.rootCancel:
+                    case TokenType.Integer:
                     {
                         // если первое число
                         if (dataSize == 0)
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если ссылка
-                    case TokenType.outputCount:
+                    case TokenType.Reference:
                     {
                         // если второе число
                         if (dataSize != 2)
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если массив
-                    case TokenType.currentData:
+                    case TokenType.ArrayStart:
                     {
                         // прочитать массив
                         PdfCosArray childrenArray = IncreaseDrive(text, objectNumber, generationNumber);
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если словарь
-                    case TokenType.pathCache:
+                    case TokenType.DictionaryStart:
                     {
                         // прочитать словарь
                         PdfCosDictionary childrenDictionary = LoadServer(text, objectNumber, generationNumber);
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если имя
-                    case TokenType.parentPath:
+                    case TokenType.Name:
                     {
                         // положить имя
                         array.Add(PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result)));
@@ -285,18 +285,18 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если число
-                    case TokenType.userDataSet:
+                    case TokenType.Real:
                     {
                         // положить число
                         array.Add(new PdfCosNumber(StringHelper.ParseNumber(text, 0, result)));
 
-                        // userDataSet numbers are stored without the int cast used for integer
+                        // Real numbers are stored without the int cast used for integer
                         // tokens.
                         break;
                     }
 
                     // если строка
-                    case TokenType.currentLine:
+                    case TokenType.String:
                     {
                         // скопировать строку
                         byte[] buffer = new byte[result];
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если true
-                    case TokenType.variableSet:
+                    case TokenType.True:
                     {
                         // положить истину
                         array.Add(new PdfCosBoolean(true));
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если false
-                    case TokenType.lockInstance:
+                    case TokenType.False:
                     {
                         // положить ложь
                         array.Add(new PdfCosBoolean(false));
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если null
-                    case TokenType.optionsHeader:
+                    case TokenType.Null:
                     {
                         // положить null
                         array.Add(PdfCosNull.Instance);
@@ -431,21 +431,21 @@ namespace Mivoza.Pdf.NetStandard
                     reset = false;
 
                     // если конец словаря
-                    if (detail == TokenType.categoryID)
+                    if (detail == TokenType.DictionaryEnd)
                     {
                         // вывести словарь
                         return dictionary;
                     }
 
                     // если это только конец объекта
-                    if (detail == TokenType.activeReason && result == 2 && text[0] == 73 && text[1] == 68)
+                    if (detail == TokenType.Keyword && result == 2 && text[0] == 73 && text[1] == 68)
                     {
                         // вывести словарь
                         return dictionary;
                     }
 
                     // если начинается не имя
-                    if (detail != TokenType.parentPath)
+                    if (detail != TokenType.Name)
                     {
                         // вывести null
                         return null;
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.NetStandard
                     switch (detail)
                     {
                         // если массив
-                        case TokenType.currentData:
+                        case TokenType.ArrayStart:
                         {
                             // прочитать массив
                             value = IncreaseDrive(text, objectNumber, generationNumber);
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если словарь
-                        case TokenType.pathCache:
+                        case TokenType.DictionaryStart:
                         {
                             // прочитать словарь
                             value = LoadServer(text, objectNumber, generationNumber);
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если имя
-                        case TokenType.parentPath:
+                        case TokenType.Name:
                         {
                             // получить имя
                             value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если число
-                        case TokenType.userDataSet:
+                        case TokenType.Real:
                         {
                             // получить число
                             value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если строка
-                        case TokenType.currentLine:
+                        case TokenType.String:
                         {
                             // скопировать строку
                             byte[] buffer = new byte[result];
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если true
-                        case TokenType.variableSet:
+                        case TokenType.True:
                         {
                             // получить истину
                             value = new PdfCosBoolean(true);
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если false
-                        case TokenType.lockInstance:
+                        case TokenType.False:
                         {
                             // получить ложь
                             value = new PdfCosBoolean(false);
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если null
-                        case TokenType.optionsHeader:
+                        case TokenType.Null:
                         {
                             // получить null
                             value = PdfCosNull.Instance;
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если число или ссылка
-                        case TokenType.rootCancel:
+                        case TokenType.Integer:
                         {
                             // сохранить число
                             long v1 = (long)StringHelper.ParseNumber(text, 0, result);
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             // если за числом следует конец словаря, имя или данные изображения
-                            if (detail == TokenType.categoryID || detail == TokenType.parentPath || (detail == TokenType.activeReason && result == 2 && text[0] == 73 && text[1] == 68))
+                            if (detail == TokenType.DictionaryEnd || detail == TokenType.Name || (detail == TokenType.Keyword && result == 2 && text[0] == 73 && text[1] == 68))
                             {
                                 // положить число в словарь
                                 PdfCosName numberName = PdfNames.GetMatchingName("/" + currentName);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
 
                             // если ссылка
-                            else if (detail == TokenType.rootCancel)
+                            else if (detail == TokenType.Integer)
                             {
                                 // сохранить число
                                 long v2 = (long)StringHelper.ParseNumber(text, 0, result);
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                                 // если ссылка
-                                if (detail == TokenType.outputCount)
+                                if (detail == TokenType.Reference)
                                 {
                                     // ссылка
                                     value = new PdfCosIndirectReference((int)v1, (int)v2);
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Nested content is parsed with object number 0 and generation 0. Any string
                 // inside an array or dictionary is therefore decrypted with those values, not with
                 // objectNumber.
-                case TokenType.currentData:
+                case TokenType.ArrayStart:
                 {
                     // прочитать массив
                     value = IncreaseDrive(text, 0L, 0);
@@ -725,7 +725,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если словарь
-                case TokenType.pathCache:
+                case TokenType.DictionaryStart:
                 {
                     // прочитать словарь
                     Dictionary<PdfCosName, PdfCosObject> dictionary = LoadView(text, 0L, 0);
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если имя
-                case TokenType.parentPath:
+                case TokenType.Name:
                 {
                     // получить имя
                     value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
@@ -755,10 +755,10 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число
-                case TokenType.rootCancel:
+                case TokenType.Integer:
                 // An integer token becomes a plain number here even if it would have started "a b
                 // R" elsewhere.
-                case TokenType.userDataSet:
+                case TokenType.Real:
                 {
                     // получить число
                     value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если строка
-                case TokenType.currentLine:
+                case TokenType.String:
                 {
                     // получить строку
                     value = new PdfCosString(StringHelper.DecodeTextString(text, 0, result));
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если true
-                case TokenType.variableSet:
+                case TokenType.True:
                 {
                     // получить истину
                     value = new PdfCosBoolean(true);
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если false
-                case TokenType.lockInstance:
+                case TokenType.False:
                 {
                     // получить ложь
                     value = new PdfCosBoolean(false);
@@ -797,7 +797,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если null
-                case TokenType.optionsHeader:
+                case TokenType.Null:
                 {
                     // получить null
                     value = new PdfCosNull();
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не число
-            if (detail != TokenType.rootCancel)
+            if (detail != TokenType.Integer)
             {
                 // вывести null
                 return null;
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не число
-            if (detail != TokenType.rootCancel)
+            if (detail != TokenType.Integer)
             {
                 // вывести null
                 return null;
@@ -892,7 +892,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если не obj
-            if (detail != TokenType.currentSyncObject)
+            if (detail != TokenType.Obj)
             {
                 // вывести null
                 return null;
@@ -915,7 +915,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (detail)
             {
                 // если массив
-                case TokenType.currentData:
+                case TokenType.ArrayStart:
                 {
                     // прочитать массив
                     value = IncreaseDrive(text, objectNumber, generationNumber);
@@ -933,7 +933,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если словарь
-                case TokenType.pathCache:
+                case TokenType.DictionaryStart:
                 {
                     // прочитать словарь
                     value = LoadServer(text, objectNumber, generationNumber);
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если имя
-                case TokenType.parentPath:
+                case TokenType.Name:
                 {
                     // получить имя
                     value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
@@ -958,7 +958,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число
-                case TokenType.userDataSet:
+                case TokenType.Real:
                 {
                     // получить число
                     value = new PdfCosNumber(StringHelper.ParseNumber(text, 0, result));
@@ -967,7 +967,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если строка
-                case TokenType.currentLine:
+                case TokenType.String:
                 {
                     // скопировать строку
                     byte[] buffer = new byte[result];
@@ -997,7 +997,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если true
-                case TokenType.variableSet:
+                case TokenType.True:
                 {
                     // получить истину
                     value = new PdfCosBoolean(true);
@@ -1006,7 +1006,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если false
-                case TokenType.lockInstance:
+                case TokenType.False:
                 {
                     // получить ложь
                     value = new PdfCosBoolean(false);
@@ -1015,7 +1015,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если null
-                case TokenType.optionsHeader:
+                case TokenType.Null:
                 {
                     // получить null
                     value = PdfCosNull.Instance;
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если число, перед потоком
-                case TokenType.rootCancel:
+                case TokenType.Integer:
                 {
                     // сохранить число
                     int v1 = (int)StringHelper.ParseNumber(text, 0, result);
@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если поток или конец объекта
-                    if (detail == TokenType.currentWindow || detail == TokenType.generatorPosition)
+                    if (detail == TokenType.Stream || detail == TokenType.EndObj)
                     {
                         // получить число
                         value = new PdfCosNumber(v1);
@@ -1050,7 +1050,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // если ссылка
-                    else if (detail == TokenType.rootCancel)
+                    else if (detail == TokenType.Integer)
                     {
                         // сохранить число
                         int v2 = (int)StringHelper.ParseNumber(text, 0, result);
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
 
                         // если ссылка
-                        if (detail == TokenType.outputCount)
+                        if (detail == TokenType.Reference)
                         {
                             // ссылка
                             value = new PdfCosIndirectReference(v1, v2);
@@ -1093,7 +1093,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // если конец объекта
-                case TokenType.generatorPosition:
+                case TokenType.EndObj:
                 {
                     // получить пустой объект
                     value = PdfCosNull.Instance;
@@ -1128,7 +1128,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если начинается поток
-            if (detail == TokenType.currentWindow)
+            if (detail == TokenType.Stream)
             {
                 // начало чтения
                 int peekData = source.ReadByte();
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // если конец объекта
-            else if (detail == TokenType.generatorPosition)
+            else if (detail == TokenType.EndObj)
             {
                 // не поток
                 streamStartPosition = 0L;

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Maps the first length bytes of buffer to a keyword token, using an exact, case-sensitive
-        /// whole-word match. Anything else, including length 0, gives activeReason.
+        /// whole-word match. Anything else, including length 0, gives Keyword.
         /// </summary>
         internal static TokenType BatchBuildTextFile(byte[] buffer, int length)
         {
@@ -64,66 +64,66 @@ namespace Mivoza.Pdf.NetStandard
                     case 82:
                         if (length == 1 && buffer[0] == 82)
                         {
-                            return TokenType.outputCount;
+                            return TokenType.Reference;
                         }
                         break;
                     case 116:
                         if (length == 4 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 117 && buffer[3] == 101)
                         {
-                            return TokenType.variableSet;
+                            return TokenType.True;
                         }
                         if (length == 7 && buffer[0] == 116 && buffer[1] == 114 && buffer[2] == 97 && buffer[3] == 105 && buffer[4] == 108 && buffer[5] == 101 && buffer[6] == 114)
                         {
-                            return TokenType.fontSet;
+                            return TokenType.Trailer;
                         }
                         break;
                     case 102:
                         if (length == 5 && buffer[0] == 102 && buffer[1] == 97 && buffer[2] == 108 && buffer[3] == 115 && buffer[4] == 101)
                         {
-                            return TokenType.lockInstance;
+                            return TokenType.False;
                         }
                         break;
                     case 110:
                         if (length == 4 && buffer[0] == 110 && buffer[1] == 117 && buffer[2] == 108 && buffer[3] == 108)
                         {
-                            return TokenType.optionsHeader;
+                            return TokenType.Null;
                         }
                         break;
                     case 111:
                         if (length == 3 && buffer[0] == 111 && buffer[1] == 98 && buffer[2] == 106)
                         {
-                            return TokenType.currentSyncObject;
+                            return TokenType.Obj;
                         }
                         break;
                     case 101:
                         if (length == 6 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 111 && buffer[4] == 98 && buffer[5] == 106)
                         {
-                            return TokenType.generatorPosition;
+                            return TokenType.EndObj;
                         }
                         if (length == 9 && buffer[0] == 101 && buffer[1] == 110 && buffer[2] == 100 && buffer[3] == 115 && buffer[4] == 116 && buffer[5] == 114 && buffer[6] == 101 && buffer[7] == 97 && buffer[8] == 109)
                         {
-                            return TokenType.valuesAvailable;
+                            return TokenType.EndStream;
                         }
                         break;
                     case 115:
                         if (length == 6 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 114 && buffer[3] == 101 && buffer[4] == 97 && buffer[5] == 109)
                         {
-                            return TokenType.currentWindow;
+                            return TokenType.Stream;
                         }
                         if (length == 9 && buffer[0] == 115 && buffer[1] == 116 && buffer[2] == 97 && buffer[3] == 114 && buffer[4] == 116 && buffer[5] == 120 && buffer[6] == 114 && buffer[7] == 101 && buffer[8] == 102)
                         {
-                            return TokenType.messageMap;
+                            return TokenType.StartXref;
                         }
                         break;
                     case 120:
                         if (length == 4 && buffer[0] == 120 && buffer[1] == 114 && buffer[2] == 101 && buffer[3] == 102)
                         {
-                            return TokenType.urlCollection;
+                            return TokenType.Xref;
                         }
                         break;
                 }
             }
-            return TokenType.activeReason;
+            return TokenType.Keyword;
         }
 
         /// <summary>
@@ -165,13 +165,13 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Reads a number. The first byte is consumed and pushed back if it cannot start one. A
-        /// leading '.' gives userDataSet. Otherwise the type stays rootCancel until a '.' is read.
+        /// leading '.' gives Real. Otherwise the type stays Integer until a '.' is read.
         /// Input is truncated at buffer.Length.
         /// </summary>
         internal int LoadServer(byte[] buffer, out TokenType tokenType)
         {
             int length = 0;
-            tokenType = TokenType.rootCancel;
+            tokenType = TokenType.Integer;
             bool readFraction = false;
             bool readInteger = false;
             int current = stream.ReadByte();
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 46:
                         // A leading '.' means only the fractional digits follow.
                         buffer[length++] = (byte)current;
-                        tokenType = TokenType.userDataSet;
+                        tokenType = TokenType.Real;
                         readFraction = true;
                         break;
                     case 43:
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case 46:
                             buffer[length++] = (byte)current;
-                            tokenType = TokenType.userDataSet;
+                            tokenType = TokenType.Real;
                             readFraction = true;
                             // After the '.', the integer loop ends and only digits are taken, so
                             // "1.2.3" stops before the second '.'.
@@ -623,16 +623,16 @@ namespace Mivoza.Pdf.NetStandard
                 switch (current)
                 {
                     case 91:
-                        tokenType = TokenType.currentData;
+                        tokenType = TokenType.ArrayStart;
                         return result;
                     case 93:
-                        tokenType = TokenType.windowMap;
+                        tokenType = TokenType.ArrayEnd;
                         return result;
                     case 123:
-                        tokenType = TokenType.uriEnabled;
+                        tokenType = TokenType.ProcedureStart;
                         return result;
                     case 125:
-                        tokenType = TokenType.wrapperCount;
+                        tokenType = TokenType.ProcedureEnd;
                         return result;
                     case 60:
                         // A second '<' makes a dictionary opener. Otherwise the peeked byte is
@@ -640,23 +640,23 @@ namespace Mivoza.Pdf.NetStandard
                         current = stream.ReadByte();
                         if (current == 60)
                         {
-                            tokenType = TokenType.pathCache;
+                            tokenType = TokenType.DictionaryStart;
                             return result;
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
                         result = CloneProject(buffer);
-                        tokenType = TokenType.currentLine;
+                        tokenType = TokenType.String;
                         return result;
                     case 62:
                         current = stream.ReadByte();
                         if (current == 62)
                         {
-                            tokenType = TokenType.categoryID;
+                            tokenType = TokenType.DictionaryEnd;
                             return result;
                         }
                         // A single '>' is rejected. The byte read after it is consumed and not
                         // pushed back.
-                        tokenType = TokenType.parentFont;
+                        tokenType = TokenType.Error;
                         reading = false;
                         continue;
                     case 43:
@@ -684,14 +684,14 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case 47:
                         result = LoadView(buffer);
-                        tokenType = TokenType.parentPath;
+                        tokenType = TokenType.Name;
                         return result;
                     case 40:
                         result = ProcessVector(buffer);
-                        tokenType = TokenType.currentLine;
+                        tokenType = TokenType.String;
                         return result;
                     case 41:
-                        tokenType = TokenType.parentFont;
+                        tokenType = TokenType.Error;
                         reading = false;
                         continue;
                     case 0:
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     case -1:
                         {
-                            tokenType = TokenType.propStoreAvailable;
+                            tokenType = TokenType.EndOfFile;
                             return result;
                         }
                     default:
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                 }
             }
-            tokenType = TokenType.parentFont;
+            tokenType = TokenType.Error;
             return -1;
         }
     }

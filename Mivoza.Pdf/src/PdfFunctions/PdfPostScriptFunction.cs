@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.PdfFunctions
             int length = 0;
             // The initial token value is overwritten by the first read and only serves to satisfy
             // definite assignment.
-            TokenType token = TokenType.optionsHeader;
+            TokenType token = TokenType.Null;
             DataItem item = null;
 
             // remember last if and ifelse operations
@@ -87,12 +87,12 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     // This token stops the parse with failure, so a program must close its outer
                     // block to return true.
-                    case TokenType.propStoreAvailable:
+                    case TokenType.EndOfFile:
                         success = false;
                         break;
 
-                    case TokenType.rootCancel:
-                    case TokenType.userDataSet:
+                    case TokenType.Integer:
+                    case TokenType.Real:
                         double number = StringHelper.ParseNumber(buffer, 0, length);
                         item = new DataItem(DataItemType.Number, number);
                         this.operations.Add(item);
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // jump targets are only known after it. Layout: slot 0 the operator, slot 1
                     // the else-block start, slot 2 the then-block start, slot 3 the index after
                     // both blocks.
-                    case TokenType.uriEnabled:
+                    case TokenType.ProcedureStart:
                         // if operator
                         ifIndex = this.operations.Count;
                         // Reset so a nested or earlier block's index cannot make a plain "if" look
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.PdfFunctions
                             {
                                 // A second opening token right after the first block means a
                                 // second block follows, which only "ifelse" accepts.
-                                if (token == TokenType.uriEnabled)
+                                if (token == TokenType.ProcedureStart)
                                 {
                                     // second block
                                     secondBlockIndex = this.operations.Count;
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                                 // Only an operator token may follow the block(s); anything else
                                 // fails the parse.
-                                if (token == TokenType.activeReason)
+                                if (token == TokenType.Keyword)
                                 {
                                     string ifOperator =
                                         WinAnsiTableEncoding.ReplaceResource.GetString(buffer, 0, length);
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     // Closing token of a procedure: a return step is appended so the block's end
                     // is marked in the flat list, and the nested call hands success back to its
                     // caller.
-                    case TokenType.wrapperCount:
+                    case TokenType.ProcedureEnd:
                         item = new DataItem();
                         item.Type = DataItemType.Operator;
                         item.Value = Array.IndexOf(operatorNames, "return");
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.PdfFunctions
                         // exit the function
                         return true;
 
-                    case TokenType.activeReason:
+                    case TokenType.Keyword:
                         {
                             // operator
                             string operatorName = WinAnsiTableEncoding.ReplaceResource.GetString(buffer, 0, length);
