@@ -328,12 +328,12 @@ namespace Mivoza.Pdf
 			envelopeStart.InternalStream = new PdfBlockStream();
 			// The existing content is wrapped in q and Q, so graphics-state changes it leaves do
 			// not leak into the layers added after it.
-			TokenWriter.CheckDeployment(envelopeStart.InternalStream, " q\n");
+			TokenWriter.WriteText(envelopeStart.InternalStream, " q\n");
 			contents.Insert(0, envelopeStart);
 
 			PdfCosStream envelopeEnd = new PdfCosStream();
 			envelopeEnd.InternalStream = new PdfBlockStream();
-			TokenWriter.CheckDeployment(envelopeEnd.InternalStream, " Q\n");
+			TokenWriter.WriteText(envelopeEnd.InternalStream, " Q\n");
 			contents.Add(envelopeEnd);
 
 			// The foreground layer's three streams go before the q wrapper, and the background

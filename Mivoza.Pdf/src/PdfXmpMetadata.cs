@@ -186,7 +186,7 @@ namespace Mivoza.Pdf
                 this.metadataStream.InternalStream.SetLength(0L);
                 // The xpacket header goes ahead of the XML, which is why the writer below omits
                 // its own XML declaration.
-                Mivoza.Pdf.NetStandard.TokenWriter.CheckDeployment(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                Mivoza.Pdf.NetStandard.TokenWriter.WriteText(this.metadataStream.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
                 System.Xml.XmlWriterSettings writerSettings = new System.Xml.XmlWriterSettings();
                 writerSettings.Encoding = System.Text.Encoding.UTF8;
                 writerSettings.Indent = true;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf
                 // The flush must come before the trailer is added, or buffered XML could land
                 // after the xpacket end marker.
                 writer.Flush();
-                Mivoza.Pdf.NetStandard.TokenWriter.CheckDeployment(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+                Mivoza.Pdf.NetStandard.TokenWriter.WriteText(this.metadataStream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
             }
             catch
             {

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
             //render content stream
 
             cos.InternalStream = new Core.PdfBlockStream();
-            NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, graphicsState);
+            NetStandard.TokenWriter.WriteText(cos.InternalStream, graphicsState);
 
             double borderWidth = BorderWidth;
 
@@ -200,14 +200,14 @@ namespace Mivoza.Pdf.Annotations
                 // The border colour is written first as the stroking colour (true); opIndex jumps
                 // to 2 so adding a fill gives 3.
                 int colorSize = BorderColor.Encode(doubleBuffer, 0);
-                NetStandard.TokenWriter.ShowPlugin(cos.InternalStream, doubleBuffer, 0, colorSize, true);
+                NetStandard.TokenWriter.WriteColor(cos.InternalStream, doubleBuffer, 0, colorSize, true);
                 opIndex = 2;
             }
 
             if (InteriorColor != null)
             {
                 int colorSize = InteriorColor.Encode(doubleBuffer, 0);
-                NetStandard.TokenWriter.ShowPlugin(cos.InternalStream, doubleBuffer, 0, colorSize, false);
+                NetStandard.TokenWriter.WriteColor(cos.InternalStream, doubleBuffer, 0, colorSize, false);
                 // Increment rather than set, so a fill alone gives 1 and a fill with a border
                 // gives 3.
                 opIndex++;
@@ -216,16 +216,16 @@ namespace Mivoza.Pdf.Annotations
             // A zero or negative width writes no w operator, leaving the viewer default.
             if (borderWidth > 0)
             {
-                NetStandard.TokenWriter.BatchBuildTextFile(cos.InternalStream, new double[] { borderWidth });
-                NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, "w\n");
+                NetStandard.TokenWriter.WriteNumbers(cos.InternalStream, new double[] { borderWidth });
+                NetStandard.TokenWriter.WriteText(cos.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the box;
             // e.g. width 2 on 100x50 gives 1 1 98 48.
-            NetStandard.TokenWriter.BatchBuildTextFile(cos.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, w - borderWidth, h - borderWidth });
-            NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, "re\n");
+            NetStandard.TokenWriter.WriteNumbers(cos.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, w - borderWidth, h - borderWidth });
+            NetStandard.TokenWriter.WriteText(cos.InternalStream, "re\n");
             // With index 0 an empty operator is written and the path is left unpainted.
-            NetStandard.TokenWriter.CheckDeployment(cos.InternalStream, ops[opIndex] + "\n");
+            NetStandard.TokenWriter.WriteText(cos.InternalStream, ops[opIndex] + "\n");
 
             // The content is compressed, and the FlateDecode filter entry must match that
             // encoding.

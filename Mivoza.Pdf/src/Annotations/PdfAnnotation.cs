@@ -571,19 +571,19 @@ namespace Mivoza.Pdf.Annotations
 
 					// Output is always appended at the end of the stream.
 					long length = stream.Seek(0, SeekOrigin.End);
-					TokenWriter.CheckDeployment(stream, " q\n");
-					TokenWriter.BatchBuildTextFile(stream, new double[] { left, bottom, width, height });
-					TokenWriter.CheckDeployment(stream, " re W n\n");
-					TokenWriter.BatchBuildTextFile(stream, new double[] { sx, 0, 0, sy, tx, ty });
-					TokenWriter.CheckDeployment(stream, " cm\n");
+					TokenWriter.WriteText(stream, " q\n");
+					TokenWriter.WriteNumbers(stream, new double[] { left, bottom, width, height });
+					TokenWriter.WriteText(stream, " re W n\n");
+					TokenWriter.WriteNumbers(stream, new double[] { sx, 0, 0, sy, tx, ty });
+					TokenWriter.WriteText(stream, " cm\n");
 
 					string resourceName = "/";
 					// A GUID name avoids clashing with existing XObject names; each flatten adds a
 					// new entry.
 					Guid guid = Guid.NewGuid();
 					resourceName += guid.ToString().ToUpper();
-					TokenWriter.CheckDeployment(stream, resourceName + " Do\n");
-					TokenWriter.CheckDeployment(stream, " Q\n");
+					TokenWriter.WriteText(stream, resourceName + " Do\n");
+					TokenWriter.WriteText(stream, " Q\n");
 
 					PdfCosDictionary resources = this.Page.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 					if (resources == null)

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
 
             apStream.InternalStream = new PdfBlockStream();
 
-            TokenWriter.CheckDeployment(apStream.InternalStream, graphicsStateStart);
+            TokenWriter.WriteText(apStream.InternalStream, graphicsStateStart);
 
             double borderWidth = BorderWidth;
             // Indexed by paintOperator: 0 leaves the path unpainted, 1 fills only, 2 strokes only,
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Annotations
                 // Both colours share doubleBuffer, so each one is written to the stream before the
                 // buffer is reused.
                 int borderSetLength = this.BorderColor.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, borderSetLength, true);
+                TokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, borderSetLength, true);
 
                 paintOperator = 2;
             }
@@ -221,15 +221,15 @@ namespace Mivoza.Pdf.Annotations
             if (InteriorColor != null)
             {
                 int interiorSetLength = this.InteriorColor.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(apStream.InternalStream, doubleBuffer, 0, interiorSetLength, false);
+                TokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, interiorSetLength, false);
 
                 ++paintOperator;
             }
 
             if (borderWidth > 0)
             {
-                TokenWriter.BatchBuildTextFile(apStream.InternalStream, borderWidth);
-                TokenWriter.CheckDeployment(apStream.InternalStream, "w\n");
+                TokenWriter.WriteNumbers(apStream.InternalStream, borderWidth);
+                TokenWriter.WriteText(apStream.InternalStream, "w\n");
             }
 
             // This is the usual Bezier control-point factor for approximating a quarter ellipse
@@ -245,26 +245,26 @@ namespace Mivoza.Pdf.Annotations
             double radiusX = (width - borderWidth) / 2 - 1;
             double radiusY = (height - borderWidth) / 2 - 1;
 
-            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), centerY);
-            TokenWriter.CheckDeployment(apStream.InternalStream, "m\n");
+            TokenWriter.WriteNumbers(apStream.InternalStream, (centerX + radiusX), centerY);
+            TokenWriter.WriteText(apStream.InternalStream, "m\n");
 
             // The four curves run counterclockwise from the rightmost point through top, left and
             // bottom, and end back at the start point.
-            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + radiusX), (centerY + (radiusY * kappa)), (centerX + (radiusX * kappa)), (centerY + radiusY), centerX, (centerY + radiusY));
-            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.WriteNumbers(apStream.InternalStream, (centerX + radiusX), (centerY + (radiusY * kappa)), (centerX + (radiusX * kappa)), (centerY + radiusY), centerX, (centerY + radiusY));
+            TokenWriter.WriteText(apStream.InternalStream, "c\n");
 
-            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX - (radiusX * kappa)), centerY + radiusY, centerX - radiusX, (centerY + (radiusY * kappa)), centerX - radiusX, centerY);
-            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.WriteNumbers(apStream.InternalStream, (centerX - (radiusX * kappa)), centerY + radiusY, centerX - radiusX, (centerY + (radiusY * kappa)), centerX - radiusX, centerY);
+            TokenWriter.WriteText(apStream.InternalStream, "c\n");
 
-            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX - radiusX), (centerY - (radiusY * kappa)), centerX - (radiusX * kappa), centerY - radiusY, centerX, centerY - radiusY);
-            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.WriteNumbers(apStream.InternalStream, (centerX - radiusX), (centerY - (radiusY * kappa)), centerX - (radiusX * kappa), centerY - radiusY, centerX, centerY - radiusY);
+            TokenWriter.WriteText(apStream.InternalStream, "c\n");
 
-            TokenWriter.BatchBuildTextFile(apStream.InternalStream, (centerX + (radiusX * kappa)), centerY - radiusY, centerX + radiusX, (centerY - (radiusY * kappa)), centerX + radiusX, centerY);
-            TokenWriter.CheckDeployment(apStream.InternalStream, "c\n");
+            TokenWriter.WriteNumbers(apStream.InternalStream, (centerX + (radiusX * kappa)), centerY - radiusY, centerX + radiusX, (centerY - (radiusY * kappa)), centerX + radiusX, centerY);
+            TokenWriter.WriteText(apStream.InternalStream, "c\n");
 
             // When paintOperator is 0 this writes a blank line, so the path is built but never
             // painted.
-            TokenWriter.CheckDeployment(apStream.InternalStream, lines[paintOperator] + "\n");
+            TokenWriter.WriteText(apStream.InternalStream, lines[paintOperator] + "\n");
 
             apStream.InternalStream = StreamFilters.LoadView(apStream.InternalStream);
 

@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Annotations
 
 				resources[PdfNames.ExtGState] = states;
 
-				TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
+				TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
 			}
 
 			// The offsets come back as left, bottom, right, top and are all zero when no border is
@@ -503,11 +503,11 @@ namespace Mivoza.Pdf.Annotations
 			}
 			font2[font.BaseFontWithoutSubsetTag] = font.FontDictionary;
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			string fontAndColor2 = BuildDefaultAppearance(font, this.TextColor);
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, fontAndColor2);
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontAndColor2);
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			List<string> lines = null;
 			double y = 0;
@@ -538,18 +538,18 @@ namespace Mivoza.Pdf.Annotations
 
                 // Td is relative to the previous line. The first line moves by (offsetX, y). Later
                 // lines move by (0, -size × 1.2); for example, size 10 gives -12.
-                TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
-                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                TokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - lastOffsetX, offsetY });
+                TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 				// Line breaks are trimmed so they are not encoded as glyphs.
 				byte[] textBytes = font.EncodeString(lines[i].TrimEnd('\r', '\n'), false);
 				appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
-                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
 				lastOffsetX = offsetX;
 				offsetY = -font.Size * lineGap;
 			}
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
 			appearance.Graphics.CompressAndClose();
 		}

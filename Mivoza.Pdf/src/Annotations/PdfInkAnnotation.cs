@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 			xObject[PdfNames.Resources] = resources;
 			xObject.InternalStream = new PdfBlockStream();
 
-			TokenWriter.CheckDeployment(xObject.InternalStream, content);
+			TokenWriter.WriteText(xObject.InternalStream, content);
 
 			PdfStandardRectangle imageRectangle = this.Rectangle;
 			double imageWidth = imageRectangle.Width;
@@ -192,8 +192,8 @@ namespace Mivoza.Pdf.Annotations
 				double scaleX = imageRectangle.Width / imageWidth;
 				double scaleY = imageRectangle.Height / imageHeight;
 
-				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-				TokenWriter.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
+				TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+				TokenWriter.WriteText(xObject.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, imageWidth, imageHeight };
@@ -208,12 +208,12 @@ namespace Mivoza.Pdf.Annotations
 			if (this.InkColor != null && lineWidth > 0)
 			{
 				int colorNumbers = this.InkColor.Encode(doubleBuffer, 0);
-				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
+				TokenWriter.WriteColor(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 
-				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
-				TokenWriter.CheckDeployment(xObject.InternalStream, "w\n");
+				TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { lineWidth });
+				TokenWriter.WriteText(xObject.InternalStream, "w\n");
 				// Round joins and caps make freehand strokes look smooth at corners and ends.
-				TokenWriter.CheckDeployment(xObject.InternalStream, "1 j 1 J\n");
+				TokenWriter.WriteText(xObject.InternalStream, "1 j 1 J\n");
 
 				PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
@@ -234,8 +234,8 @@ namespace Mivoza.Pdf.Annotations
 									double X = xyBuff[0] - imageRectangle.LLX;
 									double Y = xyBuff[1] - imageRectangle.LLY;
 
-									TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
-									TokenWriter.CheckDeployment(xObject.InternalStream, "m\n");
+									TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { X, Y });
+									TokenWriter.WriteText(xObject.InternalStream, "m\n");
 								}
 
 								for (int j = 2; j < xyBuff.Length; j += 2)
@@ -243,14 +243,14 @@ namespace Mivoza.Pdf.Annotations
 									double X = xyBuff[j] - imageRectangle.LLX;
 									double Y = xyBuff[j + 1] - imageRectangle.LLY;
 
-									TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { X, Y });
-									TokenWriter.CheckDeployment(xObject.InternalStream, "l\n");
+									TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { X, Y });
+									TokenWriter.WriteText(xObject.InternalStream, "l\n");
 								}
 								// The path is stroked only when it has at least two points, so a
 								// single point produces no mark.
 								if (xyBuff.Length > 3)
 								{
-									TokenWriter.CheckDeployment(xObject.InternalStream, "S\n");
+									TokenWriter.WriteText(xObject.InternalStream, "S\n");
 								}
 							}
 						}

@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
 
 			xObject.InternalStream = new PdfBlockStream();
 
-			TokenWriter.CheckDeployment(xObject.InternalStream, content);
+			TokenWriter.WriteText(xObject.InternalStream, content);
 
 			PdfStandardRectangle imageRectangle = this.Rectangle;
 			double imageWidth = imageRectangle.Width;
@@ -235,8 +235,8 @@ namespace Mivoza.Pdf.Annotations
 				double scaleX = imageRectangle.Width / imageWidth;
 				double scaleY = imageRectangle.Height / imageHeight;
 
-				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-				TokenWriter.CheckDeployment(xObject.InternalStream, "0 0 cm\n");
+				TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+				TokenWriter.WriteText(xObject.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, imageWidth, imageHeight };
@@ -257,21 +257,21 @@ namespace Mivoza.Pdf.Annotations
 			if (this.LineColor != null && lineWidth > 0)
 			{
 				int colorNumbers = this.LineColor.Encode(doubleBuffer, 0);
-				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
+				TokenWriter.WriteColor(xObject.InternalStream, doubleBuffer, 0, colorNumbers, true);
 				lineCommandIndex = 2;
 			}
 
 			if (this.InteriorColor != null)
 			{
 				int colorNumbers = this.InteriorColor.Encode(doubleBuffer, 0);
-				TokenWriter.ShowPlugin(xObject.InternalStream, doubleBuffer, 0, colorNumbers, false);
+				TokenWriter.WriteColor(xObject.InternalStream, doubleBuffer, 0, colorNumbers, false);
 				lineCommandIndex++;
 			}
 
 			if (lineWidth > 0)
 			{
-				TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { lineWidth });
-				TokenWriter.CheckDeployment(xObject.InternalStream, "w\n");
+				TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { lineWidth });
+				TokenWriter.WriteText(xObject.InternalStream, "w\n");
 			}
 
 			PdfCosArray linePoints = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
@@ -289,11 +289,11 @@ namespace Mivoza.Pdf.Annotations
 					PdfPoint newPnt1 = CreateStartSymbol(xObject.InternalStream, pnt1, pnt2);
 					PdfPoint newPnt2 = CreateEndSymbol(xObject.InternalStream, pnt1, pnt2);
 
-					TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt1.X, newPnt1.Y });
-					TokenWriter.CheckDeployment(xObject.InternalStream, "m\n");
+					TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { newPnt1.X, newPnt1.Y });
+					TokenWriter.WriteText(xObject.InternalStream, "m\n");
 
-					TokenWriter.BatchBuildTextFile(xObject.InternalStream, new double[] { newPnt2.X, newPnt2.Y });
-					TokenWriter.CheckDeployment(xObject.InternalStream, "l " + lineCommandTable[lineCommandIndex] + "\n");
+					TokenWriter.WriteNumbers(xObject.InternalStream, new double[] { newPnt2.X, newPnt2.Y });
+					TokenWriter.WriteText(xObject.InternalStream, "l " + lineCommandTable[lineCommandIndex] + "\n");
 				}
 			}
 
@@ -378,16 +378,16 @@ namespace Mivoza.Pdf.Annotations
 			double x3 = x2 + (pieceLength / 2 * Math.Sin(coefficient));
 			double y3 = y2 + (pieceLength / 2 * Math.Cos(coefficient));
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { x1, y1 });
-			TokenWriter.CheckDeployment(xObjectStream, "m ");
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X, pt.Y });
-			TokenWriter.CheckDeployment(xObjectStream, "l ");
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { x3, y3 });
-			TokenWriter.CheckDeployment(xObjectStream, "l ");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { x1, y1 });
+			TokenWriter.WriteText(xObjectStream, "m ");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X, pt.Y });
+			TokenWriter.WriteText(xObjectStream, "l ");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { x3, y3 });
+			TokenWriter.WriteText(xObjectStream, "l ");
 
 			if (!open)
 			{
-				TokenWriter.CheckDeployment(xObjectStream, "h ");
+				TokenWriter.WriteText(xObjectStream, "h ");
 			}
 
 			if (!open)
@@ -416,20 +416,20 @@ namespace Mivoza.Pdf.Annotations
 			// cubic Bézier curve.
 			double kappa = 0.552299976348877;
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y });
-			TokenWriter.CheckDeployment(xObjectStream, "m\n");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X + pieceLength, pt.Y });
+			TokenWriter.WriteText(xObjectStream, "m\n");
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength, pt.Y + pieceLength * kappa, pt.X + pieceLength * kappa, pt.Y + pieceLength, pt.X, pt.Y + pieceLength });
-			TokenWriter.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X + pieceLength, pt.Y + pieceLength * kappa, pt.X + pieceLength * kappa, pt.Y + pieceLength, pt.X, pt.Y + pieceLength });
+			TokenWriter.WriteText(xObjectStream, "c\n");
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength * kappa, pt.Y + pieceLength, pt.X - pieceLength, pt.Y + pieceLength * kappa, pt.X - pieceLength, pt.Y });
-			TokenWriter.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X - pieceLength * kappa, pt.Y + pieceLength, pt.X - pieceLength, pt.Y + pieceLength * kappa, pt.X - pieceLength, pt.Y });
+			TokenWriter.WriteText(xObjectStream, "c\n");
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X - pieceLength, pt.Y - pieceLength * kappa, pt.X - pieceLength * kappa, pt.Y - pieceLength, pt.X, pt.Y - pieceLength });
-			TokenWriter.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X - pieceLength, pt.Y - pieceLength * kappa, pt.X - pieceLength * kappa, pt.Y - pieceLength, pt.X, pt.Y - pieceLength });
+			TokenWriter.WriteText(xObjectStream, "c\n");
 
-			TokenWriter.BatchBuildTextFile(xObjectStream, new double[] { pt.X + pieceLength * kappa, pt.Y - pieceLength, pt.X + pieceLength, pt.Y - pieceLength * kappa, pt.X + pieceLength, pt.Y });
-			TokenWriter.CheckDeployment(xObjectStream, "c\n");
+			TokenWriter.WriteNumbers(xObjectStream, new double[] { pt.X + pieceLength * kappa, pt.Y - pieceLength, pt.X + pieceLength, pt.Y - pieceLength * kappa, pt.X + pieceLength, pt.Y });
+			TokenWriter.WriteText(xObjectStream, "c\n");
 
 			return new PdfPoint(x2, y2);
 		}

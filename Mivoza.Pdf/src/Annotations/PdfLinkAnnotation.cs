@@ -198,13 +198,13 @@ namespace Mivoza.Pdf.Annotations
             if (BorderColor != null && wd > 0)
             {
                 int count = BorderColor.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
-                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd });
-                TokenWriter.CheckDeployment(aPStream.InternalStream, "w\n");
+                TokenWriter.WriteColor(aPStream.InternalStream, doubleBuffer, 0, count, true);
+                TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { wd });
+                TokenWriter.WriteText(aPStream.InternalStream, "w\n");
                 // The rectangle is inset by half the line width so the stroke stays inside the
                 // box, e.g. width 2 on a 100x20 box gives 1 1 98 18.
-                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { wd / 2, wd / 2, w - wd, h - wd });
-                TokenWriter.CheckDeployment(aPStream.InternalStream, "re S\n");
+                TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { wd / 2, wd / 2, w - wd, h - wd });
+                TokenWriter.WriteText(aPStream.InternalStream, "re S\n");
             }
             // The content is compressed, which is why the Flate filter entry is set on the stream
             // afterwards.

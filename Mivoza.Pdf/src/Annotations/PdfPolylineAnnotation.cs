@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Annotations
 
             aPStream[PdfNames.Resources] = resources;
             aPStream.InternalStream = new PdfBlockStream();
-            TokenWriter.CheckDeployment(aPStream.InternalStream, extGState);
+            TokenWriter.WriteText(aPStream.InternalStream, extGState);
 
             PdfStandardRectangle r = Rectangle;
 
@@ -146,8 +146,8 @@ namespace Mivoza.Pdf.Annotations
                 // 100 = 2 and sy = 100 / 200 = 0.5.
                 sx = r.Width / w;
                 sy = r.Height / h;
-                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { sy, 0, 0, sx });
-                TokenWriter.CheckDeployment(aPStream.InternalStream, "0 0 cm\n");
+                TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { sy, 0, 0, sx });
+                TokenWriter.WriteText(aPStream.InternalStream, "0 0 cm\n");
             }
 
             double[] bBox = { 0, 0, w, h };
@@ -164,14 +164,14 @@ namespace Mivoza.Pdf.Annotations
             if (LineColor != null && lineWidth > 0)
             {
                 int count = LineColor.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, true);
+                TokenWriter.WriteColor(aPStream.InternalStream, doubleBuffer, 0, count, true);
                 opIndex = 2;
             }
 
             if (InteriorColor != null)
             {
                 int count = InteriorColor.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(aPStream.InternalStream, doubleBuffer, 0, count, false);
+                TokenWriter.WriteColor(aPStream.InternalStream, doubleBuffer, 0, count, false);
                 opIndex++;
             }
 
@@ -179,8 +179,8 @@ namespace Mivoza.Pdf.Annotations
             // width in the content.
             if (lineWidth > 0)
             {
-                TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { lineWidth });
-                TokenWriter.CheckDeployment(aPStream.InternalStream, "w\n");
+                TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { lineWidth });
+                TokenWriter.WriteText(aPStream.InternalStream, "w\n");
             }
 
             PdfCosArray vertices = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
@@ -195,8 +195,8 @@ namespace Mivoza.Pdf.Annotations
                         // corner into form space.
                         double x = points[0] - r.LLX;
                         double y = points[1] - r.LLY;
-                        TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
-                        TokenWriter.CheckDeployment(aPStream.InternalStream, "m\n");
+                        TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { x, y });
+                        TokenWriter.WriteText(aPStream.InternalStream, "m\n");
                     }
                     // Points are read in x, y pairs; an odd trailing value would index past the
                     // end.
@@ -205,8 +205,8 @@ namespace Mivoza.Pdf.Annotations
                         double x = points[i] - r.LLX;
                         double y = points[i + 1] - r.LLY;
 
-                        TokenWriter.BatchBuildTextFile(aPStream.InternalStream, new double[] { x, y });
-                        TokenWriter.CheckDeployment(aPStream.InternalStream, "l\n");
+                        TokenWriter.WriteNumbers(aPStream.InternalStream, new double[] { x, y });
+                        TokenWriter.WriteText(aPStream.InternalStream, "l\n");
                     }
 
                     // Painting needs at least two points, so a single vertex produces only a move
@@ -216,11 +216,11 @@ namespace Mivoza.Pdf.Annotations
                         // Only a polygon closes its path back to the first vertex before painting.
                         if (this.annotationType == PdfAnnotationType.Polygon)
                         {
-                            TokenWriter.CheckDeployment(aPStream.InternalStream, "h ");
+                            TokenWriter.WriteText(aPStream.InternalStream, "h ");
                         }
                         // With index 0, meaning neither stroke nor fill, the path is ended with no
                         // paint operator and nothing shows.
-                        TokenWriter.CheckDeployment(aPStream.InternalStream, ops[opIndex] + "\n");
+                        TokenWriter.WriteText(aPStream.InternalStream, ops[opIndex] + "\n");
                     }
                 }
             }

@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Annotations
             cosStream.InternalStream = new PdfBlockStream();
 
             PdfBlockStream cosStreamData = (PdfBlockStream)cosStream.InternalStream;
-            TokenWriter.CheckDeployment(cosStreamData, code);
+            TokenWriter.WriteText(cosStreamData, code);
 
             double borderWidth = BorderWidth;
 
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Annotations
             if (color != null && borderWidth > 0)
             {
                 int len = color.Encode(doubleBuffer, 0);
-                TokenWriter.ShowPlugin(cosStreamData, doubleBuffer, 0, len, true);
+                TokenWriter.WriteColor(cosStreamData, doubleBuffer, 0, len, true);
                 operatorIndex = 2;
             }
 
             if (borderWidth > 0)
             {
-                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth });
-                TokenWriter.CheckDeployment(cosStreamData, "w\n");
+                TokenWriter.WriteNumbers(cosStreamData, new double[] { borderWidth });
+                TokenWriter.WriteText(cosStreamData, "w\n");
             }
 
             // The rectangle is inset by half the line width so the stroke stays inside the box.
             // With width 2 on a 100x50 box this gives 1 1 98 48.
-            TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-            TokenWriter.CheckDeployment(cosStreamData, "re\n");
-            TokenWriter.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
+            TokenWriter.WriteNumbers(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+            TokenWriter.WriteText(cosStreamData, "re\n");
+            TokenWriter.WriteText(cosStreamData, operators[operatorIndex] + "\n");
 
             cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.Annotations
 
                 // The form is stretched to the box, e.g. a 50-wide form in a 100-wide box gives an
                 // x scale of 2. A form of zero width or height would make this divide by zero.
-                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { width / this.form.Width, 0, 0, height / this.form.Height, 0, 0 });
-                TokenWriter.CheckDeployment(cosStreamData, " cm\n/OverlayAppearance Do");
+                TokenWriter.WriteNumbers(cosStreamData, new double[] { width / this.form.Width, 0, 0, height / this.form.Height, 0, 0 });
+                TokenWriter.WriteText(cosStreamData, " cm\n/OverlayAppearance Do");
             }
             else
             {
@@ -310,15 +310,15 @@ namespace Mivoza.Pdf.Annotations
                 if (color != null)
                 {
                     int len = color.Encode(doubleBuffer, 0);
-                    TokenWriter.ShowPlugin(cosStreamData, doubleBuffer, 0, len, false); //non-stroking operator
+                    TokenWriter.WriteColor(cosStreamData, doubleBuffer, 0, len, false); //non-stroking operator
                     // With an interior color the index becomes 1 (fill). Without one the path is
                     // built but not painted.
                     operatorIndex++;
                 }
 
-                TokenWriter.BatchBuildTextFile(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-                TokenWriter.CheckDeployment(cosStreamData, "re\n");
-                TokenWriter.CheckDeployment(cosStreamData, operators[operatorIndex] + "\n");
+                TokenWriter.WriteNumbers(cosStreamData, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+                TokenWriter.WriteText(cosStreamData, "re\n");
+                TokenWriter.WriteText(cosStreamData, operators[operatorIndex] + "\n");
             }
 
             cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);

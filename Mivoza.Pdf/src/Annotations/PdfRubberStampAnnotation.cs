@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
 
             //stream content
             PdfBlockStream cosStreamData = (PdfBlockStream)(cosStream.InternalStream = new PdfBlockStream());
-            TokenWriter.CheckDeployment(cosStreamData, code);
+            TokenWriter.WriteText(cosStreamData, code);
 
             double[] ctm = this.Rectangle.ToArray();
             // Absolute differences keep the box size positive even when the rectangle corners are
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
 	        {
                 // A missing /Name reads as "/", which becomes an empty string after the leading
                 // slash is removed.
-                return SyntaxHelper.IncreaseDrive(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
+                return SyntaxHelper.UnescapeName(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
 	        }
         }
 

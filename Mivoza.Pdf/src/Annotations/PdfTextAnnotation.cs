@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.Annotations
 
 			contentStream.InternalStream = new PdfBlockStream();
 
-			TokenWriter.CheckDeployment(contentStream.InternalStream, streamStart);
+			TokenWriter.WriteText(contentStream.InternalStream, streamStart);
 
 			// The outline colour is always written, with black as the default. It comes before the
 			// icon path so the path's stroke and fill operators use it.
 			int i = this.OutlineColor.Encode(doubleBuffer, 0);
-			TokenWriter.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, true);
+			TokenWriter.WriteColor(contentStream.InternalStream, doubleBuffer, 0, i, true);
 
 			// With no interior colour, the icon's filled areas keep whatever fill colour is
 			// current, unless the icon string sets one itself.
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				i = InteriorColor.Encode(doubleBuffer, 0);
 
-				TokenWriter.ShowPlugin(contentStream.InternalStream, doubleBuffer, 0, i, false);
+				TokenWriter.WriteColor(contentStream.InternalStream, doubleBuffer, 0, i, false);
 			}
 
 			// Matching is exact and case-sensitive. An unknown or empty name matches no case, so
@@ -111,49 +111,49 @@ namespace Mivoza.Pdf.Annotations
 			switch (IconName)
 			{
 				case "Check":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, checkIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, checkIcon);
 					break;
 				case "Circle":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, circleIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, circleIcon);
 					break;
 				case "Comment":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, commentIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, commentIcon);
 					break;
 				case "Cross":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, crossIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, crossIcon);
 					break;
 				case "Help":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, helpIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, helpIcon);
 					break;
 				case "Insert":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, insertIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, insertIcon);
 					break;
 				case "Key":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, keyIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, keyIcon);
 					break;
 				case "NewParagraph":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, newParagraphIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, newParagraphIcon);
 					break;
 				case "Note":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, noteIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, noteIcon);
 					break;
 				case "Paragraph":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, paragraphIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, paragraphIcon);
 					break;
 				case "RightArrow":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, rightArrowIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, rightArrowIcon);
 					break;
 				case "RightPointer":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, rightPointerIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, rightPointerIcon);
 					break;
 				case "Star":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, starIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, starIcon);
 					break;
 				case "UpArrow":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, upArrowIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, upArrowIcon);
 					break;
 				case "UpLeftArrow":
-					TokenWriter.CheckDeployment(contentStream.InternalStream, upLeftArrowIcon);
+					TokenWriter.WriteText(contentStream.InternalStream, upLeftArrowIcon);
 					break;
 			}
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Annotations
 				// The name is read with "/" as the default. Substring(1) drops the leading slash,
 				// so a missing /Name gives an empty string, which matches no icon.
 				string nme = AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1);
-				return SyntaxHelper.IncreaseDrive(nme);
+				return SyntaxHelper.UnescapeName(nme);
 			}
 		}
 

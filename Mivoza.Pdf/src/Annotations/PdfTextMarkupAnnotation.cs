@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The gs operator is written first so the blend or opacity applies to everything drawn
             // after it; it is empty when no graphics state was added.
-            TokenWriter.CheckDeployment(appearanceStream.InternalStream, extGStateName);
+            TokenWriter.WriteText(appearanceStream.InternalStream, extGStateName);
 
             PdfColor color = TextMarkupColor;
 
@@ -201,35 +201,35 @@ namespace Mivoza.Pdf.Annotations
                     case PdfTextMarkupAnnotationType.Highlight:
                         // The last argument selects fill colour here and stroke colour for the
                         // line-based types below.
-                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0 ");
-                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width, height);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "re f");
+                        TokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, count, false);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "0 0 ");
+                        TokenWriter.WriteNumbers(appearanceStream.InternalStream, width, height);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "re f");
                         break;
                     case PdfTextMarkupAnnotationType.Underline:
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "1 w ");
-                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "1 w ");
+                        TokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
                         // The underline is a 1-unit line at y = 0.5, so it sits fully inside the
                         // bottom of the box.
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0.5 m ");
-                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0.5 l S");
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "0 0.5 m ");
+                        TokenWriter.WriteNumbers(appearanceStream.InternalStream, width);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "0.5 l S");
                         break;
                     case PdfTextMarkupAnnotationType.StrikeOut:
-                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 ");
+                        TokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "0 ");
                         // The strike-out line runs at half height; for a height of 12 it is drawn
                         // at y = 6.
-                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, height / 2);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "m ");
-                        TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, width, height / 2);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, " l S");
+                        TokenWriter.WriteNumbers(appearanceStream.InternalStream, height / 2);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "m ");
+                        TokenWriter.WriteNumbers(appearanceStream.InternalStream, width, height / 2);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, " l S");
                         break;
                     case PdfTextMarkupAnnotationType.Squiggly:
                         const double segmentSize = 2;
 
-                        TokenWriter.ShowPlugin(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "0 0 m ");
+                        TokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, count, true);
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "0 0 m ");
 
                         bool isTop = true;
 
@@ -237,12 +237,12 @@ namespace Mivoza.Pdf.Annotations
                         // it visits x = 2, 4, 6 and stops short of the right edge.
                         for (double i = segmentSize; i < width; i += segmentSize)
                         {
-                            TokenWriter.BatchBuildTextFile(appearanceStream.InternalStream, i, isTop ? segmentSize : 0d);
-                            TokenWriter.CheckDeployment(appearanceStream.InternalStream, "l ");
+                            TokenWriter.WriteNumbers(appearanceStream.InternalStream, i, isTop ? segmentSize : 0d);
+                            TokenWriter.WriteText(appearanceStream.InternalStream, "l ");
                             isTop = !isTop;
                         }
 
-                        TokenWriter.CheckDeployment(appearanceStream.InternalStream, "S");
+                        TokenWriter.WriteText(appearanceStream.InternalStream, "S");
                         break;
                 }
             }

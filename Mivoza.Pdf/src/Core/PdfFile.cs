@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Core
             source.Position = 0;
             source.CopyTo(stream);
             source.Position = position;
-            TokenWriter.CheckDeployment(stream, "\n");
+            TokenWriter.WriteText(stream, "\n");
             Write(stream, id, securityHandler, objectCount, true);
         }
 
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Core
             if (!incremental)
             {
                 // Header; the binary comment line marks the file as binary for transfer programs.
-                TokenWriter.CheckDeployment(stream, "%PDF-1.7\n%\u00E2\u00E3\u00CF\u00D3\n");
+                TokenWriter.WriteText(stream, "%PDF-1.7\n%\u00E2\u00E3\u00CF\u00D3\n");
             }
 
             foreach (IIndirectObject item in objects)
@@ -292,9 +292,9 @@ namespace Mivoza.Pdf.Core
                 trailer[PdfNames.ID] = idArray;
             }
 
-            TokenWriter.CheckDeployment(stream, "trailer\n");
+            TokenWriter.WriteText(stream, "trailer\n");
             trailer.Save(saveContext, 0);
-            TokenWriter.CheckDeployment(stream, "\nstartxref\n" + xrefOffset.ToString(CultureInfo.InvariantCulture) + "\n%%EOF\n");
+            TokenWriter.WriteText(stream, "\nstartxref\n" + xrefOffset.ToString(CultureInfo.InvariantCulture) + "\n%%EOF\n");
             saveContext.SecurityHandler = handler;
             stream.Flush();
         }
@@ -305,13 +305,13 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         private static void WriteXref(Stream stream, long[] offsets, bool incremental)
         {
-            TokenWriter.CheckDeployment(stream, "xref\n");
+            TokenWriter.WriteText(stream, "xref\n");
             if (!incremental)
             {
-                TokenWriter.CheckDeployment(stream, "0 " + offsets.Length.ToString(CultureInfo.InvariantCulture) + "\n0000000000 65535 f\r\n");
+                TokenWriter.WriteText(stream, "0 " + offsets.Length.ToString(CultureInfo.InvariantCulture) + "\n0000000000 65535 f\r\n");
                 for (int i = 1; i < offsets.Length; i++)
                 {
-                    TokenWriter.CheckDeployment(stream, offsets[i] > 0 ? offsets[i].ToString("D10", CultureInfo.InvariantCulture) + " 00000 n\r\n" : "0000000000 65535 f\r\n");
+                    TokenWriter.WriteText(stream, offsets[i] > 0 ? offsets[i].ToString("D10", CultureInfo.InvariantCulture) + " 00000 n\r\n" : "0000000000 65535 f\r\n");
                 }
                 return;
             }
@@ -329,10 +329,10 @@ namespace Mivoza.Pdf.Core
                 {
                     end++;
                 }
-                TokenWriter.CheckDeployment(stream, start.ToString(CultureInfo.InvariantCulture) + " " + (end - start).ToString(CultureInfo.InvariantCulture) + "\n");
+                TokenWriter.WriteText(stream, start.ToString(CultureInfo.InvariantCulture) + " " + (end - start).ToString(CultureInfo.InvariantCulture) + "\n");
                 for (int i = start; i < end; i++)
                 {
-                    TokenWriter.CheckDeployment(stream, offsets[i].ToString("D10", CultureInfo.InvariantCulture) + " 00000 n\r\n");
+                    TokenWriter.WriteText(stream, offsets[i].ToString("D10", CultureInfo.InvariantCulture) + " 00000 n\r\n");
                 }
                 start = end;
             }

@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
                     resource[PdfNames.ProcSet] = procSet;
 
                     // begin bound.
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
                     // set text setting.
                     string command = BuildDefaultAppearance(appearanceAppearanceFont, this.TextColor);
@@ -150,10 +150,10 @@ namespace Mivoza.Pdf.Forms
                         appearanceAppearanceFont.Size = 0;
                     }
 
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, command);
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, command);
 
                     // end line.
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                     // calculate text coordinate.
                     double sx = height - appearanceAppearanceFont.CapHeight;
@@ -167,16 +167,16 @@ namespace Mivoza.Pdf.Forms
                     double sy = System.Math.Max(bb[0] * 2, 2);
 
                     // move to drawing location
-                    TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { sy, sx });
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                    TokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { sy, sx });
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     // draw text.
                     byte[] textBytes = appearanceAppearanceFont.EncodeString(commandpackage, false);
                     appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     // end text
-                    TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+                    TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
                 }
 
                 // compress appearance stream.

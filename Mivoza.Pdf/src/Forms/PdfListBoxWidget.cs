@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
             //highlight the selected items
             int[] selectedItems = ListBoxField.SelectedIndexes;
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "BT\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
             string fontStyle = BuildDefaultAppearance(Font, TextColor);
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, fontStyle);
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontStyle);
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             //Item printing begin here
             double ypos = fontYPos;
@@ -201,21 +201,21 @@ namespace Mivoza.Pdf.Forms
             // down one row each time.
             for (int loop = firstShown; loop <= lastShown; ++loop)
             {
-                TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { xpos, ypos });
-                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                TokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { xpos, ypos });
+                TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                 byte[] output = Font.EncodeString(ListBoxField.Items[loop].Name, false);
 
                 appearance.Graphics.ContentStream.InternalStream.Write(output, 0, output.Length);
 
-                TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                 xpos = 0.0;
                 ypos = -Font.Size * lineSpacing;
             }
 
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\n");
-            TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "EMC\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\n");
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "EMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

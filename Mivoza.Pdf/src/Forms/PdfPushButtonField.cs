@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Forms
 			procSets.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSets;
 
-			TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "BT\n");
+			TokenWriter.WriteText(yAppearance.Graphics.ContentStream.InternalStream, "BT\n");
 
 			var fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			// here applies rule: text size equals rectangle size (style.size = 0)
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
 				captionFont.Size = 10;
 				fontCommand = BuildDefaultAppearance(captionFont, TextColor);
 			}
-			TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, fontCommand + "\n");
+			TokenWriter.WriteText(yAppearance.Graphics.ContentStream.InternalStream, fontCommand + "\n");
 
 			// calculate text position
 			var posy = (rectInternalH - Font.CapHeight) / 2;
@@ -414,14 +414,14 @@ namespace Mivoza.Pdf.Forms
 			// IconOnly draws no text; every other layout, including overlay, writes the caption.
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				TokenWriter.BatchBuildTextFile(yAppearance.Graphics.ContentStream.InternalStream, new double[] { posx, posy });
-				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "Td\n");
+				TokenWriter.WriteNumbers(yAppearance.Graphics.ContentStream.InternalStream, new double[] { posx, posy });
+				TokenWriter.WriteText(yAppearance.Graphics.ContentStream.InternalStream, "Td\n");
 
 				var textCommand = captionFont.EncodeString(caption, false);
 				yAppearance.Graphics.ContentStream.InternalStream.Write(textCommand, 0, textCommand.Length);
 
-				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
-				TokenWriter.CheckDeployment(yAppearance.Graphics.ContentStream.InternalStream, "ET\n");
+				TokenWriter.WriteText(yAppearance.Graphics.ContentStream.InternalStream, " Tj\n");
+				TokenWriter.WriteText(yAppearance.Graphics.ContentStream.InternalStream, "ET\n");
 			}
 
 			// Compresses the content stream and closes drawing, so nothing can be added to this

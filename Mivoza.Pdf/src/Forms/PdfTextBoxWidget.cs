@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Forms
             resourceDictionary[PdfNames.ProcSet] = procSet;
 
             {
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
+                NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
                 String at = BuildDefaultAppearance(font, TextColor);
 
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Forms
                     at = BuildDefaultAppearance(font, TextColor);                    
                 }
 
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, at);
-                NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "\n");
+                NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, at);
+                NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
                 bool isXFA = (Field.Form != null) ? Field.Form.CosDictionary[PdfNames.XFA] != null : false;
 
@@ -351,12 +351,12 @@ namespace Mivoza.Pdf.Forms
 
                         // Td moves relative to the previous line start, so the previous x is
                         // subtracted to reach an absolute margin.
-                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { leftMargin - tmpContentX, leading });
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                        NCas.TokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { leftMargin - tmpContentX, leading });
+                        NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                         byte[] bytesEx = font.EncodeString(lineList[i].TrimEnd(new char[] { '\r', '\n' }), false);
                         appearance.Graphics.ContentStream.InternalStream.Write(bytesEx, 0, bytesEx.Length);
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                        NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                         tmpContentX = leftMargin;
                         // Each later line moves down by 1.2 times the font size.
@@ -390,12 +390,12 @@ namespace Mivoza.Pdf.Forms
                         // the previous character's position.
                         double jump = (initposition + i) * combWidth + (combWidth - width0) / 2;
                         double newjump = jump - lastlong;
-                        NCas.TokenWriter.BatchBuildTextFile(appearance.Graphics.ContentStream.InternalStream, new double[] { newjump, leading });
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "Td\n");
+                        NCas.TokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { newjump, leading });
+                        NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                         byte[] by = font.EncodeString(contentText.Substring(i, 1), false);
                         appearance.Graphics.ContentStream.InternalStream.Write(by, 0, by.Length);
-                        NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+                        NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                         lastlong = jump;
                         // After the first character, later characters stay on the same baseline.
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
             }
             #endregion
             // Closes the text object and the /Tx marked-content section opened above.
-            NCas.TokenWriter.CheckDeployment(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
+            NCas.TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
             appearance.Graphics.CompressAndClose();
         }
     }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 				if(name != null)
 				{
 					// Strips the leading "/" and decodes escape sequences in the name.
-					string colorantName = NetStandard.SyntaxHelper.IncreaseDrive(name.Value.Substring(1));
+					string colorantName = NetStandard.SyntaxHelper.UnescapeName(name.Value.Substring(1));
 					// This calls base.InsertItem directly because the override would insert the
 					// name into the COS array a second time.
 					base.InsertItem(colorantIndex, colorantName);
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
 			base.InsertItem(index, newItem);
 			// Items and array entries must stay at the same positions, so the array is updated at
 			// the same index. The name is re-encoded and prefixed with "/".
-			_cosArray.Insert(index, new PdfCosName("/" + NetStandard.SyntaxHelper.TestPlugin(newItem)));
+			_cosArray.Insert(index, new PdfCosName("/" + NetStandard.SyntaxHelper.EscapeName(newItem)));
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 		protected override void SetItem(int index, string newItem)
 		{
 			base.SetItem(index, newItem);
-			_cosArray[index] = new PdfCosName("/" + NetStandard.SyntaxHelper.TestPlugin(newItem));
+			_cosArray[index] = new PdfCosName("/" + NetStandard.SyntaxHelper.EscapeName(newItem));
 		}
 
 		/// <summary>

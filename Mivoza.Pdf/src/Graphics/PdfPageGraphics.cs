@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics
 			suffixStream.Buffered = true;
 			// The suffix ends with the restore operator, to pair with the save written to the
 			// prefix.
-			TokenWriter.CheckDeployment(suffixStream.InternalStream, " Q\n");
+			TokenWriter.WriteText(suffixStream.InternalStream, " Q\n");
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			prefixStream.InternalStream.Position = 0L;
 			prefixStream.InternalStream.SetLength(0L);
-			TokenWriter.CheckDeployment(prefixStream.InternalStream, " q\n");
+			TokenWriter.WriteText(prefixStream.InternalStream, " q\n");
 			int rotation = (graphicsContainer as PdfPage).Rotation;
 			GraphicsHelper.BatchBuildFile(prefixStream.InternalStream, clipPath.LLX, clipPath.LLY, clipPath.URX, clipPath.URY, rotation);
 		}

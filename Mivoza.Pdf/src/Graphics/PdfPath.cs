@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Graphics
 
 		public void StartSubpath(double x, double y)
 		{
-			TokenWriter.BatchBuildTextFile(operators, x, y);
-			TokenWriter.CheckDeployment(operators, "m\n");
+			TokenWriter.WriteNumbers(operators, x, y);
+			TokenWriter.WriteText(operators, "m\n");
 			MoveTo(x, y);
 			subpathStart = new PdfPoint(x, y);
 		}
@@ -39,8 +39,8 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddLineTo(double x, double y)
 		{
-			TokenWriter.BatchBuildTextFile(operators, x, y);
-			TokenWriter.CheckDeployment(operators, "l\n");
+			TokenWriter.WriteNumbers(operators, x, y);
+			TokenWriter.WriteText(operators, "l\n");
 			MoveTo(x, y);
 		}
 
@@ -52,8 +52,8 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			TokenWriter.BatchBuildTextFile(operators, x1, y1, x2, y2, x3, y3);
-			TokenWriter.CheckDeployment(operators, "c\n");
+			TokenWriter.WriteNumbers(operators, x1, y1, x2, y2, x3, y3);
+			TokenWriter.WriteText(operators, "c\n");
 			Include(x1, y1);
 			Include(x2, y2);
 			MoveTo(x3, y3);
@@ -109,8 +109,8 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddRectangle(double x, double y, double width, double height)
 		{
-			TokenWriter.BatchBuildTextFile(operators, x, y, width, height);
-			TokenWriter.CheckDeployment(operators, "re\n");
+			TokenWriter.WriteNumbers(operators, x, y, width, height);
+			TokenWriter.WriteText(operators, "re\n");
 			Include(x, y);
 			Include(x + width, y + height);
 			current = new PdfPoint(x, y);
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void CloseSubpath()
 		{
-			TokenWriter.CheckDeployment(operators, "h\n");
+			TokenWriter.WriteText(operators, "h\n");
 			current = subpathStart;
 		}
 

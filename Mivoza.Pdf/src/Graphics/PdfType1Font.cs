@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary pdfCosDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
-                string name = SyntaxHelper.IncreaseDrive(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
+                string name = SyntaxHelper.UnescapeName(pdfCosDictionary.GetKeyValueAsString("/FontName", "/").Substring(1));
                 PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (pdfCosArray == null)
                 {

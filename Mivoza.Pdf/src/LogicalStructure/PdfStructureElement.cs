@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					sType = sType.Substring(1);
 				}
 
-				sType = SyntaxHelper.IncreaseDrive(sType);
+				sType = SyntaxHelper.UnescapeName(sType);
 
 				return sType;
 			}

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>The underlying stream.</summary>
-        internal Stream LoadServer => stream;
+        internal Stream BaseStream => stream;
 
         protected abstract bool BigEndian { get; }
 
@@ -37,19 +37,19 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>Signed 32-bit value.</summary>
-        internal int BatchBuildTextFile() => (int)Read(4);
+        internal int ReadInt32() => (int)Read(4);
 
         /// <summary>Unsigned 32-bit value.</summary>
-        internal uint TestPlugin() => Read(4);
+        internal uint ReadUInt32() => Read(4);
 
         /// <summary>Unsigned 16-bit value.</summary>
-        internal ushort JoinToolbox() => (ushort)Read(2);
+        internal ushort ReadUInt16() => (ushort)Read(2);
 
         /// <summary>Signed 16-bit value.</summary>
-        internal short CheckDeployment() => (short)Read(2);
+        internal short ReadInt16() => (short)Read(2);
 
         /// <summary>One byte.</summary>
-        internal int IncreaseDrive() => (int)Read(1);
+        internal int ReadByte() => (int)Read(1);
     }
 
     /// <summary>Big-endian reader (PNG, "MM" TIFF).</summary>

@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fontDescriptor != null)
 			{
-				string fontName = SyntaxHelper.IncreaseDrive(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
+				string fontName = SyntaxHelper.UnescapeName(fontDescriptor.GetKeyValueAsString("/FontName", "/").Substring(1));
 
 				PdfCosArray fontBBoxArray = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 

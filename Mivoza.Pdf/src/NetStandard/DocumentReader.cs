@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.NetStandard
             int readLength = rootCancel.Read(pathCache, 0, 1024);
 
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
-            int signatureOffset = SyntaxHelper.ShowPlugin(pathCache, 0, signature);
+            int signatureOffset = SyntaxHelper.IndexOf(pathCache, 0, signature);
             if (signatureOffset >= 0)
             {
                 variableSet = WinAnsiTableEncoding.ReplaceResource.GetString(pathCache, signatureOffset + 5, 3);
@@ -1167,10 +1167,10 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int chunkIndex = readLength - startXrefKey.Length; chunkIndex >= 0; chunkIndex--)
                 {
-                    if (SyntaxHelper.CheckDeployment(chunk, chunkIndex, startXrefKey, 0, startXrefKey.Length))
+                    if (SyntaxHelper.BytesEqual(chunk, chunkIndex, startXrefKey, 0, startXrefKey.Length))
                     {
                         chunkIndex += 9;
-                        while (chunkIndex < readLength && SyntaxHelper.JoinToolbox(chunk[chunkIndex]))
+                        while (chunkIndex < readLength && SyntaxHelper.IsWhiteSpace(chunk[chunkIndex]))
                         {
                             chunkIndex++;
                         }
@@ -1232,7 +1232,7 @@ namespace Mivoza.Pdf.NetStandard
 
             int b = this.rootCancel.ReadByte();
 
-            while (SyntaxHelper.JoinToolbox(b))
+            while (SyntaxHelper.IsWhiteSpace(b))
             {
                 b = this.rootCancel.ReadByte();
             }
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.NetStandard
 
             int length = this.rootCancel.ReadLine(rootCancel);
 
-            if (SyntaxHelper.ShowPlugin(rootCancel, 0, xref) == -1)
+            if (SyntaxHelper.IndexOf(rootCancel, 0, xref) == -1)
                 return false;
 
             int nextChar;
@@ -1275,20 +1275,20 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                userDataSet.BatchBuildTextFile.TestPlugin();
+                userDataSet.BatchBuildTextFile.SkipWhiteSpace();
                 nextChar = this.rootCancel.Peek();
 
                 if (nextChar < 0x30 || nextChar > 0x39)
                     break;
 
-                length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+                length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
                 int startObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
-                length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+                length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
@@ -1303,7 +1303,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int objectNumber = startObjNumber; objectNumber < startObjNumber + lastObjNumber; objectNumber++)
                 {
                     //read object offset in file
-                    length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
                     if (tokenType != 0)
                         return false;
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
                     long objectOffset = (long)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read generation number
-                    length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
                     if (tokenType != 0)
                         return false;
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.NetStandard
                     int genNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read in-use keyword
-                    length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
                     char objectType = (char)rootCancel[0];
 
                     if (objectOffset == 0 && genNumber == 65535 && objectType == 'f' && objectNumber == 1) //bad offset=0 in /Prev
@@ -1332,12 +1332,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+            length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
             if (tokenType != TokenType.Trailer)
                 return false;
 
-            length = userDataSet.BatchBuildTextFile.PrintCommand(rootCancel, out tokenType);
+            length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
 
             if (tokenType != TokenType.DictionaryStart)
                 return false;
@@ -1541,11 +1541,11 @@ namespace Mivoza.Pdf.NetStandard
             ObjectParser tokenizer = new ObjectParser(decodedStream);
             for (int index = 0; index < count; index++)
             {
-                int length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
+                int length = tokenizer.BatchBuildTextFile.ReadToken(pathCache, out tokenType);
                 if (tokenType == 0)
                     objectNumbers[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
 
-                length = tokenizer.BatchBuildTextFile.PrintCommand(pathCache, out tokenType);
+                length = tokenizer.BatchBuildTextFile.ReadToken(pathCache, out tokenType);
                 if (tokenType == 0)
                     objectOffsets[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
             }
@@ -1830,7 +1830,7 @@ namespace Mivoza.Pdf.NetStandard
 
             byte[] mpdfHeader = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
 
-            signatureOffset = SyntaxHelper.ShowPlugin(pathCache, 0, mpdfHeader);
+            signatureOffset = SyntaxHelper.IndexOf(pathCache, 0, mpdfHeader);
             if (signatureOffset >= 0)
             {
                 this.rootCancel.Position = fileOffset + signatureOffset + 8;
@@ -1854,7 +1854,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 long objOffsetPrev = this.rootCancel.Position;
 
-                length = userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
+                length = userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
                 if (enumTokenType == 0)
                 {
                     objOffset = objOffsetLast;
@@ -1967,7 +1967,7 @@ namespace Mivoza.Pdf.NetStandard
 
             //read xref table or stream
             TokenType enumTokenType;
-            int length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
+            int length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
 
             if (enumTokenType == TokenType.DictionaryStart)
             {
@@ -1992,7 +1992,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (enumTokenType != TokenType.Stream && enumTokenType != TokenType.EndObj && (enumTokenType != TokenType.Error && enumTokenType != TokenType.EndOfFile))
             {
-                length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
+                length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
             }
 
             if (enumTokenType == TokenType.Stream) //stream keyword
@@ -2014,7 +2014,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.rootCancel.Position = streamPos + streamLength;
 
                     //check if stream is terminated
-                    length = this.userDataSet.BatchBuildTextFile.PrintCommand(pathCache, out enumTokenType);
+                    length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
                     if (enumTokenType != TokenType.EndStream)
                     {
                         //declared stream length is false so parse until "endstream" or "endobj" is found
@@ -2025,7 +2025,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         int bytesRead = this.rootCancel.Read(pathCache, 0, keywordLength);
 
-                        while (!SyntaxHelper.CheckDeployment(pathCache, 0, streamKeyword, 0, keywordLength) && !SyntaxHelper.CheckDeployment(pathCache, 0, objectKeyword, 0, keywordLength))
+                        while (!SyntaxHelper.BytesEqual(pathCache, 0, streamKeyword, 0, keywordLength) && !SyntaxHelper.BytesEqual(pathCache, 0, objectKeyword, 0, keywordLength))
                         {
                             nextChar = this.rootCancel.ReadByte();
                             if (nextChar == -1)

@@ -165,79 +165,79 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (fontSet == 0)
 			{
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
-				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(rootCancel, new double[]
 				{
 					userDataSet,
 					lockInstance
 				});
-				TokenWriter.CheckDeployment(rootCancel, "cm\n");
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "cm\n");
+				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (fontSet == 90)
 			{
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
-				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(rootCancel, new double[]
 				{
 					userDataSet,
 					outputCount
 				});
-				TokenWriter.CheckDeployment(rootCancel, "cm\n");
-				TokenWriter.CheckDeployment(rootCancel, "0 1 -1 0 0 0 cm\n");
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "cm\n");
+				TokenWriter.WriteText(rootCancel, "0 1 -1 0 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 			if (fontSet == 180)
 			{
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
-				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(rootCancel, new double[]
 				{
 					variableSet,
 					outputCount
 				});
-				TokenWriter.CheckDeployment(rootCancel, "cm\n");
+				TokenWriter.WriteText(rootCancel, "cm\n");
 				// At 180 the translation already lands on the far corner, so a single x mirror
 				// gives the y-down orientation.
-				TokenWriter.CheckDeployment(rootCancel, "-1 0 0 1 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "-1 0 0 1 0 0 cm\n");
 			}
 			if (fontSet == 270 || fontSet == -90)
 			{
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 1 ");
-				TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(rootCancel, new double[]
 				{
 					variableSet,
 					lockInstance
 				});
-				TokenWriter.CheckDeployment(rootCancel, "cm\n");
-				TokenWriter.CheckDeployment(rootCancel, "0 -1 1 0 0 0 cm\n");
-				TokenWriter.CheckDeployment(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "cm\n");
+				TokenWriter.WriteText(rootCancel, "0 -1 1 0 0 0 cm\n");
+				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 		
 		internal static void EditActivator(Stream rootCancel, double userDataSet)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			TokenWriter.CheckDeployment(rootCancel, "w\n");
+			TokenWriter.WriteText(rootCancel, "w\n");
 		}
 		
 		internal static void ExitFunction(Stream rootCancel, int userDataSet)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			TokenWriter.CheckDeployment(rootCancel, "J\n");
+			TokenWriter.WriteText(rootCancel, "J\n");
 		}
 		
 		internal static void ReplaceSelection(Stream rootCancel, int userDataSet)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet
 			});
-			TokenWriter.CheckDeployment(rootCancel, "j\n");
+			TokenWriter.WriteText(rootCancel, "j\n");
 		}
 		
 		/// <summary>
@@ -247,17 +247,17 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (userDataSet == null)
 			{
-				TokenWriter.CheckDeployment(rootCancel, "[] 0 d\n");
+				TokenWriter.WriteText(rootCancel, "[] 0 d\n");
 				return;
 			}
-			TokenWriter.CheckDeployment(rootCancel, "[");
-			TokenWriter.BatchBuildTextFile(rootCancel, userDataSet);
-			TokenWriter.CheckDeployment(rootCancel, "] ");
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteText(rootCancel, "[");
+			TokenWriter.WriteNumbers(rootCancel, userDataSet);
+			TokenWriter.WriteText(rootCancel, "] ");
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				outputCount
 			});
-			TokenWriter.CheckDeployment(rootCancel, "d\n");
+			TokenWriter.WriteText(rootCancel, "d\n");
 		}
 		
 		/// <summary>
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CloseTextFile(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
@@ -274,13 +274,13 @@ namespace Mivoza.Pdf.NetStandard
 				fontSet,
 				currentSyncObject
 			});
-			TokenWriter.CheckDeployment(rootCancel, "cm\n");
+			TokenWriter.WriteText(rootCancel, "cm\n");
 		}
 		
 		internal static void QuotePackage(Stream rootCancel, string userDataSet)
 		{
-			TokenWriter.CheckDeployment(rootCancel, userDataSet);
-			TokenWriter.CheckDeployment(rootCancel, " gs\n");
+			TokenWriter.WriteText(rootCancel, userDataSet);
+			TokenWriter.WriteText(rootCancel, " gs\n");
 		}
 		
 		/// <summary>
@@ -288,12 +288,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AllocateTextFile(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "q\n");
+			TokenWriter.WriteText(rootCancel, "q\n");
 		}
 		
 		internal static void CopyFunction(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "Q\n");
+			TokenWriter.WriteText(rootCancel, "Q\n");
 		}
 		
 		/// <summary>
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void JoinToolbar(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "W\nn\n");
+			TokenWriter.WriteText(rootCancel, "W\nn\n");
 		}
 		
 		/// <summary>
@@ -310,19 +310,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void GeneratePackage(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "W*\nn\n");
+			TokenWriter.WriteText(rootCancel, "W*\nn\n");
 		}
 		
 		internal static void ResolveXmlFile(Stream rootCancel, string userDataSet)
 		{
-			TokenWriter.CheckDeployment(rootCancel, userDataSet);
-			TokenWriter.CheckDeployment(rootCancel, " CS\n");
+			TokenWriter.WriteText(rootCancel, userDataSet);
+			TokenWriter.WriteText(rootCancel, " CS\n");
 		}
 		
 		internal static void DetachProject(Stream rootCancel, string userDataSet)
 		{
-			TokenWriter.CheckDeployment(rootCancel, userDataSet);
-			TokenWriter.CheckDeployment(rootCancel, " cs\n");
+			TokenWriter.WriteText(rootCancel, userDataSet);
+			TokenWriter.WriteText(rootCancel, " cs\n");
 		}
 		
 		/// <summary>
@@ -331,8 +331,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void UncheckConnection(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			TokenWriter.CheckDeployment(rootCancel, userDataSet.StrokeColorOperator + "\n");
+			TokenWriter.WriteNumbers(rootCancel, outputCount, variableSet, lockInstance);
+			TokenWriter.WriteText(rootCancel, userDataSet.StrokeColorOperator + "\n");
 		}
 		
 		/// <summary>
@@ -343,13 +343,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (variableSet != null)
 			{
-				TokenWriter.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.WriteNumbers(rootCancel, variableSet, lockInstance, fontSet);
 			}
 			if (outputCount != null)
 			{
-				TokenWriter.CheckDeployment(rootCancel, outputCount + " ");
+				TokenWriter.WriteText(rootCancel, outputCount + " ");
 			}
-			TokenWriter.CheckDeployment(rootCancel, "SCN\n");
+			TokenWriter.WriteText(rootCancel, "SCN\n");
 		}
 
 		/// <summary>
@@ -358,8 +358,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void PrintGroup(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, outputCount, variableSet, lockInstance);
-			TokenWriter.CheckDeployment(rootCancel, userDataSet.FillColorOperator + "\n");
+			TokenWriter.WriteNumbers(rootCancel, outputCount, variableSet, lockInstance);
+			TokenWriter.WriteText(rootCancel, userDataSet.FillColorOperator + "\n");
 		}
 		
 		/// <summary>
@@ -369,68 +369,68 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (variableSet != null)
 			{
-				TokenWriter.BatchBuildTextFile(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.WriteNumbers(rootCancel, variableSet, lockInstance, fontSet);
 			}
 			if (outputCount != null)
 			{
-				TokenWriter.CheckDeployment(rootCancel, outputCount + " ");
+				TokenWriter.WriteText(rootCancel, outputCount + " ");
 			}
-			TokenWriter.CheckDeployment(rootCancel, "scn\n");
+			TokenWriter.WriteText(rootCancel, "scn\n");
 		}
 		
 		internal static void ChangeAction(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "S\n");
+			TokenWriter.WriteText(rootCancel, "S\n");
 		}
 		
 		internal static void SaveWindow(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "f\n");
+			TokenWriter.WriteText(rootCancel, "f\n");
 		}
 		
 		internal static void AllocateMenu(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "f*\n");
+			TokenWriter.WriteText(rootCancel, "f*\n");
 		}
 		
 		internal static void NavigateProject(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "B\n");
+			TokenWriter.WriteText(rootCancel, "B\n");
 		}
 		
 		internal static void RebuildCommand(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "B*\n");
+			TokenWriter.WriteText(rootCancel, "B*\n");
 		}
 		
 		internal static void CleanSelection(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "h\n");
+			TokenWriter.WriteText(rootCancel, "h\n");
 		}
 		
 		internal static void RebuildFile(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			TokenWriter.CheckDeployment(rootCancel, "m\n");
+			TokenWriter.WriteText(rootCancel, "m\n");
 		}
 
 		internal static void DisposeBuilder(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			TokenWriter.CheckDeployment(rootCancel, "l\n");
+			TokenWriter.WriteText(rootCancel, "l\n");
 		}
 		
 		internal static void PrintProcess(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
@@ -439,19 +439,19 @@ namespace Mivoza.Pdf.NetStandard
 				fontSet,
 				currentSyncObject
 			});
-			TokenWriter.CheckDeployment(rootCancel, "c\n");
+			TokenWriter.WriteText(rootCancel, "c\n");
 		}
 		
 		internal static void IncreaseConfig(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount,
 				variableSet,
 				lockInstance
 			});
-			TokenWriter.CheckDeployment(rootCancel, "y\n");
+			TokenWriter.WriteText(rootCancel, "y\n");
 		}
 		
 		/// <summary>
@@ -702,8 +702,8 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				ShowPlugin(outputCount, variableSet, outputCount + lockInstance, variableSet + fontSet, -currentSyncObject, out originX, out originY);
 			}
-			TokenWriter.CheckDeployment(rootCancel, "q\n");
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteText(rootCancel, "q\n");
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				cos,
 				sin,
@@ -712,10 +712,10 @@ namespace Mivoza.Pdf.NetStandard
 				originX,
 				originY
 			});
-			TokenWriter.CheckDeployment(rootCancel, "cm\n");
+			TokenWriter.WriteText(rootCancel, "cm\n");
 			// The negative height undoes the page-level y flip so the image is not drawn upside
 			// down. The ±1 factors then apply any requested mirroring.
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				generatorPosition * valuesAvailable,
 				0.0,
@@ -724,8 +724,8 @@ namespace Mivoza.Pdf.NetStandard
 				0.0,
 				0.0
 			});
-			TokenWriter.CheckDeployment(rootCancel, "cm\n");
-			TokenWriter.CheckDeployment(rootCancel, userDataSet + " Do\nQ\n");
+			TokenWriter.WriteText(rootCancel, "cm\n");
+			TokenWriter.WriteText(rootCancel, userDataSet + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -749,8 +749,8 @@ namespace Mivoza.Pdf.NetStandard
 			lockInstance = -lockInstance;
 			double sin = Math.Sin(3.1415926535897931 * lockInstance / 180.0);
 			double cos = Math.Cos(3.1415926535897931 * lockInstance / 180.0);
-			TokenWriter.CheckDeployment(rootCancel, "BT\n");
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteText(rootCancel, "BT\n");
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				cos,
 				sin,
@@ -759,8 +759,8 @@ namespace Mivoza.Pdf.NetStandard
 				outputCount,
 				variableSet
 			});
-			TokenWriter.CheckDeployment(rootCancel, "Tm\n");
-			TokenWriter.CheckDeployment(rootCancel, userDataSet.ToString() + " Tr\n");
+			TokenWriter.WriteText(rootCancel, "Tm\n");
+			TokenWriter.WriteText(rootCancel, userDataSet.ToString() + " Tr\n");
 		}
 
 		/// <summary>
@@ -771,47 +771,47 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			rootCancel.WriteByte(91);
 			rootCancel.Write(userDataSet, 0, userDataSet.Length);
-			TokenWriter.CheckDeployment(rootCancel, "] TJ\n");
+			TokenWriter.WriteText(rootCancel, "] TJ\n");
 		}
 
 		internal static void SelectServer(Stream rootCancel, double userDataSet, double outputCount)
 		{
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				userDataSet,
 				outputCount
 			});
-			TokenWriter.CheckDeployment(rootCancel, "Td\n");
+			TokenWriter.WriteText(rootCancel, "Td\n");
 		}
 
 		internal static void UncheckBitmap(Stream rootCancel, string userDataSet, double outputCount)
 		{
-			TokenWriter.CheckDeployment(rootCancel, userDataSet + " ");
-			TokenWriter.BatchBuildTextFile(rootCancel, new double[]
+			TokenWriter.WriteText(rootCancel, userDataSet + " ");
+			TokenWriter.WriteNumbers(rootCancel, new double[]
 			{
 				outputCount
 			});
-			TokenWriter.CheckDeployment(rootCancel, "Tf\n");
+			TokenWriter.WriteText(rootCancel, "Tf\n");
 		}
 		
 		internal static void FormatImage(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "ET\n");
+			TokenWriter.WriteText(rootCancel, "ET\n");
 		}
 		
 		/// <summary>
 		/// Opens a marked-content sequence whose properties dictionary is serialised inline. It
 		/// goes between the tag and BDC, so it must stay between those two writes. The tag name is
-		/// passed through SyntaxHelper.TestPlugin, along with whether it already starts with a
+		/// passed through SyntaxHelper.EscapeName, along with whether it already starts with a
 		/// slash.
 		/// </summary>
 		internal static void AddMemory(Stream rootCancel, string userDataSet, PdfCosDictionary outputCount)
 		{
-			string text = SyntaxHelper.TestPlugin(userDataSet, userDataSet.StartsWith("/"));
-			TokenWriter.CheckDeployment(rootCancel, text + " ");
+			string text = SyntaxHelper.EscapeName(userDataSet, userDataSet.StartsWith("/"));
+			TokenWriter.WriteText(rootCancel, text + " ");
 			SaveContext resourceType = new SaveContext(0, rootCancel, new NullSecurityHandler(), false);
 			outputCount.Save(resourceType, 0L);
-			TokenWriter.CheckDeployment(rootCancel, " BDC\n");
+			TokenWriter.WriteText(rootCancel, " BDC\n");
 		}
 		
 		/// <summary>
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void OpenVector(Stream rootCancel)
 		{
-			TokenWriter.CheckDeployment(rootCancel, "EMC\n");
+			TokenWriter.WriteText(rootCancel, "EMC\n");
 		}
 	}
 }

@@ -109,7 +109,7 @@ internal class CjkStandardFont : PdfFont
     void LoadFontMetrics()
     {
         PdfCosDictionary descendantFontDictionary = ((((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0]) as PdfCosDictionary)[PdfNames.FontDescriptor]) as PdfCosDictionary;
-        string name = SyntaxHelper.IncreaseDrive(descendantFontDictionary.GetKeyValueAsString("/FontName", @"/").Substring(1));
+        string name = SyntaxHelper.UnescapeName(descendantFontDictionary.GetKeyValueAsString("/FontName", @"/").Substring(1));
 
         PdfCosArray fontBBox = descendantFontDictionary[PdfNames.FontBBox] as PdfCosArray;
         if (fontBBox == null)

@@ -367,16 +367,16 @@ namespace Mivoza.Pdf.NetStandard
         if (readed < 0)
           break;
 
-        if (Tokenizer.CheckDeployment(readed))
+        if (Tokenizer.IsHexDigit(readed))
         {
           if (!expectChanges)
           {
-            packed = Tokenizer.JoinToolbox(readed);
+            packed = Tokenizer.HexDigitValue(readed);
             expectChanges = true;
           }
           else
           {
-            val = Tokenizer.JoinToolbox(readed);
+            val = Tokenizer.HexDigitValue(readed);
             val = (packed << 4) | val;
             output.WriteByte((byte)val);
             expectChanges = false;
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             break;
           }
-          else if (!SyntaxHelper.JoinToolbox(readed))
+          else if (!SyntaxHelper.IsWhiteSpace(readed))
             break;
         }
       }
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             break;
           }
-          else if (!SyntaxHelper.JoinToolbox(readed))
+          else if (!SyntaxHelper.IsWhiteSpace(readed))
             break;
         }
       }

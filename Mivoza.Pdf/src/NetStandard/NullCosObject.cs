@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "null");
+            TokenWriter.WriteText(saveContext.OutputStream, "null");
         }
     }
 }

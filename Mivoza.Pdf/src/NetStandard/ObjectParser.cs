@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
                 TokenType detail;
 
                 // прочитать группу
-                int result = order.PrintCommand(text, out detail);
+                int result = order.ReadToken(text, out detail);
 
                 // если ошибка
                 if (result < 0)
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // скопировать строку
                         byte[] buffer = new byte[result];
-                        // The token bytes sit in text, which the next PrintCommand call fills
+                        // The token bytes sit in text, which the next ReadToken call fills
                         // again. They are copied out so decryption and BinaryValue get their own
                         // buffer.
                         Array.Copy(text, buffer, result);
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
                 TokenType detail;
 
                 // прочитать группу
-                int result = order.PrintCommand(text, out detail);
+                int result = order.ReadToken(text, out detail);
 
                 // если null
                 if (result < 0)
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.NetStandard
                     currentName = WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result);
 
                     // прочитать группу значения
-                    result = order.PrintCommand(text, out detail);
+                    result = order.ReadToken(text, out detail);
 
                     // если null
                     if (result < 0)
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.NetStandard
                             long v1 = (long)StringHelper.ParseNumber(text, 0, result);
 
                             // получить группу
-                            result = order.PrintCommand(text, out detail);
+                            result = order.ReadToken(text, out detail);
 
                             // если null
                             if (result < 0)
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
                                 long v2 = (long)StringHelper.ParseNumber(text, 0, result);
 
                                 // получить группу
-                                result = order.PrintCommand(text, out detail);
+                                result = order.ReadToken(text, out detail);
 
                                 // если null
                                 if (result < 0)
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.NetStandard
             TokenType detail;
 
             // получить группу
-            int result = order.PrintCommand(text, out detail);
+            int result = order.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.NetStandard
             TokenType detail;
             // The object number is read as an integer token and truncated to int, even though it
             // is kept in a long.
-            int result = order.PrintCommand(text, out detail);
+            int result = order.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.NetStandard
             objectNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
-            result = order.PrintCommand(text, out detail);
+            result = order.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.NetStandard
             generationNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
-            result = order.PrintCommand(text, out detail);
+            result = order.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -899,7 +899,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить группу
-            result = order.PrintCommand(text, out detail);
+            result = order.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
                     int v1 = (int)StringHelper.ParseNumber(text, 0, result);
 
                     // получить группу
-                    result = order.PrintCommand(text, out detail);
+                    result = order.ReadToken(text, out detail);
 
                     // если null
                     if (result < 0)
@@ -1056,7 +1056,7 @@ namespace Mivoza.Pdf.NetStandard
                         int v2 = (int)StringHelper.ParseNumber(text, 0, result);
 
                         // получить группу
-                        result = order.PrintCommand(text, out detail);
+                        result = order.ReadToken(text, out detail);
 
                         // если null
                         if (result < 0)
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.NetStandard
             if (isIndirectReference == false)
             {
                 // получить группу
-                result = order.PrintCommand(text, out detail);
+                result = order.ReadToken(text, out detail);
 
                 // если null
                 if (result < 0)

@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.NetStandard
             bool reading = true;
             while (reading)
             {
-                int length = reader.BatchBuildTextFile();
-                int chunkType = reader.BatchBuildTextFile();
+                int length = reader.ReadInt32();
+                int chunkType = reader.ReadInt32();
                 if (chunkType == 0)
                 {
                     throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
@@ -77,12 +77,12 @@ namespace Mivoza.Pdf.NetStandard
                 switch (chunkType)
                 {
                     case 1229472850:
-                        width = reader.BatchBuildTextFile();
+                        width = reader.ReadInt32();
                         decodeParms[PdfNames.Columns] = new PdfCosNumber(width);
-                        height = reader.BatchBuildTextFile();
-                        bitDepth = reader.IncreaseDrive();
+                        height = reader.ReadInt32();
+                        bitDepth = reader.ReadByte();
                         decodeParms[PdfNames.BitsPerComponent] = new PdfCosNumber(bitDepth);
-                        colorType = reader.IncreaseDrive();
+                        colorType = reader.ReadByte();
                         switch (colorType)
                         {
                             case 0:
@@ -99,9 +99,9 @@ namespace Mivoza.Pdf.NetStandard
                                 colors.Value = 4.0;
                                 break;
                         }
-                        reader.IncreaseDrive();
-                        reader.IncreaseDrive();
-                        interlace = reader.IncreaseDrive();
+                        reader.ReadByte();
+                        reader.ReadByte();
+                        interlace = reader.ReadByte();
                         break;
                     case 1347179589:
                         palette = new PdfBlockStream();

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
         internal override void Save (SaveContext saveContext, long objectNumber)
         {
             // Writes value as it is, without the processing in PdfCosName.Save.
-            TokenWriter.CheckDeployment(saveContext.OutputStream, value);
+            TokenWriter.WriteText(saveContext.OutputStream, value);
         }
     }
 }

@@ -58,22 +58,22 @@ namespace Mivoza.Pdf.NetStandard
             // Writes without the checks in the base Save, so the signature dictionary is written
             // on every save.
             saveContext.XrefOffsets[this.AssignedNumber] = saveContext.OutputStream.Position;
-            TokenWriter.TestPlugin(saveContext.OutputStream, this.AssignedNumber);
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "0 obj\n");
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "<<\n");
+            TokenWriter.WriteIntegers(saveContext.OutputStream, this.AssignedNumber);
+            TokenWriter.WriteText(saveContext.OutputStream, "0 obj\n");
+            TokenWriter.WriteText(saveContext.OutputStream, "<<\n");
 
             // Keys and values are written on the same line, separated by one space.
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in Items)
             {
                 if (keyValuePair.Value is PdfCosDictionaryContainer pdfCosContainer)
                 {
-                    TokenWriter.CheckDeployment(saveContext.OutputStream, keyValuePair.Key.Value + " ");
-                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.AssignedNumber);
-                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R\n");
+                    TokenWriter.WriteText(saveContext.OutputStream, keyValuePair.Key.Value + " ");
+                    TokenWriter.WriteIntegers(saveContext.OutputStream, pdfCosContainer.AssignedNumber);
+                    TokenWriter.WriteText(saveContext.OutputStream, "0 R\n");
                     continue;
                 }
 
-                TokenWriter.CheckDeployment(saveContext.OutputStream, keyValuePair.Key.Value + " ");
+                TokenWriter.WriteText(saveContext.OutputStream, keyValuePair.Key.Value + " ");
 
                 if( keyValuePair.Key.Equals( PdfNames.ByteRange ) )
                 {
@@ -95,8 +95,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            TokenWriter.CheckDeployment(saveContext.OutputStream, ">>");
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "\nendobj\r\n");
+            TokenWriter.WriteText(saveContext.OutputStream, ">>");
+            TokenWriter.WriteText(saveContext.OutputStream, "\nendobj\r\n");
         }
     }
 

@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Index of the first occurrence of the pattern in the buffer at or after the start, or -1.
         /// </summary>
-        internal static int ShowPlugin(byte[] rootCancel, int userDataSet, byte[] outputCount)
+        internal static int IndexOf(byte[] buffer, int start, byte[] pattern)
         {
-            for (int i = userDataSet; i <= rootCancel.Length - outputCount.Length; i++)
+            for (int i = start; i <= buffer.Length - pattern.Length; i++)
             {
-                if (CheckDeployment(rootCancel, i, outputCount, 0, outputCount.Length))
+                if (BytesEqual(buffer, i, pattern, 0, pattern.Length))
                 {
                     return i;
                 }
@@ -25,15 +25,15 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True when the two ranges hold the same bytes.
         /// </summary>
-        internal static bool CheckDeployment(byte[] rootCancel, int userDataSet, byte[] outputCount, int variableSet, int lockInstance)
+        internal static bool BytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
         {
-            if (userDataSet + lockInstance > rootCancel.Length || variableSet + lockInstance > outputCount.Length)
+            if (firstOffset + count > first.Length || secondOffset + count > second.Length)
             {
                 return false;
             }
-            for (int i = 0; i < lockInstance; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (rootCancel[userDataSet + i] != outputCount[variableSet + i])
+                if (first[firstOffset + i] != second[secondOffset + i])
                 {
                     return false;
                 }
@@ -44,26 +44,26 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// PDF white-space: NUL, TAB, LF, FF, CR and SPACE.
         /// </summary>
-        internal static bool JoinToolbox(int rootCancel)
+        internal static bool IsWhiteSpace(int value)
         {
-            return rootCancel == 0 || rootCancel == 9 || rootCancel == 10 || rootCancel == 12 || rootCancel == 13 || rootCancel == 32;
+            return value == 0 || value == 9 || value == 10 || value == 12 || value == 13 || value == 32;
         }
 
         /// <summary>
         /// Escapes a name; the leading slash, when present, is kept as it is.
         /// </summary>
-        internal static string TestPlugin(string rootCancel, bool userDataSet)
+        internal static string EscapeName(string name, bool hasLeadingSlash)
         {
-            StringBuilder result = new StringBuilder(rootCancel.Length + 1);
+            StringBuilder result = new StringBuilder(name.Length + 1);
             int start = 0;
-            if (userDataSet)
+            if (hasLeadingSlash)
             {
                 result.Append('/');
                 start = 1;
             }
-            for (int i = start; i < rootCancel.Length; i++)
+            for (int i = start; i < name.Length; i++)
             {
-                char c = rootCancel[i];
+                char c = name[i];
                 if (c < 33 || c > 126 || c == '#' || "()<>[]{}/%".IndexOf(c) >= 0)
                 {
                     byte[] bytes = c > 255 ? Encoding.UTF8.GetBytes(c.ToString()) : new byte[] { (byte)c };
@@ -83,32 +83,32 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Escapes a name given without its leading slash.
         /// </summary>
-        internal static string TestPlugin(string rootCancel)
+        internal static string EscapeName(string name)
         {
-            return TestPlugin(rootCancel, false);
+            return EscapeName(name, false);
         }
 
         /// <summary>
         /// Resolves #xx escapes in a name.
         /// </summary>
-        internal static string IncreaseDrive(string rootCancel)
+        internal static string UnescapeName(string name)
         {
-            if (rootCancel == null || rootCancel.IndexOf('#') < 0)
+            if (name == null || name.IndexOf('#') < 0)
             {
-                return rootCancel;
+                return name;
             }
-            StringBuilder result = new StringBuilder(rootCancel.Length);
-            for (int i = 0; i < rootCancel.Length; i++)
+            StringBuilder result = new StringBuilder(name.Length);
+            for (int i = 0; i < name.Length; i++)
             {
                 int value;
-                if (rootCancel[i] == '#' && i + 2 < rootCancel.Length && int.TryParse(rootCancel.Substring(i + 1, 2), System.Globalization.NumberStyles.HexNumber, null, out value))
+                if (name[i] == '#' && i + 2 < name.Length && int.TryParse(name.Substring(i + 1, 2), System.Globalization.NumberStyles.HexNumber, null, out value))
                 {
                     result.Append((char)value);
                     i += 2;
                 }
                 else
                 {
-                    result.Append(rootCancel[i]);
+                    result.Append(name[i]);
                 }
             }
             return result.ToString();

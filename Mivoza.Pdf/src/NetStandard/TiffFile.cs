@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 reader = new BigEndianReader(stream);
             }
-            int marker = reader.CheckDeployment();
+            int marker = reader.ReadInt16();
             if (marker != 42)
             {
                 throw new TiffDecodeException($"Invalid TIFF marker, expected value 42, actual value: {marker}");
@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.NetStandard
             HashSet<uint> visitedOffsets = new HashSet<uint>();
             while (true)
             {
-                directoryOffset = reader.TestPlugin();
+                directoryOffset = reader.ReadUInt32();
                 if (directoryOffset > 0 && baseOffset + directoryOffset < stream.Length && visitedOffsets.Add(directoryOffset))
                 {
                     stream.Seek(baseOffset + directoryOffset, SeekOrigin.Begin);
-                    short entryCount = reader.CheckDeployment();
+                    short entryCount = reader.ReadInt16();
                     if (entryCount < 0)
                     {
                         break;
@@ -100,22 +100,22 @@ namespace Mivoza.Pdf.NetStandard
 
         private TiffDirectoryEntry ReadDirectoryEntry(ByteOrderReader reader)
         {
-            ushort tag = reader.JoinToolbox();
+            ushort tag = reader.ReadUInt16();
             if (tag <= 0)
             {
                 return null;
             }
-            TiffFieldType fieldType = (TiffFieldType)reader.CheckDeployment();
-            int count = reader.BatchBuildTextFile();
+            TiffFieldType fieldType = (TiffFieldType)reader.ReadInt16();
+            int count = reader.ReadInt32();
             uint value = 0u;
             if (fieldType == TiffFieldType.userDataSet && count == 1)
             {
-                value = reader.JoinToolbox();
-                reader.CheckDeployment();
+                value = reader.ReadUInt16();
+                reader.ReadInt16();
             }
             else
             {
-                value = reader.TestPlugin();
+                value = reader.ReadUInt32();
             }
             TiffDirectoryEntry entry = new TiffDirectoryEntry();
             entry.TestPlugin = (TiffTag)tag;
@@ -124,11 +124,11 @@ namespace Mivoza.Pdf.NetStandard
             entry.ProcessVector = count;
             if (fieldType == TiffFieldType.variableSet)
             {
-                long position = reader.LoadServer.Position;
-                reader.LoadServer.Seek(currentBaseOffset + value, SeekOrigin.Begin);
-                uint numerator = reader.TestPlugin();
-                uint denominator = reader.TestPlugin();
-                reader.LoadServer.Position = position;
+                long position = reader.BaseStream.Position;
+                reader.BaseStream.Seek(currentBaseOffset + value, SeekOrigin.Begin);
+                uint numerator = reader.ReadUInt32();
+                uint denominator = reader.ReadUInt32();
+                reader.BaseStream.Position = position;
                 if (denominator != 0)
                 {
                     entry.LoadView = numerator / (double)denominator;

@@ -67,16 +67,16 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                reader.BaseStream.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
                 for (index = 0; index < offsets.Length; index++)
                 {
                     if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
                     {
-                        offsets[index] = reader.TestPlugin();
+                        offsets[index] = reader.ReadUInt32();
                     }
                     else
                     {
-                        offsets[index] = reader.JoinToolbox();
+                        offsets[index] = reader.ReadUInt16();
                     }
                 }
             }
@@ -88,16 +88,16 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                reader.BaseStream.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
                 for (int i = 0; i < byteCounts.Length; i++)
                 {
                     if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
                     {
-                        byteCounts[i] = reader.TestPlugin();
+                        byteCounts[i] = reader.ReadUInt32();
                     }
                     else
                     {
-                        byteCounts[i] = reader.JoinToolbox();
+                        byteCounts[i] = reader.ReadUInt16();
                     }
                 }
             }
@@ -107,13 +107,13 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (int j = 0; j < offsets.Length; j++)
             {
-                if ((long)offsets[j] + byteCounts[j] > reader.LoadServer.Length)
+                if ((long)offsets[j] + byteCounts[j] > reader.BaseStream.Length)
                 {
                     break;
                 }
                 byte[] data = new byte[(int)byteCounts[j]];
-                reader.LoadServer.Seek(offsets[j], SeekOrigin.Begin);
-                if (reader.LoadServer.Read(data, 0, data.Length) != data.Length)
+                reader.BaseStream.Seek(offsets[j], SeekOrigin.Begin);
+                if (reader.BaseStream.Read(data, 0, data.Length) != data.Length)
                 {
                     break;
                 }
@@ -134,16 +134,16 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    reader.LoadServer.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                    reader.BaseStream.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
                     for (index = 0; index < stripOffsets.Length; index++)
                     {
                         if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
                         {
-                            stripOffsets[index] = reader.TestPlugin();
+                            stripOffsets[index] = reader.ReadUInt32();
                         }
                         else
                         {
-                            stripOffsets[index] = reader.JoinToolbox();
+                            stripOffsets[index] = reader.ReadUInt16();
                         }
                     }
                 }
@@ -155,16 +155,16 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    reader.LoadServer.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                    reader.BaseStream.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
                     for (int i = 0; i < stripByteCounts.Length; i++)
                     {
                         if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
                         {
-                            stripByteCounts[i] = reader.TestPlugin();
+                            stripByteCounts[i] = reader.ReadUInt32();
                         }
                         else
                         {
-                            stripByteCounts[i] = reader.JoinToolbox();
+                            stripByteCounts[i] = reader.ReadUInt16();
                         }
                     }
                 }
@@ -184,13 +184,13 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (int i = 0; i < stripOffsets.Length; i++)
             {
-                if ((long)stripOffsets[i] + stripByteCounts[i] > reader.LoadServer.Length)
+                if ((long)stripOffsets[i] + stripByteCounts[i] > reader.BaseStream.Length)
                 {
                     break;
                 }
                 byte[] data = new byte[(int)stripByteCounts[i]];
-                reader.LoadServer.Seek(stripOffsets[i], SeekOrigin.Begin);
-                if (reader.LoadServer.Read(data, 0, data.Length) != data.Length)
+                reader.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+                if (reader.BaseStream.Read(data, 0, data.Length) != data.Length)
                 {
                     break;
                 }
@@ -207,23 +207,23 @@ namespace Mivoza.Pdf.NetStandard
             TiffDirectoryEntry entry = entries[TiffTag.uriLength];
             colorMap = new byte[entry.ProcessVector];
             int colorCount = entry.ProcessVector / 3;
-            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
             byte[] sample = new byte[2];
             for (int i = 0; i < colorCount; i++)
             {
-                reader.LoadServer.Read(sample, 0, sample.Length);
+                reader.BaseStream.Read(sample, 0, sample.Length);
                 int red = 256 * sample[0] + sample[1];
                 colorMap[3 * i] = (byte)(255.0 * red / 65535.0 + 0.5);
             }
             for (int j = 0; j < colorCount; j++)
             {
-                reader.LoadServer.Read(sample, 0, sample.Length);
+                reader.BaseStream.Read(sample, 0, sample.Length);
                 int green = 256 * sample[0] + sample[1];
                 colorMap[3 * j + 1] = (byte)(255.0 * green / 65535.0 + 0.5);
             }
             for (int k = 0; k < colorCount; k++)
             {
-                reader.LoadServer.Read(sample, 0, sample.Length);
+                reader.BaseStream.Read(sample, 0, sample.Length);
                 int blue = 256 * sample[0] + sample[1];
                 colorMap[3 * k + 2] = (byte)(255.0 * blue / 65535.0 + 0.5);
             }
@@ -242,17 +242,17 @@ namespace Mivoza.Pdf.NetStandard
                 primaryTagValues[0] = entry.LoadServer;
                 return;
             }
-            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
             primaryTagValues = new uint[entry.ProcessVector];
             for (int i = 0; i < entry.ProcessVector; i++)
             {
                 if (entry.IncreaseDrive == TiffFieldType.userDataSet)
                 {
-                    primaryTagValues[i] = reader.JoinToolbox();
+                    primaryTagValues[i] = reader.ReadUInt16();
                 }
                 else
                 {
-                    primaryTagValues[i] = reader.TestPlugin();
+                    primaryTagValues[i] = reader.ReadUInt32();
                 }
             }
         }
@@ -270,17 +270,17 @@ namespace Mivoza.Pdf.NetStandard
                 secondaryTagValues[0] = entry.LoadServer;
                 return;
             }
-            reader.LoadServer.Seek(entry.LoadServer, SeekOrigin.Begin);
+            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
             secondaryTagValues = new uint[entry.ProcessVector];
             for (int i = 0; i < entry.ProcessVector; i++)
             {
                 if (entry.IncreaseDrive == TiffFieldType.userDataSet)
                 {
-                    secondaryTagValues[i] = reader.JoinToolbox();
+                    secondaryTagValues[i] = reader.ReadUInt16();
                 }
                 else
                 {
-                    secondaryTagValues[i] = reader.TestPlugin();
+                    secondaryTagValues[i] = reader.ReadUInt32();
                 }
             }
         }

@@ -11,29 +11,29 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Writes the text one byte per character.
         /// </summary>
-        internal static void CheckDeployment(Stream rootCancel, string userDataSet)
+        internal static void WriteText(Stream stream, string text)
         {
-            if (userDataSet == null)
+            if (text == null)
             {
                 return;
             }
 
-            byte[] bytes = new byte[userDataSet.Length];
+            byte[] bytes = new byte[text.Length];
             for (int i = 0; i < bytes.Length; i++)
             {
-                bytes[i] = (byte)userDataSet[i];
+                bytes[i] = (byte)text[i];
             }
-            rootCancel.Write(bytes, 0, bytes.Length);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>
         /// Writes each real number in PDF form (no exponent, at most 6 decimals), each followed by a space.
         /// </summary>
-        internal static void BatchBuildTextFile(Stream rootCancel, params double[] userDataSet)
+        internal static void WriteNumbers(Stream stream, params double[] values)
         {
-            for (int i = 0; i < userDataSet.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                double value = userDataSet[i];
+                double value = values[i];
                 if (double.IsNaN(value) || double.IsInfinity(value))
                 {
                     value = 0;
@@ -43,46 +43,46 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     text = "0";
                 }
-                CheckDeployment(rootCancel, text);
-                rootCancel.WriteByte(32);
+                WriteText(stream, text);
+                stream.WriteByte(32);
             }
         }
 
         /// <summary>
         /// Writes count numbers of the array from the offset on, each followed by a space.
         /// </summary>
-        internal static void BatchBuildTextFile(Stream rootCancel, double[] userDataSet, int outputCount, int variableSet)
+        internal static void WriteNumbers(Stream stream, double[] values, int offset, int count)
         {
-            for (int i = outputCount; i < outputCount + variableSet; i++)
+            for (int i = offset; i < offset + count; i++)
             {
-                BatchBuildTextFile(rootCancel, userDataSet[i]);
+                WriteNumbers(stream, values[i]);
             }
         }
 
         /// <summary>
         /// Writes each integer followed by a space.
         /// </summary>
-        internal static void TestPlugin(Stream rootCancel, params long[] userDataSet)
+        internal static void WriteIntegers(Stream stream, params long[] values)
         {
-            for (int i = 0; i < userDataSet.Length; i++)
+            for (int i = 0; i < values.Length; i++)
             {
-                CheckDeployment(rootCancel, userDataSet[i].ToString(CultureInfo.InvariantCulture));
-                rootCancel.WriteByte(32);
+                WriteText(stream, values[i].ToString(CultureInfo.InvariantCulture));
+                stream.WriteByte(32);
             }
         }
 
         /// <summary>
         /// Writes a colour of 1 (gray), 3 (RGB) or 4 (CMYK) components and the matching stroking or non-stroking operator.
         /// </summary>
-        internal static void ShowPlugin(Stream rootCancel, double[] userDataSet, int outputCount, int variableSet, bool lockInstance)
+        internal static void WriteColor(Stream stream, double[] components, int offset, int count, bool stroking)
         {
-            for (int i = outputCount; i < outputCount + variableSet; i++)
+            for (int i = offset; i < offset + count; i++)
             {
-                BatchBuildTextFile(rootCancel, userDataSet[i]);
+                WriteNumbers(stream, components[i]);
             }
 
             string op;
-            switch (variableSet)
+            switch (count)
             {
                 case 1:
                     op = "g";
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
                     op = "rg";
                     break;
             }
-            CheckDeployment(rootCancel, (lockInstance ? op.ToUpperInvariant() : op) + "\n");
+            WriteText(stream, (stroking ? op.ToUpperInvariant() : op) + "\n");
         }
     }
 }

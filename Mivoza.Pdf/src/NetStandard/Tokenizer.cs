@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True for ASCII hex digits: 0-9, A-F and a-f.
         /// </summary>
-        internal static bool CheckDeployment(int value)
+        internal static bool IsHexDigit(int value)
         {
             if ((value < 48 || value > 57) && (value < 65 || value > 70))
             {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Converts an ASCII hex digit to its value, for example 'B' (66) gives 11. Any non-hex
         /// byte gives 0.
         /// </summary>
-        internal static int JoinToolbox(int value)
+        internal static int HexDigitValue(int value)
         {
             if (value >= 48 && value <= 57)
             {
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Maps the first length bytes of buffer to a keyword token, using an exact, case-sensitive
         /// whole-word match. Anything else, including length 0, gives Keyword.
         /// </summary>
-        internal static TokenType BatchBuildTextFile(byte[] buffer, int length)
+        internal static TokenType GetKeywordType(byte[] buffer, int length)
         {
             if (length > 0)
             {
@@ -127,17 +127,17 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Skips bytes that SyntaxHelper.JoinToolbox accepts. The first rejected byte is pushed
+        /// Skips bytes that SyntaxHelper.IsWhiteSpace accepts. The first rejected byte is pushed
         /// back so the next read sees it, but nothing is pushed back at end of stream.
         /// </summary>
-        internal void TestPlugin()
+        internal void SkipWhiteSpace()
         {
             int current;
             bool isWhiteSpace;
             do
             {
                 current = stream.ReadByte();
-                isWhiteSpace = SyntaxHelper.JoinToolbox(current);
+                isWhiteSpace = SyntaxHelper.IsWhiteSpace(current);
             }
             while (isWhiteSpace);
             if (current != -1)
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Consumes the rest of a comment line, including its terminator (LF, CR or end of stream).
         /// After a CR, a following LF is not consumed.
         /// </summary>
-        internal void IncreaseDrive()
+        internal void SkipComment()
         {
             int current;
             do
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
         /// leading '.' gives Real. Otherwise the type stays Integer until a '.' is read.
         /// Input is truncated at buffer.Length.
         /// </summary>
-        internal int LoadServer(byte[] buffer, out TokenType tokenType)
+        internal int ReadNumber(byte[] buffer, out TokenType tokenType)
         {
             int length = 0;
             tokenType = TokenType.Integer;
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
         /// two hex digits becomes one byte, for example "#41" gives 0x41. Other '#' sequences are
         /// kept literally.
         /// </summary>
-        internal int LoadView(byte[] buffer)
+        internal int ReadName(byte[] buffer)
         {
             int length = 0;
             bool done = false;
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.NetStandard
         /// the matching ')' ends the string without being stored. Escapes are decoded. End of
         /// stream or a full buffer also ends reading.
         /// </summary>
-        internal int ProcessVector(byte[] buffer)
+        internal int ReadLiteralString(byte[] buffer)
         {
             int position = 0;
             int length = 0;
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.NetStandard
         /// such as whitespace are skipped. An odd final digit is dropped. A buffer that fills
         /// before the '&gt;' gives length 0.
         /// </summary>
-        internal int CloneProject(byte[] buffer)
+        internal int ReadHexString(byte[] buffer)
         {
             int position = 0;
             int length = 0;
@@ -584,12 +584,12 @@ namespace Mivoza.Pdf.NetStandard
                     case 102:
                         if (haveHighNibble)
                         {
-                            buffer[position] = (byte)(highNibble * 16 + JoinToolbox(current));
+                            buffer[position] = (byte)(highNibble * 16 + HexDigitValue(current));
                             position++;
                         }
                         else
                         {
-                            highNibble = JoinToolbox(current);
+                            highNibble = HexDigitValue(current);
                         }
                         haveHighNibble = !haveHighNibble;
                         break;
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.NetStandard
         /// through tokenType and the number of bytes stored in buffer is returned. Any token with
         /// no bytes returns 0, and an unmatched ')' or '&gt;' returns -1.
         /// </summary>
-        internal int PrintCommand(byte[] buffer, out TokenType tokenType)
+        internal int ReadToken(byte[] buffer, out TokenType tokenType)
         {
             int result = 0;
             int current = 0;
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf.NetStandard
                             return result;
                         }
                         stream.Seek(-1L, SeekOrigin.Current);
-                        result = CloneProject(buffer);
+                        result = ReadHexString(buffer);
                         tokenType = TokenType.String;
                         return result;
                     case 62:
@@ -673,21 +673,21 @@ namespace Mivoza.Pdf.NetStandard
                     case 56:
                     case 57:
                         {
-                            // The first byte is pushed back so LoadServer can decide what kind of
+                            // The first byte is pushed back so ReadNumber can decide what kind of
                             // number this is.
                             stream.Seek(-1L, SeekOrigin.Current);
-                            result = LoadServer(buffer, out tokenType);
+                            result = ReadNumber(buffer, out tokenType);
                             return result;
                         }
                     case 37:
-                        IncreaseDrive();
+                        SkipComment();
                         break;
                     case 47:
-                        result = LoadView(buffer);
+                        result = ReadName(buffer);
                         tokenType = TokenType.Name;
                         return result;
                     case 40:
-                        result = ProcessVector(buffer);
+                        result = ReadLiteralString(buffer);
                         tokenType = TokenType.String;
                         return result;
                     case 41:
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 12:
                     case 13:
                     case 32:
-                        TestPlugin();
+                        SkipWhiteSpace();
                         break;
                     case -1:
                         {
@@ -712,8 +712,8 @@ namespace Mivoza.Pdf.NetStandard
                             // Any other byte starts a bare keyword. It is pushed back, read like a
                             // name, then matched against known keywords.
                             stream.Seek(-1L, SeekOrigin.Current);
-                            result = LoadView(buffer);
-                            tokenType = BatchBuildTextFile(buffer, result);
+                            result = ReadName(buffer);
+                            tokenType = GetKeywordType(buffer, result);
                             return result;
                         }
                 }

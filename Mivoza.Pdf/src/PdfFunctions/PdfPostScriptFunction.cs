@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.PdfFunctions
             // closing token.
             while (success)
             {
-                length = reader.PrintCommand(buffer, out token);
+                length = reader.ReadToken(buffer, out token);
                 if (length < 0)
                 {
                     // error occured
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                         if (success)
                         {
-                            length = reader.PrintCommand(buffer, out token);
+                            length = reader.ReadToken(buffer, out token);
 
                             if (length < 0)
                             {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                         break;
                                     }
 
-                                    length = reader.PrintCommand(buffer, out token);
+                                    length = reader.ReadToken(buffer, out token);
 
                                     if (length < 0)
                                     {

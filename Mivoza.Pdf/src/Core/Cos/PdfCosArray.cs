@@ -324,22 +324,22 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "[");
+            TokenWriter.WriteText(saveContext.OutputStream, "[");
             for (int i = 0; i < this.items.Count; i++)
             {
                 var dictionary = this.items[i] as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { dictionary.AssignedNumber });
-                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R ");
+                    TokenWriter.WriteIntegers(saveContext.OutputStream, new long[] { dictionary.AssignedNumber });
+                    TokenWriter.WriteText(saveContext.OutputStream, "0 R ");
                 }
                 else
                 {
                     this.items[i].Save(saveContext, objectNumber);
-                    TokenWriter.CheckDeployment(saveContext.OutputStream, " ");
+                    TokenWriter.WriteText(saveContext.OutputStream, " ");
                 }
             }
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "]");
+            TokenWriter.WriteText(saveContext.OutputStream, "]");
         }
 
         /// <summary>

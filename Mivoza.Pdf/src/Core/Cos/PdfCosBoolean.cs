@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, (boolValue) ? "true" : "false");
+            TokenWriter.WriteText(saveContext.OutputStream, (boolValue) ? "true" : "false");
         }
 
         internal override PdfCosObject DeepCopy()

@@ -338,24 +338,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void AddMemory( SaveContext saveContext, long objectNumber )
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "<<");
+            TokenWriter.WriteText(saveContext.OutputStream, "<<");
             CopyConnection(saveContext, objectNumber);
-            TokenWriter.CheckDeployment(saveContext.OutputStream, ">>");
+            TokenWriter.WriteText(saveContext.OutputStream, ">>");
         }
 
         internal void CopyConnection( SaveContext saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
-                TokenWriter.CheckDeployment(saveContext.OutputStream, SyntaxHelper.TestPlugin(keyValuePair.Key.Value, true));
+                TokenWriter.WriteText(saveContext.OutputStream, SyntaxHelper.EscapeName(keyValuePair.Key.Value, true));
                 // A space (byte 32) separates the key from its value.
                 saveContext.OutputStream.WriteByte(32);
                 // Indirect objects are written as a reference, never inline, so a shared object is
                 // written only once.
                 if (keyValuePair.Value is IIndirectObject pdfCosContainer)
                 {
-                    TokenWriter.TestPlugin(saveContext.OutputStream, pdfCosContainer.Number);
-                    TokenWriter.CheckDeployment(saveContext.OutputStream, "0 R");
+                    TokenWriter.WriteIntegers(saveContext.OutputStream, pdfCosContainer.Number);
+                    TokenWriter.WriteText(saveContext.OutputStream, "0 R");
                 }
                 else
                 {

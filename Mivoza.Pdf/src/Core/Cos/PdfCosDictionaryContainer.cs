@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Core.Cos
             // Records the byte offset of the object under its number before any bytes are written.
             saveContext.XrefOffsets[assignedNumber] = saveContext.OutputStream.Position;
 
-            TokenWriter.TestPlugin(saveContext.OutputStream, assignedNumber);
+            TokenWriter.WriteIntegers(saveContext.OutputStream, assignedNumber);
             saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
             // The body is written with the assigned number as the owning object number.
             base.Save(saveContext, assignedNumber);

@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void Save( SaveContext saveContext, long objectNumber )
         {
             // The object's own number is written, not the objectNumber argument.
-            TokenWriter.TestPlugin(saveContext.OutputStream, this.objectNumber, generationNumber);
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "R");
+            TokenWriter.WriteIntegers(saveContext.OutputStream, this.objectNumber, generationNumber);
+            TokenWriter.WriteText(saveContext.OutputStream, "R");
         }
     }
 }

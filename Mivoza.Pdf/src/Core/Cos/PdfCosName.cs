@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save ( SaveContext saveContext, long objectNumber )
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, SyntaxHelper.TestPlugin(value, true));
+            TokenWriter.WriteText(saveContext.OutputStream, SyntaxHelper.EscapeName(value, true));
         }
 
         internal override PdfCosObject DeepCopy()

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save ( SaveContext saveContext, long objectNumber )
         {
-            TokenWriter.CheckDeployment(saveContext.OutputStream, "null");
+            TokenWriter.WriteText(saveContext.OutputStream, "null");
         }
     }
 }

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			TokenWriter.BatchBuildTextFile(saveContext.OutputStream, new double[] { _value });
+			TokenWriter.WriteNumbers(saveContext.OutputStream, new double[] { _value });
 		}
 
 		/// <summary>

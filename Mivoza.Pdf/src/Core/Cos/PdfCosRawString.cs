@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
 			// Writes the text exactly as stored, without parentheses or escaping.
-			TokenWriter.CheckDeployment(saveContext.OutputStream, ToString());
+			TokenWriter.WriteText(saveContext.OutputStream, ToString());
 		}
 		#endregion
 	}

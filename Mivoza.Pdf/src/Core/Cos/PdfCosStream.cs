@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Core.Cos
             // written.
             saveContext.XrefOffsets[this.AssignedNumber] = saveContext.OutputStream.Position;
 
-            TokenWriter.TestPlugin(saveContext.OutputStream, new long[] { this.AssignedNumber });
+            TokenWriter.WriteIntegers(saveContext.OutputStream, new long[] { this.AssignedNumber });
             saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
             AddMemory(saveContext, this.AssignedNumber);
 
