@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Graphics
 					fontContext = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as NullCosObject;
 					if (fontContext != null)
 					{
-						ttFont.FontProgram = fontContext.PrintNetwork as TrueTypeFontProgram;
+						ttFont.FontProgram = fontContext.WrappedObject as TrueTypeFontProgram;
 					}
 				}
 				// The TrueType font is given the text, which must happen before the text is
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Graphics
 					tempMaterials = font.FontDictionary[Mivoza.Pdf.NetStandard.InternalNames.TrueTypeParser] as Mivoza.Pdf.NetStandard.NullCosObject;
 					if (tempMaterials != null)
 					{
-						ttFont.FontProgram = tempMaterials.PrintNetwork as TrueTypeFontProgram;
+						ttFont.FontProgram = tempMaterials.WrappedObject as TrueTypeFontProgram;
 					}
 				}
 				ttFont.RecordUsedGlyphs(s);

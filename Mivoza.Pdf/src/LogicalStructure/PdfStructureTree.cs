@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.LogicalStructure
             foreach (KeyValuePair<PdfCosDictionary, PdfStructureElement> pair in structParentElements)
             {
                 pair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
-                parentTree.JoinToolbox(nextKey, pair.Value.CosDictionary);
+                parentTree.Insert(nextKey, pair.Value.CosDictionary);
                 nextKey++;
             }
             for (int i = 0; i < document.Pages.Count; i++)
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     key = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
                 }
-                PdfCosArray parents = parentTree.TestPlugin(key) as PdfCosArray;
+                PdfCosArray parents = parentTree.Find(key) as PdfCosArray;
                 if (parents == null)
                 {
                     parents = new PdfCosArray();
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     PdfCosNumber contentId = markedContent[i] as PdfCosNumber;
                     parents.SetElement((int)contentId.Value, markedContent[i + 1], true);
                 }
-                parentTree.JoinToolbox(key, parents);
+                parentTree.Insert(key, parents);
             }
             PdfCosDictionary resources = dictionary[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     outputCount = PdfStandardSecurityHandler.Create(encryptDict, documentId, rootCancel);
-                    userDataSet.TestPlugin = outputCount;
+                    userDataSet.SecurityHandler = outputCount;
                 }
             }
         }
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
                         case 'n': // in-use
                             {
                                 long seekPos = rootCancel.Seek(urlCollection[index].StreamOffset, SeekOrigin.Begin);
-                                urlCollection[index].StreamReference = userDataSet.CloneProject(pathCache, true);
+                                urlCollection[index].StreamReference = userDataSet.ReadObject(pathCache, true);
 
                                 PdfCosStream stream = urlCollection[index].StreamReference as PdfCosStream;
                                 if (stream != null && stream.Id > 0)
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
                                             if (lengthNumber != null)
                                             {
                                                 seekPos = rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                                stream.InternalStream = userDataSet.PrintCommand((int)lengthNumber.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, outputCount, pathCache);
+                                                stream.InternalStream = userDataSet.ReadStream((int)lengthNumber.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, outputCount, pathCache);
                                             }
                                         }
                                     }
@@ -1275,20 +1275,20 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                userDataSet.BatchBuildTextFile.SkipWhiteSpace();
+                userDataSet.Tokenizer.SkipWhiteSpace();
                 nextChar = this.rootCancel.Peek();
 
                 if (nextChar < 0x30 || nextChar > 0x39)
                     break;
 
-                length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+                length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
                 int startObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
-                length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+                length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
                 if (tokenType != 0)
                     return false;
@@ -1303,7 +1303,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int objectNumber = startObjNumber; objectNumber < startObjNumber + lastObjNumber; objectNumber++)
                 {
                     //read object offset in file
-                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
                     if (tokenType != 0)
                         return false;
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
                     long objectOffset = (long)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read generation number
-                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
                     if (tokenType != 0)
                         return false;
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.NetStandard
                     int genNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
 
                     //read in-use keyword
-                    length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
                     char objectType = (char)rootCancel[0];
 
                     if (objectOffset == 0 && genNumber == 65535 && objectType == 'f' && objectNumber == 1) //bad offset=0 in /Prev
@@ -1332,17 +1332,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+            length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
             if (tokenType != TokenType.Trailer)
                 return false;
 
-            length = userDataSet.BatchBuildTextFile.ReadToken(rootCancel, out tokenType);
+            length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
 
             if (tokenType != TokenType.DictionaryStart)
                 return false;
 
-            PdfCosDictionary toUserDictionary = userDataSet.LoadServer(rootCancel, 0, 0);
+            PdfCosDictionary toUserDictionary = userDataSet.ReadDictionary(rootCancel, 0, 0);
 
             if (toUserDictionary == null)
                 return false;
@@ -1358,7 +1358,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             bool result = false;
 
-            PdfCosStream xrefStream = userDataSet.CloneProject(rootCancel, true) as PdfCosStream;
+            PdfCosStream xrefStream = userDataSet.ReadObject(rootCancel, true) as PdfCosStream;
             if (xrefStream != null)
             {
                 generatorPosition.Add(xrefStream);
@@ -1478,7 +1478,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 'n': // in-use
                         {
                             long filePos = this.rootCancel.Seek(nodeToken.StreamOffset, SeekOrigin.Begin);
-                            result = this.userDataSet.CloneProject(pathCache, outputCount);
+                            result = this.userDataSet.ReadObject(pathCache, outputCount);
 
                             PdfCosStream stream = result as PdfCosStream;
                             if (stream != null && stream.Id > 0 && stream.InternalStream == null && outputCount == true)
@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.NetStandard
                                     if (lengthStreamSize != null)
                                     {
                                         this.rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                        stream.InternalStream = this.userDataSet.PrintCommand((int)lengthStreamSize.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, userDataSet, pathCache);
+                                        stream.InternalStream = this.userDataSet.ReadStream((int)lengthStreamSize.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, userDataSet, pathCache);
                                     }
                                 }
                             }
@@ -1541,11 +1541,11 @@ namespace Mivoza.Pdf.NetStandard
             ObjectParser tokenizer = new ObjectParser(decodedStream);
             for (int index = 0; index < count; index++)
             {
-                int length = tokenizer.BatchBuildTextFile.ReadToken(pathCache, out tokenType);
+                int length = tokenizer.Tokenizer.ReadToken(pathCache, out tokenType);
                 if (tokenType == 0)
                     objectNumbers[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
 
-                length = tokenizer.BatchBuildTextFile.ReadToken(pathCache, out tokenType);
+                length = tokenizer.Tokenizer.ReadToken(pathCache, out tokenType);
                 if (tokenType == 0)
                     objectOffsets[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
             }
@@ -1557,7 +1557,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 long segmOffset = decodedStream.Seek(first + objectOffsets[index], SeekOrigin.Begin);
 
-                var cosObject = tokenizer.ProcessVector(pathCache, objectNumbers[index]);
+                var cosObject = tokenizer.ReadValue(pathCache, objectNumbers[index]);
                 if (urlCollection[objectNumbers[index]].Letter == 'o')
                 {
                     if (urlCollection[objectNumbers[index]].StreamOffset == rootCancel.LoadedNumber)
@@ -1854,7 +1854,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 long objOffsetPrev = this.rootCancel.Position;
 
-                length = userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
+                length = userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
                 if (enumTokenType == 0)
                 {
                     objOffset = objOffsetLast;
@@ -1908,7 +1908,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (enumTokenType == TokenType.DictionaryStart)
                 {
-                    var trailer = userDataSet.LoadServer(pathCache, 0, 0) ?? new PdfCosDictionary();
+                    var trailer = userDataSet.ReadDictionary(pathCache, 0, 0) ?? new PdfCosDictionary();
 
                     if (trailer[PdfNames.Encrypt] != null)
                         fileEncryptDict = trailer[PdfNames.Encrypt];
@@ -1967,12 +1967,12 @@ namespace Mivoza.Pdf.NetStandard
 
             //read xref table or stream
             TokenType enumTokenType;
-            int length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
+            int length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
 
             if (enumTokenType == TokenType.DictionaryStart)
             {
                 //read stream dictionary
-                xrefDictionary = this.userDataSet.LoadServer(pathCache, 0, 0);
+                xrefDictionary = this.userDataSet.ReadDictionary(pathCache, 0, 0);
                 if (xrefDictionary == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
@@ -1992,7 +1992,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (enumTokenType != TokenType.Stream && enumTokenType != TokenType.EndObj && (enumTokenType != TokenType.Error && enumTokenType != TokenType.EndOfFile))
             {
-                length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
+                length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
             }
 
             if (enumTokenType == TokenType.Stream) //stream keyword
@@ -2014,7 +2014,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.rootCancel.Position = streamPos + streamLength;
 
                     //check if stream is terminated
-                    length = this.userDataSet.BatchBuildTextFile.ReadToken(pathCache, out enumTokenType);
+                    length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
                     if (enumTokenType != TokenType.EndStream)
                     {
                         //declared stream length is false so parse until "endstream" or "endobj" is found

@@ -17,11 +17,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return this.ExitPane;
+                return this.AssignedNumber;
             }
         }
 
-        internal long ExitPane
+        internal long AssignedNumber
         {
             get
             {
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
         /// A number is assigned only once per save id. For example, with nextNumber 7 the object
         /// gets 7 and 8 is returned; a second call in the same pass returns 7 unchanged.
         /// </summary>
-        internal long DisposeBuilder(SaveContext context, long nextNumber)
+        internal long AssignNumber(SaveContext context, long nextNumber)
         {
             // numberSaveId starts at 0, so a context whose SaveId is 0 never assigns a number
             // here.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public long AssignObjectNumber(object saveContext, long objectNumber)
         {
-            return this.DisposeBuilder(saveContext as SaveContext, objectNumber);
+            return this.AssignNumber(saveContext as SaveContext, objectNumber);
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
             wrappedObject = value;
         }
 
-        internal object PrintNetwork
+        internal object WrappedObject
         {
             get
             {

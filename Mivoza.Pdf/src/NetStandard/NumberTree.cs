@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Internal methods
 
-		internal void JoinToolbox(int catalogPageNumberReference, PdfCosObject pageReference)
+		internal void Insert(int key, PdfCosObject pageReference)
 		{
             // A root that has Nums is a single leaf; otherwise the descent goes through Kids.
             if (_documentDictionary[PdfNames.Nums] != null)
 			{
-                InsertEntry(_documentDictionary[PdfNames.Nums] as PdfCosArray, catalogPageNumberReference, pageReference);
+                InsertEntry(_documentDictionary[PdfNames.Nums] as PdfCosArray, key, pageReference);
 			}
 			else
 			{
                 PdfCosArray outerKids = _documentDictionary[PdfNames.Kids] as PdfCosArray;
-				List<PdfCosDictionary> destinationTreeChain = BuildInsertionChain(outerKids, catalogPageNumberReference);
+				List<PdfCosDictionary> destinationTreeChain = BuildInsertionChain(outerKids, key);
 
 				// Limits are widened along the whole path before the leaf insert, so every
 				// ancestor covers the new key.
-				ExtendLimits(destinationTreeChain, catalogPageNumberReference);
+				ExtendLimits(destinationTreeChain, key);
 
 				PdfCosDictionary destinationTree = destinationTreeChain[destinationTreeChain.Count - 1];
 				PdfCosArray destinationKids = destinationTree[PdfNames.Nums] as PdfCosArray;
@@ -43,22 +43,22 @@ namespace Mivoza.Pdf.NetStandard
 					destinationTree[PdfNames.Nums] = destinationKids;
 				}
 
-                InsertEntry(destinationKids, catalogPageNumberReference, pageReference);
+                InsertEntry(destinationKids, key, pageReference);
 			}
 		}
 
-		internal PdfCosObject TestPlugin(int catalogPageNumberReference)
+		internal PdfCosObject Find(int key)
 		{
 			PdfCosObject result = null;
 
             if (_documentDictionary[PdfNames.Nums] != null)
 			{
-                result = FindEntry(_documentDictionary[PdfNames.Nums] as PdfCosArray, catalogPageNumberReference);
+                result = FindEntry(_documentDictionary[PdfNames.Nums] as PdfCosArray, key);
 			}
 			else
 			{
                 PdfCosArray innerKids = _documentDictionary[PdfNames.Kids] as PdfCosArray;
-				List<PdfCosDictionary> sourceTreeChain = BuildLookupChain(innerKids, catalogPageNumberReference);
+				List<PdfCosDictionary> sourceTreeChain = BuildLookupChain(innerKids, key);
 
 				// The last element is null when no kid's limits cover the key, and the result is
 				// then null.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 				if(sourceTree != null)
 				{
 					PdfCosArray sourceKids = sourceTree[PdfNames.Nums] as PdfCosArray;
-					result = FindEntry(sourceKids, catalogPageNumberReference);
+					result = FindEntry(sourceKids, key);
 				}
 			}
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Private methods
 
-		private void InsertEntry(PdfCosArray tree, int catalogPageNumberReference, PdfCosObject pageReference)
+		private void InsertEntry(PdfCosArray tree, int key, PdfCosObject pageReference)
 		{
 			int i = 0;
 
@@ -86,25 +86,25 @@ namespace Mivoza.Pdf.NetStandard
 			// duplicate goes after the existing ones. Keys 1,5 with new key 3 insert at index 2.
 			for (i = 0; i < tree.Length; i += 2)
 			{
-				if ((tree[i] as PdfCosNumber).Value > catalogPageNumberReference)
+				if ((tree[i] as PdfCosNumber).Value > key)
 				{
 					break;
 				}
 			}
 
-			tree.Insert(i, new PdfCosNumber(catalogPageNumberReference));
+			tree.Insert(i, new PdfCosNumber(key));
 			// Key and value are inserted as an adjacent pair, which keeps the array even-length.
 			tree.Insert(i + 1, pageReference);
 		}
 
-		private PdfCosObject FindEntry(PdfCosArray tree, int catalogPageNumberReference)
+		private PdfCosObject FindEntry(PdfCosArray tree, int key)
 		{
 			PdfCosObject result = null;
 
 			// Linear scan over the keys only, stepping by two; the first equal key wins.
 			for (int i = 0; i < tree.Length; i += 2)
 			{
-				if ((tree[i] as PdfCosNumber).Value == catalogPageNumberReference)
+				if ((tree[i] as PdfCosNumber).Value == key)
 				{
 					result = tree[i + 1];
 					break;
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		private List<PdfCosDictionary> BuildInsertionChain(PdfCosArray treeKids, int catalogPageNumberReference)
+		private List<PdfCosDictionary> BuildInsertionChain(PdfCosArray treeKids, int key)
 		{
 			List<PdfCosDictionary> treeChain = new List<PdfCosDictionary>();
-			BuildInsertionChain(treeKids, catalogPageNumberReference, treeChain);
+			BuildInsertionChain(treeKids, key, treeChain);
 			return treeChain;
 		}
 
-        private void BuildInsertionChain(PdfCosArray treeKids, int catalogPageNumberReference, List<PdfCosDictionary> treeChain)
+        private void BuildInsertionChain(PdfCosArray treeKids, int key, List<PdfCosDictionary> treeChain)
 		{
 			PdfCosDictionary tree = null;
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Takes the first kid whose upper limit reaches the key; past every kid it falls
                 // to the last kid, which ExtendLimits then widens.
-                if(catalogPageNumberReference <= upperLimit)
+                if(key <= upperLimit)
                 {
                     tree = kid;
                 }
@@ -155,13 +155,13 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					}
 
-                    BuildInsertionChain(branchKids, catalogPageNumberReference, treeChain);
+                    BuildInsertionChain(branchKids, key, treeChain);
                     return;
 				}
 			}
 		}
 
-        private void ExtendLimits(List<PdfCosDictionary> treeChain, int catalogPageNumberReference)
+        private void ExtendLimits(List<PdfCosDictionary> treeChain, int key)
 		{
 			for (int i = 0; i < treeChain.Count; i++)
 			{
@@ -170,29 +170,29 @@ namespace Mivoza.Pdf.NetStandard
 				int lowerLimit = (int)(limits[0] as PdfCosNumber).Value;
 				int upperLimit = (int)(limits[1] as PdfCosNumber).Value;
 
-				if (catalogPageNumberReference < lowerLimit)
+				if (key < lowerLimit)
 				{
-					(limits[0] as PdfCosNumber).Value = catalogPageNumberReference;
+					(limits[0] as PdfCosNumber).Value = key;
 					// Marks the changed limits array so it is written again.
 					limits.IsModified = true;
 				}
 
-				if (catalogPageNumberReference > upperLimit)
+				if (key > upperLimit)
 				{
-					(limits[1] as PdfCosNumber).Value = catalogPageNumberReference;
+					(limits[1] as PdfCosNumber).Value = key;
 					limits.IsModified = true;
 				}
 			}
 		}
 
-		private List<PdfCosDictionary> BuildLookupChain(PdfCosArray treeKids, int catalogPageNumberReference)
+		private List<PdfCosDictionary> BuildLookupChain(PdfCosArray treeKids, int key)
 		{
 			List<PdfCosDictionary> treeChain = new List<PdfCosDictionary>();
-			BuildLookupChain(treeKids, catalogPageNumberReference, treeChain);
+			BuildLookupChain(treeKids, key, treeChain);
 			return treeChain;
 		}
 
-        private void BuildLookupChain(PdfCosArray treeKids, int catalogPageNumberReference, List<PdfCosDictionary> treeChain)
+        private void BuildLookupChain(PdfCosArray treeKids, int key, List<PdfCosDictionary> treeChain)
 		{
 			bool matchedKidFound = false;
 
@@ -206,16 +206,16 @@ namespace Mivoza.Pdf.NetStandard
 
 				// Only a kid whose limits contain the key is followed; keys in gaps between kids
 				// find nothing.
-				if (catalogPageNumberReference >= lowerLimit)
+				if (key >= lowerLimit)
 				{
-					if (catalogPageNumberReference <= upperLimit)
+					if (key <= upperLimit)
 					{
 						treeChain.Add(kid);
 						PdfCosArray branchKids = kid[PdfNames.Kids] as PdfCosArray;
 
 						if (branchKids != null)
 						{
-                            BuildLookupChain(branchKids, catalogPageNumberReference, treeChain);
+                            BuildLookupChain(branchKids, key, treeChain);
 						}
 
 						matchedKidFound = true;

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Parses PDF object syntax from tokens that Tokenizer pulls from the source stream. Nested
-    /// arrays and dictionaries are read by mutual recursion between IncreaseDrive and LoadView.
+    /// arrays and dictionaries are read by mutual recursion between ReadArray and ReadDictionaryEntries.
     /// Every reader reports malformed input by returning null, not by throwing.
     /// </summary>
     internal class ObjectParser
@@ -18,18 +18,18 @@ namespace Mivoza.Pdf.NetStandard
         /// Exposes the tokenizer so callers share its position in the source stream with this
         /// parser.
         /// </summary>
-        internal Tokenizer BatchBuildTextFile { get { return order; } }
+        internal Tokenizer Tokenizer { get { return tokenizer; } }
         /// <summary>
         /// Replaces the security handler used for strings and stream data. Objects parsed before
         /// the change keep whatever the previous handler produced.
         /// </summary>
-        internal PdfSecurityHandler TestPlugin { set { crypto = value; } }
+        internal PdfSecurityHandler SecurityHandler { set { crypto = value; } }
 
         // source stream
         private PdfStream source;
 
         // token reader
-        private Tokenizer order;
+        private Tokenizer tokenizer;
 
         // security handler
         private PdfSecurityHandler crypto;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
             this.source = source;
 
             // обработчик
-            order = new Tokenizer(source);
+            tokenizer = new Tokenizer(source);
 
             // нет расшифровывания
             crypto = new NullSecurityHandler();
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // прочитать массив
-        internal PdfCosArray IncreaseDrive(byte[] text, long objectNumber, int generationNumber)
+        internal PdfCosArray ReadArray(byte[] text, long objectNumber, int generationNumber)
         {
             // если стека не хватает для вложенности
             if (!CanDescend())
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
                 TokenType detail;
 
                 // прочитать группу
-                int result = order.ReadToken(text, out detail);
+                int result = tokenizer.ReadToken(text, out detail);
 
                 // если ошибка
                 if (result < 0)
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.ArrayStart:
                     {
                         // прочитать массив
-                        PdfCosArray childrenArray = IncreaseDrive(text, objectNumber, generationNumber);
+                        PdfCosArray childrenArray = ReadArray(text, objectNumber, generationNumber);
 
                         // если null
                         if (childrenArray == null)
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.DictionaryStart:
                     {
                         // прочитать словарь
-                        PdfCosDictionary childrenDictionary = LoadServer(text, objectNumber, generationNumber);
+                        PdfCosDictionary childrenDictionary = ReadDictionary(text, objectNumber, generationNumber);
 
                         // если null
                         if (childrenDictionary == null)
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.NetStandard
                         // A null decryption result was replaced with an empty array, so this is
                         // never null.
                         stringData.BinaryValue = buffer;
-                        // In an array a failed decryption becomes an empty string. CloneProject
+                        // In an array a failed decryption becomes an empty string. ReadObject
                         // stores PdfCosNull in the same case.
                         array.Add(stringData);
 
@@ -368,10 +368,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // прочитать словарь
-        internal PdfCosDictionary LoadServer(byte[] text, long objectNumber, int generationNumber)
+        internal PdfCosDictionary ReadDictionary(byte[] text, long objectNumber, int generationNumber)
         {
             // вызвать простую загрузку
-            Dictionary<PdfCosName, PdfCosObject> dictionary = LoadView(text, objectNumber, generationNumber);
+            Dictionary<PdfCosName, PdfCosObject> dictionary = ReadDictionaryEntries(text, objectNumber, generationNumber);
 
             // если null
             if (dictionary == null)
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.NetStandard
         //--------------------------------------------------------
 
         // прочитать словарь
-        internal Dictionary<PdfCosName, PdfCosObject> LoadView(byte[] text, long objectNumber, int generationNumber)
+        internal Dictionary<PdfCosName, PdfCosObject> ReadDictionaryEntries(byte[] text, long objectNumber, int generationNumber)
         {
             // если стека не хватает для вложенности
             if (!CanDescend())
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
                 TokenType detail;
 
                 // прочитать группу
-                int result = order.ReadToken(text, out detail);
+                int result = tokenizer.ReadToken(text, out detail);
 
                 // если null
                 if (result < 0)
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.NetStandard
                     currentName = WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result);
 
                     // прочитать группу значения
-                    result = order.ReadToken(text, out detail);
+                    result = tokenizer.ReadToken(text, out detail);
 
                     // если null
                     if (result < 0)
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.ArrayStart:
                         {
                             // прочитать массив
-                            value = IncreaseDrive(text, objectNumber, generationNumber);
+                            value = ReadArray(text, objectNumber, generationNumber);
 
                             // если null
                             if (value == null)
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.DictionaryStart:
                         {
                             // прочитать словарь
-                            value = LoadServer(text, objectNumber, generationNumber);
+                            value = ReadDictionary(text, objectNumber, generationNumber);
 
                             // если null
                             if (value == null)
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
                             value = PdfCosNull.Instance;
 
                             // The shared null instance PdfCosNull.Instance is used here,
-                            // while ProcessVector creates a new PdfCosNull.
+                            // while ReadValue creates a new PdfCosNull.
                             break;
                         }
 
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.NetStandard
                             long v1 = (long)StringHelper.ParseNumber(text, 0, result);
 
                             // получить группу
-                            result = order.ReadToken(text, out detail);
+                            result = tokenizer.ReadToken(text, out detail);
 
                             // если null
                             if (result < 0)
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
                                 long v2 = (long)StringHelper.ParseNumber(text, 0, result);
 
                                 // получить группу
-                                result = order.ReadToken(text, out detail);
+                                result = tokenizer.ReadToken(text, out detail);
 
                                 // если null
                                 if (result < 0)
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // прочитать значение
-        internal PdfCosObject ProcessVector(byte[] text, int objectNumber)
+        internal PdfCosObject ReadValue(byte[] text, int objectNumber)
         {
             // значение
             PdfCosObject value = null;
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.NetStandard
             TokenType detail;
 
             // получить группу
-            int result = order.ReadToken(text, out detail);
+            int result = tokenizer.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -712,7 +712,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.ArrayStart:
                 {
                     // прочитать массив
-                    value = IncreaseDrive(text, 0L, 0);
+                    value = ReadArray(text, 0L, 0);
 
                     // если null
                     if (value == null)
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.DictionaryStart:
                 {
                     // прочитать словарь
-                    Dictionary<PdfCosName, PdfCosObject> dictionary = LoadView(text, 0L, 0);
+                    Dictionary<PdfCosName, PdfCosObject> dictionary = ReadDictionaryEntries(text, 0L, 0);
 
                     // если null
                     if (dictionary == null)
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // прочитать объект
-        internal PdfCosObject CloneProject(byte[] text, bool checkLength = true)
+        internal PdfCosObject ReadObject(byte[] text, bool checkLength = true)
         {
             // объект
             PdfCosObject value = null;
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.NetStandard
             TokenType detail;
             // The object number is read as an integer token and truncated to int, even though it
             // is kept in a long.
-            int result = order.ReadToken(text, out detail);
+            int result = tokenizer.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.NetStandard
             objectNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
-            result = order.ReadToken(text, out detail);
+            result = tokenizer.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.NetStandard
             generationNumber = (int)StringHelper.ParseNumber(text, 0, result);
 
             // получить группу
-            result = order.ReadToken(text, out detail);
+            result = tokenizer.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -899,7 +899,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // получить группу
-            result = order.ReadToken(text, out detail);
+            result = tokenizer.ReadToken(text, out detail);
 
             // если null
             if (result < 0)
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.ArrayStart:
                 {
                     // прочитать массив
-                    value = IncreaseDrive(text, objectNumber, generationNumber);
+                    value = ReadArray(text, objectNumber, generationNumber);
 
                     // если null
                     if (value == null)
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.DictionaryStart:
                 {
                     // прочитать словарь
-                    value = LoadServer(text, objectNumber, generationNumber);
+                    value = ReadDictionary(text, objectNumber, generationNumber);
 
                     // если null
                     if (value == null)
@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
                     int v1 = (int)StringHelper.ParseNumber(text, 0, result);
 
                     // получить группу
-                    result = order.ReadToken(text, out detail);
+                    result = tokenizer.ReadToken(text, out detail);
 
                     // если null
                     if (result < 0)
@@ -1056,7 +1056,7 @@ namespace Mivoza.Pdf.NetStandard
                         int v2 = (int)StringHelper.ParseNumber(text, 0, result);
 
                         // получить группу
-                        result = order.ReadToken(text, out detail);
+                        result = tokenizer.ReadToken(text, out detail);
 
                         // если null
                         if (result < 0)
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.NetStandard
             if (isIndirectReference == false)
             {
                 // получить группу
-                result = order.ReadToken(text, out detail);
+                result = tokenizer.ReadToken(text, out detail);
 
                 // если null
                 if (result < 0)
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamLength >= 0 && checkLength == true)
                 {
                     // загрузить поток
-                    stream = PrintCommand(streamLength, (int)objectNumber, generationNumber, crypto, text);
+                    stream = ReadStream(streamLength, (int)objectNumber, generationNumber, crypto, text);
                 }
             }
 
@@ -1233,7 +1233,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // прочитать поток
-        internal PdfBlockStream PrintCommand(int length, int objectNumber, int generationNumber, PdfSecurityHandler crypto, byte[] buffer)
+        internal PdfBlockStream ReadStream(int length, int objectNumber, int generationNumber, PdfSecurityHandler crypto, byte[] buffer)
         {
             // локальные переменные
             int blockSize = 0;

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.NetStandard
 { 
     /// <summary>
-    /// userDataSet starts null and must be created before items are added.
+    /// items starts null and must be created before items are added.
     /// </summary>
     internal class OutlineQueue
     {
-        internal List<ViewStack> userDataSet;
+        internal List<ViewStack> items;
     }
 }

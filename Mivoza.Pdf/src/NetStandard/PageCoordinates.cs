@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (fontSource != null)
 						{
-							TrueTypeFontProgram trueTypeFont = fontSource.PrintNetwork as TrueTypeFontProgram;
+							TrueTypeFontProgram trueTypeFont = fontSource.WrappedObject as TrueTypeFontProgram;
 
 							// Identity-H fonts index glyphs by CID, so a ToUnicode map is added to
 							// keep the text extractable.

@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			dictionary = CloneDictionary(dictionary);
 
-			TuneFormDictionary(dictionary);
+			CloneAnnotsArray(dictionary);
 
-			TuneContentStream(dictionary);
+			CloneContentsArray(dictionary);
 
 			return dictionary;
 		}
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Direct annotation dictionaries are copied one level deep and references are kept; other
 		/// entries are dropped.
 		/// </summary>
-		internal static void TuneFormDictionary(PdfCosDictionary dictionary)
+		internal static void CloneAnnotsArray(PdfCosDictionary dictionary)
 		{
 			PdfCosArray array = dictionary[PdfNames.Annots] as PdfCosArray;
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Only the array is new; the content stream objects stay shared.
 		/// </summary>
-		internal static void TuneContentStream(PdfCosDictionary dictionary)
+		internal static void CloneContentsArray(PdfCosDictionary dictionary)
 		{
 			PdfCosArray array = dictionary[PdfNames.Contents] as PdfCosArray;
 

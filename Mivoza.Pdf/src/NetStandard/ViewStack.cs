@@ -2,11 +2,11 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// generatorPosition starts null. Its values are short, so each one must fit in -32768 to
+    /// values starts null. Its values are short, so each one must fit in -32768 to
     /// 32767.
     /// </summary>
     internal class ViewStack
     {
-        internal Dictionary<uint, short> generatorPosition;
+        internal Dictionary<uint, short> values;
     }
 }
