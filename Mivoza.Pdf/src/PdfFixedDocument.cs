@@ -239,9 +239,9 @@ namespace Mivoza.Pdf
             // properties; otherwise the other file's layer tree is dropped.
             if (propStoreAvailable != null)
             {
-                if (otherFile.Reader.FormatServer != null)
+                if (otherFile.Reader.OCProperties != null)
                 {
-                    PdfCosDictionary ocDict = otherFile.Reader.FormatServer[PdfNames.D] as PdfCosDictionary;
+                    PdfCosDictionary ocDict = otherFile.Reader.OCProperties[PdfNames.D] as PdfCosDictionary;
 
                     if (ocDict != null)
                     {
@@ -1191,20 +1191,20 @@ namespace Mivoza.Pdf
             // or default-opened document keeps 1.
             if (this.userDataSet != null)
             {
-                this.outputCount = pdfFile.Reader.ShowComponent;
+                this.outputCount = pdfFile.Reader.XrefSize;
             }
 
             // This snapshot keeps the loaded objects as they were at open time, one slot per
             // registry entry; empty entries stay null.
             if (pdfFile.Reader != null)
             {
-                this.variableSet = new PdfCosObject[pdfFile.Reader.SearchNode.Length];
+                this.variableSet = new PdfCosObject[pdfFile.Reader.XrefEntries.Length];
 
                 for (int i = 0; i < this.variableSet.Length; i++)
                 {
-                    if (pdfFile.Reader.SearchNode[i] != null)
+                    if (pdfFile.Reader.XrefEntries[i] != null)
                     {
-                        this.variableSet[i] = pdfFile.Reader.SearchNode[i].StreamReference;
+                        this.variableSet[i] = pdfFile.Reader.XrefEntries[i].StreamReference;
                     }
                 }
             }
@@ -1543,7 +1543,7 @@ namespace Mivoza.Pdf
                     {
                         // A named destination's page is found by its object number in the file's
                         // page registry; a negative index leaves it unbound.
-                        int idx = pdfFile.Reader.AddMemory(cancelCosDocument.LoadedNumber);
+                        int idx = pdfFile.Reader.GetPageIndex(cancelCosDocument.LoadedNumber);
 
                         if (idx >= 0)
                         {

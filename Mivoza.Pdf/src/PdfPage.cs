@@ -361,7 +361,7 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference annotsReference = ContentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 				if (annotsReference != null)
 				{
-					annots = this.document.PdfFile.Reader.SelectServer(annotsReference, this.document.PdfFile.Reader.RebuildFile, true) as PdfCosArray;
+					annots = this.document.PdfFile.Reader.ResolveReference(annotsReference, this.document.PdfFile.Reader.SecurityHandler, true) as PdfCosArray;
 				}
 			}
 
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf
 					PdfCosIndirectReference annotationReference = annots[i] as PdfCosIndirectReference;
 					if (annotationReference != null)
 					{
-						annotationDictionary = this.document.PdfFile.Reader.SelectServer(annotationReference, this.document.PdfFile.Reader.RebuildFile, true) as PdfCosDictionary;
+						annotationDictionary = this.document.PdfFile.Reader.ResolveReference(annotationReference, this.document.PdfFile.Reader.SecurityHandler, true) as PdfCosDictionary;
 					}
 				}
 

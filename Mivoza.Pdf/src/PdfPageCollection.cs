@@ -44,12 +44,12 @@ namespace Mivoza.Pdf
 			// loop below would read a null page tree if Count is above zero.
 			if (document.PdfFile.Reader != null)
 			{
-				count = document.PdfFile.Reader.EnableEmulator.Count;
+				count = document.PdfFile.Reader.Pages.Count;
 			}
 
 			for (int i = 0; i < count; i++)
 			{
-				PdfPage page = new PdfPage(document.PdfFile.Reader.EnableEmulator[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
+				PdfPage page = new PdfPage(document.PdfFile.Reader.Pages[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
 				page.Document = document;
 				page.ContentStreamContainer.IsModified = false;
 				// The base insert is used so the page tree is not rewritten for pages it already

@@ -59,25 +59,25 @@ namespace Mivoza.Pdf.Core
 
             source = stream;
             reader = new DocumentReader(stream);
-            if (!reader.ViewPackage())
+            if (!reader.ReadXref())
             {
                 reader = new DocumentReader(stream);
-                if (!reader.RemoveStub() || !reader.DisconnectAspect(0))
+                if (!reader.ReadHeader() || !reader.RebuildXref(0))
                 {
                     throw new Exceptions.PdfInvalidDataException("The stream does not hold a PDF file.");
                 }
             }
 
-            reader.FormatSolution(password);
-            reader.ReplaceSelection();
-            reader.QuotePackage();
-            reader.CopyFunction();
-            reader.DetachProject();
-            reader.FormatImage();
-            reader.AllocateTextFile();
+            reader.SetUpDecryption(password);
+            reader.ReadCatalog();
+            reader.ReadInfo();
+            reader.ReadPageTreeRoot();
+            reader.LoadAllObjects();
+            reader.ResolveAllReferences();
+            reader.LoadPages();
 
-            catalog = reader.IncreaseConfig;
-            info = reader.SearchReference;
+            catalog = reader.Catalog;
+            info = reader.Info;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// The security handler that decrypted the file (the pass-through handler for plain files), or null for a new file.
         /// </summary>
-        internal PdfSecurityHandler SecurityHandler => reader != null ? reader.RebuildFile : null;
+        internal PdfSecurityHandler SecurityHandler => reader != null ? reader.SecurityHandler : null;
 
         /// <summary>
         /// The cross-reference reader of an opened file, or null for a new file.
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Core
             {
                 if (reader != null)
                 {
-                    return reader.EnableEmulator.Count;
+                    return reader.Pages.Count;
                 }
                 PdfCosDictionary pages = catalog[PdfNames.Pages] as PdfCosDictionary;
                 return pages != null ? pages.GetKeyValueAsInt("/Count", 0) : 0;
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal PdfPage[] ExtractPages(int[] pageNumbers, bool copy)
         {
-            PdfCosDictionary[] dictionaries = reader.AllocateMenu(pageNumbers, copy, false);
+            PdfCosDictionary[] dictionaries = reader.ExtractPages(pageNumbers, copy, false);
             PdfPage[] pages = new PdfPage[dictionaries.Length];
             for (int i = 0; i < dictionaries.Length; i++)
             {
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Core
             WriteXref(stream, saveContext.XrefOffsets, incremental);
 
             PdfCosDictionary trailer = new PdfCosDictionary();
-            trailer[PdfNames.Size] = new PdfCosNumber(incremental ? Math.Max(size, reader.ShowComponent) : size);
+            trailer[PdfNames.Size] = new PdfCosNumber(incremental ? Math.Max(size, reader.XrefSize) : size);
             trailer[PdfNames.Root] = catalog;
             if (info != null)
             {
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Core
             }
             if (incremental)
             {
-                trailer[PdfNames.Prev] = new PdfCosNumber(reader.PrintProcess);
+                trailer[PdfNames.Prev] = new PdfCosNumber(reader.StartXrefOffset);
             }
             if (id != null)
             {

@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Forms
                             PdfCosIndirectReference annotsRef = pageDict[PdfNames.Annots] as PdfCosIndirectReference;
                             if (annotsRef != null)
                             {
-                                annots = mDocument.PdfFile.Reader.SelectServer(annotsRef, mDocument.PdfFile.Reader.RebuildFile, true) as PdfCosArray;
+                                annots = mDocument.PdfFile.Reader.ResolveReference(annotsRef, mDocument.PdfFile.Reader.SecurityHandler, true) as PdfCosArray;
                             }
                         }
 

@@ -11,103 +11,103 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class DocumentReader
     {
-        private BufferedReadStream rootCancel;
-        private ObjectParser userDataSet;
-        private PdfSecurityHandler outputCount;
-        private string variableSet;
-        private long lockInstance;
-        private bool fontSet;
-        private bool currentSyncObject;
-        private byte[] pathCache = new byte[1048576];
-        private List<PdfCosStream> generatorPosition;
-        private CatalogDictionary optionsHeader;
-        private PdfCosDictionary currentWindow;
-        private PdfCosDictionary valuesAvailable;
-        private PdfCosDictionaryContainer messageMap;
-        private XrefEntry[] urlCollection;
-        private List<PdfCosObject> activeReason;
-        private List<long> propStoreAvailable;
-        private int parentFont;
+        private BufferedReadStream source;
+        private ObjectParser parser;
+        private PdfSecurityHandler securityHandler;
+        private string version;
+        private long startXrefOffset;
+        private bool xrefKindKnown;
+        private bool usesXrefStream;
+        private byte[] buffer = new byte[1048576];
+        private List<PdfCosStream> trailers;
+        private CatalogDictionary catalog;
+        private PdfCosDictionary ocProperties;
+        private PdfCosDictionary acroForm;
+        private PdfCosDictionaryContainer info;
+        private XrefEntry[] xrefEntries;
+        private List<PdfCosObject> pageList;
+        private List<long> pageObjectNumbers;
+        private int pageCount;
 
-        internal DocumentReader(Stream rootCancel)
+        internal DocumentReader(Stream stream)
         {
-            this.rootCancel = new BufferedReadStream(rootCancel);
-            userDataSet = new ObjectParser(this.rootCancel);
+            this.source = new BufferedReadStream(stream);
+            parser = new ObjectParser(this.source);
 
-            generatorPosition = new List<PdfCosStream>();
-            activeReason = new List<PdfCosObject>();
-            propStoreAvailable = new List<long>();
+            trailers = new List<PdfCosStream>();
+            pageList = new List<PdfCosObject>();
+            pageObjectNumbers = new List<long>();
         }
 
-        internal void FormatSolution(string rootCancel)
+        internal void SetUpDecryption(string password)
         {
-            outputCount = new NullSecurityHandler();
+            securityHandler = new NullSecurityHandler();
 
-            PdfCosIndirectReference openParameters = generatorPosition[0]["/Encrypt"] as PdfCosIndirectReference;
+            PdfCosIndirectReference openParameters = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (openParameters != null)
             {
-                PdfCosDictionaryContainer encryptDict = SelectServer(openParameters, outputCount) as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer encryptDict = ResolveReference(openParameters, securityHandler) as PdfCosDictionaryContainer;
                 if (encryptDict != null)
                 {
-                    OpenVector(encryptDict, false);
+                    ResolveNestedReferences(encryptDict, false);
                     byte[] documentId = null;
 
-                    PdfCosArray idArray = generatorPosition[0]["/ID"] as PdfCosArray;
+                    PdfCosArray idArray = trailers[0]["/ID"] as PdfCosArray;
                     if (idArray != null)
                     {
                         documentId = (idArray[0] as PdfCosString).BinaryValue;
                     }
 
-                    outputCount = PdfStandardSecurityHandler.Create(encryptDict, documentId, rootCancel);
-                    userDataSet.SecurityHandler = outputCount;
+                    securityHandler = PdfStandardSecurityHandler.Create(encryptDict, documentId, password);
+                    parser.SecurityHandler = securityHandler;
                 }
             }
         }
 
-        internal void ReplaceSelection()
+        internal void ReadCatalog()
         {
-            PdfCosIndirectReference rootReference = generatorPosition[0][PdfNames.Root] as PdfCosIndirectReference;
+            PdfCosIndirectReference rootReference = trailers[0][PdfNames.Root] as PdfCosIndirectReference;
             if (rootReference == null)
             {
                 throw new PdfInvalidDataException("Root entry is missing in file trailer.");
             }
 
-            PdfCosDictionaryContainer rootDict = SelectServer(rootReference, outputCount) as PdfCosDictionaryContainer;
+            PdfCosDictionaryContainer rootDict = ResolveReference(rootReference, securityHandler) as PdfCosDictionaryContainer;
             if (rootDict == null)
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
 
-            optionsHeader = new CatalogDictionary(rootDict);
-            optionsHeader.LoadedNumber = rootDict.LoadedNumber;
-            optionsHeader.OriginalObjectNumber = rootDict.LoadedNumber;
-            urlCollection[rootDict.LoadedNumber].StreamReference = optionsHeader;
+            catalog = new CatalogDictionary(rootDict);
+            catalog.LoadedNumber = rootDict.LoadedNumber;
+            catalog.OriginalObjectNumber = rootDict.LoadedNumber;
+            xrefEntries[rootDict.LoadedNumber].StreamReference = catalog;
         }
 
-        internal void SortDockingPane()
+        internal void ReadOCProperties()
         {
-            currentWindow = optionsHeader[PdfNames.OCProperties] as PdfCosDictionary;
-            if (currentWindow == null)
+            ocProperties = catalog[PdfNames.OCProperties] as PdfCosDictionary;
+            if (ocProperties == null)
             {
-                PdfCosIndirectReference ocReference = optionsHeader[PdfNames.OCProperties] as PdfCosIndirectReference;
+                PdfCosIndirectReference ocReference = catalog[PdfNames.OCProperties] as PdfCosIndirectReference;
                 if (ocReference != null)
                 {
-                    currentWindow = SelectServer(ocReference, outputCount) as PdfCosDictionary;
+                    ocProperties = ResolveReference(ocReference, securityHandler) as PdfCosDictionary;
                 }
             }
 
-            if (currentWindow != null)
+            if (ocProperties != null)
             {
-                PdfCosDictionary defaultDict = currentWindow[PdfNames.D] as PdfCosDictionary;
+                PdfCosDictionary defaultDict = ocProperties[PdfNames.D] as PdfCosDictionary;
                 if (defaultDict == null)
                 {
-                    PdfCosIndirectReference defaultReference = currentWindow[PdfNames.D] as PdfCosIndirectReference;
+                    PdfCosIndirectReference defaultReference = ocProperties[PdfNames.D] as PdfCosIndirectReference;
                     if (defaultReference != null)
                     {
-                        defaultDict = SelectServer(defaultReference, outputCount) as PdfCosDictionary;
+                        defaultDict = ResolveReference(defaultReference, securityHandler) as PdfCosDictionary;
                         if (defaultDict != null)
                         {
-                            currentWindow[PdfNames.D] = defaultDict;
+                            ocProperties[PdfNames.D] = defaultDict;
                         }
                     }
                 }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference onReference = defaultDict[PdfNames.ON] as PdfCosIndirectReference;
                         if (onReference != null)
                         {
-                            onArray = SelectServer(onReference, outputCount) as PdfCosArray;
+                            onArray = ResolveReference(onReference, securityHandler) as PdfCosArray;
                             if (onArray != null)
                             {
                                 defaultDict[PdfNames.ON] = onArray;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference offReference = defaultDict[PdfNames.OFF] as PdfCosIndirectReference;
                         if (offReference != null)
                         {
-                            offArray = SelectServer(offReference, outputCount) as PdfCosArray;
+                            offArray = ResolveReference(offReference, securityHandler) as PdfCosArray;
                             if (offArray != null)
                             {
                                 defaultDict[PdfNames.OFF] = offArray;
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference lockedReference = defaultDict[PdfNames.Locked] as PdfCosIndirectReference;
                         if (lockedReference != null)
                         {
-                            lockedArray = SelectServer(lockedReference, outputCount) as PdfCosArray;
+                            lockedArray = ResolveReference(lockedReference, securityHandler) as PdfCosArray;
                             if (lockedArray != null)
                             {
                                 defaultDict[PdfNames.Locked] = lockedArray;
@@ -160,30 +160,30 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void CloseTextFile()
+        internal void ReadAcroForm()
         {
-            valuesAvailable = optionsHeader[PdfNames.AcroForm] as PdfCosDictionary;
-            if (valuesAvailable == null)
+            acroForm = catalog[PdfNames.AcroForm] as PdfCosDictionary;
+            if (acroForm == null)
             {
-                PdfCosIndirectReference formReference = optionsHeader[PdfNames.AcroForm] as PdfCosIndirectReference;
+                PdfCosIndirectReference formReference = catalog[PdfNames.AcroForm] as PdfCosIndirectReference;
                 if (formReference != null)
                 {
-                    valuesAvailable = SelectServer(formReference, outputCount) as PdfCosDictionary;
+                    acroForm = ResolveReference(formReference, securityHandler) as PdfCosDictionary;
                 }
             }
 
-            if (valuesAvailable != null)
+            if (acroForm != null)
             {
-                PdfCosDictionary drictionary = valuesAvailable[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary drictionary = acroForm[PdfNames.DR] as PdfCosDictionary;
                 if (drictionary == null)
                 {
-                    PdfCosIndirectReference drReference = valuesAvailable[PdfNames.DR] as PdfCosIndirectReference;
+                    PdfCosIndirectReference drReference = acroForm[PdfNames.DR] as PdfCosIndirectReference;
                     if (drReference != null)
                     {
-                        drictionary = SelectServer(drReference, outputCount) as PdfCosDictionary;
+                        drictionary = ResolveReference(drReference, securityHandler) as PdfCosDictionary;
                         if (drictionary != null)
                         {
-                            valuesAvailable[PdfNames.DR] = drictionary;
+                            acroForm[PdfNames.DR] = drictionary;
                         }
                     }
                 }
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference fontReference = drictionary[PdfNames.Font] as PdfCosIndirectReference;
                         if (fontReference != null)
                         {
-                            fontDict = SelectServer(fontReference, outputCount) as PdfCosDictionary;
+                            fontDict = ResolveReference(fontReference, securityHandler) as PdfCosDictionary;
                             if (fontDict != null)
                             {
                                 drictionary[PdfNames.Font] = fontDict;
@@ -206,40 +206,40 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontDict != null)
                     {
-                        OpenVector(fontDict, false);
+                        ResolveNestedReferences(fontDict, false);
                     }
                 }
             }
         }
 
-        internal void QuotePackage()
+        internal void ReadInfo()
         {
-            PdfCosIndirectReference infoReference = generatorPosition[0][PdfNames.Info] as PdfCosIndirectReference;
+            PdfCosIndirectReference infoReference = trailers[0][PdfNames.Info] as PdfCosIndirectReference;
             if (infoReference != null)
             {
-                messageMap = SelectServer(infoReference, outputCount) as PdfCosDictionaryContainer;
+                info = ResolveReference(infoReference, securityHandler) as PdfCosDictionaryContainer;
             }
         }
 
-        internal void AllocateTextFile()
+        internal void LoadPages()
         {
-            PdfCosDictionary pages = optionsHeader[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary pages = catalog[PdfNames.Pages] as PdfCosDictionary;
 
-            JoinToolbar(pages);
-            activeReason.Clear();
-            GeneratePackage(pages);
+            ResolvePageTree(pages);
+            pageList.Clear();
+            CollectPages(pages);
         }
 
-        internal PdfCosDictionary CopyFunction()
+        internal PdfCosDictionary ReadPageTreeRoot()
         {
-            PdfCosIndirectReference pagesReference = optionsHeader[PdfNames.Pages] as PdfCosIndirectReference;
+            PdfCosIndirectReference pagesReference = catalog[PdfNames.Pages] as PdfCosIndirectReference;
             if (pagesReference == null)
             {
                 throw new PdfInvalidDataException("Pages entry is missing in document catalog.");
             }
 
             PdfCosDictionaryContainer pagesDict = null;
-            PdfCosObject pagesObject = SelectServer(pagesReference, outputCount);
+            PdfCosObject pagesObject = ResolveReference(pagesReference, securityHandler);
             if (pagesObject == null || (pagesObject.Type != PdfCosObjectType.Dictionary && pagesObject.Type != PdfCosObjectType.Cos))
             {
                 throw new PdfInvalidDataException("Pages object is missing in Pdf file.");
@@ -256,41 +256,41 @@ namespace Mivoza.Pdf.NetStandard
                 pagesDict = pagesObject as PdfCosDictionaryContainer;
             }
 
-            optionsHeader[PdfNames.Pages] = pagesDict;
+            catalog[PdfNames.Pages] = pagesDict;
 
             if (pagesDict[PdfNames.Count] != null)
             {
                 if (pagesDict[PdfNames.Count].Type == PdfCosObjectType.IndirectReference)
                 {
-                    PdfCosObject countObject = SelectServer(pagesDict[PdfNames.Count] as PdfCosIndirectReference, outputCount);
+                    PdfCosObject countObject = ResolveReference(pagesDict[PdfNames.Count] as PdfCosIndirectReference, securityHandler);
                     pagesDict[PdfNames.Count] = countObject;
                 }
             }
 
-            parentFont = pagesDict.GetKeyValueAsInt("/Count", 0);
+            pageCount = pagesDict.GetKeyValueAsInt("/Count", 0);
 
             return pagesDict;
         }
 
-        private void JoinToolbar(PdfCosDictionary rootCancel)
+        private void ResolvePageTree(PdfCosDictionary treeNode)
         {
-            if (rootCancel["/Visited"] != null)
+            if (treeNode["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
+            treeNode["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
-            PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray kidsArray = treeNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                PdfCosIndirectReference kidsReference = rootCancel[PdfNames.Kids] as PdfCosIndirectReference;
+                PdfCosIndirectReference kidsReference = treeNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsReference != null)
                 {
-                    kidsArray = SelectServer(kidsReference, outputCount) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsReference, securityHandler) as PdfCosArray;
                 }
             }
 
 
-            int count = rootCancel.GetKeyValueAsInt(PdfNames.Count, 0);
+            int count = treeNode.GetKeyValueAsInt(PdfNames.Count, 0);
 
             if (kidsArray != null)
             {
@@ -301,11 +301,11 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kidReference = kidsArray[index] as PdfCosIndirectReference;
                         if (kidReference != null)
                         {
-                            PdfCosObject kidObject = SelectServer(kidReference, outputCount);
+                            PdfCosObject kidObject = ResolveReference(kidReference, securityHandler);
                             if (kidObject != null)
                             {
                                 kidsArray[index] = kidObject; //replace reference with dictionary
-                                JoinToolbar(kidObject as PdfCosDictionaryContainer);
+                                ResolvePageTree(kidObject as PdfCosDictionaryContainer);
                             }
                         }
                     }
@@ -315,35 +315,35 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     for (int index = 0; index < kidsArray.Length; index++)
                     {
-                        activeReason.Add(kidsArray[index]);
+                        pageList.Add(kidsArray[index]);
                     }
                 }
             }
-            rootCancel.RemoveKey("/Visited");
-            rootCancel.IsModified = false;
+            treeNode.RemoveKey("/Visited");
+            treeNode.IsModified = false;
         }
 
-        private void GeneratePackage(PdfCosDictionary rootCancel)
+        private void CollectPages(PdfCosDictionary treeNode)
         {
-            if (rootCancel["/Visited"] != null)
+            if (treeNode["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
+            treeNode["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
-            PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray kidsArray = treeNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                PdfCosIndirectReference kidsReference = rootCancel[PdfNames.Kids] as PdfCosIndirectReference;
+                PdfCosIndirectReference kidsReference = treeNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsReference != null)
                 {
-                    kidsArray = SelectServer(kidsReference, outputCount) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsReference, securityHandler) as PdfCosArray;
                 }
             }
 
-            PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
+            PdfCosIndirectReference parentReference = treeNode[PdfNames.Parent] as PdfCosIndirectReference;
             if (parentReference != null)
             {
-                rootCancel[PdfNames.Parent] = SelectServer(parentReference, outputCount);
+                treeNode[PdfNames.Parent] = ResolveReference(parentReference, securityHandler);
             }
 
             if (kidsArray != null)
@@ -356,20 +356,20 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kidReference = kidsArray[index] as PdfCosIndirectReference;
                         if (kidReference != null)
                         {
-                            kidDict = SelectServer(kidReference, outputCount) as PdfCosDictionary;
+                            kidDict = ResolveReference(kidReference, securityHandler) as PdfCosDictionary;
                         }
                     }
 
                     if (kidDict != null)
                     {
                         kidsArray[index] = kidDict; //replace reference with dictionary
-                        GeneratePackage(kidDict as PdfCosDictionaryContainer);
+                        CollectPages(kidDict as PdfCosDictionaryContainer);
                     }
                     else
                     {
                         kidsArray.RemoveAt(index);
                         index--;
-                        PdfCosDictionary node = rootCancel;
+                        PdfCosDictionary node = treeNode;
                         while (node != null)
                         {
                             int count = node.GetKeyValueAsInt(PdfNames.Count, 0);
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosIndirectReference nodeReference = node[PdfNames.Parent] as PdfCosIndirectReference;
                                 if (nodeReference != null)
                                 {
-                                    parentDict = SelectServer(nodeReference, outputCount) as PdfCosDictionary;
+                                    parentDict = ResolveReference(nodeReference, securityHandler) as PdfCosDictionary;
                                 }
                             }
                             node = parentDict;
@@ -396,34 +396,34 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                activeReason.Add(rootCancel);
-                propStoreAvailable.Add((rootCancel as PdfCosDictionaryContainer).OriginalObjectNumber);
+                pageList.Add(treeNode);
+                pageObjectNumbers.Add((treeNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            rootCancel.RemoveKey("/Visited");
-            rootCancel.IsModified = false;
+            treeNode.RemoveKey("/Visited");
+            treeNode.IsModified = false;
         }
 
-        internal void ResolveXmlFile()
+        internal void CollectPageObjectNumbers()
         {
-            PdfCosDictionary pages = optionsHeader[PdfNames.Pages] as PdfCosDictionary;
-            ResolveXmlFile(pages);
+            PdfCosDictionary pages = catalog[PdfNames.Pages] as PdfCosDictionary;
+            CollectPageObjectNumbers(pages);
         }
 
-        private void ResolveXmlFile(PdfCosDictionary rootCancel)
+        private void CollectPageObjectNumbers(PdfCosDictionary treeNode)
         {
-            if (rootCancel["/Visited"] != null)
+            if (treeNode["/Visited"] != null)
                 return; //already processed [possible circular referencing]
 
-            rootCancel["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
+            treeNode["/Visited"] = PdfCosNull.Instance; //mark as alerady processed
 
-            PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray kidsArray = treeNode[PdfNames.Kids] as PdfCosArray;
             if (kidsArray == null)
             {
-                PdfCosIndirectReference kidsReference = rootCancel[PdfNames.Kids] as PdfCosIndirectReference;
+                PdfCosIndirectReference kidsReference = treeNode[PdfNames.Kids] as PdfCosIndirectReference;
                 if (kidsReference != null)
                 {
-                    kidsArray = SelectServer(kidsReference, outputCount) as PdfCosArray;
+                    kidsArray = ResolveReference(kidsReference, securityHandler) as PdfCosArray;
                 }
             }
 
@@ -436,13 +436,13 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         PdfCosIndirectReference kidReference = kidsArray[index] as PdfCosIndirectReference;
                         if (kidReference != null)
-                            kidDict = SelectServer(kidReference, outputCount) as PdfCosDictionary;
+                            kidDict = ResolveReference(kidReference, securityHandler) as PdfCosDictionary;
                     }
 
                     if (kidDict != null)
                     {
                         kidsArray[index] = kidDict; //replace reference with dictionary
-                        ResolveXmlFile(kidDict as PdfCosDictionaryContainer);
+                        CollectPageObjectNumbers(kidDict as PdfCosDictionaryContainer);
                     }
                 }
 
@@ -450,27 +450,27 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                propStoreAvailable.Add((rootCancel as PdfCosDictionaryContainer).OriginalObjectNumber);
+                pageObjectNumbers.Add((treeNode as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
 
-            rootCancel.RemoveKey("/Visited");
-            rootCancel.IsModified = false;
+            treeNode.RemoveKey("/Visited");
+            treeNode.IsModified = false;
         }
 
-        internal void DetachProject()
+        internal void LoadAllObjects()
         {
-            for (int index = 0; index < urlCollection.Length; index++)
+            for (int index = 0; index < xrefEntries.Length; index++)
             {
-                if (urlCollection[index] != null && urlCollection[index].StreamReference == null)
+                if (xrefEntries[index] != null && xrefEntries[index].StreamReference == null)
                 {
-                    switch (urlCollection[index].Letter)
+                    switch (xrefEntries[index].Letter)
                     {
                         case 'n': // in-use
                             {
-                                long seekPos = rootCancel.Seek(urlCollection[index].StreamOffset, SeekOrigin.Begin);
-                                urlCollection[index].StreamReference = userDataSet.ReadObject(pathCache, true);
+                                long seekPos = source.Seek(xrefEntries[index].StreamOffset, SeekOrigin.Begin);
+                                xrefEntries[index].StreamReference = parser.ReadObject(buffer, true);
 
-                                PdfCosStream stream = urlCollection[index].StreamReference as PdfCosStream;
+                                PdfCosStream stream = xrefEntries[index].StreamReference as PdfCosStream;
                                 if (stream != null && stream.Id > 0)
                                 {
                                     if (stream.InternalStream == null)
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
                                         PdfCosIndirectReference lengthReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                         if (lengthReference != null)
                                         {
-                                            PdfCosNumber lengthNumber = SelectServer(lengthReference, outputCount) as PdfCosNumber;
+                                            PdfCosNumber lengthNumber = ResolveReference(lengthReference, securityHandler) as PdfCosNumber;
                                             if (lengthNumber == null)
                                             {
                                                 int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
@@ -487,8 +487,8 @@ namespace Mivoza.Pdf.NetStandard
                                             }
                                             if (lengthNumber != null)
                                             {
-                                                seekPos = rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                                stream.InternalStream = userDataSet.ReadStream((int)lengthNumber.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, outputCount, pathCache);
+                                                seekPos = source.Seek(stream.Id, SeekOrigin.Begin);
+                                                stream.InternalStream = parser.ReadStream((int)lengthNumber.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, securityHandler, buffer);
                                             }
                                         }
                                     }
@@ -497,38 +497,38 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case 'o': // in compressed object stream
                             {
-                                PdfCosIndirectReference streamReference = new PdfCosIndirectReference((int)urlCollection[index].StreamOffset, 0);
-                                PdfCosStream objectStream = SelectServer(streamReference, outputCount) as PdfCosStream;
+                                PdfCosIndirectReference streamReference = new PdfCosIndirectReference((int)xrefEntries[index].StreamOffset, 0);
+                                PdfCosStream objectStream = ResolveReference(streamReference, securityHandler) as PdfCosStream;
                                 if (objectStream != null)
                                 {
-                                    UncheckBitmap(objectStream, index);
+                                    LoadObjectStream(objectStream, index);
                                 }
                             }
                             break;
                         case 'f': // free object
-                            urlCollection[index].StreamReference = PdfCosNull.Instance;
+                            xrefEntries[index].StreamReference = PdfCosNull.Instance;
                             break;
                     }
                 }
             }
         }
 
-        internal void UncheckConnection(string rootCancel)
+        internal void LoadCatalogEntry(string key)
         {
-            PdfCosDictionary nodeDict = optionsHeader;
-            PdfCosObject valueObject = nodeDict[rootCancel];
+            PdfCosDictionary nodeDict = catalog;
+            PdfCosObject valueObject = nodeDict[key];
             if (valueObject == null)
             {
-                PdfCosDictionary namesDict = optionsHeader[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesDict = catalog[PdfNames.Names] as PdfCosDictionary;
                 if (namesDict == null)
                 {
-                    PdfCosIndirectReference namesReference = optionsHeader[PdfNames.Names] as PdfCosIndirectReference;
+                    PdfCosIndirectReference namesReference = catalog[PdfNames.Names] as PdfCosIndirectReference;
                     if (namesReference != null)
                     {
-                        namesDict = SelectServer(namesReference, outputCount) as PdfCosDictionary;
+                        namesDict = ResolveReference(namesReference, securityHandler) as PdfCosDictionary;
                         if (namesDict != null)
                         {
-                            optionsHeader[PdfNames.Names] = namesDict;
+                            catalog[PdfNames.Names] = namesDict;
                         }
                     }
                 }
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (namesDict != null)
                 {
                     nodeDict = namesDict;
-                    valueObject = nodeDict[rootCancel];
+                    valueObject = nodeDict[key];
                 }
             }
 
@@ -545,54 +545,54 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (valueObject.Type == PdfCosObjectType.IndirectReference)
                 {
-                    valueObject = SelectServer(valueObject as PdfCosIndirectReference, outputCount);
+                    valueObject = ResolveReference(valueObject as PdfCosIndirectReference, securityHandler);
                 }
 
                 if (valueObject != null)
                 {
-                    nodeDict[rootCancel] = valueObject;
+                    nodeDict[key] = valueObject;
                     if (valueObject.Type == PdfCosObjectType.Dictionary || valueObject.Type == PdfCosObjectType.Array || valueObject.Type == PdfCosObjectType.Cos)
                     {
-                        OpenVector(valueObject, false);
+                        ResolveNestedReferences(valueObject, false);
                     }
                 }
             }
         }
 
-        internal PdfCosDictionary UpdateServer()
+        internal PdfCosDictionary LoadOutlines()
         {
-            JoinToolbar(optionsHeader[PdfNames.Pages] as PdfCosDictionary);
+            ResolvePageTree(catalog[PdfNames.Pages] as PdfCosDictionary);
 
-            PdfCosDictionary outlines = optionsHeader[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outlines = catalog[PdfNames.Outlines] as PdfCosDictionary;
             if (outlines == null)
             {
-                PdfCosIndirectReference outlinesReference = optionsHeader[PdfNames.Outlines] as PdfCosIndirectReference;
+                PdfCosIndirectReference outlinesReference = catalog[PdfNames.Outlines] as PdfCosIndirectReference;
                 if (outlinesReference != null)
                 {
-                    outlines = SelectServer(outlinesReference, outputCount) as PdfCosDictionary;
+                    outlines = ResolveReference(outlinesReference, securityHandler) as PdfCosDictionary;
                 }
             }
 
             if (outlines != null)
             {
-                OpenVector(outlines, true);
+                ResolveNestedReferences(outlines, true);
             }
 
             return outlines;
         }
 
-        internal void PrintGroup()
+        internal void LoadJavaScriptNames()
         {
-            PdfCosDictionary namesDict = optionsHeader[PdfNames.Names] as PdfCosDictionary;
+            PdfCosDictionary namesDict = catalog[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
             {
-                PdfCosIndirectReference namesReference = optionsHeader[PdfNames.Names] as PdfCosIndirectReference;
+                PdfCosIndirectReference namesReference = catalog[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesReference != null)
                 {
-                    namesDict = SelectServer(namesReference, outputCount) as PdfCosDictionary;
+                    namesDict = ResolveReference(namesReference, securityHandler) as PdfCosDictionary;
                     if (namesDict != null)
                     {
-                        optionsHeader[PdfNames.Names] = namesDict;
+                        catalog[PdfNames.Names] = namesDict;
                     }
                 }
             }
@@ -605,30 +605,30 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference jsReference = namesDict[PdfNames.JavaScript] as PdfCosIndirectReference;
                     if (jsReference != null)
                     {
-                        jsDict = SelectServer(jsReference, outputCount) as PdfCosDictionary;
+                        jsDict = ResolveReference(jsReference, securityHandler) as PdfCosDictionary;
                     }
                 }
 
                 if (jsDict != null)
                 {
                     namesDict[PdfNames.JavaScript] = jsDict;
-                    OpenVector(jsDict, true);
+                    ResolveNestedReferences(jsDict, true);
                 }
             }
         }
 
-        internal void ClearBookmark()
+        internal void LoadEmbeddedFiles()
         {
-            PdfCosDictionary namesDict = optionsHeader[PdfNames.Names] as PdfCosDictionary;
+            PdfCosDictionary namesDict = catalog[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
             {
-                PdfCosIndirectReference namesReference = optionsHeader[PdfNames.Names] as PdfCosIndirectReference;
+                PdfCosIndirectReference namesReference = catalog[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesReference != null)
                 {
-                    namesDict = SelectServer(namesReference, outputCount) as PdfCosDictionary;
+                    namesDict = ResolveReference(namesReference, securityHandler) as PdfCosDictionary;
                     if (namesDict != null)
                     {
-                        optionsHeader[PdfNames.Names] = namesDict;
+                        catalog[PdfNames.Names] = namesDict;
                     }
                 }
             }
@@ -641,30 +641,30 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference filesReference = namesDict[PdfNames.EmbeddedFiles] as PdfCosIndirectReference;
                     if (filesReference != null)
                     {
-                        filesDict = SelectServer(filesReference, outputCount) as PdfCosDictionary;
+                        filesDict = ResolveReference(filesReference, securityHandler) as PdfCosDictionary;
                     }
                 }
 
                 if (filesDict != null)
                 {
                     namesDict[PdfNames.EmbeddedFiles] = filesDict;
-                    OpenVector(filesDict, true);
+                    ResolveNestedReferences(filesDict, true);
                 }
             }
         }
 
-        internal void ChangeAction()
+        internal void LoadDestinations()
         {
-            PdfCosDictionary namesDict = optionsHeader[PdfNames.Names] as PdfCosDictionary;
+            PdfCosDictionary namesDict = catalog[PdfNames.Names] as PdfCosDictionary;
             if (namesDict == null)
             {
-                PdfCosIndirectReference namesReference = optionsHeader[PdfNames.Names] as PdfCosIndirectReference;
+                PdfCosIndirectReference namesReference = catalog[PdfNames.Names] as PdfCosIndirectReference;
                 if (namesReference != null)
                 {
-                    namesDict = SelectServer(namesReference, outputCount) as PdfCosDictionary;
+                    namesDict = ResolveReference(namesReference, securityHandler) as PdfCosDictionary;
                     if (namesDict != null)
                     {
-                        optionsHeader[PdfNames.Names] = namesDict;
+                        catalog[PdfNames.Names] = namesDict;
                     }
                 }
             }
@@ -677,47 +677,47 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosIndirectReference destsReference = namesDict[PdfNames.Dests] as PdfCosIndirectReference;
                     if (destsReference != null)
                     {
-                        destsDict = SelectServer(destsReference, outputCount) as PdfCosDictionary;
+                        destsDict = ResolveReference(destsReference, securityHandler) as PdfCosDictionary;
                     }
                 }
 
                 if (destsDict != null)
                 {
                     namesDict[PdfNames.Dests] = destsDict;
-                    OpenVector(destsDict, true);
+                    ResolveNestedReferences(destsDict, true);
                 }
             }
         }
 
-        internal PdfCosDictionary SaveWindow(int rootCancel, bool userDataSet, bool outputCount)
+        internal PdfCosDictionary LoadPage(int pageNumber, bool loadAnnotations, bool wrapContents)
         {
-            if (rootCancel < 0 || rootCancel >= parentFont)
+            if (pageNumber < 0 || pageNumber >= pageCount)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary pageDict = CopyConnection(rootCancel);
+            PdfCosDictionary pageDict = FindPage(pageNumber);
 
             foreach (string key in pageDict.Keys)
             {
                 if (key == "/Annots")
                 {
-                    if (userDataSet)
+                    if (loadAnnotations)
                     {
-                        OpenVector(pageDict[PdfNames.Annots], false);
+                        ResolveNestedReferences(pageDict[PdfNames.Annots], false);
                     }
                 }
                 else if (key == "/Contents")
                 {
-                    if (outputCount)
+                    if (wrapContents)
                     {
                         PdfCosObject contents = pageDict[PdfNames.Contents];
                         if (contents.Type == PdfCosObjectType.IndirectReference)
                         {
                             PdfCosIndirectReference streams = contents as PdfCosIndirectReference;
                             long objectNumber = streams.ObjectNumber;
-                            contents = SelectServer(streams, this.outputCount);
+                            contents = ResolveReference(streams, this.securityHandler);
                             if (contents.Type == PdfCosObjectType.Cos)
                             {
-                                urlCollection[objectNumber].StreamReference = null;
+                                xrefEntries[objectNumber].StreamReference = null;
                                 PdfCosArray streamArray = new PdfCosArray();
                                 streamArray.Add(streams);
                                 pageDict[PdfNames.Contents] = streamArray;
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosObject resourcesObject = pageDict[PdfNames.Resources];
                     if (resourcesObject.Type == PdfCosObjectType.IndirectReference)
                     {
-                        resourcesObject = SelectServer(resourcesObject as PdfCosIndirectReference, this.outputCount);
+                        resourcesObject = ResolveReference(resourcesObject as PdfCosIndirectReference, this.securityHandler);
                     }
 
                     if (resourcesObject != null)
@@ -740,32 +740,32 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference fonts = resourcesDict[PdfNames.Font] as PdfCosIndirectReference;
                         if (fonts != null)
                         {
-                            resourcesDict[PdfNames.Font] = SelectServer(fonts, this.outputCount);
+                            resourcesDict[PdfNames.Font] = ResolveReference(fonts, this.securityHandler);
                         }
                         PdfCosIndirectReference xobjects = resourcesDict[PdfNames.XObject] as PdfCosIndirectReference;
                         if (xobjects != null)
                         {
-                            resourcesDict[PdfNames.XObject] = SelectServer(xobjects, this.outputCount);
+                            resourcesDict[PdfNames.XObject] = ResolveReference(xobjects, this.securityHandler);
                         }
                         PdfCosIndirectReference colorSpaces = resourcesDict[PdfNames.ColorSpace] as PdfCosIndirectReference;
                         if (colorSpaces != null)
                         {
-                            resourcesDict[PdfNames.ColorSpace] = SelectServer(colorSpaces, this.outputCount);
+                            resourcesDict[PdfNames.ColorSpace] = ResolveReference(colorSpaces, this.securityHandler);
                         }
                         PdfCosIndirectReference patterns = resourcesDict[PdfNames.Pattern] as PdfCosIndirectReference;
                         if (patterns != null)
                         {
-                            resourcesDict[PdfNames.Pattern] = SelectServer(patterns, this.outputCount);
+                            resourcesDict[PdfNames.Pattern] = ResolveReference(patterns, this.securityHandler);
                         }
                         PdfCosIndirectReference shadings = resourcesDict[PdfNames.Shading] as PdfCosIndirectReference;
                         if (shadings != null)
                         {
-                            resourcesDict[PdfNames.Shading] = SelectServer(shadings, this.outputCount);
+                            resourcesDict[PdfNames.Shading] = ResolveReference(shadings, this.securityHandler);
                         }
                         PdfCosIndirectReference properties = resourcesDict[PdfNames.Properties] as PdfCosIndirectReference;
                         if (properties != null)
                         {
-                            resourcesDict[PdfNames.Properties] = SelectServer(properties, this.outputCount);
+                            resourcesDict[PdfNames.Properties] = ResolveReference(properties, this.securityHandler);
                         }
 
                         resourcesDict.IsModified = false;
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosObject valueObject = pageDict[key];
                     if (valueObject.Type == PdfCosObjectType.IndirectReference)
                     {
-                        valueObject = SelectServer(valueObject as PdfCosIndirectReference, this.outputCount);
+                        valueObject = ResolveReference(valueObject as PdfCosIndirectReference, this.securityHandler);
                         pageDict[key] = valueObject;
                     }
                 }
@@ -787,44 +787,44 @@ namespace Mivoza.Pdf.NetStandard
             return pageDict;
         }
 
-        internal PdfCosDictionary[] AllocateMenu(int[] rootCancel, bool userDataSet, bool outputCount)
+        internal PdfCosDictionary[] ExtractPages(int[] pageNumbers, bool copy, bool shareXrefTable)
         {
-            XrefEntry[] storeOffset = urlCollection;
+            XrefEntry[] storeOffset = xrefEntries;
 
-            if (userDataSet == true)
+            if (copy == true)
             {
-                if (outputCount == false)
+                if (shareXrefTable == false)
                 {
-                    XrefEntry[] cloneOffset = new XrefEntry[urlCollection.Length];
+                    XrefEntry[] cloneOffset = new XrefEntry[xrefEntries.Length];
 
                     for (int index = 0; index < cloneOffset.Length; index++)
                     {
-                        if (urlCollection[index] != null)
+                        if (xrefEntries[index] != null)
                         {
-                            cloneOffset[index] = new XrefEntry(urlCollection[index]);
+                            cloneOffset[index] = new XrefEntry(xrefEntries[index]);
                         }
                     }
 
-                    urlCollection = cloneOffset;
+                    xrefEntries = cloneOffset;
                 }
             }
 
-            PdfCosDictionary[] pageDictEntrys = new PdfCosDictionary[rootCancel.Length];
+            PdfCosDictionary[] pageDictEntrys = new PdfCosDictionary[pageNumbers.Length];
 
-            for (int rootCancelIndex = 0; rootCancelIndex < rootCancel.Length; rootCancelIndex++)
+            for (int pageIndex = 0; pageIndex < pageNumbers.Length; pageIndex++)
             {
-                PdfCosDictionary pageDict = CopyConnection(rootCancel[rootCancelIndex]);
+                PdfCosDictionary pageDict = FindPage(pageNumbers[pageIndex]);
 
-                FormatDirectory(pageDict);
+                InheritResources(pageDict);
 
-                if (userDataSet == true)
+                if (copy == true)
                 {
                     long objectNumber = (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
 
                     pageDict = PageDictionaryCloner.ClonePageDictionary(pageDict);
 
                     (pageDict as PdfCosDictionaryContainer).OriginalObjectNumber = objectNumber;
-                    OpenVector(pageDict, true);
+                    ResolveNestedReferences(pageDict, true);
                     PdfCosArray annotsArray = pageDict[PdfNames.Annots] as PdfCosArray;
                     if (annotsArray != null)
                     {
@@ -838,33 +838,33 @@ namespace Mivoza.Pdf.NetStandard
 
                 }
 
-                NavigateProject(pageDict, PdfNames.MediaBox);
-                NavigateProject(pageDict, PdfNames.CropBox);
-                NavigateProject(pageDict, PdfNames.TrimBox);
-                NavigateProject(pageDict, PdfNames.BleedBox);
-                NavigateProject(pageDict, PdfNames.ArtBox);
-                RebuildCommand(pageDict);
+                InheritBox(pageDict, PdfNames.MediaBox);
+                InheritBox(pageDict, PdfNames.CropBox);
+                InheritBox(pageDict, PdfNames.TrimBox);
+                InheritBox(pageDict, PdfNames.BleedBox);
+                InheritBox(pageDict, PdfNames.ArtBox);
+                InheritRotate(pageDict);
 
-                pageDictEntrys[rootCancelIndex] = pageDict;
+                pageDictEntrys[pageIndex] = pageDict;
             }
 
-            urlCollection = storeOffset;
+            xrefEntries = storeOffset;
 
             return pageDictEntrys;
         }
 
-        private void NavigateProject(PdfCosDictionary rootCancel, PdfCosName userDataSet)
+        private void InheritBox(PdfCosDictionary page, PdfCosName boxName)
         {
-            if (rootCancel[userDataSet] == null)
+            if (page[boxName] == null)
             {
                 PdfCosArray valueArray = null;
 
-                if (rootCancel[PdfNames.Parent] != null)
+                if (page[PdfNames.Parent] != null)
                 {
-                    PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
+                    PdfCosIndirectReference parentReference = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = xrefEntries[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -872,29 +872,29 @@ namespace Mivoza.Pdf.NetStandard
                         if (nodeDict == null)
                             break;
 
-                        valueArray = nodeDict[userDataSet] as PdfCosArray;
+                        valueArray = nodeDict[boxName] as PdfCosArray;
                         if (valueArray != null)
                             break;
 
                         parentReference = nodeDict[PdfNames.Parent] as PdfCosIndirectReference;
                     }
 
-                    PdfCosDictionary node = rootCancel[PdfNames.Parent] as PdfCosDictionary;
+                    PdfCosDictionary node = page[PdfNames.Parent] as PdfCosDictionary;
                     while (node != null)
                     {
-                        valueArray = node[userDataSet] as PdfCosArray;
+                        valueArray = node[boxName] as PdfCosArray;
                         if (valueArray == null)
                         {
-                            PdfCosIndirectReference valueReference = node[userDataSet] as PdfCosIndirectReference;
+                            PdfCosIndirectReference valueReference = node[boxName] as PdfCosIndirectReference;
                             if (valueReference != null)
                             {
-                                XrefEntry valueToken = urlCollection[valueReference.ObjectNumber];
+                                XrefEntry valueToken = xrefEntries[valueReference.ObjectNumber];
                                 if (valueToken == null)
                                     break;
 
                                 if (valueToken.StreamReference == null)
                                 {
-                                    valueToken.StreamReference = SelectServer(valueReference, outputCount) as PdfCosArray;
+                                    valueToken.StreamReference = ResolveReference(valueReference, securityHandler) as PdfCosArray;
                                 }
 
                                 valueArray = valueToken.StreamReference as PdfCosArray;
@@ -910,23 +910,23 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (valueArray != null)
                 {
-                    rootCancel[userDataSet] = valueArray; //inherit value from parent
+                    page[boxName] = valueArray; //inherit value from parent
                 }
             }
         }
 
-        private void RebuildCommand(PdfCosDictionary rootCancel)
+        private void InheritRotate(PdfCosDictionary page)
         {
-            if (rootCancel[PdfNames.Rotate] == null)
+            if (page[PdfNames.Rotate] == null)
             {
                 PdfCosNumber valueNumber = null;
 
-                if (rootCancel[PdfNames.Parent] != null)
+                if (page[PdfNames.Parent] != null)
                 {
-                    PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
+                    PdfCosIndirectReference parentReference = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = xrefEntries[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -941,7 +941,7 @@ namespace Mivoza.Pdf.NetStandard
                         parentReference = nodeDict[PdfNames.Parent] as PdfCosIndirectReference;
                     }
 
-                    PdfCosDictionary node = rootCancel[PdfNames.Parent] as PdfCosDictionary;
+                    PdfCosDictionary node = page[PdfNames.Parent] as PdfCosDictionary;
                     while (node != null)
                     {
                         valueNumber = node[PdfNames.Rotate] as PdfCosNumber;
@@ -950,13 +950,13 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference valueReference = node[PdfNames.Rotate] as PdfCosIndirectReference;
                             if (valueReference != null)
                             {
-                                XrefEntry valueToken = urlCollection[valueReference.ObjectNumber];
+                                XrefEntry valueToken = xrefEntries[valueReference.ObjectNumber];
                                 if (valueToken == null)
                                     break;
 
                                 if (valueToken.StreamReference == null)
                                 {
-                                    valueToken.StreamReference = SelectServer(valueReference, outputCount) as PdfCosArray;
+                                    valueToken.StreamReference = ResolveReference(valueReference, securityHandler) as PdfCosArray;
                                 }
 
                                 valueNumber = valueToken.StreamReference as PdfCosNumber;
@@ -972,23 +972,23 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (valueNumber != null)
                 {
-                    rootCancel[PdfNames.Rotate] = valueNumber; //inherit value from parent
+                    page[PdfNames.Rotate] = valueNumber; //inherit value from parent
                 }
             }
         }
 
-        private void FormatDirectory(PdfCosDictionary rootCancel)
+        private void InheritResources(PdfCosDictionary page)
         {
-            if (rootCancel[PdfNames.Resources] == null) //try resolve recursive "Resources"
+            if (page[PdfNames.Resources] == null) //try resolve recursive "Resources"
             {
                 PdfCosDictionary resourcesDict = null;
 
-                if (rootCancel[PdfNames.Parent] != null)
+                if (page[PdfNames.Parent] != null)
                 {
-                    PdfCosIndirectReference parentReference = rootCancel[PdfNames.Parent] as PdfCosIndirectReference;
+                    PdfCosIndirectReference parentReference = page[PdfNames.Parent] as PdfCosIndirectReference;
                     while (parentReference != null)
                     {
-                        XrefEntry nodeToken = urlCollection[parentReference.ObjectNumber];
+                        XrefEntry nodeToken = xrefEntries[parentReference.ObjectNumber];
                         if (nodeToken == null)
                             break;
 
@@ -1003,7 +1003,7 @@ namespace Mivoza.Pdf.NetStandard
                         parentReference = nodeDict[PdfNames.Parent] as PdfCosIndirectReference;
                     }
 
-                    PdfCosDictionary node = rootCancel[PdfNames.Parent] as PdfCosDictionary;
+                    PdfCosDictionary node = page[PdfNames.Parent] as PdfCosDictionary;
                     while (node != null)
                     {
                         resourcesDict = node[PdfNames.Resources] as PdfCosDictionary;
@@ -1012,7 +1012,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference resourceReference = node[PdfNames.Resources] as PdfCosIndirectReference;
                             if (resourceReference != null)
                             {
-                                rootCancel[PdfNames.Resources] = resourceReference;
+                                page[PdfNames.Resources] = resourceReference;
                             }
                         }
                         if (resourcesDict != null)
@@ -1024,88 +1024,88 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (resourcesDict != null)
                 {
-                    rootCancel[PdfNames.Resources] = resourcesDict; //inherit resources dictionary from parent
+                    page[PdfNames.Resources] = resourcesDict; //inherit resources dictionary from parent
                 }
             }
         }
 
-        internal PdfSecurityHandler RebuildFile
+        internal PdfSecurityHandler SecurityHandler
         {
-            get { return outputCount; }
+            get { return securityHandler; }
         }
 
-        internal long PrintProcess
+        internal long StartXrefOffset
         {
-            get { return lockInstance; }
+            get { return startXrefOffset; }
         }
 
-        internal bool ExitPane
+        internal bool UsesXrefStream
         {
-            get { return currentSyncObject; }
+            get { return usesXrefStream; }
         }
 
-        internal CatalogDictionary IncreaseConfig
+        internal CatalogDictionary Catalog
         {
-            get { return optionsHeader; }
+            get { return catalog; }
         }
 
-        internal PdfCosDictionary FormatServer
+        internal PdfCosDictionary OCProperties
         {
-            get { return currentWindow; }
+            get { return ocProperties; }
         }
 
-        internal PdfCosDictionary SearchPackage
+        internal PdfCosDictionary AcroForm
         {
-            get { return valuesAvailable; }
+            get { return acroForm; }
         }
 
-        internal PdfCosDictionaryContainer SearchReference
+        internal PdfCosDictionaryContainer Info
         {
-            get { return messageMap; }
+            get { return info; }
         }
 
-        internal XrefEntry[] SearchNode
+        internal XrefEntry[] XrefEntries
         {
-            get { return urlCollection; }
+            get { return xrefEntries; }
         }
 
-        internal List<PdfCosObject> EnableEmulator
+        internal List<PdfCosObject> Pages
         {
-            get { return activeReason; }
+            get { return pageList; }
         }
 
-        internal int OrderActivity
+        internal int PageCount
         {
-            get { return parentFont; }
+            get { return pageCount; }
         }
 
-        internal long ShowComponent
+        internal long XrefSize
         {
-            get { return urlCollection.Length; }
+            get { return xrefEntries.Length; }
         }
 
-        internal bool ViewPackage()
+        internal bool ReadXref()
         {
             bool result = false;
 
-            if (RemoveStub())
+            if (ReadHeader())
             {
-                lockInstance = CleanConnection();
+                startXrefOffset = FindStartXref();
 
-                if (lockInstance > 0)
+                if (startXrefOffset > 0)
                 {
-                    if (RemoveTextFile(pathCache, lockInstance))
+                    if (ReadXrefChain(buffer, startXrefOffset))
                     {
                         result = true;
 
                         //check in-use entries point inside the file
-                        for (int index = 0; index < urlCollection.Length; index++)
+                        for (int index = 0; index < xrefEntries.Length; index++)
                         {
-                            if (urlCollection[index] != null)
+                            if (xrefEntries[index] != null)
                             {
-                                if (urlCollection[index].Letter == 'n')
+                                if (xrefEntries[index].Letter == 'n')
                                 {
-                                    if (urlCollection[index].StreamOffset < 0 || urlCollection[index].StreamOffset >= rootCancel.Length)
+                                    if (xrefEntries[index].StreamOffset < 0 || xrefEntries[index].StreamOffset >= source.Length)
                                     {
                                         result = false;
                                         break;
@@ -1120,47 +1120,47 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void PrintNetwork(long rootCancel)
+        private void EnsureXrefSize(long size)
         {
-            if (urlCollection == null)
+            if (xrefEntries == null)
             {
-                urlCollection = new XrefEntry[rootCancel];
+                xrefEntries = new XrefEntry[size];
             }
             else
             {
-                if (rootCancel > urlCollection.Length)
+                if (size > xrefEntries.Length)
                 {
-                    XrefEntry[] temp = new XrefEntry[rootCancel];
-                    Array.Copy(urlCollection, 0, temp, 0, urlCollection.Length);
-                    urlCollection = temp;
+                    XrefEntry[] temp = new XrefEntry[size];
+                    Array.Copy(xrefEntries, 0, temp, 0, xrefEntries.Length);
+                    xrefEntries = temp;
                 }
             }
         }
 
-        internal bool RemoveStub()
+        internal bool ReadHeader()
         {
             //read pdf file signature
-            long fileOffset = rootCancel.Seek(0, SeekOrigin.Begin);
-            int readLength = rootCancel.Read(pathCache, 0, 1024);
+            long fileOffset = source.Seek(0, SeekOrigin.Begin);
+            int readLength = source.Read(buffer, 0, 1024);
 
             byte[] signature = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
-            int signatureOffset = SyntaxHelper.IndexOf(pathCache, 0, signature);
+            int signatureOffset = SyntaxHelper.IndexOf(buffer, 0, signature);
             if (signatureOffset >= 0)
             {
-                variableSet = WinAnsiTableEncoding.ReplaceResource.GetString(pathCache, signatureOffset + 5, 3);
+                version = WinAnsiTableEncoding.ReplaceResource.GetString(buffer, signatureOffset + 5, 3);
             }
 
             return signatureOffset >= 0;
         }
 
-        internal long CleanConnection()
+        internal long FindStartXref()
         {
             byte[] chunk = new byte[4096];
             long xrefOffset = -1;
 
-            long fileOffset = rootCancel.Length < chunk.Length ? 0 : rootCancel.Length - chunk.Length;
-            long seekResult = rootCancel.Seek(fileOffset, SeekOrigin.Begin);
-            int readLength = rootCancel.Read(chunk, 0, chunk.Length);
+            long fileOffset = source.Length < chunk.Length ? 0 : source.Length - chunk.Length;
+            long seekResult = source.Seek(fileOffset, SeekOrigin.Begin);
+            int readLength = source.Read(chunk, 0, chunk.Length);
             if (readLength > 0)
             {
                 byte[] startXrefKey = new byte[] { 0x73, 0x74, 0x61, 0x72, 0x74, 0x78, 0x72, 0x65, 0x66 };
@@ -1190,21 +1190,21 @@ namespace Mivoza.Pdf.NetStandard
             return xrefOffset;
         }
 
-        internal bool RemoveTextFile(byte[] rootCancel, long userDataSet)
+        internal bool ReadXrefChain(byte[] buffer, long offset)
         {
-            return RemoveTextFile(rootCancel, userDataSet, new HashSet<long>());
+            return ReadXrefChain(buffer, offset, new HashSet<long>());
         }
 
-        private bool RemoveTextFile(byte[] rootCancel, long userDataSet, HashSet<long> visitedOffsets)
+        private bool ReadXrefChain(byte[] buffer, long offset, HashSet<long> visitedOffsets)
         {
-            visitedOffsets.Add(userDataSet);
-            if (RemoveContext(rootCancel, userDataSet))
+            visitedOffsets.Add(offset);
+            if (ReadXrefSection(buffer, offset))
             {
-                PdfCosStream trailer = generatorPosition[generatorPosition.Count - 1];
+                PdfCosStream trailer = trailers[trailers.Count - 1];
                 long xrefStreamOffset = (long)trailer.GetKeyValueAsDouble("/XRefStm", -1);
                 if (xrefStreamOffset > 0)
                 {
-                    if (!RemoveTextFile(rootCancel, xrefStreamOffset, visitedOffsets))
+                    if (!ReadXrefChain(buffer, xrefStreamOffset, visitedOffsets))
                         return false;
                 }
 
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (visitedOffsets.Contains(previousOffset)) //next already read
                         return false;
 
-                    if (!RemoveTextFile(rootCancel, previousOffset, visitedOffsets))
+                    if (!ReadXrefChain(buffer, previousOffset, visitedOffsets))
                         return false;
                 }
 
@@ -1224,50 +1224,50 @@ namespace Mivoza.Pdf.NetStandard
             return false;
         }
 
-        internal bool RemoveContext(byte[] rootCancel, long userDataSet)
+        internal bool ReadXrefSection(byte[] buffer, long offset)
         {
             bool result = false;
 
-            this.rootCancel.Seek(userDataSet, SeekOrigin.Begin);
+            this.source.Seek(offset, SeekOrigin.Begin);
 
-            int b = this.rootCancel.ReadByte();
+            int b = this.source.ReadByte();
 
             while (SyntaxHelper.IsWhiteSpace(b))
             {
-                b = this.rootCancel.ReadByte();
+                b = this.source.ReadByte();
             }
 
-            long curContext = this.rootCancel.Seek(-1, SeekOrigin.Current);
+            long curContext = this.source.Seek(-1, SeekOrigin.Current);
 
             if (b == 0x78)
             {
-                if (fontSet == false)
+                if (xrefKindKnown == false)
                 {
-                    fontSet = true;
-                    currentSyncObject = false;
+                    xrefKindKnown = true;
+                    usesXrefStream = false;
                 }
-                result = DisposeAssembly(rootCancel);
+                result = ReadXrefTable(buffer);
             }
             else if (b >= 0x30 && b <= 0x39)
             {
-                if (fontSet == false)
+                if (xrefKindKnown == false)
                 {
-                    fontSet = true;
-                    currentSyncObject = true;
+                    xrefKindKnown = true;
+                    usesXrefStream = true;
                 }
-                result = DisconnectDrive(rootCancel);
+                result = ReadXrefStream(buffer);
             }
 
             return result;
         }
 
-        private bool DisposeAssembly(byte[] rootCancel)
+        private bool ReadXrefTable(byte[] buffer)
         {
             byte[] xref = new byte[] { 0x78, 0x72, 0x65, 0x66 };
 
-            int length = this.rootCancel.ReadLine(rootCancel);
+            int length = this.source.ReadLine(buffer);
 
-            if (SyntaxHelper.IndexOf(rootCancel, 0, xref) == -1)
+            if (SyntaxHelper.IndexOf(buffer, 0, xref) == -1)
                 return false;
 
             int nextChar;
@@ -1275,103 +1275,103 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                userDataSet.Tokenizer.SkipWhiteSpace();
-                nextChar = this.rootCancel.Peek();
+                parser.Tokenizer.SkipWhiteSpace();
+                nextChar = this.source.Peek();
 
                 if (nextChar < 0x30 || nextChar > 0x39)
                     break;
 
-                length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+                length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
-                int startObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
+                int startObjNumber = (int)StringHelper.ParseNumber(buffer, 0, length);
 
-                length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+                length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
                 if (tokenType != 0)
                     return false;
 
-                int lastObjNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
+                int lastObjNumber = (int)StringHelper.ParseNumber(buffer, 0, length);
 
                 if (startObjNumber < 0 || lastObjNumber < 0 || (long)startObjNumber + lastObjNumber > int.MaxValue)
                     return false;
 
-                PrintNetwork(startObjNumber + lastObjNumber);
+                EnsureXrefSize(startObjNumber + lastObjNumber);
 
                 for (int objectNumber = startObjNumber; objectNumber < startObjNumber + lastObjNumber; objectNumber++)
                 {
                     //read object offset in file
-                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+                    length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
                     if (tokenType != 0)
                         return false;
 
-                    long objectOffset = (long)StringHelper.ParseNumber(rootCancel, 0, length);
+                    long objectOffset = (long)StringHelper.ParseNumber(buffer, 0, length);
 
                     //read generation number
-                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+                    length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
                     if (tokenType != 0)
                         return false;
 
-                    int genNumber = (int)StringHelper.ParseNumber(rootCancel, 0, length);
+                    int genNumber = (int)StringHelper.ParseNumber(buffer, 0, length);
 
                     //read in-use keyword
-                    length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
-                    char objectType = (char)rootCancel[0];
+                    length = parser.Tokenizer.ReadToken(buffer, out tokenType);
+                    char objectType = (char)buffer[0];
 
                     if (objectOffset == 0 && genNumber == 65535 && objectType == 'f' && objectNumber == 1) //bad offset=0 in /Prev
                         objectNumber = 0; //first free object
 
-                    if (urlCollection[objectNumber] == null)
+                    if (xrefEntries[objectNumber] == null)
                     {
-                        urlCollection[objectNumber] = new XrefEntry(objectOffset, genNumber, objectType); //offset in file
+                        xrefEntries[objectNumber] = new XrefEntry(objectOffset, genNumber, objectType); //offset in file
                     }
                 }
             }
 
-            length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+            length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
             if (tokenType != TokenType.Trailer)
                 return false;
 
-            length = userDataSet.Tokenizer.ReadToken(rootCancel, out tokenType);
+            length = parser.Tokenizer.ReadToken(buffer, out tokenType);
 
             if (tokenType != TokenType.DictionaryStart)
                 return false;
 
-            PdfCosDictionary toUserDictionary = userDataSet.ReadDictionary(rootCancel, 0, 0);
+            PdfCosDictionary toUserDictionary = parser.ReadDictionary(buffer, 0, 0);
 
             if (toUserDictionary == null)
                 return false;
 
             PdfCosStream trailerStream = toUserDictionary.AsStream();
 
-            generatorPosition.Add(trailerStream);
+            trailers.Add(trailerStream);
 
             return true;
         }
 
-        internal bool DisconnectDrive(byte[] rootCancel)
+        internal bool ReadXrefStream(byte[] buffer)
         {
             bool result = false;
 
-            PdfCosStream xrefStream = userDataSet.ReadObject(rootCancel, true) as PdfCosStream;
+            PdfCosStream xrefStream = parser.ReadObject(buffer, true) as PdfCosStream;
             if (xrefStream != null)
             {
-                generatorPosition.Add(xrefStream);
+                trailers.Add(xrefStream);
 
                 int size = xrefStream.GetKeyValueAsInt("/Size", 0);
                 if (size < 0)
                     return false;
 
-                PrintNetwork(size);
+                EnsureXrefSize(size);
 
-                if (xrefStream.LoadedNumber >= urlCollection.Length)
+                if (xrefStream.LoadedNumber >= xrefEntries.Length)
                 {
-                    PrintNetwork(xrefStream.LoadedNumber + 1);
+                    EnsureXrefSize(xrefStream.LoadedNumber + 1);
                 }
 
                 PdfCosArray wArray = xrefStream["/W"] as PdfCosArray;
@@ -1385,7 +1385,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosArray indexArray = xrefStream["/Index"] as PdfCosArray;
                     if (indexArray == null)
                     {
-                        result = IncreaseConnection(decodedStream, 0, size, typeFieldSize, field21Size, field22Size);
+                        result = ReadXrefStreamEntries(decodedStream, 0, size, typeFieldSize, field21Size, field22Size);
                     }
                     else
                     {
@@ -1394,7 +1394,7 @@ namespace Mivoza.Pdf.NetStandard
                             int start = indexArray.GetElementAsInt(index);
                             int count = indexArray.GetElementAsInt(index + 1);
 
-                            result = IncreaseConnection(decodedStream, start, count, typeFieldSize, field21Size, field22Size);
+                            result = ReadXrefStreamEntries(decodedStream, start, count, typeFieldSize, field21Size, field22Size);
                         }
                     }
                 }
@@ -1403,33 +1403,33 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal bool IncreaseConnection(PdfBlockStream rootCancel, int userDataSet, int outputCount, int variableSet, int lockInstance, int fontSet)
+        internal bool ReadXrefStreamEntries(PdfBlockStream stream, int firstObjectNumber, int count, int typeFieldSize, int field21Size, int field22Size)
         {
             int pieceType = 0;
             int field21 = 0;
             int field22 = 0;
 
-            for (int objectNumber = userDataSet; objectNumber < userDataSet + outputCount; objectNumber++)
+            for (int objectNumber = firstObjectNumber; objectNumber < firstObjectNumber + count; objectNumber++)
             {
                 field22 = field21 = pieceType = 0;
-                for (int index = 0; index < variableSet; index++)
+                for (int index = 0; index < typeFieldSize; index++)
                 {
-                    pieceType = (pieceType << 8) + rootCancel.ReadByte();
+                    pieceType = (pieceType << 8) + stream.ReadByte();
                 }
 
-                for (int index = 0; index < lockInstance; index++)
+                for (int index = 0; index < field21Size; index++)
                 {
-                    field21 = (field21 << 8) + rootCancel.ReadByte();
+                    field21 = (field21 << 8) + stream.ReadByte();
                 }
 
-                for (int index = 0; index < fontSet; index++)
+                for (int index = 0; index < field22Size; index++)
                 {
-                    field22 = (field22 << 8) + rootCancel.ReadByte();
+                    field22 = (field22 << 8) + stream.ReadByte();
                 }
 
-                if (objectNumber >= 0 && objectNumber < urlCollection.Length && urlCollection[objectNumber] == null)
+                if (objectNumber >= 0 && objectNumber < xrefEntries.Length && xrefEntries[objectNumber] == null)
                 {
-                    int pieceTypeNumber = variableSet != 0 ? pieceType : 1;
+                    int pieceTypeNumber = typeFieldSize != 0 ? pieceType : 1;
                     char objectType;
                     switch (pieceTypeNumber)
                     {
@@ -1447,50 +1447,50 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                     }
 
-                    long field21Number = lockInstance != 0 ? field21 : 0;
-                    int field22Number = fontSet != 0 ? field22 : 0;
+                    long field21Number = field21Size != 0 ? field21 : 0;
+                    int field22Number = field22Size != 0 ? field22 : 0;
 
-                    urlCollection[objectNumber] = new XrefEntry(field21Number, field22Number, objectType); //offset in stream
+                    xrefEntries[objectNumber] = new XrefEntry(field21Number, field22Number, objectType); //offset in stream
                 }
             }
 
             return true;
         }
 
-        internal PdfCosObject SelectServer(PdfCosIndirectReference rootCancel, PdfSecurityHandler userDataSet, bool outputCount = true)
+        internal PdfCosObject ResolveReference(PdfCosIndirectReference reference, PdfSecurityHandler securityHandler, bool loadStreamData = true)
         {
             PdfCosObject result = null;
 
-            long objectNumber = rootCancel.ObjectNumber;
-            if (objectNumber <= 0 || objectNumber >= urlCollection.Length)
+            long objectNumber = reference.ObjectNumber;
+            if (objectNumber <= 0 || objectNumber >= xrefEntries.Length)
                 return null;
 
-            XrefEntry nodeToken = urlCollection[objectNumber];
+            XrefEntry nodeToken = xrefEntries[objectNumber];
             if (nodeToken == null)
                 return null;
 
             result = nodeToken.StreamReference;
-            bool notComplete = (result as PdfCosStream != null && (result as PdfCosStream).AllowProcessing) && outputCount;
+            bool notComplete = (result as PdfCosStream != null && (result as PdfCosStream).AllowProcessing) && loadStreamData;
             if (result == null || notComplete)
             {
                 switch (nodeToken.Letter)
                 {
                     case 'n': // in-use
                         {
-                            long filePos = this.rootCancel.Seek(nodeToken.StreamOffset, SeekOrigin.Begin);
-                            result = this.userDataSet.ReadObject(pathCache, outputCount);
+                            long filePos = this.source.Seek(nodeToken.StreamOffset, SeekOrigin.Begin);
+                            result = this.parser.ReadObject(buffer, loadStreamData);
 
                             PdfCosStream stream = result as PdfCosStream;
-                            if (stream != null && stream.Id > 0 && stream.InternalStream == null && outputCount == true)
+                            if (stream != null && stream.Id > 0 && stream.InternalStream == null && loadStreamData == true)
                             {
                                 var lengthReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                 if (lengthReference != null)
                                 {
-                                    var lengthStreamSize = SelectServer(lengthReference, userDataSet) as PdfCosNumber;
+                                    var lengthStreamSize = ResolveReference(lengthReference, securityHandler) as PdfCosNumber;
                                     if (lengthStreamSize != null)
                                     {
-                                        this.rootCancel.Seek(stream.Id, SeekOrigin.Begin);
-                                        stream.InternalStream = this.userDataSet.ReadStream((int)lengthStreamSize.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, userDataSet, pathCache);
+                                        this.source.Seek(stream.Id, SeekOrigin.Begin);
+                                        stream.InternalStream = this.parser.ReadStream((int)lengthStreamSize.Value, (int)stream.LoadedNumber, (int)stream.IncreaseConfig, securityHandler, buffer);
                                     }
                                 }
                             }
@@ -1499,18 +1499,18 @@ namespace Mivoza.Pdf.NetStandard
                     case 'o': // in compressed object stream
                         {
                             var streamReference = new PdfCosIndirectReference((int)nodeToken.StreamOffset, 0);
-                            var objectStream = SelectServer(streamReference, userDataSet) as PdfCosStream;
+                            var objectStream = ResolveReference(streamReference, securityHandler) as PdfCosStream;
                             if (objectStream != null)
                             {
-                                UncheckBitmap(objectStream, (int)objectNumber);
-                                result = urlCollection[objectNumber].StreamReference;
+                                LoadObjectStream(objectStream, (int)objectNumber);
+                                result = xrefEntries[objectNumber].StreamReference;
                                 var dictResult = result as PdfCosDictionary;
                                 if (dictResult != null)
                                 {
                                     var dictContainer = new PdfCosDictionaryContainer(dictResult);
                                     dictContainer.LoadedNumber = objectNumber;
                                     dictContainer.OriginalObjectNumber = objectNumber;
-                                    urlCollection[objectNumber].StreamReference = dictContainer;
+                                    xrefEntries[objectNumber].StreamReference = dictContainer;
                                     result = dictContainer;
                                 }
                             }
@@ -1527,158 +1527,158 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void UncheckBitmap(PdfCosStream rootCancel, int userDataSet)
+        private void LoadObjectStream(PdfCosStream objectStream, int objectNumber)
         {
-            int count = rootCancel.GetKeyValueAsInt("/N", 0);
-            int first = rootCancel.GetKeyValueAsInt("/First", 0);
+            int count = objectStream.GetKeyValueAsInt("/N", 0);
+            int first = objectStream.GetKeyValueAsInt("/First", 0);
 
             int[] objectNumbers = new int[count];
             int[] objectOffsets = new int[count];
 
-            PdfBlockStream decodedStream = (rootCancel.DecodedStream as PdfBlockStream);
+            PdfBlockStream decodedStream = (objectStream.DecodedStream as PdfBlockStream);
 
             TokenType tokenType = TokenType.Null;
             ObjectParser tokenizer = new ObjectParser(decodedStream);
             for (int index = 0; index < count; index++)
             {
-                int length = tokenizer.Tokenizer.ReadToken(pathCache, out tokenType);
+                int length = tokenizer.Tokenizer.ReadToken(buffer, out tokenType);
                 if (tokenType == 0)
-                    objectNumbers[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
+                    objectNumbers[index] = (int)StringHelper.ParseNumber(buffer, 0, length);
 
-                length = tokenizer.Tokenizer.ReadToken(pathCache, out tokenType);
+                length = tokenizer.Tokenizer.ReadToken(buffer, out tokenType);
                 if (tokenType == 0)
-                    objectOffsets[index] = (int)StringHelper.ParseNumber(pathCache, 0, length);
+                    objectOffsets[index] = (int)StringHelper.ParseNumber(buffer, 0, length);
             }
 
             for (int index = 0; index < count; index++)
             {
-                if (objectNumbers[index] < 1 || objectNumbers[index] >= urlCollection.Length)
-                    throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objectNumbers[index], urlCollection.Length - 1));
+                if (objectNumbers[index] < 1 || objectNumbers[index] >= xrefEntries.Length)
+                    throw new PdfInvalidDataException(string.Format("Object {0} is out of range (1..{1})", objectNumbers[index], xrefEntries.Length - 1));
 
                 long segmOffset = decodedStream.Seek(first + objectOffsets[index], SeekOrigin.Begin);
 
-                var cosObject = tokenizer.ReadValue(pathCache, objectNumbers[index]);
-                if (urlCollection[objectNumbers[index]].Letter == 'o')
+                var cosObject = tokenizer.ReadValue(buffer, objectNumbers[index]);
+                if (xrefEntries[objectNumbers[index]].Letter == 'o')
                 {
-                    if (urlCollection[objectNumbers[index]].StreamOffset == rootCancel.LoadedNumber)
+                    if (xrefEntries[objectNumbers[index]].StreamOffset == objectStream.LoadedNumber)
                     {
-                        urlCollection[objectNumbers[index]].StreamReference = cosObject;
+                        xrefEntries[objectNumbers[index]].StreamReference = cosObject;
                     }
                 }
             }
         }
 
-        internal void FormatImage()
+        internal void ResolveAllReferences()
         {
-            for (int index = 0; index < urlCollection.Length; index++)
+            for (int index = 0; index < xrefEntries.Length; index++)
             {
-                if (urlCollection[index] != null)
+                if (xrefEntries[index] != null)
                 {
-                    if (urlCollection[index].StreamReference != null)
+                    if (xrefEntries[index].StreamReference != null)
                     {
-                        PdfCosObjectType enumera = urlCollection[index].StreamReference.Type;
+                        PdfCosObjectType enumera = xrefEntries[index].StreamReference.Type;
                         if (((enumera == PdfCosObjectType.Dictionary || enumera == PdfCosObjectType.Cos)))
                         {
-                            ReplaceActivity(urlCollection[index].StreamReference as PdfCosDictionary);
+                            ResolveDictionaryReferences(xrefEntries[index].StreamReference as PdfCosDictionary);
                         }
                         else if (enumera == PdfCosObjectType.Array)
                         {
-                            FormatEditor(urlCollection[index].StreamReference as PdfCosArray);
+                            ResolveArrayReferences(xrefEntries[index].StreamReference as PdfCosArray);
                         }
                     }
                 }
             }
         }
 
-        private void ReplaceActivity(PdfCosDictionary rootCancel)
+        private void ResolveDictionaryReferences(PdfCosDictionary dictionary)
         {
-            foreach (string key in rootCancel.Keys)
+            foreach (string key in dictionary.Keys)
             {
-                var enumerator = rootCancel[key].Type;
+                var enumerator = dictionary[key].Type;
                 if (enumerator == PdfCosObjectType.IndirectReference)
                 {
-                    PdfCosObject swap = SelectServer(rootCancel[key] as PdfCosIndirectReference, outputCount);
+                    PdfCosObject swap = ResolveReference(dictionary[key] as PdfCosIndirectReference, securityHandler);
                     if (swap == null)
                     {
                         swap = PdfCosNull.Instance;
                     }
-                    rootCancel[key] = swap;
+                    dictionary[key] = swap;
                 }
                 else if (enumerator == PdfCosObjectType.Dictionary)
                 {
-                    ReplaceActivity(rootCancel[key] as PdfCosDictionary);
+                    ResolveDictionaryReferences(dictionary[key] as PdfCosDictionary);
                 }
                 else if (enumerator == PdfCosObjectType.Array)
                 {
-                    FormatEditor(rootCancel[key] as PdfCosArray);
+                    ResolveArrayReferences(dictionary[key] as PdfCosArray);
                 }
 
             }
         }
 
-        private void FormatEditor(PdfCosArray rootCancel)
+        private void ResolveArrayReferences(PdfCosArray array)
         {
-            for (int index = 0; index < rootCancel.Length; index++)
+            for (int index = 0; index < array.Length; index++)
             {
-                var enumerator = rootCancel[index].Type;
+                var enumerator = array[index].Type;
                 if (enumerator == PdfCosObjectType.IndirectReference)
                 {
-                    PdfCosObject seg = SelectServer(rootCancel[index] as PdfCosIndirectReference, outputCount);
+                    PdfCosObject seg = ResolveReference(array[index] as PdfCosIndirectReference, securityHandler);
                     if (seg == null)
                     {
                         seg = PdfCosNull.Instance;
                     }
-                    rootCancel[index] = seg;
+                    array[index] = seg;
                 }
                 else if (enumerator == PdfCosObjectType.Dictionary)
                 {
-                    ReplaceActivity(rootCancel[index] as PdfCosDictionary);
+                    ResolveDictionaryReferences(array[index] as PdfCosDictionary);
                 }
                 else if (enumerator == PdfCosObjectType.Array)
                 {
-                    FormatEditor(rootCancel[index] as PdfCosArray);
+                    ResolveArrayReferences(array[index] as PdfCosArray);
                 }
             }
         }
 
-        internal int AddMemory(long rootCancel)
+        internal int GetPageIndex(long objectNumber)
         {
-            return propStoreAvailable.IndexOf(rootCancel);
+            return pageObjectNumbers.IndexOf(objectNumber);
         }
 
-        internal PdfCosDictionary CopyConnection(int rootCancel)
+        internal PdfCosDictionary FindPage(int pageNumber)
         {
-            if (rootCancel < 0 || rootCancel >= parentFont)
+            if (pageNumber < 0 || pageNumber >= pageCount)
                 throw new ArgumentOutOfRangeException("pageNumber");
 
-            PdfCosDictionary rootDict = optionsHeader[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary rootDict = catalog[PdfNames.Pages] as PdfCosDictionary;
             PdfCosArray rootKidsArray = new PdfCosArray();
             rootKidsArray.Add(rootDict);
 
             int pagesCount = 0;
-            return CopyConnection(rootDict, rootCancel, ref pagesCount);
+            return FindPage(rootDict, pageNumber, ref pagesCount);
         }
 
-        private PdfCosDictionary CopyConnection(PdfCosDictionary rootCancel, int userDataSet, ref int outputCount)
+        private PdfCosDictionary FindPage(PdfCosDictionary node, int pageNumber, ref int pagesCount)
         {
-            if (rootCancel.GetKeyValueAsString(PdfNames.Type, "") == "/Page"
-                || rootCancel[PdfNames.Kids] == null)
+            if (node.GetKeyValueAsString(PdfNames.Type, "") == "/Page"
+                || node[PdfNames.Kids] == null)
             {
-                if (userDataSet == outputCount)
-                    return rootCancel;
+                if (pageNumber == pagesCount)
+                    return node;
             }
 
-            int count = rootCancel.GetKeyValueAsInt(PdfNames.Count, 1);
+            int count = node.GetKeyValueAsInt(PdfNames.Count, 1);
 
-            if (userDataSet >= outputCount && userDataSet < outputCount + count)
+            if (pageNumber >= pagesCount && pageNumber < pagesCount + count)
             {
-                PdfCosArray kidsArray = rootCancel[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray kidsArray = node[PdfNames.Kids] as PdfCosArray;
                 if (kidsArray == null)
                 {
-                    PdfCosIndirectReference kidsReference = rootCancel[PdfNames.Kids] as PdfCosIndirectReference;
+                    PdfCosIndirectReference kidsReference = node[PdfNames.Kids] as PdfCosIndirectReference;
                     if (kidsReference != null)
                     {
-                        kidsArray = SelectServer(kidsReference, this.outputCount) as PdfCosArray;
+                        kidsArray = ResolveReference(kidsReference, this.securityHandler) as PdfCosArray;
                     }
                 }
 
@@ -1695,27 +1695,27 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosIndirectReference kidReference = kidsArray[index] as PdfCosIndirectReference;
                         if (kidReference != null)
                         {
-                            kidDict = SelectServer(kidReference, this.outputCount) as PdfCosDictionary;
+                            kidDict = ResolveReference(kidReference, this.securityHandler) as PdfCosDictionary;
                         }
                     }
 
-                    kidDict = CopyConnection(kidDict, userDataSet, ref outputCount);
+                    kidDict = FindPage(kidDict, pageNumber, ref pagesCount);
                     if (kidDict != null)
                         return kidDict;
                 }
             }
             else
             {
-                outputCount = outputCount + count;
+                pagesCount = pagesCount + count;
             }
 
             return null;
         }
 
-        private void OpenVector(PdfCosObject rootCancel, bool userDataSet)
+        private void ResolveNestedReferences(PdfCosObject root, bool renumber)
         {
             Stack<PdfCosObject> stack = new Stack<PdfCosObject>();
-            stack.Push(rootCancel);
+            stack.Push(root);
 
             while (stack.Count > 0)
             {
@@ -1724,7 +1724,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObjectType objectType = cosObject.Type;
                 if (objectType == PdfCosObjectType.Dictionary || objectType == PdfCosObjectType.Cos)
                 {
-                    if (cosObject.Type == PdfCosObjectType.Cos && userDataSet == true)
+                    if (cosObject.Type == PdfCosObjectType.Cos && renumber == true)
                     {
                         (cosObject as PdfCosDictionaryContainer).LoadedNumber = 0;
                         (cosObject as PdfCosDictionaryContainer).IsModified = true;
@@ -1739,7 +1739,7 @@ namespace Mivoza.Pdf.NetStandard
                         objectType = cosObject.Type;
                         if (objectType == PdfCosObjectType.IndirectReference)
                         {
-                            cosObject = SelectServer(cosObject as PdfCosIndirectReference, outputCount);
+                            cosObject = ResolveReference(cosObject as PdfCosIndirectReference, securityHandler);
                             if (cosObject != null)
                             {
                                 PdfCosObject tempObject = dictObject[dictKeys[keyIndex]];
@@ -1782,7 +1782,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (objectType == PdfCosObjectType.IndirectReference)
                         {
-                            cosObject = SelectServer(cosObject as PdfCosIndirectReference, outputCount);
+                            cosObject = ResolveReference(cosObject as PdfCosIndirectReference, securityHandler);
                             if (cosObject != null)
                             {
                                 if (cosObject.Type == PdfCosObjectType.Cos)
@@ -1814,26 +1814,26 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool DisconnectAspect(long rootCancel)
+        internal bool RebuildXref(long startPosition)
         {
             long fileOffset, signatureOffset;
             int chunkLength;
 
             //peek xref or stream object
-            this.rootCancel.Position = rootCancel;
+            this.source.Position = startPosition;
 
-            fileOffset = this.rootCancel.Position;
-            chunkLength = this.rootCancel.Read(pathCache, 0, 1024);
+            fileOffset = this.source.Position;
+            chunkLength = this.source.Read(buffer, 0, 1024);
 
             //parse file signature header, because stream offsets are relative to signature
-            this.rootCancel.Position = fileOffset;
+            this.source.Position = fileOffset;
 
             byte[] mpdfHeader = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D };
 
-            signatureOffset = SyntaxHelper.IndexOf(pathCache, 0, mpdfHeader);
+            signatureOffset = SyntaxHelper.IndexOf(buffer, 0, mpdfHeader);
             if (signatureOffset >= 0)
             {
-                this.rootCancel.Position = fileOffset + signatureOffset + 8;
+                this.source.Position = fileOffset + signatureOffset + 8;
             }
 
             PdfCosObject fileId = null;
@@ -1852,16 +1852,16 @@ namespace Mivoza.Pdf.NetStandard
             TokenType enumTokenType;
             do
             {
-                long objOffsetPrev = this.rootCancel.Position;
+                long objOffsetPrev = this.source.Position;
 
-                length = userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
+                length = parser.Tokenizer.ReadToken(buffer, out enumTokenType);
                 if (enumTokenType == 0)
                 {
                     objOffset = objOffsetLast;
                     objNumber = objGenNumber;
 
                     objOffsetLast = objOffsetPrev;
-                    objGenNumber = (int)StringHelper.ParseNumber(pathCache, 0, length);
+                    objGenNumber = (int)StringHelper.ParseNumber(buffer, 0, length);
                 }
 
                 if (enumTokenType == TokenType.Obj)
@@ -1876,7 +1876,7 @@ namespace Mivoza.Pdf.NetStandard
                         objectMinNumber = objNumber;
                     }
 
-                    PdfCosDictionary xrefDictionary = CleanMenuItem(ref fileEncryptDict, ref fileId);
+                    PdfCosDictionary xrefDictionary = ReadObjectDictionary(ref fileEncryptDict, ref fileId);
 
                     if (xrefDictionary != null)
                     {
@@ -1901,14 +1901,14 @@ namespace Mivoza.Pdf.NetStandard
                             streamTrailer[PdfNames.Prev] = fileprev;
                             streamTrailer[PdfNames.ID] = fileId;
 
-                            generatorPosition.Insert(0, streamTrailer);
+                            trailers.Insert(0, streamTrailer);
                         }
                     }
                 }
 
                 if (enumTokenType == TokenType.DictionaryStart)
                 {
-                    var trailer = userDataSet.ReadDictionary(pathCache, 0, 0) ?? new PdfCosDictionary();
+                    var trailer = parser.ReadDictionary(buffer, 0, 0) ?? new PdfCosDictionary();
 
                     if (trailer[PdfNames.Encrypt] != null)
                         fileEncryptDict = trailer[PdfNames.Encrypt];
@@ -1929,18 +1929,18 @@ namespace Mivoza.Pdf.NetStandard
                     streamTrailer2[PdfNames.Prev] = fileprev;
                     streamTrailer2[PdfNames.ID] = fileId;
 
-                    generatorPosition.Insert(0, streamTrailer2);
+                    trailers.Insert(0, streamTrailer2);
 
                 }
 
                 if (enumTokenType == TokenType.Error)
                 {
-                    this.rootCancel.ReadByte();
+                    this.source.ReadByte();
                 }
             } while (enumTokenType != TokenType.EndOfFile);
 
             //realloc xreftable
-            PrintNetwork(objectMinNumber + 1);
+            EnsureXrefSize(objectMinNumber + 1);
 
             for (int index = 0; index < lista.Count; index++)
             {
@@ -1950,16 +1950,16 @@ namespace Mivoza.Pdf.NetStandard
                 objGenNumber = nodeKey[1];
                 objOffset = nodeKey[2];
 
-                urlCollection[objNumber] = new XrefEntry(objOffset, (int)objGenNumber, 'n'); //offset in file
+                xrefEntries[objNumber] = new XrefEntry(objOffset, (int)objGenNumber, 'n'); //offset in file
             }
 
             //create default empty object
-            urlCollection[0] = new XrefEntry(0, 65536, 'f');
+            xrefEntries[0] = new XrefEntry(0, 65536, 'f');
 
             return true;
         }
 
-        private PdfCosDictionary CleanMenuItem(ref PdfCosObject rootCancel, ref PdfCosObject userDataSet)
+        private PdfCosDictionary ReadObjectDictionary(ref PdfCosObject encrypt, ref PdfCosObject id)
         {
             long streamLength = 0;
             long streamPos = 0;
@@ -1967,21 +1967,21 @@ namespace Mivoza.Pdf.NetStandard
 
             //read xref table or stream
             TokenType enumTokenType;
-            int length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
+            int length = this.parser.Tokenizer.ReadToken(buffer, out enumTokenType);
 
             if (enumTokenType == TokenType.DictionaryStart)
             {
                 //read stream dictionary
-                xrefDictionary = this.userDataSet.ReadDictionary(pathCache, 0, 0);
+                xrefDictionary = this.parser.ReadDictionary(buffer, 0, 0);
                 if (xrefDictionary == null)
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
 
                 if (xrefDictionary.GetKeyValueAsString(PdfNames.Type, "") == "/XRef")
                 {
                     if (xrefDictionary[PdfNames.Encrypt] != null)
-                        rootCancel = xrefDictionary[PdfNames.Encrypt];
+                        encrypt = xrefDictionary[PdfNames.Encrypt];
                     if (xrefDictionary[PdfNames.ID] != null)
-                        userDataSet = xrefDictionary[PdfNames.ID];
+                        id = xrefDictionary[PdfNames.ID];
                 }
 
                 streamLength = xrefDictionary.GetKeyValueAsInt(PdfNames.Length, 0);
@@ -1992,53 +1992,53 @@ namespace Mivoza.Pdf.NetStandard
 
             while (enumTokenType != TokenType.Stream && enumTokenType != TokenType.EndObj && (enumTokenType != TokenType.Error && enumTokenType != TokenType.EndOfFile))
             {
-                length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
+                length = this.parser.Tokenizer.ReadToken(buffer, out enumTokenType);
             }
 
             if (enumTokenType == TokenType.Stream) //stream keyword
             {
                 //cross-reference table stream
-                int nextChar = this.rootCancel.ReadByte();
+                int nextChar = this.source.ReadByte();
                 if (nextChar == 0x0D) //EOL marker
                 {
-                    nextChar = this.rootCancel.Peek();
+                    nextChar = this.source.Peek();
                     if (nextChar == 0x0A)
-                        this.rootCancel.ReadByte();
+                        this.source.ReadByte();
                 }
 
-                streamPos = this.rootCancel.Position;
+                streamPos = this.source.Position;
 
                 if (streamLength > 0)
                 {
                     //move file position to next known keyword or object
-                    this.rootCancel.Position = streamPos + streamLength;
+                    this.source.Position = streamPos + streamLength;
 
                     //check if stream is terminated
-                    length = this.userDataSet.Tokenizer.ReadToken(pathCache, out enumTokenType);
+                    length = this.parser.Tokenizer.ReadToken(buffer, out enumTokenType);
                     if (enumTokenType != TokenType.EndStream)
                     {
                         //declared stream length is false so parse until "endstream" or "endobj" is found
-                        this.rootCancel.Position = streamPos;
+                        this.source.Position = streamPos;
                         byte[] streamKeyword = new byte[] { 0x65, 0x6E, 0x64, 0x73, 0x74, 0x72, 0x65, 0x61, 0x6D };
                         byte[] objectKeyword = new byte[] { 0x65, 0x6E, 0x64, 0x6F, 0x62, 0x6A };
                         int keywordLength = objectKeyword.Length;
 
-                        int bytesRead = this.rootCancel.Read(pathCache, 0, keywordLength);
+                        int bytesRead = this.source.Read(buffer, 0, keywordLength);
 
-                        while (!SyntaxHelper.BytesEqual(pathCache, 0, streamKeyword, 0, keywordLength) && !SyntaxHelper.BytesEqual(pathCache, 0, objectKeyword, 0, keywordLength))
+                        while (!SyntaxHelper.BytesEqual(buffer, 0, streamKeyword, 0, keywordLength) && !SyntaxHelper.BytesEqual(buffer, 0, objectKeyword, 0, keywordLength))
                         {
-                            nextChar = this.rootCancel.ReadByte();
+                            nextChar = this.source.ReadByte();
                             if (nextChar == -1)
                                 break;
 
                             for (int index = 0; index < keywordLength - 1; index++)
                             {
-                                pathCache[index] = pathCache[index + 1];
+                                buffer[index] = buffer[index + 1];
                             }
-                            pathCache[keywordLength - 1] = (byte)nextChar;
+                            buffer[keywordLength - 1] = (byte)nextChar;
                         }
 
-                        streamLength = this.rootCancel.Position - streamPos - keywordLength;
+                        streamLength = this.source.Position - streamPos - keywordLength;
                     }
                 }
             }
