@@ -7,19 +7,19 @@ namespace Mivoza.Pdf.Graphics
 	/// </summary>
 	public class PdfPoint
 	{
-		internal double rootCancel;
+		internal double xCoordinate;
 
-		internal double userDataSet;
+		internal double yCoordinate;
 
 		public double X
 		{
 			get
 			{
-				return rootCancel;
+				return xCoordinate;
 			}
 			set
 			{
-				rootCancel = value;
+				xCoordinate = value;
 			}
 		}
 
@@ -27,24 +27,24 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return userDataSet;
+				return yCoordinate;
 			}
 			set
 			{
-				userDataSet = value;
+				yCoordinate = value;
 			}
 		}
 
 		public PdfPoint()
 		{
-			rootCancel = 0.0;
-			userDataSet = 0.0;
+			xCoordinate = 0.0;
+			yCoordinate = 0.0;
 		}
 
 		public PdfPoint(double x, double y)
 		{
-			rootCancel = x;
-			userDataSet = y;
+			xCoordinate = x;
+			yCoordinate = y;
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "X: {0:0.########}; Y: {1:0.########}", rootCancel, userDataSet);
+			return string.Format(CultureInfo.InvariantCulture, "X: {0:0.########}; Y: {1:0.########}", xCoordinate, yCoordinate);
 		}
 	}
 }

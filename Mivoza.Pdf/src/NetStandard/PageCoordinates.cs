@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Copies the point so the caller's point is not changed by the in-place overload
 			// below.
-			PdfPoint visualPoint = new PdfPoint(point.rootCancel, point.userDataSet);
+			PdfPoint visualPoint = new PdfPoint(point.xCoordinate, point.yCoordinate);
 
 			StandardToVisual(visualPoint, pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, page.Rotation);
 
@@ -45,35 +45,35 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// Example: box (0,0)-(612,792), point (100,700) gives visual (100,92).
 				case 0:
-					visualX = point.rootCancel - llx;
-					visualY = ury - point.userDataSet;
+					visualX = point.xCoordinate - llx;
+					visualY = ury - point.yCoordinate;
 					break;
 
 				// At 90 degrees the axes swap, so the visual x runs along the standard y. Example:
 				// box (0,0)-(612,792), point (100,700) gives visual (700,100).
 				case 90:
 				case -270:
-					visualX = point.userDataSet - lly;
-					visualY = point.rootCancel - llx;
+					visualX = point.yCoordinate - lly;
+					visualY = point.xCoordinate - llx;
 					break;
 
 				case 180:
 				case -180:
-					visualX = urx-point.rootCancel;
-					visualY = point.userDataSet-lly;
+					visualX = urx-point.xCoordinate;
+					visualY = point.yCoordinate-lly;
 					break;
 
 				// Example: box (0,0)-(612,792), point (100,700) gives visual (92,512).
 				case 270:
 				case -90:
-					visualX = ury - point.userDataSet;
-					visualY = urx - point.rootCancel;
+					visualX = ury - point.yCoordinate;
+					visualY = urx - point.xCoordinate;
 					break;
 
 			}
 
-			point.rootCancel = visualX;
-			point.userDataSet = visualY;
+			point.xCoordinate = visualX;
+			point.yCoordinate = visualY;
 		}
 
 		internal static PdfPoint VisualToStandard(Graphics.PdfPoint point, PdfPage page)
