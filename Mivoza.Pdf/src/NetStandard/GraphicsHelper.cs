@@ -10,32 +10,32 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		
 		/// <summary>
-		/// Rotates the point (outputCount, variableSet) about the pivot (rootCancel, userDataSet)
-		/// by lockInstance degrees, with y growing downward. The angle is measured as pivotY - y,
+		/// Rotates the point (x, y) about the pivot (pivotX, pivotY)
+		/// by rotation degrees, with y growing downward. The angle is measured as pivotY - y,
 		/// and the result subtracts the sine. Example: pivot (0,0), point (10,0), 90 degrees gives
 		/// distance 10 and a result of (0,-10). A point on the pivot has distance 0 and comes back
 		/// unchanged.
 		/// </summary>
-		internal static void ShowPlugin(double rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, out double fontSet, out double currentSyncObject)
+		internal static void ShowPlugin(double pivotX, double pivotY, double x, double y, double rotation, out double rotatedX, out double rotatedY)
 		{
-			fontSet = outputCount;
-			currentSyncObject = variableSet;
-			double distance = Math.Sqrt((outputCount - rootCancel) * (outputCount - rootCancel) + (variableSet - userDataSet) * (variableSet - userDataSet));
-			double angle = Math.Atan2(userDataSet - variableSet, outputCount - rootCancel) * 180.0 / 3.1415926535897931;
-			angle += lockInstance;
-			fontSet = rootCancel + distance * Math.Cos(angle * 3.1415926535897931 / 180.0);
-			currentSyncObject = userDataSet - distance * Math.Sin(angle * 3.1415926535897931 / 180.0);
+			rotatedX = x;
+			rotatedY = y;
+			double distance = Math.Sqrt((x - pivotX) * (x - pivotX) + (y - pivotY) * (y - pivotY));
+			double angle = Math.Atan2(pivotY - y, x - pivotX) * 180.0 / 3.1415926535897931;
+			angle += rotation;
+			rotatedX = pivotX + distance * Math.Cos(angle * 3.1415926535897931 / 180.0);
+			rotatedY = pivotY - distance * Math.Sin(angle * 3.1415926535897931 / 180.0);
 		}
 		
 		/// <summary>
 		/// Builds the six-number matrix that undoes a page rotation for the box [x0 y0 x1 y1] in
-		/// rootCancel. Only 0, 90, 180 and 270 are recognised; any other value returns null, so
+		/// box. Only 0, 90, 180 and 270 are recognised; any other value returns null, so
 		/// callers must handle that. Example: 90 with box [0 0 612 792] gives 0 1 -1 0 792 0.
 		/// </summary>
-		internal static double[] JoinToolbox(double[] rootCancel, int userDataSet)
+		internal static double[] JoinToolbox(double[] box, int rotation)
 		{
 			double[] matrix = null;
-			switch (userDataSet)
+			switch (rotation)
 			{
 			case 0:
 				matrix = new double[]
@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.NetStandard
 					0.0,
 					0.0,
 					1.0,
-					-rootCancel[0],
-					-rootCancel[1]
+					-box[0],
+					-box[1]
 				};
 				break;
 			case 90:
@@ -55,8 +55,8 @@ namespace Mivoza.Pdf.NetStandard
 					1.0,
 					-1.0,
 					0.0,
-					rootCancel[3],
-					-rootCancel[0]
+					box[3],
+					-box[0]
 				};
 				break;
 			case 180:
@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.NetStandard
 					0.0,
 					0.0,
 					-1.0,
-					rootCancel[2],
-					rootCancel[3]
+					box[2],
+					box[3]
 				};
 				break;
 			case 270:
@@ -77,8 +77,8 @@ namespace Mivoza.Pdf.NetStandard
 					-1.0,
 					1.0,
 					0.0,
-					-rootCancel[1],
-					rootCancel[2]
+					-box[1],
+					box[2]
 				};
 				break;
 			}
@@ -86,31 +86,31 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		
 		/// <summary>
-		/// Approximates an elliptical arc inside the box (rootCancel, userDataSet, outputCount,
-		/// variableSet) with cubic Bezier segments. The arc starts at lockInstance degrees and
-		/// sweeps fontSet degrees. Each segment fills 8 slots: start x,y, two control points, end
+		/// Approximates an elliptical arc inside the box (x, y, width,
+		/// height) with cubic Bezier segments. The arc starts at startDegrees degrees and
+		/// sweeps sweepDegrees degrees. Each segment fills 8 slots: start x,y, two control points, end
 		/// x,y. Y is mirrored for y-down space.
 		/// </summary>
-		internal static double[] OpenRegistry(double rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet)
+		internal static double[] OpenRegistry(double x, double y, double width, double height, double startDegrees, double sweepDegrees)
 		{
 			double sweep;
 			int segments;
 			// No segment may span more than 90 degrees, because the control-point formula loses
 			// accuracy past a quarter turn. Example: a 200 degree sweep becomes 3 segments of
 			// 66.67 degrees.
-			if (Math.Abs(fontSet) <= 90.0)
+			if (Math.Abs(sweepDegrees) <= 90.0)
 			{
-				sweep = fontSet;
+				sweep = sweepDegrees;
 				segments = 1;
 			}
 			else
 			{
-				segments = (int)Math.Ceiling(Math.Abs(fontSet) / 90.0);
-				sweep = fontSet / segments;
+				segments = (int)Math.Ceiling(Math.Abs(sweepDegrees) / 90.0);
+				sweep = sweepDegrees / segments;
 			}
 			double[] points = new double[segments * 8];
-			double radiusX = outputCount / 2.0;
-			double radiusY = variableSet / 2.0;
+			double radiusX = width / 2.0;
+			double radiusY = height / 2.0;
 			double halfAngle = sweep * 3.1415926535897931 / 360.0;
 			// This is the control-handle length for one segment as a fraction of the radius,
 			// 4/3·tan(sweep/4). Example: a 90 degree segment gives halfAngle 45 degrees and kappa
@@ -119,10 +119,10 @@ namespace Mivoza.Pdf.NetStandard
 			double kappa = Math.Abs(1.3333333333333333 * (1.0 - Math.Cos(halfAngle)) / Math.Sin(halfAngle));
 			for (int i = 0; i < segments; i++)
 			{
-				double centerX = rootCancel + outputCount / 2.0;
-				double centerY = userDataSet + variableSet / 2.0;
-				double startAngle = (lockInstance + i * sweep) * 3.1415926535897931 / 180.0;
-				double endAngle = (lockInstance + (i + 1) * sweep) * 3.1415926535897931 / 180.0;
+				double centerX = x + width / 2.0;
+				double centerY = y + height / 2.0;
+				double startAngle = (startDegrees + i * sweep) * 3.1415926535897931 / 180.0;
+				double endAngle = (startDegrees + (i + 1) * sweep) * 3.1415926535897931 / 180.0;
 				double cosStart = Math.Cos(startAngle);
 				double cosEnd = Math.Cos(endAngle);
 				double sinStart = Math.Sin(startAngle);
@@ -156,319 +156,319 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		
 		/// <summary>
-		/// Sets up a y-down drawing space for a page rotated by fontSet degrees. The translation
+		/// Sets up a y-down drawing space for a page rotated by rotation degrees. The translation
 		/// moves the origin to the corner that becomes top-left after rotation. The y flip then
 		/// makes y grow downward. Only 0, 90, 180, 270 and -90 emit anything; other values write
 		/// nothing.
 		/// </summary>
-		internal static void BatchBuildFile(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, int fontSet)
+		internal static void BatchBuildFile(Stream stream, double llx, double lly, double urx, double ury, int rotation)
 		{
-			if (fontSet == 0)
+			if (rotation == 0)
 			{
-				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
-				TokenWriter.WriteNumbers(rootCancel, new double[]
+				TokenWriter.WriteText(stream, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(stream, new double[]
 				{
-					userDataSet,
-					lockInstance
+					llx,
+					ury
 				});
-				TokenWriter.WriteText(rootCancel, "cm\n");
-				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(stream, "cm\n");
+				TokenWriter.WriteText(stream, "1 0 0 -1 0 0 cm\n");
 			}
-			if (fontSet == 90)
+			if (rotation == 90)
 			{
-				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
-				TokenWriter.WriteNumbers(rootCancel, new double[]
+				TokenWriter.WriteText(stream, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(stream, new double[]
 				{
-					userDataSet,
-					outputCount
+					llx,
+					lly
 				});
-				TokenWriter.WriteText(rootCancel, "cm\n");
-				TokenWriter.WriteText(rootCancel, "0 1 -1 0 0 0 cm\n");
-				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(stream, "cm\n");
+				TokenWriter.WriteText(stream, "0 1 -1 0 0 0 cm\n");
+				TokenWriter.WriteText(stream, "1 0 0 -1 0 0 cm\n");
 			}
-			if (fontSet == 180)
+			if (rotation == 180)
 			{
-				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
-				TokenWriter.WriteNumbers(rootCancel, new double[]
+				TokenWriter.WriteText(stream, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(stream, new double[]
 				{
-					variableSet,
-					outputCount
+					urx,
+					lly
 				});
-				TokenWriter.WriteText(rootCancel, "cm\n");
+				TokenWriter.WriteText(stream, "cm\n");
 				// At 180 the translation already lands on the far corner, so a single x mirror
 				// gives the y-down orientation.
-				TokenWriter.WriteText(rootCancel, "-1 0 0 1 0 0 cm\n");
+				TokenWriter.WriteText(stream, "-1 0 0 1 0 0 cm\n");
 			}
-			if (fontSet == 270 || fontSet == -90)
+			if (rotation == 270 || rotation == -90)
 			{
-				TokenWriter.WriteText(rootCancel, "1 0 0 1 ");
-				TokenWriter.WriteNumbers(rootCancel, new double[]
+				TokenWriter.WriteText(stream, "1 0 0 1 ");
+				TokenWriter.WriteNumbers(stream, new double[]
 				{
-					variableSet,
-					lockInstance
+					urx,
+					ury
 				});
-				TokenWriter.WriteText(rootCancel, "cm\n");
-				TokenWriter.WriteText(rootCancel, "0 -1 1 0 0 0 cm\n");
-				TokenWriter.WriteText(rootCancel, "1 0 0 -1 0 0 cm\n");
+				TokenWriter.WriteText(stream, "cm\n");
+				TokenWriter.WriteText(stream, "0 -1 1 0 0 0 cm\n");
+				TokenWriter.WriteText(stream, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 		
-		internal static void EditActivator(Stream rootCancel, double userDataSet)
+		internal static void EditActivator(Stream stream, double width)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet
+				width
 			});
-			TokenWriter.WriteText(rootCancel, "w\n");
+			TokenWriter.WriteText(stream, "w\n");
 		}
 		
-		internal static void ExitFunction(Stream rootCancel, int userDataSet)
+		internal static void ExitFunction(Stream stream, int lineCap)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet
+				lineCap
 			});
-			TokenWriter.WriteText(rootCancel, "J\n");
+			TokenWriter.WriteText(stream, "J\n");
 		}
 		
-		internal static void ReplaceSelection(Stream rootCancel, int userDataSet)
+		internal static void ReplaceSelection(Stream stream, int lineJoin)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet
+				lineJoin
 			});
-			TokenWriter.WriteText(rootCancel, "j\n");
+			TokenWriter.WriteText(stream, "j\n");
 		}
 		
 		/// <summary>
 		/// Null means a solid line, written as an empty dash array with phase 0.
 		/// </summary>
-		internal static void SortDockingPane(Stream rootCancel, double[] userDataSet, double outputCount)
+		internal static void SortDockingPane(Stream stream, double[] dashArray, double dashPhase)
 		{
-			if (userDataSet == null)
+			if (dashArray == null)
 			{
-				TokenWriter.WriteText(rootCancel, "[] 0 d\n");
+				TokenWriter.WriteText(stream, "[] 0 d\n");
 				return;
 			}
-			TokenWriter.WriteText(rootCancel, "[");
-			TokenWriter.WriteNumbers(rootCancel, userDataSet);
-			TokenWriter.WriteText(rootCancel, "] ");
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteText(stream, "[");
+			TokenWriter.WriteNumbers(stream, dashArray);
+			TokenWriter.WriteText(stream, "] ");
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				outputCount
+				dashPhase
 			});
-			TokenWriter.WriteText(rootCancel, "d\n");
+			TokenWriter.WriteText(stream, "d\n");
 		}
 		
 		/// <summary>
 		/// Concatenates the six numbers a b c d e f onto the current transformation.
 		/// </summary>
-		internal static void CloseTextFile(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
+		internal static void CloseTextFile(Stream stream, double a, double b, double c, double d, double e, double f)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount,
-				variableSet,
-				lockInstance,
-				fontSet,
-				currentSyncObject
+				a,
+				b,
+				c,
+				d,
+				e,
+				f
 			});
-			TokenWriter.WriteText(rootCancel, "cm\n");
+			TokenWriter.WriteText(stream, "cm\n");
 		}
 		
-		internal static void QuotePackage(Stream rootCancel, string userDataSet)
+		internal static void QuotePackage(Stream stream, string stateName)
 		{
-			TokenWriter.WriteText(rootCancel, userDataSet);
-			TokenWriter.WriteText(rootCancel, " gs\n");
+			TokenWriter.WriteText(stream, stateName);
+			TokenWriter.WriteText(stream, " gs\n");
 		}
 		
 		/// <summary>
 		/// Saves the graphics state; each save must be matched by a later restore.
 		/// </summary>
-		internal static void AllocateTextFile(Stream rootCancel)
+		internal static void AllocateTextFile(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "q\n");
+			TokenWriter.WriteText(stream, "q\n");
 		}
 		
-		internal static void CopyFunction(Stream rootCancel)
+		internal static void CopyFunction(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "Q\n");
+			TokenWriter.WriteText(stream, "Q\n");
 		}
 		
 		/// <summary>
 		/// 'n' ends the path without painting, so the path only sets the clipping region. This one
 		/// uses the nonzero winding rule.
 		/// </summary>
-		internal static void JoinToolbar(Stream rootCancel)
+		internal static void JoinToolbar(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "W\nn\n");
+			TokenWriter.WriteText(stream, "W\nn\n");
 		}
 		
 		/// <summary>
 		/// Same as the clip above but with the even-odd rule.
 		/// </summary>
-		internal static void GeneratePackage(Stream rootCancel)
+		internal static void GeneratePackage(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "W*\nn\n");
+			TokenWriter.WriteText(stream, "W*\nn\n");
 		}
 		
-		internal static void ResolveXmlFile(Stream rootCancel, string userDataSet)
+		internal static void ResolveXmlFile(Stream stream, string colorSpaceName)
 		{
-			TokenWriter.WriteText(rootCancel, userDataSet);
-			TokenWriter.WriteText(rootCancel, " CS\n");
+			TokenWriter.WriteText(stream, colorSpaceName);
+			TokenWriter.WriteText(stream, " CS\n");
 		}
 		
-		internal static void DetachProject(Stream rootCancel, string userDataSet)
+		internal static void DetachProject(Stream stream, string colorSpaceName)
 		{
-			TokenWriter.WriteText(rootCancel, userDataSet);
-			TokenWriter.WriteText(rootCancel, " cs\n");
+			TokenWriter.WriteText(stream, colorSpaceName);
+			TokenWriter.WriteText(stream, " cs\n");
 		}
 		
 		/// <summary>
 		/// The stroke colour operator name comes from the colour space, so it matches the number of
 		/// components written.
 		/// </summary>
-		internal static void UncheckConnection(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
+		internal static void UncheckConnection(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
 		{
-			TokenWriter.WriteNumbers(rootCancel, outputCount, variableSet, lockInstance);
-			TokenWriter.WriteText(rootCancel, userDataSet.StrokeColorOperator + "\n");
+			TokenWriter.WriteNumbers(stream, components, startIndex, count);
+			TokenWriter.WriteText(stream, colorSpace.StrokeColorOperator + "\n");
 		}
 		
 		/// <summary>
 		/// Pattern stroke colour. Components, when present, must come before the pattern name, and
 		/// SCN must be last. Either part may be null.
 		/// </summary>
-		internal static void UpdateServer(Stream rootCancel, PdfColorSpace userDataSet, string outputCount, double[] variableSet, int lockInstance, int fontSet)
+		internal static void UpdateServer(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
 		{
-			if (variableSet != null)
+			if (components != null)
 			{
-				TokenWriter.WriteNumbers(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.WriteNumbers(stream, components, startIndex, count);
 			}
-			if (outputCount != null)
+			if (patternName != null)
 			{
-				TokenWriter.WriteText(rootCancel, outputCount + " ");
+				TokenWriter.WriteText(stream, patternName + " ");
 			}
-			TokenWriter.WriteText(rootCancel, "SCN\n");
+			TokenWriter.WriteText(stream, "SCN\n");
 		}
 
 		/// <summary>
 		/// Fill counterpart of the stroke colour method above, with the operator taken from the
 		/// colour space.
 		/// </summary>
-		internal static void PrintGroup(Stream rootCancel, PdfColorSpace userDataSet, double[] outputCount, int variableSet, int lockInstance)
+		internal static void PrintGroup(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
 		{
-			TokenWriter.WriteNumbers(rootCancel, outputCount, variableSet, lockInstance);
-			TokenWriter.WriteText(rootCancel, userDataSet.FillColorOperator + "\n");
+			TokenWriter.WriteNumbers(stream, components, startIndex, count);
+			TokenWriter.WriteText(stream, colorSpace.FillColorOperator + "\n");
 		}
 		
 		/// <summary>
 		/// Fill counterpart of the pattern method above; it ends with lowercase scn.
 		/// </summary>
-		internal static void ClearBookmark(Stream rootCancel, PdfColorSpace userDataSet, string outputCount, double[] variableSet, int lockInstance, int fontSet)
+		internal static void ClearBookmark(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
 		{
-			if (variableSet != null)
+			if (components != null)
 			{
-				TokenWriter.WriteNumbers(rootCancel, variableSet, lockInstance, fontSet);
+				TokenWriter.WriteNumbers(stream, components, startIndex, count);
 			}
-			if (outputCount != null)
+			if (patternName != null)
 			{
-				TokenWriter.WriteText(rootCancel, outputCount + " ");
+				TokenWriter.WriteText(stream, patternName + " ");
 			}
-			TokenWriter.WriteText(rootCancel, "scn\n");
+			TokenWriter.WriteText(stream, "scn\n");
 		}
 		
-		internal static void ChangeAction(Stream rootCancel)
+		internal static void ChangeAction(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "S\n");
+			TokenWriter.WriteText(stream, "S\n");
 		}
 		
-		internal static void SaveWindow(Stream rootCancel)
+		internal static void SaveWindow(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "f\n");
+			TokenWriter.WriteText(stream, "f\n");
 		}
 		
-		internal static void AllocateMenu(Stream rootCancel)
+		internal static void AllocateMenu(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "f*\n");
+			TokenWriter.WriteText(stream, "f*\n");
 		}
 		
-		internal static void NavigateProject(Stream rootCancel)
+		internal static void NavigateProject(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "B\n");
+			TokenWriter.WriteText(stream, "B\n");
 		}
 		
-		internal static void RebuildCommand(Stream rootCancel)
+		internal static void RebuildCommand(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "B*\n");
+			TokenWriter.WriteText(stream, "B*\n");
 		}
 		
-		internal static void CleanSelection(Stream rootCancel)
+		internal static void CleanSelection(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "h\n");
+			TokenWriter.WriteText(stream, "h\n");
 		}
 		
-		internal static void RebuildFile(Stream rootCancel, double userDataSet, double outputCount)
+		internal static void RebuildFile(Stream stream, double x, double y)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount
+				x,
+				y
 			});
-			TokenWriter.WriteText(rootCancel, "m\n");
+			TokenWriter.WriteText(stream, "m\n");
 		}
 
-		internal static void DisposeBuilder(Stream rootCancel, double userDataSet, double outputCount)
+		internal static void DisposeBuilder(Stream stream, double x, double y)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount
+				x,
+				y
 			});
-			TokenWriter.WriteText(rootCancel, "l\n");
+			TokenWriter.WriteText(stream, "l\n");
 		}
 		
-		internal static void PrintProcess(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject)
+		internal static void PrintProcess(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount,
-				variableSet,
-				lockInstance,
-				fontSet,
-				currentSyncObject
+				x1,
+				y1,
+				x2,
+				y2,
+				x3,
+				y3
 			});
-			TokenWriter.WriteText(rootCancel, "c\n");
+			TokenWriter.WriteText(stream, "c\n");
 		}
 		
-		internal static void IncreaseConfig(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance)
+		internal static void IncreaseConfig(Stream stream, double x1, double y1, double x3, double y3)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount,
-				variableSet,
-				lockInstance
+				x1,
+				y1,
+				x3,
+				y3
 			});
-			TokenWriter.WriteText(rootCancel, "y\n");
+			TokenWriter.WriteText(stream, "y\n");
 		}
 		
 		/// <summary>
 		/// Straight line segment from the first point to the second.
 		/// </summary>
-		internal static void FormatServer(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance)
+		internal static void FormatServer(Stream stream, double x1, double y1, double x2, double y2)
 		{
-			GraphicsHelper.RebuildFile(rootCancel, userDataSet, outputCount);
-			GraphicsHelper.DisposeBuilder(rootCancel, variableSet, lockInstance);
+			GraphicsHelper.RebuildFile(stream, x1, y1);
+			GraphicsHelper.DisposeBuilder(stream, x2, y2);
 		}
 		
 		/// <summary>
-		/// Rectangle from (userDataSet, outputCount) with width variableSet and height
-		/// lockInstance, rotated by fontSet degrees. It is built as four lines and a close, not
+		/// Rectangle from (x, y) with width width and height
+		/// height, rotated by rotation degrees. It is built as four lines and a close, not
 		/// with 're', because a rotated rectangle is not axis-aligned.
 		/// </summary>
-		internal static void SearchPackage(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet)
+		internal static void SearchPackage(Stream stream, double x, double y, double width, double height, double rotation)
 		{
 			double x1;
 			double y1;
@@ -477,233 +477,233 @@ namespace Mivoza.Pdf.NetStandard
 			double x3;
 			double y3;
 			// The first corner is the pivot and needs no rotation. The other three corners are
-			// turned by fontSet degrees about it before the closed path is emitted.
-			ShowPlugin(userDataSet, outputCount, userDataSet + variableSet, outputCount, fontSet, out x1, out y1);
-			ShowPlugin(userDataSet, outputCount, userDataSet + variableSet, outputCount + lockInstance, fontSet, out x2, out y2);
-			ShowPlugin(userDataSet, outputCount, userDataSet, outputCount + lockInstance, fontSet, out x3, out y3);
-			GraphicsHelper.RebuildFile(rootCancel, userDataSet, outputCount);
-			GraphicsHelper.DisposeBuilder(rootCancel, x1, y1);
-			GraphicsHelper.DisposeBuilder(rootCancel, x2, y2);
-			GraphicsHelper.DisposeBuilder(rootCancel, x3, y3);
-			GraphicsHelper.CleanSelection(rootCancel);
+			// turned by rotation degrees about it before the closed path is emitted.
+			ShowPlugin(x, y, x + width, y, rotation, out x1, out y1);
+			ShowPlugin(x, y, x + width, y + height, rotation, out x2, out y2);
+			ShowPlugin(x, y, x, y + height, rotation, out x3, out y3);
+			GraphicsHelper.RebuildFile(stream, x, y);
+			GraphicsHelper.DisposeBuilder(stream, x1, y1);
+			GraphicsHelper.DisposeBuilder(stream, x2, y2);
+			GraphicsHelper.DisposeBuilder(stream, x3, y3);
+			GraphicsHelper.CleanSelection(stream);
 		}
 		
 		/// <summary>
 		/// Rounded rectangle drawn with the 'y' curve operator. Each corner uses the current point
 		/// as the first control point and the sharp corner as the second, which gives a tight
-		/// bevel-like curve. fontSet and currentSyncObject are the corner width and height.
-		/// Everything is rotated by generatorPosition degrees about (userDataSet, outputCount).
+		/// bevel-like curve. cornerWidth and cornerHeight are the corner width and height.
+		/// Everything is rotated by rotation degrees about (x, y).
 		/// </summary>
-		internal static void SearchReference(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject, double generatorPosition)
+		internal static void SearchReference(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
 		{
-			double corner1X = userDataSet;
-			double corner1Y = outputCount;
-			double corner2X = userDataSet + variableSet;
-			double corner2Y = outputCount;
-			double corner3X = userDataSet + variableSet;
-			double corner3Y = outputCount + lockInstance;
-			double corner4X = userDataSet;
-			double corner4Y = outputCount + lockInstance;
-			double p1X = corner1X + fontSet / 2.0;
+			double corner1X = x;
+			double corner1Y = y;
+			double corner2X = x + width;
+			double corner2Y = y;
+			double corner3X = x + width;
+			double corner3Y = y + height;
+			double corner4X = x;
+			double corner4Y = y + height;
+			double p1X = corner1X + cornerWidth / 2.0;
 			double p1Y = corner1Y;
-			double p2X = corner2X - fontSet / 2.0;
+			double p2X = corner2X - cornerWidth / 2.0;
 			double p2Y = corner2Y;
 			double p3X = corner2X;
-			double p3Y = corner2Y + currentSyncObject / 2.0;
+			double p3Y = corner2Y + cornerHeight / 2.0;
 			double p4X = corner3X;
-			double p4Y = corner3Y - currentSyncObject / 2.0;
-			double p5X = corner3X - fontSet / 2.0;
+			double p4Y = corner3Y - cornerHeight / 2.0;
+			double p5X = corner3X - cornerWidth / 2.0;
 			double p5Y = corner3Y;
-			double p6X = corner4X + fontSet / 2.0;
+			double p6X = corner4X + cornerWidth / 2.0;
 			double p6Y = corner4Y;
 			double p7X = corner4X;
-			double p7Y = corner4Y - currentSyncObject / 2.0;
-			double p8X = userDataSet;
-			double p8Y = outputCount + currentSyncObject / 2.0;
+			double p7Y = corner4Y - cornerHeight / 2.0;
+			double p8X = x;
+			double p8Y = y + cornerHeight / 2.0;
 			// corner1 is the rotation pivot, so it stays unrotated and can close the path directly
 			// at the end.
-			ShowPlugin(userDataSet, outputCount, corner2X, corner2Y, generatorPosition, out corner2X, out corner2Y);
-			ShowPlugin(userDataSet, outputCount, corner3X, corner3Y, generatorPosition, out corner3X, out corner3Y);
-			ShowPlugin(userDataSet, outputCount, corner4X, corner4Y, generatorPosition, out corner4X, out corner4Y);
-			ShowPlugin(userDataSet, outputCount, p1X, p1Y, generatorPosition, out p1X, out p1Y);
-			ShowPlugin(userDataSet, outputCount, p2X, p2Y, generatorPosition, out p2X, out p2Y);
-			ShowPlugin(userDataSet, outputCount, p3X, p3Y, generatorPosition, out p3X, out p3Y);
-			ShowPlugin(userDataSet, outputCount, p4X, p4Y, generatorPosition, out p4X, out p4Y);
-			ShowPlugin(userDataSet, outputCount, p5X, p5Y, generatorPosition, out p5X, out p5Y);
-			ShowPlugin(userDataSet, outputCount, p6X, p6Y, generatorPosition, out p6X, out p6Y);
-			ShowPlugin(userDataSet, outputCount, p7X, p7Y, generatorPosition, out p7X, out p7Y);
-			ShowPlugin(userDataSet, outputCount, p8X, p8Y, generatorPosition, out p8X, out p8Y);
-			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p2X, p2Y);
-			GraphicsHelper.IncreaseConfig(rootCancel, corner2X, corner2Y, p3X, p3Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p4X, p4Y);
-			GraphicsHelper.IncreaseConfig(rootCancel, corner3X, corner3Y, p5X, p5Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p6X, p6Y);
-			GraphicsHelper.IncreaseConfig(rootCancel, corner4X, corner4Y, p7X, p7Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p8X, p8Y);
-			GraphicsHelper.IncreaseConfig(rootCancel, corner1X, corner1Y, p1X, p1Y);
+			ShowPlugin(x, y, corner2X, corner2Y, rotation, out corner2X, out corner2Y);
+			ShowPlugin(x, y, corner3X, corner3Y, rotation, out corner3X, out corner3Y);
+			ShowPlugin(x, y, corner4X, corner4Y, rotation, out corner4X, out corner4Y);
+			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
+			GraphicsHelper.DisposeBuilder(stream, p2X, p2Y);
+			GraphicsHelper.IncreaseConfig(stream, corner2X, corner2Y, p3X, p3Y);
+			GraphicsHelper.DisposeBuilder(stream, p4X, p4Y);
+			GraphicsHelper.IncreaseConfig(stream, corner3X, corner3Y, p5X, p5Y);
+			GraphicsHelper.DisposeBuilder(stream, p6X, p6Y);
+			GraphicsHelper.IncreaseConfig(stream, corner4X, corner4Y, p7X, p7Y);
+			GraphicsHelper.DisposeBuilder(stream, p8X, p8Y);
+			GraphicsHelper.IncreaseConfig(stream, corner1X, corner1Y, p1X, p1Y);
 		}
 		
 		/// <summary>
 		/// Rounded rectangle built from four cubic corners. Kappa 0.55 approximates the
-		/// quarter-ellipse handle length. fontSet and currentSyncObject are the full corner
+		/// quarter-ellipse handle length. cornerWidth and cornerHeight are the full corner
 		/// diameters, so each radius is half of them.
 		/// </summary>
-		internal static void SearchNode(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject, double generatorPosition)
+		internal static void SearchNode(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
 		{
 			double kappa = 0.55;
-			double radiusX = fontSet / 2.0;
-			double radiusY = currentSyncObject / 2.0;
-			double p1X = userDataSet + radiusX;
-			double p1Y = outputCount;
-			double p2X = userDataSet + variableSet - radiusX;
-			double p2Y = outputCount;
+			double radiusX = cornerWidth / 2.0;
+			double radiusY = cornerHeight / 2.0;
+			double p1X = x + radiusX;
+			double p1Y = y;
+			double p2X = x + width - radiusX;
+			double p2Y = y;
 			double p3X = p2X + kappa * radiusX;
-			double p3Y = outputCount;
-			double p4X = userDataSet + variableSet;
-			double p4Y = outputCount + radiusY - kappa * radiusY;
-			double p5X = userDataSet + variableSet;
-			double p5Y = outputCount + radiusY;
-			double p6X = userDataSet + variableSet;
-			double p6Y = outputCount + lockInstance - radiusY;
-			double p7X = userDataSet + variableSet;
+			double p3Y = y;
+			double p4X = x + width;
+			double p4Y = y + radiusY - kappa * radiusY;
+			double p5X = x + width;
+			double p5Y = y + radiusY;
+			double p6X = x + width;
+			double p6Y = y + height - radiusY;
+			double p7X = x + width;
 			double p7Y = p6Y + kappa * radiusY;
-			double p8X = userDataSet + variableSet - radiusX + kappa * radiusX;
-			double p8Y = outputCount + lockInstance;
-			double p9X = userDataSet + variableSet - radiusX;
-			double p9Y = outputCount + lockInstance;
-			double p10X = userDataSet + radiusX;
-			double p10Y = outputCount + lockInstance;
+			double p8X = x + width - radiusX + kappa * radiusX;
+			double p8Y = y + height;
+			double p9X = x + width - radiusX;
+			double p9Y = y + height;
+			double p10X = x + radiusX;
+			double p10Y = y + height;
 			double p11X = p10X - kappa * radiusX;
-			double p11Y = outputCount + lockInstance;
-			double p12X = userDataSet;
-			double p12Y = outputCount + lockInstance - radiusY + kappa * radiusY;
-			double p13X = userDataSet;
-			double p13Y = outputCount + lockInstance - radiusY;
-			double p14X = userDataSet;
-			double p14Y = outputCount + radiusY;
-			double p15X = userDataSet;
-			double p15Y = outputCount + radiusY - kappa * radiusY;
-			double p16X = userDataSet + radiusX - kappa * radiusX;
-			double p16Y = outputCount;
+			double p11Y = y + height;
+			double p12X = x;
+			double p12Y = y + height - radiusY + kappa * radiusY;
+			double p13X = x;
+			double p13Y = y + height - radiusY;
+			double p14X = x;
+			double p14Y = y + radiusY;
+			double p15X = x;
+			double p15Y = y + radiusY - kappa * radiusY;
+			double p16X = x + radiusX - kappa * radiusX;
+			double p16Y = y;
 			// p17 repeats p1 so that the last curve ends exactly where the path began.
 			double p17X = p1X;
 			double p17Y = p1Y;
-			ShowPlugin(userDataSet, outputCount, p1X, p1Y, generatorPosition, out p1X, out p1Y);
-			ShowPlugin(userDataSet, outputCount, p2X, p2Y, generatorPosition, out p2X, out p2Y);
-			ShowPlugin(userDataSet, outputCount, p3X, p3Y, generatorPosition, out p3X, out p3Y);
-			ShowPlugin(userDataSet, outputCount, p4X, p4Y, generatorPosition, out p4X, out p4Y);
-			ShowPlugin(userDataSet, outputCount, p5X, p5Y, generatorPosition, out p5X, out p5Y);
-			ShowPlugin(userDataSet, outputCount, p6X, p6Y, generatorPosition, out p6X, out p6Y);
-			ShowPlugin(userDataSet, outputCount, p7X, p7Y, generatorPosition, out p7X, out p7Y);
-			ShowPlugin(userDataSet, outputCount, p8X, p8Y, generatorPosition, out p8X, out p8Y);
-			ShowPlugin(userDataSet, outputCount, p9X, p9Y, generatorPosition, out p9X, out p9Y);
-			ShowPlugin(userDataSet, outputCount, p10X, p10Y, generatorPosition, out p10X, out p10Y);
-			ShowPlugin(userDataSet, outputCount, p11X, p11Y, generatorPosition, out p11X, out p11Y);
-			ShowPlugin(userDataSet, outputCount, p12X, p12Y, generatorPosition, out p12X, out p12Y);
-			ShowPlugin(userDataSet, outputCount, p13X, p13Y, generatorPosition, out p13X, out p13Y);
-			ShowPlugin(userDataSet, outputCount, p14X, p14Y, generatorPosition, out p14X, out p14Y);
-			ShowPlugin(userDataSet, outputCount, p15X, p15Y, generatorPosition, out p15X, out p15Y);
-			ShowPlugin(userDataSet, outputCount, p16X, p16Y, generatorPosition, out p16X, out p16Y);
-			ShowPlugin(userDataSet, outputCount, p17X, p17Y, generatorPosition, out p17X, out p17Y);
-			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p2X, p2Y);
-			GraphicsHelper.PrintProcess(rootCancel, p3X, p3Y, p4X, p4Y, p5X, p5Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p6X, p6Y);
-			GraphicsHelper.PrintProcess(rootCancel, p7X, p7Y, p8X, p8Y, p9X, p9Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p10X, p10Y);
-			GraphicsHelper.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
-			GraphicsHelper.DisposeBuilder(rootCancel, p14X, p14Y);
-			GraphicsHelper.PrintProcess(rootCancel, p15X, p15Y, p16X, p16Y, p17X, p17Y);
+			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			ShowPlugin(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
+			ShowPlugin(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
+			ShowPlugin(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
+			ShowPlugin(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
+			ShowPlugin(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
+			ShowPlugin(x, y, p14X, p14Y, rotation, out p14X, out p14Y);
+			ShowPlugin(x, y, p15X, p15Y, rotation, out p15X, out p15Y);
+			ShowPlugin(x, y, p16X, p16Y, rotation, out p16X, out p16Y);
+			ShowPlugin(x, y, p17X, p17Y, rotation, out p17X, out p17Y);
+			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
+			GraphicsHelper.DisposeBuilder(stream, p2X, p2Y);
+			GraphicsHelper.PrintProcess(stream, p3X, p3Y, p4X, p4Y, p5X, p5Y);
+			GraphicsHelper.DisposeBuilder(stream, p6X, p6Y);
+			GraphicsHelper.PrintProcess(stream, p7X, p7Y, p8X, p8Y, p9X, p9Y);
+			GraphicsHelper.DisposeBuilder(stream, p10X, p10Y);
+			GraphicsHelper.PrintProcess(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			GraphicsHelper.DisposeBuilder(stream, p14X, p14Y);
+			GraphicsHelper.PrintProcess(stream, p15X, p15Y, p16X, p16Y, p17X, p17Y);
 		}
 		
 		/// <summary>
 		/// Ellipse inscribed in the box, drawn as four quarter curves. It starts and ends at the
 		/// middle of the right edge (p1 and p13 coincide before rotation). The whole shape is
-		/// rotated by fontSet degrees about the box origin.
+		/// rotated by rotation degrees about the box origin.
 		/// </summary>
-		internal static void ShowComponent(Stream rootCancel, double userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet)
+		internal static void ShowComponent(Stream stream, double x, double y, double width, double height, double rotation)
 		{
 			double kappa = 0.55;
-			double radiusX = variableSet / 2.0;
-			double radiusY = lockInstance / 2.0;
-			double p1X = userDataSet + variableSet;
-			double p1Y = outputCount + radiusY;
-			double p2X = userDataSet + variableSet;
-			double p2Y = outputCount + radiusY + kappa * radiusY;
-			double p3X = userDataSet + radiusX + kappa * radiusX;
-			double p3Y = outputCount + lockInstance;
-			double p4X = userDataSet + radiusX;
-			double p4Y = outputCount + lockInstance;
-			double p5X = userDataSet + radiusX - kappa * radiusX;
-			double p5Y = outputCount + lockInstance;
-			double p6X = userDataSet;
-			double p6Y = outputCount + radiusY + kappa * radiusY;
-			double p7X = userDataSet;
-			double p7Y = outputCount + radiusY;
-			double p8X = userDataSet;
-			double p8Y = outputCount + radiusY - kappa * radiusY;
-			double p9X = userDataSet + radiusX - kappa * radiusX;
-			double p9Y = outputCount;
-			double p10X = userDataSet + radiusX;
-			double p10Y = outputCount;
-			double p11X = userDataSet + radiusX + kappa * radiusX;
-			double p11Y = outputCount;
-			double p12X = userDataSet + variableSet;
-			double p12Y = outputCount + radiusY - kappa * radiusY;
-			double p13X = userDataSet + variableSet;
-			double p13Y = outputCount + radiusY;
-			ShowPlugin(userDataSet, outputCount, p1X, p1Y, fontSet, out p1X, out p1Y);
-			ShowPlugin(userDataSet, outputCount, p2X, p2Y, fontSet, out p2X, out p2Y);
-			ShowPlugin(userDataSet, outputCount, p3X, p3Y, fontSet, out p3X, out p3Y);
-			ShowPlugin(userDataSet, outputCount, p4X, p4Y, fontSet, out p4X, out p4Y);
-			ShowPlugin(userDataSet, outputCount, p5X, p5Y, fontSet, out p5X, out p5Y);
-			ShowPlugin(userDataSet, outputCount, p6X, p6Y, fontSet, out p6X, out p6Y);
-			ShowPlugin(userDataSet, outputCount, p7X, p7Y, fontSet, out p7X, out p7Y);
-			ShowPlugin(userDataSet, outputCount, p8X, p8Y, fontSet, out p8X, out p8Y);
-			ShowPlugin(userDataSet, outputCount, p9X, p9Y, fontSet, out p9X, out p9Y);
-			ShowPlugin(userDataSet, outputCount, p10X, p10Y, fontSet, out p10X, out p10Y);
-			ShowPlugin(userDataSet, outputCount, p11X, p11Y, fontSet, out p11X, out p11Y);
-			ShowPlugin(userDataSet, outputCount, p12X, p12Y, fontSet, out p12X, out p12Y);
-			ShowPlugin(userDataSet, outputCount, p13X, p13Y, fontSet, out p13X, out p13Y);
-			GraphicsHelper.RebuildFile(rootCancel, p1X, p1Y);
-			GraphicsHelper.PrintProcess(rootCancel, p2X, p2Y, p3X, p3Y, p4X, p4Y);
-			GraphicsHelper.PrintProcess(rootCancel, p5X, p5Y, p6X, p6Y, p7X, p7Y);
-			GraphicsHelper.PrintProcess(rootCancel, p8X, p8Y, p9X, p9Y, p10X, p10Y);
-			GraphicsHelper.PrintProcess(rootCancel, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			double radiusX = width / 2.0;
+			double radiusY = height / 2.0;
+			double p1X = x + width;
+			double p1Y = y + radiusY;
+			double p2X = x + width;
+			double p2Y = y + radiusY + kappa * radiusY;
+			double p3X = x + radiusX + kappa * radiusX;
+			double p3Y = y + height;
+			double p4X = x + radiusX;
+			double p4Y = y + height;
+			double p5X = x + radiusX - kappa * radiusX;
+			double p5Y = y + height;
+			double p6X = x;
+			double p6Y = y + radiusY + kappa * radiusY;
+			double p7X = x;
+			double p7Y = y + radiusY;
+			double p8X = x;
+			double p8Y = y + radiusY - kappa * radiusY;
+			double p9X = x + radiusX - kappa * radiusX;
+			double p9Y = y;
+			double p10X = x + radiusX;
+			double p10Y = y;
+			double p11X = x + radiusX + kappa * radiusX;
+			double p11Y = y;
+			double p12X = x + width;
+			double p12Y = y + radiusY - kappa * radiusY;
+			double p13X = x + width;
+			double p13Y = y + radiusY;
+			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			ShowPlugin(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
+			ShowPlugin(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
+			ShowPlugin(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
+			ShowPlugin(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
+			ShowPlugin(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
+			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
+			GraphicsHelper.PrintProcess(stream, p2X, p2Y, p3X, p3Y, p4X, p4Y);
+			GraphicsHelper.PrintProcess(stream, p5X, p5Y, p6X, p6Y, p7X, p7Y);
+			GraphicsHelper.PrintProcess(stream, p8X, p8Y, p9X, p9Y, p10X, p10Y);
+			GraphicsHelper.PrintProcess(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
 		}
 		
 		/// <summary>
-		/// Places an XObject with the top-left corner at (outputCount, variableSet), at width
-		/// lockInstance and height fontSet, rotated by currentSyncObject degrees. currentWindow and
-		/// valuesAvailable are ±1 flip factors for y and x. A value of -1 also moves the origin to
+		/// Places an XObject with the top-left corner at (x, y), at width
+		/// width and height height, rotated by rotation degrees. verticalFlip and
+		/// horizontalFlip are ±1 flip factors for y and x. A value of -1 also moves the origin to
 		/// the opposite edge, so the flipped image stays in the same box.
 		/// </summary>
-		internal static void CleanConnection(Stream rootCancel, string userDataSet, double outputCount, double variableSet, double lockInstance, double fontSet, double currentSyncObject, double generatorPosition, double optionsHeader, int currentWindow, int valuesAvailable)
+		internal static void CleanConnection(Stream stream, string xObjectName, double x, double y, double width, double height, double rotation, double scaleX, double scaleY, int verticalFlip, int horizontalFlip)
 		{
 			// The angle is negated because positive angles here turn clockwise in y-down space.
-			currentSyncObject = -currentSyncObject;
-			double sin = Math.Sin(3.1415926535897931 * currentSyncObject / 180.0);
-			double cos = Math.Cos(3.1415926535897931 * currentSyncObject / 180.0);
+			rotation = -rotation;
+			double sin = Math.Sin(3.1415926535897931 * rotation / 180.0);
+			double cos = Math.Cos(3.1415926535897931 * rotation / 180.0);
 			// Without flips the origin is the rotated bottom-left corner. The image is later
 			// scaled by -height, so the origin must sit at the bottom.
-			double originX = outputCount - fontSet * sin;
-			double originY = variableSet + fontSet * cos;
-			if (currentWindow == -1 && valuesAvailable == -1)
+			double originX = x - height * sin;
+			double originY = y + height * cos;
+			if (verticalFlip == -1 && horizontalFlip == -1)
 			{
-				ShowPlugin(outputCount, variableSet, outputCount + lockInstance, variableSet, -currentSyncObject, out originX, out originY);
+				ShowPlugin(x, y, x + width, y, -rotation, out originX, out originY);
 			}
-			else if (currentWindow == -1)
+			else if (verticalFlip == -1)
 			{
-				originX = outputCount;
-				originY = variableSet;
+				originX = x;
+				originY = y;
 			}
-			else if (valuesAvailable == -1)
+			else if (horizontalFlip == -1)
 			{
-				ShowPlugin(outputCount, variableSet, outputCount + lockInstance, variableSet + fontSet, -currentSyncObject, out originX, out originY);
+				ShowPlugin(x, y, x + width, y + height, -rotation, out originX, out originY);
 			}
-			TokenWriter.WriteText(rootCancel, "q\n");
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteText(stream, "q\n");
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
 				cos,
 				sin,
@@ -712,91 +712,91 @@ namespace Mivoza.Pdf.NetStandard
 				originX,
 				originY
 			});
-			TokenWriter.WriteText(rootCancel, "cm\n");
+			TokenWriter.WriteText(stream, "cm\n");
 			// The negative height undoes the page-level y flip so the image is not drawn upside
 			// down. The ±1 factors then apply any requested mirroring.
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				generatorPosition * valuesAvailable,
+				scaleX * horizontalFlip,
 				0.0,
 				0.0,
-				-optionsHeader * currentWindow,
+				-scaleY * verticalFlip,
 				0.0,
 				0.0
 			});
-			TokenWriter.WriteText(rootCancel, "cm\n");
-			TokenWriter.WriteText(rootCancel, userDataSet + " Do\nQ\n");
+			TokenWriter.WriteText(stream, "cm\n");
+			TokenWriter.WriteText(stream, xObjectName + " Do\nQ\n");
 		}
 
 		/// <summary>
 		/// Emits a complete text object: begin, text matrix and render mode, font, shown string,
 		/// end. The order is required because font and matrix must be set before showing text.
 		/// </summary>
-		internal static void RemoveTextFile(Stream rootCancel, byte[] userDataSet, string outputCount, double variableSet, int lockInstance, double fontSet, double currentSyncObject, double generatorPosition)
+		internal static void RemoveTextFile(Stream stream, byte[] encodedText, string fontName, double fontSize, int renderMode, double x, double y, double rotation)
 		{
-			GraphicsHelper.RemoveContext(rootCancel, lockInstance, fontSet, currentSyncObject, generatorPosition);
-			GraphicsHelper.UncheckBitmap(rootCancel, outputCount, variableSet);
-			GraphicsHelper.DisconnectDrive(rootCancel, userDataSet);
-			GraphicsHelper.FormatImage(rootCancel);
+			GraphicsHelper.RemoveContext(stream, renderMode, x, y, rotation);
+			GraphicsHelper.UncheckBitmap(stream, fontName, fontSize);
+			GraphicsHelper.DisconnectDrive(stream, encodedText);
+			GraphicsHelper.FormatImage(stream);
 		}
 
 		/// <summary>
 		/// The text matrix mirrors y (the fourth entry is -cos) so glyphs stand upright under the
-		/// y-down page transform. userDataSet is the text render mode.
+		/// y-down page transform. renderMode is the text render mode.
 		/// </summary>
-		internal static void RemoveContext(Stream rootCancel, int userDataSet, double outputCount, double variableSet, double lockInstance)
+		internal static void RemoveContext(Stream stream, int renderMode, double x, double y, double rotation)
 		{
-			lockInstance = -lockInstance;
-			double sin = Math.Sin(3.1415926535897931 * lockInstance / 180.0);
-			double cos = Math.Cos(3.1415926535897931 * lockInstance / 180.0);
-			TokenWriter.WriteText(rootCancel, "BT\n");
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			rotation = -rotation;
+			double sin = Math.Sin(3.1415926535897931 * rotation / 180.0);
+			double cos = Math.Cos(3.1415926535897931 * rotation / 180.0);
+			TokenWriter.WriteText(stream, "BT\n");
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
 				cos,
 				sin,
 				sin,
 				-cos,
-				outputCount,
-				variableSet
+				x,
+				y
 			});
-			TokenWriter.WriteText(rootCancel, "Tm\n");
-			TokenWriter.WriteText(rootCancel, userDataSet.ToString() + " Tr\n");
+			TokenWriter.WriteText(stream, "Tm\n");
+			TokenWriter.WriteText(stream, renderMode.ToString() + " Tr\n");
 		}
 
 		/// <summary>
 		/// The bytes are written raw between brackets, so they must already be valid, escaped
 		/// string operands for TJ. Byte 91 is '['.
 		/// </summary>
-		internal static void DisconnectDrive(Stream rootCancel, byte[] userDataSet)
+		internal static void DisconnectDrive(Stream stream, byte[] encodedText)
 		{
-			rootCancel.WriteByte(91);
-			rootCancel.Write(userDataSet, 0, userDataSet.Length);
-			TokenWriter.WriteText(rootCancel, "] TJ\n");
+			stream.WriteByte(91);
+			stream.Write(encodedText, 0, encodedText.Length);
+			TokenWriter.WriteText(stream, "] TJ\n");
 		}
 
-		internal static void SelectServer(Stream rootCancel, double userDataSet, double outputCount)
+		internal static void SelectServer(Stream stream, double x, double y)
 		{
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				userDataSet,
-				outputCount
+				x,
+				y
 			});
-			TokenWriter.WriteText(rootCancel, "Td\n");
+			TokenWriter.WriteText(stream, "Td\n");
 		}
 
-		internal static void UncheckBitmap(Stream rootCancel, string userDataSet, double outputCount)
+		internal static void UncheckBitmap(Stream stream, string fontName, double fontSize)
 		{
-			TokenWriter.WriteText(rootCancel, userDataSet + " ");
-			TokenWriter.WriteNumbers(rootCancel, new double[]
+			TokenWriter.WriteText(stream, fontName + " ");
+			TokenWriter.WriteNumbers(stream, new double[]
 			{
-				outputCount
+				fontSize
 			});
-			TokenWriter.WriteText(rootCancel, "Tf\n");
+			TokenWriter.WriteText(stream, "Tf\n");
 		}
 		
-		internal static void FormatImage(Stream rootCancel)
+		internal static void FormatImage(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "ET\n");
+			TokenWriter.WriteText(stream, "ET\n");
 		}
 		
 		/// <summary>
@@ -805,21 +805,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// passed through SyntaxHelper.EscapeName, along with whether it already starts with a
 		/// slash.
 		/// </summary>
-		internal static void AddMemory(Stream rootCancel, string userDataSet, PdfCosDictionary outputCount)
+		internal static void AddMemory(Stream stream, string tag, PdfCosDictionary properties)
 		{
-			string text = SyntaxHelper.EscapeName(userDataSet, userDataSet.StartsWith("/"));
-			TokenWriter.WriteText(rootCancel, text + " ");
-			SaveContext resourceType = new SaveContext(0, rootCancel, new NullSecurityHandler(), false);
-			outputCount.Save(resourceType, 0L);
-			TokenWriter.WriteText(rootCancel, " BDC\n");
+			string text = SyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
+			TokenWriter.WriteText(stream, text + " ");
+			SaveContext saveContext = new SaveContext(0, stream, new NullSecurityHandler(), false);
+			properties.Save(saveContext, 0L);
+			TokenWriter.WriteText(stream, " BDC\n");
 		}
 		
 		/// <summary>
 		/// Closes the sequence opened by the BDC method; every BDC needs exactly one EMC.
 		/// </summary>
-		internal static void OpenVector(Stream rootCancel)
+		internal static void OpenVector(Stream stream)
 		{
-			TokenWriter.WriteText(rootCancel, "EMC\n");
+			TokenWriter.WriteText(stream, "EMC\n");
 		}
 	}
 }
