@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, w, h };
             cos[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = NetStandard.GraphicsHelper.JoinToolbox(bBox, rotation);
+            double[] matrix = NetStandard.GraphicsHelper.GetUnrotationMatrix(bBox, rotation);
 
             cos[PdfNames.Matrix] = new PdfCosArray(matrix);
 

@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
             double[] bBox = new double[] { 0, 0, width, height };
             apStream[PdfNames.BBox] = new PdfCosArray(bBox);
 
-            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotationValue);
+            double[] matrix = GraphicsHelper.GetUnrotationMatrix(bBox, rotationValue);
             apStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             apStream.InternalStream = new PdfBlockStream();

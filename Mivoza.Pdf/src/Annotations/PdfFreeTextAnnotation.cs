@@ -424,9 +424,9 @@ namespace Mivoza.Pdf.Annotations
 			// drawn. The call below uses them to get the rectangle inside the border. Example:
 			// width 100 with a border of 2 gives an inner width of 96.
 			double[] borderOffsets = DrawBorder(appearance, false);
-            GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, borderOffsets[0],
+            GraphicsHelper.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, borderOffsets[0],
                 borderOffsets[1], width - borderOffsets[0] - borderOffsets[2], height - borderOffsets[1] - borderOffsets[3], 0);
-            GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
+            GraphicsHelper.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 			
 			PdfColor ic = this.InteriorColor;
 
@@ -576,20 +576,20 @@ namespace Mivoza.Pdf.Annotations
 					// The stroke path is inset by half the border width so that the whole stroke
 					// stays inside the box. Example: width 2 gives a path from (1, 1) to (w-1,
 					// h-1).
-					GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-					GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
-                    GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
+					GraphicsHelper.MoveTo(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+					GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+					GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+                    GraphicsHelper.ClosePath(appearance.Graphics.ContentStream.InternalStream);
 
-					GraphicsHelper.ResolveXmlFile(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.Name);
+					GraphicsHelper.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.Name);
 
 					int c = borderColor.Encode(doubleBuffer, 0);
-					GraphicsHelper.UncheckConnection(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
+					GraphicsHelper.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, c);
 
-                    GraphicsHelper.EditActivator(appearance.Graphics.ContentStream.InternalStream, borderWidth);
+                    GraphicsHelper.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, borderWidth);
 
-                    GraphicsHelper.ChangeAction(appearance.Graphics.ContentStream.InternalStream);
+                    GraphicsHelper.StrokePath(appearance.Graphics.ContentStream.InternalStream);
 
 					bottomOffset = borderWidth;
 					rightOffset = borderWidth;
@@ -608,19 +608,19 @@ namespace Mivoza.Pdf.Annotations
 
             // The fill covers the whole box. It is drawn after the border, so it paints over the
             // inner half of the stroke.
-            GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, 0, 0);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, 0);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, height);
-            GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, 0, height);
-            GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
+            GraphicsHelper.MoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+            GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
+            GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
+            GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
+            GraphicsHelper.ClosePath(appearance.Graphics.ContentStream.InternalStream);
 
-            GraphicsHelper.DetachProject(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace.Name);
+            GraphicsHelper.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace.Name);
 
 			int c = interiorColor.Encode(doubleBuffer, 0);
 
-            GraphicsHelper.PrintGroup(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
+            GraphicsHelper.SetFillColor(appearance.Graphics.ContentStream.InternalStream, interiorColor.ColorSpace, doubleBuffer, 0, c);
 
-            GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
+            GraphicsHelper.FillPath(appearance.Graphics.ContentStream.InternalStream);
 		}
 
         #endregion // Methods.

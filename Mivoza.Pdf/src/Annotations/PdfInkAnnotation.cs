@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] bbox = new double[] { 0, 0, imageWidth, imageHeight };
 
 			xObject[PdfNames.BBox] = new PdfCosArray(bbox);
-			double[] matrix = GraphicsHelper.JoinToolbox(bbox, rotation);
+			double[] matrix = GraphicsHelper.GetUnrotationMatrix(bbox, rotation);
 			xObject[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			double lineWidth = this.InkWidth;

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
             }
             double[] bBox = { 0, 0, w, h };
             aPStream[PdfNames.BBox] = new PdfCosArray(bBox);
-            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotation);
+            double[] matrix = GraphicsHelper.GetUnrotationMatrix(bBox, rotation);
             aPStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             aPStream.InternalStream = new PdfBlockStream();
             double wd = BorderWidth;

@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] bBox = { 0, 0, w, h };
             aPStream[PdfNames.BBox] = new PdfCosArray(bBox);
-            double[] matrix = GraphicsHelper.JoinToolbox(bBox, rotation);
+            double[] matrix = GraphicsHelper.GetUnrotationMatrix(bBox, rotation);
             aPStream[PdfNames.Matrix] = new PdfCosArray(matrix);
             double lineWidth = LineWidth;
             // Paint operator chosen by index: 0 none, 1 fill, 2 stroke, 3 fill and stroke.

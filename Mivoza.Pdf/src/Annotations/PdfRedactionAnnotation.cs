@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] tm = GraphicsHelper.JoinToolbox(bbox, rotation);
+            double[] tm = GraphicsHelper.GetUnrotationMatrix(bbox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(tm);
 
             cosStream.InternalStream = new PdfBlockStream();
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] tm = GraphicsHelper.JoinToolbox(bbox, rotation);
+            double[] tm = GraphicsHelper.GetUnrotationMatrix(bbox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(tm);
 
             PdfBlockStream cosStreamData = (PdfBlockStream)(cosStream.InternalStream = new PdfBlockStream());

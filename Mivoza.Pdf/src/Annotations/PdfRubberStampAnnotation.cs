@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-            double[] tm = GraphicsHelper.JoinToolbox(bbox, this.Rotation);
+            double[] tm = GraphicsHelper.GetUnrotationMatrix(bbox, this.Rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(tm);
 
             PdfColor color = this.Color;
@@ -108,20 +108,20 @@ namespace Mivoza.Pdf.Annotations
             if (color != null)
             {
                 int doubleBufferOffset = color.Encode(this.doubleBuffer, 0);
-                GraphicsHelper.ResolveXmlFile(cosStreamData, color.ColorSpace.Name);
-                GraphicsHelper.UncheckConnection(cosStreamData, color.ColorSpace, doubleBuffer, 0, doubleBufferOffset);
-                GraphicsHelper.DetachProject(cosStreamData, color.ColorSpace.Name);
-                GraphicsHelper.PrintGroup(cosStreamData, color.ColorSpace, doubleBuffer, 0, doubleBufferOffset);
-                GraphicsHelper.EditActivator(cosStreamData, 1);
+                GraphicsHelper.SetStrokeColorSpace(cosStreamData, color.ColorSpace.Name);
+                GraphicsHelper.SetStrokeColor(cosStreamData, color.ColorSpace, doubleBuffer, 0, doubleBufferOffset);
+                GraphicsHelper.SetFillColorSpace(cosStreamData, color.ColorSpace.Name);
+                GraphicsHelper.SetFillColor(cosStreamData, color.ColorSpace, doubleBuffer, 0, doubleBufferOffset);
+                GraphicsHelper.SetLineWidth(cosStreamData, 1);
                 // A rounded rectangle with radius 5 is inset 1 unit on each side so the 1-unit
                 // line stays inside the box.
-                GraphicsHelper.SearchNode(cosStreamData, 1, 1, bbox[2] - 2, bbox[3] - 2, 5, 5, 0);
-                GraphicsHelper.NavigateProject(cosStreamData);
+                GraphicsHelper.DrawRoundedRectangle(cosStreamData, 1, 1, bbox[2] - 2, bbox[3] - 2, 5, 5, 0);
+                GraphicsHelper.FillAndStrokePath(cosStreamData);
                 // Flips the y axis and shifts it by 10 before the text form is placed.
-                GraphicsHelper.CloseTextFile(cosStreamData, 1, 0, 0, -1, 0, 10);
+                GraphicsHelper.ConcatMatrix(cosStreamData, 1, 0, 0, -1, 0, 10);
                 // The text form is scaled to the box width minus 8 and to the full box height,
                 // e.g. a 108-wide box with a 50-wide text form gives an x scale of 2.
-                GraphicsHelper.CleanConnection(cosStreamData, "/StampText", 4, 0, textForm.Width, textForm.Height, 0, (bbox[2] - 8) / textForm.Width, bbox[3] / textForm.Height, 1, 1);
+                GraphicsHelper.DrawXObject(cosStreamData, "/StampText", 4, 0, textForm.Width, textForm.Height, 0, (bbox[2] - 8) / textForm.Width, bbox[3] / textForm.Height, 1, 1);
                 //flatedecode stream
                 cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
                 cosStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
 
             appearanceStream[PdfNames.BBox] = new PdfCosArray(bBox2);
 
-            double[] matrix = GraphicsHelper.JoinToolbox(bBox2, rotation);
+            double[] matrix = GraphicsHelper.GetUnrotationMatrix(bBox2, rotation);
 
             appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 

@@ -501,83 +501,83 @@ namespace Mivoza.Pdf.Forms
                 int inComponentCount = color.Encode(this.doubleBuffer, 0);
 
                 // set color spaces and colors.
-                GraphicsHelper.DetachProject(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
-                GraphicsHelper.PrintGroup(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
-                GraphicsHelper.ResolveXmlFile(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
-                GraphicsHelper.UncheckConnection(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.SetFillColor(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
+                GraphicsHelper.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.Name);
+                GraphicsHelper.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, this.doubleBuffer, 0, inComponentCount);
 
                 switch (this.CheckStyle)
                 {
                     case PdfCheckStyle.Check:
                         // translate to the upper left corner
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to check
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.83, 0, 0, rect.Height / 11.426, 0, 0);
 
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.3007813d, 1.4000387d);
 
                         // flip vertically
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string checkCommand = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
                         TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, checkCommand);
                         break;
 
                     case PdfCheckStyle.Circle:
-                        GraphicsHelper.ShowComponent(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
+                        GraphicsHelper.DrawEllipse(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.FillPath(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Cross:
                         // set line width.
-                        GraphicsHelper.EditActivator(appearance.Graphics.ContentStream.InternalStream, 1);
+                        GraphicsHelper.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, 1);
 
                         // first diagonal
-                        GraphicsHelper.FormatServer(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
+                        GraphicsHelper.DrawLine(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
 
                         // second diagonal
-                        GraphicsHelper.FormatServer(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
+                        GraphicsHelper.DrawLine(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
 
                         // apply
-                        GraphicsHelper.ChangeAction(appearance.Graphics.ContentStream.InternalStream);
+                        GraphicsHelper.StrokePath(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Diamond:
                         // move
-                        GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.MoveTo(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY + rect.Height / 2);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
+                        GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.URY);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
+                        GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, rect.URX, rect.LLY + rect.Height / 2);
 
                         // line
-                        GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
+                        GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2, rect.LLY);
 
                         // apply
-                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
+                        GraphicsHelper.FillPath(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Square:
-                        GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                        GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
+                        GraphicsHelper.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                        GraphicsHelper.FillPath(appearance.Graphics.ContentStream.InternalStream);
                         break;
 
                     case PdfCheckStyle.Star:
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, rect.LLX, rect.URY);
 
                         // scale to star
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, rect.Width / 11.9d, 0, 0, rect.Height / 11.324d, 0, 0);
 
                         // translate
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, 1, -1.7688802d, 3.052578d);
 
                         // flip vertically
-                        GraphicsHelper.CloseTextFile(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
+                        GraphicsHelper.ConcatMatrix(appearance.Graphics.ContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 
                         string startCommand = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
                         TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, startCommand);

@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Forms
                 double[] bb = DrawBorder(appearance, false);
 
                 // set clipping path
-                GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
-                GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
+                GraphicsHelper.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, bb[0], bb[1], width - bb[0] - bb[2], height - bb[1] - bb[3], 0);
+                GraphicsHelper.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
                 // draw the selected item only when a font and a selection are set.
                 if ((this.Font != null) && (ComboBoxField.SelectedIndex != -1))

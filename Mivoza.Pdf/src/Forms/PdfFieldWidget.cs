@@ -462,17 +462,17 @@ namespace Mivoza.Pdf.Forms
 
                 // Fills the whole appearance box with the background colour; nothing is drawn when
                 // /BG is absent.
-                GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, 0, 0);
-                GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, 0);
-                GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, width, height);
-                GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, 0, height);
+                GraphicsHelper.MoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+                GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
+                GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
+                GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
 
-                GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
-                GraphicsHelper.DetachProject(appearance.Graphics.ContentStream.InternalStream, backgroundColor.ColorSpace.Name);
+                GraphicsHelper.ClosePath(appearance.Graphics.ContentStream.InternalStream);
+                GraphicsHelper.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, backgroundColor.ColorSpace.Name);
 
                 int colorComponentsCount = backgroundColor.Encode(doubleBuffer, 0);
-                GraphicsHelper.PrintGroup(appearance.Graphics.ContentStream.InternalStream, backgroundColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
-                GraphicsHelper.SaveWindow(appearance.Graphics.ContentStream.InternalStream);
+                GraphicsHelper.SetFillColor(appearance.Graphics.ContentStream.InternalStream, backgroundColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
+                GraphicsHelper.FillPath(appearance.Graphics.ContentStream.InternalStream);
             }
         }
 
@@ -493,20 +493,20 @@ namespace Mivoza.Pdf.Forms
                     double h = appearance.Height;
                     // The stroke path is inset by half the width so the full line stays inside the
                     // box, e.g. width 2 on a 100 by 20 box runs from 1,1 to 99,19.
-                    GraphicsHelper.RebuildFile(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-                    GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, w - borderWidth / 2, borderWidth / 2);
-                    GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, w - borderWidth / 2, h - borderWidth / 2);
-                    GraphicsHelper.DisposeBuilder(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, h - borderWidth / 2);
+                    GraphicsHelper.MoveTo(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+                    GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, w - borderWidth / 2, borderWidth / 2);
+                    GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, w - borderWidth / 2, h - borderWidth / 2);
+                    GraphicsHelper.LineTo(appearance.Graphics.ContentStream.InternalStream, borderWidth / 2, h - borderWidth / 2);
 
-                    GraphicsHelper.CleanSelection(appearance.Graphics.ContentStream.InternalStream);
-                    GraphicsHelper.ResolveXmlFile(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.Name);
+                    GraphicsHelper.ClosePath(appearance.Graphics.ContentStream.InternalStream);
+                    GraphicsHelper.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.Name);
 
                     int colorComponentsCount = borderColor.Encode(doubleBuffer, 0);
-                    GraphicsHelper.UncheckConnection(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
+                    GraphicsHelper.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponentsCount);
 
-                    GraphicsHelper.EditActivator(appearance.Graphics.ContentStream.InternalStream, borderWidth);
+                    GraphicsHelper.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, borderWidth);
 
-                    GraphicsHelper.ChangeAction(appearance.Graphics.ContentStream.InternalStream);
+                    GraphicsHelper.StrokePath(appearance.Graphics.ContentStream.InternalStream);
                     // The returned insets are left, top, right, bottom, each the full border
                     // width, or all zero when no border is drawn.
                     left = borderWidth;

@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Forms
             // Margins are ordered left, bottom, right, top, as their use in the clip below shows.
             double[] margins = DrawBorder(appearance, false);
 
-            GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream,
+            GraphicsHelper.DrawRectangle(appearance.Graphics.ContentStream.InternalStream,
                 margins[0], margins[1], x - margins[0] - margins[2], y - margins[1] - margins[3], 0.0);
-            GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
+            GraphicsHelper.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
             // Without a font only the background and border are drawn, with no text or /DA.
             if (Font == null)

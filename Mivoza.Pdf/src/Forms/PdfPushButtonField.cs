@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Forms
 			// The returned insets are left, bottom, right, top, and the next call uses the area
 			// inside them.
 			var width = DrawBorder(yAppearance, appearanceState == "/D");
-			GraphicsHelper.SearchPackage(yAppearance.Graphics.ContentStream.InternalStream,
+			GraphicsHelper.DrawRectangle(yAppearance.Graphics.ContentStream.InternalStream,
 				width[0], width[1],
 				rectInternalW - width[0] - width[2],
 				rectInternalH - width[1] - width[3], 0);
-			GraphicsHelper.JoinToolbar(yAppearance.Graphics.ContentStream.InternalStream);
+			GraphicsHelper.ClipNonZero(yAppearance.Graphics.ContentStream.InternalStream);
 
 			var caption = Caption;
 			// The background and border are still drawn when there is no font or caption; only the

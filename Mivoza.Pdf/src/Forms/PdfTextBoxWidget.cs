@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Forms
             // to the area inside them.
             double[] rect = DrawBorder(appearance, false);
 
-            NCas.GraphicsHelper.SearchPackage(appearance.Graphics.ContentStream.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
-            NCas.GraphicsHelper.JoinToolbar(appearance.Graphics.ContentStream.InternalStream);
+            NCas.GraphicsHelper.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, rect[0], rect[1], width - rect[0] - rect[2], height - rect[1] - rect[3], 0);
+            NCas.GraphicsHelper.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
             #endregion
 
             #region border comb

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             graphics = new PdfGraphics(this);
             graphics.ContentStream = contentStreamContainer as PdfCosStream;
             graphics.ContentStream.InternalStream = new PdfBlockStream();
-            GraphicsHelper.BatchBuildFile(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
+            GraphicsHelper.SetVisualCoordinateSpace(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
         }
 
         ///<summary>
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
             graphics = new PdfGraphics(this);
             graphics.ContentStream = contentStreamContainer as PdfCosStream;
             graphics.ContentStream.InternalStream = new PdfBlockStream();
-            GraphicsHelper.BatchBuildFile(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
+            GraphicsHelper.SetVisualCoordinateSpace(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
             PdfImageOrientation g = rootCancel.Orientation;
             rootCancel.Orientation = PdfImageOrientation.TopLeft;
             switch (g)

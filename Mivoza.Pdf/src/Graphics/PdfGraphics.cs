@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.Graphics
 				// wrote, so the order of these calls affects what appears in the stream.
 				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 
-				Mivoza.Pdf.NetStandard.GraphicsHelper.FormatServer(this.graphicsContentStream.InternalStream, x1, y1, x2, y2);
-				Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.DrawLine(this.graphicsContentStream.InternalStream, x1, y1, x2, y2);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.StrokePath(this.graphicsContentStream.InternalStream);
 			}
 		}
 
@@ -155,21 +155,21 @@ namespace Mivoza.Pdf.Graphics
 				// because only one of them may be given.
 				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
-				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchPackage(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.DrawRectangle(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
 				// The paint operator after the shape follows which tools were given: stroke and
 				// fill when both are present, stroke only with a pen, fill only with a brush.
 				if (pen != null && brush != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.NavigateProject(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillAndStrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else if (pen != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.StrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.SaveWindow(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillPath(this.graphicsContentStream.InternalStream);
 				}
 			}
 		}
@@ -205,19 +205,19 @@ namespace Mivoza.Pdf.Graphics
 				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
-				Mivoza.Pdf.NetStandard.GraphicsHelper.SearchNode(this.graphicsContentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.DrawRoundedRectangle(this.graphicsContentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.NavigateProject(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillAndStrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else if (pen != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.StrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.SaveWindow(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillPath(this.graphicsContentStream.InternalStream);
 				}
 			}
 		}
@@ -259,26 +259,26 @@ namespace Mivoza.Pdf.Graphics
 					// is stroked the same way under either rule.
 					if (fillMode == PdfFillMode.NonZeroWinding)
 					{
-						Mivoza.Pdf.NetStandard.GraphicsHelper.NavigateProject(this.graphicsContentStream.InternalStream);
+						Mivoza.Pdf.NetStandard.GraphicsHelper.FillAndStrokePath(this.graphicsContentStream.InternalStream);
 					}
 					else
 					{
-						Mivoza.Pdf.NetStandard.GraphicsHelper.RebuildCommand(this.graphicsContentStream.InternalStream);
+						Mivoza.Pdf.NetStandard.GraphicsHelper.FillAndStrokePathEvenOdd(this.graphicsContentStream.InternalStream);
 					}
 				}
 				else if (pen != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.StrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else
 				{
 					if (fillMode == PdfFillMode.NonZeroWinding)
 					{
-						Mivoza.Pdf.NetStandard.GraphicsHelper.SaveWindow(this.graphicsContentStream.InternalStream);
+						Mivoza.Pdf.NetStandard.GraphicsHelper.FillPath(this.graphicsContentStream.InternalStream);
 					}
 					else
 					{
-						Mivoza.Pdf.NetStandard.GraphicsHelper.AllocateMenu(this.graphicsContentStream.InternalStream);
+						Mivoza.Pdf.NetStandard.GraphicsHelper.FillPathEvenOdd(this.graphicsContentStream.InternalStream);
 					}
 				}
 			}
@@ -333,19 +333,19 @@ namespace Mivoza.Pdf.Graphics
 				this.CurrentState.WritePenSettings(this.graphicsContentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentState.WriteBrushSettings(this.graphicsContentStream.InternalStream, brush, this.graphicsContainer);
 
-				Mivoza.Pdf.NetStandard.GraphicsHelper.ShowComponent(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.DrawEllipse(this.graphicsContentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.NavigateProject(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillAndStrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else if (pen != null)
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ChangeAction(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.StrokePath(this.graphicsContentStream.InternalStream);
 				}
 				else
 				{
-					Mivoza.Pdf.NetStandard.GraphicsHelper.SaveWindow(this.graphicsContentStream.InternalStream);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.FillPath(this.graphicsContentStream.InternalStream);
 				}
 			}
 		}
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Graphics
 				int horizontalFlipFactor = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 				// For a direct image the scale arguments are the drawn width and height
 				// themselves, unlike forms, which pass the ratio of drawn size to form size.
-				Mivoza.Pdf.NetStandard.GraphicsHelper.CleanConnection(this.graphicsContentStream.InternalStream, resourceName, x, y, width, height, rotation, width, height, verticalFlipFactor, horizontalFlipFactor);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.DrawXObject(this.graphicsContentStream.InternalStream, resourceName, x, y, width, height, rotation, width, height, verticalFlipFactor, horizontalFlipFactor);
 			}
 			else
 			{
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Graphics
 				this.BeginStructureElement(structureElement);
 			}
 
-			Mivoza.Pdf.NetStandard.GraphicsHelper.RemoveTextFile(this.graphicsContentStream.InternalStream, data, fontName, font.Size, renderMode, x, y, rotation);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.DrawText(this.graphicsContentStream.InternalStream, data, fontName, font.Size, renderMode, x, y, rotation);
 
 			if (structureElement != null)
 			{
@@ -651,8 +651,8 @@ namespace Mivoza.Pdf.Graphics
 					double y2 = y + lineWidth;
 					// Each end point is turned about the text origin by the text rotation, so the
 					// line follows rotated text.
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(x, y, x1, y1, rotation, out x1, out y1);
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(x, y, x2, y2, rotation, out x2, out y2);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
 					this.DrawLine(tempPen, x1, y1, x2, y2);
 				}
 
@@ -674,8 +674,8 @@ namespace Mivoza.Pdf.Graphics
 						y1 = y1 - font.StrikethroughOffset;
 						y2 = y2 - font.StrikethroughOffset;
 					}
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(x, y, x1, y1, rotation, out x1, out y1);
-					Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(x, y, x2, y2, rotation, out x2, out y2);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(x, y, x1, y1, rotation, out x1, out y1);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(x, y, x2, y2, rotation, out x2, out y2);
 					this.DrawLine(tempPen, x1, y1, x2, y2);
 				}
 
@@ -750,8 +750,8 @@ namespace Mivoza.Pdf.Graphics
 				double accumulatedVectorY = lineHeight;
 				// The whole block is written as one text object; each line after this is placed by
 				// a move relative to the previous line.
-				Mivoza.Pdf.NetStandard.GraphicsHelper.RemoveContext(this.graphicsContentStream.InternalStream, renderMode, vectorX, vectorY, stringLayoutOptions.Rotation);
-				Mivoza.Pdf.NetStandard.GraphicsHelper.UncheckBitmap(this.graphicsContentStream.InternalStream, fontName, stringAppearanceOptions.Font.Size);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.BeginText(this.graphicsContentStream.InternalStream, renderMode, vectorX, vectorY, stringLayoutOptions.Rotation);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.SetFont(this.graphicsContentStream.InternalStream, fontName, stringAppearanceOptions.Font.Size);
 
 				//for each line print it and calculate x position
 				for (int i = 0; i < lines.Count; i++)
@@ -785,7 +785,7 @@ namespace Mivoza.Pdf.Graphics
 					// Text moves are relative, so the previous line's horizontal offset is taken
 					// away. The vertical step is the previous line's, which is zero for the first
 					// line.
-					Mivoza.Pdf.NetStandard.GraphicsHelper.SelectServer(this.graphicsContentStream.InternalStream, vectorAxisX - previousAxesX, previousAxesY);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.MoveTextPosition(this.graphicsContentStream.InternalStream, vectorAxisX - previousAxesX, previousAxesY);
 
 					byte[] wordsData;
 
@@ -800,7 +800,7 @@ namespace Mivoza.Pdf.Graphics
 						wordsData = stringAppearanceOptions.Font.EncodeString(tempLine, stringAppearanceOptions.Font.AllocateTextFile);
 					}
 
-					Mivoza.Pdf.NetStandard.GraphicsHelper.DisconnectDrive(this.graphicsContentStream.InternalStream, wordsData);
+					Mivoza.Pdf.NetStandard.GraphicsHelper.ShowTextArray(this.graphicsContentStream.InternalStream, wordsData);
 
 					// Records three values per line, the start x, the baseline y and the width,
 					// which the decoration loop reads in steps of three.
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// Closes the text object before the decorations are drawn, since those are drawn
 				// as separate graphics.
-				Mivoza.Pdf.NetStandard.GraphicsHelper.FormatImage(this.graphicsContentStream.InternalStream);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.EndText(this.graphicsContentStream.InternalStream);
 				if (structureElement != null)
 				{
 					this.EndStructureElement();
@@ -857,8 +857,8 @@ namespace Mivoza.Pdf.Graphics
 							double vectorAxisY1 = textDecorationSegments[i + 1] + lineWidth;
 							double vectorAxisX2 = vectorAxisX1 + textDecorationSegments[i + 2];
 							double vecotrAxisY2 = textDecorationSegments[i + 1] + lineWidth;
-							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX1, vectorAxisY1, stringLayoutOptions.Rotation, out vectorAxisX1, out vectorAxisY1);
-							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX2, vecotrAxisY2, stringLayoutOptions.Rotation, out vectorAxisX2, out vecotrAxisY2);
+							Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(originX, originY, vectorAxisX1, vectorAxisY1, stringLayoutOptions.Rotation, out vectorAxisX1, out vectorAxisY1);
+							Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(originX, originY, vectorAxisX2, vecotrAxisY2, stringLayoutOptions.Rotation, out vectorAxisX2, out vecotrAxisY2);
 							this.DrawLine(tempPen, vectorAxisX1, vectorAxisY1, vectorAxisX2, vecotrAxisY2);
 						}
 
@@ -868,8 +868,8 @@ namespace Mivoza.Pdf.Graphics
 							double vectorAxisY1 = textDecorationSegments[i + 1] - font.CapHeight / 2;
 							double vectorAxisX2 = vectorAxisX1 + textDecorationSegments[i + 2];
 							double vecotrAxisY2 = textDecorationSegments[i + 1] - font.CapHeight / 2;
-							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX1, vectorAxisY1, stringLayoutOptions.Rotation, out vectorAxisX1, out vectorAxisY1);
-							Mivoza.Pdf.NetStandard.GraphicsHelper.ShowPlugin(originX, originY, vectorAxisX2, vecotrAxisY2, stringLayoutOptions.Rotation, out vectorAxisX2, out vecotrAxisY2);
+							Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(originX, originY, vectorAxisX1, vectorAxisY1, stringLayoutOptions.Rotation, out vectorAxisX1, out vectorAxisY1);
+							Mivoza.Pdf.NetStandard.GraphicsHelper.RotatePoint(originX, originY, vectorAxisX2, vecotrAxisY2, stringLayoutOptions.Rotation, out vectorAxisX2, out vecotrAxisY2);
 							this.DrawLine(tempPen, vectorAxisX1, vectorAxisY1, vectorAxisX2, vecotrAxisY2);
 						}
 					}
@@ -908,11 +908,11 @@ namespace Mivoza.Pdf.Graphics
 
 			if (fillMode == PdfFillMode.NonZeroWinding)
 			{
-				Mivoza.Pdf.NetStandard.GraphicsHelper.JoinToolbar(this.graphicsContentStream.InternalStream);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.ClipNonZero(this.graphicsContentStream.InternalStream);
 			}
 			else
 			{
-				Mivoza.Pdf.NetStandard.GraphicsHelper.GeneratePackage(this.graphicsContentStream.InternalStream);
+				Mivoza.Pdf.NetStandard.GraphicsHelper.ClipEvenOdd(this.graphicsContentStream.InternalStream);
 			}
 		}
 
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfGraphicsState state = new PdfGraphicsState(this.CurrentState);
 
 			graphicsState.Push(state);
-			Mivoza.Pdf.NetStandard.GraphicsHelper.AllocateTextFile(this.graphicsContentStream.InternalStream);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.SaveGraphicsState(this.graphicsContentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -942,7 +942,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				throw new InvalidOperationException("Invalid graphics state restore.");
 			}
-			Mivoza.Pdf.NetStandard.GraphicsHelper.CopyFunction(this.graphicsContentStream.InternalStream);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.RestoreGraphicsState(this.graphicsContentStream.InternalStream);
 			graphicsState.Pop();
 		}
 
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
 		{
 			string extGStateName = this.graphicsContainer.GetExtGStateResourceName(extendedGraphicState);
-			Mivoza.Pdf.NetStandard.GraphicsHelper.QuotePackage(this.graphicsContentStream.InternalStream, extGStateName);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.SetExtGState(this.graphicsContentStream.InternalStream, extGStateName);
 		}
 
 		/// <summary>
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Appends to the current matrix instead of replacing it; use saved states to undo the
 			// change.
-			Mivoza.Pdf.NetStandard.GraphicsHelper.CloseTextFile(this.graphicsContentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.ConcatMatrix(this.graphicsContentStream.InternalStream, m11, m12, m21, m22, tx, ty);
 		}
 
 		/// <summary>Applies the specified translation vector (tx, ty) to the current transform matrix.</summary>
@@ -1064,7 +1064,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Scale is the drawn size over the form's own size. Example: a 100 wide form drawn 50
 			// wide gives 0.5. A form of zero width or height would make this infinite.
-			Mivoza.Pdf.NetStandard.GraphicsHelper.CleanConnection(this.graphicsContentStream.InternalStream, resourceName, x, y, width, height, rotation, (width / formXObject.Width), (height / formXObject.Height), verticalFlipFactor, horizontalFlipFactor);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.DrawXObject(this.graphicsContentStream.InternalStream, resourceName, x, y, width, height, rotation, (width / formXObject.Width), (height / formXObject.Height), verticalFlipFactor, horizontalFlipFactor);
 
 
 
@@ -1080,7 +1080,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="inlineDictionary">PdfCosDictionary dictionary object encoded inline within the Pdf stream.</param>
 		public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
 		{
-			Mivoza.Pdf.NetStandard.GraphicsHelper.AddMemory(this.graphicsContentStream.InternalStream, tag, inlineDictionary);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.BeginMarkedContent(this.graphicsContentStream.InternalStream, tag, inlineDictionary);
 		}
 
 		/// <summary>Marks the beginning of a artifact marked content sequence.</summary>
@@ -1094,7 +1094,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>Marks the end of a marked content sequence.</summary>
 		public void EndMarkedContent()
 		{
-			Mivoza.Pdf.NetStandard.GraphicsHelper.OpenVector(this.graphicsContentStream.InternalStream);
+			Mivoza.Pdf.NetStandard.GraphicsHelper.EndMarkedContent(this.graphicsContentStream.InternalStream);
 		}
 
 		/// <summary>Marks the beginning of a structure element sequence.</summary>

@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Graphics
 					// operator always follows it.
 					if (!pen.Color.ColorSpace.Equals(strokeColorSpace))
 					{
-						GraphicsHelper.ResolveXmlFile(stream, colorSpaceName);
+						GraphicsHelper.SetStrokeColorSpace(stream, colorSpaceName);
 					}
 					strokeColor = pen.Color.ColorComponents;
 					strokeColorSpace = pen.Color.ColorSpace;
@@ -345,32 +345,32 @@ namespace Mivoza.Pdf.Graphics
 					// with paint components only when the pattern is uncolored.
 					if (patternName == null)
 					{
-						GraphicsHelper.UncheckConnection(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+						GraphicsHelper.SetStrokeColor(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
 					}
 					else if (paintColor == null)
 					{
-						GraphicsHelper.UpdateServer(stream, strokeColorSpace, patternName, null, 0, 0);
+						GraphicsHelper.SetStrokePattern(stream, strokeColorSpace, patternName, null, 0, 0);
 					}
 					else
 					{
-						GraphicsHelper.UpdateServer(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
+						GraphicsHelper.SetStrokePattern(stream, strokeColorSpace, patternName, paintColor, 0, paintColor.Length);
 					}
 				}
 			}
 			if (pen.Width != lineWidth)
 			{
 				lineWidth = pen.Width;
-				GraphicsHelper.EditActivator(stream, lineWidth);
+				GraphicsHelper.SetLineWidth(stream, lineWidth);
 			}
 			if (pen.LineCap != lineCap)
 			{
 				lineCap = pen.LineCap;
-				GraphicsHelper.ExitFunction(stream, (int)lineCap);
+				GraphicsHelper.SetLineCap(stream, (int)lineCap);
 			}
 			if (pen.LineJoin != lineJoin)
 			{
 				lineJoin = pen.LineJoin;
-				GraphicsHelper.ReplaceSelection(stream, (int)lineJoin);
+				GraphicsHelper.SetLineJoin(stream, (int)lineJoin);
 			}
 			// Dash arrays are compared by reference, so an equal but distinct array is written
 			// again. The array is cloned so later changes to the pen do not alter this state.
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				dashPhase = pen.DashOffset;
 				dashPattern = ((pen.DashPattern != null) ? ((double[])pen.DashPattern.Clone()) : null);
-				GraphicsHelper.SortDockingPane(stream, dashPattern, dashPhase);
+				GraphicsHelper.SetDashPattern(stream, dashPattern, dashPhase);
 			}
 		}
 
@@ -423,21 +423,21 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (!brush.Color.ColorSpace.Equals(fillColorSpace))
 					{
-						GraphicsHelper.DetachProject(stream, colorSpaceName);
+						GraphicsHelper.SetFillColorSpace(stream, colorSpaceName);
 					}
 					fillColor = brush.Color.ColorComponents;
 					fillColorSpace = brush.Color.ColorSpace;
 					if (patternName == null)
 					{
-						GraphicsHelper.PrintGroup(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+						GraphicsHelper.SetFillColor(stream, fillColorSpace, fillColor, 0, fillColor.Length);
 					}
 					else if (paintColor == null)
 					{
-						GraphicsHelper.ClearBookmark(stream, fillColorSpace, patternName, null, 0, 0);
+						GraphicsHelper.SetFillPattern(stream, fillColorSpace, patternName, null, 0, 0);
 					}
 					else
 					{
-						GraphicsHelper.ClearBookmark(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
+						GraphicsHelper.SetFillPattern(stream, fillColorSpace, patternName, paintColor, 0, paintColor.Length);
 					}
 				}
 			}

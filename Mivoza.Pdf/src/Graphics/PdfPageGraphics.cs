@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 			prefixStream.InternalStream.SetLength(0L);
 			TokenWriter.WriteText(prefixStream.InternalStream, " q\n");
 			int rotation = (graphicsContainer as PdfPage).Rotation;
-			GraphicsHelper.BatchBuildFile(prefixStream.InternalStream, clipPath.LLX, clipPath.LLY, clipPath.URX, clipPath.URY, rotation);
+			GraphicsHelper.SetVisualCoordinateSpace(prefixStream.InternalStream, clipPath.LLX, clipPath.LLY, clipPath.URX, clipPath.URY, rotation);
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// distance 10 and a result of (0,-10). A point on the pivot has distance 0 and comes back
 		/// unchanged.
 		/// </summary>
-		internal static void ShowPlugin(double pivotX, double pivotY, double x, double y, double rotation, out double rotatedX, out double rotatedY)
+		internal static void RotatePoint(double pivotX, double pivotY, double x, double y, double rotation, out double rotatedX, out double rotatedY)
 		{
 			rotatedX = x;
 			rotatedY = y;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// box. Only 0, 90, 180 and 270 are recognised; any other value returns null, so
 		/// callers must handle that. Example: 90 with box [0 0 612 792] gives 0 1 -1 0 792 0.
 		/// </summary>
-		internal static double[] JoinToolbox(double[] box, int rotation)
+		internal static double[] GetUnrotationMatrix(double[] box, int rotation)
 		{
 			double[] matrix = null;
 			switch (rotation)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// sweeps sweepDegrees degrees. Each segment fills 8 slots: start x,y, two control points, end
 		/// x,y. Y is mirrored for y-down space.
 		/// </summary>
-		internal static double[] OpenRegistry(double x, double y, double width, double height, double startDegrees, double sweepDegrees)
+		internal static double[] GetArcBezierPoints(double x, double y, double width, double height, double startDegrees, double sweepDegrees)
 		{
 			double sweep;
 			int segments;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// makes y grow downward. Only 0, 90, 180, 270 and -90 emit anything; other values write
 		/// nothing.
 		/// </summary>
-		internal static void BatchBuildFile(Stream stream, double llx, double lly, double urx, double ury, int rotation)
+		internal static void SetVisualCoordinateSpace(Stream stream, double llx, double lly, double urx, double ury, int rotation)
 		{
 			if (rotation == 0)
 			{
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 		
-		internal static void EditActivator(Stream stream, double width)
+		internal static void SetLineWidth(Stream stream, double width)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "w\n");
 		}
 		
-		internal static void ExitFunction(Stream stream, int lineCap)
+		internal static void SetLineCap(Stream stream, int lineCap)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "J\n");
 		}
 		
-		internal static void ReplaceSelection(Stream stream, int lineJoin)
+		internal static void SetLineJoin(Stream stream, int lineJoin)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Null means a solid line, written as an empty dash array with phase 0.
 		/// </summary>
-		internal static void SortDockingPane(Stream stream, double[] dashArray, double dashPhase)
+		internal static void SetDashPattern(Stream stream, double[] dashArray, double dashPhase)
 		{
 			if (dashArray == null)
 			{
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Concatenates the six numbers a b c d e f onto the current transformation.
 		/// </summary>
-		internal static void CloseTextFile(Stream stream, double a, double b, double c, double d, double e, double f)
+		internal static void ConcatMatrix(Stream stream, double a, double b, double c, double d, double e, double f)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "cm\n");
 		}
 		
-		internal static void QuotePackage(Stream stream, string stateName)
+		internal static void SetExtGState(Stream stream, string stateName)
 		{
 			TokenWriter.WriteText(stream, stateName);
 			TokenWriter.WriteText(stream, " gs\n");
@@ -286,12 +286,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Saves the graphics state; each save must be matched by a later restore.
 		/// </summary>
-		internal static void AllocateTextFile(Stream stream)
+		internal static void SaveGraphicsState(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "q\n");
 		}
 		
-		internal static void CopyFunction(Stream stream)
+		internal static void RestoreGraphicsState(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "Q\n");
 		}
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// 'n' ends the path without painting, so the path only sets the clipping region. This one
 		/// uses the nonzero winding rule.
 		/// </summary>
-		internal static void JoinToolbar(Stream stream)
+		internal static void ClipNonZero(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "W\nn\n");
 		}
@@ -308,18 +308,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Same as the clip above but with the even-odd rule.
 		/// </summary>
-		internal static void GeneratePackage(Stream stream)
+		internal static void ClipEvenOdd(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "W*\nn\n");
 		}
 		
-		internal static void ResolveXmlFile(Stream stream, string colorSpaceName)
+		internal static void SetStrokeColorSpace(Stream stream, string colorSpaceName)
 		{
 			TokenWriter.WriteText(stream, colorSpaceName);
 			TokenWriter.WriteText(stream, " CS\n");
 		}
 		
-		internal static void DetachProject(Stream stream, string colorSpaceName)
+		internal static void SetFillColorSpace(Stream stream, string colorSpaceName)
 		{
 			TokenWriter.WriteText(stream, colorSpaceName);
 			TokenWriter.WriteText(stream, " cs\n");
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The stroke colour operator name comes from the colour space, so it matches the number of
 		/// components written.
 		/// </summary>
-		internal static void UncheckConnection(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
+		internal static void SetStrokeColor(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
 		{
 			TokenWriter.WriteNumbers(stream, components, startIndex, count);
 			TokenWriter.WriteText(stream, colorSpace.StrokeColorOperator + "\n");
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Pattern stroke colour. Components, when present, must come before the pattern name, and
 		/// SCN must be last. Either part may be null.
 		/// </summary>
-		internal static void UpdateServer(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
+		internal static void SetStrokePattern(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
 		{
 			if (components != null)
 			{
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Fill counterpart of the stroke colour method above, with the operator taken from the
 		/// colour space.
 		/// </summary>
-		internal static void PrintGroup(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
+		internal static void SetFillColor(Stream stream, PdfColorSpace colorSpace, double[] components, int startIndex, int count)
 		{
 			TokenWriter.WriteNumbers(stream, components, startIndex, count);
 			TokenWriter.WriteText(stream, colorSpace.FillColorOperator + "\n");
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Fill counterpart of the pattern method above; it ends with lowercase scn.
 		/// </summary>
-		internal static void ClearBookmark(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
+		internal static void SetFillPattern(Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int startIndex, int count)
 		{
 			if (components != null)
 			{
@@ -378,37 +378,37 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "scn\n");
 		}
 		
-		internal static void ChangeAction(Stream stream)
+		internal static void StrokePath(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "S\n");
 		}
 		
-		internal static void SaveWindow(Stream stream)
+		internal static void FillPath(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "f\n");
 		}
 		
-		internal static void AllocateMenu(Stream stream)
+		internal static void FillPathEvenOdd(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "f*\n");
 		}
 		
-		internal static void NavigateProject(Stream stream)
+		internal static void FillAndStrokePath(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "B\n");
 		}
 		
-		internal static void RebuildCommand(Stream stream)
+		internal static void FillAndStrokePathEvenOdd(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "B*\n");
 		}
 		
-		internal static void CleanSelection(Stream stream)
+		internal static void ClosePath(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "h\n");
 		}
 		
-		internal static void RebuildFile(Stream stream, double x, double y)
+		internal static void MoveTo(Stream stream, double x, double y)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "m\n");
 		}
 
-		internal static void DisposeBuilder(Stream stream, double x, double y)
+		internal static void LineTo(Stream stream, double x, double y)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "l\n");
 		}
 		
-		internal static void PrintProcess(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
+		internal static void CurveTo(Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "c\n");
 		}
 		
-		internal static void IncreaseConfig(Stream stream, double x1, double y1, double x3, double y3)
+		internal static void CurveToY(Stream stream, double x1, double y1, double x3, double y3)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -457,10 +457,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Straight line segment from the first point to the second.
 		/// </summary>
-		internal static void FormatServer(Stream stream, double x1, double y1, double x2, double y2)
+		internal static void DrawLine(Stream stream, double x1, double y1, double x2, double y2)
 		{
-			GraphicsHelper.RebuildFile(stream, x1, y1);
-			GraphicsHelper.DisposeBuilder(stream, x2, y2);
+			GraphicsHelper.MoveTo(stream, x1, y1);
+			GraphicsHelper.LineTo(stream, x2, y2);
 		}
 		
 		/// <summary>
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// height, rotated by rotation degrees. It is built as four lines and a close, not
 		/// with 're', because a rotated rectangle is not axis-aligned.
 		/// </summary>
-		internal static void SearchPackage(Stream stream, double x, double y, double width, double height, double rotation)
+		internal static void DrawRectangle(Stream stream, double x, double y, double width, double height, double rotation)
 		{
 			double x1;
 			double y1;
@@ -478,14 +478,14 @@ namespace Mivoza.Pdf.NetStandard
 			double y3;
 			// The first corner is the pivot and needs no rotation. The other three corners are
 			// turned by rotation degrees about it before the closed path is emitted.
-			ShowPlugin(x, y, x + width, y, rotation, out x1, out y1);
-			ShowPlugin(x, y, x + width, y + height, rotation, out x2, out y2);
-			ShowPlugin(x, y, x, y + height, rotation, out x3, out y3);
-			GraphicsHelper.RebuildFile(stream, x, y);
-			GraphicsHelper.DisposeBuilder(stream, x1, y1);
-			GraphicsHelper.DisposeBuilder(stream, x2, y2);
-			GraphicsHelper.DisposeBuilder(stream, x3, y3);
-			GraphicsHelper.CleanSelection(stream);
+			RotatePoint(x, y, x + width, y, rotation, out x1, out y1);
+			RotatePoint(x, y, x + width, y + height, rotation, out x2, out y2);
+			RotatePoint(x, y, x, y + height, rotation, out x3, out y3);
+			GraphicsHelper.MoveTo(stream, x, y);
+			GraphicsHelper.LineTo(stream, x1, y1);
+			GraphicsHelper.LineTo(stream, x2, y2);
+			GraphicsHelper.LineTo(stream, x3, y3);
+			GraphicsHelper.ClosePath(stream);
 		}
 		
 		/// <summary>
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// bevel-like curve. cornerWidth and cornerHeight are the corner width and height.
 		/// Everything is rotated by rotation degrees about (x, y).
 		/// </summary>
-		internal static void SearchReference(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
+		internal static void DrawTightRoundedRectangle(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
 		{
 			double corner1X = x;
 			double corner1Y = y;
@@ -522,26 +522,26 @@ namespace Mivoza.Pdf.NetStandard
 			double p8Y = y + cornerHeight / 2.0;
 			// corner1 is the rotation pivot, so it stays unrotated and can close the path directly
 			// at the end.
-			ShowPlugin(x, y, corner2X, corner2Y, rotation, out corner2X, out corner2Y);
-			ShowPlugin(x, y, corner3X, corner3Y, rotation, out corner3X, out corner3Y);
-			ShowPlugin(x, y, corner4X, corner4Y, rotation, out corner4X, out corner4Y);
-			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
-			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
-			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
-			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
-			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
-			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
-			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
-			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
-			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
-			GraphicsHelper.DisposeBuilder(stream, p2X, p2Y);
-			GraphicsHelper.IncreaseConfig(stream, corner2X, corner2Y, p3X, p3Y);
-			GraphicsHelper.DisposeBuilder(stream, p4X, p4Y);
-			GraphicsHelper.IncreaseConfig(stream, corner3X, corner3Y, p5X, p5Y);
-			GraphicsHelper.DisposeBuilder(stream, p6X, p6Y);
-			GraphicsHelper.IncreaseConfig(stream, corner4X, corner4Y, p7X, p7Y);
-			GraphicsHelper.DisposeBuilder(stream, p8X, p8Y);
-			GraphicsHelper.IncreaseConfig(stream, corner1X, corner1Y, p1X, p1Y);
+			RotatePoint(x, y, corner2X, corner2Y, rotation, out corner2X, out corner2Y);
+			RotatePoint(x, y, corner3X, corner3Y, rotation, out corner3X, out corner3Y);
+			RotatePoint(x, y, corner4X, corner4Y, rotation, out corner4X, out corner4Y);
+			RotatePoint(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			RotatePoint(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			RotatePoint(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			RotatePoint(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			RotatePoint(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			RotatePoint(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			RotatePoint(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			RotatePoint(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			GraphicsHelper.MoveTo(stream, p1X, p1Y);
+			GraphicsHelper.LineTo(stream, p2X, p2Y);
+			GraphicsHelper.CurveToY(stream, corner2X, corner2Y, p3X, p3Y);
+			GraphicsHelper.LineTo(stream, p4X, p4Y);
+			GraphicsHelper.CurveToY(stream, corner3X, corner3Y, p5X, p5Y);
+			GraphicsHelper.LineTo(stream, p6X, p6Y);
+			GraphicsHelper.CurveToY(stream, corner4X, corner4Y, p7X, p7Y);
+			GraphicsHelper.LineTo(stream, p8X, p8Y);
+			GraphicsHelper.CurveToY(stream, corner1X, corner1Y, p1X, p1Y);
 		}
 		
 		/// <summary>
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// quarter-ellipse handle length. cornerWidth and cornerHeight are the full corner
 		/// diameters, so each radius is half of them.
 		/// </summary>
-		internal static void SearchNode(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
+		internal static void DrawRoundedRectangle(Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double rotation)
 		{
 			double kappa = 0.55;
 			double radiusX = cornerWidth / 2.0;
@@ -589,32 +589,32 @@ namespace Mivoza.Pdf.NetStandard
 			// p17 repeats p1 so that the last curve ends exactly where the path began.
 			double p17X = p1X;
 			double p17Y = p1Y;
-			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
-			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
-			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
-			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
-			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
-			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
-			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
-			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
-			ShowPlugin(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
-			ShowPlugin(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
-			ShowPlugin(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
-			ShowPlugin(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
-			ShowPlugin(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
-			ShowPlugin(x, y, p14X, p14Y, rotation, out p14X, out p14Y);
-			ShowPlugin(x, y, p15X, p15Y, rotation, out p15X, out p15Y);
-			ShowPlugin(x, y, p16X, p16Y, rotation, out p16X, out p16Y);
-			ShowPlugin(x, y, p17X, p17Y, rotation, out p17X, out p17Y);
-			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
-			GraphicsHelper.DisposeBuilder(stream, p2X, p2Y);
-			GraphicsHelper.PrintProcess(stream, p3X, p3Y, p4X, p4Y, p5X, p5Y);
-			GraphicsHelper.DisposeBuilder(stream, p6X, p6Y);
-			GraphicsHelper.PrintProcess(stream, p7X, p7Y, p8X, p8Y, p9X, p9Y);
-			GraphicsHelper.DisposeBuilder(stream, p10X, p10Y);
-			GraphicsHelper.PrintProcess(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
-			GraphicsHelper.DisposeBuilder(stream, p14X, p14Y);
-			GraphicsHelper.PrintProcess(stream, p15X, p15Y, p16X, p16Y, p17X, p17Y);
+			RotatePoint(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			RotatePoint(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			RotatePoint(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			RotatePoint(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			RotatePoint(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			RotatePoint(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			RotatePoint(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			RotatePoint(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			RotatePoint(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
+			RotatePoint(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
+			RotatePoint(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
+			RotatePoint(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
+			RotatePoint(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
+			RotatePoint(x, y, p14X, p14Y, rotation, out p14X, out p14Y);
+			RotatePoint(x, y, p15X, p15Y, rotation, out p15X, out p15Y);
+			RotatePoint(x, y, p16X, p16Y, rotation, out p16X, out p16Y);
+			RotatePoint(x, y, p17X, p17Y, rotation, out p17X, out p17Y);
+			GraphicsHelper.MoveTo(stream, p1X, p1Y);
+			GraphicsHelper.LineTo(stream, p2X, p2Y);
+			GraphicsHelper.CurveTo(stream, p3X, p3Y, p4X, p4Y, p5X, p5Y);
+			GraphicsHelper.LineTo(stream, p6X, p6Y);
+			GraphicsHelper.CurveTo(stream, p7X, p7Y, p8X, p8Y, p9X, p9Y);
+			GraphicsHelper.LineTo(stream, p10X, p10Y);
+			GraphicsHelper.CurveTo(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			GraphicsHelper.LineTo(stream, p14X, p14Y);
+			GraphicsHelper.CurveTo(stream, p15X, p15Y, p16X, p16Y, p17X, p17Y);
 		}
 		
 		/// <summary>
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// middle of the right edge (p1 and p13 coincide before rotation). The whole shape is
 		/// rotated by rotation degrees about the box origin.
 		/// </summary>
-		internal static void ShowComponent(Stream stream, double x, double y, double width, double height, double rotation)
+		internal static void DrawEllipse(Stream stream, double x, double y, double width, double height, double rotation)
 		{
 			double kappa = 0.55;
 			double radiusX = width / 2.0;
@@ -653,24 +653,24 @@ namespace Mivoza.Pdf.NetStandard
 			double p12Y = y + radiusY - kappa * radiusY;
 			double p13X = x + width;
 			double p13Y = y + radiusY;
-			ShowPlugin(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
-			ShowPlugin(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
-			ShowPlugin(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
-			ShowPlugin(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
-			ShowPlugin(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
-			ShowPlugin(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
-			ShowPlugin(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
-			ShowPlugin(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
-			ShowPlugin(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
-			ShowPlugin(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
-			ShowPlugin(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
-			ShowPlugin(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
-			ShowPlugin(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
-			GraphicsHelper.RebuildFile(stream, p1X, p1Y);
-			GraphicsHelper.PrintProcess(stream, p2X, p2Y, p3X, p3Y, p4X, p4Y);
-			GraphicsHelper.PrintProcess(stream, p5X, p5Y, p6X, p6Y, p7X, p7Y);
-			GraphicsHelper.PrintProcess(stream, p8X, p8Y, p9X, p9Y, p10X, p10Y);
-			GraphicsHelper.PrintProcess(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
+			RotatePoint(x, y, p1X, p1Y, rotation, out p1X, out p1Y);
+			RotatePoint(x, y, p2X, p2Y, rotation, out p2X, out p2Y);
+			RotatePoint(x, y, p3X, p3Y, rotation, out p3X, out p3Y);
+			RotatePoint(x, y, p4X, p4Y, rotation, out p4X, out p4Y);
+			RotatePoint(x, y, p5X, p5Y, rotation, out p5X, out p5Y);
+			RotatePoint(x, y, p6X, p6Y, rotation, out p6X, out p6Y);
+			RotatePoint(x, y, p7X, p7Y, rotation, out p7X, out p7Y);
+			RotatePoint(x, y, p8X, p8Y, rotation, out p8X, out p8Y);
+			RotatePoint(x, y, p9X, p9Y, rotation, out p9X, out p9Y);
+			RotatePoint(x, y, p10X, p10Y, rotation, out p10X, out p10Y);
+			RotatePoint(x, y, p11X, p11Y, rotation, out p11X, out p11Y);
+			RotatePoint(x, y, p12X, p12Y, rotation, out p12X, out p12Y);
+			RotatePoint(x, y, p13X, p13Y, rotation, out p13X, out p13Y);
+			GraphicsHelper.MoveTo(stream, p1X, p1Y);
+			GraphicsHelper.CurveTo(stream, p2X, p2Y, p3X, p3Y, p4X, p4Y);
+			GraphicsHelper.CurveTo(stream, p5X, p5Y, p6X, p6Y, p7X, p7Y);
+			GraphicsHelper.CurveTo(stream, p8X, p8Y, p9X, p9Y, p10X, p10Y);
+			GraphicsHelper.CurveTo(stream, p11X, p11Y, p12X, p12Y, p13X, p13Y);
 		}
 		
 		/// <summary>
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// horizontalFlip are ±1 flip factors for y and x. A value of -1 also moves the origin to
 		/// the opposite edge, so the flipped image stays in the same box.
 		/// </summary>
-		internal static void CleanConnection(Stream stream, string xObjectName, double x, double y, double width, double height, double rotation, double scaleX, double scaleY, int verticalFlip, int horizontalFlip)
+		internal static void DrawXObject(Stream stream, string xObjectName, double x, double y, double width, double height, double rotation, double scaleX, double scaleY, int verticalFlip, int horizontalFlip)
 		{
 			// The angle is negated because positive angles here turn clockwise in y-down space.
 			rotation = -rotation;
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.NetStandard
 			double originY = y + height * cos;
 			if (verticalFlip == -1 && horizontalFlip == -1)
 			{
-				ShowPlugin(x, y, x + width, y, -rotation, out originX, out originY);
+				RotatePoint(x, y, x + width, y, -rotation, out originX, out originY);
 			}
 			else if (verticalFlip == -1)
 			{
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (horizontalFlip == -1)
 			{
-				ShowPlugin(x, y, x + width, y + height, -rotation, out originX, out originY);
+				RotatePoint(x, y, x + width, y + height, -rotation, out originX, out originY);
 			}
 			TokenWriter.WriteText(stream, "q\n");
 			TokenWriter.WriteNumbers(stream, new double[]
@@ -732,19 +732,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// Emits a complete text object: begin, text matrix and render mode, font, shown string,
 		/// end. The order is required because font and matrix must be set before showing text.
 		/// </summary>
-		internal static void RemoveTextFile(Stream stream, byte[] encodedText, string fontName, double fontSize, int renderMode, double x, double y, double rotation)
+		internal static void DrawText(Stream stream, byte[] encodedText, string fontName, double fontSize, int renderMode, double x, double y, double rotation)
 		{
-			GraphicsHelper.RemoveContext(stream, renderMode, x, y, rotation);
-			GraphicsHelper.UncheckBitmap(stream, fontName, fontSize);
-			GraphicsHelper.DisconnectDrive(stream, encodedText);
-			GraphicsHelper.FormatImage(stream);
+			GraphicsHelper.BeginText(stream, renderMode, x, y, rotation);
+			GraphicsHelper.SetFont(stream, fontName, fontSize);
+			GraphicsHelper.ShowTextArray(stream, encodedText);
+			GraphicsHelper.EndText(stream);
 		}
 
 		/// <summary>
 		/// The text matrix mirrors y (the fourth entry is -cos) so glyphs stand upright under the
 		/// y-down page transform. renderMode is the text render mode.
 		/// </summary>
-		internal static void RemoveContext(Stream stream, int renderMode, double x, double y, double rotation)
+		internal static void BeginText(Stream stream, int renderMode, double x, double y, double rotation)
 		{
 			rotation = -rotation;
 			double sin = Math.Sin(3.1415926535897931 * rotation / 180.0);
@@ -767,14 +767,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// The bytes are written raw between brackets, so they must already be valid, escaped
 		/// string operands for TJ. Byte 91 is '['.
 		/// </summary>
-		internal static void DisconnectDrive(Stream stream, byte[] encodedText)
+		internal static void ShowTextArray(Stream stream, byte[] encodedText)
 		{
 			stream.WriteByte(91);
 			stream.Write(encodedText, 0, encodedText.Length);
 			TokenWriter.WriteText(stream, "] TJ\n");
 		}
 
-		internal static void SelectServer(Stream stream, double x, double y)
+		internal static void MoveTextPosition(Stream stream, double x, double y)
 		{
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "Td\n");
 		}
 
-		internal static void UncheckBitmap(Stream stream, string fontName, double fontSize)
+		internal static void SetFont(Stream stream, string fontName, double fontSize)
 		{
 			TokenWriter.WriteText(stream, fontName + " ");
 			TokenWriter.WriteNumbers(stream, new double[]
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 			TokenWriter.WriteText(stream, "Tf\n");
 		}
 		
-		internal static void FormatImage(Stream stream)
+		internal static void EndText(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "ET\n");
 		}
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// passed through SyntaxHelper.EscapeName, along with whether it already starts with a
 		/// slash.
 		/// </summary>
-		internal static void AddMemory(Stream stream, string tag, PdfCosDictionary properties)
+		internal static void BeginMarkedContent(Stream stream, string tag, PdfCosDictionary properties)
 		{
 			string text = SyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
 			TokenWriter.WriteText(stream, text + " ");
@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Closes the sequence opened by the BDC method; every BDC needs exactly one EMC.
 		/// </summary>
-		internal static void OpenVector(Stream stream)
+		internal static void EndMarkedContent(Stream stream)
 		{
 			TokenWriter.WriteText(stream, "EMC\n");
 		}

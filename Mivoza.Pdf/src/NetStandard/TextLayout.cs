@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			double shiftedX = x - offsetX;
 			double shiftedY = y + offsetY;
 
-			GraphicsHelper.ShowPlugin(x, y, shiftedX, shiftedY, angle , out x , out y );
+			GraphicsHelper.RotatePoint(x, y, shiftedX, shiftedY, angle , out x , out y );
 		}
 
 		internal static List<string> BreakTextIntoLines(string text, Graphics.PdfFont font, Graphics.PdfStringLayoutOptions layout)

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfCosArray bbox = new PdfCosArray(new double[]{ 0, 0, concurrency, bitmapChild } );
 				base.contentStreamContainer[ PdfNames.BBox ] = bbox;
 				this.Graphics.ContentStream.InternalStream = new PdfBlockStream();
-				Mivoza.Pdf.NetStandard.GraphicsHelper.BatchBuildFile( this.Graphics.ContentStream.InternalStream, 0, 0, concurrency, bitmapChild,0 );
+				Mivoza.Pdf.NetStandard.GraphicsHelper.SetVisualCoordinateSpace( this.Graphics.ContentStream.InternalStream, 0, 0, concurrency, bitmapChild,0 );
 				PdfGraphics graphics = this.Graphics;
 				PdfSize original_size = new PdfSize( concurrency, bitmapChild );
 				// When a usable viewBox exists, content is drawn into a nested form sized to the
@@ -1158,7 +1158,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                             double cy = points_array[1]*2;
                             double cx_=-points_array[4];
                             double cy_=-points_array[5];
-                            bezier_points_array = Mivoza.Pdf.NetStandard.GraphicsHelper.OpenRegistry( x, y, cx, cy, cx_, cy_ );
+                            bezier_points_array = Mivoza.Pdf.NetStandard.GraphicsHelper.GetArcBezierPoints( x, y, cx, cy, cx_, cy_ );
                             PdfMatrix txm = new PdfMatrix();
                             // The Bezier points are rotated about the point stored at indexes 2
                             // and 3: translate there, apply the rotation, then translate back. The
