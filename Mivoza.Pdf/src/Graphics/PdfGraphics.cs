@@ -1042,7 +1042,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// An SVG drawing is rendered into its form the first time it is used, before its
 			// resource is registered.
-			if (svgDrawing != null && svgDrawing.CleanConnection == false)
+			if (svgDrawing != null && svgDrawing.IsRendered == false)
 			{
 				svgDrawing.RenderSvgDrawing();
 			}

@@ -10,34 +10,34 @@ namespace Mivoza.Pdf.Graphics.Svg
 	public partial class PdfSvgDrawing
 	{
 		/// <summary>The parsed SVG document.</summary>
-		private XmlDocument parentPath;
+		private XmlDocument svgDocument;
 
 		/// <summary>Attribute and element names.</summary>
-		private XmlNameCache currentLine = new XmlNameCache();
+		private XmlNameCache names = new XmlNameCache();
 
 		/// <summary>The drawing has been rendered into the form.</summary>
-		private bool categoryEnabled;
+		private bool isRendered;
 
 		/// <summary>Nodes whose graphics state was saved and must be restored.</summary>
-		private Dictionary<XmlNode, bool> fontMap = new Dictionary<XmlNode, bool>();
+		private Dictionary<XmlNode, bool> savedStateNodes = new Dictionary<XmlNode, bool>();
 
 		/// <summary>Folder that relative image references are resolved against.</summary>
-		private string colorList;
+		private string imageFolder;
 
 		/// <summary>Fonts for text: regular, bold, italic, bold italic.</summary>
-		private PdfFont activePath = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
-		private PdfFont nextPath = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12);
-		private PdfFont reasonCount = new PdfStandardFont(PdfStandardFontFace.HelveticaItalic, 12);
-		private PdfFont versionCollection = new PdfStandardFont(PdfStandardFontFace.HelveticaBoldItalic, 12);
+		private PdfFont regularFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+		private PdfFont boldFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12);
+		private PdfFont italicFont = new PdfStandardFont(PdfStandardFontFace.HelveticaItalic, 12);
+		private PdfFont boldItalicFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBoldItalic, 12);
 
 		/// <summary>
 		/// Reads an SVG drawing from a stream; it is rendered into the form by RenderSvgDrawing.
 		/// </summary>
 		public PdfSvgDrawing(Stream stream) : base(1, 1)
 		{
-			parentPath = new XmlDocument();
-			parentPath.Load(stream);
-			colorList = string.Empty;
+			svgDocument = new XmlDocument();
+			svgDocument.Load(stream);
+			imageFolder = string.Empty;
 		}
 
 		/// <summary>
@@ -45,12 +45,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		public PdfSvgDrawing(string fileName) : base(1, 1)
 		{
-			parentPath = new XmlDocument();
+			svgDocument = new XmlDocument();
 			using (FileStream stream = File.OpenRead(fileName))
 			{
-				parentPath.Load(stream);
+				svgDocument.Load(stream);
 			}
-			colorList = Path.GetDirectoryName(Path.GetFullPath(fileName));
+			imageFolder = Path.GetDirectoryName(Path.GetFullPath(fileName));
 		}
 	}
 }

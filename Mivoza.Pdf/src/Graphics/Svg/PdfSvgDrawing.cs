@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.Graphics.Svg
     /// </summary>
 	public partial class PdfSvgDrawing : PdfFormXObject
 	{		
-		internal bool CleanConnection
+		internal bool IsRendered
 		{
 			get
 			{
-				return categoryEnabled;
+				return isRendered;
 			}
 		}
 
@@ -29,10 +29,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			// The flag is set before rendering starts, so the drawing's content is produced at
 			// most once per instance even if this is called again.
-			if ( !categoryEnabled )
+			if ( !isRendered )
 			{
-				categoryEnabled = true;
-				RemoveContext( parentPath.Root );
+				isRendered = true;
+				RenderRoot( svgDocument.Root );
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// Sizes the form from the root width/height and viewBox, then renders every child of the
 		/// root into it. A root whose resolved width or height is not positive draws nothing.
 		/// </summary>
-		private void RemoveContext( XmlNode rootCancel )
+		private void RenderRoot( XmlNode root )
 		{
 			double x = 0;
 			double y = 0;
@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 			bool is_height_percents = false;
 			// A missing or zero width falls back to the viewBox extent below; a percentage width
 			// is taken as a fraction of that extent.
-			double concurrency = SvgAttributeHelper.BatchBuildFile( rootCancel, currentLine.GetName("width"), 0, out is_width_percents );
-			double bitmapChild = SvgAttributeHelper.BatchBuildFile( rootCancel, currentLine.GetName("height"), 0, out is_height_percents );
+			double outerWidth = SvgAttributeHelper.BatchBuildFile( root, names.GetName("width"), 0, out is_width_percents );
+			double outerHeight = SvgAttributeHelper.BatchBuildFile( root, names.GetName("height"), 0, out is_height_percents );
 			string viewbox_string = "";
-			bool viewbox_exists = rootCancel.Attributes.TryGetValue( currentLine.GetName("viewBox"), out viewbox_string );
+			bool viewbox_exists = root.Attributes.TryGetValue( names.GetName("viewBox"), out viewbox_string );
 			if ( viewbox_string != null )
 			{
 				// The viewBox may separate its four numbers with spaces, commas or both; empty
@@ -69,47 +69,47 @@ namespace Mivoza.Pdf.Graphics.Svg
 					bool height_converted = double.TryParse( viewbox_values[3], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out height );
 				}
 			}
-			if ( concurrency <= 0 )
+			if ( outerWidth <= 0 )
 			{
 				// The extent is the viewBox width itself, so a viewBox of "10 0 110 50" gives an
 				// implied width of 110.
-				concurrency = width;
+				outerWidth = width;
 			}
 			else
 			{
 				if ( is_width_percents )
 				{
 					// Example: width="50%" with viewBox "0 0 200 100" gives 50 * 200 / 100 = 100.
-					concurrency =  concurrency * width / 100;
+					outerWidth =  outerWidth * width / 100;
 				}
 			}
-			if ( bitmapChild <= 0 )
+			if ( outerHeight <= 0 )
 			{
-				bitmapChild = height;
+				outerHeight = height;
 			}
 			else
 			{
 				if ( is_height_percents )
 				{
-					bitmapChild =  bitmapChild * height / 100;
+					outerHeight =  outerHeight * height / 100;
 				}
 			}
-			if ( concurrency > 0 && bitmapChild > 0 )
+			if ( outerWidth > 0 && outerHeight > 0 )
 			{
 				// The bounding box always starts at the origin; any viewBox offset is not carried
 				// into it.
-				PdfCosArray bbox = new PdfCosArray(new double[]{ 0, 0, concurrency, bitmapChild } );
+				PdfCosArray bbox = new PdfCosArray(new double[]{ 0, 0, outerWidth, outerHeight } );
 				base.contentStreamContainer[ PdfNames.BBox ] = bbox;
 				this.Graphics.ContentStream.InternalStream = new PdfBlockStream();
-				Mivoza.Pdf.NetStandard.GraphicsHelper.SetVisualCoordinateSpace( this.Graphics.ContentStream.InternalStream, 0, 0, concurrency, bitmapChild,0 );
+				Mivoza.Pdf.NetStandard.GraphicsHelper.SetVisualCoordinateSpace( this.Graphics.ContentStream.InternalStream, 0, 0, outerWidth, outerHeight,0 );
 				PdfGraphics graphics = this.Graphics;
-				PdfSize original_size = new PdfSize( concurrency, bitmapChild );
+				PdfSize original_size = new PdfSize( outerWidth, outerHeight );
 				// When a usable viewBox exists, content is drawn into a nested form sized to the
 				// viewBox extent and scaled uniformly to fit. Example: a 200x100 size with a
 				// 100x100 viewBox gives a scale of min(2, 1) = 1.
 				if ( width > 0 && height > 0 )
 				{
-					double scale = Math.Min( concurrency / width, bitmapChild / height );
+					double scale = Math.Min( outerWidth / width, outerHeight / height );
 					this.Graphics.ScaleTransform( scale, scale );
 					// The nested form's bounds act as the clip for content outside the viewBox
 					// extent.
@@ -121,9 +121,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 					// outer size.
 					original_size = new PdfSize( clipfo.Width, clipfo.Height );
 				}
-				for ( int lineWeight=0; lineWeight<rootCancel.ChildNodes.Count; lineWeight++ )
+				for ( int i=0; i<root.ChildNodes.Count; i++ )
 				{
-					DisposeAssembly( graphics, rootCancel.ChildNodes[lineWeight], original_size );
+					RenderNode( graphics, root.ChildNodes[i], original_size );
 				}
 			}
 		}
@@ -134,36 +134,36 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// teardown step. The setup and teardown must stay paired, because they save and restore
 		/// graphics state.
 		/// </summary>
-		private void DisposeAssembly( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
+		private void RenderNode( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
 
-			if ( userDataSet.Type == XmlNodeType.Text )
+			if ( node.Type == XmlNodeType.Text )
 			{
 				return;
 			}
 			// Definitions and clip paths are never drawn directly; clip paths are read only when
 			// an element references them.
-			if ( userDataSet.Name.Value == "defs" || userDataSet.Name.Value == "clipPath" )
+			if ( node.Name.Value == "defs" || node.Name.Value == "clipPath" )
 			{
 				return;
 			}
-			if ( userDataSet.Name.Value == "use" )
+			if ( node.Name.Value == "use" )
 			{
                 // A use element is replaced by the node it references. If the lookup returns null,
                 // the element is skipped entirely.
-                userDataSet = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ShowPlugin( userDataSet, currentLine.GetName("xlink:href"));
+                node = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ShowPlugin( node, names.GetName("xlink:href"));
 			}
-			if ( userDataSet != null )
+			if ( node != null )
 			{
-				DisconnectDrive( rootCancel, userDataSet );
+				BeginElement( graphics, node );
 				// The size returned here is the one the children see, so an inner svg gives its
 				// descendants its own width and height as their percentage base.
-				outputCount =  IncreaseConnection( rootCancel, userDataSet, outputCount );
-				for ( int docLocation=0; docLocation<userDataSet.ChildNodes.Count; docLocation++ )
+				referenceSize =  DrawElement( graphics, node, referenceSize );
+				for ( int i=0; i<node.ChildNodes.Count; i++ )
 				{
-					DisposeAssembly( rootCancel, userDataSet.ChildNodes[docLocation], outputCount );
+					RenderNode( graphics, node.ChildNodes[i], referenceSize );
 				}
-				SelectServer( rootCancel, userDataSet );
+				EndElement( graphics, node );
 			}
 		}
 
@@ -171,43 +171,43 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// Setup step before drawing. Most shapes save state only when they carry a transform or
 		/// clip path; g and svg always save state.
 		/// </summary>
-		private void DisconnectDrive( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginElement( PdfGraphics graphics, XmlNode node )
 		{
-			string name = userDataSet.Name.LocalName;
+			string name = node.Name.LocalName;
 			switch ( name )
 			{
 				case "line":
-					RegisterControl( rootCancel, userDataSet );
+					BeginLine( graphics, node );
 					break;
 				case "ellipse":
-					AttachDialog( rootCancel, userDataSet );
+					BeginEllipse( graphics, node );
 					break;
 				case "polyline":
-					PublishSymbol( rootCancel, userDataSet );
+					BeginPolyline( graphics, node );
 					break;
 				case "polygon":
-					PublishSymbol( rootCancel, userDataSet );
+					BeginPolyline( graphics, node );
 					break;
 				case "path":
-					PrintEditor( rootCancel, userDataSet );
+					BeginPath( graphics, node );
 					break;
 				case "image":
-					NavigateMenuItem( rootCancel, userDataSet );
+					BeginImage( graphics, node );
 					break;
 				case "text":
-					SortEmulator( rootCancel, userDataSet );
+					BeginText( graphics, node );
 					break;
 				case "circle":
-					CleanMenuItem(rootCancel, userDataSet );
+					BeginCircle(graphics, node );
 					break;
 				case "rect":
-					CopyConnection( rootCancel, userDataSet );
+					BeginRect( graphics, node );
 					break;
 				case "g":
-					UncheckBitmap( rootCancel, userDataSet );
+					BeginGroup( graphics, node );
 					break;
 				case "svg":
-					ReplaceActivity( rootCancel, userDataSet );
+					BeginSvg( graphics, node );
 					break;
 			}
 		}
@@ -216,86 +216,86 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// Drawing step. Only svg changes the size returned; every other element passes the
 		/// incoming size through unchanged.
 		/// </summary>
-		private PdfSize IncreaseConnection( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
+		private PdfSize DrawElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
-			string name = userDataSet.Name.LocalName;
+			string name = node.Name.LocalName;
 			switch ( name )
 			{
 				case "line":
-					ViewIcon( rootCancel, userDataSet );
+					DrawLineElement( graphics, node );
 					break;
 				case "ellipse":
-					OpenAssembly( rootCancel, userDataSet );
+					DrawEllipseElement( graphics, node );
 					break;
 				case "polyline":
-					QuoteDeployment( rootCancel, userDataSet, false );
+					DrawPolylineElement( graphics, node, false );
 					break;
 				case "polygon":
-					QuoteDeployment( rootCancel, userDataSet, true );
+					DrawPolylineElement( graphics, node, true );
 					break;
 				case "path":
-					UpdateOutline( rootCancel, userDataSet );
+					DrawPathElement( graphics, node );
 					break;
 				case "image":
-					UpdateReference( rootCancel, userDataSet );
+					DrawImageElement( graphics, node );
 					break;
 				case "text":
-					TogglePackage( rootCancel, userDataSet, outputCount );
+					DrawTextElement( graphics, node, referenceSize );
 					break;
 				case "circle":
-					SelectQueue( rootCancel, userDataSet );
+					DrawCircleElement( graphics, node );
 					break;
 				case "rect":
-					OpenVector( rootCancel, userDataSet, outputCount );
+					DrawRectElement( graphics, node, referenceSize );
 					break;
 				case "svg":
-					outputCount = FormatEditor( rootCancel, userDataSet );
+					referenceSize = DrawSvgElement( graphics, node );
 					break;
 			}
-			return outputCount;
+			return referenceSize;
 		}
 
 		/// <summary>
 		/// Teardown step; each case must undo exactly what the matching setup case in the first
 		/// dispatcher did.
 		/// </summary>
-		private void SelectServer( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndElement( PdfGraphics graphics, XmlNode node )
 		{
-			string name = userDataSet.Name.LocalName;
+			string name = node.Name.LocalName;
 			switch ( name )
 			{
 				case "line":
-					UnregisterActivity( rootCancel, userDataSet );
+					EndLine( graphics, node );
 					break;
 				case "ellipse":
-					OrderTemplate( rootCancel, userDataSet );
+					EndEllipse( graphics, node );
 					break;
 				case "polyline":
-					RegisterForm( rootCancel, userDataSet );
+					EndPolyline( graphics, node );
 					break;
 				case "polygon":
-					RegisterForm( rootCancel, userDataSet );
+					EndPolyline( graphics, node );
 					break;
 				case "path":
-					CloseAssembly( rootCancel, userDataSet );
+					EndPath( graphics, node );
 					break;
 				case "image":
-					HideOutline( rootCancel, userDataSet );
+					EndImage( graphics, node );
 					break;
 				case "text":
-					BatchBuildAssistant( rootCancel, userDataSet );
+					EndText( graphics, node );
 					break;
 				case "circle":
-					TogglePlugin( rootCancel, userDataSet );
+					EndCircle( graphics, node );
 					break;
 				case "rect":
-					DisconnectAspect( rootCancel, userDataSet );
+					EndRect( graphics, node );
 					break;
 				case "g":
-					FormatImage( rootCancel, userDataSet );
+					EndGroup( graphics, node );
 					break;
 				case "svg":
-					AddMemory( rootCancel, userDataSet );
+					EndSvg( graphics, node );
 					break;
 			}
 		}
@@ -305,37 +305,37 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// The transform is applied before the clip so that the clip is read in the group's own
 		/// coordinates.
 		/// </summary>
-		private void UncheckBitmap( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginGroup( PdfGraphics graphics, XmlNode node )
 		{
-			rootCancel.SaveGraphicsState();
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
+			graphics.SaveGraphicsState();
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( node, names.GetName("transform") );
 			if ( pdfMatrix != null )
 			{
-				rootCancel.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
+				graphics.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
-			XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+			XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
 			if ( clip_path != null )
 			{
-				FreeAssistant( rootCancel, userDataSet, clip_path );
+				ApplyClipPath( graphics, node, clip_path );
 			}
 		}
 
-		private void FormatImage( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndGroup( PdfGraphics graphics, XmlNode node )
 		{
-			rootCancel.RestoreGraphicsState();
+			graphics.RestoreGraphicsState();
 		}
 
 		/// <summary>
 		/// No transform is applied here for a nested svg; its placement and scaling are applied
 		/// when the element is drawn.
 		/// </summary>
-		private void ReplaceActivity( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginSvg( PdfGraphics graphics, XmlNode node )
 		{
-			rootCancel.SaveGraphicsState();
-            XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+			graphics.SaveGraphicsState();
+            XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
 			if ( clip_path != null )
 			{
-				FreeAssistant( rootCancel, userDataSet, clip_path );
+				ApplyClipPath( graphics, node, clip_path );
 			}
 		}
 
@@ -344,114 +344,114 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// following preserveAspectRatio. It returns the width and height as the size its children
 		/// use for percentages.
 		/// </summary>
-		private PdfSize FormatEditor( PdfGraphics rootCancel, XmlNode userDataSet )
+		private PdfSize DrawSvgElement( PdfGraphics graphics, XmlNode node )
 		{
-            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("width"), 0 );
-            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0 );
+            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("width"), 0 );
+            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 0 );
 			PdfPath pdfPath = new PdfPath();
-			pdfPath.AddRectangle( 0, 0, concurrency, bitmapChild );
-			rootCancel.SetClip( pdfPath );
+			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
+			graphics.SetClip( pdfPath );
 			string viewbox_string = "";
-            bool viewbox_exists = userDataSet.Attributes.TryGetValue(currentLine.GetName("viewBox"), out viewbox_string);
+            bool viewbox_exists = node.Attributes.TryGetValue(names.GetName("viewBox"), out viewbox_string);
 			if ( viewbox_string != null )
 			{
 				// This split does not drop empty entries, and indexes 0 to 3 are read without a
 				// length check, so the viewBox must contain exactly four numbers with single
 				// separators.
 				string[] strVectors = viewbox_string.Split( new char[]{' ', ','} );
-				double click = 0;
-                bool x_converted = double.TryParse( strVectors[0], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out click );
-				double y = 0; 
-                bool width_converted = double.TryParse( strVectors[1], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out y );
+				double minX = 0;
+                bool x_converted = double.TryParse( strVectors[0], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out minX );
+				double minY = 0; 
+                bool width_converted = double.TryParse( strVectors[1], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out minY );
 				double width = 0;
                 bool y_converted = double.TryParse( strVectors[2], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out width );
 				double height = 0;
 				bool height_converted = double.TryParse( strVectors[3], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out height );
-				if ( width - click > 0 && height - y > 0)
+				if ( width - minX > 0 && height - minY > 0)
 				{
-					double aspectRatio = width - click;
-					double x = height - y;
+					double contentWidth = width - minX;
+					double contentHeight = height - minY;
 					bool defaultPreserveAspectRatio = true;
 					string preserveAspectRatio = "";
-					bool preserveAspectRatio_exists = userDataSet.Attributes.TryGetValue(currentLine.GetName("preserveAspectRatio"), out preserveAspectRatio);
+					bool preserveAspectRatio_exists = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out preserveAspectRatio);
 					if ( preserveAspectRatio != null )
 					{
 						// The value has the form "[defer] align [meetOrSlice]". With two tokens, a
 						// leading "defer" means the second token is the alignment; otherwise the
 						// second token is meet or slice.
 						string[] start = preserveAspectRatio.Split(new char[]{' '} );
-						string aroundElse = "none";
-						string otherwise = "meet";
+						string align = "none";
+						string meetOrSlice = "meet";
 						if ( start.Length >= 3 )
 						{
-							aroundElse = start[1].Trim();
-							otherwise = start[2].Trim();
+							align = start[1].Trim();
+							meetOrSlice = start[2].Trim();
 						}
 						else if ( start.Length == 2 )
 						{
 							if ( start[0].Trim() == "defer" )
 							{
-								aroundElse = start[1].Trim();
+								align = start[1].Trim();
 							}
 							else
 							{
-								aroundElse = start[0].Trim();
-								otherwise = start[1].Trim();
+								align = start[0].Trim();
+								meetOrSlice = start[1].Trim();
 							}
 						}
 						else if ( start.Length == 1 )
 						{
-							aroundElse = start[0].Trim();
+							align = start[0].Trim();
 						}
-						if ( aroundElse != "none" && aroundElse != "" )
+						if ( align != "none" && align != "" )
 						{
 							defaultPreserveAspectRatio = false;
 							// Example: a 200x100 box with a 100x100 viewBox gives a box ratio of
 							// 2, a viewBox ratio of 1, and scale factors of 2 and 1.
-							double aroundThen = concurrency / bitmapChild;
-							double avOf = aspectRatio / x;
-							double foundBlock = concurrency / aspectRatio;
-							double endBlock = bitmapChild / x;
+							double boxRatio = boxWidth / boxHeight;
+							double viewBoxRatio = contentWidth / contentHeight;
+							double scaleX = boxWidth / contentWidth;
+							double scaleY = boxHeight / contentHeight;
 							// When the viewBox is wider than the box, meet fits the width and
 							// leaves spare height, so only the Y part of the alignment moves the
 							// content.
-							if ( avOf > aroundThen )
+							if ( viewBoxRatio > boxRatio )
 							{
-								if ( otherwise == "meet" )
+								if ( meetOrSlice == "meet" )
 								{
-									double endFunction = Math.Min( foundBlock, endBlock );
-									if ( aroundElse == "xMinYMin" || aroundElse == "xMidYMin" || aroundElse == "xMaxYMin" ) 
+									double scale = Math.Min( scaleX, scaleY );
+									if ( align == "xMinYMin" || align == "xMidYMin" || align == "xMaxYMin" ) 
                                     {} 
-                                    else if ( aroundElse == "xMinYMid" || aroundElse == "xMidYMid" || aroundElse == "xMaxYMid" )
+                                    else if ( align == "xMinYMid" || align == "xMidYMid" || align == "xMaxYMid" )
 									{
 										// The translation is applied before the scale, so the
 										// offset is in box units. Example: a box height of 100, a
 										// scale of 0.5 and a viewBox height of 100 give an offset
 										// of (100 - 50) / 2 = 25.
-										rootCancel.TranslateTransform( 0, ( bitmapChild - endFunction * x ) / 2 );
+										graphics.TranslateTransform( 0, ( boxHeight - scale * contentHeight ) / 2 );
 									}
-									else if ( aroundElse == "xMinYMax" || aroundElse == "xMidYMax" || aroundElse == "xMaxYMax" )
+									else if ( align == "xMinYMax" || align == "xMidYMax" || align == "xMaxYMax" )
 									{
-										rootCancel.TranslateTransform( 0, bitmapChild - endFunction * x );
+										graphics.TranslateTransform( 0, boxHeight - scale * contentHeight );
 									}
-									rootCancel.ScaleTransform( endFunction, endFunction );
+									graphics.ScaleTransform( scale, scale );
 								}
 								else
 								{
 									// Slice uses the larger factor, so the content overflows
 									// horizontally; only the X part of the alignment shifts it.
-									double beforeElse = Math.Max( foundBlock, endBlock );
-									if ( aroundElse == "xMinYMin" || aroundElse == "xMinYMid" || aroundElse == "xMinYMax" ) 
+									double scale = Math.Max( scaleX, scaleY );
+									if ( align == "xMinYMin" || align == "xMinYMid" || align == "xMinYMax" ) 
                                     {} 
-                                    else if ( aroundElse == "xMidYMin" || aroundElse == "xMidYMid" || aroundElse == "xMidYMax" )
+                                    else if ( align == "xMidYMin" || align == "xMidYMid" || align == "xMidYMax" )
 									{
-										rootCancel.TranslateTransform( ( concurrency - beforeElse * aspectRatio ) / 2, 0 );
+										graphics.TranslateTransform( ( boxWidth - scale * contentWidth ) / 2, 0 );
 									} 
-                                    else if ( aroundElse == "xMaxYMin" || aroundElse == "xMaxYMid" || aroundElse == "xMaxYMax" )
+                                    else if ( align == "xMaxYMin" || align == "xMaxYMid" || align == "xMaxYMax" )
 									{
-										rootCancel.TranslateTransform( concurrency - beforeElse * aspectRatio, 0 );
+										graphics.TranslateTransform( boxWidth - scale * contentWidth, 0 );
 									}
-									rootCancel.ScaleTransform( beforeElse, beforeElse);
+									graphics.ScaleTransform( scale, scale);
 								}
 							}
 							else
@@ -459,33 +459,33 @@ namespace Mivoza.Pdf.Graphics.Svg
 								// When the viewBox is taller than or equal to the box, meet fits
 								// the height and aligns along X, while slice fits the width and
 								// aligns along Y.
-								if ( otherwise == "meet" )
+								if ( meetOrSlice == "meet" )
 								{
-									double Start = Math.Min( foundBlock, endBlock );
-									if ( aroundElse == "xMidYMin" || aroundElse == "xMidYMid" || aroundElse == "xMidYMax" )
+									double scale = Math.Min( scaleX, scaleY );
+									if ( align == "xMidYMin" || align == "xMidYMid" || align == "xMidYMax" )
 									{
-										rootCancel.TranslateTransform( ( concurrency - Start * aspectRatio ) / 2, 0 );
+										graphics.TranslateTransform( ( boxWidth - scale * contentWidth ) / 2, 0 );
 									} 
-                                    else if ( aroundElse == "xMaxYMin" || aroundElse == "xMaxYMid" || aroundElse == "xMaxYMax" )
+                                    else if ( align == "xMaxYMin" || align == "xMaxYMid" || align == "xMaxYMax" )
 									{
-										rootCancel.TranslateTransform( concurrency - Start * aspectRatio, 0 );
+										graphics.TranslateTransform( boxWidth - scale * contentWidth, 0 );
 									}
-									rootCancel.ScaleTransform( Start, Start );
+									graphics.ScaleTransform( scale, scale );
 								}
 								else
 								{
-									double oAround = Math.Max( foundBlock, endBlock );
-									if ( aroundElse == "xMinYMin" || aroundElse == "xMidYMin" || aroundElse == "xMaxYMin" ) 
+									double scale = Math.Max( scaleX, scaleY );
+									if ( align == "xMinYMin" || align == "xMidYMin" || align == "xMaxYMin" ) 
                                     {}
-									else if ( aroundElse == "xMinYMid" || aroundElse == "xMidYMid" || aroundElse == "xMaxYMid" )
+									else if ( align == "xMinYMid" || align == "xMidYMid" || align == "xMaxYMid" )
 									{
-										rootCancel.TranslateTransform( 0, ( bitmapChild - oAround * x ) / 2 );
+										graphics.TranslateTransform( 0, ( boxHeight - scale * contentHeight ) / 2 );
 									} 
-                                    else if ( aroundElse == "xMinYMax" || aroundElse == "xMidYMax" || aroundElse == "xMaxYMax" )
+                                    else if ( align == "xMinYMax" || align == "xMidYMax" || align == "xMaxYMax" )
 									{
-										rootCancel.TranslateTransform( 0, bitmapChild - oAround * x );
+										graphics.TranslateTransform( 0, boxHeight - scale * contentHeight );
 									}
-									rootCancel.ScaleTransform( oAround, oAround );
+									graphics.ScaleTransform( scale, scale );
 								}
 							}
 						}
@@ -494,21 +494,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 					// each axis to fill the box.
 					if ( defaultPreserveAspectRatio )
 					{
-						rootCancel.ScaleTransform( concurrency / ( width - click ), bitmapChild / ( height - y ) );
+						graphics.ScaleTransform( boxWidth / ( width - minX ), boxHeight / ( height - minY ) );
 					}
 				}
 			}
-			return new PdfSize( concurrency, bitmapChild );
+			return new PdfSize( boxWidth, boxHeight );
 		}
 
-		private void AddMemory( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndSvg( PdfGraphics graphics, XmlNode node )
 		{
-			rootCancel.RestoreGraphicsState();
+			graphics.RestoreGraphicsState();
 		}
 
-		private void CopyConnection( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginRect( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
 		/// <summary>
@@ -516,167 +516,167 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// and height against the reference height. Example: width="25%" with a reference width of
 		/// 400 gives 100.
 		/// </summary>
-		private void OpenVector( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
+		private void DrawRectElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
 			bool x_percents = false;
-            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents);
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), 0, out x_percents);
 			if ( x_percents )
 			{
-				click = click * outputCount.Width / 100;
+				x = x * referenceSize.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
-				y = y * outputCount.Height / 100;
+				y = y * referenceSize.Height / 100;
 			}
 			bool width_percents = false;
-            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile ( userDataSet, currentLine.GetName("width"), 0, out width_percents );
+            double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile ( node, names.GetName("width"), 0, out width_percents );
 			if ( width_percents )
 			{
-				concurrency = concurrency * outputCount.Width / 100;
+				width = width * referenceSize.Width / 100;
 			}
 			bool height_percents = false;
-            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 0, out height_percents );
+            double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 0, out height_percents );
 			if ( height_percents )
 			{
-				bitmapChild = bitmapChild * outputCount.Height / 100;
+				height = height * referenceSize.Height / 100;
 			}
-            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
-			PdfPen activePath = null;
-			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( click, y, concurrency, bitmapChild ), out activePath, out nextPath );
+            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("rx"), 0 );
+            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("ry"), 0 );
+			PdfPen pen = null;
+			PdfBrush brush = null;
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x, y, width, height ), out pen, out brush );
 			// A rectangle with a zero or negative width or height draws nothing, but the pen and
 			// brush are still resolved first.
-			if ( concurrency > 0 && bitmapChild > 0 )
+			if ( width > 0 && height > 0 )
 			{
-				if ( startBlock > 0 || endBlock > 0 )
+				if ( rx > 0 || ry > 0 )
 				{
 					// A missing radius copies the other one, and each radius is capped at half the
 					// matching side. The drawing call takes diameters, hence the factor of two.
-					if ( startBlock <= 0 )
+					if ( rx <= 0 )
 					{
-						startBlock = endBlock;
+						rx = ry;
 					}
-					if ( endBlock <= 0 )
+					if ( ry <= 0 )
 					{
-						endBlock = startBlock;
+						ry = rx;
 					}
-					if ( startBlock > concurrency / 2 )
+					if ( rx > width / 2 )
 					{
-						startBlock = concurrency / 2;
+						rx = width / 2;
 					}
-					if ( endBlock > bitmapChild / 2 )
+					if ( ry > height / 2 )
 					{
-						endBlock = bitmapChild / 2;
+						ry = height / 2;
 					}
-					rootCancel.DrawRoundRectangle( activePath, nextPath, click, y, concurrency, bitmapChild, startBlock * 2, endBlock * 2 );
+					graphics.DrawRoundRectangle( pen, brush, x, y, width, height, rx * 2, ry * 2 );
 				} 
 				else
 				{
-					rootCancel.DrawRectangle( activePath, nextPath, click, y, concurrency, bitmapChild );
+					graphics.DrawRectangle( pen, brush, x, y, width, height );
 				}
 			}
 		}
 
-		private void DisconnectAspect( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndRect( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void CleanMenuItem( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginCircle( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void SelectQueue( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void DrawCircleElement( PdfGraphics graphics, XmlNode node )
 		{
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
-            double r = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("r"), 0 );
-			PdfPen activePath = null;
-			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out activePath, out nextPath );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cy"), 0 );
+            double r = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("r"), 0 );
+			PdfPen pen = null;
+			PdfBrush brush = null;
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out pen, out brush );
 			if ( r > 0 )
 			{
 				// The bounding square is passed as its top-left corner and diameter. Example:
 				// cx=50, cy=50, r=10 gives the rectangle (40, 40, 20, 20).
-				rootCancel.DrawEllipse( activePath, nextPath, x - r, y - r, 2 * r, 2 * r );
+				graphics.DrawEllipse( pen, brush, x - r, y - r, 2 * r, 2 * r );
 			}
 		}
 
-		private void TogglePlugin( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndCircle( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void AttachDialog( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginEllipse( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void OpenAssembly( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void DrawEllipseElement( PdfGraphics graphics, XmlNode node )
 		{
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("cy"), 0 );
-            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("rx"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("ry"), 0 );
-			PdfPen foundProductPath = null;
-			PdfBrush endProductPath = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( x - startBlock, y - endBlock, 2 * startBlock, 2 * endBlock ), out foundProductPath, out endProductPath );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cy"), 0 );
+            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("rx"), 0 );
+            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("ry"), 0 );
+			PdfPen pen = null;
+			PdfBrush brush = null;
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - rx, y - ry, 2 * rx, 2 * ry ), out pen, out brush );
 			// Only rx is checked, so an ellipse whose ry is zero is still drawn.
-			if ( startBlock > 0 )
+			if ( rx > 0 )
 			{
-				rootCancel.DrawEllipse( foundProductPath, endProductPath, x - startBlock, y - endBlock, 2 * startBlock, 2 * endBlock );
+				graphics.DrawEllipse( pen, brush, x - rx, y - ry, 2 * rx, 2 * ry );
 			}
 		}
 
-		private void OrderTemplate( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndEllipse( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void RegisterControl( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginLine( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void ViewIcon( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void DrawLineElement( PdfGraphics graphics, XmlNode node )
 		{
-            double startBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x1"), 0 );
-            double endBlock = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y1"), 0 );
-            double foundProduct = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x2"), 0 );
-            double endProduct = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y2"), 0 );
+            double x1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x1"), 0 );
+            double y1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y1"), 0 );
+            double x2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x2"), 0 );
+            double y2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y2"), 0 );
 			// The line's bounding box is normalised to minimum and maximum values so that paint
 			// sizing never sees a negative width or height.
-			double foundBlock = Math.Min( startBlock, foundProduct );
-			double endBlock2 = Math.Max( startBlock, foundProduct );
-			double foundProduct2 = Math.Min( endBlock, endProduct );
-			double endProduct2 = Math.Max( endBlock, endProduct );
-			PdfPen activePath = null;
-			PdfBrush nextPath = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle( foundBlock, foundProduct2, endBlock2 - foundBlock, endProduct2 - foundProduct2 ), out activePath, out nextPath );
-			rootCancel.DrawLine( activePath, startBlock, endBlock, foundProduct, endProduct );
+			double minX = Math.Min( x1, x2 );
+			double maxX = Math.Max( x1, x2 );
+			double minY = Math.Min( y1, y2 );
+			double maxY = Math.Max( y1, y2 );
+			PdfPen pen = null;
+			PdfBrush brush = null;
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( minX, minY, maxX - minX, maxY - minY ), out pen, out brush );
+			graphics.DrawLine( pen, x1, y1, x2, y2 );
 		}
 
-		private void UnregisterActivity( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndLine( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void PublishSymbol( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginPolyline( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void QuoteDeployment( PdfGraphics rootCancel, XmlNode userDataSet, bool outputCount )
+		private void DrawPolylineElement( PdfGraphics graphics, XmlNode node, bool closed )
 		{
 			PdfPath pdfPath = new PdfPath();
 			string text = "";
-            if (userDataSet.Attributes.ContainsKey(currentLine.GetName("points")))
+            if (node.Attributes.ContainsKey(names.GetName("points")))
 			{
-                text = userDataSet.Attributes[currentLine.GetName("points")];
+                text = node.Attributes[names.GetName("points")];
 			}
 			// Each point is "x,y"; points are separated by whitespace. A point with no comma gets
 			// y = 0, and an unparseable number becomes 0.
@@ -703,29 +703,29 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 			}
 			// Only polygons are closed; polylines are left open.
-			if ( outputCount )
+			if ( closed )
 			{
 				pdfPath.CloseSubpath();
 			}
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath.Bounds, out line_pen, out fill_brush );
-			rootCancel.DrawPath( line_pen, fill_brush, pdfPath );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), pdfPath.Bounds, out line_pen, out fill_brush );
+			graphics.DrawPath( line_pen, fill_brush, pdfPath );
 		}
 
-		private void RegisterForm( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndPolyline( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void PrintEditor( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginPath( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void UpdateOutline( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void DrawPathElement( PdfGraphics graphics, XmlNode node )
 		{
-            string strOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("stroke-opacity"));
+            string strOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("stroke-opacity"));
 			double opacity = 1;
 			// The opacity is only parsed when the attribute is present; a percentage value is
 			// divided by 100, so "50%" gives 0.5.
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					opacity /= 100;
 				}
 			}
-            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("fill-opacity"));
+            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("fill-opacity"));
 			double opacity2 = 1;
 			if ( text2.Length > 0 )
 			{
@@ -759,9 +759,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 				extendedGraphicsState.FillAlpha = opacity2;
 			}
 			string text3 = "";
-            if (userDataSet.Attributes.ContainsKey(currentLine.GetName("d")))
+            if (node.Attributes.ContainsKey(names.GetName("d")))
 			{
-                text3 = userDataSet.Attributes[currentLine.GetName("d")];
+                text3 = node.Attributes[names.GetName("d")];
 			}
 			// A path with no path data draws nothing, and its opacity state is then never applied.
 			if ( text3.Length == 0 )
@@ -769,19 +769,19 @@ namespace Mivoza.Pdf.Graphics.Svg
 				return;
 			}
 			PdfPath pdfPath2 = new PdfPath();
-			HideXmlFile( pdfPath2, text3 );
+			AddPathData( pdfPath2, text3 );
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
 			if ( extendedGraphicsState != null )
 			{
-				rootCancel.SaveGraphicsState();
-				rootCancel.SetExtendedGraphicState( extendedGraphicsState );
+				graphics.SaveGraphicsState();
+				graphics.SetExtendedGraphicState( extendedGraphicsState );
 			}
-			rootCancel.DrawPath( line_pen, fill_brush, pdfPath2 );
+			graphics.DrawPath( line_pen, fill_brush, pdfPath2 );
 			if ( extendedGraphicsState != null )
 			{
-				rootCancel.RestoreGraphicsState();
+				graphics.RestoreGraphicsState();
 			}
 		}
 
@@ -790,7 +790,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// divisor for the fraction part; each command letter flushes the pending number and emits
 		/// the previous command with the values gathered so far.
 		/// </summary>
-		private void HideXmlFile( PdfPath rootCancel, string userDataSet )
+		private void AddPathData( PdfPath path, string pathData )
 		{
 			char c = '\0';
 			// The value buffer starts large and doubles when full, so long argument lists are
@@ -804,9 +804,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 			int sign = 1;
 			double fractionDivisor = 1;
 			bool is_fraction = false;
-			for ( int i=0; i<userDataSet.Length; i++ ) 
+			for ( int i=0; i<pathData.Length; i++ ) 
 			{
-				if ( userDataSet[i] == 'M' || userDataSet[i] == 'm' || userDataSet[i] == 'L' || userDataSet[i] == 'l' || userDataSet[i] == 'H' || userDataSet[i] == 'h' || userDataSet[i] == 'V' || userDataSet[i] == 'v' || userDataSet[i] == 'C' || userDataSet[i] == 'c' || userDataSet[i] == 'S' || userDataSet[i] == 's' || userDataSet[i] == 'Q' || userDataSet[i] == 'q' || userDataSet[i] == 'T' || userDataSet[i] == 't' || userDataSet[i] == 'A' || userDataSet[i] == 'a' )
+				if ( pathData[i] == 'M' || pathData[i] == 'm' || pathData[i] == 'L' || pathData[i] == 'l' || pathData[i] == 'H' || pathData[i] == 'h' || pathData[i] == 'V' || pathData[i] == 'v' || pathData[i] == 'C' || pathData[i] == 'c' || pathData[i] == 'S' || pathData[i] == 's' || pathData[i] == 'Q' || pathData[i] == 'q' || pathData[i] == 'T' || pathData[i] == 't' || pathData[i] == 'A' || pathData[i] == 'a' )
 				{
 					if ( is_number )
 					{
@@ -827,11 +827,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                     is_exponent = false;
 					// The first command letter runs this with the character zero and no values,
 					// which matches no case and does nothing.
-					HideProcess( rootCancel, c, values, numberLastIndex );
-					c = userDataSet[i];
+					AddPathCommand( path, c, values, numberLastIndex );
+					c = pathData[i];
 					numberLastIndex = 0;
 				}
-				if ( userDataSet[i] == 'Z' || userDataSet[i] == 'z' )
+				if ( pathData[i] == 'Z' || pathData[i] == 'z' )
 				{
 					if ( is_number )
 					{
@@ -850,14 +850,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 					}
 					is_number = false;
                     is_exponent = false;
-					HideProcess( rootCancel, c, values, numberLastIndex );
+					AddPathCommand( path, c, values, numberLastIndex );
 					numberLastIndex = 0;
 					// After a close command, a value with no letter in front is ignored by the
 					// dispatcher, because the current command is cleared.
 					c = '\0';
-					rootCancel.CloseSubpath();
+					path.CloseSubpath();
 				}
-				if ( userDataSet[i] == ' ' || userDataSet[i] == ',' || userDataSet[i] == '\t' || userDataSet[i] == '\n' || userDataSet[i] == '\r')
+				if ( pathData[i] == ' ' || pathData[i] == ',' || pathData[i] == '\t' || pathData[i] == '\n' || pathData[i] == '\r')
 				{
 					if ( is_number )
 					{
@@ -877,16 +877,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 					is_number = false;
                     is_exponent = false;
 				}
-				if ( userDataSet[i] >= '0' && userDataSet[i] <= '9' )
+				if ( pathData[i] >= '0' && pathData[i] <= '9' )
 				{
 					is_number = true;
-					number = number * 10 + ( userDataSet[i] - '0' );
+					number = number * 10 + ( pathData[i] - '0' );
 					if ( is_fraction )
 					{
 						fractionDivisor *= 10;
 					}
 				}
-				if ( userDataSet[i] == '-' )
+				if ( pathData[i] == '-' )
 				{
 					// A minus sign inside a number ends it, so "10-5" yields 10 and -5. Inside an
 					// exponent, the minus applies to the exponent digits.
@@ -903,7 +903,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					is_number = false;
 					sign = -1;
 				}
-				if ( userDataSet[i] == 'e' )
+				if ( pathData[i] == 'e' )
 				{
 					if ( is_number )
 					{
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					is_number = false;
                     is_exponent = true;
 				}
-				if ( userDataSet[i] == '.' )
+				if ( pathData[i] == '.' )
 				{
 					// A second decimal point starts a new number, so ".5.5" yields 0.5 and 0.5.
 					if ( is_number && !is_exponent && is_fraction )
@@ -953,7 +953,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// with no numbers is dropped.
 			if ( numberLastIndex > 0 )
 			{
-				HideProcess( rootCancel, c, values, numberLastIndex );
+				AddPathCommand( path, c, values, numberLastIndex );
 			}
 		}
 
@@ -974,147 +974,147 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// Applies one path command to its flat argument list. Uppercase letters are absolute,
 		/// lowercase are relative, and extra pairs after a move are drawn as line segments.
 		/// </summary>
-		private void HideProcess( PdfPath rootCancel, char userDataSet, double[] outputCount, int variableSet )
+		private void AddPathCommand( PdfPath path, char command, double[] values, int count )
 		{
-			switch ( userDataSet )
+			switch ( command )
 			{
 				case 'M':
                 {
 					// The step equals the argument count, so this loop runs at most once, and only
 					// for the first pair.
-					for ( int il = 0; il<variableSet-1; il += variableSet )
+					for ( int il = 0; il<count-1; il += count )
 					{
-						rootCancel.StartSubpath( outputCount[il], outputCount[il + 1] );
+						path.StartSubpath( values[il], values[il + 1] );
 					}
-					for ( int i2 = 2; i2<variableSet-1; i2 += 2 )
+					for ( int i2 = 2; i2<count-1; i2 += 2 )
 					{
-						rootCancel.AddLineTo( outputCount[i2], outputCount[i2 + 1] );
+						path.AddLineTo( values[i2], values[i2 + 1] );
 					}
 					break;
 				}
 				case 'm':
 				{
-					for ( int l = 0; l<variableSet-1; l += variableSet )
+					for ( int l = 0; l<count-1; l += count )
 					{
-						rootCancel.StartSubpathRelative( outputCount[l], outputCount[l + 1] );
+						path.StartSubpathRelative( values[l], values[l + 1] );
 					}
-					for ( int i = 2; i<variableSet-1; i += 2 )
+					for ( int i = 2; i<count-1; i += 2 )
 					{
-						rootCancel.AddLineToRelative( outputCount[i], outputCount[i + 1] );
+						path.AddLineToRelative( values[i], values[i + 1] );
 					}
 					break;
 				}
 				case 'L':
 				{
-					for ( int m = 0; m<variableSet-1; m+= 2 )
+					for ( int m = 0; m<count-1; m+= 2 )
 					{
-						rootCancel.AddLineTo(  outputCount[m], outputCount[m + 1] );
+						path.AddLineTo(  values[m], values[m + 1] );
 					}
 					break;
 				}
 				case 'l':
 				{
-					for ( int m = 0; m<variableSet-1; m+=2 )
+					for ( int m = 0; m<count-1; m+=2 )
 					{
-						rootCancel.AddLineToRelative(  outputCount[m], outputCount[m + 1] );
+						path.AddLineToRelative(  values[m], values[m + 1] );
 					}
 					break;
 				}
 				case 'H':
 				{
-					for ( int o = 0; o<variableSet; o++ )
+					for ( int o = 0; o<count; o++ )
 					{
 						// A horizontal line keeps the current Y value, and a vertical line keeps
 						// the current X value.
-						rootCancel.AddLineTo(  outputCount[o], rootCancel.CurrentPoint.Y );
+						path.AddLineTo(  values[o], path.CurrentPoint.Y );
 					}
 					break;
 				}
 				case 'h':
 				{
-					for ( int o = 0; o<variableSet; o++ )
+					for ( int o = 0; o<count; o++ )
 					{
-						rootCancel.AddLineToRelative(  outputCount[o], 0 );
+						path.AddLineToRelative(  values[o], 0 );
 					}
 					break;
 				}
 				case 'V':
 				{
-					for ( int o = 0; o<variableSet; o++ )
+					for ( int o = 0; o<count; o++ )
 					{
-						rootCancel.AddLineTo( rootCancel.CurrentPoint.X, outputCount[o] );
+						path.AddLineTo( path.CurrentPoint.X, values[o] );
 					}
 					break;
 				}
 				case 'v':
 				{
-					for ( int o = 0; o<variableSet; o++ )
+					for ( int o = 0; o<count; o++ )
 					{
-						rootCancel.AddLineToRelative(  0, outputCount[o] );
+						path.AddLineToRelative(  0, values[o] );
 					}
 					break;
 				}
 				case 'C':
 				{
-					for ( int o = 0; o<variableSet-5; o+= 6 )
+					for ( int o = 0; o<count-5; o+= 6 )
 					{
-						rootCancel.AddBezierTo(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3], outputCount[o + 4], outputCount[o + 5] );
+						path.AddBezierTo(  values[o], values[o + 1], values[o + 2], values[o + 3], values[o + 4], values[o + 5] );
 					}
 					break;
 				}
 				case 'c':
 				{
-					for ( int o = 0; o<variableSet-5; o += 6 )
+					for ( int o = 0; o<count-5; o += 6 )
 					{
-						rootCancel.AddBezierToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3], outputCount[o + 4], outputCount[o + 5] );
+						path.AddBezierToRelative(  values[o], values[o + 1], values[o + 2], values[o + 3], values[o + 4], values[o + 5] );
 					}
 					break;
 				}
 				case 'S':
 				{
-					for ( int o = 0; o<variableSet-3; o += 4 )
+					for ( int o = 0; o<count-3; o += 4 )
 					{
-						rootCancel.AddSmoothBezierTo(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3]);
+						path.AddSmoothBezierTo(  values[o], values[o + 1], values[o + 2], values[o + 3]);
 					}
 					break;
 				}
 				case 's':
 				{
-					for ( int o = 0; o<variableSet-3; o += 4 )
+					for ( int o = 0; o<count-3; o += 4 )
 					{
-						rootCancel.AddSmoothBezierToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						path.AddSmoothBezierToRelative(  values[o], values[o + 1], values[o + 2], values[o + 3] );
 					}
 					break;
 				}
 				case 'Q':
 				{
-					for ( int o = 0; o<variableSet-3; o+= 4 )
+					for ( int o = 0; o<count-3; o+= 4 )
 					{
-						rootCancel.AddQuadraticTo(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						path.AddQuadraticTo(  values[o], values[o + 1], values[o + 2], values[o + 3] );
 					}
 					break;
 				}
 				case 'q':
 				{
-					for ( int o = 0; o<variableSet-3; o+= 4 )
+					for ( int o = 0; o<count-3; o+= 4 )
 					{
-						rootCancel.AddQuadraticToRelative(  outputCount[o], outputCount[o + 1], outputCount[o + 2], outputCount[o + 3] );
+						path.AddQuadraticToRelative(  values[o], values[o + 1], values[o + 2], values[o + 3] );
 					}
 					break;
 				}
 				case 'T':
 				{
-					for ( int o = 0; o<variableSet-1; o+= 2 )
+					for ( int o = 0; o<count-1; o+= 2 )
 					{
-						rootCancel.AddSmoothQuadraticTo(  outputCount[o], outputCount[o + 1] );
+						path.AddSmoothQuadraticTo(  values[o], values[o + 1] );
 					}
 					break;
 				}
 				case 't':
 				{
-					for ( int o = 0; o<variableSet-1; o+= 2 )
+					for ( int o = 0; o<count-1; o+= 2 )
 					{
-						rootCancel.AddSmoothQuadraticToRelative(  outputCount[ o], outputCount[o + 1] );
+						path.AddSmoothQuadraticToRelative(  values[ o], values[o + 1] );
 					}
 					break;
 				}
@@ -1126,32 +1126,32 @@ namespace Mivoza.Pdf.Graphics.Svg
 					PdfPoint toArray = null;
 					// Each arc uses seven values: rx, ry, rotation, large-arc flag, sweep flag, x
 					// and y. Leftover values are ignored.
-					int numLast = variableSet / 7;
+					int numLast = count / 7;
                     for (int num = 0; num<numLast; num++)
                     {
-                        double rx = outputCount[7 * num];
-                        double ry = outputCount[7 * num + 1];
-                        double rotation = outputCount[7 * num + 2];
-                        bool large_arc_flag = outputCount[7 * num + 3]!=0;
-                        bool sweep_flag = outputCount[7 * num + 4]!=0;
-                        double x = outputCount[7 * num + 5];
-                        double y = outputCount[7 * num + 6];
+                        double rx = values[7 * num];
+                        double ry = values[7 * num + 1];
+                        double rotation = values[7 * num + 2];
+                        bool large_arc_flag = values[7 * num + 3]!=0;
+                        bool sweep_flag = values[7 * num + 4]!=0;
+                        double x = values[7 * num + 5];
+                        double y = values[7 * num + 6];
                         // An arc with a zero radius becomes a straight line to its endpoint.
                         if ( rx==0 || ry==0 ) 
                         {
-                            rootCancel.AddLineTo( x, y );
+                            path.AddLineTo( x, y );
                         }
                         else
                         {
                             toArray = new PdfPoint( x, y );
                             // The relative form is made absolute here because the arc helper takes
                             // absolute endpoints.
-                            if ( userDataSet=='a' )// for 'a' we will add current point to convert this relative value to absoulte
+                            if ( command=='a' )// for 'a' we will add current point to convert this relative value to absoulte
                             {
-                                toArray.X = rootCancel.CurrentPoint.X + toArray.X;
-                                toArray.Y = rootCancel.CurrentPoint.Y + toArray.Y;
+                                toArray.X = path.CurrentPoint.X + toArray.X;
+                                toArray.Y = path.CurrentPoint.Y + toArray.Y;
                             }
-                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(rootCancel.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
+                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(path.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
                             x = points_array[2]-points_array[0];
                             y = points_array[3]-points_array[1];
                             double cx = points_array[0]*2;
@@ -1175,8 +1175,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                             // control points of a cubic curve.
                             for ( int i=0; i<bezier_points_array.Length; i+=8 )
                             {
-                                rootCancel.AddLineTo( bezier_points_array[i], bezier_points_array[i+1] );
-                                rootCancel.AddBezierTo( bezier_points_array[i+2], bezier_points_array[i+3], bezier_points_array[i+4], bezier_points_array[i+5], bezier_points_array[i+6], bezier_points_array[i+7] );
+                                path.AddLineTo( bezier_points_array[i], bezier_points_array[i+1] );
+                                path.AddBezierTo( bezier_points_array[i+2], bezier_points_array[i+3], bezier_points_array[i+4], bezier_points_array[i+5], bezier_points_array[i+6], bezier_points_array[i+7] );
                             }
                         }
                     }
@@ -1185,35 +1185,35 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 		}
 
-		private void CloseAssembly( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndPath( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void NavigateMenuItem( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginImage( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void UpdateReference( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void DrawImageElement( PdfGraphics graphics, XmlNode node )
 		{
             // The width and height default to 1 when missing. They form the clip box and, without
             // preserveAspectRatio, the size the image is stretched to.
-            double concurrency = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("width"), 1 );
-            double bitmapChild = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("height"), 1 );
-			double num = concurrency;
-			double num2 = bitmapChild;
-			rootCancel.SaveGraphicsState();
+            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("width"), 1 );
+            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 1 );
+			double num = boxWidth;
+			double num2 = boxHeight;
+			graphics.SaveGraphicsState();
 			PdfPath pdfPath = new PdfPath();
-			pdfPath.AddRectangle( 0, 0, concurrency, bitmapChild );
-			rootCancel.SetClip( pdfPath );
-            PdfImage pdfImage = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildTextFile(userDataSet, currentLine.GetName("xlink:href"), colorList);
+			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
+			graphics.SetClip( pdfPath );
+            PdfImage pdfImage = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildTextFile(node, names.GetName("xlink:href"), imageFolder);
 			if ( pdfImage != null )
 			{
 				double width = pdfImage.Width;
 				double height = pdfImage.Height;
 				string text = null;
-				bool flag = userDataSet.Attributes.TryGetValue(currentLine.GetName("preserveAspectRatio"), out text);
+				bool flag = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out text);
 				if ( text != null )
 				{
 					string[] array = text.Split(new char[] { ' ' });
@@ -1245,142 +1245,142 @@ namespace Mivoza.Pdf.Graphics.Svg
 					if ( text2 != "none" && text2 != "" )
 					{
 						double num3 = width / height;
-						double num4 = concurrency / bitmapChild;
+						double num4 = boxWidth / boxHeight;
 						if ( text3 == "meet" )
 						{
 							 if ( num4 > num3 )
 							 {
-								  num2 = bitmapChild;
+								  num2 = boxHeight;
 								  num = num2 * num3;
 								  if ( text2 == "xMinYMin" || text2 == "xMinYMid" || text2 == "xMinYMax" )
 								  {
 								  } 
                                   else if ( text2 == "xMidYMin" || text2 == "xMidYMid" || text2 == "xMidYMax" ) 
                                   {
-                                      rootCancel.TranslateTransform( ( concurrency - num ) / 2, 0 );
+                                      graphics.TranslateTransform( ( boxWidth - num ) / 2, 0 );
                                   }
                                   else if ( text2 == "xMaxYMin" || text2 == "xMaxYMid" || text2 == "xMaxYMax" )
                                   {
-                                      rootCancel.TranslateTransform( concurrency - num, 0 );
+                                      graphics.TranslateTransform( boxWidth - num, 0 );
                                   }
 							 }
 							 else
 							 {
-								  num = concurrency;
+								  num = boxWidth;
 								  num2 = num / num3;
 								  if ( text2 == "xMinYMin" || text2 == "xMidYMin" || text2 == "xMaxYMin" ) 
                                   {} 
                                   else if ( text2 == "xMinYMid" || text2 == "xMidYMid" || text2 == "xMaxYMid" )
 								  {
-								      rootCancel.TranslateTransform( 0, ( bitmapChild - num2 ) / 2 );
+								      graphics.TranslateTransform( 0, ( boxHeight - num2 ) / 2 );
 								  } 
                                   else if ( text2 == "xMinYMax" || text2 == "xMidYMax" || text2 == "xMaxYMax" )
 								  {
-								      rootCancel.TranslateTransform( 0, bitmapChild - num2 );
+								      graphics.TranslateTransform( 0, boxHeight - num2 );
 								  }
 							 }
 						}
 						else if ( num4 < num3 )
 						{
-							 num2 = bitmapChild;
+							 num2 = boxHeight;
 							 num = num2 * num3;
 							 if ( text2 == "xMinYMin" || text2 == "xMinYMid" || text2 == "xMinYMax" ) 
                              {}
                              else if ( text2 == "xMidYMin" || text2 == "xMidYMid" || text2 == "xMidYMax" )
 							 {
-							     rootCancel.TranslateTransform( ( concurrency - num ) / 2, 0 );
+							     graphics.TranslateTransform( ( boxWidth - num ) / 2, 0 );
 							 } 
                              else if ( text2 == "xMaxYMin" || text2 == "xMaxYMid" || text2 == "xMaxYMax" )
 							 {
-							     rootCancel.TranslateTransform( concurrency - num, 0 );
+							     graphics.TranslateTransform( boxWidth - num, 0 );
 							 }
 						}
 						else
 						{
-							 num = concurrency;
+							 num = boxWidth;
 							 num2 = num / num3;
 							 if ( text2 == "xMinYMin" || text2 == "xMidYMin" || text2 == "xMaxYMin" ) 
                              {}
 							 else if ( text2 == "xMinYMid" || text2 == "xMidYMid" || text2 == "xMaxYMid" )
 							 {
-							      rootCancel.TranslateTransform( 0, ( bitmapChild - num2 ) / 2 );
+							      graphics.TranslateTransform( 0, ( boxHeight - num2 ) / 2 );
 							 } 
                              else if ( text2 == "xMinYMax" || text2 == "xMidYMax" || text2 == "xMaxYMax" )
 							 {
-							      rootCancel.TranslateTransform( 0, bitmapChild - num2 );
+							      graphics.TranslateTransform( 0, boxHeight - num2 );
 							 }
 						}
 					}
 				}
 				// The image is always placed at the local origin; its x and y attributes are not
 				// applied here.
-				PdfSize pdfSize = rootCancel.DrawImage( pdfImage, 0, 0, num, num2 );
+				PdfSize pdfSize = graphics.DrawImage( pdfImage, 0, 0, num, num2 );
 			}
-			rootCancel.RestoreGraphicsState();
+			graphics.RestoreGraphicsState();
 		}
 
-		private void HideOutline( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndImage( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
-		private void SortEmulator( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void BeginText( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectGroup( rootCancel, userDataSet );
+			SaveStateForElement( graphics, node );
 		}
 
-		private void TogglePackage( PdfGraphics rootCancel, XmlNode userDataSet, PdfSize outputCount )
+		private void DrawTextElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
 			bool x_percents = false;
-            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), 0, out x_percents );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), 0, out x_percents );
 			if ( x_percents )
 			{
-				click = click * outputCount.Width / 100;
+				x = x * referenceSize.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
-				y = y*outputCount.Height / 100;
+				y = y*referenceSize.Height / 100;
 			}
 			PdfSize pdfSize = new PdfSize( 0, 0 );
 			// The text position moves forward by each child's returned width and height offsets,
 			// so consecutive runs follow each other.
-			for ( int i = 0; i<userDataSet.ChildNodes.Count; i++ )
+			for ( int i = 0; i<node.ChildNodes.Count; i++ )
 			{
-				pdfSize = BuildClient( rootCancel, userDataSet.ChildNodes[i], click, y );
-				click += pdfSize.Width;
+				pdfSize = DrawTextRun( graphics, node.ChildNodes[i], x, y );
+				x += pdfSize.Width;
 				y += pdfSize.Height;
 			}
 		}
 
-		private void BatchBuildAssistant( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void EndText( PdfGraphics graphics, XmlNode node )
 		{
-			ConnectWindow( rootCancel, userDataSet );
+			RestoreStateForElement( graphics, node );
 		}
 
 		/// <summary>
 		/// Draws one text run at the given pen position. The run's own x, y, dx and dy override or
 		/// shift it, and the method returns how far to advance.
 		/// </summary>
-		private PdfSize BuildClient( PdfGraphics rootCancel, XmlNode userDataSet, double outputCount, double variableSet )
+		private PdfSize DrawTextRun( PdfGraphics graphics, XmlNode node, double x, double y )
 		{
-            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection(userDataSet, currentLine.GetName("transform"));
+            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection(node, names.GetName("transform"));
 			if ( pdfMatrix != null )
 			{
 				// State is saved only when a transform parses, but it is restored whenever the
 				// attribute exists. These two must stay in step.
-				rootCancel.SaveGraphicsState();
-				rootCancel.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
+				graphics.SaveGraphicsState();
+				graphics.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
 			PdfSize pdfSize = new PdfSize( 0, 0 );
-            outputCount = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("x"), outputCount );
-            variableSet = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("y"), variableSet );
-            double click = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("dx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( userDataSet, currentLine.GetName("dy"), 0 );
-			outputCount += click;
-			variableSet += y;
-			string font_size_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-size"));
+            x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), x );
+            y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), y );
+            double dx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("dx"), 0 );
+            double dy = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("dy"), 0 );
+			x += dx;
+			y += dy;
+			string font_size_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-size"));
 			double font_size = 0;
 			if ( font_size_string.Length > 0 )
 			{
@@ -1390,7 +1390,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			if ( font_size > 0 )
 			{
 				PdfStringHorizontalAlign pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
-                string text_anchor_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("text-anchor"));
+                string text_anchor_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("text-anchor"));
 				if ( text_anchor_string == "start" ) 
 				{
 					 pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -1404,10 +1404,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringHorizontalAlign = PdfStringHorizontalAlign.Right;
 				}
 				PdfStringVerticalAlign pdfStringVerticalAlign = PdfStringVerticalAlign.Bottom;
-                string text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("dominant-baseline"));
+                string text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("dominant-baseline"));
 				if ( text == "" )
 				{
-                    text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("alignment-baseline"));
+                    text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("alignment-baseline"));
 				}
 				if ( text == "baseline" )
 				{
@@ -1421,28 +1421,28 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					pdfStringVerticalAlign = PdfStringVerticalAlign.Top;
 				}
-				PdfFont pdfFont = activePath;
-                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-style"));
+				PdfFont pdfFont = regularFont;
+                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-style"));
 				bool flag = text2 == "italic" || text2 == "oblique";
-                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("font-weight"));
+                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-weight"));
 				bool flag2 = text3 == "bold" || text3 == "bolder" || text3 == "600" || text3 == "700" || text3 == "800" || text3 == "900";
 				if ( flag2 && flag )
 				{
-					pdfFont = versionCollection;
+					pdfFont = boldItalicFont;
 				} 
                 else if ( flag2 )
 				{
-					pdfFont = nextPath;
+					pdfFont = boldFont;
 				} 
                 else if ( flag )
 				{
-					pdfFont = reasonCount;
+					pdfFont = italicFont;
 				}
 				// The shared font object is changed in place, so its size and decorations are
 				// restored after drawing.
 				double size = pdfFont.Size;
 				pdfFont.Size = font_size;
-                string value = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("text-decoration"));
+                string value = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("text-decoration"));
 				if ( value == "underline" )
 				{
 					pdfFont.Underline = true;
@@ -1451,31 +1451,31 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					pdfFont.Strikethrough = true;
 				}
-				PdfPen activePath2 = null;
-				PdfBrush nextPath2 = null;
-                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(userDataSet, currentLine.GetName("stroke"), currentLine.GetName("fill"), new PdfVisualRectangle(outputCount, variableSet, pdfFont.GetTextWidth( userDataSet.Content ), font_size ), out activePath2, out nextPath2);
+				PdfPen pen = null;
+				PdfBrush brush = null;
+                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle(x, y, pdfFont.GetTextWidth( node.Content ), font_size ), out pen, out brush);
 				PdfStringLayoutOptions pdfStringLayoutOptions = new PdfStringLayoutOptions();
-				pdfStringLayoutOptions.X = outputCount;
-				pdfStringLayoutOptions.Y = variableSet;
+				pdfStringLayoutOptions.X = x;
+				pdfStringLayoutOptions.Y = y;
 				pdfStringLayoutOptions.HorizontalAlign = pdfStringHorizontalAlign;
 				pdfStringLayoutOptions.VerticalAlign = pdfStringVerticalAlign;
 				PdfStringAppearanceOptions pdfStringAppearanceOptions = new PdfStringAppearanceOptions();
 				pdfStringAppearanceOptions.Font = pdfFont; 
-				pdfStringAppearanceOptions.Brush = nextPath2;
-				pdfStringAppearanceOptions.Pen = activePath2;
+				pdfStringAppearanceOptions.Brush = brush;
+				pdfStringAppearanceOptions.Pen = pen;
 				// A trailing space is added to the text, and the same padded text is measured for
 				// the advance, so the next run starts after a gap.
-				rootCancel.DrawString( userDataSet.Content + " ", pdfStringAppearanceOptions, pdfStringLayoutOptions );
-				double num = pdfFont.GetTextWidth( userDataSet.Content + " " );
-                pdfSize.Width = click + num;
-				pdfSize.Height = y;
+				graphics.DrawString( node.Content + " ", pdfStringAppearanceOptions, pdfStringLayoutOptions );
+				double num = pdfFont.GetTextWidth( node.Content + " " );
+                pdfSize.Width = dx + num;
+				pdfSize.Height = dy;
 				pdfFont.Size = size;
 				pdfFont.Underline = false;
 				pdfFont.Strikethrough = false;
 			}
-			if ( userDataSet.Attributes.ContainsKey(currentLine.GetName("transform") ) )
+			if ( node.Attributes.ContainsKey(names.GetName("transform") ) )
 			{
-				rootCancel.RestoreGraphicsState();
+				graphics.RestoreGraphicsState();
 			}
 			return pdfSize;
 		}
@@ -1484,34 +1484,34 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// Saves state only when a transform or clip path is present, and records the node so that
 		/// the teardown step restores exactly once.
 		/// </summary>
-		private void ConnectGroup( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void SaveStateForElement( PdfGraphics graphics, XmlNode node )
 		{
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( userDataSet, currentLine.GetName("transform") );
-			XmlNode xmlNode = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( userDataSet, currentLine.GetName("clip-path") );
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( node, names.GetName("transform") );
+			XmlNode xmlNode = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
 			if ( pdfMatrix != null || xmlNode != null )
 			{
-				rootCancel.SaveGraphicsState();
-                fontMap[userDataSet]=true;
+				graphics.SaveGraphicsState();
+                savedStateNodes[node]=true;
 			}
 			if ( pdfMatrix != null )
 			{
-				rootCancel.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
+				graphics.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
 			if ( xmlNode != null )
 			{
-				FreeAssistant( rootCancel, userDataSet, xmlNode );
+				ApplyClipPath( graphics, node, xmlNode );
 			}
 		}
 
 		/// <summary>
 		/// Restores only for nodes recorded during setup, keeping saves and restores balanced.
 		/// </summary>
-		private void ConnectWindow( PdfGraphics rootCancel, XmlNode userDataSet )
+		private void RestoreStateForElement( PdfGraphics graphics, XmlNode node )
 		{
-			if ( this.fontMap.ContainsKey(userDataSet) )
+			if ( this.savedStateNodes.ContainsKey(node) )
 			{
-				rootCancel.RestoreGraphicsState();
-				fontMap.Remove( userDataSet );
+				graphics.RestoreGraphicsState();
+				savedStateNodes.Remove( node );
 			}
 		}
 
@@ -1519,30 +1519,30 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// The clip is built from path and rect children only; other child types are ignored. Rect
 		/// radii follow the same fallback and capping as drawn rectangles.
 		/// </summary>
-		private void FreeAssistant( PdfGraphics rootCancel, XmlNode userDataSet, XmlNode outputCount )
+		private void ApplyClipPath( PdfGraphics graphics, XmlNode node, XmlNode clipPath )
 		{
 			XmlNode xmlNode = null;
 			PdfPath pdfPath = new PdfPath();
-			for (int i = 0; i < outputCount.ChildNodes.Count; i++)
+			for (int i = 0; i < clipPath.ChildNodes.Count; i++)
 			{
-				xmlNode = outputCount.ChildNodes[i];
+				xmlNode = clipPath.ChildNodes[i];
 				if ( xmlNode.Name.Value == "path" )
 				{
 					string path_data_string = null;
-					bool path_value_exists = xmlNode.Attributes.TryGetValue(currentLine.GetName("d"), out path_data_string);
+					bool path_value_exists = xmlNode.Attributes.TryGetValue(names.GetName("d"), out path_data_string);
 					if ( path_data_string != null )
 					{
-						HideXmlFile( pdfPath, path_data_string );
+						AddPathData( pdfPath, path_data_string );
 					}
 				} 
                 else if ( xmlNode.Name.Value == "rect" )
 				{
-                    double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("x"), 0 );
-                    double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("y"), 0 );
-                    double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("width"), 0 );
-                    double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("height"), 0 );
-                    double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("rx"), 0 );
-                    double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, currentLine.GetName("ry"), 0 );
+                    double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("x"), 0 );
+                    double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("y"), 0 );
+                    double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("width"), 0 );
+                    double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("height"), 0 );
+                    double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("rx"), 0 );
+                    double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("ry"), 0 );
 					if ( width > 0 && height > 0 )
 					{
 						if ( (rx > 0)|(ry > 0) )
@@ -1573,14 +1573,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 			}
 			string text3 = null;
-			bool flag = outputCount.Attributes.TryGetValue(currentLine.GetName("clip-rule"), out text3);
+			bool flag = clipPath.Attributes.TryGetValue(names.GetName("clip-rule"), out text3);
 			// A clip-rule on the clip path takes priority over the referencing element's style.
 			// Anything other than "evenodd" uses the nonzero winding rule.
 			if ( text3 == null )
 			{
-                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(userDataSet, currentLine.GetName("clip-rule"));
+                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("clip-rule"));
 			}
-			rootCancel.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
+			graphics.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
 		}
 	}
 }
