@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         /// the node found. The found node is changed in place and shared by every node that refers
         /// to it.
         /// </summary>
-        internal static XmlNode ShowPlugin(XmlNode node, XmlName attributeName)
+        internal static XmlNode FindDefinition(XmlNode node, XmlName attributeName)
         {
 			XmlNode mask = null;
 			XmlName id = new XmlName("id");
@@ -60,32 +60,32 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			XmlName maskUserSpaceOnUse = new XmlName("mask");
-			if (mask != null && node.Attributes.ContainsKey(maskUserSpaceOnUse))
+			XmlName maskName = new XmlName("mask");
+			if (mask != null && node.Attributes.ContainsKey(maskName))
 			{
-				mask.Attributes[maskUserSpaceOnUse] = node.Attributes[maskUserSpaceOnUse];
+				mask.Attributes[maskName] = node.Attributes[maskName];
 			}
 
-			XmlName width = new XmlName("transform");
-			if (mask != null && node.Attributes.ContainsKey(width))
+			XmlName transformName = new XmlName("transform");
+			if (mask != null && node.Attributes.ContainsKey(transformName))
 			{
-				mask.Attributes[width] = node.Attributes[width];
+				mask.Attributes[transformName] = node.Attributes[transformName];
 			}
 
 			return mask;
         }
         
         /// <summary>
-        /// Like ShowPlugin, but the attribute value is resolved through inheritance. Matches must
+        /// Like FindDefinition, but the attribute value is resolved through inheritance. Matches must
         /// have the given element name, either as direct children or inside defs, and no attributes
         /// are copied.
         /// </summary>
-        internal static XmlNode CheckDeployment(XmlNode node, XmlName attributeName, string elementName)
+        internal static XmlNode FindReferencedElement(XmlNode node, XmlName attributeName, string elementName)
         {
             XmlNode mask = null;
 			XmlName id = new XmlName("id");
 
-			string maskId = SortDockingPane(node, attributeName);
+			string maskId = GetInheritedValue(node, attributeName);
 			if (!string.IsNullOrEmpty(maskId))
 			{
 				if (maskId.StartsWith("url("))
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a clipPath by the referenced id among each ancestor's direct children or defs,
 		/// nearest ancestor first.
 		/// </summary>
-		internal static XmlNode JoinToolbox(XmlNode node, XmlName attributeName)
+		internal static XmlNode FindClipPath(XmlNode node, XmlName attributeName)
         {
             XmlNode clipPath = null;
 			XmlName id = new XmlName("id");
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads an image from a base64 data URI or a local file path. http references are not
 		/// fetched. Only PNG and JPEG are recognised, and anything else gives null.
 		/// </summary>
-		internal static PdfImage BatchBuildTextFile(XmlNode node, XmlName attributeName, string basePath)
+		internal static PdfImage LoadImage(XmlNode node, XmlName attributeName, string basePath)
         {
             PdfImage image = null;
 
@@ -272,14 +272,14 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// A soft mask is applied only when the mask's first child is an image that is
 					// 8-bit with one colour component.
-					XmlNode mask = CheckDeployment(node, new XmlName("mask"), "mask");
+					XmlNode mask = FindReferencedElement(node, new XmlName("mask"), "mask");
                     if (mask != null)
 					{
 						if (mask.ChildNodes.Count > 0)
 						{
 							if (mask.ChildNodes[0].Name.Value == "image")
 							{
-								PdfImage maskImage = BatchBuildTextFile(mask.ChildNodes[0], attributeName, basePath);
+								PdfImage maskImage = LoadImage(mask.ChildNodes[0], attributeName, basePath);
 								if (maskImage != null && maskImage.BitsPerComponent == 8)
 								{
 									if (maskImage.ColorSpace.ColorComponentCount == 1)
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.NetStandard
         /// defs children of each ancestor, nearest ancestor first. A gradient with xlink:href is
         /// replaced by the gradient it links to.
         /// </summary>
-        internal static XmlNode TestPlugin(XmlNode node, XmlName attributeName)
+        internal static XmlNode FindGradient(XmlNode node, XmlName attributeName)
         {
 			XmlNode gradient = null;
 			XmlName id = new XmlName("id");
@@ -365,13 +365,13 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// Recursive, so chains of links are followed. The recursion has no depth
 					// guard.
-					XmlNode hRef = TestPlugin(gradient, xlinkHref);
+					XmlNode hRef = FindGradient(gradient, xlinkHref);
 					if (hRef != null)
 					{
 						// Copies the referencing gradient's geometry and units onto the linked
 						// gradient, overwriting its values. The linked node is then returned, so
 						// its stops are used together with the local geometry.
-						IncreaseDrive(gradient, hRef, new string[]{ "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
+						CopyAttributes(gradient, hRef, new string[]{ "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
 					}
 					// When the linked gradient cannot be found, the result becomes null even
 					// though the referencing gradient exists.
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Copies each named attribute present on source onto target. Target values are overwritten
         /// and attributes missing from source are left unchanged.
         /// </summary>
-        private static void IncreaseDrive(XmlNode source, XmlNode target, string[] attributeNames)
+        private static void CopyAttributes(XmlNode source, XmlNode target, string[] attributeNames)
         {
             for (int i = 0; i < attributeNames.Length; i++)
             {
@@ -425,19 +425,19 @@ namespace Mivoza.Pdf.NetStandard
         /// Resolves a gradient reference to a pattern colour. Falls back to defaultColor when no
         /// gradient is found or its element is neither linear nor radial.
         /// </summary>
-        internal static PdfColor LoadServer(XmlNode node, XmlName attributeName, PdfVisualRectangle bounds, PdfColor defaultColor)
+        internal static PdfColor GetGradientColor(XmlNode node, XmlName attributeName, PdfVisualRectangle bounds, PdfColor defaultColor)
         {
             PdfColor exitColor = defaultColor;
-			XmlNode gradient = TestPlugin(node, attributeName);
+			XmlNode gradient = FindGradient(node, attributeName);
 			if (gradient != null)
 			{
 				if (gradient.Name.Value == "linearGradient")
 				{
-					exitColor = LoadView(gradient, bounds);
+					exitColor = CreateLinearGradient(gradient, bounds);
 				}
 				if (gradient.Name.Value == "radialGradient")
 				{
-					exitColor = ProcessVector(gradient, bounds);
+					exitColor = CreateRadialGradient(gradient, bounds);
 				}
 			}
 			return exitColor;
@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.NetStandard
         /// units. Under objectBoundingBox each coordinate maps through the bounds, e.g. x1 0.5 with
         /// Left 10 and Width 100 gives 60.
         /// </summary>
-        private static PdfColor LoadView(XmlNode gradientNode, PdfVisualRectangle bounds)
+        private static PdfColor CreateLinearGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
 			bool percent;
-			double x1 = BatchBuildFile(gradientNode, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
-			double y1 = BatchBuildFile(gradientNode, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
-			double x2 = BatchBuildFile(gradientNode, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
-			double y2 = BatchBuildFile(gradientNode, new XmlName("y2"), 1, out percent) / (percent ? 100 : 1);
+			double x1 = GetLength(gradientNode, new XmlName("x1"), 0, out percent) / (percent ? 100 : 1);
+			double y1 = GetLength(gradientNode, new XmlName("y1"), 0, out percent) / (percent ? 100 : 1);
+			double x2 = GetLength(gradientNode, new XmlName("x2"), 1, out percent) / (percent ? 100 : 1);
+			double y2 = GetLength(gradientNode, new XmlName("y2"), 1, out percent) / (percent ? 100 : 1);
 
 			string unit = "objectBoundingBox";
 			// TryGetValue sets unit to null on failure, so the default is assigned again.
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.NetStandard
 				y2 = bounds.Top + bounds.Height * y2;
 			}
 
-			PdfFunction function = CloneProject(gradientNode);
+			PdfFunction function = CreateGradientFunction(gradientNode);
 			// Both ends are extended so areas beyond the axis take the first and last stop
 			// colours.
 			PdfAxialShading shading = new PdfAxialShading { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartPoint = new PdfPoint(x1, y1), EndPoint = new PdfPoint(x2, y2) };
@@ -484,14 +484,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a radial shading as a zero-radius start circle at the focus growing to radius r
 		/// at the centre.
 		/// </summary>
-		private static PdfColor ProcessVector(XmlNode gradientNode, PdfVisualRectangle bounds)
+		private static PdfColor CreateRadialGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
         {
 			bool percent;
-			double cx = BatchBuildFile(gradientNode, new XmlName("cx"), 0, out percent) / (percent ? 100 : 1);
-			double cy = BatchBuildFile(gradientNode, new XmlName("cy"), 0, out percent) / (percent ? 100 : 1);
-			double r = BatchBuildFile(gradientNode, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
-			double fx = BatchBuildFile(gradientNode, new XmlName("fx"), 1, out percent) / (percent ? 100 : 1);
-			double fy = BatchBuildFile(gradientNode, new XmlName("fy"), 1, out percent) / (percent ? 100 : 1);
+			double cx = GetLength(gradientNode, new XmlName("cx"), 0, out percent) / (percent ? 100 : 1);
+			double cy = GetLength(gradientNode, new XmlName("cy"), 0, out percent) / (percent ? 100 : 1);
+			double r = GetLength(gradientNode, new XmlName("r"), 0.5, out percent) / (percent ? 100 : 1);
+			double fx = GetLength(gradientNode, new XmlName("fx"), 1, out percent) / (percent ? 100 : 1);
+			double fy = GetLength(gradientNode, new XmlName("fy"), 1, out percent) / (percent ? 100 : 1);
 
 			string unit = "objectBoundingBox";
 			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out unit))
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
 				fy = bounds.Top + bounds.Height * fy;
 			}
 
-			PdfFunction function = CloneProject(gradientNode);
+			PdfFunction function = CreateGradientFunction(gradientNode);
 			PdfRadialShading shading = new PdfRadialShading { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartCircleCenter = new PdfPoint(fx, fy), StartCircleRadius = 0, EndCircleCenter = new PdfPoint(cx, cy), EndCircleRadius = r };
 			PdfPatternColorSpace patternSpace = new PdfPatternColorSpace(new PdfShadingPattern(shading));
 			PdfPatternColor patternColor = new PdfPatternColor(patternSpace);
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds the colour function from the stop children. Offsets may be plain fractions or
 		/// percentages, e.g. "50%" becomes 0.5. Each stop without stop-color counts as black.
 		/// </summary>
-		private static PdfFunction CloneProject(XmlNode gradientNode)
+		private static PdfFunction CreateGradientFunction(XmlNode gradientNode)
         {
             PdfFunction function = null;
 
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				XmlNode child = gradientNode.ChildNodes[i];
 				// Every child is read as a stop with default offset 0, whatever its element name.
-				double offset = BatchBuildFile(child, new XmlName("offset"), 0, out percent);
+				double offset = GetLength(child, new XmlName("offset"), 0, out percent);
 
 				if (percent == true)
 				{
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				bounds.Add(offset);
 
-				PdfColor color = EditActivator(child, new XmlName("stop-color"), PdfRgbColor.Black);
+				PdfColor color = GetColor(child, new XmlName("stop-color"), PdfRgbColor.Black);
 				colors.Add(color);
 			}
 
@@ -609,52 +609,52 @@ namespace Mivoza.Pdf.NetStandard
         /// that is missing or "none", or a stroke-width of 0, gives a null pen. A fill of "none" or
         /// fill-opacity 0 gives a null brush, and a missing fill is black.
         /// </summary>
-        internal static void PrintCommand(XmlNode node, XmlName strokeName, XmlName fillName, PdfVisualRectangle bounds, out PdfPen pen, out PdfBrush brush)
+        internal static void GetPenAndBrush(XmlNode node, XmlName strokeName, XmlName fillName, PdfVisualRectangle bounds, out PdfPen pen, out PdfBrush brush)
         {
 			PdfColor stroke = null;
-			string svgStroke = SortDockingPane(node, strokeName);
+			string svgStroke = GetInheritedValue(node, strokeName);
 			// A url(...) value refers to a gradient. An unresolved gradient leaves the stroke
 			// null.
 			if (svgStroke.StartsWith("url")) //color is actually a gradient
 			{
-				stroke = LoadServer(node, strokeName, bounds, null);
+				stroke = GetGradientColor(node, strokeName, bounds, null);
 			}
 			else
 			{
-				stroke = FormatSolution(svgStroke, null);
+				stroke = ParseColor(svgStroke, null);
 			}
 
-			string svgStrokeSize = SortDockingPane(node, new XmlName("stroke-width"));
+			string svgStrokeSize = GetInheritedValue(node, new XmlName("stroke-width"));
 			double strokeSize = 1;
 			if (svgStrokeSize.Length > 0)
 			{
 				// Units are converted to points. The overload called here ignores the default, so
 				// an unparsable width becomes 0 and no pen is made.
-				strokeSize = OpenRegistry(svgStrokeSize, strokeSize);
+				strokeSize = ParseLength(svgStrokeSize, strokeSize);
 			}
 
-			string cap = SortDockingPane(node, new XmlName("stroke-linecap"));
+			string cap = GetInheritedValue(node, new XmlName("stroke-linecap"));
 			PdfLineCap lineCap = PdfLineCap.Flat;
 			if (cap.Length > 0)
 			{
-				lineCap = ReplaceResource(cap, lineCap);
+				lineCap = ParseLineCap(cap, lineCap);
 			}
 
-			string join = SortDockingPane(node, new XmlName("stroke-linejoin"));
+			string join = GetInheritedValue(node, new XmlName("stroke-linejoin"));
 			PdfLineJoin lineJoin = PdfLineJoin.Miter;
 			if (join.Length > 0)
 			{
-                lineJoin = UncheckStore(join, lineJoin);
+                lineJoin = ParseLineJoin(join, lineJoin);
 			}
 
-			string svgDashOffset = SortDockingPane(node, new XmlName("stroke-dashoffset"));
+			string svgDashOffset = GetInheritedValue(node, new XmlName("stroke-dashoffset"));
 			double dashOffset = 0;
 			if (svgDashOffset.Length > 0)
 			{
                 double.TryParse(svgDashOffset, NumberStyles.Float, CultureInfo.InvariantCulture, out dashOffset);
 			}
 
-			string svgDashArray = SortDockingPane(node, new XmlName("stroke-dasharray"));
+			string svgDashArray = GetInheritedValue(node, new XmlName("stroke-dasharray"));
 			double[] dashArray = null;
 			if (svgDashArray.Length > 0)
 			{
@@ -673,18 +673,18 @@ namespace Mivoza.Pdf.NetStandard
 				dashArray = _dashArray.ToArray();
 			}
 
-			PdfColor bind = PdfRgbColor.Black;
-			string svgFill = SortDockingPane(node, fillName);
+			PdfColor fillColor = PdfRgbColor.Black;
+			string svgFill = GetInheritedValue(node, fillName);
 			if (svgFill.StartsWith("url")) //color is actually a gradient
 			{
-				bind = LoadServer(node, fillName, bounds, null);
+				fillColor = GetGradientColor(node, fillName, bounds, null);
 			}
 			else
 			{
-				bind = FormatSolution(svgFill, PdfRgbColor.Black);
+				fillColor = ParseColor(svgFill, PdfRgbColor.Black);
 			}
 
-			string svgFillOpacity = SortDockingPane(node, new XmlName("fill-opacity"));
+			string svgFillOpacity = GetInheritedValue(node, new XmlName("fill-opacity"));
 			double fillOpacity = 1;
 			if (svgFillOpacity.Length > 0)
 			{
@@ -696,12 +696,12 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (fillOpacity == 0)
 			{
-				bind = null;
+				fillColor = null;
 			}
 
 			// Pattern colours need the pattern brush and pen types. Plain colours use the solid
 			// ones.
-			brush = bind != null ? bind.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(bind) : new PdfPatternBrush(bind as PdfPatternColor) : null;
+			brush = fillColor != null ? fillColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(fillColor) : new PdfPatternBrush(fillColor as PdfPatternColor) : null;
             if (stroke != null && strokeSize != 0)
             {
                 pen = stroke.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfPen(stroke, strokeSize) : new PdfPatternPen(stroke as PdfPatternColor, strokeSize);
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Unknown values and "butt" keep the given default.
         /// </summary>
-        internal static PdfLineCap ReplaceResource(string value, PdfLineCap defaultValue)
+        internal static PdfLineCap ParseLineCap(string value, PdfLineCap defaultValue)
         {
             switch (value)
             {
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Unknown values and "miter" keep the given default.
         /// </summary>
-        internal static PdfLineJoin UncheckStore(string value, PdfLineJoin defaultValue)
+        internal static PdfLineJoin ParseLineJoin(string value, PdfLineJoin defaultValue)
         {
             switch (value)
             {
@@ -752,10 +752,10 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The defaultValue argument is not passed on, so unparsable input always yields 0.
         /// </summary>
-        internal static double OpenRegistry(string value, double defaultValue)
+        internal static double ParseLength(string value, double defaultValue)
         {
 			bool b;
-			return OpenRegistry(value, 0, out b);
+			return ParseLength(value, 0, out b);
         }
 
         /// <summary>
@@ -763,7 +763,7 @@ namespace Mivoza.Pdf.NetStandard
         /// 144 and "1cm" gives about 28.35. pt, px and em are taken as-is. A trailing % is stripped
         /// and reported through isPercentage without dividing.
         /// </summary>
-        internal static double OpenRegistry(string value, double defaultValue, out bool isPercentage)
+        internal static double ParseLength(string value, double defaultValue, out bool isPercentage)
         {
             isPercentage = false;
 
@@ -812,17 +812,17 @@ namespace Mivoza.Pdf.NetStandard
 			return val * factor;
 		}
 
-        internal static double BatchBuildFile(XmlNode node, XmlName attributeName, double defaultValue)
+        internal static double GetLength(XmlNode node, XmlName attributeName, double defaultValue)
         {
 			bool valueInPercentage = false;
-			return BatchBuildFile(node, attributeName, defaultValue, out valueInPercentage);
+			return GetLength(node, attributeName, defaultValue, out valueInPercentage);
         }
 
         /// <summary>
         /// Returns defaultValue only when the attribute is absent. A present but unparsable value
         /// gives 0.
         /// </summary>
-        internal static double BatchBuildFile(XmlNode node, XmlName attributeName, double defaultValue, out bool isPercentage)
+        internal static double GetLength(XmlNode node, XmlName attributeName, double defaultValue, out bool isPercentage)
         {
             isPercentage = false;
 			double value = defaultValue;
@@ -830,20 +830,20 @@ namespace Mivoza.Pdf.NetStandard
 			string attr = null;
 			if (node.Attributes.TryGetValue(attributeName, out attr))
 			{
-				value = OpenRegistry(attr, defaultValue, out isPercentage);
+				value = ParseLength(attr, defaultValue, out isPercentage);
 			}
 
 			return value;
 		}
 
-        internal static PdfColor EditActivator(XmlNode node, XmlName attributeName, PdfColor defaultColor)
+        internal static PdfColor GetColor(XmlNode node, XmlName attributeName, PdfColor defaultColor)
         {
 			PdfColor color = defaultColor;
 
 			string attr = null;
 			if (node.Attributes.TryGetValue(attributeName, out attr))
 			{
-				color = FormatSolution(attr, color);
+				color = ParseColor(attr, color);
 			}
 
 			return color;
@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Parses a colour. "none" gives null, and empty or unrecognised text gives defaultColor.
         /// Accepted forms are #rgb, #rrggbb, rgb(r,g,b) and lower-case named colours.
         /// </summary>
-        internal static PdfColor FormatSolution(string value, PdfColor defaultColor)
+        internal static PdfColor ParseColor(string value, PdfColor defaultColor)
         {
             PdfColor color = defaultColor;
 
@@ -1504,7 +1504,7 @@ namespace Mivoza.Pdf.NetStandard
         /// on parentheses gives alternating name and argument pieces. Each step is applied to the
         /// matrix in the order written.
         /// </summary>
-        internal static PdfMatrix ReplaceSelection(XmlNode node, XmlName attributeName)
+        internal static PdfMatrix GetTransform(XmlNode node, XmlName attributeName)
         {
 			PdfMatrix matrix = null;
 
@@ -1586,7 +1586,7 @@ namespace Mivoza.Pdf.NetStandard
         /// and the CSS element-name rule. The first value found for a key wins, so nearer levels
         /// override outer ones. Returns "" when nothing is found, never null.
         /// </summary>
-        internal static string SortDockingPane(XmlNode node, XmlName attributeName)
+        internal static string GetInheritedValue(XmlNode node, XmlName attributeName)
         {
             string attr = "";
 
@@ -1665,7 +1665,7 @@ namespace Mivoza.Pdf.NetStandard
         /// sweep flags) to centre form. Returns { radiusX, radiusY, centerX, centerY, startAngle,
         /// sweepAngle } with both angles in degrees.
         /// </summary>
-        internal static double[] CloseTextFile(PdfPoint startPoint, PdfPoint endPoint, double radiusX, double radiusY, double rotation, bool largeArc, bool sweep)
+        internal static double[] GetArcCenterForm(PdfPoint startPoint, PdfPoint endPoint, double radiusX, double radiusY, double rotation, bool largeArc, bool sweep)
         {
             double[] values = new double[6];
 			
@@ -1676,13 +1676,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Half the chord between the endpoints. It is rotated by -rotation below so the
 			// ellipse axes line up with x and y.
-			double vertical = (x1 - x2) / 2;
-			double horizontal = (y1 - y2) / 2;
+			double halfChordX = (x1 - x2) / 2;
+			double halfChordY = (y1 - y2) / 2;
 			double _phi = (rotation * Math.PI) / 180;
 			double cos_phi = Math.Cos(_phi);
 			double sin_phi = Math.Sin(_phi);
-			double translated_x = cos_phi * vertical + sin_phi * horizontal;
-			double translated_y = -sin_phi * vertical + cos_phi * horizontal;
+			double translated_x = cos_phi * halfChordX + sin_phi * halfChordY;
+			double translated_y = -sin_phi * halfChordX + cos_phi * halfChordY;
 
 			// Negative radii are treated as their absolute value.
 			radiusX = Math.Abs(radiusX);

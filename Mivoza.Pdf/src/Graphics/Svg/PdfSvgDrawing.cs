@@ -50,8 +50,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			bool is_height_percents = false;
 			// A missing or zero width falls back to the viewBox extent below; a percentage width
 			// is taken as a fraction of that extent.
-			double outerWidth = SvgAttributeHelper.BatchBuildFile( root, names.GetName("width"), 0, out is_width_percents );
-			double outerHeight = SvgAttributeHelper.BatchBuildFile( root, names.GetName("height"), 0, out is_height_percents );
+			double outerWidth = SvgAttributeHelper.GetLength( root, names.GetName("width"), 0, out is_width_percents );
+			double outerHeight = SvgAttributeHelper.GetLength( root, names.GetName("height"), 0, out is_height_percents );
 			string viewbox_string = "";
 			bool viewbox_exists = root.Attributes.TryGetValue( names.GetName("viewBox"), out viewbox_string );
 			if ( viewbox_string != null )
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
                 // A use element is replaced by the node it references. If the lookup returns null,
                 // the element is skipped entirely.
-                node = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ShowPlugin( node, names.GetName("xlink:href"));
+                node = Mivoza.Pdf.NetStandard.SvgAttributeHelper.FindDefinition( node, names.GetName("xlink:href"));
 			}
 			if ( node != null )
 			{
@@ -308,12 +308,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void BeginGroup( PdfGraphics graphics, XmlNode node )
 		{
 			graphics.SaveGraphicsState();
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( node, names.GetName("transform") );
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetTransform( node, names.GetName("transform") );
 			if ( pdfMatrix != null )
 			{
 				graphics.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
-			XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
+			XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.FindClipPath( node, names.GetName("clip-path") );
 			if ( clip_path != null )
 			{
 				ApplyClipPath( graphics, node, clip_path );
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void BeginSvg( PdfGraphics graphics, XmlNode node )
 		{
 			graphics.SaveGraphicsState();
-            XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
+            XmlNode clip_path = Mivoza.Pdf.NetStandard.SvgAttributeHelper.FindClipPath( node, names.GetName("clip-path") );
 			if ( clip_path != null )
 			{
 				ApplyClipPath( graphics, node, clip_path );
@@ -346,8 +346,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private PdfSize DrawSvgElement( PdfGraphics graphics, XmlNode node )
 		{
-            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("width"), 0 );
-            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 0 );
+            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("width"), 0 );
+            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), 0 );
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
 			graphics.SetClip( pdfPath );
@@ -519,34 +519,34 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void DrawRectElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
 			bool x_percents = false;
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), 0, out x_percents);
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x"), 0, out x_percents);
 			if ( x_percents )
 			{
 				x = x * referenceSize.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
 				y = y * referenceSize.Height / 100;
 			}
 			bool width_percents = false;
-            double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile ( node, names.GetName("width"), 0, out width_percents );
+            double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength ( node, names.GetName("width"), 0, out width_percents );
 			if ( width_percents )
 			{
 				width = width * referenceSize.Width / 100;
 			}
 			bool height_percents = false;
-            double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 0, out height_percents );
+            double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), 0, out height_percents );
 			if ( height_percents )
 			{
 				height = height * referenceSize.Height / 100;
 			}
-            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("rx"), 0 );
-            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("ry"), 0 );
+            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("rx"), 0 );
+            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("ry"), 0 );
 			PdfPen pen = null;
 			PdfBrush brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x, y, width, height ), out pen, out brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x, y, width, height ), out pen, out brush );
 			// A rectangle with a zero or negative width or height draws nothing, but the pen and
 			// brush are still resolved first.
 			if ( width > 0 && height > 0 )
@@ -592,12 +592,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void DrawCircleElement( PdfGraphics graphics, XmlNode node )
 		{
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cy"), 0 );
-            double r = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("r"), 0 );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("cy"), 0 );
+            double r = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("r"), 0 );
 			PdfPen pen = null;
 			PdfBrush brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out pen, out brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - r, y - r, 2 * r, 2 * r ), out pen, out brush );
 			if ( r > 0 )
 			{
 				// The bounding square is passed as its top-left corner and diameter. Example:
@@ -618,13 +618,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void DrawEllipseElement( PdfGraphics graphics, XmlNode node )
 		{
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cx"), 0 );
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("cy"), 0 );
-            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("rx"), 0 );
-            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("ry"), 0 );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("cx"), 0 );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("cy"), 0 );
+            double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("rx"), 0 );
+            double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("ry"), 0 );
 			PdfPen pen = null;
 			PdfBrush brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - rx, y - ry, 2 * rx, 2 * ry ), out pen, out brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( x - rx, y - ry, 2 * rx, 2 * ry ), out pen, out brush );
 			// Only rx is checked, so an ellipse whose ry is zero is still drawn.
 			if ( rx > 0 )
 			{
@@ -644,10 +644,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void DrawLineElement( PdfGraphics graphics, XmlNode node )
 		{
-            double x1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x1"), 0 );
-            double y1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y1"), 0 );
-            double x2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x2"), 0 );
-            double y2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y2"), 0 );
+            double x1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x1"), 0 );
+            double y1 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y1"), 0 );
+            double x2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x2"), 0 );
+            double y2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y2"), 0 );
 			// The line's bounding box is normalised to minimum and maximum values so that paint
 			// sizing never sees a negative width or height.
 			double minX = Math.Min( x1, x2 );
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			double maxY = Math.Max( y1, y2 );
 			PdfPen pen = null;
 			PdfBrush brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( minX, minY, maxX - minX, maxY - minY ), out pen, out brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle( minX, minY, maxX - minX, maxY - minY ), out pen, out brush );
 			graphics.DrawLine( pen, x1, y1, x2, y2 );
 		}
 
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), pdfPath.Bounds, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), pdfPath.Bounds, out line_pen, out fill_brush );
 			graphics.DrawPath( line_pen, fill_brush, pdfPath );
 		}
 
@@ -725,25 +725,25 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void DrawPathElement( PdfGraphics graphics, XmlNode node )
 		{
-            string strOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("stroke-opacity"));
+            string strOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("stroke-opacity"));
 			double opacity = 1;
 			// The opacity is only parsed when the attribute is present; a percentage value is
 			// divided by 100, so "50%" gives 0.5.
 			if ( strOpacity.Length > 0 )
 			{
 				bool isRelative = false;
-                opacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( strOpacity, opacity, out isRelative );
+                opacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ParseLength( strOpacity, opacity, out isRelative );
 				if ( isRelative )
 				{
 					opacity /= 100;
 				}
 			}
-            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("fill-opacity"));
+            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("fill-opacity"));
 			double opacity2 = 1;
 			if ( text2.Length > 0 )
 			{
 				bool isRelative = false;
-                opacity2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( text2, opacity2, out isRelative );
+                opacity2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ParseLength( text2, opacity2, out isRelative );
 				if ( isRelative )
 				{
 					opacity2 /= 100;
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			AddPathData( pdfPath2, text3 );
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
 			if ( extendedGraphicsState != null )
 			{
 				graphics.SaveGraphicsState();
@@ -1151,7 +1151,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                                 toArray.X = path.CurrentPoint.X + toArray.X;
                                 toArray.Y = path.CurrentPoint.Y + toArray.Y;
                             }
-                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.CloseTextFile(path.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
+                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetArcCenterForm(path.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
                             x = points_array[2]-points_array[0];
                             y = points_array[3]-points_array[1];
                             double cx = points_array[0]*2;
@@ -1199,15 +1199,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
             // The width and height default to 1 when missing. They form the clip box and, without
             // preserveAspectRatio, the size the image is stretched to.
-            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("width"), 1 );
-            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("height"), 1 );
+            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("width"), 1 );
+            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), 1 );
 			double num = boxWidth;
 			double num2 = boxHeight;
 			graphics.SaveGraphicsState();
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
 			graphics.SetClip( pdfPath );
-            PdfImage pdfImage = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildTextFile(node, names.GetName("xlink:href"), imageFolder);
+            PdfImage pdfImage = Mivoza.Pdf.NetStandard.SvgAttributeHelper.LoadImage(node, names.GetName("xlink:href"), imageFolder);
 			if ( pdfImage != null )
 			{
 				double width = pdfImage.Width;
@@ -1332,13 +1332,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void DrawTextElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
 			bool x_percents = false;
-            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), 0, out x_percents );
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x"), 0, out x_percents );
 			if ( x_percents )
 			{
 				x = x * referenceSize.Width / 100;
 			}
 			bool y_percents = false;
-            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), 0, out y_percents );
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y"), 0, out y_percents );
 			if ( y_percents )
 			{
 				y = y*referenceSize.Height / 100;
@@ -1365,7 +1365,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private PdfSize DrawTextRun( PdfGraphics graphics, XmlNode node, double x, double y )
 		{
-            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection(node, names.GetName("transform"));
+            PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetTransform(node, names.GetName("transform"));
 			if ( pdfMatrix != null )
 			{
 				// State is saved only when a transform parses, but it is restored whenever the
@@ -1374,23 +1374,23 @@ namespace Mivoza.Pdf.Graphics.Svg
 				graphics.MultiplyTransform( pdfMatrix.M11, pdfMatrix.M12, pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY );
 			}
 			PdfSize pdfSize = new PdfSize( 0, 0 );
-            x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("x"), x );
-            y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("y"), y );
-            double dx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("dx"), 0 );
-            double dy = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( node, names.GetName("dy"), 0 );
+            x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x"), x );
+            y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y"), y );
+            double dx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("dx"), 0 );
+            double dy = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("dy"), 0 );
 			x += dx;
 			y += dy;
-			string font_size_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-size"));
+			string font_size_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-size"));
 			double font_size = 0;
 			if ( font_size_string.Length > 0 )
 			{
-				font_size = Mivoza.Pdf.NetStandard.SvgAttributeHelper.OpenRegistry( font_size_string, font_size );
+				font_size = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ParseLength( font_size_string, font_size );
 			}
 			// A missing or non-positive font size skips drawing, and the advance stays zero.
 			if ( font_size > 0 )
 			{
 				PdfStringHorizontalAlign pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
-                string text_anchor_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("text-anchor"));
+                string text_anchor_string = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("text-anchor"));
 				if ( text_anchor_string == "start" ) 
 				{
 					 pdfStringHorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -1404,10 +1404,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringHorizontalAlign = PdfStringHorizontalAlign.Right;
 				}
 				PdfStringVerticalAlign pdfStringVerticalAlign = PdfStringVerticalAlign.Bottom;
-                string text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("dominant-baseline"));
+                string text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("dominant-baseline"));
 				if ( text == "" )
 				{
-                    text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("alignment-baseline"));
+                    text = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("alignment-baseline"));
 				}
 				if ( text == "baseline" )
 				{
@@ -1422,9 +1422,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringVerticalAlign = PdfStringVerticalAlign.Top;
 				}
 				PdfFont pdfFont = regularFont;
-                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-style"));
+                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-style"));
 				bool flag = text2 == "italic" || text2 == "oblique";
-                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("font-weight"));
+                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-weight"));
 				bool flag2 = text3 == "bold" || text3 == "bolder" || text3 == "600" || text3 == "700" || text3 == "800" || text3 == "900";
 				if ( flag2 && flag )
 				{
@@ -1442,7 +1442,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// restored after drawing.
 				double size = pdfFont.Size;
 				pdfFont.Size = font_size;
-                string value = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("text-decoration"));
+                string value = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("text-decoration"));
 				if ( value == "underline" )
 				{
 					pdfFont.Underline = true;
@@ -1453,7 +1453,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				PdfPen pen = null;
 				PdfBrush brush = null;
-                Mivoza.Pdf.NetStandard.SvgAttributeHelper.PrintCommand(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle(x, y, pdfFont.GetTextWidth( node.Content ), font_size ), out pen, out brush);
+                Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), new PdfVisualRectangle(x, y, pdfFont.GetTextWidth( node.Content ), font_size ), out pen, out brush);
 				PdfStringLayoutOptions pdfStringLayoutOptions = new PdfStringLayoutOptions();
 				pdfStringLayoutOptions.X = x;
 				pdfStringLayoutOptions.Y = y;
@@ -1486,8 +1486,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private void SaveStateForElement( PdfGraphics graphics, XmlNode node )
 		{
-			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ReplaceSelection( node, names.GetName("transform") );
-			XmlNode xmlNode = Mivoza.Pdf.NetStandard.SvgAttributeHelper.JoinToolbox( node, names.GetName("clip-path") );
+			PdfMatrix pdfMatrix = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetTransform( node, names.GetName("transform") );
+			XmlNode xmlNode = Mivoza.Pdf.NetStandard.SvgAttributeHelper.FindClipPath( node, names.GetName("clip-path") );
 			if ( pdfMatrix != null || xmlNode != null )
 			{
 				graphics.SaveGraphicsState();
@@ -1537,12 +1537,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 				} 
                 else if ( xmlNode.Name.Value == "rect" )
 				{
-                    double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("x"), 0 );
-                    double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("y"), 0 );
-                    double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("width"), 0 );
-                    double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("height"), 0 );
-                    double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("rx"), 0 );
-                    double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.BatchBuildFile( xmlNode, names.GetName("ry"), 0 );
+                    double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("x"), 0 );
+                    double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("y"), 0 );
+                    double width = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("width"), 0 );
+                    double height = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("height"), 0 );
+                    double rx = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("rx"), 0 );
+                    double ry = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( xmlNode, names.GetName("ry"), 0 );
 					if ( width > 0 && height > 0 )
 					{
 						if ( (rx > 0)|(ry > 0) )
@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// Anything other than "evenodd" uses the nonzero winding rule.
 			if ( text3 == null )
 			{
-                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.SortDockingPane(node, names.GetName("clip-rule"));
+                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("clip-rule"));
 			}
 			graphics.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
 		}
