@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Graphics
     {
         PdfGraphics graphics;
 
-        PdfGroupXObject uriEnabled;
+        PdfGroupXObject group;
 
         PdfStructureElement structureElement;
 
@@ -66,17 +66,17 @@ namespace Mivoza.Pdf.Graphics
             
             if (pdfCosDictionary != null)
             {
-                uriEnabled = PdfGroupXObject.JoinToolbox(pdfCosDictionary);
+                group = PdfGroupXObject.Create(pdfCosDictionary);
             }
         }
 
-        internal PdfFormXObject(PdfImage rootCancel)
+        internal PdfFormXObject(PdfImage image)
             : base(new PdfCosStream())
         {
             contentStreamContainer[PdfNames.Type] = PdfNames.XObject;
             contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
-            double width = rootCancel.LogicalWidth;
-            double height = rootCancel.LogicalHeight;
+            double width = image.LogicalWidth;
+            double height = image.LogicalHeight;
             var cosArray = new PdfCosArray(new double[] {
 				0,
 				0,
@@ -95,55 +95,55 @@ namespace Mivoza.Pdf.Graphics
             graphics.ContentStream = contentStreamContainer as PdfCosStream;
             graphics.ContentStream.InternalStream = new PdfBlockStream();
             GraphicsHelper.SetVisualCoordinateSpace(graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
-            PdfImageOrientation g = rootCancel.Orientation;
-            rootCancel.Orientation = PdfImageOrientation.TopLeft;
+            PdfImageOrientation g = image.Orientation;
+            image.Orientation = PdfImageOrientation.TopLeft;
             switch (g)
             {
                 case PdfImageOrientation.TopLeft:
                     {
-                        graphics.DrawImage(rootCancel, 0, 0, width, height);
+                        graphics.DrawImage(image, 0, 0, width, height);
                         break;
                     }
                 case PdfImageOrientation.TopRight:
                     {
-                        PdfSize f = graphics.DrawImage(rootCancel, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+                        PdfSize f = graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.BottomRight:
                     {
-                        graphics.DrawImage(rootCancel, width, height, width, height, 180);
+                        graphics.DrawImage(image, width, height, width, height, 180);
                         break;
                     }
                 case PdfImageOrientation.BottomLeft:
                     {
-                        PdfSize d = graphics.DrawImage(rootCancel, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
+                        PdfSize d = graphics.DrawImage(image, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.LeftTop:
                     {
-                        PdfSize c = graphics.DrawImage(rootCancel, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
+                        PdfSize c = graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.RightTop:
                     {
-                        PdfSize b = graphics.DrawImage(rootCancel, width, 0, height, width, -90);
+                        PdfSize b = graphics.DrawImage(image, width, 0, height, width, -90);
                         break;
                     }
                 case PdfImageOrientation.RightBottom:
                     {
-                        PdfSize a = graphics.DrawImage(rootCancel, 0, height, width, height, 90, PdfFlipDirection.HorizontalFlip);
+                        PdfSize a = graphics.DrawImage(image, 0, height, width, height, 90, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.LeftBottom:
                     {
-                        graphics.DrawImage(rootCancel, 0, height, height, width, 90);
+                        graphics.DrawImage(image, 0, height, height, width, 90);
                         break;
                     }
                 default:
-                    graphics.DrawImage(rootCancel, 0, 0, width, height);
+                    graphics.DrawImage(image, 0, 0, width, height);
                     break;
             }
-            rootCancel.Orientation = g;
+            image.Orientation = g;
         }
 
         ///<summary>
@@ -154,8 +154,8 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfCosArray cosArray = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
-                double width = cosArray.GetElementAsNumber(0);
-                return cosArray.GetElementAsNumber(2) - width;
+                double left = cosArray.GetElementAsNumber(0);
+                return cosArray.GetElementAsNumber(2) - left;
             }
         }
 
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfCosArray cosArray = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
-                double width = cosArray.GetElementAsNumber(1);
-                return cosArray.GetElementAsNumber(3) - width;
+                double bottom = cosArray.GetElementAsNumber(1);
+                return cosArray.GetElementAsNumber(3) - bottom;
             }
         }
 

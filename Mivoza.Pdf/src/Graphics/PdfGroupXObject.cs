@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
             cosGroup = groupXObject;
         }
 
-        internal static PdfGroupXObject JoinToolbox(PdfCosDictionary cosGroup)
+        internal static PdfGroupXObject Create(PdfCosDictionary cosGroup)
         {
             PdfGroupXObject groupXObject = null;
             if (cosGroup.GetKeyValueAsString(PdfNames.S, "") == "/Transparency")
