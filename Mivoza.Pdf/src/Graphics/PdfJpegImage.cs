@@ -17,14 +17,14 @@ namespace Mivoza.Pdf.Graphics
         ///<param name="stream">The stream containing JPEG encoded image data.</param>
         public PdfJpegImage(Stream stream)
         {
-            ReplaceResource(stream);
+            LoadImage(stream);
         }
 
-        private void ReplaceResource(Stream rootCancel)
+        private void LoadImage(Stream stream)
         {
             CosImage = new PdfCosStream();
             CosImage[PdfNames.Subtype] = PdfNames.Image;
-            PdfBlockStream pdfBlockStream = rootCancel as PdfBlockStream;
+            PdfBlockStream pdfBlockStream = stream as PdfBlockStream;
             if (pdfBlockStream != null)
             {
                 CosImage.InternalStream = pdfBlockStream;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
                 var array = new byte[0x10000];
                 CosImage.InternalStream = new PdfBlockStream();
                 int count;
-                while ((count = rootCancel.Read(array, 0, array.Length)) > 0)
+                while ((count = stream.Read(array, 0, array.Length)) > 0)
                 {
                     CosImage.InternalStream.Write(array, 0, count);
                 }

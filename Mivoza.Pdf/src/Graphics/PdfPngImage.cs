@@ -16,13 +16,13 @@ namespace Mivoza.Pdf.Graphics
         ///<param name="stream">The stream containing PNG encoded image data.</param>
         public PdfPngImage(Stream stream)
         {
-            ReplaceResource(stream);
+            LoadImage(stream);
         }
 
-        private void ReplaceResource(Stream rootCancel)
+        private void LoadImage(Stream stream)
         {
             var pngReader = new PngReader();
-            pngReader.LoadServer(rootCancel);
+            pngReader.LoadServer(stream);
             CosImage = pngReader.LoadView();
             string str = Guid.NewGuid().ToString("N").ToUpper();
             colorSpace = PdfColorSpace.CreateFromCosColorSpace(CosImage[PdfNames.ColorSpace]);
