@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
                 // When the dictionary has no settings, default settings are created and written
                 // back, so the dictionary always ends up holding them.
                 this.richMediaSettings = new PdfRichMediaSettings();
-                AnnotationDictionary[PdfNames.RichMediaSettings] = this.richMediaSettings.JoinToolbox;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.richMediaSettings.CosDictionary;
             }
 
             PdfCosDictionary richMediaContentDictionary = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;

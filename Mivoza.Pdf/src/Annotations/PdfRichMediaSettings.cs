@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Annotations
 
         #region Fields
 
-        private PdfCosDictionary rootCancel;
-        private PdfRichMediaActivation userDataSet;
-        private PdfRichMediaDeactivation outputCount;
+        private PdfCosDictionary cosDictionary;
+        private PdfRichMediaActivation activation;
+        private PdfRichMediaDeactivation deactivation;
 
         #endregion
 
@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRichMediaSettings()
         {
-            rootCancel = new PdfCosDictionaryContainer();
-            rootCancel[PdfNames.Type] = PdfNames.RichMediaSettings;
+            cosDictionary = new PdfCosDictionaryContainer();
+            cosDictionary[PdfNames.Type] = PdfNames.RichMediaSettings;
             // Assigned through the setters, not the fields, so the new objects' dictionaries are
             // written into the root dictionary.
             MediaActivation = new PdfRichMediaActivation();
@@ -38,23 +38,23 @@ namespace Mivoza.Pdf.Annotations
         /// entry, or one of another type, is replaced with a new object, and that object is written
         /// into the loaded dictionary.
         /// </summary>
-        internal PdfRichMediaSettings(PdfCosDictionary rootCancel)
+        internal PdfRichMediaSettings(PdfCosDictionary cosDictionary)
         {
-            this.rootCancel = rootCancel;
-            var cosActivation = rootCancel[PdfNames.Activation] as PdfCosDictionary;
+            this.cosDictionary = cosDictionary;
+            var cosActivation = cosDictionary[PdfNames.Activation] as PdfCosDictionary;
             if (cosActivation != null)
             {
                 // Set on the field directly, since the entry is already in the dictionary.
-                userDataSet = new PdfRichMediaActivation(cosActivation);
+                activation = new PdfRichMediaActivation(cosActivation);
             }
             else
             {
                 MediaActivation = new PdfRichMediaActivation();
             }
-            var cosDeactivation = rootCancel[PdfNames.Deactivation] as PdfCosDictionary;
+            var cosDeactivation = cosDictionary[PdfNames.Deactivation] as PdfCosDictionary;
             if (cosDeactivation != null)
             {
-                outputCount = new PdfRichMediaDeactivation(cosDeactivation);
+                deactivation = new PdfRichMediaDeactivation(cosDeactivation);
             }
             else
             {
@@ -64,21 +64,21 @@ namespace Mivoza.Pdf.Annotations
         #endregion
 
         #region Properties
-        internal PdfCosDictionary JoinToolbox
+        internal PdfCosDictionary CosDictionary
         {
-            get { return rootCancel; }
+            get { return cosDictionary; }
         }
 
         /// <summary>
-        /// Write-only. Null stores null under Activation; otherwise the value's CheckDeployment is
+        /// Write-only. Null stores null under Activation; otherwise the value's CosDictionary is
         /// stored.
         /// </summary>
         internal PdfRichMediaActivation MediaActivation
         {
             set
             {
-                userDataSet = value;
-                rootCancel[PdfNames.Activation] = userDataSet == null ? null : userDataSet.CosDictionary;
+                activation = value;
+                cosDictionary[PdfNames.Activation] = activation == null ? null : activation.CosDictionary;
             }
         }
 
@@ -86,8 +86,8 @@ namespace Mivoza.Pdf.Annotations
         {
             set
             {
-                outputCount = value;
-                rootCancel[PdfNames.Deactivation] = outputCount == null ? null : outputCount.CosDictionary;
+                deactivation = value;
+                cosDictionary[PdfNames.Deactivation] = deactivation == null ? null : deactivation.CosDictionary;
             }
         }
         #endregion
