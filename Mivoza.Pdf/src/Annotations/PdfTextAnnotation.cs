@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.Annotations
 	/// </summary>
 	public class PdfTextAnnotation : PdfMarkupAnnotation
 	{
-		internal PdfTextAnnotation(PdfCosDictionary rootCancel)
-			: base(rootCancel)
+		internal PdfTextAnnotation(PdfCosDictionary annotationDictionary)
+			: base(annotationDictionary)
 		{
 			annotationType = PdfAnnotationType.Text;
 		}
