@@ -433,7 +433,7 @@ namespace Mivoza.Pdf
 
 				if (annotation == null)
 				{
-					annotation = PdfAnnotation.UnregisterActivity(annotationDictionary);
+					annotation = PdfAnnotation.CreateAnnotation(annotationDictionary);
 				}
 
 				this.annotations.Add(annotation);
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf
 			{
 				for (int i = 0; i < this.annotations.Count; i++)
 				{
-					this.annotations[i].RegisterForm();
+					this.annotations[i].RegisterAllAppearanceResources();
 				}
 			}
 		}

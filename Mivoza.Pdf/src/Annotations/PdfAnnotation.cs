@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Maps the "/Subtype" name to a typed annotation; unknown or missing subtypes produce a
 		/// base annotation.
 		/// </summary>
-		internal static PdfAnnotation UnregisterActivity(PdfCosDictionary annotationDictionary)
+		internal static PdfAnnotation CreateAnnotation(PdfCosDictionary annotationDictionary)
 		{
 			PdfAnnotation annotation = null;
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Annotations
 			else if (subtype == "/Ink")
 			{
 				annotation = new PdfInkAnnotation(annotationDictionary);
-				((PdfInkAnnotation)annotation).NavigateMenuItem();
+				((PdfInkAnnotation)annotation).GrowRectangleToInk();
 			}
 			else if (subtype == "/Line")
 			{
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 		}
 
-		internal void RegisterForm()
+		internal void RegisterAllAppearanceResources()
 		{
 			PdfCosDictionary apDictionary = this.annotationDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apDictionary != null)

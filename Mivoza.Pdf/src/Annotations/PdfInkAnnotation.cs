@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Annotations
 		/// rectangle is replaced only when the lowest or highest corner of the points falls outside
 		/// the current one. It is left unchanged when there are no points.
 		/// </summary>
-		internal void NavigateMenuItem()
+		internal void GrowRectangleToInk()
 		{
 			// These starting extremes lose to any coordinate within ±999999.
 			double minX = 999999;
