@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
 		/// The underlying view dictionary; collections use it to keep the stored view array in step
 		/// with this object.
 		/// </summary>
-		internal PdfCosDictionary LoadServer
+		internal PdfCosDictionary ViewDictionary
 		{
 			get { return this.viewDictionary; }
 		}

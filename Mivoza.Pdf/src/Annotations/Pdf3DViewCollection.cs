@@ -36,24 +36,24 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A view whose dictionary is already in the array is silently ignored, which keeps the
 			// array free of duplicates.
-			if (this.viewArray.IndexOf(newItem.LoadServer) == -1)
+			if (this.viewArray.IndexOf(newItem.ViewDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
 				// The insert uses the collection index on the array, which matches only while
 				// every array entry is a dictionary.
-				this.viewArray.Insert(index, newItem.LoadServer);
+				this.viewArray.Insert(index, newItem.ViewDictionary);
 			}
 		}
 
 		protected override void SetItem(int index, Pdf3DView newItem)
 		{
 			base.SetItem(index, newItem);
-			this.viewArray[index] = newItem.LoadServer;
+			this.viewArray[index] = newItem.ViewDictionary;
 		}
 
 		protected override void RemoveItem(int index)
 		{
-			PdfCosDictionary removedView = this[index].LoadServer;
+			PdfCosDictionary removedView = this[index].ViewDictionary;
 			base.RemoveItem(index);
 			// Removal is by dictionary identity rather than by index, so skipped non-dictionary
 			// entries do not shift the target.
