@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private int clipDepth;
 
-		internal string DisposeBuilder => stateResourceId;
+		internal string StateResourceID => stateResourceId;
 
 		public virtual double[] StrokeColor => strokeColor;
 
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Graphics
 			fontDictionary = source.FontDictionary;
 			clipDepth = source.ClipDepth;
 			blendMode = source.BlendMode;
-			stateResourceId = source.DisposeBuilder;
+			stateResourceId = source.StateResourceID;
 			clipPath = source.clipPath;
 		}
 

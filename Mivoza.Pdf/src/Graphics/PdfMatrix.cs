@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
 		public PdfPoint TransformPoint(double x, double y)
 		{
 			PdfPoint point = new PdfPoint(x, y);
-			PrintCommand(point);
+			TransformPointInPlace(point);
 			return point;
 		}
 
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Modifies the given point in place.
 		/// </summary>
-		internal void PrintCommand(PdfPoint p)
+		internal void TransformPointInPlace(PdfPoint p)
 		{
 			double x = m11 * p.X + m21 * p.Y + tx;
 			double y = m12 * p.X + m22 * p.Y + ty;
