@@ -379,29 +379,29 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// The value has the form "[defer] align [meetOrSlice]". With two tokens, a
 						// leading "defer" means the second token is the alignment; otherwise the
 						// second token is meet or slice.
-						string[] start = preserveAspectRatio.Split(new char[]{' '} );
+						string[] tokens = preserveAspectRatio.Split(new char[]{' '} );
 						string align = "none";
 						string meetOrSlice = "meet";
-						if ( start.Length >= 3 )
+						if ( tokens.Length >= 3 )
 						{
-							align = start[1].Trim();
-							meetOrSlice = start[2].Trim();
+							align = tokens[1].Trim();
+							meetOrSlice = tokens[2].Trim();
 						}
-						else if ( start.Length == 2 )
+						else if ( tokens.Length == 2 )
 						{
-							if ( start[0].Trim() == "defer" )
+							if ( tokens[0].Trim() == "defer" )
 							{
-								align = start[1].Trim();
+								align = tokens[1].Trim();
 							}
 							else
 							{
-								align = start[0].Trim();
-								meetOrSlice = start[1].Trim();
+								align = tokens[0].Trim();
+								meetOrSlice = tokens[1].Trim();
 							}
 						}
-						else if ( start.Length == 1 )
+						else if ( tokens.Length == 1 )
 						{
-							align = start[0].Trim();
+							align = tokens[0].Trim();
 						}
 						if ( align != "none" && align != "" )
 						{
@@ -1123,11 +1123,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 				{
 					double[] points_array = null;
 					double[] bezier_points_array = null;
-					PdfPoint toArray = null;
+					PdfPoint endPoint = null;
 					// Each arc uses seven values: rx, ry, rotation, large-arc flag, sweep flag, x
 					// and y. Leftover values are ignored.
-					int numLast = count / 7;
-                    for (int num = 0; num<numLast; num++)
+					int arcCount = count / 7;
+                    for (int num = 0; num<arcCount; num++)
                     {
                         double rx = values[7 * num];
                         double ry = values[7 * num + 1];
@@ -1143,15 +1143,15 @@ namespace Mivoza.Pdf.Graphics.Svg
                         }
                         else
                         {
-                            toArray = new PdfPoint( x, y );
+                            endPoint = new PdfPoint( x, y );
                             // The relative form is made absolute here because the arc helper takes
                             // absolute endpoints.
                             if ( command=='a' )// for 'a' we will add current point to convert this relative value to absoulte
                             {
-                                toArray.X = path.CurrentPoint.X + toArray.X;
-                                toArray.Y = path.CurrentPoint.Y + toArray.Y;
+                                endPoint.X = path.CurrentPoint.X + endPoint.X;
+                                endPoint.Y = path.CurrentPoint.Y + endPoint.Y;
                             }
-                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetArcCenterForm(path.CurrentPoint, toArray, rx, ry, rotation, large_arc_flag, sweep_flag );
+                            points_array = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetArcCenterForm(path.CurrentPoint, endPoint, rx, ry, rotation, large_arc_flag, sweep_flag );
                             x = points_array[2]-points_array[0];
                             y = points_array[3]-points_array[1];
                             double cx = points_array[0]*2;
