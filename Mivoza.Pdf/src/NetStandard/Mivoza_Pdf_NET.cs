@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.NetStandard
             else if (filterName == "/CCITTFaxDecode" || filterName == "/CCF")
             {
               CcittFaxDecoder filter = new CcittFaxDecoder(decodeParms[i] as PdfCosDictionary);
-              filter.SearchReference(width, height);
+              filter.Decode(width, height);
               expectChanges = true;
             }
             else if (filterName == "/JBIG2Decode" || filterName == "/JBIG2")
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
               try
               {
                 Jbig2Decoder filter = new Jbig2Decoder(decodeParms[i] as PdfCosDictionary);
-                filter.CheckDeployment(width, height);
+                filter.Decode(width, height);
               }
               catch
               {
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.NetStandard
                 try
                 {
                   Jpeg2000Decoder filter = new Jpeg2000Decoder();
-                  filter.CheckDeployment(width, height, ref jpxComponents, ref jpxBitsPerComponent);
+                  filter.Decode(width, height, ref jpxComponents, ref jpxBitsPerComponent);
                 }
                 catch (System.Exception)
                 {

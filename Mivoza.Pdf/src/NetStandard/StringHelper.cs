@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
 
       // XMP form, e.g. 2019-12-31T08:47:37-05:00.
       string result = date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
-      TimeSpan tzOffset = TimeZoneHelper.ShowPlugin(date);
+      TimeSpan tzOffset = TimeZoneHelper.GetUtcOffset(date);
       string sign = tzOffset.Ticks < 0 ? "-" : "+";
       // Hours and minutes are written as absolute values; only the sign carries the direction, so
       // -5:30 becomes -05:30.
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
 
       //D:20191231084737-05'00'
       string result = "D:" + date.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
-      TimeSpan tzOffset = TimeZoneHelper.ShowPlugin(date);
+      TimeSpan tzOffset = TimeZoneHelper.GetUtcOffset(date);
       string sign = tzOffset.Ticks < 0 ? "-" : "+";
       int offsetHours = tzOffset.Hours < 0 ? -tzOffset.Hours : tzOffset.Hours;
       int offsetMinutes = tzOffset.Minutes < 0 ? -tzOffset.Minutes : tzOffset.Minutes;

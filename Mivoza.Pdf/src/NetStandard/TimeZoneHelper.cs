@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal static class TimeZoneHelper
     {
-        internal static TimeSpan ShowPlugin(DateTime rootCancel)
+        internal static TimeSpan GetUtcOffset(DateTime date)
         {
-            return rootCancel.Kind == DateTimeKind.Utc ? TimeSpan.Zero : TimeZoneInfo.Local.GetUtcOffset(rootCancel);
+            return date.Kind == DateTimeKind.Utc ? TimeSpan.Zero : TimeZoneInfo.Local.GetUtcOffset(date);
         }
     }
 
@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class CcittFaxDecoder
     {
-        internal CcittFaxDecoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        internal CcittFaxDecoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary decodeParms)
         {
         }
 
-        internal void SearchReference(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet)
+        internal void Decode(System.IO.Stream input, Mivoza.Pdf.Core.PdfBlockStream output)
         {
             throw new NotSupportedException("CCITTFaxDecode is not supported.");
         }
@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class Jbig2Decoder
     {
-        internal Jbig2Decoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary rootCancel)
+        internal Jbig2Decoder(Mivoza.Pdf.Core.Cos.PdfCosDictionary decodeParms)
         {
         }
 
-        internal void CheckDeployment(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet)
+        internal void Decode(System.IO.Stream input, Mivoza.Pdf.Core.PdfBlockStream output)
         {
             throw new NotSupportedException("JBIG2Decode is not supported.");
         }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class Jpeg2000Decoder
     {
-        internal void CheckDeployment(System.IO.Stream rootCancel, Mivoza.Pdf.Core.PdfBlockStream userDataSet, ref int outputCount, ref int variableSet)
+        internal void Decode(System.IO.Stream input, Mivoza.Pdf.Core.PdfBlockStream output, ref int components, ref int bitsPerComponent)
         {
             throw new NotSupportedException("JPXDecode is not supported.");
         }
