@@ -255,7 +255,7 @@ namespace Mivoza.Pdf
             //bubble sort
             bool hasCompleted = false;
 
-            WinAnsiTableEncoding cc = WinAnsiTableEncoding.ReplaceResource;
+            WinAnsiTableEncoding cc = WinAnsiTableEncoding.Instance;
             for (int i = 0; i < this.Count; i++)
             {
                 this[i].NameObject.Value = cc.GetString(cc.GetBytes(this[i].NameObject.Value));

@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf
 
                             long newPos = rootCancel.Seek(contentsValueOffsetCorrection, SeekOrigin.Begin);
 
-                            byte[] byteRangeStringBytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(byteRangeString);
+                            byte[] byteRangeStringBytes = WinAnsiTableEncoding.Instance.GetBytes(byteRangeString);
 
                             rootCancel.Write(byteRangeStringBytes, 0, byteRangeStringBytes.Length);
                         }
@@ -1090,7 +1090,7 @@ namespace Mivoza.Pdf
                                 // between the two ranges.
                                 long bla = rootCancel.Seek(byteRangeValueOffset1, SeekOrigin.Begin);
 
-                                byte[] signatureStringBytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(signatureString);
+                                byte[] signatureStringBytes = WinAnsiTableEncoding.Instance.GetBytes(signatureString);
 
                                 rootCancel.Write(signatureStringBytes, 0, signatureStringBytes.Length);
                             }

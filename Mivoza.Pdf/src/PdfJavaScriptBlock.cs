@@ -97,7 +97,7 @@ namespace Mivoza.Pdf
                 if (value == null)
                     throw new System.ArgumentNullException("Script", "script cannot be null.");
 
-                byte[] buffer = WinAnsiTableEncoding.ReplaceResource.GetBytes(value);
+                byte[] buffer = WinAnsiTableEncoding.Instance.GetBytes(value);
 
                 PdfBlockStream m = new PdfBlockStream();
                 m.Write(buffer, 0, buffer.Length);

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Only the first encoded byte is looked up, so the width comes from the
 				// single-byte ANSI code of the character.
-				byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(source.ToString());
+				byte[] bytes = WinAnsiTableEncoding.Instance.GetBytes(source.ToString());
 				return StandardFontData.CharacterWidths[(int)m_fontFace][bytes[0]];
 			}
 			return m_documentFont.GetCharWidth(source);
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Graphics
 				// Parentheses and escaping turn the text into a literal string operand for page
 				// content before it is ANSI-encoded.
 				source = "(" + EscapeString(source) + ")";
-				return WinAnsiTableEncoding.ReplaceResource.GetBytes(source);
+				return WinAnsiTableEncoding.Instance.GetBytes(source);
 			}
 			return m_documentFont.EncodeString(source, useMask);
 		}

@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
             // Two-byte codes (a loaded Type0 font) go into a hex string, so no byte of them needs escaping.
             if (encoding is TwoByteEncoding)
             {
-                return WinAnsiTableEncoding.ReplaceResource.GetBytes(StringHelper.ToHexString(encoding.GetBytes(text)));
+                return WinAnsiTableEncoding.Instance.GetBytes(StringHelper.ToHexString(encoding.GetBytes(text)));
             }
 
             text = "(" + EscapeString(text) + ")";
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double GetCharWidth(char character)
         {
-            byte[] bytes = WinAnsiTableEncoding.ReplaceResource.GetBytes(character.ToString());
+            byte[] bytes = WinAnsiTableEncoding.Instance.GetBytes(character.ToString());
             double num = 0;
             if (widths != null && bytes[0] < widths.Length)
             {

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal override byte[] EncodeString(string text, bool flag)
 		{
 			// The two-byte codes go into a hex string, so no byte of them needs escaping.
-			return WinAnsiTableEncoding.ReplaceResource.GetBytes(StringHelper.ToHexString(TwoByteEncoding.ReplaceResource.GetBytes(text)));
+			return WinAnsiTableEncoding.Instance.GetBytes(StringHelper.ToHexString(TwoByteEncoding.Instance.GetBytes(text)));
 		}
 
 		internal override double GetCharWidth(char charCode)

@@ -1147,7 +1147,7 @@ namespace Mivoza.Pdf.NetStandard
             int signatureOffset = SyntaxHelper.IndexOf(buffer, 0, signature);
             if (signatureOffset >= 0)
             {
-                version = WinAnsiTableEncoding.ReplaceResource.GetString(buffer, signatureOffset + 5, 3);
+                version = WinAnsiTableEncoding.Instance.GetString(buffer, signatureOffset + 5, 3);
             }
 
             return signatureOffset >= 0;

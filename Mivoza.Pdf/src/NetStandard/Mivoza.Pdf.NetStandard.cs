@@ -253,7 +253,7 @@ internal class CjkStandardFont : PdfFont
         }
         
         StringBuilder stringBuilder = textString.Append(">");
-        return WinAnsiTableEncoding.ReplaceResource.GetBytes(textString.ToString());
+        return WinAnsiTableEncoding.Instance.GetBytes(textString.ToString());
     }
         
     internal override byte[] EncodeJustifiedString(string value, double wordSpacingValue, bool force)
@@ -289,7 +289,7 @@ internal class CjkStandardFont : PdfFont
         
         StringBuilder stringBuilder2 = textString.Append(">");
 
-        return WinAnsiTableEncoding.ReplaceResource.GetBytes(textString.ToString());
+        return WinAnsiTableEncoding.Instance.GetBytes(textString.ToString());
     }
 }
 
@@ -574,7 +574,7 @@ public abstract class PdfFont
         }
             
         value = "(" + value + ")";
-        return Mivoza.Pdf.NetStandard.WinAnsiTableEncoding.ReplaceResource.GetBytes(value);
+        return Mivoza.Pdf.NetStandard.WinAnsiTableEncoding.Instance.GetBytes(value);
     }
 
     /// <summary>

@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
                     case TokenType.Name:
                     {
                         // положить имя
-                        array.Add(PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result)));
+                        array.Add(PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.Instance.GetString(text, 0, result)));
 
                         // The name text is prefixed with "/" before lookup, so PdfNames is always
                         // queried with the slash form.
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     // получить имя
-                    currentName = WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result);
+                    currentName = WinAnsiTableEncoding.Instance.GetString(text, 0, result);
 
                     // прочитать группу значения
                     result = tokenizer.ReadToken(text, out detail);
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.Name:
                         {
                             // получить имя
-                            value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
+                            value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.Instance.GetString(text, 0, result));
 
                             // A name value is stored as a name object. The key itself is looked up
                             // separately with its own "/" prefix.
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.Name:
                 {
                     // получить имя
-                    value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
+                    value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.Instance.GetString(text, 0, result));
 
                     break;
                 }
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.Name:
                 {
                     // получить имя
-                    value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.ReplaceResource.GetString(text, 0, result));
+                    value = PdfNames.GetMatchingName("/" + WinAnsiTableEncoding.Instance.GetString(text, 0, result));
 
                     break;
                 }

@@ -5,15 +5,15 @@ using Mivoza.Pdf.Core.Encodings;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Single-byte table. variableSet[i] is the character for byte lockInstance[i]. Derived
+    /// Single-byte table. characters[i] is the character for byte byteCodes[i]. Derived
     /// constructors must fill both with 256 entries so positions line up.
     /// </summary>
     internal class SingleByteEncoding : PdfEncoding
     {
         #region variables
 
-        protected string variableSet;
-        protected byte[] lockInstance;
+        protected string characters;
+        protected byte[] byteCodes;
 
         #endregion
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal SingleByteEncoding()
         {
-            lockInstance = new byte[256];
+            byteCodes = new byte[256];
         }
 
         #endregion
@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void AddDifference(int code, string text)
         {
-            // code is cast to byte, so 300 acts as 44. Passing one character keeps variableSet the
-            // same length. Longer text would shift every later position away from lockInstance.
-            var index = Array.IndexOf<byte>(lockInstance, (byte)code);
+            // code is cast to byte, so 300 acts as 44. Passing one character keeps characters the
+            // same length. Longer text would shift every later position away from byteCodes.
+            var index = Array.IndexOf<byte>(byteCodes, (byte)code);
             if (index != -1)
             {
-                var str1 = variableSet.Substring(0, index);
-                var str2 = variableSet.Substring(index + 1);
-                variableSet = str1 + text + str2;
+                var str1 = characters.Substring(0, index);
+                var str2 = characters.Substring(index + 1);
+                characters = str1 + text + str2;
             }
         }
 
@@ -45,14 +45,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Gives the first matching position, or -1. With an identity table this is the byte
             // code.
-            return variableSet.IndexOf(ch);
+            return characters.IndexOf(ch);
         }
 
         internal override char[] GetChars(int code)
         {
             // A code that matches no byte makes index -1, and indexing then throws.
-            var index = Array.IndexOf<byte>(lockInstance, (byte)code);
-            return new char[] { variableSet[index] };
+            var index = Array.IndexOf<byte>(byteCodes, (byte)code);
+            return new char[] { characters[index] };
         }
 
         internal override byte[] GetBytes(string text)
@@ -61,15 +61,15 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return null;
             }
-            var viewKey = new byte[text.Length];
+            var bytes = new byte[text.Length];
             for (int index = 0; index < text.Length; index++)
             {
-                var num = variableSet.IndexOf(text[index]);
+                var num = characters.IndexOf(text[index]);
                 // Unmapped characters up to 255 are written as themselves; others become 32, e.g.
                 // U+0100 gives 0x20.
-                viewKey[index] = num >= 0 ? lockInstance[num] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+                bytes[index] = num >= 0 ? byteCodes[num] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
             }
-            return viewKey;
+            return bytes;
         }
 
         internal override int GetBytes(string text, byte[] buffer)
@@ -83,8 +83,8 @@ namespace Mivoza.Pdf.NetStandard
             var num1 = Math.Min(text.Length, buffer.Length);
             for (int index = 0; index < num1; index++)
             {
-                var num2 = variableSet.IndexOf(text[index]);
-                buffer[index] = num2 >= 0 ? lockInstance[num2] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+                var num2 = characters.IndexOf(text[index]);
+                buffer[index] = num2 >= 0 ? byteCodes[num2] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
             }
             return num1;
         }
@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.NetStandard
             // offset + count must lie within data. The result has exactly count characters.
             for (int index = offset; index < offset + count; index++)
             {
-                var num = Array.IndexOf<byte>(lockInstance, data[index]);
-                chArray[index - offset] = variableSet[num];
+                var num = Array.IndexOf<byte>(byteCodes, data[index]);
+                chArray[index - offset] = characters[num];
             }
             return new string(chArray);
         }
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int index = 0; index < text.Length; index++)
                 {
-                    if (variableSet.IndexOf(text[index]) == -1)
+                    if (characters.IndexOf(text[index]) == -1)
                     {
                         return false;
                     }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         else
         {
           // Null input gives a null result, not an empty array.
-          buffer = WinAnsiTableEncoding.ReplaceResource.GetBytes(value);
+          buffer = WinAnsiTableEncoding.Instance.GetBytes(value);
         }
       }
 
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
               return Encoding.Unicode.GetString(buffer, offset + 2, length - 2);
             }
           }
-          return WinAnsiTableEncoding.ReplaceResource.GetString(buffer, offset, length);
+          return WinAnsiTableEncoding.Instance.GetString(buffer, offset, length);
         }
         else
-          return WinAnsiTableEncoding.ReplaceResource.GetString(buffer, offset, length);
+          return WinAnsiTableEncoding.Instance.GetString(buffer, offset, length);
       }
       return "";
     }

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		void WriteTag(Stream stream, string tag)
 		{
-			byte[] output = WinAnsiTableEncoding.ReplaceResource.GetBytes(tag);
+			byte[] output = WinAnsiTableEncoding.Instance.GetBytes(tag);
 			stream.Write(output, 0, output.Length);
 		}
 

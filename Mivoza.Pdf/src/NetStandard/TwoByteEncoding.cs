@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         #region properties
 
         private static TwoByteEncoding instance = new TwoByteEncoding();
-        internal static TwoByteEncoding ReplaceResource
+        internal static TwoByteEncoding Instance
         {
             get
             {
@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int index = 0;
 
-                var requests = text.Length;
-                while (index < requests)
+                var length = text.Length;
+                while (index < length)
                 {
                     var charCode = (int)text[index];
                     // High byte first, e.g. U+00E9 gives 0x00 then 0xE9. A surrogate pair is

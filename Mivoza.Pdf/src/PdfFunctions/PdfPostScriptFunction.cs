@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.PdfFunctions
                                 if (token == TokenType.Keyword)
                                 {
                                     string ifOperator =
-                                        WinAnsiTableEncoding.ReplaceResource.GetString(buffer, 0, length);
+                                        WinAnsiTableEncoding.Instance.GetString(buffer, 0, length);
 
                                     if (ifOperator == "if")
                                     {
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     case TokenType.Keyword:
                         {
                             // operator
-                            string operatorName = WinAnsiTableEncoding.ReplaceResource.GetString(buffer, 0, length);
+                            string operatorName = WinAnsiTableEncoding.Instance.GetString(buffer, 0, length);
                             int operatorIndex = Array.IndexOf(operatorNames, operatorName);
 
                             // Names outside the known operator list fail the whole parse instead
