@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
         {
             if (fontProgram != null)
             {
-                fontProgram.TestPlugin(value);
+                fontProgram.RecordUsedGlyphs(value);
             }
         }
 

@@ -199,14 +199,14 @@ namespace Mivoza.Pdf.NetStandard
 							// keep the text extractable.
 							if (font.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
 							{
-								font["/ToUnicode"] = trueTypeFont.RebuildCommand();
+								font["/ToUnicode"] = trueTypeFont.CreateToUnicodeMap();
 							}
 
-							PdfBlockStream outputBlockStream = trueTypeFont.NavigateProject();
+							PdfBlockStream outputBlockStream = trueTypeFont.CreateSubsetProgram();
 
-							bool isEmbedded = trueTypeFont.GeneratePackage;
+							bool isEmbedded = trueTypeFont.IsEmbedded;
 
-							PdfBlockStream cidSetStream = trueTypeFont.ChangeAction;
+							PdfBlockStream cidSetStream = trueTypeFont.CidSet;
 
 							string fontName = font.GetKeyValueAsString("/BaseFont", "");
 

@@ -8,37 +8,37 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class TrueTypeFontFile : TrueTypeFontProgram
     {
-        private int wrapperCount = 0;
+        private int fontIndex = 0;
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        /// <param name="rootCancel">The stream containing TrueType font data.</param>
-        internal TrueTypeFontFile(Stream rootCancel)
+        /// <param name="stream">The stream containing TrueType font data.</param>
+        internal TrueTypeFontFile(Stream stream)
         {
-            userDataSet = rootCancel;
+            fontStream = stream;
         }
 
         /// <summary>
         /// Load TrueType font data from the font program stream.
         /// </summary>
-        protected override void QuotePackage()
+        protected override void ReadTableDirectory()
         {
             bool b = true;
-            if (userDataSet != null)
+            if (fontStream != null)
             {
-                outputCount = new BinaryReader(userDataSet);
+                reader = new BinaryReader(fontStream);
 
                 uint scalerType10 = 0x74727565; // true
                 uint scalerType = 0x4F54544F; // OTTO
                 uint scalerType20 = 0x74746366; // ttcf
-                uint scalerType2 = FormatEditor(outputCount);
+                uint scalerType2 = ReadUInt32(reader);
 
                 if (scalerType2 == scalerType20)
                 {
-                    FormatEditor(outputCount);
-                    uint numFonts = FormatEditor(outputCount);
+                    ReadUInt32(reader);
+                    uint numFonts = ReadUInt32(reader);
 
-                    if (wrapperCount < 0 || wrapperCount >= numFonts)
+                    if (fontIndex < 0 || fontIndex >= numFonts)
                     {
                         throw new ArgumentOutOfRangeException("fontIndex", "Font index cannot be less than zero or greater than number of fonts in the collection.");
                     }
@@ -46,33 +46,33 @@ namespace Mivoza.Pdf.NetStandard
                     uint[] offsets = new uint[numFonts];
                     for (int i = 0; i < numFonts; i++)
                     {
-                        offsets[i] = FormatEditor(outputCount);
+                        offsets[i] = ReadUInt32(reader);
                     }
 
-                    long x = outputCount.BaseStream.Seek(offsets[wrapperCount], SeekOrigin.Begin);
+                    long x = reader.BaseStream.Seek(offsets[fontIndex], SeekOrigin.Begin);
 
-                    scalerType2 = FormatEditor(outputCount);
+                    scalerType2 = ReadUInt32(reader);
                 }
 
-                fontSet = new OffsetTable();
-                fontSet.SfntVersion = (float) scalerType2 / 0x00010000;
+                offsetTable = new OffsetTable();
+                offsetTable.SfntVersion = (float) scalerType2 / 0x00010000;
 
-                if (fontSet.SfntVersion ==1 || scalerType2 == scalerType10 || scalerType2 == scalerType)
+                if (offsetTable.SfntVersion ==1 || scalerType2 == scalerType10 || scalerType2 == scalerType)
                 {
-                    fontSet.NumTables = OpenVector(outputCount);
-                    fontSet.SearchRange = OpenVector(outputCount);
-                    fontSet.EntryRange = OpenVector(outputCount);
-                    fontSet.RangeShift = OpenVector(outputCount);
+                    offsetTable.NumTables = ReadUInt16(reader);
+                    offsetTable.SearchRange = ReadUInt16(reader);
+                    offsetTable.EntryRange = ReadUInt16(reader);
+                    offsetTable.RangeShift = ReadUInt16(reader);
 
-                    optionsHeader = new Dictionary<string, DirectoryEntry>();
-                    for (int i = 0; i < fontSet.NumTables; i++)
+                    tableDirectory = new Dictionary<string, DirectoryEntry>();
+                    for (int i = 0; i < offsetTable.NumTables; i++)
                     {
                         DirectoryEntry directoryEntry = new DirectoryEntry();
-                        directoryEntry.Tag = FormatEditor(outputCount);
-                        directoryEntry.CheckSum = FormatEditor(outputCount);
-                        directoryEntry.Offset = FormatEditor(outputCount);
-                        directoryEntry.Length = FormatEditor(outputCount);
-                        ResolveXmlFile[directoryEntry.TagName] = directoryEntry;
+                        directoryEntry.Tag = ReadUInt32(reader);
+                        directoryEntry.CheckSum = ReadUInt32(reader);
+                        directoryEntry.Offset = ReadUInt32(reader);
+                        directoryEntry.Length = ReadUInt32(reader);
+                        TableDirectory[directoryEntry.TagName] = directoryEntry;
                     }
                 }
                 else
@@ -83,22 +83,22 @@ namespace Mivoza.Pdf.NetStandard
 
             if (b)
             {
-                ExitPane();
-                outputCount = null;
+                LoadTables();
+                reader = null;
             }
         }
 
         /// <summary>
         /// Gets directory entry for the specified table tag.
         /// </summary>
-        /// <param name="rootCancel">The table tag.</param>
+        /// <param name="tag">The table tag.</param>
         /// <returns>Directory entry.</returns>
-        protected override DirectoryEntry AllocateTextFile(string rootCancel)
+        protected override DirectoryEntry GetTableEntry(string tag)
         {
             DirectoryEntry directoryEntry = null;
-            if (ResolveXmlFile.ContainsKey(rootCancel))
+            if (TableDirectory.ContainsKey(tag))
             {
-                directoryEntry = ResolveXmlFile[rootCancel];
+                directoryEntry = TableDirectory[tag];
             }
             return directoryEntry;
         }

@@ -14,10 +14,10 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal abstract class TrueTypeFontProgram
     {
-        protected Stream userDataSet;
-        protected BinaryReader outputCount;
-        protected OffsetTable fontSet;
-        protected Dictionary<string, DirectoryEntry> optionsHeader;
+        protected Stream fontStream;
+        protected BinaryReader reader;
+        protected OffsetTable offsetTable;
+        protected Dictionary<string, DirectoryEntry> tableDirectory;
 
         private HeadTable head;
         private MaxpTable maxp;
@@ -26,46 +26,46 @@ namespace Mivoza.Pdf.NetStandard
         private TrueTypeSubsetter subset;
 
         /// <summary>Reads the table directory.</summary>
-        protected abstract void QuotePackage();
+        protected abstract void ReadTableDirectory();
 
         /// <summary>The directory entry of a table, or null.</summary>
-        protected abstract DirectoryEntry AllocateTextFile(string rootCancel);
+        protected abstract DirectoryEntry GetTableEntry(string tag);
 
-        internal Dictionary<string, DirectoryEntry> ResolveXmlFile => optionsHeader;
+        internal Dictionary<string, DirectoryEntry> TableDirectory => tableDirectory;
 
-        internal HeadTable UncheckConnection => head;
+        internal HeadTable Head => head;
 
-        internal MaxpTable DetachProject => maxp;
+        internal MaxpTable Maxp => maxp;
 
         /// <summary>The subset program is embedded.</summary>
-        internal bool GeneratePackage => true;
+        internal bool IsEmbedded => true;
 
-        /// <summary>The CIDSet of the subset, once NavigateProject has run.</summary>
-        internal PdfBlockStream ChangeAction => subset != null ? subset.FormatSolution : null;
+        /// <summary>The CIDSet of the subset, once CreateSubsetProgram has run.</summary>
+        internal PdfBlockStream CidSet => subset != null ? subset.CidSet : null;
 
         /// <summary>Big-endian 32-bit value.</summary>
-        protected static uint FormatEditor(BinaryReader rootCancel)
+        protected static uint ReadUInt32(BinaryReader reader)
         {
-            byte[] b = rootCancel.ReadBytes(4);
+            byte[] b = reader.ReadBytes(4);
             return (uint)((b[0] << 24) | (b[1] << 16) | (b[2] << 8) | b[3]);
         }
 
         /// <summary>Big-endian 16-bit value.</summary>
-        protected static ushort OpenVector(BinaryReader rootCancel)
+        protected static ushort ReadUInt16(BinaryReader reader)
         {
-            byte[] b = rootCancel.ReadBytes(2);
+            byte[] b = reader.ReadBytes(2);
             return (ushort)((b[0] << 8) | b[1]);
         }
 
         /// <summary>
         /// Loads the table data and reads head, maxp and the Unicode cmap.
         /// </summary>
-        protected void ExitPane()
+        protected void LoadTables()
         {
-            foreach (DirectoryEntry entry in optionsHeader.Values)
+            foreach (DirectoryEntry entry in tableDirectory.Values)
             {
-                outputCount.BaseStream.Position = entry.Offset;
-                entry.TableData = outputCount.ReadBytes((int)entry.Length);
+                reader.BaseStream.Position = entry.Offset;
+                entry.TableData = reader.ReadBytes((int)entry.Length);
             }
 
             byte[] data = Table("head");
@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Records the glyphs that draw the text.
         /// </summary>
-        internal void TestPlugin(string rootCancel)
+        internal void RecordUsedGlyphs(string text)
         {
-            foreach (char c in rootCancel)
+            foreach (char c in text)
             {
                 int glyph;
                 if (characterToGlyph.TryGetValue(c, out glyph))
@@ -108,16 +108,16 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The font program reduced to the used glyphs.
         /// </summary>
-        internal PdfBlockStream NavigateProject()
+        internal PdfBlockStream CreateSubsetProgram()
         {
             subset = new TrueTypeSubsetter(this, usedGlyphs);
-            return subset.PrintGroup();
+            return subset.CreateFontProgram();
         }
 
         /// <summary>
         /// A ToUnicode CMap from glyph ids (Identity-H codes) to the characters they draw.
         /// </summary>
-        internal PdfCosStream RebuildCommand()
+        internal PdfCosStream CreateToUnicodeMap()
         {
             StringBuilder map = new StringBuilder();
             map.Append("/CIDInit /ProcSet findresource begin\n12 dict begin\nbegincmap\n");
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private byte[] Table(string tag)
         {
-            DirectoryEntry entry = AllocateTextFile(tag);
+            DirectoryEntry entry = GetTableEntry(tag);
             return entry != null ? entry.TableData : null;
         }
 

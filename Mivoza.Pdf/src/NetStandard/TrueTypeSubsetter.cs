@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			tableDirectory = new System.Collections.Generic.Dictionary<string, Mivoza.Pdf.Graphics.Fonts.TrueType.DirectoryEntry>();
 
-			foreach (System.Collections.Generic.KeyValuePair<string, Mivoza.Pdf.Graphics.Fonts.TrueType.DirectoryEntry> bt in fontFile.ResolveXmlFile)
+			foreach (System.Collections.Generic.KeyValuePair<string, Mivoza.Pdf.Graphics.Fonts.TrueType.DirectoryEntry> bt in fontFile.TableDirectory)
 			{
 				if (bt.Value != null)
 				{
@@ -51,15 +51,15 @@ namespace Mivoza.Pdf.NetStandard
 			this.allTables = listOfRequiredTables.ToArray();
 			this.subsetTables = listOfOptinalTables.ToArray();
 
-			indexToLocFormat = fontFile.UncheckConnection.IndexToLocFormat;
-			glyphCount = (int)fontFile.DetachProject.NumGlyphs;
+			indexToLocFormat = fontFile.Head.IndexToLocFormat;
+			glyphCount = (int)fontFile.Maxp.NumGlyphs;
 
 			usedGlyphs = glyphs;
 
 			subsetFont = true;
 		}
 
-		internal bool EditActivator
+		internal bool SubsetFont
 		{
 			get
 			{
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfBlockStream FormatSolution
+		internal PdfBlockStream CidSet
 		{
 			get
 			{
@@ -137,28 +137,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		int[] ReadLocaTable()
 		{
-			int[] pointsFound = new int[glyphCount + 1];
+			int[] offsets = new int[glyphCount + 1];
 			byte[] locaTableData = tableDirectory["loca"].TableData;
 
 			if (indexToLocFormat == 0)
 			{
-				for (int i = 0; i < pointsFound.Length; i++)
+				for (int i = 0; i < offsets.Length; i++)
 				{
-					pointsFound[i] = ((locaTableData[i * 2] << 8) + locaTableData[i * 2 + 1]) * 2;
+					offsets[i] = ((locaTableData[i * 2] << 8) + locaTableData[i * 2 + 1]) * 2;
 				}
 			}
 			else if (indexToLocFormat == 1)
 			{
-				for (int i = 0; i < pointsFound.Length; i++)
+				for (int i = 0; i < offsets.Length; i++)
 				{
-					pointsFound[i] = (locaTableData[i * 4] << 24) +
+					offsets[i] = (locaTableData[i * 4] << 24) +
 						(locaTableData[i * 4 + 1] << 16) +
 						(locaTableData[i * 4 + 2] << 8) +
 						(locaTableData[i * 4 + 3]);
 				}
 			}
 
-			return pointsFound;
+			return offsets;
 		}
 
 		/// <summary>
@@ -254,14 +254,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			CreateCidSet(glyphsUsed);
 
-			byte[] activeReasonToCheck = tableDirectory["glyf"].TableData;
+			byte[] glyfTableData = tableDirectory["glyf"].TableData;
 
-			int activeReasonToCheckSize = 0;
+			int newGlyfTableSize = 0;
 			int listGlyphs = 0;
 
 			for (int k, start, i = 0; i < newLocaTable.Length; i++)
 			{
-				newLocaTable[i] = activeReasonToCheckSize;
+				newLocaTable[i] = newGlyfTableSize;
 
 				if (listGlyphs < glyphsUsed.Length && glyphsUsed[listGlyphs] == i)
 				{
@@ -269,10 +269,10 @@ namespace Mivoza.Pdf.NetStandard
 					start = locaTable[i];
 					k = locaTable[i + 1] - start;
 
-					if (k > 0 && start >= 0 && start <= activeReasonToCheck.Length - k)
+					if (k > 0 && start >= 0 && start <= glyfTableData.Length - k)
 					{
-						tableGlyfOutput.Write(activeReasonToCheck, start, k);
-						activeReasonToCheckSize += k;
+						tableGlyfOutput.Write(glyfTableData, start, k);
+						newGlyfTableSize += k;
 					}
 				}
 			}
@@ -299,19 +299,19 @@ namespace Mivoza.Pdf.NetStandard
 		///</summary>
 		void CreateCidSet(int[] glyphsUsed)
 		{
-			byte[] newWidths = new byte[(glyphCount + 7) / 8];
+			byte[] cidSetBytes = new byte[(glyphCount + 7) / 8];
 			int glyph1 = glyphCount;
 			int k = 0;
 
-			for (int i = 0; i < newWidths.Length; i++)
+			for (int i = 0; i < cidSetBytes.Length; i++)
 			{
 				k = System.Math.Min(8, glyph1);
-				newWidths[i] = (byte)(0xff << (8 - k));
+				cidSetBytes[i] = (byte)(0xff << (8 - k));
 				glyph1 -= 8;
 			}
 
 			cidSetStream = new PdfBlockStream();
-			cidSetStream.Write(newWidths, 0, newWidths.Length);
+			cidSetStream.Write(cidSetBytes, 0, cidSetBytes.Length);
 		}
 
 		/// <summary>
@@ -341,24 +341,24 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			int tableLength = 0;
 
-			string[] userDataSetToCheck = subsetFont ? subsetTables : this.allTables;
+			string[] tablesToWrite = subsetFont ? subsetTables : this.allTables;
 
-			int checksumOffset = 16 * (userDataSetToCheck.Length) + 12;
+			int checksumOffset = 16 * (tablesToWrite.Length) + 12;
 
-			foreach (string activeReasonToCheck in userDataSetToCheck)
+			foreach (string tag in tablesToWrite)
 			{
-				Mivoza.Pdf.Graphics.Fonts.TrueType.DirectoryEntry table = tableDirectory[activeReasonToCheck];
+				Mivoza.Pdf.Graphics.Fonts.TrueType.DirectoryEntry table = tableDirectory[tag];
 
 				if (table != null)
 				{
-					WriteTag(stream, activeReasonToCheck);
+					WriteTag(stream, tag);
 
-					if (activeReasonToCheck.Equals("glyf") && subsetFont)
+					if (tag.Equals("glyf") && subsetFont)
 					{
 						WriteULong(stream, ComputeChecksum(newGlyfTable));
 						tableLength = newGlyfTable.Length;
 					}
-					else if (activeReasonToCheck.Equals("loca") && subsetFont)
+					else if (tag.Equals("loca") && subsetFont)
 					{
 						WriteULong(stream, ComputeChecksum(newLocaTable));
 						tableLength = newLocaTable.Length;
@@ -405,9 +405,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfBlockStream PrintGroup()
+		internal PdfBlockStream CreateFontProgram()
 		{
-			PdfBlockStream rootCancel = new PdfBlockStream();
+			PdfBlockStream output = new PdfBlockStream();
 
 			// Fonts with a "CFF " table are written without subsetting.
 			if (tableDirectory.ContainsKey("CFF "))
@@ -416,11 +416,11 @@ namespace Mivoza.Pdf.NetStandard
 			if (subsetFont)
 				CreateSubsetTables();
 
-			WriteOffsetTable(rootCancel);
-			WriteTableDirectory(rootCancel);
-			WriteTables(rootCancel);
+			WriteOffsetTable(output);
+			WriteTableDirectory(output);
+			WriteTables(output);
 
-			return rootCancel;
+			return output;
 		}
 	}
 }
