@@ -1,43 +1,43 @@
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Members are contiguous from 0 to 30, with versionCollection at 30. childWindow is an alias
-    /// of wrapperCount, both equal to 21. As a result, ToString on 21 may return either name, and
+    /// Members are contiguous from 0 to 30, with SinoTypeSongLightItalic at 30. childWindow is an alias
+    /// of MonotypeHeiMediumBold, both equal to 21. As a result, ToString on 21 may return either name, and
     /// no switch can list both.
     /// </summary>
     internal enum CjkFontIndex
     {
-        rootCancel,
-        userDataSet,
-        outputCount,
-        variableSet = outputCount + 1,
-        lockInstance = outputCount + 2,
-        fontSet,
-        currentSyncObject,
-        generatorPosition,
-        optionsHeader,
-        currentWindow,
-        valuesAvailable,
-        messageMap,
-        urlCollection,
-        activeReason,
-        propStoreAvailable,
-        parentFont,
-        pathCache,
-        categoryID,
-        currentData,
-        windowMap,
-        uriEnabled,
-        wrapperCount,
-        parentPath,
-        currentLine,
-        categoryEnabled,
-        fontMap,
-        colorList,
-        activePath,
-        nextPath,
-        reasonCount,
-        versionCollection,
-        childWindow = wrapperCount
+        HeiseiKakuGothicW5,
+        HeiseiKakuGothicW5Bold,
+        HeiseiKakuGothicW5Italic,
+        HeiseiKakuGothicW5BoldItalic = HeiseiKakuGothicW5Italic + 1,
+        HeiseiMinchoW3 = HeiseiKakuGothicW5Italic + 2,
+        HeiseiMinchoW3Bold,
+        HeiseiMinchoW3Italic,
+        HeiseiMinchoW3BoldItalic,
+        KozMinProVIRegular,
+        KozMinProVIRegularBold,
+        KozMinProVIRegularItalic,
+        KozMinProVIRegularBoldItalic,
+        HanyangSystemsGothicMedium,
+        HanyangSystemsGothicMediumBold,
+        HanyangSystemsGothicMediumItalic,
+        HanyangSystemsGothicMediumBoldItalic,
+        HanyangSystemsShinMyeongJoMedium,
+        HanyangSystemsShinMyeongJoMediumBold,
+        HanyangSystemsShinMyeongJoMediumItalic,
+        HanyangSystemsShinMyeongJoMediumBoldItalic,
+        MonotypeHeiMedium,
+        MonotypeHeiMediumBold,
+        MonotypeHeiMediumItalic,
+        MonotypeHeiMediumBoldItalic,
+        MonotypeSungLight,
+        MonotypeSungLightBold,
+        MonotypeSungLightItalic,
+        MonotypeSungLightBoldItalic,
+        SinoTypeSongLight,
+        SinoTypeSongLightBold,
+        SinoTypeSongLightItalic,
+        childWindow = MonotypeHeiMediumBold
     }
 }
