@@ -6,191 +6,191 @@ namespace Mivoza.Pdf.NetStandard
 {
   internal class LzwDecoder
   {
-    LzwDecoderState rootCancel;
-    BitStreamReader userDataSet;
-    int outputCount;
-    int variableSet;
-    int lockInstance;
-    int fontSet;
-    int currentSyncObject;
-    int generatorPosition;
+    LzwDecoderState state;
+    BitStreamReader bitReader;
+    int initialCodeWidth;
+    int codeWidth;
+    int code;
+    int previousCode;
+    int nextFreeSlot;
+    int stringLength;
 
-    internal LzwDecoder(PdfCosDictionary rootCancel) : this(rootCancel, false)
+    internal LzwDecoder(PdfCosDictionary parameters) : this(parameters, false)
     {
     }
 
-    internal LzwDecoder(PdfCosDictionary rootCancel, bool userDataSet)
+    internal LzwDecoder(PdfCosDictionary parameters, bool chainedInput)
     {
-      this.outputCount = 9;
-      this.ProcessVector(rootCancel, userDataSet);
+      this.initialCodeWidth = 9;
+      this.Initialize(parameters, chainedInput);
     }
 
-    internal void ProcessVector(PdfCosDictionary rootCancel, bool userDataSet)
+    internal void Initialize(PdfCosDictionary parameters, bool chainedInput)
     {
-      if (this.rootCancel == null)
+      if (this.state == null)
       {
-        this.rootCancel = new LzwDecoderState();
+        this.state = new LzwDecoderState();
       }
 
-      this.rootCancel.CloneProject = false;
+      this.state.Finished = false;
       // EarlyChange defaults to 1 when there is no dictionary.
-      this.rootCancel.PrintCommand = rootCancel == null ? 1 : rootCancel.GetKeyValueAsInt("/EarlyChange", 1);
+      this.state.EarlyChange = parameters == null ? 1 : parameters.GetKeyValueAsInt("/EarlyChange", 1);
 
       int InitValue;
       for (InitValue = 0; InitValue < 256; InitValue++)
       {
-        this.rootCancel.EditActivator[InitValue].IncreaseDrive = (byte)InitValue;
-        this.rootCancel.EditActivator[InitValue].LoadServer = (byte)InitValue;
+        this.state.Table[InitValue].LastByte = (byte)InitValue;
+        this.state.Table[InitValue].FirstByte = (byte)InitValue;
         // Single-byte entries have length 1 and no prefix.
-        this.rootCancel.EditActivator[InitValue].TestPlugin = 1;
-        this.rootCancel.EditActivator[InitValue].BatchBuildTextFile = -1;
+        this.state.Table[InitValue].Length = 1;
+        this.state.Table[InitValue].Prefix = -1;
       }
 
-      for (InitValue = 256; InitValue < this.rootCancel.EditActivator.Length; InitValue++)
+      for (InitValue = 256; InitValue < this.state.Table.Length; InitValue++)
       {
-        this.rootCancel.EditActivator[InitValue].IncreaseDrive = 0;
-        this.rootCancel.EditActivator[InitValue].LoadServer = 0;
-        this.rootCancel.EditActivator[InitValue].TestPlugin = 0;
-        this.rootCancel.EditActivator[InitValue].BatchBuildTextFile = -1;
+        this.state.Table[InitValue].LastByte = 0;
+        this.state.Table[InitValue].FirstByte = 0;
+        this.state.Table[InitValue].Length = 0;
+        this.state.Table[InitValue].Prefix = -1;
       }
 
-      this.rootCancel.ReplaceResource = outputCount;
-      this.rootCancel.UncheckStore = -1;
+      this.state.CodeWidth = initialCodeWidth;
+      this.state.LastCode = -1;
       // 256 and 257 are the reset and end markers, so new entries start at 258.
-      this.rootCancel.BatchBuildFile = 258/*SymbolsCount*/;
-      this.rootCancel.OpenRegistry = -1;
+      this.state.NextFreeSlot = 258/*SymbolsCount*/;
+      this.state.PreviousCode = -1;
 
-      if (userDataSet)
+      if (chainedInput)
       {
-        this.userDataSet = new ChainedBitStreamReader();
+        this.bitReader = new ChainedBitStreamReader();
       }
       else
       {
-        this.userDataSet = new BitStreamReader();
+        this.bitReader = new BitStreamReader();
       }
     }
 
     /// <summary>
     /// Copies the starting state; run this before decoding, otherwise the code width is still 0.
     /// </summary>
-    internal void PrintCommand()
+    internal void StartDecoding()
     {
-      variableSet = rootCancel.ReplaceResource;
-      lockInstance = rootCancel.UncheckStore;
-      fontSet = rootCancel.OpenRegistry;
-      currentSyncObject = rootCancel.BatchBuildFile;
-      generatorPosition = 0;
+      codeWidth = state.CodeWidth;
+      code = state.LastCode;
+      previousCode = state.PreviousCode;
+      nextFreeSlot = state.NextFreeSlot;
+      stringLength = 0;
     }
 
-    internal void ReplaceResource(Stream rootCancel, Stream userDataSet)
+    internal void Decode(Stream input, Stream output)
     {
-      this.userDataSet.SetStream(rootCancel);
+      this.bitReader.SetStream(input);
 
-      while (!this.rootCancel.CloneProject)
+      while (!this.state.Finished)
       {
-        lockInstance = this.userDataSet.ReadBits(variableSet);
+        code = this.bitReader.ReadBits(codeWidth);
 
-        if (lockInstance == -1)
+        if (code == -1)
         {
           break;
         }
 
         // Ends only when the input is at its end and the bit reader has nothing left.
-        if (rootCancel.Length == rootCancel.Position)
+        if (input.Length == input.Position)
         {
-          if (this.userDataSet.NoMoreData)
+          if (this.bitReader.NoMoreData)
           {
-            this.rootCancel.CloneProject = true;
+            this.state.Finished = true;
             break;
           }
         }
 
-        if (lockInstance == 257/*EofMark*/)
+        if (code == 257/*EofMark*/)
         {
-          this.rootCancel.CloneProject = true;
+          this.state.Finished = true;
           break;
         }
 
-        if (lockInstance == 256/*DictionaryResetMark*/)
+        if (code == 256/*DictionaryResetMark*/)
         {
-          variableSet = outputCount;
-          currentSyncObject = 258/*SymbolsCount*/;
-          fontSet = -1;
+          codeWidth = initialCodeWidth;
+          nextFreeSlot = 258/*SymbolsCount*/;
+          previousCode = -1;
         }
         else
         {
           // The first code after a reset or at start has no previous string, so it adds no table
           // entry.
-          if (fontSet == -1)
+          if (previousCode == -1)
           {
-            fontSet = lockInstance;
+            previousCode = code;
           }
           else
           {
             // When the table is full, decoding stops instead of overwriting entries.
-            if (currentSyncObject >= this.rootCancel.EditActivator.Length)
+            if (nextFreeSlot >= this.state.Table.Length)
             {
               break;
             }
 
-            this.rootCancel.EditActivator[currentSyncObject].BatchBuildTextFile = fontSet;
-            this.rootCancel.EditActivator[currentSyncObject].LoadServer = this.rootCancel.EditActivator[fontSet].LoadServer;
-            this.rootCancel.EditActivator[currentSyncObject].TestPlugin = (ushort)(this.rootCancel.EditActivator[fontSet].TestPlugin + 1);
+            this.state.Table[nextFreeSlot].Prefix = previousCode;
+            this.state.Table[nextFreeSlot].FirstByte = this.state.Table[previousCode].FirstByte;
+            this.state.Table[nextFreeSlot].Length = (ushort)(this.state.Table[previousCode].Length + 1);
 
-            if (lockInstance < currentSyncObject)
+            if (code < nextFreeSlot)
             {
-              this.rootCancel.EditActivator[currentSyncObject].IncreaseDrive = this.rootCancel.EditActivator[lockInstance].LoadServer;
+              this.state.Table[nextFreeSlot].LastByte = this.state.Table[code].FirstByte;
             }
-            else if (lockInstance == currentSyncObject)
+            else if (code == nextFreeSlot)
             {
-              this.rootCancel.EditActivator[currentSyncObject].IncreaseDrive = this.rootCancel.EditActivator[currentSyncObject].LoadServer;
+              this.state.Table[nextFreeSlot].LastByte = this.state.Table[nextFreeSlot].FirstByte;
             }
 
-            currentSyncObject++;
+            nextFreeSlot++;
 
             // Widen codes once the next free slot passes (1 << width) - EarlyChange - 1. At nine
             // bits with EarlyChange 1 this happens when the slot reaches 511; with EarlyChange 0
             // it happens at 512.
-            if (currentSyncObject > ((1 << variableSet) - this.rootCancel.PrintCommand) - 1)
+            if (nextFreeSlot > ((1 << codeWidth) - this.state.EarlyChange) - 1)
             {
-              variableSet++;
+              codeWidth++;
 
               // Width is capped at twelve bits and never grows further.
-              if (variableSet > 12/*MaxCodeLength*/)
+              if (codeWidth > 12/*MaxCodeLength*/)
               {
-                variableSet = 12/*MaxCodeLength*/;
+                codeWidth = 12/*MaxCodeLength*/;
               }
             }
 
-            fontSet = lockInstance;
+            previousCode = code;
           }
 
-          if (lockInstance > 255)
+          if (code > 255)
           {
-            generatorPosition = this.rootCancel.EditActivator[lockInstance].TestPlugin;
-            this.rootCancel.ExitFunction = 0;
-            this.rootCancel.ReplaceSelection = generatorPosition;
+            stringLength = this.state.Table[code].Length;
+            this.state.WriteIndex = 0;
+            this.state.StringLength = stringLength;
 
-            int NumComponents = this.rootCancel.ReplaceSelection;
+            int index = this.state.StringLength;
             // Fills the buffer from the end, following prefix links. The entry length gives the
             // starting index.
             do
             {
-              this.rootCancel.FormatSolution[--NumComponents] = this.rootCancel.EditActivator[lockInstance].IncreaseDrive;
-              lockInstance = this.rootCancel.EditActivator[lockInstance].BatchBuildTextFile;
-            } while ((lockInstance >= 0) && (NumComponents > 0));
+              this.state.StringBuffer[--index] = this.state.Table[code].LastByte;
+              code = this.state.Table[code].Prefix;
+            } while ((code >= 0) && (index > 0));
           }
           else
           {
-            this.rootCancel.FormatSolution[0] = (byte)lockInstance;
-            this.rootCancel.ExitFunction = 0;
-            this.rootCancel.ReplaceSelection = 1;
+            this.state.StringBuffer[0] = (byte)code;
+            this.state.WriteIndex = 0;
+            this.state.StringLength = 1;
           }
 
-          while (this.rootCancel.ExitFunction < this.rootCancel.ReplaceSelection)
+          while (this.state.WriteIndex < this.state.StringLength)
           {
-            userDataSet.WriteByte(this.rootCancel.FormatSolution[this.rootCancel.ExitFunction]);
-            this.rootCancel.ExitFunction++;
+            output.WriteByte(this.state.StringBuffer[this.state.WriteIndex]);
+            this.state.WriteIndex++;
           }
         }
       }

@@ -11,39 +11,39 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal struct Entry
         {
-            internal byte IncreaseDrive;
-            internal byte LoadServer;
-            internal ushort TestPlugin;
-            internal int BatchBuildTextFile;
+            internal byte LastByte;
+            internal byte FirstByte;
+            internal ushort Length;
+            internal int Prefix;
         }
 
-        internal Entry[] EditActivator = new Entry[4096];
+        internal Entry[] Table = new Entry[4096];
 
         /// <summary>Decoding has ended.</summary>
-        internal bool CloneProject;
+        internal bool Finished;
 
         /// <summary>EarlyChange (1 or 0).</summary>
-        internal int PrintCommand;
+        internal int EarlyChange;
 
         /// <summary>Current code width in bits.</summary>
-        internal int ReplaceResource;
+        internal int CodeWidth;
 
         /// <summary>Last code read.</summary>
-        internal int UncheckStore;
+        internal int LastCode;
 
         /// <summary>Next free table slot.</summary>
-        internal int BatchBuildFile;
+        internal int NextFreeSlot;
 
         /// <summary>Previous code, -1 after a reset.</summary>
-        internal int OpenRegistry;
+        internal int PreviousCode;
 
         /// <summary>The bytes of the current string.</summary>
-        internal byte[] FormatSolution = new byte[4096];
+        internal byte[] StringBuffer = new byte[4096];
 
-        /// <summary>Next byte of FormatSolution to write.</summary>
-        internal int ExitFunction;
+        /// <summary>Next byte of StringBuffer to write.</summary>
+        internal int WriteIndex;
 
-        /// <summary>Number of bytes in FormatSolution.</summary>
-        internal int ReplaceSelection;
+        /// <summary>Number of bytes in StringBuffer.</summary>
+        internal int StringLength;
     }
 }

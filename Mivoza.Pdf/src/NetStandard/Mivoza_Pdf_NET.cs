@@ -276,10 +276,10 @@ namespace Mivoza.Pdf.NetStandard
             {
               LzwDecoder filter = new LzwDecoder(decodeParms[i] as PdfCosDictionary);
 
-              filter.PrintCommand();
+              filter.StartDecoding();
               try
               {
-                filter.ReplaceResource(width, height);
+                filter.Decode(width, height);
               }
               catch
               {
