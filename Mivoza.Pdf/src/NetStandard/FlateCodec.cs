@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Push-style zlib (Flate) codec over System.IO.Compression.ZLibStream: bytes given to
-    /// ReplaceResource are compressed, or collected and inflated, into the output stream.
+    /// Write are compressed, or collected and inflated, into the output stream.
     /// </summary>
     internal class FlateCodec
     {
@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
         private ZLibStream deflater;
         private MemoryStream compressed;
 
-        internal FlateCodec(Stream rootCancel, FlateCodecMode userDataSet, FlateCompressionLevel outputCount)
+        internal FlateCodec(Stream outputStream, FlateCodecMode codecMode, FlateCompressionLevel compressionLevel)
         {
-            output = rootCancel;
-            mode = userDataSet;
-            if (mode == FlateCodecMode.rootCancel)
+            output = outputStream;
+            mode = codecMode;
+            if (mode == FlateCodecMode.Compress)
             {
-                CompressionLevel level = (int)outputCount <= 0 ? CompressionLevel.NoCompression : (int)outputCount < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal;
+                CompressionLevel level = (int)compressionLevel <= 0 ? CompressionLevel.NoCompression : (int)compressionLevel < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal;
                 deflater = new ZLibStream(output, level, true);
             }
             else
@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Takes the next piece of input; returns the count of input bytes left unused (always 0).
         /// </summary>
-        internal int ReplaceResource(byte[] rootCancel, int userDataSet, int outputCount)
+        internal int Write(byte[] buffer, int offset, int count)
         {
             if (deflater != null)
             {
-                deflater.Write(rootCancel, userDataSet, outputCount);
+                deflater.Write(buffer, offset, count);
             }
             else
             {
-                compressed.Write(rootCancel, userDataSet, outputCount);
+                compressed.Write(buffer, offset, count);
             }
             return 0;
         }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Finishes: flushes the compressed data, or inflates what was collected. A damaged or cut
         /// compressed stream keeps the bytes inflated before the damage.
         /// </summary>
-        internal void UncheckStore()
+        internal void Finish()
         {
             if (deflater != null)
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Closes the codec; the output stream stays open.
         /// </summary>
-        internal void OpenRegistry()
+        internal void Close()
         {
             if (deflater != null)
             {

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal enum FlateCodecMode
     {
-        rootCancel,
-        userDataSet,
+        Compress,
+        Decompress,
     }
 }

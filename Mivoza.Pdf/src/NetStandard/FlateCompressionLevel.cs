@@ -1,25 +1,25 @@
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Several names share a value: userDataSet = rootCancel = 0, variableSet = outputCount = 1,
-    /// currentWindow = optionsHeader = 6, and activeReason = urlCollection = 9. lockInstance is 2
-    /// and fontSet is 3. A switch cannot have case labels for two aliased names.
+    /// Several names share a value: Level0 = NoCompression = 0, Level1 = BestSpeed = 1,
+    /// Level6 = Default = 6, and Level9 = BestCompression = 9. Level2 is 2
+    /// and Level3 is 3. A switch cannot have case labels for two aliased names.
     /// </summary>
     internal enum FlateCompressionLevel
     {
-        rootCancel,
-        userDataSet = rootCancel,
-        outputCount,
-        variableSet = outputCount,
-        lockInstance = outputCount + 1,
-        fontSet = outputCount + 2,
-        currentSyncObject = 4,
-        generatorPosition = 5,
-        optionsHeader = 6,
-        currentWindow = optionsHeader,
-        valuesAvailable = 7,
-        messageMap = 8,
-        urlCollection = 9,
-        activeReason = urlCollection,
+        NoCompression,
+        Level0 = NoCompression,
+        BestSpeed,
+        Level1 = BestSpeed,
+        Level2 = BestSpeed + 1,
+        Level3 = BestSpeed + 2,
+        Level4 = 4,
+        Level5 = 5,
+        Default = 6,
+        Level6 = Default,
+        Level7 = 7,
+        Level8 = 8,
+        BestCompression = 9,
+        Level9 = BestCompression,
     }
 }

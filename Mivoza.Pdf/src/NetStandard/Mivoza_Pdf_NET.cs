@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.NetStandard
     internal FlateEncoder(System.IO.Stream output)
     {
       this.output = output;
-      writer = new FlateCodec(output, FlateCodecMode.rootCancel, FlateCompressionLevel.optionsHeader);
+      writer = new FlateCodec(output, FlateCodecMode.Compress, FlateCompressionLevel.Default);
     }
 
     internal void JoinToolbox(System.IO.Stream input)
@@ -132,15 +132,15 @@ namespace Mivoza.Pdf.NetStandard
       int size = input.Read(buffer, 0, buffer.Length);
       while (size > 0)
       {
-        int count = writer.ReplaceResource(buffer, 0, size);
+        int count = writer.Write(buffer, 0, size);
         size = input.Read(buffer, 0, buffer.Length);
       }
     }
 
     internal void BatchBuildTextFile()
     {
-      writer.UncheckStore();
-      writer.OpenRegistry();
+      writer.Finish();
+      writer.Close();
       output.Position = 0L;
     }
   }
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.NetStandard
 
       int bufferSize = 4096;
       byte[] buffer = new byte[bufferSize];
-      FlateCodec bitWriter = new FlateCodec(output, mode, FlateCompressionLevel.optionsHeader);
+      FlateCodec bitWriter = new FlateCodec(output, mode, FlateCompressionLevel.Default);
 
       try
       {
@@ -491,13 +491,13 @@ namespace Mivoza.Pdf.NetStandard
 
         while (size > 0)
         {
-          int count = bitWriter.ReplaceResource(buffer, 0, size);
+          int count = bitWriter.Write(buffer, 0, size);
           size = input.Read(buffer, 0, bufferSize);
         }
 
-        bitWriter.UncheckStore();
+        bitWriter.Finish();
 
-        bitWriter.OpenRegistry();
+        bitWriter.Close();
       }
       catch
       {
@@ -516,13 +516,13 @@ namespace Mivoza.Pdf.NetStandard
       int read = 0;
       byte[] buffer = new byte[bufferSize];
 
-      FlateCodec bitWriter = new FlateCodec(output, FlateCodecMode.userDataSet, FlateCompressionLevel.optionsHeader);
+      FlateCodec bitWriter = new FlateCodec(output, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
 
       int size = input.Read(buffer, 0, bufferSize);
 
       while (size > 0)
       {
-        read = bitWriter.ReplaceResource(buffer, 0, size);
+        read = bitWriter.Write(buffer, 0, size);
         if (read > 0)
         {
           input.Position = input.Position - read;
@@ -531,8 +531,8 @@ namespace Mivoza.Pdf.NetStandard
         size = input.Read(buffer, 0, bufferSize);
       }
 
-      bitWriter.UncheckStore();
-      bitWriter.OpenRegistry();
+      bitWriter.Finish();
+      bitWriter.Close();
 
       output.Position = 0L;
     }
@@ -540,13 +540,13 @@ namespace Mivoza.Pdf.NetStandard
     internal static PdfBlockStream LoadServer(System.IO.Stream input)
     {
       PdfBlockStream output = new PdfBlockStream();
-      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.userDataSet);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.Decompress);
       return output;
     }
 
     internal static void LoadServer(System.IO.Stream input, PdfBlockStream output)
     {
-      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.userDataSet);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.Decompress);
     }
 
     internal static PdfBlockStream LoadView(System.IO.Stream input)
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
 
       PdfBlockStream output = new PdfBlockStream();
 
-      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.rootCancel);
+      long outputCharactersCount = RunCodec(input, output, FlateCodecMode.Compress);
 
       return output;
     }
