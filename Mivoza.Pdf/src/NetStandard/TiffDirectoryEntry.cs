@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal TiffTag TestPlugin
+        internal TiffTag Tag
         {
             get
             {
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal TiffFieldType IncreaseDrive
+        internal TiffFieldType FieldType
         {
             get
             {
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal uint LoadServer
+        internal uint ValueOffset
         {
             get
             {
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal double LoadView
+        internal double RationalValue
         {
             set
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal int ProcessVector
+        internal int Count
         {
             get
             {

@@ -1,14 +1,14 @@
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Starts at 2: userDataSet is 3, outputCount 4 and variableSet 5. 0 is not a member, so
+    /// Starts at 2: Short is 3, Long 4 and Rational 5. 0 is not a member, so
     /// default(TiffFieldType) names nothing.
     /// </summary>
     internal enum TiffFieldType
     {
-        rootCancel = 2,
-        userDataSet = rootCancel + 1,
-        outputCount,
-        variableSet
+        Ascii = 2,
+        Short = Ascii + 1,
+        Long,
+        Rational
     }
 }

@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.NetStandard
             pages = new List<TiffPage>();
         }
 
-        internal List<TiffPage> CheckDeployment
+        internal List<TiffPage> Pages
         {
             get { return pages; }
         }
 
-        internal void JoinToolbox(Stream stream, long baseOffset, bool loadImageData, bool loadColorMap)
+        internal void Read(Stream stream, long baseOffset, bool loadImageData, bool loadColorMap)
         {
             ByteOrderReader reader = null;
             int firstByte = stream.ReadByte();
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             break;
                         }
-                        page.UncheckStore[entry.TestPlugin] = entry;
+                        page.Entries[entry.Tag] = entry;
                     }
                     continue;
                 }
@@ -75,17 +75,17 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (int i = 0; i < pages.Count; i++)
             {
-                pages[i].UpdateServer();
+                pages[i].ReadBitsPerSample();
             }
             for (int j = 0; j < pages.Count; j++)
             {
-                pages[j].PrintGroup();
+                pages[j].ReadExtraSamples();
             }
             if (loadImageData)
             {
                 for (int k = 0; k < pages.Count; k++)
                 {
-                    pages[k].JoinToolbar();
+                    pages[k].ReadImageData();
                 }
             }
             if (!loadColorMap)
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (int l = 0; l < pages.Count; l++)
             {
-                pages[l].UncheckConnection();
+                pages[l].ReadColorMap();
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
             TiffFieldType fieldType = (TiffFieldType)reader.ReadInt16();
             int count = reader.ReadInt32();
             uint value = 0u;
-            if (fieldType == TiffFieldType.userDataSet && count == 1)
+            if (fieldType == TiffFieldType.Short && count == 1)
             {
                 value = reader.ReadUInt16();
                 reader.ReadInt16();
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.NetStandard
                 value = reader.ReadUInt32();
             }
             TiffDirectoryEntry entry = new TiffDirectoryEntry();
-            entry.TestPlugin = (TiffTag)tag;
-            entry.IncreaseDrive = fieldType;
-            entry.LoadServer = value;
-            entry.ProcessVector = count;
-            if (fieldType == TiffFieldType.variableSet)
+            entry.Tag = (TiffTag)tag;
+            entry.FieldType = fieldType;
+            entry.ValueOffset = value;
+            entry.Count = count;
+            if (fieldType == TiffFieldType.Rational)
             {
                 long position = reader.BaseStream.Position;
                 reader.BaseStream.Seek(currentBaseOffset + value, SeekOrigin.Begin);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
                 reader.BaseStream.Position = position;
                 if (denominator != 0)
                 {
-                    entry.LoadView = numerator / (double)denominator;
+                    entry.RationalValue = numerator / (double)denominator;
                 }
             }
             return entry;

@@ -31,20 +31,20 @@ namespace Mivoza.Pdf.NetStandard
             tiles = new List<byte[]>();
         }
 
-        internal Dictionary<TiffTag, TiffDirectoryEntry> UncheckStore
+        internal Dictionary<TiffTag, TiffDirectoryEntry> Entries
         {
             get { return entries; }
         }
 
-        internal void JoinToolbar()
+        internal void ReadImageData()
         {
-            if (entries.ContainsKey(TiffTag.addressInitialized) && entries.ContainsKey(TiffTag.category))
+            if (entries.ContainsKey(TiffTag.TileOffsets) && entries.ContainsKey(TiffTag.TileByteCounts))
             {
-                GeneratePackage();
+                ReadTiles();
             }
             else
             {
-                if (!entries.ContainsKey(TiffTag.parentFont) || !entries.ContainsKey(TiffTag.windowMap))
+                if (!entries.ContainsKey(TiffTag.StripOffsets) || !entries.ContainsKey(TiffTag.StripByteCounts))
                 {
                     return;
                 }
@@ -52,25 +52,25 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void GeneratePackage()
+        internal void ReadTiles()
         {
-            if (!entries.ContainsKey(TiffTag.addressInitialized) || !entries.ContainsKey(TiffTag.category))
+            if (!entries.ContainsKey(TiffTag.TileOffsets) || !entries.ContainsKey(TiffTag.TileByteCounts))
             {
                 return;
             }
-            TiffDirectoryEntry offsetsEntry = entries[TiffTag.addressInitialized];
-            uint[] offsets = new uint[offsetsEntry.ProcessVector];
+            TiffDirectoryEntry offsetsEntry = entries[TiffTag.TileOffsets];
+            uint[] offsets = new uint[offsetsEntry.Count];
             int index;
             if (offsets.Length == 1)
             {
-                offsets[0] = offsetsEntry.LoadServer;
+                offsets[0] = offsetsEntry.ValueOffset;
             }
             else
             {
-                reader.BaseStream.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                reader.BaseStream.Seek(offsetsEntry.ValueOffset, SeekOrigin.Begin);
                 for (index = 0; index < offsets.Length; index++)
                 {
-                    if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
+                    if (offsetsEntry.FieldType == TiffFieldType.Long)
                     {
                         offsets[index] = reader.ReadUInt32();
                     }
@@ -80,18 +80,18 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            TiffDirectoryEntry countsEntry = entries[TiffTag.category];
-            uint[] byteCounts = new uint[countsEntry.ProcessVector];
+            TiffDirectoryEntry countsEntry = entries[TiffTag.TileByteCounts];
+            uint[] byteCounts = new uint[countsEntry.Count];
             if (byteCounts.Length == 1)
             {
-                byteCounts[0] = countsEntry.LoadServer;
+                byteCounts[0] = countsEntry.ValueOffset;
             }
             else
             {
-                reader.BaseStream.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                reader.BaseStream.Seek(countsEntry.ValueOffset, SeekOrigin.Begin);
                 for (int i = 0; i < byteCounts.Length; i++)
                 {
-                    if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
+                    if (countsEntry.FieldType == TiffFieldType.Long)
                     {
                         byteCounts[i] = reader.ReadUInt32();
                     }
@@ -123,21 +123,21 @@ namespace Mivoza.Pdf.NetStandard
 
         private void ReadStripLayout()
         {
-            if (entries.ContainsKey(TiffTag.parentFont) && entries.ContainsKey(TiffTag.windowMap))
+            if (entries.ContainsKey(TiffTag.StripOffsets) && entries.ContainsKey(TiffTag.StripByteCounts))
             {
-                TiffDirectoryEntry offsetsEntry = entries[TiffTag.parentFont];
-                stripOffsets = new uint[offsetsEntry.ProcessVector];
+                TiffDirectoryEntry offsetsEntry = entries[TiffTag.StripOffsets];
+                stripOffsets = new uint[offsetsEntry.Count];
                 int index;
                 if (stripOffsets.Length == 1)
                 {
-                    stripOffsets[0] = offsetsEntry.LoadServer;
+                    stripOffsets[0] = offsetsEntry.ValueOffset;
                 }
                 else
                 {
-                    reader.BaseStream.Seek(offsetsEntry.LoadServer, SeekOrigin.Begin);
+                    reader.BaseStream.Seek(offsetsEntry.ValueOffset, SeekOrigin.Begin);
                     for (index = 0; index < stripOffsets.Length; index++)
                     {
-                        if (offsetsEntry.IncreaseDrive == TiffFieldType.outputCount)
+                        if (offsetsEntry.FieldType == TiffFieldType.Long)
                         {
                             stripOffsets[index] = reader.ReadUInt32();
                         }
@@ -147,18 +147,18 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                TiffDirectoryEntry countsEntry = entries[TiffTag.windowMap];
-                stripByteCounts = new uint[countsEntry.ProcessVector];
+                TiffDirectoryEntry countsEntry = entries[TiffTag.StripByteCounts];
+                stripByteCounts = new uint[countsEntry.Count];
                 if (stripByteCounts.Length == 1)
                 {
-                    stripByteCounts[0] = countsEntry.LoadServer;
+                    stripByteCounts[0] = countsEntry.ValueOffset;
                 }
                 else
                 {
-                    reader.BaseStream.Seek(countsEntry.LoadServer, SeekOrigin.Begin);
+                    reader.BaseStream.Seek(countsEntry.ValueOffset, SeekOrigin.Begin);
                     for (int i = 0; i < stripByteCounts.Length; i++)
                     {
-                        if (countsEntry.IncreaseDrive == TiffFieldType.outputCount)
+                        if (countsEntry.FieldType == TiffFieldType.Long)
                         {
                             stripByteCounts[i] = reader.ReadUInt32();
                         }
@@ -198,16 +198,16 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void UncheckConnection()
+        internal void ReadColorMap()
         {
-            if (!entries.ContainsKey(TiffTag.uriLength))
+            if (!entries.ContainsKey(TiffTag.ColorMap))
             {
                 return;
             }
-            TiffDirectoryEntry entry = entries[TiffTag.uriLength];
-            colorMap = new byte[entry.ProcessVector];
-            int colorCount = entry.ProcessVector / 3;
-            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
+            TiffDirectoryEntry entry = entries[TiffTag.ColorMap];
+            colorMap = new byte[entry.Count];
+            int colorCount = entry.Count / 3;
+            reader.BaseStream.Seek(entry.ValueOffset, SeekOrigin.Begin);
             byte[] sample = new byte[2];
             for (int i = 0; i < colorCount; i++)
             {
@@ -229,24 +229,24 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void UpdateServer()
+        internal void ReadBitsPerSample()
         {
-            if (!entries.ContainsKey(TiffTag.lockInstance))
+            if (!entries.ContainsKey(TiffTag.BitsPerSample))
             {
                 return;
             }
-            TiffDirectoryEntry entry = entries[TiffTag.lockInstance];
-            if (entry.ProcessVector == 1)
+            TiffDirectoryEntry entry = entries[TiffTag.BitsPerSample];
+            if (entry.Count == 1)
             {
                 primaryTagValues = new uint[1];
-                primaryTagValues[0] = entry.LoadServer;
+                primaryTagValues[0] = entry.ValueOffset;
                 return;
             }
-            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
-            primaryTagValues = new uint[entry.ProcessVector];
-            for (int i = 0; i < entry.ProcessVector; i++)
+            reader.BaseStream.Seek(entry.ValueOffset, SeekOrigin.Begin);
+            primaryTagValues = new uint[entry.Count];
+            for (int i = 0; i < entry.Count; i++)
             {
-                if (entry.IncreaseDrive == TiffFieldType.userDataSet)
+                if (entry.FieldType == TiffFieldType.Short)
                 {
                     primaryTagValues[i] = reader.ReadUInt16();
                 }
@@ -257,24 +257,24 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void PrintGroup()
+        internal void ReadExtraSamples()
         {
-            if (!entries.ContainsKey(TiffTag.timerToken))
+            if (!entries.ContainsKey(TiffTag.ExtraSamples))
             {
                 return;
             }
-            TiffDirectoryEntry entry = entries[TiffTag.timerToken];
-            if (entry.ProcessVector == 1)
+            TiffDirectoryEntry entry = entries[TiffTag.ExtraSamples];
+            if (entry.Count == 1)
             {
                 secondaryTagValues = new uint[1];
-                secondaryTagValues[0] = entry.LoadServer;
+                secondaryTagValues[0] = entry.ValueOffset;
                 return;
             }
-            reader.BaseStream.Seek(entry.LoadServer, SeekOrigin.Begin);
-            secondaryTagValues = new uint[entry.ProcessVector];
-            for (int i = 0; i < entry.ProcessVector; i++)
+            reader.BaseStream.Seek(entry.ValueOffset, SeekOrigin.Begin);
+            secondaryTagValues = new uint[entry.Count];
+            for (int i = 0; i < entry.Count; i++)
             {
-                if (entry.IncreaseDrive == TiffFieldType.userDataSet)
+                if (entry.FieldType == TiffFieldType.Short)
                 {
                     secondaryTagValues[i] = reader.ReadUInt16();
                 }
