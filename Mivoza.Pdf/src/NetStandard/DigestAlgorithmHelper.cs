@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Maps a digest algorithm to its OID; an unknown value returns an empty string.
         /// </summary>
-        internal static string OpenRegistry(PdfDigitalSignatureDigestAlgorithm v)
+        internal static string GetOid(PdfDigitalSignatureDigestAlgorithm v)
         {
             string ret = "";
             switch (v)
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Creates a new hash object for each call that the caller must dispose of; an unknown
         /// value returns null.
         /// </summary>
-        internal static HashAlgorithm JoinToolbar(PdfDigitalSignatureDigestAlgorithm v)
+        internal static HashAlgorithm CreateHashAlgorithm(PdfDigitalSignatureDigestAlgorithm v)
         {
             HashAlgorithm ret = null;
             switch (v)

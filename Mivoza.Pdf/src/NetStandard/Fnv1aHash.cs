@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Null hashes to 0, and an empty string hashes to the offset basis. Each UTF-16 code unit
         /// is hashed, not bytes.
         /// </summary>
-        internal static uint SelectBookmark(string source)
+        internal static uint ComputeHash(string source)
         {
             uint retValue = 0;
 
