@@ -12,21 +12,21 @@ namespace Mivoza.Pdf.NetStandard
         private byte[] chain;
         private bool encrypt;
 
-        internal void LoadServer(bool rootCancel, byte[] userDataSet, byte[] outputCount)
+        internal void Init(bool forEncryption, byte[] iv, byte[] key)
         {
-            encrypt = rootCancel;
+            encrypt = forEncryption;
             aes = Aes.Create();
-            aes.Key = outputCount;
-            chain = (byte[])userDataSet.Clone();
+            aes.Key = key;
+            chain = (byte[])iv.Clone();
         }
 
         /// <summary>
         /// Processes one 16-byte block.
         /// </summary>
-        internal void CloneProject(byte[] rootCancel, int userDataSet, byte[] outputCount, int variableSet)
+        internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
             byte[] block = new byte[16];
-            Array.Copy(rootCancel, userDataSet, block, 0, 16);
+            Array.Copy(input, inputOffset, block, 0, 16);
             byte[] result;
             if (encrypt)
             {
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
                 result = aes.DecryptCbc(block, chain, PaddingMode.None);
                 chain = block;
             }
-            Array.Copy(result, 0, outputCount, variableSet, 16);
+            Array.Copy(result, 0, output, outputOffset, 16);
         }
     }
 
@@ -50,19 +50,19 @@ namespace Mivoza.Pdf.NetStandard
         private Aes aes;
         private bool encrypt;
 
-        internal void ResolveXmlFile(bool rootCancel, byte[] userDataSet)
+        internal void Init(bool forEncryption, byte[] key)
         {
-            encrypt = rootCancel;
+            encrypt = forEncryption;
             aes = Aes.Create();
-            aes.Key = userDataSet;
+            aes.Key = key;
         }
 
-        internal void UpdateServer(byte[] rootCancel, int userDataSet, byte[] outputCount, int variableSet)
+        internal void ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
         {
             byte[] block = new byte[16];
-            Array.Copy(rootCancel, userDataSet, block, 0, 16);
+            Array.Copy(input, inputOffset, block, 0, 16);
             byte[] result = encrypt ? aes.EncryptEcb(block, PaddingMode.None) : aes.DecryptEcb(block, PaddingMode.None);
-            Array.Copy(result, 0, outputCount, variableSet, 16);
+            Array.Copy(result, 0, output, outputOffset, 16);
         }
     }
 
@@ -78,13 +78,13 @@ namespace Mivoza.Pdf.NetStandard
         private bool ivWritten;
         private System.IO.MemoryStream pending = new System.IO.MemoryStream();
 
-        internal AesCbcCipher(bool rootCancel, byte[] userDataSet, byte[] outputCount)
+        internal AesCbcCipher(bool forEncryption, byte[] key, byte[] initializationVector)
         {
-            encrypt = rootCancel;
-            iv = outputCount;
+            encrypt = forEncryption;
+            iv = initializationVector;
             Aes aes = Aes.Create();
-            aes.Key = userDataSet;
-            aes.IV = outputCount;
+            aes.Key = key;
+            aes.IV = initializationVector;
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.PKCS7;
             transform = encrypt ? aes.CreateEncryptor() : aes.CreateDecryptor();
@@ -93,10 +93,10 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Processes the whole data in one go.
         /// </summary>
-        internal byte[] BatchBuildTextFile(byte[] rootCancel)
+        internal byte[] ProcessAll(byte[] data)
         {
-            byte[] body = CheckDeployment(rootCancel, 0, rootCancel.Length) ?? new byte[0];
-            byte[] tail = JoinToolbox() ?? new byte[0];
+            byte[] body = Update(data, 0, data.Length) ?? new byte[0];
+            byte[] tail = Finish() ?? new byte[0];
             byte[] result = new byte[body.Length + tail.Length];
             Array.Copy(body, result, body.Length);
             Array.Copy(tail, 0, result, body.Length, tail.Length);
@@ -106,9 +106,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Processes the next part of the data; returns the bytes ready so far (or null).
         /// </summary>
-        internal byte[] CheckDeployment(byte[] rootCancel, int userDataSet, int outputCount)
+        internal byte[] Update(byte[] input, int offset, int count)
         {
-            pending.Write(rootCancel, userDataSet, outputCount);
+            pending.Write(input, offset, count);
             int whole = (int)(pending.Length / 16) * 16;
             // A decryptor keeps the last block back: it carries the padding removed at the end.
             if (!encrypt && whole == pending.Length)
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Finishes (padding); returns the last bytes (or null).
         /// </summary>
-        internal byte[] JoinToolbox()
+        internal byte[] Finish()
         {
             byte[] data = pending.ToArray();
             pending.SetLength(0);
@@ -161,9 +161,9 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class Sha256Hash
     {
-        internal byte[] QuotePackage(byte[] rootCancel)
+        internal byte[] ComputeHash(byte[] data)
         {
-            return SHA256.HashData(rootCancel);
+            return SHA256.HashData(data);
         }
     }
 
@@ -172,13 +172,13 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class IvRandomizer
     {
-        internal byte[] ExitPane(byte[] rootCancel)
+        internal byte[] Randomize(byte[] iv)
         {
-            byte[] random = RandomNumberGenerator.GetBytes(rootCancel.Length);
-            byte[] result = new byte[rootCancel.Length];
+            byte[] random = RandomNumberGenerator.GetBytes(iv.Length);
+            byte[] result = new byte[iv.Length];
             for (int i = 0; i < result.Length; i++)
             {
-                result[i] = (byte)(rootCancel[i] ^ random[i]);
+                result[i] = (byte)(iv[i] ^ random[i]);
             }
             return result;
         }
@@ -197,9 +197,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Prepares an AES-256 password (SASLprep) before it is UTF-8 encoded.
         /// </summary>
-        internal static string ConvertToUTF8PasswordString(string rootCancel)
+        internal static string ConvertToUTF8PasswordString(string password)
         {
-            return SaslPrep.ShowPlugin(rootCancel);
+            return SaslPrep.ShowPlugin(password);
         }
     }
 }

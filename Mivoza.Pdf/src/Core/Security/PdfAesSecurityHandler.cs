@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(salt, 0, data, keyLength, 8);
 
       var sha = new Sha256Hash();
-      byte[] hash = sha.QuotePackage(data);
+      byte[] hash = sha.ComputeHash(data);
 
       if (useEnhancedPasswordValidation)
       {
@@ -135,18 +135,18 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(passwordBytes, 0, data, 0, keyLength);
       Array.Copy(salt, 8, data, keyLength, 8);
 
-      hash = sha.QuotePackage(data);
+      hash = sha.ComputeHash(data);
       if (useEnhancedPasswordValidation)
       {
         hash = ComputeStrongHash(passwordBytes, hash, null);
       }
 
       var iv = new byte[16];
-      aesCipher.LoadServer(true, iv, hash);
+      aesCipher.Init(true, iv, hash);
 
       userEncryptedKey = new byte[32];
-      aesCipher.CloneProject(fileKey, 0, userEncryptedKey, 0);
-      aesCipher.CloneProject(fileKey, 16, userEncryptedKey, 16);
+      aesCipher.ProcessBlock(fileKey, 0, userEncryptedKey, 0);
+      aesCipher.ProcessBlock(fileKey, 16, userEncryptedKey, 16);
     }
 
     private void ComputeOwnerKey(byte[] fileKey)
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(userKey, 0, data, keyLength + 8, userKey.Length);
 
       var sha = new Sha256Hash();
-      byte[] hash = sha.QuotePackage(data);
+      byte[] hash = sha.ComputeHash(data);
 
       if (useEnhancedPasswordValidation)
       {
@@ -197,18 +197,18 @@ namespace Mivoza.Pdf.Core.Security
       Array.Copy(salt, 8, data, keyLength, 8);
       Array.Copy(userKey, 0, data, keyLength + 8, userKey.Length);
 
-      hash = sha.QuotePackage(data);
+      hash = sha.ComputeHash(data);
       if (useEnhancedPasswordValidation)
       {
         hash = ComputeStrongHash(passwordBytes, hash, userKey);
       }
 
       var iv = new byte[16];
-      aesCipher.LoadServer(true, iv, hash);
+      aesCipher.Init(true, iv, hash);
 
       ownerEncryptedKey = new byte[32];
-      aesCipher.CloneProject(fileKey, 0, ownerEncryptedKey, 0);
-      aesCipher.CloneProject(fileKey, 16, ownerEncryptedKey, 16);
+      aesCipher.ProcessBlock(fileKey, 0, ownerEncryptedKey, 0);
+      aesCipher.ProcessBlock(fileKey, 16, ownerEncryptedKey, 16);
     }
 
     private void ComputePermissions(byte[] fileKey)
@@ -240,9 +240,9 @@ namespace Mivoza.Pdf.Core.Security
       encryptedPermissions = new byte[16];
 
       var permissionsCipher = new AesEcbCipher();
-      permissionsCipher.ResolveXmlFile(true, fileKey);
+      permissionsCipher.Init(true, fileKey);
 
-      permissionsCipher.UpdateServer(permissions, 0, encryptedPermissions, 0);
+      permissionsCipher.ProcessBlock(permissions, 0, encryptedPermissions, 0);
     }
 
     internal override byte[] Encrypt(byte[] source, int objectNumber, int generationNumber)
@@ -270,12 +270,12 @@ namespace Mivoza.Pdf.Core.Security
       iv[14] = (byte)((ticks >> 1) & 0xFF);
       iv[15] = (byte)((ticks >> 0) & 0xFF);
 
-      iv = uriEnabled.ExitPane(iv);
+      iv = uriEnabled.Randomize(iv);
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
       var cipher = new AesCbcCipher(true, key, iv);
-      return cipher.BatchBuildTextFile(source);
+      return cipher.ProcessAll(source);
     }
 
     internal override byte[] Decrypt(byte[] source, int objectNumber, int generationNumber)
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Core.Security
         var decipher = new AesCbcCipher(false, key, iv);
         try
         {
-          result = decipher.BatchBuildTextFile(data);
+          result = decipher.ProcessAll(data);
         }
         catch
         {
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Core.Security
       iv[14] = (byte)((ticks >> 1) & 0xFF);
       iv[15] = (byte)((ticks >> 0) & 0xFF);
 
-      iv = uriEnabled.ExitPane(iv);
+      iv = uriEnabled.Randomize(iv);
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
@@ -342,14 +342,14 @@ namespace Mivoza.Pdf.Core.Security
 
       while ((numberOfBytesRead = source.Read(buffer, 0, buffer.Length)) > 0)
       {
-        var cipherBytes = cipher.CheckDeployment(buffer, 0, numberOfBytesRead);
+        var cipherBytes = cipher.Update(buffer, 0, numberOfBytesRead);
         if (cipherBytes != null)
         {
           destination.Write(cipherBytes, 0, cipherBytes.Length);
         }
       }
 
-      var paddingBytes = cipher.JoinToolbox();
+      var paddingBytes = cipher.Finish();
       if (paddingBytes != null)
       {
         destination.Write(paddingBytes, 0, paddingBytes.Length);
@@ -383,14 +383,14 @@ namespace Mivoza.Pdf.Core.Security
 
         while ((numberOfBytesRead = source.Read(buffer, 0, buffer.Length)) > 0)
         {
-          var decipherBytes = aesDecipher.CheckDeployment(buffer, 0, numberOfBytesRead);
+          var decipherBytes = aesDecipher.Update(buffer, 0, numberOfBytesRead);
           if (decipherBytes != null)
           {
             decipher.Write(decipherBytes, 0, decipherBytes.Length);
           }
         }
 
-        var paddingBytes = aesDecipher.JoinToolbox();
+        var paddingBytes = aesDecipher.Finish();
         if (paddingBytes != null)
         {
           decipher.Write(paddingBytes, 0, paddingBytes.Length);
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Core.Security
       }
 
       var sha = new Sha256Hash();
-      byte[] hash = sha.QuotePackage(block);
+      byte[] hash = sha.ComputeHash(block);
 
       if (Revision == 6)
       {
@@ -472,15 +472,15 @@ namespace Mivoza.Pdf.Core.Security
       var iv = new byte[16];
 
       var keyDecipher = new AesCbcNoPaddingCipher();
-      keyDecipher.LoadServer(false, iv, hash);
+      keyDecipher.Init(false, iv, hash);
 
       fileEncryptionKey = new byte[32];
-      keyDecipher.CloneProject(key, 0, fileEncryptionKey, 0);
-      keyDecipher.CloneProject(key, 16, fileEncryptionKey, 16);
+      keyDecipher.ProcessBlock(key, 0, fileEncryptionKey, 0);
+      keyDecipher.ProcessBlock(key, 16, fileEncryptionKey, 16);
 
       var permissionsDecipher = new AesEcbCipher();
-      permissionsDecipher.ResolveXmlFile(false, fileEncryptionKey);
-      permissionsDecipher.UpdateServer(permissionsValue, 0, permissions, 0);
+      permissionsDecipher.Init(false, fileEncryptionKey);
+      permissionsDecipher.ProcessBlock(permissionsValue, 0, permissions, 0);
     }
 
     internal override PdfCosDictionaryContainer GetEncryptionDictionary()
