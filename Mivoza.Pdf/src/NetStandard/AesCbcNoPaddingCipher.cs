@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static string ConvertToUTF8PasswordString(string password)
         {
-            return SaslPrep.ShowPlugin(password);
+            return SaslPrep.Prepare(password);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Decomposes every character, sorts combining marks into canonical order, then recomposes
         /// from left to right.
         /// </summary>
-        internal static string ProcessVector(string rootCancel)
+        internal static string Normalize(string rootCancel)
         {
             System.Text.StringBuilder CFirst = new System.Text.StringBuilder();
 

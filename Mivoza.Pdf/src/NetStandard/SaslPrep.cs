@@ -9,10 +9,10 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Prepares a password for encryption. Unassigned characters are rejected, listed
-        /// characters are removed, members of SaslPrepTables.generatorPosition become spaces, then the text
+        /// characters are removed, members of SaslPrepTables.NonAsciiSpaces become spaces, then the text
         /// is normalised. After that, prohibited characters and mixed-direction text are rejected.
         /// </summary>
-        internal static string ShowPlugin(string password)
+        internal static string Prepare(string password)
         {
             if (password == null)
             {
@@ -21,30 +21,30 @@ namespace Mivoza.Pdf.NetStandard
             StringBuilder stringBuilder = new StringBuilder(password);
             // The unassigned check runs on the raw input, before any removal or mapping can hide
             // those characters.
-            if (Contains(stringBuilder, SaslPrepTables.rootCancel))
+            if (Contains(stringBuilder, SaslPrepTables.UnassignedCodePoints))
             {
                 throw new ArgumentException("Password contains unassigned codepoints.");
             }
-            RemoveAll(stringBuilder, SaslPrepTables.userDataSet);
-            // Each member of SaslPrepTables.generatorPosition becomes a plain space here. The prohibited
-            // check below tests the same set again after ProcessVector, so the order of these
+            RemoveAll(stringBuilder, SaslPrepTables.MappedToNothing);
+            // Each member of SaslPrepTables.NonAsciiSpaces becomes a plain space here. The prohibited
+            // check below tests the same set again after Normalize, so the order of these
             // steps matters.
             for (int i = 0; i < stringBuilder.Length; i++)
             {
-                if (Array.IndexOf(SaslPrepTables.generatorPosition, stringBuilder[i]) != -1)
+                if (Array.IndexOf(SaslPrepTables.NonAsciiSpaces, stringBuilder[i]) != -1)
                 {
                     stringBuilder[i] = ' ';
                 }
             }
-            // The prohibited and direction checks must run on the output of ProcessVector, not on
+            // The prohibited and direction checks must run on the output of Normalize, not on
             // the mapped input, since that output is the text that gets returned.
-            stringBuilder = new StringBuilder(NfkcNormalizer.ProcessVector(stringBuilder.ToString()));
-            if (Contains(stringBuilder, SaslPrepTables.generatorPosition) || Contains(stringBuilder, SaslPrepTables.optionsHeader) || Contains(stringBuilder, SaslPrepTables.currentWindow) || Contains(stringBuilder, SaslPrepTables.valuesAvailable) || Contains(stringBuilder, SaslPrepTables.messageMap) || Contains(stringBuilder, SaslPrepTables.urlCollection) || Contains(stringBuilder, SaslPrepTables.activeReason) || Contains(stringBuilder, SaslPrepTables.propStoreAvailable) || Contains(stringBuilder, SaslPrepTables.parentFont))
+            stringBuilder = new StringBuilder(NfkcNormalizer.Normalize(stringBuilder.ToString()));
+            if (Contains(stringBuilder, SaslPrepTables.NonAsciiSpaces) || Contains(stringBuilder, SaslPrepTables.AsciiControlCharacters) || Contains(stringBuilder, SaslPrepTables.NonAsciiControlCharacters) || Contains(stringBuilder, SaslPrepTables.PrivateUse) || Contains(stringBuilder, SaslPrepTables.NonCharacterCodePoints) || Contains(stringBuilder, SaslPrepTables.SurrogateCodes) || Contains(stringBuilder, SaslPrepTables.InappropriateForPlainText) || Contains(stringBuilder, SaslPrepTables.InappropriateForCanonicalRepresentation) || Contains(stringBuilder, SaslPrepTables.ChangeDisplayProperties))
             {
                 throw new ArgumentException("Password contains prohibited characters.");
             }
-            bool hasRightToLeft = Contains(stringBuilder, SaslPrepTables.pathCache);
-            bool hasLeftToRight = Contains(stringBuilder, SaslPrepTables.categoryID);
+            bool hasRightToLeft = Contains(stringBuilder, SaslPrepTables.RightToLeftCharacters);
+            bool hasLeftToRight = Contains(stringBuilder, SaslPrepTables.LeftToRightCharacters);
             if (hasRightToLeft && hasLeftToRight)
             {
                 throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
             // Right-to-left text must both start and end with a right-to-left character. This
             // indexing assumes a non-empty result, because an empty string has no right-to-left
             // characters and never reaches this test.
-            if (hasRightToLeft && (!Contains(stringBuilder[0], SaslPrepTables.pathCache) || !Contains(stringBuilder[stringBuilder.Length - 1], SaslPrepTables.pathCache)))
+            if (hasRightToLeft && (!Contains(stringBuilder[0], SaslPrepTables.RightToLeftCharacters) || !Contains(stringBuilder[stringBuilder.Length - 1], SaslPrepTables.RightToLeftCharacters)))
             {
                 throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
             }

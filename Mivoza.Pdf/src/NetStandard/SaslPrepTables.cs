@@ -11,40 +11,40 @@ namespace Mivoza.Pdf.NetStandard
     internal static class SaslPrepTables
     {
         /// <summary>A.1 unassigned code points.</summary>
-        internal static readonly char[][] rootCancel = Collect(c => CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.OtherNotAssigned);
+        internal static readonly char[][] UnassignedCodePoints = Collect(c => CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.OtherNotAssigned);
 
         /// <summary>B.1 characters mapped to nothing.</summary>
-        internal static readonly char[] userDataSet = { '\u00AD', '\u034F', '\u1806', '\u180B', '\u180C', '\u180D', '\u200B', '\u200C', '\u200D', '\u2060', '\uFE00', '\uFE01', '\uFE02', '\uFE03', '\uFE04', '\uFE05', '\uFE06', '\uFE07', '\uFE08', '\uFE09', '\uFE0A', '\uFE0B', '\uFE0C', '\uFE0D', '\uFE0E', '\uFE0F', '\uFEFF' };
+        internal static readonly char[] MappedToNothing = { '\u00AD', '\u034F', '\u1806', '\u180B', '\u180C', '\u180D', '\u200B', '\u200C', '\u200D', '\u2060', '\uFE00', '\uFE01', '\uFE02', '\uFE03', '\uFE04', '\uFE05', '\uFE06', '\uFE07', '\uFE08', '\uFE09', '\uFE0A', '\uFE0B', '\uFE0C', '\uFE0D', '\uFE0E', '\uFE0F', '\uFEFF' };
 
         /// <summary>C.1.2 non-ASCII spaces.</summary>
-        internal static readonly char[] generatorPosition = { '\u00A0', '\u1680', '\u2000', '\u2001', '\u2002', '\u2003', '\u2004', '\u2005', '\u2006', '\u2007', '\u2008', '\u2009', '\u200A', '\u200B', '\u202F', '\u205F', '\u3000' };
+        internal static readonly char[] NonAsciiSpaces = { '\u00A0', '\u1680', '\u2000', '\u2001', '\u2002', '\u2003', '\u2004', '\u2005', '\u2006', '\u2007', '\u2008', '\u2009', '\u200A', '\u200B', '\u202F', '\u205F', '\u3000' };
 
         /// <summary>C.2.1 ASCII control characters.</summary>
-        internal static readonly char[][] optionsHeader = { new[] { '\u0000', '\u001F' }, new[] { '\u007F' } };
+        internal static readonly char[][] AsciiControlCharacters = { new[] { '\u0000', '\u001F' }, new[] { '\u007F' } };
 
         /// <summary>C.2.2 non-ASCII control characters.</summary>
-        internal static readonly char[][] currentWindow = { new[] { '\u0080', '\u009F' }, new[] { '\u06DD' }, new[] { '\u070F' }, new[] { '\u180E' }, new[] { '\u200C' }, new[] { '\u200D' }, new[] { '\u2028' }, new[] { '\u2029' }, new[] { '\u2060', '\u2063' }, new[] { '\u206A', '\u206F' }, new[] { '\uFEFF' }, new[] { '\uFFF9', '\uFFFC' } };
+        internal static readonly char[][] NonAsciiControlCharacters = { new[] { '\u0080', '\u009F' }, new[] { '\u06DD' }, new[] { '\u070F' }, new[] { '\u180E' }, new[] { '\u200C' }, new[] { '\u200D' }, new[] { '\u2028' }, new[] { '\u2029' }, new[] { '\u2060', '\u2063' }, new[] { '\u206A', '\u206F' }, new[] { '\uFEFF' }, new[] { '\uFFF9', '\uFFFC' } };
 
         /// <summary>C.3 private use.</summary>
-        internal static readonly char[][] valuesAvailable = { new[] { '\uE000', '\uF8FF' } };
+        internal static readonly char[][] PrivateUse = { new[] { '\uE000', '\uF8FF' } };
 
         /// <summary>C.4 non-character code points.</summary>
-        internal static readonly char[][] messageMap = { new[] { '\uFDD0', '\uFDEF' }, new[] { '\uFFFE', '\uFFFF' } };
+        internal static readonly char[][] NonCharacterCodePoints = { new[] { '\uFDD0', '\uFDEF' }, new[] { '\uFFFE', '\uFFFF' } };
 
         /// <summary>C.5 surrogate codes.</summary>
-        internal static readonly char[][] urlCollection = { new[] { '\uD800', '\uDFFF' } };
+        internal static readonly char[][] SurrogateCodes = { new[] { '\uD800', '\uDFFF' } };
 
         /// <summary>C.6 inappropriate for plain text.</summary>
-        internal static readonly char[][] activeReason = { new[] { '\uFFF9', '\uFFFD' } };
+        internal static readonly char[][] InappropriateForPlainText = { new[] { '\uFFF9', '\uFFFD' } };
 
         /// <summary>C.7 inappropriate for canonical representation.</summary>
-        internal static readonly char[][] propStoreAvailable = { new[] { '\u2FF0', '\u2FFB' } };
+        internal static readonly char[][] InappropriateForCanonicalRepresentation = { new[] { '\u2FF0', '\u2FFB' } };
 
         /// <summary>C.8 change display properties or deprecated.</summary>
-        internal static readonly char[][] parentFont = { new[] { '\u0340' }, new[] { '\u0341' }, new[] { '\u200E' }, new[] { '\u200F' }, new[] { '\u202A', '\u202E' }, new[] { '\u206A', '\u206F' } };
+        internal static readonly char[][] ChangeDisplayProperties = { new[] { '\u0340' }, new[] { '\u0341' }, new[] { '\u200E' }, new[] { '\u200F' }, new[] { '\u202A', '\u202E' }, new[] { '\u206A', '\u206F' } };
 
         /// <summary>D.1 characters with bidirectional property R or AL.</summary>
-        internal static readonly char[][] pathCache =
+        internal static readonly char[][] RightToLeftCharacters =
         {
             new[] { '\u05BE' }, new[] { '\u05C0' }, new[] { '\u05C3' }, new[] { '\u05D0', '\u05EA' }, new[] { '\u05F0', '\u05F4' }, new[] { '\u061B' }, new[] { '\u061F' },
             new[] { '\u0621', '\u063A' }, new[] { '\u0640', '\u064A' }, new[] { '\u066D', '\u066F' }, new[] { '\u0671', '\u06D5' }, new[] { '\u06DD' }, new[] { '\u06E5', '\u06E6' },
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
         };
 
         /// <summary>D.2 characters with bidirectional property L: letters and spacing marks outside D.1.</summary>
-        internal static readonly char[][] categoryID = Collect(IsLeftToRight);
+        internal static readonly char[][] LeftToRightCharacters = Collect(IsLeftToRight);
 
         private static bool IsLeftToRight(char c)
         {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
                 default:
                     return false;
             }
-            foreach (char[] range in pathCache)
+            foreach (char[] range in RightToLeftCharacters)
             {
                 if (c >= range[0] && c <= range[range.Length - 1])
                 {

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = SaslPrep.ShowPlugin(password);
+      string preparedPassword = SaslPrep.Prepare(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
 
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = SaslPrep.ShowPlugin(password);
+      string preparedPassword = SaslPrep.Prepare(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
 
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Core.Security
       if (password == null)
         password = String.Empty;
 
-      string preparedPassword = SaslPrep.ShowPlugin(password);
+      string preparedPassword = SaslPrep.Prepare(password);
       byte[] passwordBytes = Encoding.UTF8.GetBytes(preparedPassword);
       var keyLength = passwordBytes.Length > 127 ? 127 : passwordBytes.Length;
 
