@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>
-    /// Sorted pairs (character, index into CompatibilityDecompositions.rootCancel) of the characters that have a
+    /// Sorted pairs (character, index into CompatibilityDecompositions.Values) of the characters that have a
     /// compatibility decomposition; a sentinel pair ends the list.
     /// </summary>
     internal static class CompatibilityDecompositionIndex
     {
-        internal static readonly int[] rootCancel;
+        internal static readonly int[] Pairs;
 
         static CompatibilityDecompositionIndex()
         {
@@ -59,8 +59,8 @@ namespace Mivoza.Pdf.NetStandard
             }
             pairs.Add(0xFFFF);
             pairs.Add(-1);
-            rootCancel = pairs.ToArray();
-            CompatibilityDecompositions.rootCancel = decompositions.ToArray();
+            Pairs = pairs.ToArray();
+            CompatibilityDecompositions.Values = decompositions.ToArray();
         }
     }
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal static class CompatibilityDecompositions
     {
-        internal static string[] rootCancel;
+        internal static string[] Values;
 
         static CompatibilityDecompositions()
         {
@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.NetStandard
 
     /// <summary>
     /// Canonical combining classes as ranks (same order and equality as the Unicode classes; 0 for
-    /// starters): userDataSet maps the high byte to a row of rootCancel or -1.
+    /// starters): PageRows maps the high byte to a row of Ranks or -1.
     /// </summary>
     internal static class CombiningClassRanks
     {
-        internal static readonly int[] userDataSet = new int[256];
-        internal static readonly int[,] rootCancel;
+        internal static readonly int[] PageRows = new int[256];
+        internal static readonly int[,] Ranks;
 
         static CombiningClassRanks()
         {
@@ -112,21 +112,21 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < 256; i++)
             {
-                userDataSet[i] = -1;
+                PageRows[i] = -1;
             }
             List<int> rows = new List<int>();
             foreach (char c in rank.Keys)
             {
-                if (userDataSet[c >> 8] < 0)
+                if (PageRows[c >> 8] < 0)
                 {
-                    userDataSet[c >> 8] = rows.Count;
+                    PageRows[c >> 8] = rows.Count;
                     rows.Add(c >> 8);
                 }
             }
-            rootCancel = new int[rows.Count, 256];
+            Ranks = new int[rows.Count, 256];
             foreach (KeyValuePair<char, int> entry in rank)
             {
-                rootCancel[userDataSet[entry.Key >> 8], entry.Key & 0xFF] = entry.Value;
+                Ranks[PageRows[entry.Key >> 8], entry.Key & 0xFF] = entry.Value;
             }
         }
 
@@ -159,21 +159,21 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>
-    /// Canonical compositions (primary composites) of two BMP characters. currentSyncObject maps the
-    /// high byte to a row of generatorPosition, which gives each character its index: first
-    /// characters in [0, variableSet), second characters in [variableSet, lockInstance); rootCancel
+    /// Canonical compositions (primary composites) of two BMP characters. PageRows maps the
+    /// high byte to a row of Indexes, which gives each character its index: first
+    /// characters in [0, SecondsStart), second characters in [SecondsStart, SingleFirstsStart); Composites
     /// holds, per first character, the composite for each second character ('\0' when none).
     /// </summary>
     internal static class CanonicalCompositions
     {
-        internal static readonly int[] currentSyncObject = new int[256];
-        internal static readonly int[,] generatorPosition;
-        internal static readonly int variableSet;
-        internal static readonly int lockInstance;
-        internal static readonly int fontSet;
-        internal static readonly char[][] rootCancel;
-        internal static readonly char[,] userDataSet = new char[0, 2];
-        internal static readonly char[,] outputCount = new char[0, 2];
+        internal static readonly int[] PageRows = new int[256];
+        internal static readonly int[,] Indexes;
+        internal static readonly int SecondsStart;
+        internal static readonly int SingleFirstsStart;
+        internal static readonly int SingleSecondsStart;
+        internal static readonly char[][] Composites;
+        internal static readonly char[,] SingleFirsts = new char[0, 2];
+        internal static readonly char[,] SingleSeconds = new char[0, 2];
 
         static CanonicalCompositions()
         {
@@ -208,26 +208,26 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            variableSet = firsts.Count;
-            lockInstance = variableSet + seconds.Count;
-            fontSet = lockInstance;
-            rootCancel = new char[firsts.Count][];
-            for (int i = 0; i < rootCancel.Length; i++)
+            SecondsStart = firsts.Count;
+            SingleFirstsStart = SecondsStart + seconds.Count;
+            SingleSecondsStart = SingleFirstsStart;
+            Composites = new char[firsts.Count][];
+            for (int i = 0; i < Composites.Length; i++)
             {
-                rootCancel[i] = new char[seconds.Count];
+                Composites[i] = new char[seconds.Count];
             }
             foreach (char[] pair in pairs)
             {
                 int index;
                 if (seconds.TryGetValue(pair[1], out index))
                 {
-                    rootCancel[firsts[pair[0]]][index] = pair[2];
+                    Composites[firsts[pair[0]]][index] = pair[2];
                 }
             }
 
             for (int i = 0; i < 256; i++)
             {
-                currentSyncObject[i] = -1;
+                PageRows[i] = -1;
             }
             List<int> rows = new List<int>();
             Dictionary<char, int> all = new Dictionary<char, int>();
@@ -237,27 +237,27 @@ namespace Mivoza.Pdf.NetStandard
             }
             foreach (KeyValuePair<char, int> entry in seconds)
             {
-                all[entry.Key] = variableSet + entry.Value;
+                all[entry.Key] = SecondsStart + entry.Value;
             }
             foreach (char c in all.Keys)
             {
-                if (currentSyncObject[c >> 8] < 0)
+                if (PageRows[c >> 8] < 0)
                 {
-                    currentSyncObject[c >> 8] = rows.Count;
+                    PageRows[c >> 8] = rows.Count;
                     rows.Add(c >> 8);
                 }
             }
-            generatorPosition = new int[rows.Count, 256];
+            Indexes = new int[rows.Count, 256];
             for (int row = 0; row < rows.Count; row++)
             {
                 for (int low = 0; low < 256; low++)
                 {
-                    generatorPosition[row, low] = -1;
+                    Indexes[row, low] = -1;
                 }
             }
             foreach (KeyValuePair<char, int> entry in all)
             {
-                generatorPosition[currentSyncObject[entry.Key >> 8], entry.Key & 0xFF] = entry.Value;
+                Indexes[PageRows[entry.Key >> 8], entry.Key & 0xFF] = entry.Value;
             }
         }
     }

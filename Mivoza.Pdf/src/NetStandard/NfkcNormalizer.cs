@@ -7,103 +7,103 @@ namespace Mivoza.Pdf.NetStandard
         /// Number of syllables sharing one leading consonant: 21 vowels times 28 trailing slots, so
         /// 588.
         /// </summary>
-        static readonly int generatorPosition = 588;
+        static readonly int SyllablesPerLeadingConsonant = 588;
 
         /// <summary>
         /// 19 leading consonants times 588 gives 11172, the size of the precomposed Hangul syllable
         /// block starting at 0xAC00.
         /// </summary>
-        static readonly int optionsHeader = 19 * generatorPosition;
+        static readonly int HangulSyllableCount = 19 * SyllablesPerLeadingConsonant;
 
         /// <summary>
         /// Decomposes every character, sorts combining marks into canonical order, then recomposes
         /// from left to right.
         /// </summary>
-        internal static string Normalize(string rootCancel)
+        internal static string Normalize(string text)
         {
-            System.Text.StringBuilder CFirst = new System.Text.StringBuilder();
+            System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
-            char CFourthA;
-            int CFourth;
-            int CFifth;
-            int CTenth;
-            int CEightA;
+            char current;
+            int index;
+            int previousClass;
+            int decompositionIndex;
+            int starterIndex;
 
-            CFourth = 0;
-            CFifth = 0;
-            CEightA = 0;
+            index = 0;
+            previousClass = 0;
+            starterIndex = 0;
 
-            while (CFourth < rootCancel.Length)
+            while (index < text.Length)
             {
-                CFourthA = rootCancel[CFourth];
+                current = text[index];
 
-                // This range runs past the last syllable; BatchBuildFile returns any code point
+                // This range runs past the last syllable; DecomposeHangul returns any code point
                 // beyond the block unchanged.
-                if ((CFourthA >= '가') && (CFourthA <= 0xD7AF))
+                if ((current >= '가') && (current <= 0xD7AF))
                 {
-                    CFirst.Append(BatchBuildFile(CFourthA));
+                    buffer.Append(DecomposeHangul(current));
                 }
                 else
                 {
                     // A -1 result means the character has no decomposition entry and is copied
                     // through unchanged.
-                    CTenth = CloneProject(CFourthA);
+                    decompositionIndex = FindCompatibilityDecomposition(current);
 
-                    if (CTenth == -1)
+                    if (decompositionIndex == -1)
                     {
-                        CFirst.Append(CFourthA);
+                        buffer.Append(current);
                     }
                     else
                     {
-                        CFirst.Append(CompatibilityDecompositions.rootCancel[CTenth]);
+                        buffer.Append(CompatibilityDecompositions.Values[decompositionIndex]);
                     }
                 }
 
-                CFourth++;
+                index++;
             }
 
             // Marks must be in canonical order before composing, or equal text could compose
             // differently.
-            ReplaceResource(CFirst);
+            SortCombiningMarks(buffer);
 
-            CFourth = 0;
+            index = 0;
 
-            while (CFourth < CFirst.Length)
+            while (index < buffer.Length)
             {
-                CFourthA = CFirst[CFourth];
+                current = buffer[index];
 
-                int CFive = PrintCommand(CFourthA);
+                int currentClass = GetCombiningClass(current);
 
-                if (CFourth > 0)
+                if (index > 0)
                 {
                     // Composition is tried only when the previous character's class is 0 or
                     // differs from the current one, so an equal-class mark in between blocks it.
-                    if ((CFifth == 0) || (CFifth != CFive))
+                    if ((previousClass == 0) || (previousClass != currentClass))
                     {
-                        // CEightA always points at the most recent character of class 0, the
+                        // starterIndex always points at the most recent character of class 0, the
                         // starter that marks combine into.
-                        int CTwentythree = OpenRegistry(CFirst[CEightA], CFirst[CFourth]);
+                        int composite = Compose(buffer[starterIndex], buffer[index]);
 
-                        if (CTwentythree != -1)
+                        if (composite != -1)
                         {
-                            CFirst[CEightA] = (char)CTwentythree;
-                            CFirst.Remove(CFourth, 1);
+                            buffer[starterIndex] = (char)composite;
+                            buffer.Remove(index, 1);
 
                             // After removing the merged character, step back; if that lands on the
                             // starter itself, nothing lies between them and the previous class
                             // resets to 0.
-                            if (--CFourth == CEightA)
+                            if (--index == starterIndex)
                             {
-                                CFifth = 0;
+                                previousClass = 0;
 
-                                CFourth++;
+                                index++;
 
                                 continue;
                             }
 
-                            CFifth = PrintCommand(CFirst[CFourth - 1]);
+                            previousClass = GetCombiningClass(buffer[index - 1]);
 
-                            CFourth++;
+                            index++;
 
                             continue;
                         }
@@ -111,54 +111,54 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // Only a class 0 character can become the new starter.
-                if (CFive == 0)
+                if (currentClass == 0)
                 {
-                    CEightA = CFourth;
+                    starterIndex = index;
                 }
 
-                CFifth = CFive;
+                previousClass = currentClass;
 
-                CFourth++;
+                index++;
             }
 
-            return (CFirst.ToString());
+            return (buffer.ToString());
         }
 
         /// <summary>
         /// Binary search over a flat table of (key, value) pairs sorted by key; returns -1 once the
         /// search range stops shrinking.
         /// </summary>
-        static int CloneProject(char rootCancel)
+        static int FindCompatibilityDecomposition(char c)
         {
-            int CFirst, CSecond, CThird;
+            int low, high, middle;
 
-            CFirst = 0;
-            CSecond = CompatibilityDecompositionIndex.rootCancel.Length / 2;
+            low = 0;
+            high = CompatibilityDecompositionIndex.Pairs.Length / 2;
 
             while (true)
             {
-                CThird = (CFirst + CSecond) / 2;
+                middle = (low + high) / 2;
 
-                int CFourth = CompatibilityDecompositionIndex.rootCancel[CThird * 2];
+                int key = CompatibilityDecompositionIndex.Pairs[middle * 2];
 
-                if (rootCancel == CFourth)
+                if (c == key)
                 {
-                    return CompatibilityDecompositionIndex.rootCancel[(CThird * 2) + 1];
+                    return CompatibilityDecompositionIndex.Pairs[(middle * 2) + 1];
                 }
                 else
                 {
-                    if (CThird == CFirst)
+                    if (middle == low)
                     {
                         return -1;
                     }
 
-                    if (rootCancel > CFourth)
+                    if (c > key)
                     {
-                        CFirst = CThird;
+                        low = middle;
                     }
                     else
                     {
-                        CSecond = CThird;
+                        high = middle;
                     }
                 }
             }
@@ -168,18 +168,18 @@ namespace Mivoza.Pdf.NetStandard
         /// Two-stage lookup: the high byte selects a page and the low byte indexes into it. A page
         /// index of -1 means every character on that page has class 0.
         /// </summary>
-        static int PrintCommand(char rootCancel)
+        static int GetCombiningClass(char c)
         {
-            int CFirst, CSecond, CThird;
+            int highByte, lowByte, row;
 
-            CFirst = rootCancel >> 8;
-            CSecond = rootCancel & 0xFF;
+            highByte = c >> 8;
+            lowByte = c & 0xFF;
 
-            CThird = CombiningClassRanks.userDataSet[CFirst];
+            row = CombiningClassRanks.PageRows[highByte];
 
-            if (CThird > -1)
+            if (row > -1)
             {
-                return (CombiningClassRanks.rootCancel[CThird, CSecond]);
+                return (CombiningClassRanks.Ranks[row, lowByte]);
             }
 
             return (0);
@@ -189,121 +189,121 @@ namespace Mivoza.Pdf.NetStandard
         /// Repeats passes until one makes no swap. A mark moves left only past characters of
         /// strictly higher class, so equal classes keep their order.
         /// </summary>
-        static void ReplaceResource(System.Text.StringBuilder rootCancel)
+        static void SortCombiningMarks(System.Text.StringBuilder text)
         {
-            bool CSecond;
+            bool sorted;
 
-            CSecond = false;
+            sorted = false;
 
-            while (CSecond == false)
+            while (sorted == false)
             {
-                CSecond = true;
+                sorted = true;
 
-                int CFirstA = 0;
+                int previousClass = 0;
 
-                if (rootCancel.Length > 0)
+                if (text.Length > 0)
                 {
-                    CFirstA = PrintCommand(rootCancel[0]);
+                    previousClass = GetCombiningClass(text[0]);
                 }
 
-                for (int CThird = 0; CThird < (rootCancel.Length - 1); ++CThird)
+                for (int i = 0; i < (text.Length - 1); ++i)
                 {
-                    int CFourth = PrintCommand(rootCancel[CThird + 1]);
+                    int currentClass = GetCombiningClass(text[i + 1]);
 
-                    if ((CFourth != 0) && (CFirstA > CFourth))
+                    if ((currentClass != 0) && (previousClass > currentClass))
                     {
-                        for (int CFifth = (CThird + 1); CFifth > 0; --CFifth)
+                        for (int j = (i + 1); j > 0; --j)
                         {
                             // Stops at a lower or equal class, or at a starter, since class 0 is
                             // never greater.
-                            if (PrintCommand(rootCancel[CFifth - 1]) <= CFourth)
+                            if (GetCombiningClass(text[j - 1]) <= currentClass)
                             {
                                 break;
                             }
 
-                            char CFirstC = rootCancel[CFifth];
+                            char swapped = text[j];
 
-                            rootCancel[CFifth] = rootCancel[CFifth - 1];
-                            rootCancel[CFifth - 1] = CFirstC;
+                            text[j] = text[j - 1];
+                            text[j - 1] = swapped;
 
-                            CSecond = false;
+                            sorted = false;
                         }
 
                         // The previous slot now holds the larger class that was moved right.
-                        CFourth = CFirstA;
+                        currentClass = previousClass;
                     }
 
-                    CFirstA = CFourth;
+                    previousClass = currentClass;
                 }
             }
         }
 
         /// <summary>
-        /// Same two-stage page lookup as PrintCommand; -1 means the character takes part in no
+        /// Same two-stage page lookup as GetCombiningClass; -1 means the character takes part in no
         /// table composition.
         /// </summary>
-        static int UncheckStore(char rootCancel)
+        static int GetCompositionIndex(char c)
         {
-            int CFirst, CSecond, CThird;
-            CFirst = rootCancel >> 8;
-            if (CFirst >= CanonicalCompositions.currentSyncObject.Length)
+            int highByte, row, lowByte;
+            highByte = c >> 8;
+            if (highByte >= CanonicalCompositions.PageRows.Length)
             {
                 return -1;
             }
-            CSecond = CanonicalCompositions.currentSyncObject[CFirst];
-            if (CSecond == -1)
+            row = CanonicalCompositions.PageRows[highByte];
+            if (row == -1)
             {
                 return -1;
             }
-            CThird = rootCancel & 0xFF;
-            return (CanonicalCompositions.generatorPosition[CSecond, CThird]);
+            lowByte = c & 0xFF;
+            return (CanonicalCompositions.Indexes[row, lowByte]);
         }
 
         /// <summary>
         /// Algorithmic Hangul composition is tried first, then the tables. Indexes below
-        /// variableSet are first characters of pairs. Indexes up to lockInstance are second
-        /// characters of pairs. Indexes up to fontSet are firsts with a single partner. Indexes
-        /// from fontSet on are seconds with a single partner.
+        /// SecondsStart are first characters of pairs. Indexes up to SingleFirstsStart are second
+        /// characters of pairs. Indexes up to SingleSecondsStart are firsts with a single partner. Indexes
+        /// from SingleSecondsStart on are seconds with a single partner.
         /// </summary>
-        static int OpenRegistry(char rootCancel, char userDataSet)
+        static int Compose(char first, char second)
         {
-            int CFirst = EditActivator(rootCancel, userDataSet);
-            if (CFirst != -1)
+            int hangul = ComposeHangul(first, second);
+            if (hangul != -1)
             {
-                return CFirst;
+                return hangul;
             }
-            int CSecond = UncheckStore(rootCancel);
-            if (CSecond >= CanonicalCompositions.lockInstance && CSecond < CanonicalCompositions.fontSet)
+            int firstIndex = GetCompositionIndex(first);
+            if (firstIndex >= CanonicalCompositions.SingleFirstsStart && firstIndex < CanonicalCompositions.SingleSecondsStart)
             {
-                if (userDataSet == CanonicalCompositions.userDataSet[CSecond - CanonicalCompositions.lockInstance, 0])
+                if (second == CanonicalCompositions.SingleFirsts[firstIndex - CanonicalCompositions.SingleFirstsStart, 0])
                 {
-                    return CanonicalCompositions.userDataSet[CSecond - CanonicalCompositions.lockInstance, 1];
+                    return CanonicalCompositions.SingleFirsts[firstIndex - CanonicalCompositions.SingleFirstsStart, 1];
                 }
                 return -1;
             }
-            int CThird = UncheckStore(userDataSet);
-            if (CThird >= CanonicalCompositions.fontSet)
+            int secondIndex = GetCompositionIndex(second);
+            if (secondIndex >= CanonicalCompositions.SingleSecondsStart)
             {
-                if (rootCancel == CanonicalCompositions.outputCount[CThird - CanonicalCompositions.fontSet, 0])
+                if (first == CanonicalCompositions.SingleSeconds[secondIndex - CanonicalCompositions.SingleSecondsStart, 0])
                 {
-                    return CanonicalCompositions.outputCount[CThird - CanonicalCompositions.fontSet, 1];
+                    return CanonicalCompositions.SingleSeconds[secondIndex - CanonicalCompositions.SingleSecondsStart, 1];
                 }
                 return -1;
             }
             if (
-            CSecond >= 0 && CSecond < CanonicalCompositions.variableSet
-            && CThird >= CanonicalCompositions.variableSet && CThird < CanonicalCompositions.lockInstance
+            firstIndex >= 0 && firstIndex < CanonicalCompositions.SecondsStart
+            && secondIndex >= CanonicalCompositions.SecondsStart && secondIndex < CanonicalCompositions.SingleFirstsStart
             )
             {
-                char[] CFifth = CanonicalCompositions.rootCancel[CSecond];
-                int CSixth = CThird - CanonicalCompositions.variableSet;
-                if (CSixth < CFifth.Length)
+                char[] composites = CanonicalCompositions.Composites[firstIndex];
+                int secondOffset = secondIndex - CanonicalCompositions.SecondsStart;
+                if (secondOffset < composites.Length)
                 {
-                    char CSeventh = CFifth[CSixth];
+                    char composite = composites[secondOffset];
                     // A zero entry means this pair does not compose.
-                    if (CSeventh != '\0')
+                    if (composite != '\0')
                     {
-                        return CSeventh;
+                        return composite;
                     }
                 }
             }
@@ -311,59 +311,59 @@ namespace Mivoza.Pdf.NetStandard
             return -1;
         }
 
-        static string BatchBuildFile(char rootCancel)
+        static string DecomposeHangul(char syllable)
         {
-            int CFirst, CSecond, CThird, CFourth;
+            int offset, leading, vowel, trailing;
 
             // For example, 0xAC01 gives offset 1: leading 0x1100, vowel 0x1161, trailing 0x11A8.
-            CFirst = rootCancel - 0xAC00;
+            offset = syllable - 0xAC00;
 
-            if (CFirst < 0 || CFirst >= (optionsHeader))
+            if (offset < 0 || offset >= (HangulSyllableCount))
             {
-                return rootCancel.ToString();
+                return syllable.ToString();
             }
 
-            System.Text.StringBuilder CFive = new System.Text.StringBuilder();
+            System.Text.StringBuilder result = new System.Text.StringBuilder();
 
-            CSecond = 0x1100 + (CFirst / generatorPosition);
-            CThird = 0x1161 + ((CFirst % generatorPosition) / 28);
-            CFourth = 0x11A7 + (CFirst % 28);
+            leading = 0x1100 + (offset / SyllablesPerLeadingConsonant);
+            vowel = 0x1161 + ((offset % SyllablesPerLeadingConsonant) / 28);
+            trailing = 0x11A7 + (offset % 28);
 
-            CFive.Append((char)CSecond);
-            CFive.Append((char)CThird);
+            result.Append((char)leading);
+            result.Append((char)vowel);
             // A trailing index of 0 means the syllable has no final consonant, so no third
             // character is added.
-            if (CFourth != 0x11A7)
+            if (trailing != 0x11A7)
             {
-                CFive.Append((char)CFourth);
+                result.Append((char)trailing);
             }
 
-            return CFive.ToString();
+            return result.ToString();
         }
 
-        static int EditActivator(char rootCancel, char userDataSet)
+        static int ComposeHangul(char first, char second)
         {
-            int CFirst = rootCancel - 0x1100;
-            if (0 <= CFirst && CFirst < 0x13)
+            int leadingIndex = first - 0x1100;
+            if (0 <= leadingIndex && leadingIndex < 0x13)
             {
-                int CFourth = userDataSet - 0x1161;
-                if (0 <= CFourth && CFourth < 0x15)
+                int vowelIndex = second - 0x1161;
+                if (0 <= vowelIndex && vowelIndex < 0x15)
                 {
                     // Leading index 1 with vowel index 0 gives 0xAC00 + 21 * 28 = 0xAC24, a
                     // syllable with no trailing consonant.
-                    return 0xAC00 + (CFirst * 0x15 + CFourth) * 0x1C;
+                    return 0xAC00 + (leadingIndex * 0x15 + vowelIndex) * 0x1C;
                 }
             }
 
-            int CSecond = rootCancel - 0xAC00;
+            int syllableOffset = first - 0xAC00;
             // Only syllables whose offset is a multiple of 28 lack a trailing consonant and can
             // take one.
-            if (0 <= CSecond && CSecond < (optionsHeader) && (CSecond % 0x1C == 0))
+            if (0 <= syllableOffset && syllableOffset < (HangulSyllableCount) && (syllableOffset % 0x1C == 0))
             {
-                int CFourth = userDataSet - 0x11A7;
-                if (0 <= CFourth && CFourth <= 0x1C)
+                int trailingIndex = second - 0x11A7;
+                if (0 <= trailingIndex && trailingIndex <= 0x1C)
                 {
-                    return rootCancel + CFourth;
+                    return first + trailingIndex;
                 }
             }
 
