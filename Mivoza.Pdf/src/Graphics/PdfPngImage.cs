@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Graphics
         private void LoadImage(Stream stream)
         {
             var pngReader = new PngReader();
-            pngReader.LoadServer(stream);
-            CosImage = pngReader.LoadView();
+            pngReader.Read(stream);
+            CosImage = pngReader.CreateImage();
             string str = Guid.NewGuid().ToString("N").ToUpper();
             colorSpace = PdfColorSpace.CreateFromCosColorSpace(CosImage[PdfNames.ColorSpace]);
         }

@@ -29,10 +29,10 @@ namespace Mivoza.Pdf.NetStandard
             imageData = new PdfBlockStream();
         }
 
-        internal void LoadServer(Stream stream)
+        internal void Read(Stream stream)
         {
             byte[] buffer = new byte[1024];
-            if (!CloneProject(stream))
+            if (!HasPngSignature(stream))
             {
                 throw new PngDecodeException("Invalid PNG image, unknown PNG signature.");
             }
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
             StreamFilters.ReplaceResource(decoded, width, height, bytesPerPixel, imageData);
         }
 
-        internal PdfCosStream LoadView()
+        internal PdfCosStream CreateImage()
         {
             PdfCosStream image = new PdfCosStream();
             image[PdfNames.Subtype] = PdfNames.Image;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static bool CloneProject(Stream stream)
+        internal static bool HasPngSignature(Stream stream)
         {
             byte[] signature = new byte[8];
             stream.Read(signature, 0, 8);
