@@ -43,33 +43,33 @@ namespace Mivoza.Pdf.Graphics
             CosImage[PdfNames.Filter] = PdfNames.DCTDecode;
             var jpegHelper = new JpegHeaderReader(CosImage.InternalStream);
             
-            if (!jpegHelper.SelectQueue())
+            if (!jpegHelper.ReadHeader())
             {
                 throw new JpegDecodeException("Invalid JPEG image");
             }
 
             int dmin = 0;
             int dmax = 1;
-            if (jpegHelper.RemoveStub)
+            if (jpegHelper.HasAdobeMarker)
             {
-                if (jpegHelper.ViewPackage == 4)
+                if (jpegHelper.ComponentCount == 4)
                 {
                     dmin = 1;
                     dmax = 0;
                 }
             }
             var pdfCosArray = new PdfCosArray();
-            for (int i = 0; i < jpegHelper.ViewPackage; i++)
+            for (int i = 0; i < jpegHelper.ComponentCount; i++)
             {
                 pdfCosArray.Add(new PdfCosNumber(dmin));
                 pdfCosArray.Add(new PdfCosNumber(dmax));
             }
             CosImage[PdfNames.Decode] = pdfCosArray;
-            Orientation = (PdfImageOrientation) jpegHelper.PrintNetwork; 
-            Width = jpegHelper.OrderActivity;
-            Height = jpegHelper.ShowComponent;
+            Orientation = (PdfImageOrientation) jpegHelper.Orientation; 
+            Width = jpegHelper.Width;
+            Height = jpegHelper.Height;
             CosImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            switch (jpegHelper.ViewPackage)
+            switch (jpegHelper.ComponentCount)
             {
                 case 1:
                     ColorSpace = new PdfGrayColorSpace();

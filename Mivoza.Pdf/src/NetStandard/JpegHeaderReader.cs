@@ -16,28 +16,28 @@ namespace Mivoza.Pdf.NetStandard
         internal JpegHeaderReader(Stream stream)
         {
             this.stream = stream;
-            PrintNetwork = 1;
+            Orientation = 1;
         }
 
         /// <summary>Number of colour components.</summary>
-        internal int ViewPackage { get; private set; }
+        internal int ComponentCount { get; private set; }
 
         /// <summary>An Adobe APP14 marker is present (CMYK data is stored inverted).</summary>
-        internal bool RemoveStub { get; private set; }
+        internal bool HasAdobeMarker { get; private set; }
 
         /// <summary>EXIF orientation (1 to 8).</summary>
-        internal int PrintNetwork { get; private set; }
+        internal int Orientation { get; private set; }
 
         /// <summary>Width in pixels.</summary>
-        internal int OrderActivity { get; private set; }
+        internal int Width { get; private set; }
 
         /// <summary>Height in pixels.</summary>
-        internal int ShowComponent { get; private set; }
+        internal int Height { get; private set; }
 
         /// <summary>
         /// Reads the markers up to the start of scan; false when the data is not a JPEG image.
         /// </summary>
-        internal bool SelectQueue()
+        internal bool ReadHeader()
         {
             long start = stream.Position;
             try
@@ -55,12 +55,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     if (b < 0)
                     {
-                        return OrderActivity > 0;
+                        return Width > 0;
                     }
                     int marker = b;
                     if (marker == 0xD9 || marker == 0xDA)
                     {
-                        return OrderActivity > 0;
+                        return Width > 0;
                     }
                     if (marker == 0x01 || (marker >= 0xD0 && marker <= 0xD7))
                     {
@@ -82,13 +82,13 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             return false;
                         }
-                        ShowComponent = (data[1] << 8) | data[2];
-                        OrderActivity = (data[3] << 8) | data[4];
-                        ViewPackage = data[5];
+                        Height = (data[1] << 8) | data[2];
+                        Width = (data[3] << 8) | data[4];
+                        ComponentCount = data[5];
                     }
                     else if (marker == 0xEE && length >= 5 && data[0] == 'A' && data[1] == 'd' && data[2] == 'o' && data[3] == 'b' && data[4] == 'e')
                     {
-                        RemoveStub = true;
+                        HasAdobeMarker = true;
                     }
                     else if (marker == 0xE1 && length >= 14 && data[0] == 'E' && data[1] == 'x' && data[2] == 'i' && data[3] == 'f')
                     {
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.NetStandard
                     int value = u16(entry + 8);
                     if (value >= 1 && value <= 8)
                     {
-                        PrintNetwork = value;
+                        Orientation = value;
                     }
                     return;
                 }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Colour model and height for decoding.
         /// </summary>
-        internal void CleanConnection(bool isCmyk, int height)
+        internal void SetDecodeParameters(bool isCmyk, int height)
         {
             this.isCmyk = isCmyk;
             this.height = height;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Decoding the compressed samples (DCTDecode) is not available: the library passes JPEG
         /// data through unchanged when it writes files.
         /// </summary>
-        internal void RemoveTextFile(Mivoza.Pdf.Core.PdfStream output, bool lenient)
+        internal void Decode(Mivoza.Pdf.Core.PdfStream output, bool lenient)
         {
             throw new NotSupportedException("Decoding DCT (JPEG) image samples is not supported.");
         }

@@ -63,8 +63,8 @@ namespace Mivoza.Pdf.NetStandard
         bool secondOption)
     {
       JpegHeaderReader configHelper = new JpegHeaderReader(input);
-      configHelper.CleanConnection(this.isCmyk, this.imageHeight);
-      configHelper.RemoveTextFile(output, firstOption);
+      configHelper.SetDecodeParameters(this.isCmyk, this.imageHeight);
+      configHelper.Decode(output, firstOption);
     }
   }
 
