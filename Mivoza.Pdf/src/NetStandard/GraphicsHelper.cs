@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		
 		/// <summary>
-		/// Rectangle from (x, y) with width width and height
+		/// Rectangle from (x, y) with the given width and
 		/// height, rotated by rotation degrees. It is built as four lines and a close, not
 		/// with 're', because a rotated rectangle is not axis-aligned.
 		/// </summary>
@@ -674,8 +674,8 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		
 		/// <summary>
-		/// Places an XObject with the top-left corner at (x, y), at width
-		/// width and height height, rotated by rotation degrees. verticalFlip and
+		/// Places an XObject with the top-left corner at (x, y), at the given
+		/// width and height, rotated by rotation degrees. verticalFlip and
 		/// horizontalFlip are ±1 flip factors for y and x. A value of -1 also moves the origin to
 		/// the opposite edge, so the flipped image stays in the same box.
 		/// </summary>
