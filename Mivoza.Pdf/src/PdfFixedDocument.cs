@@ -24,40 +24,40 @@ namespace Mivoza.Pdf
     public class PdfFixedDocument : PdfDocument
     {
         #region members
-        PdfDocumentFeatures userDataSet;																											
+        PdfDocumentFeatures openFeatures;																											
 
-        long outputCount;
+        long objectCount;
 
-        PdfCosObject[] variableSet;
+        PdfCosObject[] loadedObjects;
 
-        Dictionary<PdfCosDictionary, PdfStructureElement> lockInstance;
+        Dictionary<PdfCosDictionary, PdfStructureElement> structureElements;
                                                                                                     
-        PdfVersionExtension fontSet;																								
+        PdfVersionExtension versionExtension;																								
         
-        PdfPageCollection currentSyncObject;
-        PdfOutlineItemCollection generatorPosition;
-        PdfForm optionsHeader;
-        PdfNamedDestinationCollection currentWindow;
-        PdfJavaScriptBlockCollection valuesAvailable;
-        PdfDocumentFileAttachmentCollection messageMap;
-        PdfOutputIntentCollection urlCollection;
-        PdfPageLabelingRangeCollection activeReason;
+        PdfPageCollection pages;
+        PdfOutlineItemCollection outline;
+        PdfForm form;
+        PdfNamedDestinationCollection namedDestinations;
+        PdfJavaScriptBlockCollection javaScriptBlocks;
+        PdfDocumentFileAttachmentCollection fileAttachments;
+        PdfOutputIntentCollection outputIntents;
+        PdfPageLabelingRangeCollection pageLabelingRanges;
 
-        PdfOptionalContentProperties propStoreAvailable;													
+        PdfOptionalContentProperties optionalContentProperties;													
 
-        PdfXmpMetadata parentFont;
+        PdfXmpMetadata xmpMetadata;
 
-        PdfAction pathCache;
-        PdfJavaScriptAction categoryID;
-        PdfJavaScriptAction currentData;
-        PdfJavaScriptAction windowMap;
-        PdfJavaScriptAction uriEnabled;
-        PdfJavaScriptAction wrapperCount;
+        PdfAction openAction;
+        PdfJavaScriptAction willCloseAction;
+        PdfJavaScriptAction willSaveAction;
+        PdfJavaScriptAction didSaveAction;
+        PdfJavaScriptAction willPrintAction;
+        PdfJavaScriptAction didPrintAction;
 
-        PdfDocumentInformation parentPath;
-        PdfViewerPreferences currentLine;
+        PdfDocumentInformation documentInformation;
+        PdfViewerPreferences viewerPreferences;
 
-        PdfStructureTree categoryEnabled;
+        PdfStructureTree structureTree;
 
         #endregion
 
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf
         public PdfFixedDocument(Stream stream, string password, PdfDocumentFeatures documentFeatures)
         {
             pdfFile = new PdfFile(stream, password, documentFeatures);
-            userDataSet = documentFeatures;
+            openFeatures = documentFeatures;
             InitDocument(pdfFile);
         }
         #endregion
@@ -178,8 +178,8 @@ namespace Mivoza.Pdf
 
             // Links and outline items are resolved after the pages are inserted, since the direct
             // destinations they build need the new page objects.
-            PrintProcess(this, pageIndex, otherFile.PageCount, namedDest);
-            ExitPane(this, pageIndex, outline, namedDest);
+            ResolveLinkDestinations(this, pageIndex, otherFile.PageCount, namedDest);
+            ResolveOutlineDestinations(this, pageIndex, outline, namedDest);
 
             for (int k = 0; k < outline.Count; k++)
             {
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf
 
             // Layer order is merged only when this document already has optional content
             // properties; otherwise the other file's layer tree is dropped.
-            if (propStoreAvailable != null)
+            if (optionalContentProperties != null)
             {
                 if (otherFile.Reader.OCProperties != null)
                 {
@@ -253,11 +253,11 @@ namespace Mivoza.Pdf
                             // are added to this document's tree.
                             PdfOptionalContentDisplayTreeNode tempRootNodeCancel = new PdfOptionalContentDisplayTreeNode("dummy");
 
-                            this.DisposeBuilder(tempRootNodeCancel, optionalContentOrder);
+                            this.BuildDisplayTree(tempRootNodeCancel, optionalContentOrder);
 
                             for (int k = 0; k < tempRootNodeCancel.Nodes.Count; k++)
                             {
-                                this.propStoreAvailable.DisplayTree.Nodes.Add(tempRootNodeCancel.Nodes[k]);
+                                this.optionalContentProperties.DisplayTree.Nodes.Add(tempRootNodeCancel.Nodes[k]);
                             }
                         }
                     }
@@ -271,41 +271,41 @@ namespace Mivoza.Pdf
         /// and a nested array becomes the children of the node made just before it, or of the root
         /// when no node was made yet.
         /// </summary>
-        private void DisposeBuilder(PdfOptionalContentDisplayTreeNode rootCancel, PdfCosArray userDataSet)
+        private void BuildDisplayTree(PdfOptionalContentDisplayTreeNode parentNode, PdfCosArray orderArray)
         {
-            PdfOptionalContentDisplayTreeNode node = rootCancel;
+            PdfOptionalContentDisplayTreeNode node = parentNode;
 
-            for (int i = 0; i < userDataSet.Length; i++)
+            for (int i = 0; i < orderArray.Length; i++)
             {
-                PdfCosIndirectReference opRef = userDataSet[i] as PdfCosIndirectReference;
+                PdfCosIndirectReference opRef = orderArray[i] as PdfCosIndirectReference;
 
                 if (opRef != null)
                 {
-                    for (int k = 0; k < this.propStoreAvailable.OptionalContentGroupList.Count; k++)
+                    for (int k = 0; k < this.optionalContentProperties.OptionalContentGroupList.Count; k++)
                     {
-                        if ((this.propStoreAvailable.OptionalContentGroupList[k].CosOCG as PdfCosDictionaryContainer).OriginalObjectNumber == opRef.ObjectNumber)
+                        if ((this.optionalContentProperties.OptionalContentGroupList[k].CosOCG as PdfCosDictionaryContainer).OriginalObjectNumber == opRef.ObjectNumber)
                         {
-                            node = new PdfOptionalContentDisplayTreeNode(this.propStoreAvailable.OptionalContentGroupList[k]);
-                            rootCancel.Nodes.Add(node);
+                            node = new PdfOptionalContentDisplayTreeNode(this.optionalContentProperties.OptionalContentGroupList[k]);
+                            parentNode.Nodes.Add(node);
                         }
                     }
                 }
                 else
                 {
-                    PdfCosString optionalContentName = userDataSet[i] as PdfCosString;
+                    PdfCosString optionalContentName = orderArray[i] as PdfCosString;
 
                     if (optionalContentName != null)
                     {
                         node = new PdfOptionalContentDisplayTreeNode(optionalContentName.Value);
-                        rootCancel.Nodes.Add(node);
+                        parentNode.Nodes.Add(node);
                     }
                     else
                     {
-                        PdfCosArray optionalContentOrder = userDataSet[i] as PdfCosArray;
+                        PdfCosArray optionalContentOrder = orderArray[i] as PdfCosArray;
 
                         if (optionalContentOrder != null)
                         {
-                            this.DisposeBuilder(node, optionalContentOrder);
+                            this.BuildDisplayTree(node, optionalContentOrder);
                         }
                     }
                 }
@@ -317,11 +317,11 @@ namespace Mivoza.Pdf
         /// targets are replaced by the matching entry from the other file; page-number targets
         /// become direct page targets offset by the insert index.
         /// </summary>
-        private void PrintProcess(PdfFixedDocument rootCancel, int userDataSet, int outputCount, PdfNamedDestinationCollection variableSet)
+        private void ResolveLinkDestinations(PdfFixedDocument document, int pageIndex, int pageCount, PdfNamedDestinationCollection namedDestinations)
         {
-            for (int i = 0; i < outputCount; i++)
+            for (int i = 0; i < pageCount; i++)
             {
-                PdfAnnotationCollection annotations = Pages[i + userDataSet].Annotations;
+                PdfAnnotationCollection annotations = Pages[i + pageIndex].Annotations;
 
                 for (int k = 0; k < annotations.Count; k++)
                 {
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf
                         {
                             if (link.Destination.Type == PdfDestinationType.NamedDestination)
                             {
-                                PdfNamedDestination namedDest = variableSet[(link.Destination as PdfNamedDestination).Name];
+                                PdfNamedDestination namedDest = namedDestinations[(link.Destination as PdfNamedDestination).Name];
 
                                 if (namedDest != null)
                                 {
@@ -355,10 +355,10 @@ namespace Mivoza.Pdf
 
                                 // A page number past the end of the document leaves the link with
                                 // no destination rather than pointing at a missing page.
-                                if ((userDataSet + pageNumDest.PageNumber) < rootCancel.Pages.Count)
+                                if ((pageIndex + pageNumDest.PageNumber) < document.Pages.Count)
                                 {
                                     d = new PdfPageDirectDestination(optionalContentOrder);
-                                    d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                                    d.Page = document.Pages[pageIndex + pageNumDest.PageNumber];
                                 }
 
                                 link.Destination = d;
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf
                                 {
                                     if (gta.Destination.Type == PdfDestinationType.NamedDestination)
                                     {
-                                        PdfNamedDestination namedDest = variableSet[(gta.Destination as PdfNamedDestination).Name];
+                                        PdfNamedDestination namedDest = namedDestinations[(gta.Destination as PdfNamedDestination).Name];
 
                                         if (namedDest != null)
                                         {
@@ -394,10 +394,10 @@ namespace Mivoza.Pdf
 
                                         PdfPageDirectDestination d = null;
 
-                                        if ((userDataSet + pageNumDest.PageNumber) < rootCancel.Pages.Count)
+                                        if ((pageIndex + pageNumDest.PageNumber) < document.Pages.Count)
                                         {
                                             d = new PdfPageDirectDestination(optionalContentOrder);
-                                            d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                                            d.Page = document.Pages[pageIndex + pageNumDest.PageNumber];
                                         }
 
                                         gta.Destination = d;
@@ -415,24 +415,24 @@ namespace Mivoza.Pdf
         /// Here the page index is not range-checked, so an outline entry pointing past the inserted
         /// pages throws.
         /// </summary>
-        private void ExitPane(PdfFixedDocument rootCancel, int userDataSet, PdfOutlineItemCollection outputCount, PdfNamedDestinationCollection variableSet)
+        private void ResolveOutlineDestinations(PdfFixedDocument document, int pageIndex, PdfOutlineItemCollection outlineItems, PdfNamedDestinationCollection namedDestinations)
         {
-            for (int i = 0; i < outputCount.Count; i++)
+            for (int i = 0; i < outlineItems.Count; i++)
             {
-                if (outputCount[i].Destination != null)
+                if (outlineItems[i].Destination != null)
                 {
-                    if (outputCount[i].Destination.Type == PdfDestinationType.NamedDestination)
+                    if (outlineItems[i].Destination.Type == PdfDestinationType.NamedDestination)
                     {
-                        PdfNamedDestination namedDest = variableSet[(outputCount[i].Destination as PdfNamedDestination).Name];
+                        PdfNamedDestination namedDest = namedDestinations[(outlineItems[i].Destination as PdfNamedDestination).Name];
 
                         if (namedDest != null)
                         {
-                            outputCount[i].Destination = namedDest.Destination;
+                            outlineItems[i].Destination = namedDest.Destination;
                         }
                     }
-                    else if (outputCount[i].Destination.Type == PdfDestinationType.PageNumberDestination)
+                    else if (outlineItems[i].Destination.Type == PdfDestinationType.PageNumberDestination)
                     {
-                        PdfPageNumberDestination pageNumDest = outputCount[i].Destination as PdfPageNumberDestination;
+                        PdfPageNumberDestination pageNumDest = outlineItems[i].Destination as PdfPageNumberDestination;
 
                         PdfCosArray optionalContentOrder = new PdfCosArray();
 
@@ -442,14 +442,14 @@ namespace Mivoza.Pdf
                         }
 
                         PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
-                        d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                        d.Page = document.Pages[pageIndex + pageNumDest.PageNumber];
 
-                        outputCount[i].Destination = d;
+                        outlineItems[i].Destination = d;
                     }
                 }
                 else
                 {
-                    PdfGoToAction gta = outputCount[i].Action as PdfGoToAction;
+                    PdfGoToAction gta = outlineItems[i].Action as PdfGoToAction;
 
                     if (gta != null)
                     {
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf
                         {
                             if (gta.Destination.Type == PdfDestinationType.NamedDestination)
                             {
-                                PdfNamedDestination namedDest = variableSet[(gta.Destination as PdfNamedDestination).Name];
+                                PdfNamedDestination namedDest = namedDestinations[(gta.Destination as PdfNamedDestination).Name];
 
                                 if (namedDest != null)
                                 {
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf
                                 }
 
                                 PdfPageDirectDestination d = new PdfPageDirectDestination(optionalContentOrder);
-                                d.Page = rootCancel.Pages[userDataSet + pageNumDest.PageNumber];
+                                d.Page = document.Pages[pageIndex + pageNumDest.PageNumber];
 
                                 gta.Destination = d;
                             }
@@ -484,9 +484,9 @@ namespace Mivoza.Pdf
                     }
                 }
 
-                if (outputCount[i].Items.Count > 0)
+                if (outlineItems[i].Items.Count > 0)
                 {
-                    this.ExitPane(rootCancel, userDataSet, outputCount[i].Items, variableSet);
+                    this.ResolveOutlineDestinations(document, pageIndex, outlineItems[i].Items, namedDestinations);
                 }
             }
         }
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return currentSyncObject;
+                return pages;
             }
         }
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return generatorPosition;
+                return outline;
             }
         }
 
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return optionsHeader;
+                return form;
             }
         }
 
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return valuesAvailable;
+                return javaScriptBlocks;
             }
         }
 
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return messageMap;
+                return fileAttachments;
             }
         }
 
@@ -561,17 +561,17 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return this.propStoreAvailable;
+                return this.optionalContentProperties;
             }
             // Setting null removes OCProperties from the catalog; a new value replaces it with the
             // value's dictionary.
             set
             {
-                this.propStoreAvailable = value;
+                this.optionalContentProperties = value;
 
-                if (this.propStoreAvailable != null)
+                if (this.optionalContentProperties != null)
                 {
-                    pdfFile.Catalog[PdfNames.OCProperties] = this.propStoreAvailable.CosOCPropertiesDictionary;
+                    pdfFile.Catalog[PdfNames.OCProperties] = this.optionalContentProperties.CosOCPropertiesDictionary;
 
                     return;
                 }
@@ -584,9 +584,9 @@ namespace Mivoza.Pdf
 
         #region internal methods
 
-        internal void SearchReference()
+        internal void PreparePagesForWrite()
         {
-            if (this.currentSyncObject != null)
+            if (this.pages != null)
             {
                 for (int i = 0; i < this.Pages.Count; i++)
                 {
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf
 
         #region private methods
 
-        private void SearchNode()
+        private void PrepareFormFields()
         {
             if (this.Form != null)
             {
@@ -640,11 +640,11 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void EnableEmulator()
+        private void UpdateJavaScriptBlocks()
         {
-            if (this.valuesAvailable != null)
+            if (this.javaScriptBlocks != null)
             {
-                if (this.valuesAvailable.Count > 0)
+                if (this.javaScriptBlocks.Count > 0)
                 {
                     PdfCosDictionary nameDict = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -664,18 +664,18 @@ namespace Mivoza.Pdf
 
                     // The collection rebuilds its name array before it is stored, so the
                     // JavaScript name tree holds the current blocks.
-                    this.valuesAvailable.Sort();
+                    this.javaScriptBlocks.Sort();
 
-                    jsDict[PdfNames.Names] = this.valuesAvailable.NamesLayer;
+                    jsDict[PdfNames.Names] = this.javaScriptBlocks.NamesLayer;
                 }
             }
         }
 
-        private void OrderActivity()
+        private void UpdateNamedDestinations()
         {
-            if (this.currentWindow != null)
+            if (this.namedDestinations != null)
             {
-                if (this.currentWindow.Count > 0)
+                if (this.namedDestinations.Count > 0)
                 {
                     PdfCosDictionary nameDict = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -693,9 +693,9 @@ namespace Mivoza.Pdf
                         nameDict[PdfNames.Dests] = nameTreeDict;
                     }
 
-                    this.currentWindow.Sort();
+                    this.namedDestinations.Sort();
 
-                    nameTreeDict[PdfNames.Names] = this.currentWindow.CosArray;
+                    nameTreeDict[PdfNames.Names] = this.namedDestinations.CosArray;
 
                     // Drop any Kids from the destinations name tree; we're going to write all the
                     // desintations in the Names element of the dictionary using the flat name tree format.
@@ -706,9 +706,9 @@ namespace Mivoza.Pdf
 
         protected override void UpdateFileAttachments()
         {
-            if (this.messageMap != null)
+            if (this.fileAttachments != null)
             {
-                if (this.messageMap.Count > 0)
+                if (this.fileAttachments.Count > 0)
                 {
                     PdfCosDictionary nameDict = PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 
@@ -728,14 +728,14 @@ namespace Mivoza.Pdf
 
                     // The attachment name tree is rebuilt from the collection, like scripts and
                     // destinations.
-                    this.messageMap.Sort();
+                    this.fileAttachments.Sort();
 
-                    nameTreeDict[PdfNames.Names] = this.messageMap.NamesLayer;
+                    nameTreeDict[PdfNames.Names] = this.fileAttachments.NamesLayer;
                 }
             }
         }
 
-        private void ShowComponent()
+        private void RemoveOutlineMarker()
         {
             PdfCosDictionary oulinesDict = pdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
@@ -760,11 +760,11 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void ViewPackage()
+        private void UpdatePageLabels()
         {
             // An empty label collection removes PageLabels, with the catalog's modified flag kept
             // as it was.
-            if (this.activeReason.Count == 0)
+            if (this.pageLabelingRanges.Count == 0)
             {
                 bool modStatus = pdfFile.Catalog.IsModified;
 
@@ -777,13 +777,13 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Document information is copied into XMP metadata only when both exist.
         /// </summary>
-        private void PrintNetwork()
+        private void UpdateXmpMetadata()
         {
-            if (this.parentFont != null)
+            if (this.xmpMetadata != null)
             {
-                if (this.parentPath != null)
+                if (this.documentInformation != null)
                 {
-                    this.parentFont.ExitFunction(this.parentPath);
+                    this.xmpMetadata.ExitFunction(this.documentInformation);
                 }
             }
         }
@@ -793,53 +793,53 @@ namespace Mivoza.Pdf
         /// default and lock state, the Order from the display tree, and AS entries for view, print
         /// and export usage. With no groups, OCProperties is removed.
         /// </summary>
-        private void RemoveStub()
+        private void UpdateOptionalContentProperties()
         {
             bool modStatus = pdfFile.Catalog.IsModified;
 
-            if (this.propStoreAvailable != null)
+            if (this.optionalContentProperties != null)
             {
-                if (this.propStoreAvailable.OptionalContentGroupList.Count > 0)
+                if (this.optionalContentProperties.OptionalContentGroupList.Count > 0)
                 {
                     PdfCosArray visibilityGroupList = new PdfCosArray();
                     PdfCosArray printGroupList = new PdfCosArray();
                     PdfCosArray exportGroupList = new PdfCosArray();
 
-                    for (int i = 0; i < this.propStoreAvailable.OptionalContentGroupList.Count; i++)
+                    for (int i = 0; i < this.optionalContentProperties.OptionalContentGroupList.Count; i++)
                     {
-                        if (this.propStoreAvailable.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
+                        if (this.optionalContentProperties.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
                         {
-                            this.propStoreAvailable.DefaultOptionalContentGroupListOn.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
+                            this.optionalContentProperties.DefaultOptionalContentGroupListOn.Add(this.optionalContentProperties.OptionalContentGroupList[i]);
                         }
-                        else if (this.propStoreAvailable.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
+                        else if (this.optionalContentProperties.OptionalContentGroupList[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
                         {
-                            this.propStoreAvailable.DefaultOptionalContentGroupListOff.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
-                        }
-
-                        if (this.propStoreAvailable.OptionalContentGroupList[i].Locked == true)
-                        {
-                            this.propStoreAvailable.DefaultOptionalContentGroupListLocked.Add(this.propStoreAvailable.OptionalContentGroupList[i]);
+                            this.optionalContentProperties.DefaultOptionalContentGroupListOff.Add(this.optionalContentProperties.OptionalContentGroupList[i]);
                         }
 
-                        if (this.propStoreAvailable.OptionalContentGroupList[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
+                        if (this.optionalContentProperties.OptionalContentGroupList[i].Locked == true)
                         {
-                            visibilityGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
+                            this.optionalContentProperties.DefaultOptionalContentGroupListLocked.Add(this.optionalContentProperties.OptionalContentGroupList[i]);
                         }
 
-                        if (this.propStoreAvailable.OptionalContentGroupList[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
+                        if (this.optionalContentProperties.OptionalContentGroupList[i].VisibilityState != PdfOptionalContentGroupVisibilityState.VisibleWhenOn)
                         {
-                            printGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
+                            visibilityGroupList.Add(this.optionalContentProperties.OptionalContentGroupList[i].CosOCG);
                         }
 
-                        if (this.propStoreAvailable.OptionalContentGroupList[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
+                        if (this.optionalContentProperties.OptionalContentGroupList[i].PrintState != PdfOptionalContentGroupPrintState.PrintWhenVisible)
                         {
-                            exportGroupList.Add(this.propStoreAvailable.OptionalContentGroupList[i].CosOCG);
+                            printGroupList.Add(this.optionalContentProperties.OptionalContentGroupList[i].CosOCG);
+                        }
+
+                        if (this.optionalContentProperties.OptionalContentGroupList[i].ExportState != PdfOptionalContentGroupExportState.ExportWhenVisible)
+                        {
+                            exportGroupList.Add(this.optionalContentProperties.OptionalContentGroupList[i].CosOCG);
                         }
                     }
 
-                    PdfCosDictionary ocgDefaultConfigurationDict = this.propStoreAvailable.CosOCPropertiesDictionary[PdfNames.D] as PdfCosDictionary;
+                    PdfCosDictionary ocgDefaultConfigurationDict = this.optionalContentProperties.CosOCPropertiesDictionary[PdfNames.D] as PdfCosDictionary;
 
-                    ocgDefaultConfigurationDict[PdfNames.Order] = this.propStoreAvailable.DisplayTree.Nodes.ToArray();
+                    ocgDefaultConfigurationDict[PdfNames.Order] = this.optionalContentProperties.DisplayTree.Nodes.ToArray();
 
                     PdfCosArray autoStateArray = null;
 
@@ -925,21 +925,21 @@ namespace Mivoza.Pdf
         {
             // The steps below push in-memory collections back into the catalog and must all finish
             // before writing; signature preparation runs last because it reads the completed form.
-            if (this.categoryEnabled != null)
+            if (this.structureTree != null)
             {
-                this.categoryEnabled.AssignStructParents();
+                this.structureTree.AssignStructParents();
             }
 
-            this.SearchNode();
-            this.ShowComponent();
-            this.ViewPackage();
-            this.EnableEmulator();
-            this.OrderActivity();
+            this.PrepareFormFields();
+            this.RemoveOutlineMarker();
+            this.UpdatePageLabels();
+            this.UpdateJavaScriptBlocks();
+            this.UpdateNamedDestinations();
             this.UpdateFileAttachments();
-            this.RemoveStub();
-            this.PrintNetwork();
-            this.SearchReference();
-            this.CleanConnection();
+            this.UpdateOptionalContentProperties();
+            this.UpdateXmpMetadata();
+            this.PreparePagesForWrite();
+            this.PrepareSignatures();
 
             // The handler receives the document id before writing so the encryption it sets up is
             // tied to this file.
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf
                 securityHandler.InitializeKeys();
             }
 
-            if (this.userDataSet == null)
+            if (this.openFeatures == null)
             {
                 pdfFile.WriteFull(stream, id, securityHandler, enableObjectCompression);
             }
@@ -958,15 +958,15 @@ namespace Mivoza.Pdf
                 // With features supplied at open, the file is written through a different path
                 // that takes the count gathered at open; otherwise it is fully rewritten with
                 // optional object compression.
-                pdfFile.WriteIncremental(stream, id, securityHandler, this.outputCount);
+                pdfFile.WriteIncremental(stream, id, securityHandler, this.objectCount);
             }
 
             // Signatures are finalized only after the whole file is on the stream, because their
             // byte ranges and digests depend on final offsets.
-            this.RemoveTextFile(stream);
+            this.WriteSignatures(stream);
         }
 
-        private void CleanConnection()
+        private void PrepareSignatures()
         {
             if (this.Form == null)
             {
@@ -1002,7 +1002,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void RemoveTextFile(Stream rootCancel)
+        private void WriteSignatures(Stream stream)
         {
             if (this.Form == null)
             {
@@ -1011,7 +1011,7 @@ namespace Mivoza.Pdf
 
             // The position after saving is taken as the file length, so the stream must still sit
             // at the end of the written data when this runs.
-            long save_pos = rootCancel.Position;
+            long save_pos = stream.Position;
 
             for (int k = 0; k < this.Form.Fields.Count; k++)
             {
@@ -1047,11 +1047,11 @@ namespace Mivoza.Pdf
                                 byteRangeString = byteRangeString.PadRight(34, ' ');
                             }
 
-                            long newPos = rootCancel.Seek(contentsValueOffsetCorrection, SeekOrigin.Begin);
+                            long newPos = stream.Seek(contentsValueOffsetCorrection, SeekOrigin.Begin);
 
                             byte[] byteRangeStringBytes = WinAnsiTableEncoding.Instance.GetBytes(byteRangeString);
 
-                            rootCancel.Write(byteRangeStringBytes, 0, byteRangeStringBytes.Length);
+                            stream.Write(byteRangeStringBytes, 0, byteRangeStringBytes.Length);
                         }
 
                         PdfCmsDigitalSignature cmsDigitalSignature = signatureField.Signature as PdfCmsDigitalSignature;
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf
                         {
                             // The reader is given the same two ranges written into the byte range,
                             // so the digest covers exactly the signed bytes.
-                            ConditionManager sc = new ConditionManager(rootCancel, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
+                            ConditionManager sc = new ConditionManager(stream, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
                             byte[] signatureData = signature.ComputeSignatureData(sc);
 
                             if (signatureData != null)
@@ -1088,11 +1088,11 @@ namespace Mivoza.Pdf
                                 // The signature hex string is written starting at offset1, where
                                 // the first signed range ends, so it lands inside the unsigned gap
                                 // between the two ranges.
-                                long bla = rootCancel.Seek(byteRangeValueOffset1, SeekOrigin.Begin);
+                                long bla = stream.Seek(byteRangeValueOffset1, SeekOrigin.Begin);
 
                                 byte[] signatureStringBytes = WinAnsiTableEncoding.Instance.GetBytes(signatureString);
 
-                                rootCancel.Write(signatureStringBytes, 0, signatureStringBytes.Length);
+                                stream.Write(signatureStringBytes, 0, signatureStringBytes.Length);
                             }
                         }
                     }
@@ -1110,9 +1110,9 @@ namespace Mivoza.Pdf
 
             securityHandler = file.SecurityHandler;
 
-            lockInstance = new Dictionary<PdfCosDictionary, PdfStructureElement>();
+            structureElements = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 
-            PdfDocumentFeatures f = this.userDataSet;
+            PdfDocumentFeatures f = this.openFeatures;
 
             if (f == null)
             {
@@ -1127,14 +1127,14 @@ namespace Mivoza.Pdf
             {
                 // Pages must exist before outline, form, annotation and named destination loading,
                 // which all resolve page references against this collection.
-                this.currentSyncObject = new PdfPageCollection(this, f.EnablePageGraphics, f.EnablePageAnnotations, f.EnableDocumentFormFields);
+                this.pages = new PdfPageCollection(this, f.EnablePageGraphics, f.EnablePageAnnotations, f.EnableDocumentFormFields);
             }
 
-            this.RemoveContext();
+            this.LoadVersionExtension();
 
             if (f.EnableDocumentOutline == true)
             {
-                this.DisconnectDrive();
+                this.LoadOutline();
             }
 
             // The form needs the pages because its fields sit in page annotations.
@@ -1142,7 +1142,7 @@ namespace Mivoza.Pdf
             {
                 if (f.EnableDocumentFormFields == true)
                 {
-                    this.IncreaseConnection(file.Catalog);
+                    this.LoadForm(file.Catalog);
                 }
             }
 
@@ -1150,30 +1150,30 @@ namespace Mivoza.Pdf
             {
                 if (f.EnablePageAnnotations == true)
                 {
-                    this.DisposeAssembly();
+                    this.BindLinkDestinations();
                 }
             }
 
             if (f.EnableDocumentFileAttachments == true)
             {
-                this.FormatEditor();
+                this.LoadFileAttachments();
             }
 
             if (f.EnableDocumentNamedDestinations == true)
             {
-                this.ReplaceActivity();
+                this.LoadNamedDestinations();
             }
 
             if (f.EnableDocumentJavaScriptBlocks == true)
             {
-                this.FormatImage();
+                this.LoadJavaScriptBlocks();
             }
 
-            this.OpenVector();
-            this.SelectServer();
-            this.AddMemory();
-            this.CopyConnection();
-            UncheckBitmap();
+            this.LoadPageLabelingRanges();
+            this.LoadDocumentActions();
+            this.LoadOutputIntents();
+            this.LoadOptionalContentProperties();
+            LoadInformationAndMetadata();
 
             PdfCosDictionary documentSecurityStoreDict = pdfFile.Catalog[PdfNames.DSS] as PdfCosDictionary;
 
@@ -1185,32 +1185,32 @@ namespace Mivoza.Pdf
             // Loading clears the catalog's modified flag, so only later edits mark it changed.
             pdfFile.Catalog.IsModified = false;
 
-            this.outputCount = 1;
+            this.objectCount = 1;
 
             // The count is read from the source file only when features were given at open; a new
             // or default-opened document keeps 1.
-            if (this.userDataSet != null)
+            if (this.openFeatures != null)
             {
-                this.outputCount = pdfFile.Reader.XrefSize;
+                this.objectCount = pdfFile.Reader.XrefSize;
             }
 
             // This snapshot keeps the loaded objects as they were at open time, one slot per
             // registry entry; empty entries stay null.
             if (pdfFile.Reader != null)
             {
-                this.variableSet = new PdfCosObject[pdfFile.Reader.XrefEntries.Length];
+                this.loadedObjects = new PdfCosObject[pdfFile.Reader.XrefEntries.Length];
 
-                for (int i = 0; i < this.variableSet.Length; i++)
+                for (int i = 0; i < this.loadedObjects.Length; i++)
                 {
                     if (pdfFile.Reader.XrefEntries[i] != null)
                     {
-                        this.variableSet[i] = pdfFile.Reader.XrefEntries[i].StreamReference;
+                        this.loadedObjects[i] = pdfFile.Reader.XrefEntries[i].StreamReference;
                     }
                 }
             }
         }
 
-        private void RemoveContext()
+        private void LoadVersionExtension()
         {
             PdfCosDictionary extensionDict = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 
@@ -1220,7 +1220,7 @@ namespace Mivoza.Pdf
 
                 if (extensionDictPdf32000 != null)
                 {
-                    this.fontSet = new PdfVersionExtension(extensionDictPdf32000);
+                    this.versionExtension = new PdfVersionExtension(extensionDictPdf32000);
                 }
             }
         }
@@ -1230,13 +1230,13 @@ namespace Mivoza.Pdf
         /// first and skip the direct destination check; targets whose page is not found stay
         /// unbound.
         /// </summary>
-        private void DisposeAssembly()
+        private void BindLinkDestinations()
         {
-            for (int i = 0; i < this.currentSyncObject.Count; i++)
+            for (int i = 0; i < this.pages.Count; i++)
             {
-                this.currentSyncObject[i].LoadAnnotations();
+                this.pages[i].LoadAnnotations();
 
-                PdfAnnotationCollection annotationsList = currentSyncObject[i].Annotations;
+                PdfAnnotationCollection annotationsList = pages[i].Annotations;
 
                 for (int j = 0; j < annotationsList.Count; j++)
                 {
@@ -1299,10 +1299,10 @@ namespace Mivoza.Pdf
         /// An opened file without Outlines gets a new, marked, empty Outlines dictionary so items
         /// can be added. The marker lets saving tell it apart from one read from the file.
         /// </summary>
-        private void DisconnectDrive()
+        private void LoadOutline()
         {
-            this.generatorPosition = new PdfOutlineItemCollection(null);
-            this.generatorPosition.Document = this;
+            this.outline = new PdfOutlineItemCollection(null);
+            this.outline.Document = this;
 
             PdfCosDictionary outlineDict = PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
 
@@ -1314,7 +1314,7 @@ namespace Mivoza.Pdf
                 // cannot loop forever.
                 Dictionary<PdfCosDictionary, PdfCosDictionary> outlineSet = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 
-                this.DisconnectDrive(nodeDict, this.generatorPosition, outlineSet);
+                this.LoadOutlineItems(nodeDict, this.outline, outlineSet);
 
                 outlineDict.IsModified = false;
             }
@@ -1337,17 +1337,17 @@ namespace Mivoza.Pdf
         /// Loading stops at any item already seen at this level or on the path above, so malformed
         /// cyclic outlines end instead of recursing without limit.
         /// </summary>
-        private void DisconnectDrive(PdfCosDictionary rootCancel, PdfOutlineItemCollection userDataSet, Dictionary<PdfCosDictionary, PdfCosDictionary> outputCount)
+        private void LoadOutlineItems(PdfCosDictionary itemDict, PdfOutlineItemCollection items, Dictionary<PdfCosDictionary, PdfCosDictionary> visitedItems)
         {
-            if (rootCancel != null)
+            if (itemDict != null)
             {
-                if (outputCount.ContainsKey(rootCancel))
+                if (visitedItems.ContainsKey(itemDict))
                 {
                     return;
                 }
                 else
                 {
-                    outputCount[rootCancel] = rootCancel;
+                    visitedItems[itemDict] = itemDict;
                 }
             }
 
@@ -1355,18 +1355,18 @@ namespace Mivoza.Pdf
 
             // The flag is set while the file reads items in and cleared afterwards, so the adds
             // here are treated as loading, not user edits.
-            userDataSet.ItemsCountChanging = true;
+            items.ItemsCountChanging = true;
 
-            while (rootCancel != null)
+            while (itemDict != null)
             {
-                PdfCosDictionary nextItemDict = rootCancel[PdfNames.Next] as PdfCosDictionary;
+                PdfCosDictionary nextItemDict = itemDict[PdfNames.Next] as PdfCosDictionary;
 
-                PdfOutlineItem f = new PdfOutlineItem(rootCancel);
-                userDataSet.Add(f);
+                PdfOutlineItem f = new PdfOutlineItem(itemDict);
+                items.Add(f);
 
-                if (userDataSet.Parent != null)
+                if (items.Parent != null)
                 {
-                    userDataSet.Parent.Dictionary.IsModified = false;
+                    items.Parent.Dictionary.IsModified = false;
                 }
 
                 PdfPageDirectDestination pdd = f.Destination as PdfPageDirectDestination;
@@ -1414,49 +1414,49 @@ namespace Mivoza.Pdf
                     }
                 }
 
-                this.DisconnectDrive(rootCancel[PdfNames.First] as PdfCosDictionary, f.Items, outputCount);
+                this.LoadOutlineItems(itemDict[PdfNames.First] as PdfCosDictionary, f.Items, visitedItems);
 
-                rootCancel = nextItemDict;
+                itemDict = nextItemDict;
 
                 f.Dictionary.IsModified = false;
 
-                if (rootCancel != null)
+                if (itemDict != null)
                 {
-                    if (outputCount.ContainsKey(rootCancel) || queueingTable.ContainsKey(rootCancel))
+                    if (visitedItems.ContainsKey(itemDict) || queueingTable.ContainsKey(itemDict))
                     {
                         return;
                     }
                     else
                     {
-                        queueingTable[rootCancel] = rootCancel;
+                        queueingTable[itemDict] = itemDict;
                     }
                 }
             }
 
-            userDataSet.ItemsCountChanging = false;
+            items.ItemsCountChanging = false;
 
-            if (rootCancel != null)
+            if (itemDict != null)
             {
                 // The entry that stopped the loop is taken off the path set so a sibling list
                 // elsewhere can still reach it.
-                bool bla = outputCount.Remove(rootCancel);
+                bool bla = visitedItems.Remove(itemDict);
             }
         }
 
-        private void IncreaseConnection(PdfCosDictionary rootCancel)
+        private void LoadForm(PdfCosDictionary catalog)
         {
-            this.optionsHeader = new PdfForm(this, rootCancel);
+            this.form = new PdfForm(this, catalog);
 
-            this.optionsHeader.LoadFields();
+            this.form.LoadFields();
         }
 
-        private void SelectServer()
+        private void LoadDocumentActions()
         {
             PdfCosDictionary openActionDict = PdfFile.Catalog[PdfNames.OpenAction] as PdfCosDictionary;
 
             if (openActionDict != null)
             {
-                this.pathCache = PdfAction.CreateAction(openActionDict);
+                this.openAction = PdfAction.CreateAction(openActionDict);
             }
 
             PdfCosDictionary addDict = PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
@@ -1467,73 +1467,73 @@ namespace Mivoza.Pdf
 
                 if (wcDict != null)
                 {
-                    this.categoryID = PdfAction.CreateAction(wcDict) as PdfJavaScriptAction;
+                    this.willCloseAction = PdfAction.CreateAction(wcDict) as PdfJavaScriptAction;
                 }
 
                 PdfCosDictionary wsDict = addDict[PdfNames.WS] as PdfCosDictionary;
 
                 if (wsDict != null)
                 {
-                    this.currentData = PdfAction.CreateAction(wsDict) as PdfJavaScriptAction;
+                    this.willSaveAction = PdfAction.CreateAction(wsDict) as PdfJavaScriptAction;
                 }
 
                 PdfCosDictionary dsDict = addDict[PdfNames.DS] as PdfCosDictionary;
 
                 if (dsDict != null)
                 {
-                    this.windowMap = PdfAction.CreateAction(dsDict) as PdfJavaScriptAction;
+                    this.didSaveAction = PdfAction.CreateAction(dsDict) as PdfJavaScriptAction;
                 }
 
                 PdfCosDictionary wpDict = addDict[PdfNames.WP] as PdfCosDictionary;
 
                 if (wpDict != null)
                 {
-                    this.uriEnabled = PdfAction.CreateAction(wpDict) as PdfJavaScriptAction;
+                    this.willPrintAction = PdfAction.CreateAction(wpDict) as PdfJavaScriptAction;
                 }
 
                 PdfCosDictionary dpDict = addDict[PdfNames.DP] as PdfCosDictionary;
 
                 if (dpDict != null)
                 {
-                    this.wrapperCount = PdfAction.CreateAction(dpDict) as PdfJavaScriptAction;
+                    this.didPrintAction = PdfAction.CreateAction(dpDict) as PdfJavaScriptAction;
                 }
             }
         }
 
-        private void UncheckBitmap()
+        private void LoadInformationAndMetadata()
         {
             if (PdfFile.Info != null)
             {
-                this.parentPath = new PdfDocumentInformation(PdfFile.Info);
+                this.documentInformation = new PdfDocumentInformation(PdfFile.Info);
             }
 
             PdfCosDictionary viewerPreferencesDict = PdfFile.Catalog[PdfNames.ViewerPreferences] as PdfCosDictionary;
 
             if (viewerPreferencesDict != null)
             {
-                this.currentLine = new PdfViewerPreferences(viewerPreferencesDict);
+                this.viewerPreferences = new PdfViewerPreferences(viewerPreferencesDict);
             }
 
             PdfCosStream metadataStream = PdfFile.Catalog[PdfNames.Metadata] as PdfCosStream;
 
             if (metadataStream != null)
             {
-                this.parentFont = new PdfXmpMetadata(metadataStream);
+                this.xmpMetadata = new PdfXmpMetadata(metadataStream);
             }
         }
 
-        private void FormatImage()
+        private void LoadJavaScriptBlocks()
         {
-            this.valuesAvailable = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
+            this.javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
         }
 
-        private void ReplaceActivity()
+        private void LoadNamedDestinations()
         {
-            this.currentWindow = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
+            this.namedDestinations = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 
-            for (int i = 0; i < this.currentWindow.Count; i++)
+            for (int i = 0; i < this.namedDestinations.Count; i++)
             {
-                PdfPageDirectDestination dest = this.currentWindow[i].Destination as PdfPageDirectDestination;
+                PdfPageDirectDestination dest = this.namedDestinations[i].Destination as PdfPageDirectDestination;
 
                 if (dest != null)
                 {
@@ -1554,7 +1554,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        private void FormatEditor()
+        private void LoadFileAttachments()
         {
             // An empty AF array is placed in the catalog when attachments are loaded and the
             // file has no AF yet.
@@ -1563,32 +1563,32 @@ namespace Mivoza.Pdf
                 pdfFile.Catalog["/AF"] = new PdfCosArray();
             }
 
-            this.messageMap = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
+            this.fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
         }
 
-        private void AddMemory()
+        private void LoadOutputIntents()
         {
             PdfCosArray outputIntentsDictArray = PdfFile.Catalog[PdfNames.OutputIntents] as PdfCosArray;
 
             if (outputIntentsDictArray != null)
             {
-                this.urlCollection = new PdfOutputIntentCollection(outputIntentsDictArray);
+                this.outputIntents = new PdfOutputIntentCollection(outputIntentsDictArray);
             }
         }
 
-        private void CopyConnection()
+        private void LoadOptionalContentProperties()
         {
             PdfCosDictionary optionalContentPropertiesDict = pdfFile.Catalog[PdfNames.OCProperties] as PdfCosDictionary;
 
             if (optionalContentPropertiesDict != null)
             {
-                this.propStoreAvailable = new PdfOptionalContentProperties(optionalContentPropertiesDict);
+                this.optionalContentProperties = new PdfOptionalContentProperties(optionalContentPropertiesDict);
 
                 // Each page's Properties entries whose Type is /OCG are added to that page's group
                 // list while the flag is set, so loading does not mark the page as edited.
-                for (int i = 0; i < this.currentSyncObject.Count; i++)
+                for (int i = 0; i < this.pages.Count; i++)
                 {
-                    PdfCosDictionary resourcesDict = this.currentSyncObject[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                    PdfCosDictionary resourcesDict = this.pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
 
                     if (resourcesDict != null)
                     {
@@ -1596,7 +1596,7 @@ namespace Mivoza.Pdf
 
                         if (propertiesDict != null)
                         {
-                            this.currentSyncObject[i].OptionalContentGroups.AllowModification = true;
+                            this.pages[i].OptionalContentGroups.AllowModification = true;
 
                             foreach (String optionalContentName in propertiesDict.Keys)
                             {
@@ -1606,26 +1606,26 @@ namespace Mivoza.Pdf
                                 {
                                     if (optionalContentGroupDict.GetKeyValueAsString(PdfNames.Type, "") == "/OCG")
                                     {
-                                        PdfOptionalContentGroup grp = this.propStoreAvailable.OptionalContentGroupList.GetOptionalContentGroupForCosObject(optionalContentGroupDict);
+                                        PdfOptionalContentGroup grp = this.optionalContentProperties.OptionalContentGroupList.GetOptionalContentGroupForCosObject(optionalContentGroupDict);
 
                                         if (grp != null)
                                         {
-                                            this.currentSyncObject[i].OptionalContentGroups.Add(grp);
+                                            this.pages[i].OptionalContentGroups.Add(grp);
                                         }
                                     }
                                 }
                             }
 
-                            this.currentSyncObject[i].OptionalContentGroups.AllowModification = false;
+                            this.pages[i].OptionalContentGroups.AllowModification = false;
                         }
                     }
                 }
             }
         }
 
-        private void OpenVector()
+        private void LoadPageLabelingRanges()
         {
-            this.activeReason = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
+            this.pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
         }
 
         #endregion
