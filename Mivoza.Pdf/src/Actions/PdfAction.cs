@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.Actions
     /// <summary>Represents PDF action.</summary>
     public abstract class PdfAction
     {
-        private PdfCosDictionary rootCancel;
-        private PdfActionCollection userDataSet;
+        private PdfCosDictionary actionDictionary;
+        private PdfActionCollection nextActions;
 
         /// <summary>
         /// A /Next that is a single action dictionary is wrapped in a one-element array and written
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         protected PdfAction(PdfCosDictionary cosAction)
         {
-            rootCancel = cosAction;
+            actionDictionary = cosAction;
             var cosNext = cosAction[PdfNames.Next] as PdfCosArray;
 
             if (cosNext == null)
@@ -34,13 +34,13 @@ namespace Mivoza.Pdf.Actions
 
             if (cosNext != null)
             {
-                userDataSet = new PdfActionCollection(cosNext);
+                nextActions = new PdfActionCollection(cosNext);
             }
         }
 
         public PdfCosDictionary CosAction
         {
-            get { return rootCancel; }
+            get { return actionDictionary; }
         }
 
         /// <summary>

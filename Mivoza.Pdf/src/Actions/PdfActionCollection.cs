@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.Actions
     /// </summary>
     public class PdfActionCollection : Collection<PdfAction>
     {
-        private PdfCosArray rootCancel;
+        private PdfCosArray cosActions;
 
-        internal PdfActionCollection(PdfCosArray rootCancel)
+        internal PdfActionCollection(PdfCosArray cosActions)
         {
-            this.rootCancel = rootCancel;
-            for (var actionIndex = 0; actionIndex < rootCancel.Length; actionIndex++)
+            this.cosActions = cosActions;
+            for (var actionIndex = 0; actionIndex < cosActions.Length; actionIndex++)
             {
-                var cosDictionary = rootCancel[actionIndex] as PdfCosDictionary;
+                var cosDictionary = cosActions[actionIndex] as PdfCosDictionary;
                 if (cosDictionary != null)
                 {
                     var action = PdfAction.CreateAction(cosDictionary);
@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.Actions
 
             // The dictionary is added only when absent, so an item already in the array is not
             // duplicated.
-            if (rootCancel.IndexOf(newAction.CosAction) == -1)
+            if (cosActions.IndexOf(newAction.CosAction) == -1)
             {
-                rootCancel.Insert(index, newAction.CosAction);
+                cosActions.Insert(index, newAction.CosAction);
             }
         }
 
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Actions
         {
             var oldAction = this[index];
             base.SetItem(index, action);
-            var arrayIndex = rootCancel.IndexOf(oldAction.CosAction);
+            var arrayIndex = cosActions.IndexOf(oldAction.CosAction);
             if (arrayIndex != -1)
             {
-                rootCancel.Insert(arrayIndex, action.CosAction);
-                rootCancel.Remove(oldAction.CosAction);
+                cosActions.Insert(arrayIndex, action.CosAction);
+                cosActions.Remove(oldAction.CosAction);
             }
         }
 
@@ -57,13 +57,13 @@ namespace Mivoza.Pdf.Actions
             var removedAction = this[index];
             base.RemoveItem(index);
             // The dictionary is removed by lookup, not by index.
-            rootCancel.Remove(removedAction.CosAction);
+            cosActions.Remove(removedAction.CosAction);
         }
 
         protected override void ClearItems()
         {
             base.ClearItems();
-            rootCancel.Clear();
+            cosActions.Clear();
         }
     }
 }

@@ -12,8 +12,8 @@ namespace Mivoza.Pdf.Actions
         /// <summary>
         /// Initializes a new instance of the PdfGoTo3DViewAction class.
         /// </summary>
-        internal PdfGoTo3DViewAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfGoTo3DViewAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
         }
     }

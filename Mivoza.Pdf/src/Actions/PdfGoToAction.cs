@@ -7,35 +7,35 @@ namespace Mivoza.Pdf.Actions
     /// <summary>Represents the go to action.</summary>
     public class PdfGoToAction : PdfAction
     {
-        private PdfDestination lockInstance;
+        private PdfDestination destination;
         /// <summary>Initializes a new instance of the PdfGoToAction class.</summary>
 
-        internal PdfGoToAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfGoToAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
             // A /D array whose first element is a number gives a page-number destination. Any
             // other array gives a direct destination.
-            var cosDestinationArray = rootCancel[PdfNames.D] as PdfCosArray;
+            var cosDestinationArray = cosAction[PdfNames.D] as PdfCosArray;
             if (cosDestinationArray != null)
             {
                 if (cosDestinationArray[0] is PdfCosNumber)
                 {
-                    lockInstance = new PdfPageNumberDestination(cosDestinationArray);
+                    destination = new PdfPageNumberDestination(cosDestinationArray);
                 }
                 else
                 {
-                    lockInstance = new PdfPageDirectDestination(cosDestinationArray);
+                    destination = new PdfPageDirectDestination(cosDestinationArray);
                 }
             }
             else
             {
                 // A string /D is a named destination. A /D of any other type leaves Destination
                 // null.
-                var cosDestinationName = rootCancel[PdfNames.D] as PdfCosString;
+                var cosDestinationName = cosAction[PdfNames.D] as PdfCosString;
                 if (cosDestinationName != null)
                 {
-                    lockInstance = new PdfNamedDestination();
-                    (lockInstance as PdfNamedDestination).CosName = cosDestinationName;
+                    destination = new PdfNamedDestination();
+                    (destination as PdfNamedDestination).CosName = cosDestinationName;
                 }
             }
         }
@@ -46,30 +46,30 @@ namespace Mivoza.Pdf.Actions
         {
             get
             {
-                return lockInstance;
+                return destination;
             }
 
             // Assigning the same reference does nothing. Null stores null under /D. A named
             // destination stores its string; any other destination stores its TestPlugin value.
             set
             {
-                if (lockInstance != value)
+                if (destination != value)
                 {
-                    lockInstance = value;
-                    if (lockInstance == null)
+                    destination = value;
+                    if (destination == null)
                     {
                         CosAction[PdfNames.D] = null;
                         return;
                     }
 
-                    var namedDestination = lockInstance as PdfNamedDestination;
+                    var namedDestination = destination as PdfNamedDestination;
                     if (namedDestination != null)
                     {
                         CosAction[PdfNames.D] = namedDestination.CosName;
                     }
                     else
                     {
-                        CosAction[PdfNames.D] = lockInstance.CosArray;
+                        CosAction[PdfNames.D] = destination.CosArray;
                     }
                 }
             }

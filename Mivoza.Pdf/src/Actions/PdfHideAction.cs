@@ -12,8 +12,8 @@ namespace Mivoza.Pdf.Actions
         /// <summary>
         /// Initializes a new instance of the PdfHideAction class.
         /// </summary>
-        internal PdfHideAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfHideAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
         }
     }

@@ -9,18 +9,18 @@ namespace Mivoza.Pdf.Actions
     /// <summary>Represents the JavaScript action.</summary>
     public class PdfJavaScriptAction : PdfAction
     {
-        internal PdfJavaScriptAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfJavaScriptAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
             // A /JS stream is kept as is. A /JS in any other form is replaced by a stream and
             // written back, so later reads see only the stream form. An empty script gives an
             // empty stream.
-            var cosStream = rootCancel[PdfNames.JS] as PdfCosStream;
+            var cosStream = cosAction[PdfNames.JS] as PdfCosStream;
             if (cosStream == null)
             {
                 cosStream = new PdfCosStream();
 
-                var stringContents = rootCancel.GetKeyValueAsString("/JS", string.Empty);
+                var stringContents = cosAction.GetKeyValueAsString("/JS", string.Empty);
 
                 if (stringContents != string.Empty)
                 {
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Actions
                     }
                 }
 
-                rootCancel[PdfNames.JS] = cosStream;
+                cosAction[PdfNames.JS] = cosStream;
             }
         }
     }

@@ -12,8 +12,8 @@ namespace Mivoza.Pdf.Actions
         /// <summary>
         /// Initializes a new instance of the PdfLaunchAction class.
         /// </summary>
-        internal PdfLaunchAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfLaunchAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
         }
     }

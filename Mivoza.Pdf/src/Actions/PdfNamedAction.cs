@@ -10,8 +10,8 @@ namespace Mivoza.Pdf.Actions
         /// <summary>
         /// Initializes a new instance of the PdfNamedAction class.
         /// </summary>
-        internal PdfNamedAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfNamedAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
         }
     }

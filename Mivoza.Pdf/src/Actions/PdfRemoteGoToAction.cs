@@ -6,25 +6,25 @@ namespace Mivoza.Pdf.Actions
 {
     public class PdfRemoteGoToAction : PdfAction
     {
-        private string fontSet;
-        private PdfPageNumberDestination lockInstance;
+        private string destinationName;
+        private PdfPageNumberDestination destination;
 
-        internal PdfRemoteGoToAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfRemoteGoToAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
             // Any /D array is read as a page-number destination, unlike the go-to action. A string
             // /D is kept as text. Other types leave both fields null.
-            var cosDestinationArray = rootCancel[PdfNames.D] as PdfCosArray;
+            var cosDestinationArray = cosAction[PdfNames.D] as PdfCosArray;
             if (cosDestinationArray != null)
             {
-                lockInstance = new PdfPageNumberDestination(cosDestinationArray);
+                destination = new PdfPageNumberDestination(cosDestinationArray);
             }
             else
             {
-                var cosDestinationName = rootCancel[PdfNames.D] as PdfCosString;
+                var cosDestinationName = cosAction[PdfNames.D] as PdfCosString;
                 if (cosDestinationName != null)
                 {
-                    fontSet = cosDestinationName.Value;
+                    destinationName = cosDestinationName.Value;
                 }
             }
         }

@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.Actions
     public class PdfSubmitFormAction : PdfAction
     {
         protected List<string> fields;
-        internal PdfSubmitFormAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfSubmitFormAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
             fields = new List<string>();
             // Only string entries of /Fields are collected, in order; other entries are skipped.
             // Without a /Fields array the list stays empty.
-            var cosFields = rootCancel.GetKeyValueAsArray("/Fields", null);
+            var cosFields = cosAction.GetKeyValueAsArray("/Fields", null);
             if (cosFields != null)
             {
                 for (int fieldIndex = 0; fieldIndex < cosFields.Length; fieldIndex++)

@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.Actions
     /// </summary>
     public class PdfUriAction : PdfAction
     {
-        internal PdfUriAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal PdfUriAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
         }
     }
