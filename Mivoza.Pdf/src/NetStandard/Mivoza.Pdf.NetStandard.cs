@@ -38,10 +38,10 @@ internal class CjkStandardFont : PdfFont
 
     internal override double GetCharWidth(char value)
     {
-        return DetachProject(value);
+        return GetCjkCharWidth(value);
     }
 
-    internal double DetachProject(char value)
+    internal double GetCjkCharWidth(char value)
     {
         if (value < 256)
         {
@@ -57,46 +57,46 @@ internal class CjkStandardFont : PdfFont
         int descendantFontIndex = index / 4;
 
         PdfCosDictionary fontStyle = new PdfCosDictionary();
-        fontStyle[PdfNames.Panose] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][3]);
+        fontStyle[PdfNames.Panose] = new PdfCosString(CjkStandardFontData.cidSystemInfo[descendantFontIndex][3]);
 
         PdfCosDictionaryContainer fontDescriptor = new PdfCosDictionaryContainer();
         fontDescriptor[PdfNames.Type] = PdfNames.FontDescriptor;
-        fontDescriptor[PdfNames.FontName] = new PdfCosName(CjkStandardFontData.rootCancel[index]);
-        fontDescriptor[PdfNames.Flags] = new PdfCosNumber(CjkStandardFontData.lockInstance[descendantFontIndex]);
-        fontDescriptor[PdfNames.FontBBox] = new PdfCosRawString(CjkStandardFontData.fontSet[descendantFontIndex]);
-        fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][0]);
-        fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][1]);
-        fontDescriptor[PdfNames.Descent] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][2]);
-        fontDescriptor[PdfNames.Leading] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][3]);
-        fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][4]);
-        fontDescriptor[PdfNames.XHeight] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][5]);
-        fontDescriptor[PdfNames.StemV] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][6]);
-        fontDescriptor[PdfNames.StemH] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][7]);
-        fontDescriptor[PdfNames.AvgWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][8]);
-        fontDescriptor[PdfNames.MaxWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][9]);
-        fontDescriptor[PdfNames.MissingWidth] = new PdfCosNumber(CjkStandardFontData.currentSyncObject[descendantFontIndex][10]);
+        fontDescriptor[PdfNames.FontName] = new PdfCosName(CjkStandardFontData.baseFontNames[index]);
+        fontDescriptor[PdfNames.Flags] = new PdfCosNumber(CjkStandardFontData.flags[descendantFontIndex]);
+        fontDescriptor[PdfNames.FontBBox] = new PdfCosRawString(CjkStandardFontData.fontBBoxes[descendantFontIndex]);
+        fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][0]);
+        fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][1]);
+        fontDescriptor[PdfNames.Descent] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][2]);
+        fontDescriptor[PdfNames.Leading] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][3]);
+        fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][4]);
+        fontDescriptor[PdfNames.XHeight] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][5]);
+        fontDescriptor[PdfNames.StemV] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][6]);
+        fontDescriptor[PdfNames.StemH] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][7]);
+        fontDescriptor[PdfNames.AvgWidth] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][8]);
+        fontDescriptor[PdfNames.MaxWidth] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][9]);
+        fontDescriptor[PdfNames.MissingWidth] = new PdfCosNumber(CjkStandardFontData.metrics[descendantFontIndex][10]);
         fontDescriptor[PdfNames.Style] = fontStyle;
 
         PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
-        cidSystemInfo[PdfNames.Registry] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][0]);
-        cidSystemInfo[PdfNames.Ordering] = new PdfCosString(CjkStandardFontData.userDataSet[descendantFontIndex][1]);
-        cidSystemInfo[PdfNames.Supplement] = new PdfCosRawString(CjkStandardFontData.userDataSet[descendantFontIndex][2]);
+        cidSystemInfo[PdfNames.Registry] = new PdfCosString(CjkStandardFontData.cidSystemInfo[descendantFontIndex][0]);
+        cidSystemInfo[PdfNames.Ordering] = new PdfCosString(CjkStandardFontData.cidSystemInfo[descendantFontIndex][1]);
+        cidSystemInfo[PdfNames.Supplement] = new PdfCosRawString(CjkStandardFontData.cidSystemInfo[descendantFontIndex][2]);
         
         PdfCosDictionaryContainer descendantFont = new PdfCosDictionaryContainer();
         descendantFont[PdfNames.Type] = PdfNames.Font;
         descendantFont[PdfNames.Subtype] = PdfNames.CIDFontType2;
-        descendantFont[PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.rootCancel[index]);
+        descendantFont[PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.baseFontNames[index]);
         descendantFont[PdfNames.CIDSystemInfo] = cidSystemInfo;
         descendantFont[PdfNames.FontDescriptor] = fontDescriptor;
-        descendantFont[PdfNames.W]= new PdfCosRawString(CjkStandardFontData.variableSet[descendantFontIndex]);
+        descendantFont[PdfNames.W]= new PdfCosRawString(CjkStandardFontData.widths[descendantFontIndex]);
         descendantFont[PdfNames.DW] = new PdfCosNumber(1000d);
 
         PdfCosDictionaryContainer type0Font = new PdfCosDictionaryContainer
         {
             [PdfNames.Type] = PdfNames.Font,
             [PdfNames.Subtype] = PdfNames.Type0,
-            [PdfNames.Encoding] = new PdfCosName(CjkStandardFontData.outputCount[descendantFontIndex]),
-            [PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.rootCancel[index])
+            [PdfNames.Encoding] = new PdfCosName(CjkStandardFontData.encodingNames[descendantFontIndex]),
+            [PdfNames.BaseFont] = new PdfCosName(CjkStandardFontData.baseFontNames[index])
         };
 
         PdfCosArray arrayCidFonts = new PdfCosArray();
@@ -155,7 +155,7 @@ internal class CjkStandardFont : PdfFont
         {
             int index = (int) fontId;
             int descendantFontIndex = index / 4;
-            return Size * CjkStandardFontData.currentSyncObject[descendantFontIndex][4] / 1000;
+            return Size * CjkStandardFontData.metrics[descendantFontIndex][4] / 1000;
         }
     }
 
@@ -294,7 +294,7 @@ internal class CjkStandardFont : PdfFont
 }
 
 internal class CjkStandardFontData{
-    internal static string[] rootCancel = {
+    internal static string[] baseFontNames = {
         "/HeiseiKakuGo-W5",
         "/HeiseiKakuGo-W5,Bold",
         "/HeiseiKakuGo-W5,Italic",
@@ -329,7 +329,7 @@ internal class CjkStandardFontData{
         "/STSong-Light,BoldItalic"
     };
     
-    internal static string[][] userDataSet = {
+    internal static string[][] cidSystemInfo = {
         new[]
         {
             "Adobe", "Japan1", "2", ""
@@ -364,7 +364,7 @@ internal class CjkStandardFontData{
         }
     };
     
-    internal static string[] outputCount = {
+    internal static string[] encodingNames = {
         "/UniJIS-UCS2-H",
         "/UniJIS-UCS2-H",
         "/UniJIS-UTF16-H",
@@ -375,7 +375,7 @@ internal class CjkStandardFontData{
         "/UniGB-UCS2-H"
     };
     
-    internal static string[] variableSet = {
+    internal static string[] widths = {
         "[ 1 95 500 231 632 500 ]",
         "[ 1 95 500 231 632 500 ]",
         "[ 1 95 500 231 632 500 ]",
@@ -386,11 +386,11 @@ internal class CjkStandardFontData{
         "[ 1 95 500 814 939 500 7712 [ 500 ] 7716 [ 500 ] ]"
     };
     
-    internal static int[] lockInstance = {
+    internal static int[] flags = {
         04, 06, 34, 04, 06, 04, 06, 06
     };
     
-    internal static string[] fontSet =  {
+    internal static string[] fontBBoxes =  {
         "[-92 -250 1010 922]",
         "[-123 -257 1001 910]",
         "[-437 -340 1144 1317]",
@@ -401,7 +401,7 @@ internal class CjkStandardFontData{
         "[-25 -254 1000 880]"
     };
              
-    internal static double[][] currentSyncObject = {
+    internal static double[][] metrics = {
         new double[] {
             0, 875, -125,250,718,500,93,93,689,1000, 500
         },
@@ -866,7 +866,7 @@ public abstract class PdfFont
                 break;
             case "/Type0":
                 baseFont = fontCosObject.GetKeyValueAsString("/BaseFont", "");
-                if (Array.IndexOf(CjkStandardFontData.rootCancel, baseFont) != -1)
+                if (Array.IndexOf(CjkStandardFontData.baseFontNames, baseFont) != -1)
                 {
                     result = new CjkStandardFont(fontCosObject);
                     break;
