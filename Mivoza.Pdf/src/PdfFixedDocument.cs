@@ -994,8 +994,8 @@ namespace Mivoza.Pdf
                         // document time stamps, reserve their placeholders.
                         if ((signature.Certificate != null) || (signatureField.Signature is PdfDocumentTimeStamp))
                         {
-                            signature.SortDockingPane();
-                            signature.QuotePackage();
+                            signature.CreateSignatureDictionary();
+                            signature.SetSigningTime();
                         }
                     }
                 }
@@ -1023,11 +1023,11 @@ namespace Mivoza.Pdf
                     {
                         PdfBaseDigitalSignature signature = signatureField.Signature;
 
-                        long byteRangeValueOffset1 = signature.LoadView;
-                        long byteRangeValueOffset2 = signature.ProcessVector;
+                        long byteRangeValueOffset1 = signature.ContentsStart;
+                        long byteRangeValueOffset2 = signature.ContentsEnd;
                         // Length of the second signed range, from offset2 to the end of the file.
                         long byteRangeValueOffset2Resolved = save_pos - byteRangeValueOffset2;
-                        long contentsValueOffsetCorrection = signature.CloneProject;
+                        long contentsValueOffsetCorrection = signature.ByteRangePosition;
 
                         String byteRangeString;
 
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf
                         {
                             // The reader is given the same two ranges written into the byte range,
                             // so the digest covers exactly the signed bytes.
-                            ConditionManager sc = new ConditionManager(stream, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
+                            SignedRangesStream sc = new SignedRangesStream(stream, new long[] { 0, byteRangeValueOffset1, byteRangeValueOffset2, byteRangeValueOffset2Resolved });
                             byte[] signatureData = signature.ComputeSignatureData(sc);
 
                             if (signatureData != null)

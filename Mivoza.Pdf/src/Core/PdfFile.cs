@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Core
 
             SaveContext saveContext = new SaveContext(pass, stream, handler, incremental);
 
-            List<IIndirectObject> objects = new List<IIndirectObject>(catalog.AttachDialog(saveContext));
+            List<IIndirectObject> objects = new List<IIndirectObject>(catalog.CollectIndirectObjects(saveContext));
             if (info != null && info.ProcessObject(saveContext))
             {
                 objects.Add(info);

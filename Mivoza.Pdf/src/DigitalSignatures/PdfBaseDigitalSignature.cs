@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.DigitalSignatures
     public abstract class PdfBaseDigitalSignature
     {
         #region fields
-        SignatureDictionary m_masterList;
+        SignatureDictionary m_signatureDictionary;
 
         protected X509Certificate2 certificate;
         /// <summary>
@@ -27,10 +27,10 @@ namespace Mivoza.Pdf.DigitalSignatures
         protected PdfBaseDigitalSignature() { }
         #endregion
 
-        internal SignatureDictionary IncreaseDrive
+        internal SignatureDictionary SignatureDictionary
         {
-            get { return m_masterList; }
-            set { m_masterList = value; }
+            get { return m_signatureDictionary; }
+            set { m_signatureDictionary = value; }
         }
 
         /// <summary>                                                                                          
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         public string Location
         {
-            get { return m_masterList.GetKeyValueAsString(PdfNames.Location, ""); }
+            get { return m_signatureDictionary.GetKeyValueAsString(PdfNames.Location, ""); }
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         public string Reason
         {
-            get { return m_masterList.GetKeyValueAsString(PdfNames.Reason, ""); }
+            get { return m_signatureDictionary.GetKeyValueAsString(PdfNames.Reason, ""); }
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         public string ContactInfo
         {
-            get { return m_masterList.GetKeyValueAsString(PdfNames.ContactInfo, ""); }
+            get { return m_signatureDictionary.GetKeyValueAsString(PdfNames.ContactInfo, ""); }
         }
 
         /// <summary>
@@ -70,25 +70,25 @@ namespace Mivoza.Pdf.DigitalSignatures
             get { return contentsLength; }
         }
 
-        internal long LoadView
+        internal long ContentsStart
         {
-            get { return m_masterList.CleanMenuItem; }
+            get { return m_signatureDictionary.ContentsStart; }
         }
 
-        internal long ProcessVector
+        internal long ContentsEnd
         {
-            get { return m_masterList.SelectQueue; }
+            get { return m_signatureDictionary.ContentsEnd; }
         }
-        internal long CloneProject
+        internal long ByteRangePosition
         {
-            get { return m_masterList.TogglePlugin; }
+            get { return m_signatureDictionary.ByteRangePosition; }
         }
 
         /// <summary>
         /// Base implementation produces no signature bytes; subclasses return the encoded
         /// signature.
         /// </summary>
-        internal virtual byte[] ComputeSignatureData(ConditionManager cosNameTable)
+        internal virtual byte[] ComputeSignatureData(SignedRangesStream signedData)
         {
             return null;
         }

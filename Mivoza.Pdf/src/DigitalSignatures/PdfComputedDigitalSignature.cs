@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.DigitalSignatures
     {
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureReference)
         {
-            this.IncreaseDrive = new SignatureDictionary(signatureReference);
+            this.SignatureDictionary = new SignatureDictionary(signatureReference);
             // An existing signature is only read, so its dictionary is not rewritten.
-            this.IncreaseDrive.IsModified = false;
+            this.SignatureDictionary.IsModified = false;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             string sigData = null;
 
-            PdfCosRawString pdfCosByteString = IncreaseDrive[PdfNames.Contents] as PdfCosRawString;
+            PdfCosRawString pdfCosByteString = SignatureDictionary[PdfNames.Contents] as PdfCosRawString;
             if (pdfCosByteString != null)
             {
                 sigData = pdfCosByteString.Value;

@@ -15,22 +15,22 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// <summary>
         /// Builds the signature dictionary.
         /// </summary>
-        internal virtual void SortDockingPane()
+        internal virtual void CreateSignatureDictionary()
         {
             PdfCosDictionary dictionary = new PdfCosDictionary();
             dictionary[PdfNames.Type] = new PdfCosName("/Sig");
             dictionary[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
             dictionary[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             dictionary[PdfNames.Contents] = new PdfCosString(new byte[0]);
-            IncreaseDrive = new SignatureDictionary(dictionary);
+            SignatureDictionary = new SignatureDictionary(dictionary);
         }
 
         /// <summary>
         /// Stamps the signing time (/M).
         /// </summary>
-        internal virtual void QuotePackage()
+        internal virtual void SetSigningTime()
         {
-            IncreaseDrive[PdfNames.M] = new PdfCosString(StringHelper.FormatPdfDate(DateTime.Now));
+            SignatureDictionary[PdfNames.M] = new PdfCosString(StringHelper.FormatPdfDate(DateTime.Now));
         }
     }
 
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.DigitalSignatures
     /// </summary>
     public class PdfDocumentTimeStamp : PdfDigitalSignature
     {
-        internal override void SortDockingPane()
+        internal override void CreateSignatureDictionary()
         {
-            base.SortDockingPane();
-            IncreaseDrive[PdfNames.Type] = new PdfCosName("/DocTimeStamp");
-            IncreaseDrive[PdfNames.SubFilter] = new PdfCosName("/ETSI.RFC3161");
+            base.CreateSignatureDictionary();
+            SignatureDictionary[PdfNames.Type] = new PdfCosName("/DocTimeStamp");
+            SignatureDictionary[PdfNames.SubFilter] = new PdfCosName("/ETSI.RFC3161");
         }
     }
 
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             stream.Stream = data;
         }
 
-        internal PdfCosStream CheckDeployment => stream;
+        internal PdfCosStream CosStream => stream;
 
         /// <summary>The decoded data.</summary>
         public byte[] Data => stream != null && stream.DecodedStream != null ? stream.DecodedStream.ToArray() : new byte[0];
@@ -137,14 +137,14 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Reads the signed byte ranges of a saved file as one stream: pairs (offset, length) in order.
     /// </summary>
-    internal class ConditionManager : Stream
+    internal class SignedRangesStream : Stream
     {
         private Stream source;
         private long[] ranges;
         private long position;
         private long length;
 
-        internal ConditionManager(Stream source, long[] ranges)
+        internal SignedRangesStream(Stream source, long[] ranges)
         {
             this.source = source;
             this.ranges = ranges;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			if (IndexOf(newItem) == -1)
 			{
 				base.InsertItem(index, newItem);
-				cosArray.Insert(index, newItem.CheckDeployment);
+				cosArray.Insert(index, newItem.CosStream);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			base.SetItem(index, newItem);
 			// The array slot is overwritten at the same index, keeping positions aligned with the
 			// list.
-			cosArray[index] = newItem.CheckDeployment;
+			cosArray[index] = newItem.CosStream;
 		}
 
 		/// <summary>

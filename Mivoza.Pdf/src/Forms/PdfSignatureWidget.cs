@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Forms
             String d2 = String.IsNullOrEmpty(PdfSignatureFieldTemplate.Signature.Location) ? "" : "Location: " + PdfSignatureFieldTemplate.Signature.Location;
             String d3 = "";
 
-            PdfCosString signingTime = PdfSignatureFieldTemplate.Signature.IncreaseDrive[PdfNames.M] as PdfCosString;
+            PdfCosString signingTime = PdfSignatureFieldTemplate.Signature.SignatureDictionary[PdfNames.M] as PdfCosString;
             if (signingTime != null)
             {
                 // The signing time line comes from the /M entry and is formatted with the

@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal long CleanMenuItem => contentsStart;
+        internal long ContentsStart => contentsStart;
 
-        internal long SelectQueue => contentsEnd;
+        internal long ContentsEnd => contentsEnd;
 
-        internal long TogglePlugin => byteRangePosition;
+        internal long ByteRangePosition => byteRangePosition;
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every indirect object reachable from this one that is first processed in this
         /// context, using a stack instead of recursion.
         /// </summary>
-        internal LinkedList<IIndirectObject> AttachDialog (SaveContext resourceSave)
+        internal LinkedList<IIndirectObject> CollectIndirectObjects (SaveContext saveContext)
         {
             Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
             cosStack.Push(this);
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject cosObject = cosStack.Pop();
                 // Skips containers that were already processed in this context, which also stops
                 // cycles.
-                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).IsProcessedInContext(resourceSave.SaveId))
+                if (cosObject.Type == PdfCosObjectType.Cos && (cosObject as PdfCosDictionaryContainer).IsProcessedInContext(saveContext.SaveId))
                 {
                     continue;
                 }
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfCosObjectType.CosContainer:
 
                         IndirectCosObject pdfCosContainer = cosObject as IndirectCosObject;
-                        if (pdfCosContainer.ProcessObject(resourceSave))
+                        if (pdfCosContainer.ProcessObject(saveContext))
                         {
                             cosList.AddLast(pdfCosContainer);
                         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfCosObjectType.Cos:
 
                         PdfCosDictionaryContainer pdfCosContainer2 = cosObject as PdfCosDictionaryContainer;
-                        if (pdfCosContainer2.ProcessObject(resourceSave))
+                        if (pdfCosContainer2.ProcessObject(saveContext))
                         {
                             _ = cosList.AddLast(pdfCosContainer2);
                             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in pdfCosContainer2.Items)
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Collects every reachable indirect object, ignoring the save context; the dictionary keys
         /// remove duplicates and stop cycles.
         /// </summary>
-        internal Dictionary<IIndirectObject, bool> AttachDialog ()
+        internal Dictionary<IIndirectObject, bool> CollectIndirectObjects ()
         {
             Stack<PdfCosObject> cosStack = new Stack<PdfCosObject>();
             cosStack.Push(this);
