@@ -251,13 +251,13 @@ namespace Mivoza.Pdf
                         {
                             // A temporary root holds the parsed order tree so only its children
                             // are added to this document's tree.
-                            PdfOptionalContentDisplayTreeNode tempRootNodeCancel = new PdfOptionalContentDisplayTreeNode("dummy");
+                            PdfOptionalContentDisplayTreeNode tempRootNode = new PdfOptionalContentDisplayTreeNode("dummy");
 
-                            this.BuildDisplayTree(tempRootNodeCancel, optionalContentOrder);
+                            this.BuildDisplayTree(tempRootNode, optionalContentOrder);
 
-                            for (int k = 0; k < tempRootNodeCancel.Nodes.Count; k++)
+                            for (int k = 0; k < tempRootNode.Nodes.Count; k++)
                             {
-                                this.optionalContentProperties.DisplayTree.Nodes.Add(tempRootNodeCancel.Nodes[k]);
+                                this.optionalContentProperties.DisplayTree.Nodes.Add(tempRootNode.Nodes[k]);
                             }
                         }
                     }
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf
             {
                 if (this.documentInformation != null)
                 {
-                    this.xmpMetadata.ExitFunction(this.documentInformation);
+                    this.xmpMetadata.UpdateFromDocumentInformation(this.documentInformation);
                 }
             }
         }
@@ -1537,13 +1537,13 @@ namespace Mivoza.Pdf
 
                 if (dest != null)
                 {
-                    PdfCosDictionaryContainer cancelCosDocument = dest.CosArray[0] as PdfCosDictionaryContainer;
+                    PdfCosDictionaryContainer pageDict = dest.CosArray[0] as PdfCosDictionaryContainer;
 
-                    if (cancelCosDocument != null)
+                    if (pageDict != null)
                     {
                         // A named destination's page is found by its object number in the file's
                         // page registry; a negative index leaves it unbound.
-                        int idx = pdfFile.Reader.GetPageIndex(cancelCosDocument.LoadedNumber);
+                        int idx = pdfFile.Reader.GetPageIndex(pageDict.LoadedNumber);
 
                         if (idx >= 0)
                         {

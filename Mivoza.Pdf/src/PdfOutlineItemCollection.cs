@@ -100,7 +100,7 @@ namespace Mivoza.Pdf
             base.InsertItem(index, newItem);
 
             // The new item must already sit in the list before its siblings are linked, because
-            // ConnectSegment reads neighbours by index.
+            // LinkSiblings reads neighbours by index.
             newItem.Parent = parent;
 
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf
 
 
 
-            ConnectSegment(index, newItem);
+            LinkSiblings(index, newItem);
 
 
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf
 
 
             // Count is left unchanged because replacing keeps the number of items the same.
-            ConnectSegment(index, newItem);
+            LinkSiblings(index, newItem);
         }
 
 
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf
         /// Links newItem at index to its neighbours and updates the parent's First and Last; the
         /// list must already contain newItem.
         /// </summary>
-        private void ConnectSegment(int index, PdfOutlineItem newItem)
+        private void LinkSiblings(int index, PdfOutlineItem newItem)
 
         {
             if (index == 0)

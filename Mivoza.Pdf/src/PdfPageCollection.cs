@@ -22,7 +22,7 @@ namespace Mivoza.Pdf
 		/// Wraps the pages already in the page tree; each page is built from its dictionary and
 		/// marked unmodified so loading alone does not count as an edit.
 		/// </summary>
-		internal PdfPageCollection(PdfFixedDocument document, bool streamParsingEnabled, bool countRefreshEnabled, bool byteStreamProcessing)
+		internal PdfPageCollection(PdfFixedDocument document, bool enableGraphics, bool enableAnnotations, bool enableFields)
 		{
 			this.document = document;
 			this.pageTreeRootDictionary = document.PdfFile.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf
 
 			for (int i = 0; i < count; i++)
 			{
-				PdfPage page = new PdfPage(document.PdfFile.Reader.Pages[i] as PdfCosDictionaryContainer, streamParsingEnabled, countRefreshEnabled, byteStreamProcessing);
+				PdfPage page = new PdfPage(document.PdfFile.Reader.Pages[i] as PdfCosDictionaryContainer, enableGraphics, enableAnnotations, enableFields);
 				page.Document = document;
 				page.ContentStreamContainer.IsModified = false;
 				// The base insert is used so the page tree is not rewritten for pages it already
@@ -210,24 +210,24 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void JoinParentPageTree(int index, PdfCosDictionary cosDictionary)
 		{
-			PdfPage emulatorPage = null;
+			PdfPage neighbourPage = null;
 
 			int loadData = 1;
 
 			if (index > 0)
 			{
-				emulatorPage = this[index - 1];
+				neighbourPage = this[index - 1];
 
 				loadData = 1;
 			}
 			else
 			{
-				emulatorPage = this[index + 1];
+				neighbourPage = this[index + 1];
 
 				loadData = -1;
 			}
 
-			PdfCosDictionary predictorDictionary = emulatorPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
+			PdfCosDictionary predictorDictionary = neighbourPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
 
 			if (predictorDictionary != null)
 			{
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf
 
 				if (parentKidsArray != null)
 				{
-					int dicIndex = parentKidsArray.IndexOf(emulatorPage.CosDictionary);
+					int dicIndex = parentKidsArray.IndexOf(neighbourPage.CosDictionary);
 
 					// The neighbour is the first kid, so the new page goes at position 0 in front
 					// of it.

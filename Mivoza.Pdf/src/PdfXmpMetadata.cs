@@ -26,7 +26,7 @@ namespace Mivoza.Pdf
         /// without a trace. If it is thrown after the stream has been truncated, the stream is left
         /// partly written.
         /// </summary>
-        internal void ExitFunction(PdfDocumentInformation documentInformation)
+        internal void UpdateFromDocumentInformation(PdfDocumentInformation documentInformation)
         {
             Mivoza.Pdf.Core.Xml.XmlDocument metadataDocument = new Mivoza.Pdf.Core.Xml.XmlDocument();
             Mivoza.Pdf.Core.Xml.XmlDocument loadedDocument = new Mivoza.Pdf.Core.Xml.XmlDocument();

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             if (actionDictionary != null)
             {
                 action = new RenditionAction(actionDictionary);
-                action.ProcessVector = this;
+                action.ScreenAnnotation = this;
             }
 
             PdfCosDictionary mkDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;

@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Forms
         private PdfCosArray m_optArray;
         protected string exportValue;
         private PdfAnnotationAppearance normalAppearanceOfStateOff;
-        private PdfAnnotationAppearance variableAppearance;
-        private PdfAnnotationAppearance variableAppearanceOfStateOff;
+        private PdfAnnotationAppearance rolloverAppearance;
+        private PdfAnnotationAppearance rolloverAppearanceOfStateOff;
         private PdfAnnotationAppearance downAppearance;
         private PdfAnnotationAppearance downAppearanceOfStateOff;
 
@@ -388,8 +388,8 @@ namespace Mivoza.Pdf.Forms
                             PdfCosStream state = r[key] as PdfCosStream;
                             if (state != null)
                             {
-                                this.variableAppearanceOfStateOff = new PdfAnnotationAppearance(state);
-                                this.variableAppearanceOfStateOff.ContentStreamContainer.IsModified = false;
+                                this.rolloverAppearanceOfStateOff = new PdfAnnotationAppearance(state);
+                                this.rolloverAppearanceOfStateOff.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -397,8 +397,8 @@ namespace Mivoza.Pdf.Forms
                             PdfCosStream state = r[key] as PdfCosStream;
                             if (state != null)
                             {
-                                this.variableAppearance = new PdfAnnotationAppearance(state);
-                                this.variableAppearance.ContentStreamContainer.IsModified = false;
+                                this.rolloverAppearance = new PdfAnnotationAppearance(state);
+                                this.rolloverAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
                     AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultCommand);
 
                     // text of the selected item.
-                    string commandpackage = ComboBoxField.SelectedItem.Name;
+                    string selectedText = ComboBoxField.SelectedItem.Name;
                     PdfFont appearanceAppearanceFont = this.appearanceFont;
                     if (appearanceAppearanceFont == null)
                     {
@@ -86,11 +86,11 @@ namespace Mivoza.Pdf.Forms
                         if (trueTypeFont != null)
                         {
                             bool characterNotInWinAnsiEncoding = false;
-                            for (int i = 0; i < commandpackage.Length; i++)
+                            for (int i = 0; i < selectedText.Length; i++)
                             {
                                 // Any character above 255 cannot be encoded in a single byte, so a
                                 // substitute font built from the text is used instead.
-                                if (commandpackage[i] > 255)
+                                if (selectedText[i] > 255)
                                 {
                                     characterNotInWinAnsiEncoding = true;
                                     break;
@@ -99,16 +99,16 @@ namespace Mivoza.Pdf.Forms
 
                             // The substitute is also used when the font cannot encode the string;
                             // GetFallbackFont is called first, then RecordUsedGlyphs with the item text.
-                            if (characterNotInWinAnsiEncoding || (false == trueTypeFont.Encoding.CanEncode(commandpackage)))
+                            if (characterNotInWinAnsiEncoding || (false == trueTypeFont.Encoding.CanEncode(selectedText)))
                             {
                                 appearanceAppearanceFont = trueTypeFont.GetFallbackFont();
-                                appearanceAppearanceFont.RecordUsedGlyphs(commandpackage);
+                                appearanceAppearanceFont.RecordUsedGlyphs(selectedText);
                             }
                         }
                     }
                     else
                     {
-                        appearanceAppearanceFont.RecordUsedGlyphs(commandpackage);
+                        appearanceAppearanceFont.RecordUsedGlyphs(selectedText);
                     }
 
                     // set resource.
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
                     TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     // draw text.
-                    byte[] textBytes = appearanceAppearanceFont.EncodeString(commandpackage, false);
+                    byte[] textBytes = appearanceAppearanceFont.EncodeString(selectedText, false);
                     appearance.Graphics.ContentStream.InternalStream.Write(textBytes, 0, textBytes.Length);
                     TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Forms
             else
             {
                 field.Form = this.form;
-                this.form.ProcessAggregatorEnd(field, field.Name);
+                this.form.AddOrMergeField(field, field.Name);
                 if (this[field.Name] == null)
                 {
                     base.InsertItem(this.Count, field);

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
         /// A field whose name already exists is merged into the existing field by moving its
         /// widgets; otherwise its dictionary chain is grafted into the AcroForm Fields tree.
         /// </summary>
-        internal void ProcessAggregatorEnd(PdfField field, string name)
+        internal void AddOrMergeField(PdfField field, string name)
         {
             if (mFields[name] != null)
             {

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Forms
 		/// <summary>
 		/// Holds list of current items in current window.
 		/// </summary>
-		internal PdfListItemCollection currentWindow;
+		internal PdfListItemCollection items;
 
 		/// <summary>
 		/// Holds selected item.
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			edit = false;
 			isUnlistedValue = false;
-			currentWindow = new PdfListItemCollection(this);
+			items = new PdfListItemCollection(this);
 			selectedIndex = -1;
 			selectedIndexes = null;
 		}
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return currentWindow;
+				return items;
 			}
 		}
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// -1 is the only allowed out-of-list value and means no selection; an empty list
 				// therefore accepts only -1.
-				if ((value < -1) || (value >= currentWindow.Count))
+				if ((value < -1) || (value >= items.Count))
 				{
 					throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
 				}
@@ -160,10 +160,10 @@ namespace Mivoza.Pdf.Forms
 						if (value[i] >= 0)
 						{
 							// only valid indices and values
-							if (value[i] < currentWindow.Count)
+							if (value[i] < items.Count)
 							{
 								I.Add(new PdfCosNumber(value[i]));
-								V.Add(new PdfCosString(currentWindow[value[i]].Value));
+								V.Add(new PdfCosString(items[value[i]].Value));
 
 								tempSelected.Add(value[i]);
 							}
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return currentWindow[selectedIndex];
+				return items[selectedIndex];
 			}
 		}
 
@@ -238,9 +238,9 @@ namespace Mivoza.Pdf.Forms
 
 					bool found = false;
 
-					for (int i = 0; i < currentWindow.Count; i++)
+					for (int i = 0; i < items.Count; i++)
 					{
-						if (currentWindow[i].Value == value)
+						if (items[i].Value == value)
 						{
 							// Goes through the public setter so the range check and the /I update
 							// also apply.
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Forms
 			edit = (FieldFlags & 0x40000) == 0x40000; // Edit flag, bit 19 of /Ff
 			// Loading turns off writing back to /Opt, so adding parsed items does not duplicate
 			// them in the file.
-			currentWindow.IsLoading = true;
+			items.IsLoading = true;
 
 			var arrayOptions = CosDictionary[PdfNames.Opt] as PdfCosArray;
 			if (arrayOptions != null)
@@ -379,18 +379,18 @@ namespace Mivoza.Pdf.Forms
 					}
 					if (item != null)
 					{
-						currentWindow.Add(item);
+						items.Add(item);
 					}
 				}
 			}
 
-			for (var i = 0; i < currentWindow.Count; i++)
+			for (var i = 0; i < items.Count; i++)
 			{
 				if (isSingle)
 				{
 					// In single mode the last item whose value matches wins; it is not added to
 					// the multi-selection list.
-					if (currentWindow[i].Value == singleValue)
+					if (items[i].Value == singleValue)
 					{
 						selectedIndex = i;
 						continue;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					allSelectedIndexesList.Add(i);
 				}
-				else if (vCollection.Contains(currentWindow[i].Value) && (selectedIndexesList.Count == 0))
+				else if (vCollection.Contains(items[i].Value) && (selectedIndexesList.Count == 0))
 				{
 					allSelectedIndexesList.Add(i);
 				}
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Forms
 				this.selectedIndex = allSelectedIndexesList[0];
 				selectedIndexes = allSelectedIndexesList.ToArray();
 			}
-			currentWindow.IsLoading = false;
+			items.IsLoading = false;
 		}
 
 		protected override void SetFieldValue(Object value)

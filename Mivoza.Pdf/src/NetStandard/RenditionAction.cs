@@ -9,24 +9,24 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class RenditionAction : PdfAction
     {
-        protected Rendition currentSyncObject;
+        protected Rendition rendition;
 
-        internal RenditionAction(PdfCosDictionary rootCancel)
-            : base(rootCancel)
+        internal RenditionAction(PdfCosDictionary cosAction)
+            : base(cosAction)
         {
-            // /R is taken only when it is a PdfCosDictionaryContainer. Otherwise currentSyncObject
+            // /R is taken only when it is a PdfCosDictionaryContainer. Otherwise rendition
             // stays null.
-            var cosTarget = rootCancel[PdfNames.R] as PdfCosDictionaryContainer;
+            var cosTarget = cosAction[PdfNames.R] as PdfCosDictionaryContainer;
             if (cosTarget != null)
             {
-                currentSyncObject = new Rendition(cosTarget);
+                rendition = new Rendition(cosTarget);
             }
         }
 
         /// <summary>
         /// Write-only. Stores the annotation's AnnotationDictionary under /AN, so the value must not be null.
         /// </summary>
-        internal PdfScreenAnnotation ProcessVector
+        internal PdfScreenAnnotation ScreenAnnotation
         {
             set
             {

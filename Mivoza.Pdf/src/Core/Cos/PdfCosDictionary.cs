@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Remembers the hash of the last SetModifiedDeep pass, so a pass over a graph with cycles
         /// visits each dictionary only once.
         /// </summary>
-        private int referenceSearchHash;
+        private int lastVisitHash;
         private bool isModified;
         
         /// <summary>
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
                 // passed the check.
                 if (this[key] == null)
                 {
-                    RemoveStub(key);
+                    ValidateKey(key);
                 }
 
                 PdfCosName pdfName = PdfNames.GetMatchingName(key);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        private void RemoveStub( string key )
+        private void ValidateKey( string key )
         {
             if (string.IsNullOrEmpty(key))
             {
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void RemoveKey( string key )
         {
-            RemoveStub(key);
+            ValidateKey(key);
             PdfCosName pdfKey = PdfNames.GetMatchingName(key);
             this[pdfKey] = null;
             isModified = true;
@@ -305,13 +305,13 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // A repeated hash means this node was already visited in this pass, which also stops
             // the recursion on cycles.
-            if (referenceSearchHash == hash)
+            if (lastVisitHash == hash)
             {
                 return;
             }
 
             isModified = value;
-            referenceSearchHash = hash;
+            lastVisitHash = hash;
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {
@@ -333,17 +333,17 @@ namespace Mivoza.Pdf.Core.Cos
         /// <inheritdoc />
         internal override void Save( SaveContext saveContext, long objectNumber )
         {
-            AddMemory(saveContext, objectNumber);
+            WriteDictionary(saveContext, objectNumber);
         }
 
-        internal void AddMemory( SaveContext saveContext, long objectNumber )
+        internal void WriteDictionary( SaveContext saveContext, long objectNumber )
         {
             TokenWriter.WriteText(saveContext.OutputStream, "<<");
-            CopyConnection(saveContext, objectNumber);
+            WriteEntries(saveContext, objectNumber);
             TokenWriter.WriteText(saveContext.OutputStream, ">>");
         }
 
-        internal void CopyConnection( SaveContext saveContext, long objectNumber )
+        internal void WriteEntries( SaveContext saveContext, long objectNumber )
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in items)
             {

@@ -129,17 +129,17 @@ namespace Mivoza.Pdf.Core.Cos
         /// <inheritdoc />
         public bool ProcessObject( object saveContext )
         {
-            SaveContext resourceSave = saveContext as SaveContext;
+            SaveContext context = saveContext as SaveContext;
             // Returns true only the first time in a given context, so each object is collected
             // once per save.
-            bool result = processContextID != resourceSave.SaveId;
-            processContextID = resourceSave.SaveId;
+            bool result = processContextID != context.SaveId;
+            processContextID = context.SaveId;
             return result;
         }
 
-        internal bool IsProcessedInContext( int aspect )
+        internal bool IsProcessedInContext( int saveId )
         {
-            return processContextID == aspect;
+            return processContextID == saveId;
         }
 
         /// <inheritdoc />
@@ -153,11 +153,11 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck( object saveContext, long objectNumber )
         {
-            SaveContext resourceSave = saveContext as SaveContext;
+            SaveContext context = saveContext as SaveContext;
 
             // Also records the context, so a later SetObjectNumber call in the same context keeps
             // this number.
-            setObjectNumberContextID = resourceSave.SaveId;
+            setObjectNumberContextID = context.SaveId;
 
             assignedNumber = objectNumber;
             return objectNumber + 1;

@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             TokenWriter.WriteIntegers(saveContext.OutputStream, new long[] { this.AssignedNumber });
             saveContext.OutputStream.Write(ObjectHeader, 0, ObjectHeaderLength);
-            AddMemory(saveContext, this.AssignedNumber);
+            WriteDictionary(saveContext, this.AssignedNumber);
 
             if (clonedRawStream != null)
             {
