@@ -423,7 +423,7 @@ namespace Mivoza.Pdf
 					annotation = this.fields.Search(annotationDictionary);
 					if (annotation == null)
 					{
-						PdfField field = FormFieldHelper.LoadView(annotationDictionary, false);
+						PdfField field = FormFieldHelper.CreateField(annotationDictionary, false);
 						if (field.Widgets.Count > 0)
 						{
 							annotation = field.Widgets[0];
@@ -450,11 +450,11 @@ namespace Mivoza.Pdf
 			{
 				if (this.annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = FormFieldHelper.TestPlugin(this.annotations[i].AnnotationDictionary);
+					PdfCosDictionary fieldDictionary = FormFieldHelper.GetMergedField(this.annotations[i].AnnotationDictionary);
 					if (fieldDictionary != null)
 					{
 						fieldDictionary[PdfNames.AcroForm] = acroForm;
-						PdfField field = FormFieldHelper.LoadView(fieldDictionary, true);
+						PdfField field = FormFieldHelper.CreateField(fieldDictionary, true);
 						this.annotations[i] = field.Widgets[0];
 						this.fields.Add(field);
 					}

@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				string da = FormFieldHelper.JoinToolbox(AnnotationDictionary);
+				string da = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
 
 				if (da != "")
 				{
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Annotations
 			string fontName = "";
 			double fontSize = 0;
 
-			string da = FormFieldHelper.JoinToolbox(AnnotationDictionary);
+			string da = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
 
 			if (da != "")
 			{
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (fontName != "")
 			{
-				PdfCosDictionary fontContainer = FormFieldHelper.BatchBuildTextFile(AnnotationDictionary, fontName);
+				PdfCosDictionary fontContainer = FormFieldHelper.FindFont(AnnotationDictionary, fontName);
 
 				if (fontContainer != null)
 				{

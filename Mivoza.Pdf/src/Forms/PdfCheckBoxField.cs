@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Forms
             if (fromDocument)
             {
                 name = fieldName;
-                ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
+                ParentCosDictionary = FormFieldHelper.CreateParentFields(CosDictionary);
             }
 
             AddWidgets();

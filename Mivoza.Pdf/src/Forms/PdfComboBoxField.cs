@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
             if (isLoaded)
             {
                 this.name = name;
-                this.ParentCosDictionary = FormFieldHelper.LoadServer(this.CosDictionary);
+                this.ParentCosDictionary = FormFieldHelper.CreateParentFields(this.CosDictionary);
             }
             // Runs after BatchBuildFile is assigned, since both calls read from the dictionary.
             AddWidgets();

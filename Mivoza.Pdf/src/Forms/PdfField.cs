@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Forms
 		#region Private methods
 		/// <summary>
 		/// Runs only when the field and its single widget share one dictionary; the merged
-		/// dictionary is split and the widget is moved to the part ShowPlugin returns.
+		/// dictionary is split and the widget is moved to the part SeparateWidget returns.
 		/// </summary>
 		internal void SeparateWidget()
 		{
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Forms
 						position = widgets[0].Page.Annotations.IndexOf(widgets[0]);
 					}
 				}
-				PdfCosDictionary mergedField = FormFieldHelper.ShowPlugin(dictionary);
+				PdfCosDictionary mergedField = FormFieldHelper.SeparateWidget(dictionary);
 				if (mergedField != null)
 				{
 					widgets[0].AnnotationDictionary = mergedField;

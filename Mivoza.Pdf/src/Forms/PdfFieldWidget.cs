@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Forms
                 PdfColor color = null;
                 // The default appearance string is scanned from the end so the last colour
                 // operator wins.
-                string da = FormFieldHelper.JoinToolbox(this.AnnotationDictionary);
+                string da = FormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
                 if (da != "")
                 {
                     string[] parts = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Forms
             base.LoadAppearance();
             string fontDictionaryName = "";
             double fontSize = 0;
-            string da = FormFieldHelper.JoinToolbox(this.AnnotationDictionary);
+            string da = FormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
             if (da != "")
             {
                 string[] parts = da.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Forms
             // Without a font name in /DA the font stays null.
             if (fontDictionaryName != "")
             {
-                PdfCosDictionary resourcesDictionary = FormFieldHelper.BatchBuildTextFile(this.AnnotationDictionary, fontDictionaryName);
+                PdfCosDictionary resourcesDictionary = FormFieldHelper.FindFont(this.AnnotationDictionary, fontDictionaryName);
                 if (resourcesDictionary != null)
                 {
                     this.font = PdfFont.FromDictionary(resourcesDictionary);

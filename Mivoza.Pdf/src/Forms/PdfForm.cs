@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.Forms
                         // under the existing terminal dictionary.
                         if (loop + 1 == widgetTree.Count)
                         {
-                            FormFieldHelper.ShowPlugin(lastDict);
+                            FormFieldHelper.SeparateWidget(lastDict);
 
-                            FormFieldHelper.ShowPlugin(widgetTree[loop]);
+                            FormFieldHelper.SeparateWidget(widgetTree[loop]);
 
                             PdfCosArray array = lastDict[PdfNames.Kids] as PdfCosArray;
                             PdfCosArray kidsArray = widgetTree[loop][PdfNames.Kids] as PdfCosArray;
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
 
             if (fields != null)
             {
-                FormFieldHelper.IncreaseDrive(fields, mFields);
+                FormFieldHelper.LoadFields(fields, mFields);
             }
 
 

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
             if (originalCreation)
             {
                 this.name = name;
-                ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
+                ParentCosDictionary = FormFieldHelper.CreateParentFields(CosDictionary);
             }
 
             AddWidgets();

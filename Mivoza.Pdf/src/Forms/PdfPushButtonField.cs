@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Forms
 				// Only a field that can have kids takes its name and its activator from the
 				// dictionary.
 				this.name = name;
-				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.CreateParentFields(CosDictionary);
 			}
 
 			AddWidgets();

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Forms
 			if (fieldCanHaveKids)
 			{
 				this.name = name;
-				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.CreateParentFields(CosDictionary);
 			}
 
 			AddWidgets();

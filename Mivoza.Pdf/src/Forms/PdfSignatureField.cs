@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Forms
 
 			if (fieldCanHaveKids)
 			{
-				ParentCosDictionary = FormFieldHelper.LoadServer(CosDictionary);
+				ParentCosDictionary = FormFieldHelper.CreateParentFields(CosDictionary);
 			}
 
 			// get signature value dictionary

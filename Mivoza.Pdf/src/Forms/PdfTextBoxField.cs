@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Forms
             if (isKid)
             {
                 this.name = name;
-                ParentCosDictionary = NCas.FormFieldHelper.LoadServer(CosDictionary);
+                ParentCosDictionary = NCas.FormFieldHelper.CreateParentFields(CosDictionary);
                 ParentCosDictionary[PdfNames.Parent] = cosDictionary[PdfNames.AcroForm];
             }
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	class FormFieldHelper
 	{
-		internal static PdfCosDictionary ShowPlugin(PdfCosDictionary field)
+		internal static PdfCosDictionary SeparateWidget(PdfCosDictionary field)
 		{
 			/*
 			 * A unified knowledge base may have different approaches to the
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static string JoinToolbox(PdfCosDictionary field)
+		internal static string GetDefaultAppearance(PdfCosDictionary field)
 		{
 			// Look for da in the current field first
 			PdfCosDictionary parent = field[PdfNames.Parent] as PdfCosDictionary;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 			return da;
 		}
 
-		internal static PdfCosDictionary BatchBuildTextFile(PdfCosDictionary field, string fontName)
+		internal static PdfCosDictionary FindFont(PdfCosDictionary field, string fontName)
 		{
 			PdfCosDictionary font = null;
 			// looking in the widget appearence dictionary
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
 			return font;
 		}
 
-		internal static PdfCosDictionary TestPlugin(PdfCosDictionary field)
+		internal static PdfCosDictionary GetMergedField(PdfCosDictionary field)
 		{
 			if (field == null)
 				return null;
@@ -220,13 +220,13 @@ namespace Mivoza.Pdf.NetStandard
 			return fieldReference;
 		}
 
-		internal static void IncreaseDrive(PdfCosArray kidsArray, PdfFieldCollection fields)
+		internal static void LoadFields(PdfCosArray kidsArray, PdfFieldCollection fields)
 		{
-			IncreaseDrive(kidsArray, fields, new List<PdfCosDictionary>());
+			LoadFields(kidsArray, fields, new List<PdfCosDictionary>());
 		}
 
 		// Walks the field tree; ancestors holds the field dictionaries on the current path
-		static private void IncreaseDrive(PdfCosArray kidsArray, PdfFieldCollection fields, List<PdfCosDictionary> ancestors)
+		static private void LoadFields(PdfCosArray kidsArray, PdfFieldCollection fields, List<PdfCosDictionary> ancestors)
 		{
 			for (int i = 0; i < kidsArray.Length; i++)
 			{
@@ -254,21 +254,21 @@ namespace Mivoza.Pdf.NetStandard
 						if (!ancestors.Exists(a => object.ReferenceEquals(a, kidAndFieldSibling)))
 						{
 							ancestors.Add(kidAndFieldSibling);
-							IncreaseDrive(kids, fields, ancestors);
+							LoadFields(kids, fields, ancestors);
 							ancestors.RemoveAt(ancestors.Count - 1);
 						}
 					}
 					else
 					{
 						//this is a simple attribute or field with a singe widget annotation only, load in the field
-						PdfField field = LoadView(kidAndFieldSibling, false);
+						PdfField field = CreateField(kidAndFieldSibling, false);
 						fields.AssureFieldAdded(field);
 					}
 				}
 			}
 		}
 
-		internal static PdfCosDictionary LoadServer(PdfCosDictionary field)
+		internal static PdfCosDictionary CreateParentFields(PdfCosDictionary field)
 		{
 			string[] names = field.GetKeyValueAsString("/T", "").Split(new char[] { '.' });
 			PdfCosDictionary d = field;
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
 			return d;
 		}
 
-		internal static PdfField LoadView(PdfCosDictionary fieldDictionary, bool isNew)
+		internal static PdfField CreateField(PdfCosDictionary fieldDictionary, bool isNew)
 		{
 			string ft = fieldDictionary.GetKeyValueAsString("/FT", "");
 			int ffv = fieldDictionary.GetKeyValueAsInt("/Ff", 0);
