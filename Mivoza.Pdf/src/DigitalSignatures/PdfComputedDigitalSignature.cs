@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 // Certificates are matched by serial number alone; the first match is returned.
                 if (sid.Equals(serialNumber))
                 {
-                    certificate = new X509Certificate2(asn1Certificate.CloneProject());
+                    certificate = new X509Certificate2(asn1Certificate.GetDerEncoded());
                     break;
                 }
             }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
             isObjectEncoded = true;
         }
 
-        internal override int JoinToolbox()
+        internal override int GetEncodedLength()
         {
             return derEncoded.Length;
         }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (constructed)
                 {
-                    ParseTokens(token.LoadServer, token.LoadView, start + 1, dataSize);
+                    ParseTokens(token.Content, token.Children, start + 1, dataSize);
                 }
 
                 tokenStartPosition = i;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (constructed)
                         {
-                            ParseObjects(buffer, dataStartPosition, dataLength, seq.PrintCommand);
+                            ParseObjects(buffer, dataStartPosition, dataLength, seq.Items);
                         }
                         break;
 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (constructed)
                         {
-                            ParseObjects(buffer, dataStartPosition, dataLength, set.PrintCommand);
+                            ParseObjects(buffer, dataStartPosition, dataLength, set.Items);
                         }
 
                         break;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
                             Asn1ContextSpecificSequence contextSpecificSequence = new Asn1ContextSpecificSequence((int)type & 0xF, true);
                             objects.Add(contextSpecificSequence);
 
-                            ParseObjects(buffer, dataStartPosition, dataLength, contextSpecificSequence.PrintCommand);
+                            ParseObjects(buffer, dataStartPosition, dataLength, contextSpecificSequence.Items);
                         }
                         else
                         {
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             for (int i = 0; i < tokens.Count; i++)
             {
-                int token = tokens[i].TestPlugin;
+                int token = tokens[i].Tag;
                 bool constructed = ((token & 0x20) != 0 ? true : false);
                 var tokenType = (Asn1Tag)(token & ~0x20);
 
@@ -238,19 +238,19 @@ namespace Mivoza.Pdf.NetStandard
                         case Asn1Tag.Sequence:
                             Asn1Sequence seq = new Asn1Sequence();
                             asn1Objects.Add(seq);
-                            CreateObjects(tokens[i].LoadView, seq);
+                            CreateObjects(tokens[i].Children, seq);
                             break;
 
                         case Asn1Tag.Set:
                             Asn1Set set = new Asn1Set();
                             asn1Objects.Add(set);
-                            CreateObjects(tokens[i].LoadView, set);
+                            CreateObjects(tokens[i].Children, set);
                             break;
 
                         default:
                             Asn1ContextSpecificSequence contextSpecificSequence = new Asn1ContextSpecificSequence(token, false);
                             asn1Objects.Add(contextSpecificSequence);
-                            CreateObjects(tokens[i].LoadView, contextSpecificSequence);
+                            CreateObjects(tokens[i].Children, contextSpecificSequence);
                             break;
                     }
 
@@ -265,52 +265,52 @@ namespace Mivoza.Pdf.NetStandard
                         break;
 
                     case Asn1Tag.ObjectIdentifier:
-                        Asn1ObjectIdentifier identifier = new Asn1ObjectIdentifier(tokens[i].LoadServer);
+                        Asn1ObjectIdentifier identifier = new Asn1ObjectIdentifier(tokens[i].Content);
                         asn1Objects.Add(identifier);
                         break;
 
                     case Asn1Tag.Integer:
-                        Asn1Integer integer = new Asn1Integer(tokens[i].LoadServer);
+                        Asn1Integer integer = new Asn1Integer(tokens[i].Content);
                         asn1Objects.Add(integer);
                         break;
 
                     case Asn1Tag.Utf8String:
-                        Asn1Utf8String utf8String = new Asn1Utf8String(tokens[i].LoadServer);
+                        Asn1Utf8String utf8String = new Asn1Utf8String(tokens[i].Content);
                         asn1Objects.Add(utf8String);
                         break;
 
                     case Asn1Tag.IA5String:
-                        Asn1IA5String iA5String = new Asn1IA5String(tokens[i].LoadServer);
+                        Asn1IA5String iA5String = new Asn1IA5String(tokens[i].Content);
                         asn1Objects.Add(iA5String);
                         break;
 
                     case Asn1Tag.PrintableString:
-                        Asn1PrintableString printableString = new Asn1PrintableString(tokens[i].LoadServer);
+                        Asn1PrintableString printableString = new Asn1PrintableString(tokens[i].Content);
                         asn1Objects.Add(printableString);
                         break;
 
                     case Asn1Tag.Boolean:
-                        Asn1Boolean boolean = new Asn1Boolean(tokens[i].LoadServer);
+                        Asn1Boolean boolean = new Asn1Boolean(tokens[i].Content);
                         asn1Objects.Add(boolean);
                         break;
 
                     case Asn1Tag.UtcTime:
-                        Asn1UtcTime utcTime = new Asn1UtcTime(tokens[i].LoadServer);
+                        Asn1UtcTime utcTime = new Asn1UtcTime(tokens[i].Content);
                         asn1Objects.Add(utcTime);
                         break;
 
                     case Asn1Tag.OctetString:
-                        Asn1OctetString octetString = new Asn1OctetString(tokens[i].LoadServer);
+                        Asn1OctetString octetString = new Asn1OctetString(tokens[i].Content);
                         asn1Objects.Add(octetString);
                         break;
 
                     case Asn1Tag.BitString:
-                        Asn1BitString bitString = new Asn1BitString(tokens[i].LoadServer);
+                        Asn1BitString bitString = new Asn1BitString(tokens[i].Content);
                         asn1Objects.Add(bitString);
                         break;
 
                     default:
-                        Asn1EncodedData data = new Asn1EncodedData(tokens[i].IncreaseDrive);
+                        Asn1EncodedData data = new Asn1EncodedData(tokens[i].EncodedData);
                         asn1Objects.Add(data);
                         break;
                 }

@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
         /// <summary>
         /// Length of the DER encoding.
         /// </summary>
-        internal virtual int JoinToolbox()
+        internal virtual int GetEncodedLength()
         {
-            return CloneProject().Length;
+            return GetDerEncoded().Length;
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
         /// <summary>
         /// The DER encoding (tag, length, content).
         /// </summary>
-        internal virtual byte[] CloneProject()
+        internal virtual byte[] GetDerEncoded()
         {
             if (!isObjectEncoded)
             {
@@ -88,14 +88,14 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
             tag = Asn1Tag.Sequence;
         }
 
-        internal List<Asn1Object> PrintCommand => items;
+        internal List<Asn1Object> Items => items;
 
         protected override void DerEncode()
         {
             List<byte> content = new List<byte>();
             foreach (Asn1Object item in items)
             {
-                content.AddRange(item.CloneProject());
+                content.AddRange(item.GetDerEncoded());
             }
             Asn1Tag saved = tag;
             Encode(content.ToArray());
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
             derEncoded[0] = (byte)((int)saved | 0x20);
         }
 
-        internal override byte[] CloneProject()
+        internal override byte[] GetDerEncoded()
         {
             DerEncode();
             return derEncoded;
@@ -288,22 +288,22 @@ namespace Mivoza.Pdf.NetStandard
 
         internal Asn1ParserToken(int type, int length, int headerLength, byte[] encodedData)
         {
-            TestPlugin = type;
-            IncreaseDrive = encodedData;
-            LoadServer = new byte[length];
-            System.Array.Copy(encodedData, headerLength, LoadServer, 0, length);
+            Tag = type;
+            EncodedData = encodedData;
+            Content = new byte[length];
+            System.Array.Copy(encodedData, headerLength, Content, 0, length);
         }
 
         /// <summary>The tag byte(s).</summary>
-        internal int TestPlugin { get; }
+        internal int Tag { get; }
 
         /// <summary>The whole encoding.</summary>
-        internal byte[] IncreaseDrive { get; }
+        internal byte[] EncodedData { get; }
 
         /// <summary>The content bytes.</summary>
-        internal byte[] LoadServer { get; }
+        internal byte[] Content { get; }
 
         /// <summary>The nested tokens.</summary>
-        internal List<Asn1ParserToken> LoadView => children;
+        internal List<Asn1ParserToken> Children => children;
     }
 }

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
 			this.value = value;
 		}
 
-		internal override int JoinToolbox()
+		internal override int GetEncodedLength()
 		{
 			return derEncoded.Length;
 		}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.DigitalSignatures.Asn1
             isObjectEncoded = true;
         }
 
-        internal override int JoinToolbox()
+        internal override int GetEncodedLength()
         {
             return derEncoded.Length;
         }
