@@ -109,7 +109,7 @@ namespace Mivoza.Pdf
                 // for other short ones the filter overhead outweighs the gain, and /Filter is set to match.
                 if (m.Length > 32 || jsStream[PdfNames.Filter] != null)
                 {
-                    m = StreamFilters.LoadView(m);
+                    m = StreamFilters.Deflate(m);
 
                     jsStream[PdfNames.Filter] = PdfNames.FlateDecode;
                 }

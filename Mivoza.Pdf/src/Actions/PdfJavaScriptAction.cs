@@ -27,11 +27,11 @@ namespace Mivoza.Pdf.Actions
                     // UTF-16BE with a leading byte order mark, so "abc" becomes 2 + 6 = 8 bytes.
                     byte[] streamBytes = Encoding.BigEndianUnicode.GetBytes("\uFEFF" + stringContents);
                     // Above 64 bytes, meaning 32 or more UTF-16 units after the mark, the bytes go
-                    // through LoadView and the stream is marked FlateDecode. Smaller scripts are
+                    // through Deflate and the stream is marked FlateDecode. Smaller scripts are
                     // stored raw.
                     if (streamBytes.Length > 64)
                     {
-                        cosStream.InternalStream = StreamFilters.LoadView(new MemoryStream(streamBytes));
+                        cosStream.InternalStream = StreamFilters.Deflate(new MemoryStream(streamBytes));
                         cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
                     else

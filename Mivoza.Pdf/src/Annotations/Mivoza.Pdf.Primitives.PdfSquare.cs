@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The content is compressed, and the FlateDecode filter entry must match that
             // encoding.
-            cos.InternalStream = NetStandard.StreamFilters.LoadView(cos.InternalStream);
+            cos.InternalStream = NetStandard.StreamFilters.Deflate(cos.InternalStream);
             cos[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary aDictionary = new PdfCosDictionary();

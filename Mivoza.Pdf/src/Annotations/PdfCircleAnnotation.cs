@@ -266,9 +266,9 @@ namespace Mivoza.Pdf.Annotations
             // painted.
             TokenWriter.WriteText(apStream.InternalStream, lines[paintOperator] + "\n");
 
-            apStream.InternalStream = StreamFilters.LoadView(apStream.InternalStream);
+            apStream.InternalStream = StreamFilters.Deflate(apStream.InternalStream);
 
-            // The Filter entry declares the stream's encoding, so it must agree with what LoadView
+            // The Filter entry declares the stream's encoding, so it must agree with what Deflate
             // produced.
             apStream[PdfNames.Filter] = PdfNames.FlateDecode;
 

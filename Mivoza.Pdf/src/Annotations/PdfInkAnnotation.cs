@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			// The stream is flate-encoded here, so /Filter must name FlateDecode to match.
-			xObject.InternalStream = StreamFilters.LoadView(xObject.InternalStream);
+			xObject.InternalStream = StreamFilters.Deflate(xObject.InternalStream);
 
 			xObject[PdfNames.Filter] = PdfNames.FlateDecode;
 

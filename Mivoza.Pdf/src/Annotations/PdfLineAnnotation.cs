@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			xObject.InternalStream = StreamFilters.LoadView(xObject.InternalStream);
+			xObject.InternalStream = StreamFilters.Deflate(xObject.InternalStream);
 
 			xObject[PdfNames.Filter] = PdfNames.FlateDecode;
 

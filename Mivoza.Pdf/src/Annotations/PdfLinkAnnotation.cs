@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The content is compressed, which is why the Flate filter entry is set on the stream
             // afterwards.
-            aPStream.InternalStream = StreamFilters.LoadView(aPStream.InternalStream);
+            aPStream.InternalStream = StreamFilters.Deflate(aPStream.InternalStream);
             aPStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = aPStream;

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            aPStream.InternalStream = StreamFilters.LoadView(aPStream.InternalStream);
+            aPStream.InternalStream = StreamFilters.Deflate(aPStream.InternalStream);
             aPStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = aPStream;

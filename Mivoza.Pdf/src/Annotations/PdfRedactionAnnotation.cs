@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Annotations
             TokenWriter.WriteText(cosStreamData, "re\n");
             TokenWriter.WriteText(cosStreamData, operators[operatorIndex] + "\n");
 
-            cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
+            cosStream.InternalStream = StreamFilters.Deflate(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Annotations
                 TokenWriter.WriteText(cosStreamData, operators[operatorIndex] + "\n");
             }
 
-            cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
+            cosStream.InternalStream = StreamFilters.Deflate(cosStream.InternalStream);
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             return cosStream;

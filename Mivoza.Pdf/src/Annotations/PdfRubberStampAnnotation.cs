@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                 // e.g. a 108-wide box with a 50-wide text form gives an x scale of 2.
                 GraphicsHelper.DrawXObject(cosStreamData, "/StampText", 4, 0, textForm.Width, textForm.Height, 0, (bbox[2] - 8) / textForm.Width, bbox[3] / textForm.Height, 1, 1);
                 //flatedecode stream
-                cosStream.InternalStream = StreamFilters.LoadView(cosStream.InternalStream);
+                cosStream.InternalStream = StreamFilters.Deflate(cosStream.InternalStream);
                 cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             }
 

@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
 			// Filter is declared FlateDecode right after this, so the stream returned here must
 			// already be in that encoding. Declaring the filter on unencoded data would make it
 			// unreadable.
-			contentStream.InternalStream = StreamFilters.LoadView(contentStream.InternalStream);
+			contentStream.InternalStream = StreamFilters.Deflate(contentStream.InternalStream);
 			contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary normalAppSrc = new PdfCosDictionary();

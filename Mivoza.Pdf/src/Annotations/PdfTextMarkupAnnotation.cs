@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The content is replaced by the processed stream before /Filter is set to
             // FlateDecode, so the stream data and its declared filter agree.
-            appearanceStream.InternalStream = StreamFilters.LoadView(appearanceStream.InternalStream);
+            appearanceStream.InternalStream = StreamFilters.Deflate(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = appearanceStream;

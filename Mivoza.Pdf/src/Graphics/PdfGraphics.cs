@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.Graphics
 			// The filter is set together with replacing the data. After this, drawing would add
 			// uncompressed bytes to a stream marked as compressed, until Reset clears it.
 			this.graphicsContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-			this.graphicsContentStream.InternalStream = StreamFilters.LoadView(this.graphicsContentStream.InternalStream);
+			this.graphicsContentStream.InternalStream = StreamFilters.Deflate(this.graphicsContentStream.InternalStream);
 		}
 
 		/// <summary>Sets the extended graphic state.</summary>

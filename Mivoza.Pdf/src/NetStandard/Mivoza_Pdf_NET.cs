@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal bool BatchBuildTextFile
+    internal bool Lenient
     {
       set
       {
@@ -56,15 +56,15 @@ namespace Mivoza.Pdf.NetStandard
       return done;
     }
 
-    internal void IncreaseDrive(
+    internal void Decode(
         System.IO.Stream input,
         Mivoza.Pdf.Core.PdfStream output,
         bool firstOption,
         bool secondOption)
     {
-      JpegHeaderReader configHelper = new JpegHeaderReader(input);
-      configHelper.SetDecodeParameters(this.isCmyk, this.imageHeight);
-      configHelper.Decode(output, firstOption);
+      JpegHeaderReader headerReader = new JpegHeaderReader(input);
+      headerReader.SetDecodeParameters(this.isCmyk, this.imageHeight);
+      headerReader.Decode(output, firstOption);
     }
   }
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
       writer = new FlateCodec(output, FlateCodecMode.Compress, FlateCompressionLevel.Default);
     }
 
-    internal void JoinToolbox(System.IO.Stream input)
+    internal void Write(System.IO.Stream input)
     {
       int size = input.Read(buffer, 0, buffer.Length);
       while (size > 0)
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal void BatchBuildTextFile()
+    internal void Finish()
     {
       writer.Finish();
       writer.Close();
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
 
   internal class StreamFilters
   {
-    internal static void ShowPlugin(System.IO.Stream input, PdfCosArray filters,
+    internal static void Decode(System.IO.Stream input, PdfCosArray filters,
         PdfCosArray decodeParms, bool decodeImages, bool lenient, ref PdfBlockStream output, ref int jpxComponents, ref int jpxBitsPerComponent)
     {
       System.IO.Stream result = input;
@@ -179,17 +179,17 @@ namespace Mivoza.Pdf.NetStandard
 
             if (filterName == "/ASCIIHexDecode" || filterName == "/AHx")
             {
-              StreamFilters.JoinToolbox(width, height);
+              StreamFilters.DecodeAsciiHex(width, height);
               expectChanges = true;
             }
             else if (filterName == "/ASCII85Decode" || filterName == "/A85")
             {
-              StreamFilters.BatchBuildTextFile(width, height);
+              StreamFilters.DecodeAscii85(width, height);
               expectChanges = true;
             }
             else if (filterName == "/RunLengthDecode" || filterName == "/RL")
             {
-              StreamFilters.CheckDeployment(width, height);
+              StreamFilters.DecodeRunLength(width, height);
               expectChanges = true;
             }
             else if (filterName == "/FlateDecode" || filterName == "/Fl")
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
               }
               else
               {
-                StreamFilters.LoadServer(width, height);
+                StreamFilters.Inflate(width, height);
               }
               PdfCosDictionary parameters = decodeParms[i] as PdfCosDictionary;
               if (null != parameters)
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
                 height = blockStreamTemp;
                 height.SetLength(0L, false);
 
-                StreamFilters.ProcessVector(width, parameters, height);
+                StreamFilters.ApplyPredictor(width, parameters, height);
               }
               expectChanges = true;
             }
@@ -243,8 +243,8 @@ namespace Mivoza.Pdf.NetStandard
               if (decodeImages)
               {
                 DctDecoder decoder = new DctDecoder(decodeParms[i] as PdfCosDictionary);
-                decoder.BatchBuildTextFile = lenient;
-                decoder.IncreaseDrive(width, height, false, true);
+                decoder.Lenient = lenient;
+                decoder.Decode(width, height, false, true);
               }
               else
               {
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.NetStandard
       output = result as PdfBlockStream;
     }
 
-    internal static void CheckDeployment(System.IO.Stream input, PdfBlockStream output)
+    internal static void DecodeRunLength(System.IO.Stream input, PdfBlockStream output)
     {
       byte[] buf = new byte[128];
       int value = 0;
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.NetStandard
       output.Position = 0L;
     }
 
-    internal static void JoinToolbox(System.IO.Stream input, PdfBlockStream output)
+    internal static void DecodeAsciiHex(System.IO.Stream input, PdfBlockStream output)
     {
       int packed = 0;
       int val = 0;
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.NetStandard
       output.Position = 0L;
     }
 
-    internal static void BatchBuildTextFile(System.IO.Stream input, PdfBlockStream output)
+    internal static void DecodeAscii85(System.IO.Stream input, PdfBlockStream output)
     {
       int count = 0;
       int packed = 0;
@@ -537,19 +537,19 @@ namespace Mivoza.Pdf.NetStandard
       output.Position = 0L;
     }
 
-    internal static PdfBlockStream LoadServer(System.IO.Stream input)
+    internal static PdfBlockStream Inflate(System.IO.Stream input)
     {
       PdfBlockStream output = new PdfBlockStream();
       long outputCharactersCount = RunCodec(input, output, FlateCodecMode.Decompress);
       return output;
     }
 
-    internal static void LoadServer(System.IO.Stream input, PdfBlockStream output)
+    internal static void Inflate(System.IO.Stream input, PdfBlockStream output)
     {
       long outputCharactersCount = RunCodec(input, output, FlateCodecMode.Decompress);
     }
 
-    internal static PdfBlockStream LoadView(System.IO.Stream input)
+    internal static PdfBlockStream Deflate(System.IO.Stream input)
     {
       input.Position = 0L;
 
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.NetStandard
       return output;
     }
 
-    internal static void ProcessVector(System.IO.Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
+    internal static void ApplyPredictor(System.IO.Stream input, PdfCosDictionary decodeParms, PdfBlockStream output)
     {
       int predictor = decodeParms.GetKeyValueAsInt("/Predictor", 0);
       int bitsPerComponent = decodeParms.GetKeyValueAsInt("/BitsPerComponent", 8);
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal static PdfBlockStream ReplaceResource(System.IO.Stream input, int width,
+    internal static PdfBlockStream DeinterlaceAdam7(System.IO.Stream input, int width,
         int height, int bytesPerPixel, PdfBlockStream output)
     {
       int[] rowCounts = new int[7];

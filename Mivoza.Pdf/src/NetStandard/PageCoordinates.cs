@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.NetStandard
 								fontDescriptor[PdfNames.FontName] = new PdfCos.PdfCosName(fontName);
 
 								PdfCos.PdfCosStream fontFileStream = new PdfCos.PdfCosStream();
-								fontFileStream.InternalStream = StreamFilters.LoadView(outputBlockStream);
+								fontFileStream.InternalStream = StreamFilters.Deflate(outputBlockStream);
 								fontFileStream[PdfNames.Filter] = PdfNames.FlateDecode;
 								fontFileStream[PdfNames.Length1] = new PdfCos.PdfCosNumber(outputBlockStream.Length);
 								fontDescriptor[PdfNames.FontFile2] = fontFileStream;
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
 								if (cidSetStream != null)
 								{
 									PdfCos.PdfCosStream cidSet = new PdfCos.PdfCosStream();
-									cidSet.InternalStream = StreamFilters.LoadView(cidSetStream);
+									cidSet.InternalStream = StreamFilters.Deflate(cidSetStream);
 									cidSet[PdfNames.Filter] = PdfNames.FlateDecode;
 									fontDescriptor[PdfNames.CIDSet] = cidSet;
 								}

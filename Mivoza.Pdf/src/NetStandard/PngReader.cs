@@ -132,15 +132,15 @@ namespace Mivoza.Pdf.NetStandard
                 stream.Seek(4L, SeekOrigin.Current);
             }
             imageData.Position = 0L;
-            PdfBlockStream decoded = StreamFilters.LoadServer(imageData);
+            PdfBlockStream decoded = StreamFilters.Inflate(imageData);
             imageData.SetLength(0L, false);
             if (interlace == 0)
             {
-                StreamFilters.ProcessVector(decoded, decodeParms, imageData);
+                StreamFilters.ApplyPredictor(decoded, decodeParms, imageData);
                 return;
             }
             int bytesPerPixel = (bitDepth * (int)colors.Value + 7) / 8;
-            StreamFilters.ReplaceResource(decoded, width, height, bytesPerPixel, imageData);
+            StreamFilters.DeinterlaceAdam7(decoded, width, height, bytesPerPixel, imageData);
         }
 
         internal PdfCosStream CreateImage()
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 3:
                     {
                         PdfCosStream lookup = new PdfCosStream();
-                        lookup.InternalStream = StreamFilters.LoadView(palette);
+                        lookup.InternalStream = StreamFilters.Deflate(palette);
                         lookup[PdfNames.Filter] = PdfNames.FlateDecode;
                         PdfCosArray colorSpace = new PdfCosArray();
                         colorSpace.Add(PdfNames.Indexed);
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
             }
             image[PdfNames.Filter] = PdfNames.FlateDecode;
-            image.InternalStream = StreamFilters.LoadView(imageData);
+            image.InternalStream = StreamFilters.Deflate(imageData);
             if (alpha != null && alpha.Length > 0)
             {
                 PdfCosStream softMask = new PdfCosStream();
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
                 softMask[PdfNames.Filter] = PdfNames.FlateDecode;
                 softMask[PdfNames.Subtype] = PdfNames.Image;
                 softMask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                softMask.InternalStream = StreamFilters.LoadView(alpha);
+                softMask.InternalStream = StreamFilters.Deflate(alpha);
                 image[PdfNames.SMask] = softMask;
             }
             return image;

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Core.Cos
 				PdfBlockStream decodedStream = new PdfBlockStream();
 				int sourceByteCount = 0;
 				int destinationByteCount = 0;
-				StreamFilters.ShowPlugin(stream, filter, decodeParms, true, _isChanged, ref decodedStream, ref sourceByteCount, ref destinationByteCount);
+				StreamFilters.Decode(stream, filter, decodeParms, true, _isChanged, ref decodedStream, ref sourceByteCount, ref destinationByteCount);
 
                 if (_isChanged)
 				{
