@@ -95,15 +95,15 @@ namespace Mivoza.Pdf
 				{
 					// A field of the same name already in the form makes the page share that field
 					// instead of holding a second copy.
-					PdfField throughField = this.document.Form.Fields[newItem.Fields[j].Name];
+					PdfField existingField = this.document.Form.Fields[newItem.Fields[j].Name];
 
 					document.Form.Fields.AssureFieldIsInThisCollection(newItem.Fields[j]);
 
-					if (throughField != null)
+					if (existingField != null)
 					{
 						newItem.Fields.AssureFieldRemoved(newItem.Fields[j]);
 
-						newItem.Fields.AssureFieldAdded(j, throughField);
+						newItem.Fields.AssureFieldAdded(j, existingField);
 					}
 				}
 
@@ -212,26 +212,26 @@ namespace Mivoza.Pdf
 		{
 			PdfPage neighbourPage = null;
 
-			int loadData = 1;
+			int insertOffset = 1;
 
 			if (index > 0)
 			{
 				neighbourPage = this[index - 1];
 
-				loadData = 1;
+				insertOffset = 1;
 			}
 			else
 			{
 				neighbourPage = this[index + 1];
 
-				loadData = -1;
+				insertOffset = -1;
 			}
 
-			PdfCosDictionary predictorDictionary = neighbourPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
+			PdfCosDictionary parentDictionary = neighbourPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
 
-			if (predictorDictionary != null)
+			if (parentDictionary != null)
 			{
-				PdfCosArray parentKidsArray = predictorDictionary[PdfNames.Kids] as PdfCosArray;
+				PdfCosArray parentKidsArray = parentDictionary[PdfNames.Kids] as PdfCosArray;
 
 				if (parentKidsArray != null)
 				{
@@ -239,27 +239,27 @@ namespace Mivoza.Pdf
 
 					// The neighbour is the first kid, so the new page goes at position 0 in front
 					// of it.
-					if (dicIndex == 0 && loadData == -1)
+					if (dicIndex == 0 && insertOffset == -1)
 					{
-						loadData = 0;
+						insertOffset = 0;
 					}
 
-					parentKidsArray.Insert(dicIndex + loadData, cosDictionary);
+					parentKidsArray.Insert(dicIndex + insertOffset, cosDictionary);
 
-					cosDictionary[PdfNames.Parent] = predictorDictionary;
+					cosDictionary[PdfNames.Parent] = parentDictionary;
 				}
 
 				// Every ancestor's Count grows by one, up to the root.
-				while (predictorDictionary != null)
+				while (parentDictionary != null)
 				{
-					PdfCosNumber dicCount = predictorDictionary[PdfNames.Count] as PdfCosNumber;
+					PdfCosNumber dicCount = parentDictionary[PdfNames.Count] as PdfCosNumber;
 
 					if (dicCount != null)
 					{
-						predictorDictionary[PdfNames.Count] = new PdfCosNumber(dicCount.Value + 1);
+						parentDictionary[PdfNames.Count] = new PdfCosNumber(dicCount.Value + 1);
 					}
 
-					predictorDictionary = predictorDictionary[PdfNames.Parent] as PdfCosDictionary;
+					parentDictionary = parentDictionary[PdfNames.Parent] as PdfCosDictionary;
 				}
 			}
 		}
@@ -273,24 +273,24 @@ namespace Mivoza.Pdf
 			PdfCosDictionary affected = null;
 
 			PdfCosDictionary cosDictionary = removedPage.CosDictionary;
-			PdfCosDictionary predictorDictionary = cosDictionary[PdfNames.Parent] as PdfCosDictionary;
+			PdfCosDictionary parentDictionary = cosDictionary[PdfNames.Parent] as PdfCosDictionary;
 
-			while (predictorDictionary != null)
+			while (parentDictionary != null)
 			{
 				affected = null;
 
-				PdfCosNumber dicCount = predictorDictionary[PdfNames.Count] as PdfCosNumber;
+				PdfCosNumber dicCount = parentDictionary[PdfNames.Count] as PdfCosNumber;
 
 				if (dicCount != null)
 				{
 					double value = dicCount.Value - 1;
 
-					predictorDictionary[PdfNames.Count] = new PdfCosNumber(value);
+					parentDictionary[PdfNames.Count] = new PdfCosNumber(value);
 
-					affected = value == 0 ? predictorDictionary : null;
+					affected = value == 0 ? parentDictionary : null;
 				}
 
-				PdfCosArray detachedArray = predictorDictionary[PdfNames.Kids] as PdfCosArray;
+				PdfCosArray detachedArray = parentDictionary[PdfNames.Kids] as PdfCosArray;
 
 				if (detachedArray != null && cosDictionary != null)
 				{
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf
 				// only lose a count.
 				cosDictionary = affected;
 
-				predictorDictionary = predictorDictionary[PdfNames.Parent] as PdfCosDictionary;
+				parentDictionary = parentDictionary[PdfNames.Parent] as PdfCosDictionary;
 			}
 		}
 

@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Forms
         /// State keys are re-encoded through SyntaxHelper.EscapeName so they match the keys written
         /// into the appearance dictionary; for example "/1" becomes "/" plus the encoded "1".
         /// </summary>
-        private void SetStateAppearance(string sectionType, string state, PdfAnnotationAppearance pdfAnnotationAppearance)
+        private void SetStateAppearance(string appearanceKey, string state, PdfAnnotationAppearance pdfAnnotationAppearance)
         {
             // get state key.
             state = state.Substring(1);
@@ -317,11 +317,11 @@ namespace Mivoza.Pdf.Forms
                     AnnotationDictionary[PdfNames.AP] = ap;
                 }
 
-                PdfCosDictionary n = ap[sectionType] as PdfCosDictionary;
+                PdfCosDictionary n = ap[appearanceKey] as PdfCosDictionary;
                 if (n == null)
                 {
                     n = new PdfCosDictionary();
-                    ap[sectionType] = n;
+                    ap[appearanceKey] = n;
                 }
 
                 n[state] = pdfAnnotationAppearance.ContentStreamContainer;
@@ -331,12 +331,12 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary ap = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 if (ap != null)
                 {
-                    PdfCosDictionary n = ap[sectionType] as PdfCosDictionary;
+                    PdfCosDictionary n = ap[appearanceKey] as PdfCosDictionary;
                     if (n != null)
                     {
                         n.RemoveKey(state);
                         if (n.Count == 0)
-                            ap.RemoveKey(sectionType);
+                            ap.RemoveKey(appearanceKey);
                     }
                 }
             }
@@ -470,12 +470,12 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Draw appearance's vector for a checkbox.
         /// </summary>
-        private void DrawAppearance(PdfAnnotationAppearance appearance, string sectionType, bool drawForCheckedState)
+        private void DrawAppearance(PdfAnnotationAppearance appearance, string appearanceKey, bool drawForCheckedState)
         {
             FillAppearanceStream(appearance);
 
             // get bounding rectangle, but shrink it a little.
-            double[] bounds = DrawBorder(appearance, sectionType == "/D");
+            double[] bounds = DrawBorder(appearance, appearanceKey == "/D");
 
             // the checked appearance is the unchecked box with the check mark drawn on top.
             if (drawForCheckedState)

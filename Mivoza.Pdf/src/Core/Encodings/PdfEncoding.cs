@@ -174,8 +174,8 @@ namespace Mivoza.Pdf.Core.Encodings
             var encoding = new WinAnsiTableEncoding();
             int index = 0;
 
-            var requests = text.Length;
-            while (index < requests)
+            var textLength = text.Length;
+            while (index < textLength)
             {
                 if (encoding.GetCode(text[index]) == (-1))
                 {
