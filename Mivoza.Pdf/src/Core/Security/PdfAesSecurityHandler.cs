@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Security
     private AesCbcNoPaddingCipher aesCipher;
     private byte[] encryptedPermissions;
     private bool useEnhancedPasswordValidation;
-    private IvRandomizer uriEnabled;
+    private IvRandomizer ivRandomizer;
 
     /// <summary>
     /// Initializes a new instance of the PdfAesSecurityHandler class using 128 bit encryption.
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Core.Security
       else
       {
         // create a file encryption key used for encrypting each object in the PDF document, 32 bytes long.
-        uriEnabled = new IvRandomizer();
+        ivRandomizer = new IvRandomizer();
 
         fileEncryptionKey = new byte[32];
 
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Core.Security
       iv[14] = (byte)((ticks >> 1) & 0xFF);
       iv[15] = (byte)((ticks >> 0) & 0xFF);
 
-      iv = uriEnabled.Randomize(iv);
+      iv = ivRandomizer.Randomize(iv);
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Core.Security
       iv[14] = (byte)((ticks >> 1) & 0xFF);
       iv[15] = (byte)((ticks >> 0) & 0xFF);
 
-      iv = uriEnabled.Randomize(iv);
+      iv = ivRandomizer.Randomize(iv);
 
       var key = KeySize == 128 ? GetObjectEncryptionKey(objectNumber, generationNumber, aesSalt) : fileEncryptionKey;
 
