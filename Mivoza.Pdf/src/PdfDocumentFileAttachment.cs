@@ -89,7 +89,7 @@ namespace Mivoza.Pdf
     public class PdfDocumentFileAttachmentCollection : Collection<PdfDocumentFileAttachment>
     {
         PdfCosArray afObject;
-        PdfCosArray namesLayer;
+        PdfCosArray namesArray;
 
         internal PdfDocumentFileAttachmentCollection(PdfCosDictionary root)
         {
@@ -101,23 +101,23 @@ namespace Mivoza.Pdf
                 {
                     // A name tree may be split over /Kids nodes; it is read into one flat array so
                     // index i maps to array slots 2i and 2i+1.
-                    this.namesLayer = this.ToArray(embeddedFilesDictionary);
+                    this.namesArray = this.ToArray(embeddedFilesDictionary);
                 }
             }
 
-            if (this.namesLayer == null)
-                this.namesLayer = new PdfCosArray();
+            if (this.namesArray == null)
+                this.namesArray = new PdfCosArray();
 
             this.afObject = root["/AF"] as PdfCosArray;
 
-            int len = this.namesLayer.Length;
+            int len = this.namesArray.Length;
 
             // Items are added through base.InsertItem so loading does not insert the same pairs
-            // into namesLayer a second time.
+            // into namesArray a second time.
             for (int i = 0; i < len; i += 2)
             {
-                PdfCosString nameString = this.namesLayer[i] as PdfCosString;
-                PdfCosDictionary fileSpecificationDictionary = this.namesLayer[i + 1] as PdfCosDictionary;
+                PdfCosString nameString = this.namesArray[i] as PdfCosString;
+                PdfCosDictionary fileSpecificationDictionary = this.namesArray[i + 1] as PdfCosDictionary;
 
                 PdfDocumentFileAttachment attachment = new PdfDocumentFileAttachment(fileSpecificationDictionary);
                 attachment.NameObject = nameString;
@@ -126,11 +126,11 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal PdfCosArray NamesLayer
+        internal PdfCosArray NamesArray
         {
             get
             {
-                return this.namesLayer;
+                return this.namesArray;
             }
         }
 
@@ -191,8 +191,8 @@ namespace Mivoza.Pdf
                 if (string.IsNullOrEmpty(newItem.NameObject.Value))
                     newItem.NameObject.Value = System.DateTime.Now.Ticks.ToString() + this.Count.ToString();
 
-                this.namesLayer.Insert(index * 2, newItem.NameObject);
-                this.namesLayer.Insert(index * 2 + 1, newItem.FilespecificationObject.FilespecificationDictionary);
+                this.namesArray.Insert(index * 2, newItem.NameObject);
+                this.namesArray.Insert(index * 2 + 1, newItem.FilespecificationObject.FilespecificationDictionary);
 
                 if (this.afObject != null)
                 {
@@ -208,8 +208,8 @@ namespace Mivoza.Pdf
         {
             base.SetItem(index, newItem);
 
-            this.namesLayer[index * 2] = newItem.NameObject;
-            this.namesLayer[index * 2 + 1] = newItem.FilespecificationObject.FilespecificationDictionary;
+            this.namesArray[index * 2] = newItem.NameObject;
+            this.namesArray[index * 2 + 1] = newItem.FilespecificationObject.FilespecificationDictionary;
 
             if (this.afObject != null)
             {
@@ -226,8 +226,8 @@ namespace Mivoza.Pdf
 
             // The value slot is removed before the name slot; removing 2i first would shift the
             // value down to 2i and the second removal would hit the wrong entry.
-            this.namesLayer.RemoveAt(index * 2 + 1);
-            this.namesLayer.RemoveAt(index * 2);
+            this.namesArray.RemoveAt(index * 2 + 1);
+            this.namesArray.RemoveAt(index * 2);
 
             if (this.afObject != null)
             {
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf
 
         protected override void ClearItems()
         {
-            this.namesLayer.Clear();
+            this.namesArray.Clear();
 
             if (this.afObject != null)
                 this.afObject.Clear();

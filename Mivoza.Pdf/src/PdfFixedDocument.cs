@@ -666,7 +666,7 @@ namespace Mivoza.Pdf
                     // JavaScript name tree holds the current blocks.
                     this.javaScriptBlocks.Sort();
 
-                    jsDict[PdfNames.Names] = this.javaScriptBlocks.NamesLayer;
+                    jsDict[PdfNames.Names] = this.javaScriptBlocks.NamesArray;
                 }
             }
         }
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf
                     // destinations.
                     this.fileAttachments.Sort();
 
-                    nameTreeDict[PdfNames.Names] = this.fileAttachments.NamesLayer;
+                    nameTreeDict[PdfNames.Names] = this.fileAttachments.NamesArray;
                 }
             }
         }

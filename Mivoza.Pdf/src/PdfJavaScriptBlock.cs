@@ -124,7 +124,7 @@ namespace Mivoza.Pdf
     /// </summary>
     public class PdfJavaScriptBlockCollection : System.Collections.ObjectModel.Collection<PdfJavaScriptBlock>
     {
-        private PdfCosArray namesLayer;
+        private PdfCosArray namesArray;
 
         internal PdfJavaScriptBlockCollection(PdfCosDictionary root)
         {
@@ -134,18 +134,18 @@ namespace Mivoza.Pdf
                 PdfCosDictionary namesDictionary = names[PdfNames.JavaScript] as PdfCosDictionary;
                 if (namesDictionary != null)
                 {
-                    this.namesLayer = this.ToArray(namesDictionary);
+                    this.namesArray = this.ToArray(namesDictionary);
                 }
             }
 
-            if (this.namesLayer == null)
-                this.namesLayer = new PdfCosArray();
+            if (this.namesArray == null)
+                this.namesArray = new PdfCosArray();
 
-            int elementCount = this.namesLayer.Length;
+            int elementCount = this.namesArray.Length;
             for (int i = 0; i < elementCount; i += 2)
             {
-                PdfCosString name = this.namesLayer[i] as PdfCosString;
-                PdfCosDictionary jsDictionary = this.namesLayer[i + 1] as PdfCosDictionary;
+                PdfCosString name = this.namesArray[i] as PdfCosString;
+                PdfCosDictionary jsDictionary = this.namesArray[i + 1] as PdfCosDictionary;
 
                 PdfJavaScriptBlock jsBlock = new PdfJavaScriptBlock(jsDictionary);
                 jsBlock.NameObject = name;
@@ -154,11 +154,11 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal PdfCosArray NamesLayer
+        internal PdfCosArray NamesArray
         {
             get
             {
-                return this.namesLayer;
+                return this.namesArray;
             }
         }
 
@@ -209,11 +209,11 @@ namespace Mivoza.Pdf
                 // A generated name goes into the array only; the block's own Name stays empty, so
                 // lookups by name and Sort do not see it.
                 if (string.IsNullOrEmpty(newItem.Name))
-                    this.namesLayer.Insert(index * 2, new PdfCosString(System.DateTime.Now.Ticks.ToString() + this.Count.ToString()));
+                    this.namesArray.Insert(index * 2, new PdfCosString(System.DateTime.Now.Ticks.ToString() + this.Count.ToString()));
                 else
-                    this.namesLayer.Insert(index * 2, newItem.NameObject);
+                    this.namesArray.Insert(index * 2, newItem.NameObject);
 
-                this.namesLayer.Insert(index * 2 + 1, newItem.JSDictionary);
+                this.namesArray.Insert(index * 2 + 1, newItem.JSDictionary);
             }
         }
 
@@ -221,8 +221,8 @@ namespace Mivoza.Pdf
         {
             base.SetItem(index, newItem);
 
-            this.namesLayer[index * 2] = newItem.NameObject;
-            this.namesLayer[index * 2 + 1] = newItem.JSDictionary;
+            this.namesArray[index * 2] = newItem.NameObject;
+            this.namesArray[index * 2 + 1] = newItem.JSDictionary;
         }
 
         protected override void RemoveItem(int index)
@@ -230,13 +230,13 @@ namespace Mivoza.Pdf
             base.RemoveItem(index);
 
             // Value slot first, for the same index shift reason as with attachments.
-            this.namesLayer.RemoveAt(index * 2 + 1);
-            this.namesLayer.RemoveAt(index * 2);
+            this.namesArray.RemoveAt(index * 2 + 1);
+            this.namesArray.RemoveAt(index * 2);
         }
 
         protected override void ClearItems()
         {
-            this.namesLayer.Clear();
+            this.namesArray.Clear();
 
             base.ClearItems();
         }
