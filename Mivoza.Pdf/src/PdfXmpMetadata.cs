@@ -327,7 +327,7 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// The dates are converted by StringHelper.TestPlugin before being stored as node content.
+        /// The dates are converted by StringHelper.FormatXmpDate before being stored as node content.
         /// </summary>
         private void UpdateXmpBasicSchema(Mivoza.Pdf.Core.Xml.XmlNode descriptionNode, Mivoza.Pdf.Core.Xml.XmlNameCache nameCache, PdfDocumentInformation documentInformation)
         {

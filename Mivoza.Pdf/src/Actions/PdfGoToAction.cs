@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Actions
             }
 
             // Assigning the same reference does nothing. Null stores null under /D. A named
-            // destination stores its string; any other destination stores its TestPlugin value.
+            // destination stores its string; any other destination stores its CosArray.
             set
             {
                 if (destination != value)

@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			// The annotation is removed from the page after its appearance has been written, since
-			// QuoteDeployment still reads the page and rectangle.
+			// WriteFlattenedAppearance still reads the page and rectangle.
 			bool found = this.Page.Annotations.Remove(this);
 			// Only a newly created stream is appended; a reused one is already in the array.
 			if (isNew)

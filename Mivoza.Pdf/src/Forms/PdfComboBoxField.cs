@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
                 this.name = name;
                 this.ParentCosDictionary = FormFieldHelper.CreateParentFields(this.CosDictionary);
             }
-            // Runs after BatchBuildFile is assigned, since both calls read from the dictionary.
+            // Runs after ParentCosDictionary is assigned, since both calls read from the dictionary.
             AddWidgets();
             PopulateField();
         }

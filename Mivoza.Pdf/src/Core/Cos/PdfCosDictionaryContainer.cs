@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Core.Cos
                 }
                 else
                 {
-                    // When UncheckStore is set, an object that already has a loaded number keeps
+                    // When the save is incremental, an object that already has a loaded number keeps
                     // it and uses up no new number.
                     if (loadedNumber != 0)
                     {
@@ -166,8 +166,8 @@ namespace Mivoza.Pdf.Core.Cos
         /// <inheritdoc />
         internal override void Save( SaveContext saveContext, long objectNumber )
         {
-            // Skips writing an unchanged object that kept its loaded number when UncheckStore is
-            // set.
+            // Skips writing an unchanged object that kept its loaded number in an incremental
+            // save.
             if (!IsModified && saveContext.IsIncremental && LoadedNumber == AssignedNumber)
             {
                 return;
