@@ -145,14 +145,14 @@ namespace WorkManagerTests
         {
             var workOrder = await SyncAndFetchAsync(1005);
             var tasks = await OpenAsync<TasksViewModel>(MxpBundle.WithParameter("WorkOrderId", workOrder.Id));
-            await ((IMvxAsyncCommand<TaskItemViewModel>)tasks.ViewTaskCommand).ExecuteAsync(tasks.Tasks.Single(x => x.WorkTask?.ServerId == 2005));
+            await tasks.ViewTaskCommand.ExecuteAsync(tasks.Tasks.Single(x => x.WorkTask?.ServerId == 2005));
             var detail = await OpenAsync<TasksDetailViewModel>("ViewTask");
             detail.WorkTask.IsComplete = true;
             detail.WorkTask.CompletedOnMeterReading = 1520;
             detail.WorkTask.Notes = "Oil was dark.";
             await detail.SaveTaskDetailsCommand.ExecuteAsync();
 
-            await ((IMvxAsyncCommand<TaskItemViewModel>)tasks.ViewTaskCommand).ExecuteAsync(tasks.Tasks.Single(x => x.WorkTask?.ServerId == 2006));
+            await tasks.ViewTaskCommand.ExecuteAsync(tasks.Tasks.Single(x => x.WorkTask?.ServerId == 2006));
             var second = await OpenAsync<TasksDetailViewModel>("ViewTask");
             await second.StartWorkTaskCommand.ExecuteAsync(true);
             var scan = await OpenAsync<AssetScanViewModel>("AssetScanView");
