@@ -21,10 +21,10 @@ namespace Mivoza.Pdf.NetStandard
 			rotatedX = x;
 			rotatedY = y;
 			double distance = Math.Sqrt((x - pivotX) * (x - pivotX) + (y - pivotY) * (y - pivotY));
-			double angle = Math.Atan2(pivotY - y, x - pivotX) * 180.0 / 3.1415926535897931;
+			double angle = Math.Atan2(pivotY - y, x - pivotX) * 180.0 / Math.PI;
 			angle += rotation;
-			rotatedX = pivotX + distance * Math.Cos(angle * 3.1415926535897931 / 180.0);
-			rotatedY = pivotY - distance * Math.Sin(angle * 3.1415926535897931 / 180.0);
+			rotatedX = pivotX + distance * Math.Cos(angle * Math.PI / 180.0);
+			rotatedY = pivotY - distance * Math.Sin(angle * Math.PI / 180.0);
 		}
 		
 		/// <summary>
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
 			double[] points = new double[segments * 8];
 			double radiusX = width / 2.0;
 			double radiusY = height / 2.0;
-			double halfAngle = sweep * 3.1415926535897931 / 360.0;
+			double halfAngle = sweep * Math.PI / 360.0;
 			// This is the control-handle length for one segment as a fraction of the radius,
 			// 4/3·tan(sweep/4). Example: a 90 degree segment gives halfAngle 45 degrees and kappa
 			// ≈ 0.5523. Abs keeps it positive, so the sign branch below picks the handle
@@ -121,8 +121,8 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				double centerX = x + width / 2.0;
 				double centerY = y + height / 2.0;
-				double startAngle = (startDegrees + i * sweep) * 3.1415926535897931 / 180.0;
-				double endAngle = (startDegrees + (i + 1) * sweep) * 3.1415926535897931 / 180.0;
+				double startAngle = (startDegrees + i * sweep) * Math.PI / 180.0;
+				double endAngle = (startDegrees + (i + 1) * sweep) * Math.PI / 180.0;
 				double cosStart = Math.Cos(startAngle);
 				double cosEnd = Math.Cos(endAngle);
 				double sinStart = Math.Sin(startAngle);
@@ -683,8 +683,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// The angle is negated because positive angles here turn clockwise in y-down space.
 			rotation = -rotation;
-			double sin = Math.Sin(3.1415926535897931 * rotation / 180.0);
-			double cos = Math.Cos(3.1415926535897931 * rotation / 180.0);
+			double sin = Math.Sin(Math.PI * rotation / 180.0);
+			double cos = Math.Cos(Math.PI * rotation / 180.0);
 			// Without flips the origin is the rotated bottom-left corner. The image is later
 			// scaled by -height, so the origin must sit at the bottom.
 			double originX = x - height * sin;
@@ -747,8 +747,8 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void BeginText(Stream stream, int renderMode, double x, double y, double rotation)
 		{
 			rotation = -rotation;
-			double sin = Math.Sin(3.1415926535897931 * rotation / 180.0);
-			double cos = Math.Cos(3.1415926535897931 * rotation / 180.0);
+			double sin = Math.Sin(Math.PI * rotation / 180.0);
+			double cos = Math.Cos(Math.PI * rotation / 180.0);
 			TokenWriter.WriteText(stream, "BT\n");
 			TokenWriter.WriteNumbers(stream, new double[]
 			{
