@@ -681,25 +681,25 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// Each point is "x,y"; points are separated by whitespace. A point with no comma gets
 			// y = 0, and an unparseable number becomes 0.
 			string[] array = text.Split( new char[]{' ', '\t', '\r', '\n'}, StringSplitOptions.RemoveEmptyEntries );
-			bool flag = true;
+			bool isFirstPoint = true;
 			for ( int i = 0; i<array.Length; i++ )
 			{
-				string[] array2 = array[i].Split( new char[]{','} );
-				double data = 0;
-				bool value = double.TryParse( array2[0], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out data );
-				double data2 = 0;
-				if ( array2.Length > 1 )
+				string[] coordinates = array[i].Split( new char[]{','} );
+				double x = 0;
+				bool xParsed = double.TryParse( coordinates[0], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out x );
+				double y = 0;
+				if ( coordinates.Length > 1 )
 				{
-					bool value2 = double.TryParse( array2[1], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out data2 );
+					bool yParsed = double.TryParse( coordinates[1], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out y );
 				}
-				if ( flag )
+				if ( isFirstPoint )
 				{
-					pdfPath.StartSubpath( data, data2 );
-					flag = false;
+					pdfPath.StartSubpath( x, y );
+					isFirstPoint = false;
 				}
 				else
 				{
-					pdfPath.AddLineTo( data, data2 );
+					pdfPath.AddLineTo( x, y );
 				}
 			}
 			// Only polygons are closed; polylines are left open.
@@ -738,47 +738,47 @@ namespace Mivoza.Pdf.Graphics.Svg
 					opacity /= 100;
 				}
 			}
-            string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("fill-opacity"));
-			double opacity2 = 1;
-			if ( text2.Length > 0 )
+            string strFillOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("fill-opacity"));
+			double fillOpacity = 1;
+			if ( strFillOpacity.Length > 0 )
 			{
 				bool isRelative = false;
-                opacity2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ParseLength( text2, opacity2, out isRelative );
+                fillOpacity = Mivoza.Pdf.NetStandard.SvgAttributeHelper.ParseLength( strFillOpacity, fillOpacity, out isRelative );
 				if ( isRelative )
 				{
-					opacity2 /= 100;
+					fillOpacity /= 100;
 				}
 			}
 			PdfExtendedGraphicState extendedGraphicsState = null;
 			// The extra graphics state is used only for partial opacity, and the save it needs is
 			// undone right after this path is drawn.
-			if ( opacity < 1 || opacity2 < 1 )
+			if ( opacity < 1 || fillOpacity < 1 )
 			{
 				extendedGraphicsState = new PdfExtendedGraphicState();
 				extendedGraphicsState.StrokeAlpha = opacity;
-				extendedGraphicsState.FillAlpha = opacity2;
+				extendedGraphicsState.FillAlpha = fillOpacity;
 			}
-			string text3 = "";
+			string pathData = "";
             if (node.Attributes.ContainsKey(names.GetName("d")))
 			{
-                text3 = node.Attributes[names.GetName("d")];
+                pathData = node.Attributes[names.GetName("d")];
 			}
 			// A path with no path data draws nothing, and its opacity state is then never applied.
-			if ( text3.Length == 0 )
+			if ( pathData.Length == 0 )
 			{
 				return;
 			}
-			PdfPath pdfPath2 = new PdfPath();
-			AddPathData( pdfPath2, text3 );
+			PdfPath path = new PdfPath();
+			AddPathData( path, pathData );
 			PdfPen line_pen = null;
 			PdfBrush fill_brush = null;
-            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), pdfPath2.Bounds, out line_pen, out fill_brush );
+            Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetPenAndBrush(node, names.GetName("stroke"), names.GetName("fill"), path.Bounds, out line_pen, out fill_brush );
 			if ( extendedGraphicsState != null )
 			{
 				graphics.SaveGraphicsState();
 				graphics.SetExtendedGraphicState( extendedGraphicsState );
 			}
-			graphics.DrawPath( line_pen, fill_brush, pdfPath2 );
+			graphics.DrawPath( line_pen, fill_brush, path );
 			if ( extendedGraphicsState != null )
 			{
 				graphics.RestoreGraphicsState();
@@ -1127,15 +1127,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 					// Each arc uses seven values: rx, ry, rotation, large-arc flag, sweep flag, x
 					// and y. Leftover values are ignored.
 					int arcCount = count / 7;
-                    for (int num = 0; num<arcCount; num++)
+                    for (int arc = 0; arc<arcCount; arc++)
                     {
-                        double rx = values[7 * num];
-                        double ry = values[7 * num + 1];
-                        double rotation = values[7 * num + 2];
-                        bool large_arc_flag = values[7 * num + 3]!=0;
-                        bool sweep_flag = values[7 * num + 4]!=0;
-                        double x = values[7 * num + 5];
-                        double y = values[7 * num + 6];
+                        double rx = values[7 * arc];
+                        double ry = values[7 * arc + 1];
+                        double rotation = values[7 * arc + 2];
+                        bool large_arc_flag = values[7 * arc + 3]!=0;
+                        bool sweep_flag = values[7 * arc + 4]!=0;
+                        double x = values[7 * arc + 5];
+                        double y = values[7 * arc + 6];
                         // An arc with a zero radius becomes a straight line to its endpoint.
                         if ( rx==0 || ry==0 ) 
                         {
@@ -1201,8 +1201,8 @@ namespace Mivoza.Pdf.Graphics.Svg
             // preserveAspectRatio, the size the image is stretched to.
             double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("width"), 1 );
             double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), 1 );
-			double num = boxWidth;
-			double num2 = boxHeight;
+			double drawWidth = boxWidth;
+			double drawHeight = boxHeight;
 			graphics.SaveGraphicsState();
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
@@ -1213,108 +1213,108 @@ namespace Mivoza.Pdf.Graphics.Svg
 				double width = pdfImage.Width;
 				double height = pdfImage.Height;
 				string text = null;
-				bool flag = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out text);
+				bool preserveAspectRatioExists = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out text);
 				if ( text != null )
 				{
 					string[] array = text.Split(new char[] { ' ' });
-					string text2 = "none";
-					string text3 = "meet";
+					string align = "none";
+					string meetOrSlice = "meet";
 					if ( array.Length >= 3 )
 					{
-						 text2 = array[1].Trim();
-						 text3 = array[2].Trim();
+						 align = array[1].Trim();
+						 meetOrSlice = array[2].Trim();
 					}
 					else if ( array.Length == 2 )
 					{
 						 if ( array[0].Trim() == "defer" )
 						 {
-							text2 = array[1].Trim();
+							align = array[1].Trim();
 						 }
 						 else
 						 {
-							text2 = array[0].Trim();
-							text3 = array[1].Trim();
+							align = array[0].Trim();
+							meetOrSlice = array[1].Trim();
 						 }
 					}
 					else if ( array.Length == 1 )
 					{
-						 text2 = array[0].Trim();
+						 align = array[0].Trim();
 					}
 					// Example for meet: a 100x50 image in a 100x100 box has a ratio of 2 against
 					// 1, so it is drawn at 100x50 and the Mid alignment moves it down 25.
-					if ( text2 != "none" && text2 != "" )
+					if ( align != "none" && align != "" )
 					{
-						double num3 = width / height;
-						double num4 = boxWidth / boxHeight;
-						if ( text3 == "meet" )
+						double imageRatio = width / height;
+						double boxRatio = boxWidth / boxHeight;
+						if ( meetOrSlice == "meet" )
 						{
-							 if ( num4 > num3 )
+							 if ( boxRatio > imageRatio )
 							 {
-								  num2 = boxHeight;
-								  num = num2 * num3;
-								  if ( text2 == "xMinYMin" || text2 == "xMinYMid" || text2 == "xMinYMax" )
+								  drawHeight = boxHeight;
+								  drawWidth = drawHeight * imageRatio;
+								  if ( align == "xMinYMin" || align == "xMinYMid" || align == "xMinYMax" )
 								  {
 								  } 
-                                  else if ( text2 == "xMidYMin" || text2 == "xMidYMid" || text2 == "xMidYMax" ) 
+                                  else if ( align == "xMidYMin" || align == "xMidYMid" || align == "xMidYMax" ) 
                                   {
-                                      graphics.TranslateTransform( ( boxWidth - num ) / 2, 0 );
+                                      graphics.TranslateTransform( ( boxWidth - drawWidth ) / 2, 0 );
                                   }
-                                  else if ( text2 == "xMaxYMin" || text2 == "xMaxYMid" || text2 == "xMaxYMax" )
+                                  else if ( align == "xMaxYMin" || align == "xMaxYMid" || align == "xMaxYMax" )
                                   {
-                                      graphics.TranslateTransform( boxWidth - num, 0 );
+                                      graphics.TranslateTransform( boxWidth - drawWidth, 0 );
                                   }
 							 }
 							 else
 							 {
-								  num = boxWidth;
-								  num2 = num / num3;
-								  if ( text2 == "xMinYMin" || text2 == "xMidYMin" || text2 == "xMaxYMin" ) 
+								  drawWidth = boxWidth;
+								  drawHeight = drawWidth / imageRatio;
+								  if ( align == "xMinYMin" || align == "xMidYMin" || align == "xMaxYMin" ) 
                                   {} 
-                                  else if ( text2 == "xMinYMid" || text2 == "xMidYMid" || text2 == "xMaxYMid" )
+                                  else if ( align == "xMinYMid" || align == "xMidYMid" || align == "xMaxYMid" )
 								  {
-								      graphics.TranslateTransform( 0, ( boxHeight - num2 ) / 2 );
+								      graphics.TranslateTransform( 0, ( boxHeight - drawHeight ) / 2 );
 								  } 
-                                  else if ( text2 == "xMinYMax" || text2 == "xMidYMax" || text2 == "xMaxYMax" )
+                                  else if ( align == "xMinYMax" || align == "xMidYMax" || align == "xMaxYMax" )
 								  {
-								      graphics.TranslateTransform( 0, boxHeight - num2 );
+								      graphics.TranslateTransform( 0, boxHeight - drawHeight );
 								  }
 							 }
 						}
-						else if ( num4 < num3 )
+						else if ( boxRatio < imageRatio )
 						{
-							 num2 = boxHeight;
-							 num = num2 * num3;
-							 if ( text2 == "xMinYMin" || text2 == "xMinYMid" || text2 == "xMinYMax" ) 
+							 drawHeight = boxHeight;
+							 drawWidth = drawHeight * imageRatio;
+							 if ( align == "xMinYMin" || align == "xMinYMid" || align == "xMinYMax" ) 
                              {}
-                             else if ( text2 == "xMidYMin" || text2 == "xMidYMid" || text2 == "xMidYMax" )
+                             else if ( align == "xMidYMin" || align == "xMidYMid" || align == "xMidYMax" )
 							 {
-							     graphics.TranslateTransform( ( boxWidth - num ) / 2, 0 );
+							     graphics.TranslateTransform( ( boxWidth - drawWidth ) / 2, 0 );
 							 } 
-                             else if ( text2 == "xMaxYMin" || text2 == "xMaxYMid" || text2 == "xMaxYMax" )
+                             else if ( align == "xMaxYMin" || align == "xMaxYMid" || align == "xMaxYMax" )
 							 {
-							     graphics.TranslateTransform( boxWidth - num, 0 );
+							     graphics.TranslateTransform( boxWidth - drawWidth, 0 );
 							 }
 						}
 						else
 						{
-							 num = boxWidth;
-							 num2 = num / num3;
-							 if ( text2 == "xMinYMin" || text2 == "xMidYMin" || text2 == "xMaxYMin" ) 
+							 drawWidth = boxWidth;
+							 drawHeight = drawWidth / imageRatio;
+							 if ( align == "xMinYMin" || align == "xMidYMin" || align == "xMaxYMin" ) 
                              {}
-							 else if ( text2 == "xMinYMid" || text2 == "xMidYMid" || text2 == "xMaxYMid" )
+							 else if ( align == "xMinYMid" || align == "xMidYMid" || align == "xMaxYMid" )
 							 {
-							      graphics.TranslateTransform( 0, ( boxHeight - num2 ) / 2 );
+							      graphics.TranslateTransform( 0, ( boxHeight - drawHeight ) / 2 );
 							 } 
-                             else if ( text2 == "xMinYMax" || text2 == "xMidYMax" || text2 == "xMaxYMax" )
+                             else if ( align == "xMinYMax" || align == "xMidYMax" || align == "xMaxYMax" )
 							 {
-							      graphics.TranslateTransform( 0, boxHeight - num2 );
+							      graphics.TranslateTransform( 0, boxHeight - drawHeight );
 							 }
 						}
 					}
 				}
 				// The image is always placed at the local origin; its x and y attributes are not
 				// applied here.
-				PdfSize pdfSize = graphics.DrawImage( pdfImage, 0, 0, num, num2 );
+				PdfSize pdfSize = graphics.DrawImage( pdfImage, 0, 0, drawWidth, drawHeight );
 			}
 			graphics.RestoreGraphicsState();
 		}
@@ -1422,19 +1422,19 @@ namespace Mivoza.Pdf.Graphics.Svg
 					pdfStringVerticalAlign = PdfStringVerticalAlign.Top;
 				}
 				PdfFont pdfFont = regularFont;
-                string text2 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-style"));
-				bool flag = text2 == "italic" || text2 == "oblique";
-                string text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-weight"));
-				bool flag2 = text3 == "bold" || text3 == "bolder" || text3 == "600" || text3 == "700" || text3 == "800" || text3 == "900";
-				if ( flag2 && flag )
+                string fontStyle = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-style"));
+				bool isItalic = fontStyle == "italic" || fontStyle == "oblique";
+                string fontWeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("font-weight"));
+				bool isBold = fontWeight == "bold" || fontWeight == "bolder" || fontWeight == "600" || fontWeight == "700" || fontWeight == "800" || fontWeight == "900";
+				if ( isBold && isItalic )
 				{
 					pdfFont = boldItalicFont;
 				} 
-                else if ( flag2 )
+                else if ( isBold )
 				{
 					pdfFont = boldFont;
 				} 
-                else if ( flag )
+                else if ( isItalic )
 				{
 					pdfFont = italicFont;
 				}
@@ -1466,8 +1466,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// A trailing space is added to the text, and the same padded text is measured for
 				// the advance, so the next run starts after a gap.
 				graphics.DrawString( node.Content + " ", pdfStringAppearanceOptions, pdfStringLayoutOptions );
-				double num = pdfFont.GetTextWidth( node.Content + " " );
-                pdfSize.Width = dx + num;
+				double textWidth = pdfFont.GetTextWidth( node.Content + " " );
+                pdfSize.Width = dx + textWidth;
 				pdfSize.Height = dy;
 				pdfFont.Size = size;
 				pdfFont.Underline = false;
@@ -1572,15 +1572,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 					}
 				}
 			}
-			string text3 = null;
-			bool flag = clipPath.Attributes.TryGetValue(names.GetName("clip-rule"), out text3);
+			string clipRule = null;
+			bool clipRuleExists = clipPath.Attributes.TryGetValue(names.GetName("clip-rule"), out clipRule);
 			// A clip-rule on the clip path takes priority over the referencing element's style.
 			// Anything other than "evenodd" uses the nonzero winding rule.
-			if ( text3 == null )
+			if ( clipRule == null )
 			{
-                text3 = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("clip-rule"));
+                clipRule = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetInheritedValue(node, names.GetName("clip-rule"));
 			}
-			graphics.SetClip( pdfPath, (text3 == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
+			graphics.SetClip( pdfPath, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding );
 		}
 	}
 }
