@@ -61,18 +61,18 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                double num = 750;
+                double capHeight = 750;
                 PdfCosDictionary pdfCosDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
-                num = pdfCosDictionary != null ? pdfCosDictionary.GetKeyValueAsDouble("/CapHeight", -1d) : 750;
-                if (num < 0)
+                capHeight = pdfCosDictionary != null ? pdfCosDictionary.GetKeyValueAsDouble("/CapHeight", -1d) : 750;
+                if (capHeight < 0)
                 {
-                    num = pdfCosDictionary.GetKeyValueAsDouble("/Ascent", -1d);
-                    if (num < 0)
+                    capHeight = pdfCosDictionary.GetKeyValueAsDouble("/Ascent", -1d);
+                    if (capHeight < 0)
                     {
-                        num = 750;
+                        capHeight = 750;
                     }
                 }
-                return Size*num/1000;
+                return Size*capHeight/1000;
             }
         }
 
@@ -107,12 +107,12 @@ namespace Mivoza.Pdf.Graphics
         internal override double GetCharWidth(char character)
         {
             byte[] bytes = WinAnsiTableEncoding.Instance.GetBytes(character.ToString());
-            double num = 0;
+            double width = 0;
             if (widths != null && bytes[0] < widths.Length)
             {
-                num = widths[bytes[0]];
+                width = widths[bytes[0]];
             }
-            return num;
+            return width;
         }
     }
 }
