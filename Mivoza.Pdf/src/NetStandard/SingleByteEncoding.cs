@@ -35,9 +35,9 @@ namespace Mivoza.Pdf.NetStandard
             var index = Array.IndexOf<byte>(byteCodes, (byte)code);
             if (index != -1)
             {
-                var str1 = characters.Substring(0, index);
-                var str2 = characters.Substring(index + 1);
-                characters = str1 + text + str2;
+                var before = characters.Substring(0, index);
+                var after = characters.Substring(index + 1);
+                characters = before + text + after;
             }
         }
 
@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.NetStandard
             var bytes = new byte[text.Length];
             for (int index = 0; index < text.Length; index++)
             {
-                var num = characters.IndexOf(text[index]);
+                var position = characters.IndexOf(text[index]);
                 // Unmapped characters up to 255 are written as themselves; others become 32, e.g.
                 // U+0100 gives 0x20.
-                bytes[index] = num >= 0 ? byteCodes[num] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+                bytes[index] = position >= 0 ? byteCodes[position] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
             }
             return bytes;
         }
@@ -80,13 +80,13 @@ namespace Mivoza.Pdf.NetStandard
             }
             // Writes no more than the buffer holds, so longer text is truncated. Returns the count
             // written.
-            var num1 = Math.Min(text.Length, buffer.Length);
-            for (int index = 0; index < num1; index++)
+            var length = Math.Min(text.Length, buffer.Length);
+            for (int index = 0; index < length; index++)
             {
-                var num2 = characters.IndexOf(text[index]);
-                buffer[index] = num2 >= 0 ? byteCodes[num2] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
+                var position = characters.IndexOf(text[index]);
+                buffer[index] = position >= 0 ? byteCodes[position] : (text[index] <= 255 ? (byte)text[index] : (byte)32);
             }
-            return num1;
+            return length;
         }
 
         internal override string GetString(byte[] data, int offset, int count)
@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.NetStandard
             // offset + count must lie within data. The result has exactly count characters.
             for (int index = offset; index < offset + count; index++)
             {
-                var num = Array.IndexOf<byte>(byteCodes, data[index]);
-                chArray[index - offset] = characters[num];
+                var position = Array.IndexOf<byte>(byteCodes, data[index]);
+                chArray[index - offset] = characters[position];
             }
             return new string(chArray);
         }
