@@ -611,21 +611,21 @@ public abstract class PdfFont
         bool isPartialText = false;
         bool isFirstLine = true;
 
-        string text2;
+        string remainingText;
 
         if (slo.HorizontalAlign != PdfStringHorizontalAlign.Justified)
         {
-            text2 = text;
+            remainingText = text;
         }
         else
         {
-            text2 = text.TrimStart(wordBoundarySymbols.ToCharArray());
-            i = text.Length - text2.Length;
+            remainingText = text.TrimStart(wordBoundarySymbols.ToCharArray());
+            i = text.Length - remainingText.Length;
         }
 
         do
         {
-            k = text2.IndexOfAny(newLineSymbols.ToCharArray());
+            k = remainingText.IndexOfAny(newLineSymbols.ToCharArray());
             string lineText;
 
             if (k >= 0 )
@@ -633,11 +633,11 @@ public abstract class PdfFont
                 if (k == 0) // first symbol
                 {
                     index = 1;
-                    if (text2[0] == '\r')
+                    if (remainingText[0] == '\r')
                     {
-                        if (text2.Length > 1)
+                        if (remainingText.Length > 1)
                         {
-                            if (text2[1] == '\n')
+                            if (remainingText[1] == '\n')
                             {
                                 index = 2; // \r\n
                             }
@@ -651,14 +651,14 @@ public abstract class PdfFont
                     isPartialText = true;
                 }
 
-                lineText = text2.Substring(0, index);
-                text2 = text2.Substring(index);
+                lineText = remainingText.Substring(0, index);
+                remainingText = remainingText.Substring(index);
             }
             else
             {
-                lineText = text2;
+                lineText = remainingText;
                 index = lineText.Length;
-                text2 = "";
+                remainingText = "";
                 isPartialText = true;
             }
                
@@ -719,7 +719,7 @@ public abstract class PdfFont
                     break;
                 }
             }
-        } while (text2 != "");
+        } while (remainingText != "");
 
         return result + i;
     }
