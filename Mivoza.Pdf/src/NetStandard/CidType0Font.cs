@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override byte[] EncodeString(string text, bool flag)
+		internal override byte[] EncodeString(string text, bool force)
 		{
 			// The two-byte codes go into a hex string, so no byte of them needs escaping.
 			return WinAnsiTableEncoding.Instance.GetBytes(StringHelper.ToHexString(TwoByteEncoding.Instance.GetBytes(text)));
