@@ -241,8 +241,8 @@ namespace VelnoVel.Mobile.WorkManager
             }
             else
             {
-                var action1 = ChangeTypeStrings.Lookup(changeType);
-                await _notifier.ShowToastAsync(new ToastNotification(string.Format(System.Globalization.CultureInfo.CurrentUICulture, AppResources.MessageActionLauncherBusy, action1)));
+                var actionName = ChangeTypeStrings.Lookup(changeType);
+                await _notifier.ShowToastAsync(new ToastNotification(string.Format(System.Globalization.CultureInfo.CurrentUICulture, AppResources.MessageActionLauncherBusy, actionName)));
             }
         }
 
@@ -371,7 +371,7 @@ namespace VelnoVel.Mobile.WorkManager
             return sharedDocument.Mandatory == ChangeTypeToExpressFeedbackDocumentMandatoryOption(changeType);
         }
 
-        private async void OnMandatoryDocumentsUpdated(MandatoryDocumentsUpdatedEvent obj)
+        private async void OnMandatoryDocumentsUpdated(MandatoryDocumentsUpdatedEvent @event)
         {
             // The subscription is dropped before anything else, so each visit to the documents
             // screen triggers at most one action.
@@ -379,15 +379,15 @@ namespace VelnoVel.Mobile.WorkManager
 
             // OnlyUnsubscribe lets the documents screen release the subscription, for example on
             // cancel, without running the action.
-            if (!obj.Args.OnlyUnsubscribe)
+            if (!@event.Args.OnlyUnsubscribe)
             {
                 // The work order is fetched again because its documents and counts may have
                 // changed on the documents screen.
-                var workOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(obj.Args.Context.WorkOrderId);
+                var workOrder = await _offlineStore.WorkOrders.FetchWorkOrderAsync(@event.Args.Context.WorkOrderId);
 
                 // The mandatory documents check is not run again here; the action goes straight to
                 // ExecuteActionManager.
-                await ExecuteActionManager(obj.Args.Context, obj.Args.ChangeTypeProperty, workOrder);
+                await ExecuteActionManager(@event.Args.Context, @event.Args.ChangeTypeProperty, workOrder);
             }
         }
 
