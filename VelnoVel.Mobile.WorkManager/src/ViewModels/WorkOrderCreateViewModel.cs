@@ -823,14 +823,14 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
             // Temp files are deleted only after every copy above succeeded, because a failed copy
             // leaves the notification invalid. A file is therefore never removed before it has
             // been stored.
-            foreach (WorkOrderCreateDocumentItemViewModel item2 in _documents)
+            foreach (WorkOrderCreateDocumentItemViewModel documentItem in _documents)
             {
                 if (notification.IsValid())
                 {
                     notification.AddRange(await _fileRepository.DeleteTempPhotoAsync(
                         UserProfileConnection.Id.Value,
                         FileLocation.Temp,
-                        item2.Document.FileNameAndExtension));
+                        documentItem.Document.FileNameAndExtension));
                 }
                 else
                 {
