@@ -495,18 +495,18 @@ namespace Mivoza.Pdf.Annotations
 
 			// The font used for the text must be listed in the stream's own resources under the
 			// same name used in the Tf operator.
-			PdfCosDictionary font2 = resources[PdfNames.Font] as PdfCosDictionary;
-			if (font2 == null)
+			PdfCosDictionary fontResources = resources[PdfNames.Font] as PdfCosDictionary;
+			if (fontResources == null)
 			{
-				font2 = new PdfCosDictionary();
-				resources[PdfNames.Font] = font2;
+				fontResources = new PdfCosDictionary();
+				resources[PdfNames.Font] = fontResources;
 			}
-			font2[font.BaseFontWithoutSubsetTag] = font.FontDictionary;
+			fontResources[font.BaseFontWithoutSubsetTag] = font.FontDictionary;
 
             TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-			string fontAndColor2 = BuildDefaultAppearance(font, this.TextColor);
-            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, fontAndColor2);
+			string streamFontAndColor = BuildDefaultAppearance(font, this.TextColor);
+            TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, streamFontAndColor);
             TokenWriter.WriteText(appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			List<string> lines = null;
