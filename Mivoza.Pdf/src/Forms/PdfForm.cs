@@ -331,10 +331,10 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void SetFieldsModified(PdfCosArray fields, bool modified, Dictionary<PdfCosDictionary, bool> additionalFields, int cacheId)
         {
-            int loop2 = 0;
-            while (loop2 < fields.Length)
+            int fieldIndex = 0;
+            while (fieldIndex < fields.Length)
             {
-                PdfCosDictionary field = fields[loop2] as PdfCosDictionary;
+                PdfCosDictionary field = fields[fieldIndex] as PdfCosDictionary;
                 if (field != null)
                 {
                     if (!additionalFields.ContainsKey(field))
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                ++loop2;
+                ++fieldIndex;
             }
         }
 
