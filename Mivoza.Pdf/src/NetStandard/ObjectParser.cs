@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
                         case TokenType.Integer:
                         {
                             // сохранить число
-                            long v1 = (long)StringHelper.ParseNumber(text, 0, result);
+                            long numberValue = (long)StringHelper.ParseNumber(text, 0, result);
 
                             // получить группу
                             result = tokenizer.ReadToken(text, out detail);
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // A plain integer value is stored right away under the pending
                                 // key. A repeated key overwrites the earlier entry, here and in
                                 // the normal store below.
-                                dictionary[numberName] = new PdfCosNumber(v1);
+                                dictionary[numberName] = new PdfCosNumber(numberValue);
 
                                 // обработать группу повторно
                                 reset = true;
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.NetStandard
                             else if (detail == TokenType.Integer)
                             {
                                 // сохранить число
-                                long v2 = (long)StringHelper.ParseNumber(text, 0, result);
+                                long generationValue = (long)StringHelper.ParseNumber(text, 0, result);
 
                                 // получить группу
                                 result = tokenizer.ReadToken(text, out detail);
@@ -638,8 +638,8 @@ namespace Mivoza.Pdf.NetStandard
                                 if (detail == TokenType.Reference)
                                 {
                                     // ссылка
-                                    value = new PdfCosIndirectReference((int)v1, (int)v2);
-                                    // v1 and v2 were read as long and are truncated to int for the
+                                    value = new PdfCosIndirectReference((int)numberValue, (int)generationValue);
+                                    // numberValue and generationValue were read as long and are truncated to int for the
                                     // reference.
                                     break;
                                 }
@@ -1027,7 +1027,7 @@ namespace Mivoza.Pdf.NetStandard
                 case TokenType.Integer:
                 {
                     // сохранить число
-                    int v1 = (int)StringHelper.ParseNumber(text, 0, result);
+                    int numberValue = (int)StringHelper.ParseNumber(text, 0, result);
 
                     // получить группу
                     result = tokenizer.ReadToken(text, out detail);
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (detail == TokenType.Stream || detail == TokenType.EndObj)
                     {
                         // получить число
-                        value = new PdfCosNumber(v1);
+                        value = new PdfCosNumber(numberValue);
 
                         // завершающее слово получено
                         isIndirectReference = true;
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.NetStandard
                     else if (detail == TokenType.Integer)
                     {
                         // сохранить число
-                        int v2 = (int)StringHelper.ParseNumber(text, 0, result);
+                        int generationValue = (int)StringHelper.ParseNumber(text, 0, result);
 
                         // получить группу
                         result = tokenizer.ReadToken(text, out detail);
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (detail == TokenType.Reference)
                         {
                             // ссылка
-                            value = new PdfCosIndirectReference(v1, v2);
+                            value = new PdfCosIndirectReference(numberValue, generationValue);
                         }
 
                         // иначе
