@@ -143,11 +143,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     case PdfCosObjectType.Cos:
 
-                        PdfCosDictionaryContainer pdfCosContainer2 = cosObject as PdfCosDictionaryContainer;
-                        if (pdfCosContainer2.ProcessObject(saveContext))
+                        PdfCosDictionaryContainer dictionaryContainer = cosObject as PdfCosDictionaryContainer;
+                        if (dictionaryContainer.ProcessObject(saveContext))
                         {
-                            _ = cosList.AddLast(pdfCosContainer2);
-                            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in pdfCosContainer2.Items)
+                            _ = cosList.AddLast(dictionaryContainer);
+                            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in dictionaryContainer.Items)
                             {
                                 cosObject = keyValuePair.Value;
                                 PdfCosObjectType cosObjectType = cosObject.Type;
@@ -222,15 +222,15 @@ namespace Mivoza.Pdf.NetStandard
 
                     case PdfCosObjectType.Cos:
 
-                        PdfCosDictionaryContainer pdfCosContainer2 = cosObject as PdfCosDictionaryContainer;
-                        if (!cosDictionary.ContainsKey(pdfCosContainer2))
+                        PdfCosDictionaryContainer dictionaryContainer = cosObject as PdfCosDictionaryContainer;
+                        if (!cosDictionary.ContainsKey(dictionaryContainer))
                         {
-                            cosDictionary[pdfCosContainer2] = true;
+                            cosDictionary[dictionaryContainer] = true;
 
-                            string[] ck2 = pdfCosContainer2.Keys;
-                            for (int i = 0; i < ck2.Length; i++)
+                            string[] containerKeys = dictionaryContainer.Keys;
+                            for (int i = 0; i < containerKeys.Length; i++)
                             {
-                                cosObject = pdfCosContainer2[ck2[i]];
+                                cosObject = dictionaryContainer[containerKeys[i]];
                                 PdfCosObjectType cosObjectType = cosObject.Type;
                                 if (cosObjectType == PdfCosObjectType.Array || cosObjectType == PdfCosObjectType.CosContainer || cosObjectType == PdfCosObjectType.Dictionary)
                                 {
