@@ -300,14 +300,14 @@ namespace Mivoza.Pdf.NetStandard
 		void CreateCidSet(int[] glyphsUsed)
 		{
 			byte[] cidSetBytes = new byte[(glyphCount + 7) / 8];
-			int glyph1 = glyphCount;
+			int remainingGlyphs = glyphCount;
 			int k = 0;
 
 			for (int i = 0; i < cidSetBytes.Length; i++)
 			{
-				k = System.Math.Min(8, glyph1);
+				k = System.Math.Min(8, remainingGlyphs);
 				cidSetBytes[i] = (byte)(0xff << (8 - k));
-				glyph1 -= 8;
+				remainingGlyphs -= 8;
 			}
 
 			cidSetStream = new PdfBlockStream();
