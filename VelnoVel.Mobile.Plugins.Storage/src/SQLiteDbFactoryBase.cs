@@ -31,6 +31,12 @@ namespace VelnoVel.Mobile.Plugins.Storage
         private const string InMemoryDatabase = "file::memory:?cache=shared";
 
         /// <summary>
+        /// Holds the in-memory database open between connections; SQLite drops it when its last
+        /// connection closes.
+        /// </summary>
+        private SQLiteConnection _inMemoryHolder;
+
+        /// <summary>
         /// Create an abstract SQLiteFactory
         /// </summary>
         protected SQLiteDbFactoryBase(IFileSystem fileSystem)
@@ -48,6 +54,8 @@ namespace VelnoVel.Mobile.Plugins.Storage
             // Serialized mode lets one handle be used from several threads with SQLite doing the
             // locking.
             raw.sqlite3_config(raw.SQLITE_CONFIG_SERIALIZED);
+            // URI file names, so the in-memory name below opens memory rather than a file of that name.
+            raw.sqlite3_config(raw.SQLITE_CONFIG_URI, 1);
             Initialize();
         }
 
@@ -131,6 +139,10 @@ namespace VelnoVel.Mobile.Plugins.Storage
             if (settings.InMemory == false)
             {
                 databaseName = Path.Combine(settings.DatabasePath, settings.DatabaseName);
+            }
+            else if (_inMemoryHolder == null)
+            {
+                _inMemoryHolder = this.Create(databaseName, settings);
             }
 
             var result = this.Create(databaseName, settings);

@@ -79,7 +79,7 @@ namespace VelnoVel.Mobile.Plugins.Storage
 
                 DbType = SQLiteDbType.InMemory,
 
-                OpenFlags = SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, // creates file
+                OpenFlags = SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, // creates the database
 
                 InMemory = true,
                 BusyTimeout = new TimeSpan(0, 0, 0, 5) // 5 seconds

@@ -82,6 +82,22 @@ namespace Plugins.Tests
             Assert.True(Task.Run(() => _store.CreateConnection().Dispose()).Wait(5000));
         }
 
+        [Fact]
+        public void InMemoryDataStaysInMemoryAndOutlivesTheConnectionThatWroteIt()
+        {
+            var settings = SQLiteDbSettings.InMemoryStore();
+            using (var cnn = _factory.CreateConnection(settings, null))
+            {
+                cnn.Execute("CREATE TABLE Notes (Id INTEGER PRIMARY KEY)");
+                cnn.Execute("INSERT INTO Notes VALUES (1)");
+            }
+            using (var cnn = _factory.CreateConnection(settings, null))
+            {
+                Assert.Equal(1, cnn.ExecuteScalar<int>("SELECT COUNT(*) FROM Notes"));
+            }
+            Assert.False(File.Exists("file::memory:?cache=shared"));
+        }
+
         /// <summary>
         /// The databases here name their folder, so the factory never asks the file system.
         /// </summary>
