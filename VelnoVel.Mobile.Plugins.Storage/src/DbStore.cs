@@ -96,13 +96,15 @@ namespace VelnoVel.Mobile.Plugins.Storage
             var dbSettings = Settings;
             // The file is looked up before Close, while Settings still holds the database name.
             var dbFile = await Platform.FileSystem.LocalStorage.GetFileAsync(Settings.DatabaseName);
+            // The backup is looked up before anything changes, so a missing one leaves the
+            // database and the open store as they were.
+            var backup = await Platform.FileSystem.LocalStorage.GetFileAsync(backupName);
 
             // Closing first blocks new connections while the database file is deleted and
             // replaced.
             Close();
             await dbFile.DeleteAsync();
 
-            var backup = await Platform.FileSystem.LocalStorage.GetFileAsync(backupName);
             // The backup takes the database file's name, so Open finds the restored data at the
             // same name and path.
             await backup.RenameAsync(dbFile.Name, NameCollisionOption.ReplaceExisting);

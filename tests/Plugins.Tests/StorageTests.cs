@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using FendezoXam.Sqlite.Extensions;
 using SQLite;
+using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Plugins.Storage;
 using Xunit;
@@ -83,6 +84,20 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public async Task RestoreFromAMissingBackupKeepsTheDatabaseAndTheStoreOpen()
+        {
+            TestPlatform.Start();
+            Mxp.IoC.RegisterSingletonInstance<IPlatformServices>(new PlatformServices());
+            Mxp.IoC.RegisterSingletonInstance<IFileSystem>(new FolderFileSystem(_folder));
+            _store.CreateConnection().Dispose();
+
+            await Assert.ThrowsAsync<FileNotFoundException>(() => _store.RestoreAsync("missing.db"));
+
+            Assert.True(File.Exists(Path.Combine(_folder, "app.db")));
+            Assert.True(Task.Run(() => _store.CreateConnection().Dispose()).Wait(5000));
+        }
+
+        [Fact]
         public void InMemoryDataStaysInMemoryAndOutlivesTheConnectionThatWroteIt()
         {
             var settings = SQLiteDbSettings.InMemoryStore();
@@ -96,6 +111,20 @@ namespace Plugins.Tests
                 Assert.Equal(1, cnn.ExecuteScalar<int>("SELECT COUNT(*) FROM Notes"));
             }
             Assert.False(File.Exists("file::memory:?cache=shared"));
+        }
+
+        /// <summary>
+        /// Local storage is the test's folder, where the store's database lives.
+        /// </summary>
+        private class FolderFileSystem : IFileSystem
+        {
+            private readonly string _path;
+            public FolderFileSystem(string path) => _path = path;
+            public IExternalStorage ExternalStorage => throw new NotSupportedException();
+            public IFolder LocalStorage => new FileSystemFolder(_path);
+            public IFolder RoamingStorage => throw new NotSupportedException();
+            public Task<IFile> GetFileFromPathAsync(string path, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+            public Task<IFolder> GetFolderFromPathAsync(string path, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         }
 
         /// <summary>
