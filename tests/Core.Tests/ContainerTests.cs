@@ -94,5 +94,13 @@ namespace Core.Tests
             Assert.Equal(ApiKeyType.ThirdParty, EnumExtensions.ToEnumFromEntityValue("", typeof(ApiKeyType), StringComparison.Ordinal));
             Assert.Throws<ArgumentException>(() => EnumExtensions.ToEnumFromEntityValue("u", typeof(HttpSyncEntityChangeType), StringComparison.Ordinal));
         }
+
+        [Fact]
+        public void OffsetsUnderAnHourShiftByTheirMinutes()
+        {
+            var due = new DateTime(2024, 5, 1, 8, 0, 0);
+            Assert.Equal(due.AddMinutes(30), SystemTime.ShiftDate(due, 0.5));
+            Assert.Equal(due.AddMinutes(30), SystemTime.ShiftDateInverse(due, -0.5));
+        }
     }
 }

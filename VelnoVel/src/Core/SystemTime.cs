@@ -37,15 +37,13 @@ namespace VelnoVel.Core
             var shiftedDate = dateToAssign;
             if (dateToAssign != null)
             {
-                // Zero offset returns the input unchanged and also avoids the modulo by zero
-                // below.
+                // Zero offset returns the input unchanged.
                 if ((timeZoneOffset > 0) || (timeZoneOffset < 0))
                 {
                     var hourShift = (int)timeZoneOffset;
-                    // Example: offset 5.5 gives hourShift 5 and 5.5 % 5 = 0.5, so 30 minutes. For
-                    // an offset between -1 and 1, hourShift is 0 and the modulo yields NaN, whose
-                    // int cast is not a usable minute count.
-                    var minuteShift = (int)((timeZoneOffset % hourShift) * 60.0);
+                    // Example: offset 5.5 gives hourShift 5 and 5.5 - 5 = 0.5, so 30 minutes; an
+                    // offset of 0.5 gives hourShift 0 and the same 30 minutes.
+                    var minuteShift = (int)((timeZoneOffset - hourShift) * 60.0);
 
                     // Inverse subtracts the same hours and minutes that the forward shift adds, so
                     // the two calls undo each other for whole-minute offsets.
