@@ -96,6 +96,12 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void NullArgumentsCountAsObjectAmongTheParameterTypes()
+        {
+            Assert.Equal(new[] { typeof(string), typeof(object) }, new object[] { "Pump", null }.RetrieveTypesForParameters());
+        }
+
+        [Fact]
         public void OffsetsUnderAnHourShiftByTheirMinutes()
         {
             var due = new DateTime(2024, 5, 1, 8, 0, 0);

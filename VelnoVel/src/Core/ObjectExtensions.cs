@@ -252,11 +252,12 @@ namespace VelnoVel.Core
             if (parameters != null)
             {
                 // The result has one entry per parameter, in the same order, taken from each
-                // argument's runtime type rather than a declared parameter type.
+                // argument's runtime type rather than a declared parameter type; a null argument
+                // has none and counts as object.
                 types = new Type[parameters.Length];
                 for (int i = 0; i < parameters.Length; i++)
                 {
-                    types[i] = (parameters[i]).GetType();
+                    types[i] = (parameters[i])?.GetType() ?? typeof(object);
                 }
             }
             else
