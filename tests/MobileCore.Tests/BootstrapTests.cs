@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using MobileCore.Tests.Plugins;
@@ -7,6 +8,7 @@ using MvvmCross.IoC;
 using MvvmCross.Logging;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Navigation;
+using VelnoVel.Mobile.Core.Platform;
 using VelnoVel.Mobile.Core.Plugins;
 using VelnoVel.Mobile.Core.Threading;
 using Xunit;
@@ -96,6 +98,18 @@ namespace MobileCore.Tests
             Assert.Equal(new[] { "first:->2.0.0" }, app.UpdatesSeen);
             Assert.Equal(15, ((TestSettings)app.Settings).SyncIntervalMinutes);
             Assert.Equal("2.0.0", app.Settings.Version);
+        }
+
+        [Fact]
+        public void OnPlatform_runs_the_action_when_the_moniker_covers_the_app_platform()
+        {
+            new TestBootstrapper().Initialize(null);
+            var runs = new List<PlatformMoniker>();
+
+            Mxp.Platform.OnPlatform(PlatformMoniker.All, () => runs.Add(PlatformMoniker.All));
+            Mxp.Platform.OnPlatform(PlatformMoniker.iOS, () => runs.Add(PlatformMoniker.iOS));
+
+            Assert.Equal(new[] { PlatformMoniker.All }, runs);
         }
 
         private static T Resolve<T>(TestBootstrapper bootstrapper, bool withOverride) where T : class

@@ -36,12 +36,13 @@ namespace VelnoVel.Mobile.Core.Platform
         public Security.ICryptographer Crypto { get { return Mxp.IoC.Resolve<Security.ICryptographer>(); } }
 
         /// <summary>
-        /// Runs the action synchronously and only when the running app reports the given platform;
-        /// on any other platform nothing happens.
+        /// Runs the action synchronously and only when the given platform, or a combination of
+        /// them such as All, covers the one the running app reports; on any other platform nothing
+        /// happens.
         /// </summary>
         public void OnPlatform(PlatformMoniker platform, Action action)
         {
-            if( Mxp.App.Platform == platform )
+            if( (platform & Mxp.App.Platform) != 0 )
                 action();
         }
     }
