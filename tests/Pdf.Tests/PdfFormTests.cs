@@ -16,14 +16,14 @@ namespace Pdf.Tests
     {
         /// <summary>
         /// A one-page AcroForm template: a text field "Name" and a check box "Agree" (states /Yes, /Off),
-        /// Helvetica as /Helv in the form resources.
+        /// Helvetica as /Helv in the form resources; moreFields is appended to the /Fields array.
         /// </summary>
-        private static MemoryStream Template(string label, string nameDa = "/Helv 12 Tf 0 g", string catalogEntries = "", params string[] moreObjects)
+        private static MemoryStream Template(string label, string nameDa = "/Helv 12 Tf 0 g", string catalogEntries = "", string moreFields = "", params string[] moreObjects)
         {
             string content = "BT /Helv 12 Tf 72 720 Td (" + label + ") Tj ET";
             string[] objects =
             {
-                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> " + catalogEntries + ">>",
+                "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R" + moreFields + "] /DA (/Helv 0 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> " + catalogEntries + ">>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 7 0 R /Resources << /Font << /Helv 6 0 R >> >> /Annots [4 0 R 5 0 R] >>",
                 "<< /Type /Annot /Subtype /Widget /FT /Tx /T (Name) /Rect [72 600 300 620] /P 3 0 R /DA (" + nameDa + ") /F 4 >>",
@@ -140,6 +140,17 @@ namespace Pdf.Tests
 
             Assert.Equal(4, reopened.OptionalContentProperties.DisplayTree.Nodes.Count);
             Assert.Single(reopened.OptionalContentProperties.DisplayTree.Nodes[3].Nodes);
+        }
+
+        [Fact]
+        public void PushButtonIconIsDrawnInItsAppearance()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one", moreFields: " 10 0 R", moreObjects: new[] {
+                "<< /Type /Annot /Subtype /Widget /FT /Btn /Ff 65536 /T (Go) /Rect [72 480 172 510] /P 3 0 R /DA (/Helv 10 Tf 0 g) /MK << /CA (Go) /TP 4 /I 11 0 R >> >>",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 16 16] /Length 0 >>\nstream\n\nendstream" }));
+            document.Form.Fields["Go"].Widgets[0].Rotation = 90;
+
+            Assert.Matches(@"/\w+ Do", InflatedStreams(Save(document).ToArray()));
         }
 
         [Fact]

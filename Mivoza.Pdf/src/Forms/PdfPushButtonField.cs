@@ -167,6 +167,7 @@ namespace Mivoza.Pdf.Forms
 				if (iconResource != null)
 				{
 					iconXObject = new PdfFormXObject(iconResource);
+					iconSize = new PdfSize(iconXObject.Width, iconXObject.Height);
 				}
 			}
 		}
