@@ -142,6 +142,25 @@ namespace Pdf.Tests
             Assert.Single(reopened.OptionalContentProperties.DisplayTree.Nodes[3].Nodes);
         }
 
+        /// <summary>An editable combo box "Colour" with items Red and Green, Red selected (/V and /I).</summary>
+        private static MemoryStream ComboTemplate()
+        {
+            return Template("Page one", moreFields: " 10 0 R", moreObjects: "<< /Type /Annot /Subtype /Widget /FT /Ch /Ff 393216 /T (Colour) /Rect [72 520 300 540] /P 3 0 R /DA (/Helv 10 Tf 0 g) /Opt [(Red) (Green)] /V (Red) /I [0] >>");
+        }
+
+        [Fact]
+        public void EditableComboKeepsATypedValueNotInItsList()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(ComboTemplate());
+            PdfComboBoxField colour = document.Form.Fields["Colour"] as PdfComboBoxField;
+            colour.Value = "Blue";
+
+            PdfComboBoxField reopened = new PdfFixedDocument(Save(document)).Form.Fields["Colour"] as PdfComboBoxField;
+
+            Assert.Equal("Blue", reopened.Value);
+            Assert.Equal(-1, reopened.SelectedIndex);
+        }
+
         [Fact]
         public void PushButtonIconIsDrawnInItsAppearance()
         {

@@ -252,6 +252,9 @@ namespace Mivoza.Pdf.Forms
 
 					if (!found)
 					{
+						// The selection and its /I entry are cleared first, so clearing cannot wipe
+						// the value stored below.
+						SelectedIndex = -1;
 						// An unmatched value is kept only for an editable combo box; otherwise the
 						// selection is just cleared.
 						if (edit)
@@ -259,9 +262,6 @@ namespace Mivoza.Pdf.Forms
 							isUnlistedValue = true;
 							base.SetFieldValue(value);
 						}
-						// Clearing after SetFieldValue runs only when selectedIndex was not
-						// already -1, since the setter ignores a repeated value.
-						SelectedIndexInternal = -1;
 						return;
 					}
 				}
