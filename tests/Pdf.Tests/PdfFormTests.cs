@@ -162,6 +162,16 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void ListSelectionSetToNullReadsEmpty()
+        {
+            PdfComboBoxField colour = new PdfFixedDocument(ComboTemplate()).Form.Fields["Colour"] as PdfComboBoxField;
+            colour.SelectedIndexes = null;
+
+            Assert.Equal(-1, colour.SelectedIndex);
+            Assert.Null(colour.SelectedItem);
+        }
+
+        [Fact]
         public void PushButtonIconIsDrawnInItsAppearance()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Page one", moreFields: " 10 0 R", moreObjects: new[] {

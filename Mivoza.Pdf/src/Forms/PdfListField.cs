@@ -192,6 +192,11 @@ namespace Mivoza.Pdf.Forms
 						selectedIndexes = null;
 					}
 				}
+				else
+				{
+					selectedIndex = -1;
+					selectedIndexes = null;
+				}
 
 				CosDictionary[PdfNames.I] = I;
 				CosDictionary[PdfNames.V] = V;
