@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Forms
 {
@@ -25,6 +26,16 @@ namespace Mivoza.Pdf.Forms
                 {
                     calculationOrder = new PdfCosArray();
                     form.CosDictionary[PdfNames.CO] = calculationOrder;
+                }
+
+                // Existing entries are loaded in their order, so list indices match the CO array.
+                for (int i = 0; i < calculationOrder.Length; i++)
+                {
+                    PdfCosDictionary fieldDictionary = calculationOrder[i] as PdfCosDictionary;
+                    if (fieldDictionary != null)
+                    {
+                        Items.Add(FormFieldHelper.CreateField(fieldDictionary, false));
+                    }
                 }
             }
         }

@@ -318,6 +318,7 @@ namespace Mivoza.Pdf.Forms
         internal void ResetAcroForm()
         {
             mFields.Clear();
+            mCalculatedFields.Clear();
 
             mAcroForm = new PdfCosDictionaryContainer();
             mAcroForm[PdfNames.Fields] = new PdfCosArray();
