@@ -172,6 +172,15 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void ListValueSetToNullStaysClearedAfterSaving()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(ComboTemplate());
+            document.Form.Fields["Colour"].Value = null;
+
+            Assert.Equal(-1, (new PdfFixedDocument(Save(document)).Form.Fields["Colour"] as PdfComboBoxField).SelectedIndex);
+        }
+
+        [Fact]
         public void PushButtonIconIsDrawnInItsAppearance()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Page one", moreFields: " 10 0 R", moreObjects: new[] {

@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (value == null)
 			{
-				SelectedIndexInternal = -1;
+				SelectedIndex = -1;
 				selectedIndexes = null;
 				return;
 			}
