@@ -204,5 +204,24 @@ namespace Pdf.Tests
             Assert.Equal("Jane Smith", (reopened.Form.Fields["Name"] as PdfTextBoxField).Text);
             Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(new MemoryStream(saved), "wrong", null));
         }
+
+        [Fact]
+        public void Rc4DocumentWithoutKeyLengthOpensWithItsDefaultKeyLength()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Secret"));
+            (document.Form.Fields["Name"] as PdfTextBoxField).Text = "Jane Smith";
+            // /Length is blanked out in place, so every offset stays: version 2 then means 40 bits, version 4 128 bits.
+            string v2 = Encoding.Latin1.GetString(Save(document, new PdfRc4SecurityHandler { KeySize = 40, UserPassword = "pw" }).ToArray())
+                .Replace("/Standard/Length 40 ", "/Standard           ").Replace("/P -4 /V 1 ", "/P -4 /V 2 ");
+            string v4 = Encoding.Latin1.GetString(Save(document, new PdfRc4SecurityHandler { EncryptMetadata = false, UserPassword = "pw" }).ToArray())
+                .Replace("/Standard/Length 128 ", "/Standard            ");
+
+            Assert.DoesNotContain("/Standard/Length", v2 + v4);
+            foreach (string saved in new[] { v2, v4 })
+            {
+                PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(saved)), "pw", null);
+                Assert.Equal("Jane Smith", (reopened.Form.Fields["Name"] as PdfTextBoxField).Text);
+            }
+        }
     }
 }

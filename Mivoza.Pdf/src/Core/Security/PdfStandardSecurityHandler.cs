@@ -879,7 +879,9 @@ namespace Mivoza.Pdf.Core.Security
 			
 			// /P is read as a float and then cast to long, so a negative value such as -4 is kept.
 			long permissions = (long)encryption.GetKeyValueAsDouble("/P", -1);
-			int length = encryption.GetKeyValueAsInt("/Length", -1);
+			// /Length is optional: when it is absent, version 2 keys are 40 bits and version 4 keys
+			// 128 bits.
+			int length = encryption.GetKeyValueAsInt("/Length", version == 4 ? 128 : 40);
 
 			userEntry = encryption.GetKeyValueAsBytes("/U", null);
 
