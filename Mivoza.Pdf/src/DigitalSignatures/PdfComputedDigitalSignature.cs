@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.DigitalSignatures
     {
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureReference)
         {
-            this.SignatureDictionary = new SignatureDictionary(signatureReference);
+            this.SignatureDictionary = new SignatureDictionary(signatureReference, this);
             // An existing signature is only read, so its dictionary is not rewritten.
             this.SignatureDictionary.IsModified = false;
         }

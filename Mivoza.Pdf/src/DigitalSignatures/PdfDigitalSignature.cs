@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             dictionary[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
             dictionary[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             dictionary[PdfNames.Contents] = new PdfCosString(new byte[0]);
-            SignatureDictionary = new SignatureDictionary(dictionary);
+            SignatureDictionary = new SignatureDictionary(dictionary, this);
         }
 
         /// <summary>

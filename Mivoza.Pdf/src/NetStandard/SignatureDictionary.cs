@@ -13,8 +13,9 @@ namespace Mivoza.Pdf.NetStandard
         private long contentsEnd;
         private long byteRangePosition;
 
-        internal SignatureDictionary (PdfCosDictionary dictionary)
+        internal SignatureDictionary (PdfCosDictionary dictionary, Mivoza.Pdf.DigitalSignatures.PdfBaseDigitalSignature signature)
         {
+            this.signature = signature;
             foreach (string key in dictionary.Keys)
             {
                 // Copies each value with DeepCopy, so the signature dictionary keeps its own
