@@ -32,7 +32,7 @@ namespace Mivoza.Pdf
 
         /// <summary>
         /// When set, inserts leave the parent's Count untouched, so a caller doing a bulk load can
-        /// set Count itself.
+        /// set Count itself, and leave the neighbours they relink marked unchanged.
         /// </summary>
         private bool itemsCountChanging;
 
@@ -382,9 +382,9 @@ namespace Mivoza.Pdf
                     newItem.Dictionary[PdfNames.Next] = this.Items[1].Dictionary;
 
                     this.Items[1].Dictionary[PdfNames.Prev] = newItem.Dictionary;
-                    // Neighbours are marked unchanged after relinking, so only the new item's
-                    // dictionary counts as modified.
-                    this.Items[1].Dictionary.IsModified = false;
+                    // A neighbour relinked while the file's items are read keeps the links it was
+                    // read with, so it stays unchanged; any later relink is a change to be saved.
+                    this.Items[1].Dictionary.IsModified = !itemsCountChanging;
                 }
                 else
                 {
