@@ -421,7 +421,7 @@ namespace Mivoza.Pdf
                     newItem.Dictionary[PdfNames.Prev] = this.Items[index - 1].Dictionary;
 
                     this.Items[index - 1].Dictionary[PdfNames.Next] = newItem.Dictionary;
-                    this.Items[index - 1].Dictionary.IsModified = false;
+                    this.Items[index - 1].Dictionary.IsModified = !itemsCountChanging;
                 }
                 else
                 {
@@ -455,14 +455,14 @@ namespace Mivoza.Pdf
                     newItem.Dictionary[PdfNames.Prev] = this.Items[index - 1].Dictionary;
 
                     this.Items[index - 1].Dictionary[PdfNames.Next] = newItem.Dictionary;
-                    this.Items[index - 1].Dictionary.IsModified = false;
+                    this.Items[index - 1].Dictionary.IsModified = !itemsCountChanging;
 
 
 
                     newItem.Dictionary[PdfNames.Next] = this.Items[index + 1].Dictionary;
 
                     this.Items[index + 1].Dictionary[PdfNames.Prev] = newItem.Dictionary;
-                    this.Items[index + 1].Dictionary.IsModified = false;
+                    this.Items[index + 1].Dictionary.IsModified = !itemsCountChanging;
                 }
         }
     }
