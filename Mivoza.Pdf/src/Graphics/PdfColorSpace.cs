@@ -156,9 +156,13 @@ namespace Mivoza.Pdf.Graphics
 						}
 						else if(name_ == "/Pattern")
 						{
-							// The array's underlying space is not passed on. The new space always
-							// records DeviceRGB.
+							// The underlying space of uncolored patterns, when the array names one,
+							// replaces the DeviceRGB the new space records.
 							colorSpace = new PdfPatternColorSpace(null);
+							if(array.Length > 1)
+							{
+								(colorSpace as PdfPatternColorSpace).CosArray[1] = array.GetElement(1);
+							}
 						}
 						else
 						{
