@@ -5,12 +5,15 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
 using Android.Widget;
+using AndroidX.AppCompat.App;
 using MvvmCross;
 using MvvmCross.Platforms.Android;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Bootstrap;
 using VelnoVel.Mobile.Core.Navigation;
+using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Views;
 using Xunit;
 
@@ -144,6 +147,41 @@ namespace AndroidTests
                 viewModel.Order.Code = "WO-2";
                 Assert.Equal("WO-2", title.Text);
             });
+        }
+
+        [Fact]
+        public void Synchronous_confirm_and_input_call_back_with_the_button_the_user_presses()
+        {
+            _host.Run(() =>
+            {
+                var before = HostDevice.TopActivity;
+                Mxp.IoC.Resolve<INavigationService>().Navigate(new NavigationRequest("TestStartup"));
+                AndroidHost.WaitFor(() => HostDevice.TopActivity is TestActivity && HostDevice.TopActivity != before);
+                var user = (UserInteraction)Mxp.IoC.Resolve<IUserInteraction>();
+                var answers = new List<string>();
+
+                user.Confirm("Delete the spare?", () => answers.Add("deleted"));
+                Press(DialogButtonType.Negative);
+                user.Input("Notes", text => answers.Add(text), initialText: "Seal replaced");
+                Press(DialogButtonType.Positive);
+                user.Input("Notes", (ok, text) => answers.Add(ok + " " + text), initialText: "Pump");
+                Press(DialogButtonType.Negative);
+
+                AndroidHost.WaitFor(() => answers.Count == 2);
+                Assert.Equal(new[] { "Seal replaced", "False " }, answers);
+
+                // The presenter shows fragments in the oldest test activity, so this one goes.
+                var activity = HostDevice.TopActivity;
+                activity.Finish();
+                AndroidHost.WaitFor(() => activity.IsDestroyed);
+            });
+        }
+
+        private static void Press(DialogButtonType button)
+        {
+            AndroidHost.WaitFor(() => HostDevice.TopDialog is AlertDialog);
+            Assert.True(HostDevice.Tap(((AlertDialog)HostDevice.TopDialog).GetButton((int)button)));
+            AndroidHost.WaitFor(() => HostDevice.TopDialog == null);
         }
     }
 }

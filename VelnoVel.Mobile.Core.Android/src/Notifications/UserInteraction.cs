@@ -78,15 +78,17 @@ namespace VelnoVel.Mobile.Core.Notifications
 		}
 
 		/// <summary>
-		/// ShowConfirmation only posts the dialog, so Response is read before any click and
-		/// okClicked runs only if Response was already Yes.
+		/// ShowConfirmation only posts the dialog, so the call awaits the click before reading
+		/// Response; okClicked runs only for Yes.
 		/// </summary>
-		public void Confirm(string message, Action okClicked, string title = null,
+		public async void Confirm(string message, Action okClicked, string title = null,
 							string okButton = "OK", string cancelButton = "Cancel")
 		{
-			_confirmationDialogListener = new ConfirmationDialogListener();
+			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
 
 			ShowConfirmation(message, title, okButton, cancelButton);
+
+			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
 
 			if (_confirmationDialogListener.Response == ConfirmThreeButtonsResponse.Yes)
 			{
@@ -157,16 +159,17 @@ namespace VelnoVel.Mobile.Core.Notifications
 		}
 
 		/// <summary>
-		/// Response is read right after posting the dialog, before any click. If no button has been
-		/// pressed, Response is null and reading Ok throws.
+		/// Response is read once OK or Cancel has been pressed; okClicked runs only for OK.
 		/// </summary>
-		public void Input(string message, Action<string> okClicked,
+		public async void Input(string message, Action<string> okClicked,
 						  string placeholder = null, string title = null, 
 						  string okButton = "OK", string cancelButton = "Cancel", string initialText = null)
 		{
-			_inputDialogListener = new InputDialogListener();
+			_inputDialogListener = new InputDialogAsyncListener();
 
 			ShowInput(message, placeholder, title, okButton, cancelButton, initialText);
+
+			await ((InputDialogAsyncListener)_inputDialogListener).Task;
 
 			if (_inputDialogListener.Response.Ok)
 			{
@@ -180,14 +183,16 @@ namespace VelnoVel.Mobile.Core.Notifications
 		/// Calls answer with false for Cancel. Text is then null, because OnCancelClick sets only
 		/// Ok.
 		/// </summary>
-		public void Input(string message, Action<bool, string> answer,
+		public async void Input(string message, Action<bool, string> answer,
 						  string hint = null, string title = null, 
 						  string okButton = "OK", string cancelButton = "Cancel",
 						  string initialText = null)
 		{
-			_inputDialogListener = new InputDialogListener();
+			_inputDialogListener = new InputDialogAsyncListener();
 
 			ShowInput(message, hint, title, okButton, cancelButton, initialText);
+
+			await ((InputDialogAsyncListener)_inputDialogListener).Task;
 
 			if (_inputDialogListener.Response.Ok)
 			{
