@@ -48,16 +48,20 @@ namespace VelnoVel.Mobile.Core.Notifications
 		#region IUserInteraction Members
 
 		/// <summary>
-		/// The dialog is only posted to the UI thread, so this returns before the user can click.
-		/// The listener is cleared immediately, and done is never invoked.
+		/// The dialog is only posted to the UI thread, so this returns before the user can click;
+		/// done runs once OK reaches this call's listener.
 		/// </summary>
-		public void Alert(string message, Action done = null, string title = "", string okButton = "OK")
+		public async void Alert(string message, Action done = null, string title = "", string okButton = "OK")
 		{
-			_alertDialogListener = new AlertDialogListener();
+			_alertDialogListener = new AlertDialogAsyncListener();
 
 			ShowAlert(message, title, okButton);
 
+			await ((AlertDialogAsyncListener)_alertDialogListener).Task;
+
 			_alertDialogListener = null;
+
+			done?.Invoke();
 		}
 
 		/// <summary>
@@ -98,14 +102,16 @@ namespace VelnoVel.Mobile.Core.Notifications
 			_confirmationDialogListener = null;
 		}
 
-		public void Confirm(string message, Action<bool> answer, string title = null,
+		public async void Confirm(string message, Action<bool> answer, string title = null,
 							string okButton = "OK", string cancelButton = "Cancel")
 		{
-			_confirmationDialogListener = new ConfirmationDialogListener();
+			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
 
 			ShowConfirmation(message, title, okButton, cancelButton);
 
-			// Response is read right after posting, before the user can answer.
+			// Response is read once the user has answered.
+			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
+
 			answer(_confirmationDialogListener.Response == ConfirmThreeButtonsResponse.Yes);
 
 			_confirmationDialogListener = null;
@@ -129,14 +135,16 @@ namespace VelnoVel.Mobile.Core.Notifications
 			return response == ConfirmThreeButtonsResponse.Yes;
 		}
 
-		public void ConfirmThreeButtons(string message, Action<ConfirmThreeButtonsResponse> answer, string title = null, 
+		public async void ConfirmThreeButtons(string message, Action<ConfirmThreeButtonsResponse> answer, string title = null, 
 		                                string positive = "Yes", string negative = "No", string neutral = "Maybe")
 		{
-			_confirmationDialogListener = new ConfirmationDialogListener();
+			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
 
 			// Passing a neutral label adds the third button, which the two-button overloads leave
 			// null.
 			ShowConfirmation(message, title, positive, negative, neutral);
+
+			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
 
 			answer(_confirmationDialogListener.Response);
 
@@ -221,13 +229,15 @@ namespace VelnoVel.Mobile.Core.Notifications
 			return response;
 		}
 
-		public void SingleOptionPrompt(string title, List<string> options, Action<SingleOptionPromptResult> selectedIndexAction)
+		public async void SingleOptionPrompt(string title, List<string> options, Action<SingleOptionPromptResult> selectedIndexAction)
 		{
-			_singleOptionDialogListener = new SingleOptionPromptDialogListener();
+			_singleOptionDialogListener = new SingleOptionPromptAsyncDialogListener();
 
 			ShowSingleOptionPrompt(title, options);
 
-			// Result is read right after posting, before any item can be chosen.
+			// Result is read once an item has been chosen.
+			await ((SingleOptionPromptAsyncDialogListener)_singleOptionDialogListener).Task;
+
 			selectedIndexAction(_singleOptionDialogListener.Result);
 
 			_singleOptionDialogListener = null;
@@ -316,8 +326,8 @@ namespace VelnoVel.Mobile.Core.Notifications
 
 		private void ShowSingleOptionPrompt(string title, List<string> options)
 		{
-			// Checked on the calling thread, before posting, so a null list fails at the call site
-			// and not later on the UI thread.
+			// Checked before posting, so a null list fails in the calling method and not later in
+			// the posted action.
 			Check.Assert(options != null, () => "Options must be specified");
 
 			Application.SynchronizationContext.Post(ignored =>
