@@ -106,15 +106,16 @@ namespace VelnoVel.Mobile.WorkManager.Views
 
         /// <summary>
         /// Called both by the framework when the bar closes and directly when the selection
-        /// empties; _actionMode is cleared before leaving batch mode so a repeat call does not
-        /// finish it twice.
+        /// empties; _actionMode is cleared before Finish, which calls back here, so the repeat
+        /// call does not finish it twice.
         /// </summary>
         public void OnDestroyActionMode(ActionMode mode)
         {
             if (_actionMode != null)
             {
-                _actionMode.Finish();
+                var actionMode = _actionMode;
                 _actionMode = null;
+                actionMode.Finish();
             }
 
             if (SparesViewModel.ContextMenu == TaskSparesContextMenu.BatchOperations)
@@ -407,8 +408,9 @@ namespace VelnoVel.Mobile.WorkManager.Views
                 case TaskSparesContextMenu.Default:
                     if (_actionMode != null)
                     {
-                        _actionMode.Finish();
+                        var actionMode = _actionMode;
                         _actionMode = null;
+                        actionMode.Finish();
                     }
                     break;
                 case TaskSparesContextMenu.BatchOperations:
