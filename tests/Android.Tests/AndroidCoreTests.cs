@@ -12,6 +12,7 @@ using MvvmCross;
 using MvvmCross.Platforms.Android;
 using VelnoVel.Mobile.Core;
 using VelnoVel.Mobile.Core.Bootstrap;
+using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.Core.Navigation;
 using VelnoVel.Mobile.Core.Notifications;
 using VelnoVel.Mobile.Core.Views;
@@ -174,6 +175,31 @@ namespace AndroidTests
                 var activity = HostDevice.TopActivity;
                 activity.Finish();
                 AndroidHost.WaitFor(() => activity.IsDestroyed);
+            });
+        }
+
+        [Fact]
+        public void Selectable_group_keeps_the_chosen_item_when_it_is_detached_and_attached_again()
+        {
+            _host.Run(() =>
+            {
+                var group = new MxpSelectableGroup(Application.Context);
+                var first = new SelectableItem(Application.Context);
+                var second = new SelectableItem(Application.Context);
+                group.AddView(first);
+                group.AddView(second);
+                var dialog = new Dialog(Application.Context);
+                dialog.SetContentView(group);
+                dialog.Show();
+                Assert.Same(first, group.SelectedItem);
+
+                group.SelectedItem = second;
+                dialog.Hide();
+                dialog.Show();
+                dialog.Dismiss();
+
+                Assert.Same(second, group.SelectedItem);
+                Assert.False(first.IsSelected);
             });
         }
 

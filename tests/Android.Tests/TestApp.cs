@@ -7,6 +7,7 @@ using Android.Views;
 using MvvmCross.Commands;
 using VelnoVel.Core.Logging;
 using VelnoVel.Mobile.Core;
+using VelnoVel.Mobile.Core.Controls;
 using VelnoVel.Mobile.Core.Logging;
 using VelnoVel.Mobile.Core.Models;
 using VelnoVel.Mobile.Core.Navigation;
@@ -128,5 +129,18 @@ namespace AndroidTests
         public IMvxCommand SaveCommand { get; }
 
         public string SavedNotes { get; private set; }
+    }
+
+    public class SelectableItem : View, IMxpSelectableItem
+    {
+        public SelectableItem(Context context) : base(context)
+        {
+        }
+
+        public bool IsSelected { get; set; }
+
+        public void UpdateSelectionUI()
+        {
+        }
     }
 }

@@ -78,9 +78,6 @@ namespace VelnoVel.Mobile.Core.Controls
         protected override void OnDetachedFromWindow()
         {
             Slider       = null;
-            // Setting null leaves the children's IsSelected values unchanged, since the update
-            // returns early on null.
-            SelectedItem = null;
 
             base.OnDetachedFromWindow();
         }
