@@ -85,6 +85,7 @@ namespace WorkManagerTests
 
             CrossMedia.NextPhotoPath = TestSteps.Write("pump.jpg", "JPEG pump photo");
             await details.TakePhotoCommand.ExecuteAsync();
+            Assert.Contains(TestUi.Instance.Toasts, x => x.StartsWith("WO1012_")); // saved before the command ends
             TestDevice.Instance.NextPickedFile = TestSteps.Write("readings.txt", "Bearing temperature 71 C\n");
             await details.AttachDocumentCommand.ExecuteAsync();
 

@@ -69,7 +69,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 			}
 		}
 
-		private async void OnPictureSelected (MediaFile? mediaFile) {
+		private async Task OnPictureSelected (MediaFile? mediaFile) {
 			Mxp.Logger.Debug("Camera Picture Selected");
 
 			// Determine if the file is available to be loaded from disk. It may be preview content
@@ -281,10 +281,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 							await ShowAlertAsync(alert);
 						} else {
 							if(attachToWorkOrder) {
-								// OnPictureSelected is async void and is not awaited; the progress
-								// indicator can turn off before the document is saved, and its
-								// exceptions are not observed here.
-								OnPictureSelected(mediaFile);
+								await OnPictureSelected(mediaFile);
 								await Mxp.Insights.Track("PhotoAttached");
 							}
 						}
