@@ -145,11 +145,12 @@ namespace VelnoVel.Mobile.WorkManager
 
     /// <summary>
     /// Returns true only after the user agrees, the database file is deleted and setup runs again.
-    /// Test builds never prompt and always return false, so the startup failure propagates.
+    /// Test builds never prompt and always return false, so the startup failure propagates; so does a
+    /// start on the UI thread, which could not show the dialog while it waits for the answer.
     /// </summary>
     private bool HandleDbStartupException()
     {
-      if (AppType == MxpAppType.Test)
+      if (AppType == MxpAppType.Test || Mxp.Dispatcher.IsOnUIThread)
       {
         return false;
       }
@@ -180,8 +181,8 @@ namespace VelnoVel.Mobile.WorkManager
       }
       catch (DbStoreException)
       {
-        // A false result means the user declined the rebuild or the app is a test build, so the
-        // original DbStoreException is rethrown unchanged.
+        // A false result means the user declined the rebuild, the app is a test build or it starts on
+        // the UI thread, so the original DbStoreException is rethrown unchanged.
         if (!HandleDbStartupException())
         {
           throw;
