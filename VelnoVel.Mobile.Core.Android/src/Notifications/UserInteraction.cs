@@ -53,13 +53,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 		/// </summary>
 		public async void Alert(string message, Action done = null, string title = "", string okButton = "OK")
 		{
-			_alertDialogListener = new AlertDialogAsyncListener();
-
-			ShowAlert(message, title, okButton);
-
-			await ((AlertDialogAsyncListener)_alertDialogListener).Task;
-
-			_alertDialogListener = null;
+			await AlertAsync(message, title, okButton);
 
 			done?.Invoke();
 		}
@@ -82,39 +76,23 @@ namespace VelnoVel.Mobile.Core.Notifications
 		}
 
 		/// <summary>
-		/// ShowConfirmation only posts the dialog, so the call awaits the click before reading
-		/// Response; okClicked runs only for Yes.
+		/// ShowConfirmation only posts the dialog, so the call awaits ConfirmAsync, which returns
+		/// on the click; okClicked runs only for Yes.
 		/// </summary>
 		public async void Confirm(string message, Action okClicked, string title = null,
 							string okButton = "OK", string cancelButton = "Cancel")
 		{
-			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
-
-			ShowConfirmation(message, title, okButton, cancelButton);
-
-			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
-
-			if (_confirmationDialogListener.Response == ConfirmThreeButtonsResponse.Yes)
+			if (await ConfirmAsync(message, title, okButton, cancelButton))
 			{
 				okClicked();
 			}
-
-			_confirmationDialogListener = null;
 		}
 
 		public async void Confirm(string message, Action<bool> answer, string title = null,
 							string okButton = "OK", string cancelButton = "Cancel")
 		{
-			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
-
-			ShowConfirmation(message, title, okButton, cancelButton);
-
-			// Response is read once the user has answered.
-			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
-
-			answer(_confirmationDialogListener.Response == ConfirmThreeButtonsResponse.Yes);
-
-			_confirmationDialogListener = null;
+			// Answers once the user has pressed a button.
+			answer(await ConfirmAsync(message, title, okButton, cancelButton));
 		}
 
 		public async Task<bool> ConfirmAsync(string message, string title = "",
@@ -138,17 +116,9 @@ namespace VelnoVel.Mobile.Core.Notifications
 		public async void ConfirmThreeButtons(string message, Action<ConfirmThreeButtonsResponse> answer, string title = null, 
 		                                string positive = "Yes", string negative = "No", string neutral = "Maybe")
 		{
-			_confirmationDialogListener = new ConfirmationDialogAsyncListener();
-
 			// Passing a neutral label adds the third button, which the two-button overloads leave
 			// null.
-			ShowConfirmation(message, title, positive, negative, neutral);
-
-			await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
-
-			answer(_confirmationDialogListener.Response);
-
-			_confirmationDialogListener = null;
+			answer(await ConfirmThreeButtonsAsync(message, title, positive, negative, neutral));
 		}
 
 		public async Task<ConfirmThreeButtonsResponse> ConfirmThreeButtonsAsync(string message, string title = null, 
@@ -173,18 +143,12 @@ namespace VelnoVel.Mobile.Core.Notifications
 						  string placeholder = null, string title = null, 
 						  string okButton = "OK", string cancelButton = "Cancel", string initialText = null)
 		{
-			_inputDialogListener = new InputDialogAsyncListener();
+			InputResponse response = await InputAsync(message, placeholder, title, okButton, cancelButton, initialText);
 
-			ShowInput(message, placeholder, title, okButton, cancelButton, initialText);
-
-			await ((InputDialogAsyncListener)_inputDialogListener).Task;
-
-			if (_inputDialogListener.Response.Ok)
+			if (response.Ok)
 			{
-				okClicked(_inputDialogListener.Response.Text);
+				okClicked(response.Text);
 			}
-
-			_inputDialogListener = null;
 		}
 
 		/// <summary>
@@ -196,22 +160,16 @@ namespace VelnoVel.Mobile.Core.Notifications
 						  string okButton = "OK", string cancelButton = "Cancel",
 						  string initialText = null)
 		{
-			_inputDialogListener = new InputDialogAsyncListener();
+			InputResponse response = await InputAsync(message, hint, title, okButton, cancelButton, initialText);
 
-			ShowInput(message, hint, title, okButton, cancelButton, initialText);
-
-			await ((InputDialogAsyncListener)_inputDialogListener).Task;
-
-			if (_inputDialogListener.Response.Ok)
+			if (response.Ok)
 			{
-				answer(true, _inputDialogListener.Response.Text);
+				answer(true, response.Text);
 			}
 			else
 			{
-				answer(false, _inputDialogListener.Response.Text);
+				answer(false, response.Text);
 			}
-
-			_inputDialogListener = null;
 		}
 
 		public async Task<InputResponse> InputAsync(string message, string placeholder = null, string title = null,
@@ -231,16 +189,8 @@ namespace VelnoVel.Mobile.Core.Notifications
 
 		public async void SingleOptionPrompt(string title, List<string> options, Action<SingleOptionPromptResult> selectedIndexAction)
 		{
-			_singleOptionDialogListener = new SingleOptionPromptAsyncDialogListener();
-
-			ShowSingleOptionPrompt(title, options);
-
 			// Result is read once an item has been chosen.
-			await ((SingleOptionPromptAsyncDialogListener)_singleOptionDialogListener).Task;
-
-			selectedIndexAction(_singleOptionDialogListener.Result);
-
-			_singleOptionDialogListener = null;
+			selectedIndexAction(await SingleOptionPromptAsync(title, options));
 		}
 
 		public async Task<SingleOptionPromptResult> SingleOptionPromptAsync(string title, List<string> options)
