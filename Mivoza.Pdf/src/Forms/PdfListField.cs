@@ -180,17 +180,12 @@ namespace Mivoza.Pdf.Forms
 					{
 						V = null;
 					}
+				}
 
-					if (tempSelected.Count > 0)
-					{
-						this.selectedIndex = tempSelected[0];
-						this.selectedIndexes = tempSelected.ToArray();
-					}
-					else
-					{
-						selectedIndex = -1;
-						selectedIndexes = null;
-					}
+				if (tempSelected.Count > 0)
+				{
+					this.selectedIndex = tempSelected[0];
+					this.selectedIndexes = tempSelected.ToArray();
 				}
 				else
 				{
