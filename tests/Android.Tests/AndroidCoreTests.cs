@@ -109,12 +109,8 @@ namespace AndroidTests
                 // InitializeUI ran: the bootstrapper is MvvmCross's Android globals and the presenter is registered.
                 Assert.IsType<TestBootstrapper>(Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>());
 
-                var before = HostDevice.TopActivity;
                 var request = new NavigationRequest("TestStartup", new NavigationContext(MxpBundle.WithParameter("Greeting", "Hello")));
-                Mxp.IoC.Resolve<INavigationService>().Navigate(request);
-                AndroidHost.WaitFor(() => HostDevice.TopActivity is TestActivity && HostDevice.TopActivity != before);
-
-                var activity = (TestActivity)HostDevice.TopActivity;
+                var activity = OpenTestActivity(request);
                 Assert.Equal("Hello", Assert.IsType<StartViewModel>(activity.ViewModel).Greeting);
             });
         }
@@ -124,9 +120,7 @@ namespace AndroidTests
         {
             _host.Run(() =>
             {
-                var before = HostDevice.TopActivity;
-                Mxp.IoC.Resolve<INavigationService>().Navigate(new NavigationRequest("TestStartup"));
-                AndroidHost.WaitFor(() => HostDevice.TopActivity is TestActivity && HostDevice.TopActivity != before);
+                OpenTestActivity(new NavigationRequest("TestStartup"));
                 Mxp.IoC.Resolve<INavigationService>().Navigate(new NavigationRequest("Order") { Flags = NavigationFlags.ClearTask });
                 var activity = (TestActivity)HostDevice.TopActivity;
                 AndroidHost.WaitFor(() => activity.FindViewById(Resource.Id.test_save) != null);
@@ -155,9 +149,7 @@ namespace AndroidTests
         {
             _host.Run(() =>
             {
-                var before = HostDevice.TopActivity;
-                Mxp.IoC.Resolve<INavigationService>().Navigate(new NavigationRequest("TestStartup"));
-                AndroidHost.WaitFor(() => HostDevice.TopActivity is TestActivity && HostDevice.TopActivity != before);
+                var activity = OpenTestActivity(new NavigationRequest("TestStartup"));
                 var user = (UserInteraction)Mxp.IoC.Resolve<IUserInteraction>();
                 var answers = new List<string>();
 
@@ -172,7 +164,6 @@ namespace AndroidTests
                 Assert.Equal(new[] { "Seal replaced", "False " }, answers);
 
                 // The presenter shows fragments in the oldest test activity, so this one goes.
-                var activity = HostDevice.TopActivity;
                 activity.Finish();
                 AndroidHost.WaitFor(() => activity.IsDestroyed);
             });
@@ -201,6 +192,15 @@ namespace AndroidTests
                 Assert.Same(second, group.SelectedItem);
                 Assert.False(first.IsSelected);
             });
+        }
+
+        /// <summary>Navigates to a test activity and returns it once it is on top.</summary>
+        private static TestActivity OpenTestActivity(NavigationRequest request)
+        {
+            var before = HostDevice.TopActivity;
+            Mxp.IoC.Resolve<INavigationService>().Navigate(request);
+            AndroidHost.WaitFor(() => HostDevice.TopActivity is TestActivity && HostDevice.TopActivity != before);
+            return (TestActivity)HostDevice.TopActivity;
         }
 
         private static void Press(DialogButtonType button)
