@@ -181,6 +181,19 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void FieldValuesAsLongAsTheReadBufferAreReadWholeAndTheFieldsAfterThemStillParse()
+        {
+            // The reader's token buffer holds 1 MiB: the literal value fills it exactly, the hex value runs one byte past it.
+            const int bufferLength = 1 << 20;
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one", moreFields: " 10 0 R 11 0 R", moreObjects: new[] {
+                "<< /Type /Annot /Subtype /Widget /FT /Tx /V (" + new string('x', bufferLength) + ") /T (Literal) /Rect [72 480 300 500] /P 3 0 R >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Tx /V <" + string.Concat(Enumerable.Repeat("41", bufferLength + 1)) + "> /T (Hex) /Rect [72 440 300 460] /P 3 0 R >>" }));
+
+            Assert.Equal(new string('x', bufferLength), (document.Form.Fields["Literal"] as PdfTextBoxField).Text);
+            Assert.StartsWith("AAAA", (document.Form.Fields["Hex"] as PdfTextBoxField).Text);
+        }
+
+        [Fact]
         public void PushButtonIconIsDrawnInItsAppearance()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Page one", moreFields: " 10 0 R", moreObjects: new[] {

@@ -407,12 +407,14 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads a literal string after its opening '('. Balanced inner parentheses are kept, and
         /// the matching ')' ends the string without being stored. Escapes are decoded. End of
-        /// stream or a full buffer also ends reading.
+        /// stream also ends reading. A buffer that fills first keeps the bytes that fit, and the
+        /// rest of the string up to its matching ')' is skipped.
         /// </summary>
         internal int ReadLiteralString(byte[] buffer)
         {
             int position = 0;
-            int length = 0;
+            // Stays at buffer.Length only when the loop ends because the buffer is full.
+            int length = buffer.Length;
             // Starts at 1 to count the '(' the caller has already consumed.
             int depth = 1;
             int octal = 0;
@@ -541,18 +543,37 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                 }
             }
+            // After a full buffer, the rest of the string is skipped so the next token starts
+            // after its matching ')'. An escaped byte is skipped with its backslash.
+            while (depth > 0 && current != -1)
+            {
+                current = stream.ReadByte();
+                if (current == 92)
+                {
+                    stream.ReadByte();
+                }
+                else if (current == 40)
+                {
+                    depth++;
+                }
+                else if (current == 41)
+                {
+                    depth--;
+                }
+            }
             return length;
         }
 
         /// <summary>
         /// Reads a hex string after its opening '&lt;' up to '&gt;' or end of stream. Non-hex bytes
         /// such as whitespace are skipped. An odd final digit is dropped. A buffer that fills
-        /// before the '&gt;' gives length 0.
+        /// before the '&gt;' keeps the bytes that fit, and the rest up to the '&gt;' is skipped.
         /// </summary>
         internal int ReadHexString(byte[] buffer)
         {
             int position = 0;
-            int length = 0;
+            // Stays at buffer.Length only when the loop ends because the buffer is full.
+            int length = buffer.Length;
             bool haveHighNibble = false;
             int highNibble = 0;
             while (position < buffer.Length)
@@ -603,6 +624,15 @@ namespace Mivoza.Pdf.NetStandard
                     default:
                         continue;
                 }
+            }
+            if (length == buffer.Length)
+            {
+                int current;
+                do
+                {
+                    current = stream.ReadByte();
+                }
+                while (current != 62 && current != -1);
             }
             return length;
         }
