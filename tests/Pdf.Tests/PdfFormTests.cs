@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Forms;
@@ -191,6 +193,21 @@ namespace Pdf.Tests
 
             Assert.Equal(new string('x', bufferLength), (document.Form.Fields["Literal"] as PdfTextBoxField).Text);
             Assert.StartsWith("AAAA", (document.Form.Fields["Hex"] as PdfTextBoxField).Text);
+        }
+
+        [Fact]
+        public void EmptyingADecodedStreamOrItsSourceLeavesTheOtherWhole()
+        {
+            PdfCosStream stream = new PdfCosStream();
+            stream.Stream = Encoding.ASCII.GetBytes("hello");
+            stream.DecodedStream.SetLength(0);
+
+            Assert.Equal("hello", Encoding.ASCII.GetString(stream.DecodedStream.ToArray()));
+
+            PdfStream decoded = stream.DecodedStream;
+            stream.InternalStream.SetLength(0);
+
+            Assert.Equal("hello", Encoding.ASCII.GetString(decoded.ToArray()));
         }
 
         [Fact]

@@ -308,8 +308,9 @@ namespace Mivoza.Pdf.Core
     public override PdfStream Clone()
     {
       PdfBlockStream block_stream = new PdfBlockStream();
-      // The clone shares the block list, so writes through either stream are seen by the other.
-      block_stream.m_Chunks = this.m_Chunks;
+      // The clone shares the blocks, so writes inside them through either stream are seen by the
+      // other. Each keeps its own list, so blocks that SetLength drops from one stay in the other.
+      block_stream.m_Chunks = new List<byte[]>(this.m_Chunks);
       block_stream.m_Length = this.m_Length;
       block_stream.m_Position = 0;
       return block_stream;
