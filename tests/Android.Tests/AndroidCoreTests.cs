@@ -145,7 +145,7 @@ namespace AndroidTests
         }
 
         [Fact]
-        public void Synchronous_confirm_and_input_call_back_with_the_button_the_user_presses()
+        public void Synchronous_confirm_and_input_call_back_with_the_button_the_user_presses_and_skipped_dialogs_answer_as_cancelled()
         {
             _host.Run(() =>
             {
@@ -162,6 +162,18 @@ namespace AndroidTests
 
                 AndroidHost.WaitFor(() => answers.Count == 2);
                 Assert.Equal(new[] { "Seal replaced", "False " }, answers);
+
+                // With the activity in the background the dialogs are skipped and answer as their cancel does.
+                activity.MoveTaskToBack(true);
+                AndroidHost.WaitFor(() => activity.IsSuspended);
+                var alert = user.AlertAsync("Sync failed");
+                var confirm = user.ConfirmAsync("Restore the database?");
+                var input = user.InputAsync("Notes", initialText: "Pump");
+                var option = user.SingleOptionPromptAsync("Open", new List<string> { "Viewer", "Browser" });
+                AndroidHost.WaitFor(() => alert.IsCompleted && confirm.IsCompleted && input.IsCompleted && option.IsCompleted);
+                Assert.False(confirm.Result);
+                Assert.False(input.Result.Ok);
+                Assert.True(option.Result.Cancelled);
 
                 // The presenter shows fragments in the oldest test activity, so this one goes.
                 activity.Finish();

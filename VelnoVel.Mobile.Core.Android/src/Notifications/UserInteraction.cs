@@ -60,7 +60,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 
 		/// <summary>
 		/// Completes only when OnOkClick reaches this call's listener. If the activity cannot show
-		/// the dialog, the task never completes.
+		/// the dialog, the task completes as if OK were pressed.
 		/// </summary>
 		public async Task AlertAsync(string message, string title = "", string okButton = "OK")
 		{
@@ -102,8 +102,8 @@ namespace VelnoVel.Mobile.Core.Notifications
 
 			ShowConfirmation(message, title, okButton, cancelButton);
 
-			// Awaits the click. A suspended activity skips the dialog and leaves this await
-			// pending.
+			// Awaits the click. A suspended activity skips the dialog and answers Cancel, which
+			// gives false.
 			ConfirmThreeButtonsResponse response =
 				await ((ConfirmationDialogAsyncListener)_confirmationDialogListener).Task;
 
@@ -222,6 +222,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 
 		private void ShowAlert(string message, string title, string okButton)
 		{
+			var listener = _alertDialogListener;
 			// Posted to the UI thread because fragment transactions must run there. The activity
 			// check runs at post time, not at call time.
 			Application.SynchronizationContext.Post(ignored =>
@@ -234,14 +235,17 @@ namespace VelnoVel.Mobile.Core.Notifications
 				}
 				else
 				{
-					// Skipping only logs; any listener waiting on this dialog is never completed.
+					// Skipping answers this call's listener as the dialog's own cancel does, so the
+					// caller does not wait for a dialog that never shows.
 					Mxp.Logger.Warn("Mxp: Activity suspended. Skip showing MxpAlertDialog.");
+					listener.OnOkClick();
 				}
 			}, null);
 		}
 
 		private void ShowConfirmation(string message, string title, string okButton, string cancelButton, string? neutralButton = null)
 		{
+			var listener = _confirmationDialogListener;
 			Application.SynchronizationContext.Post(ignored =>
 			{
 				if (ActivityMonitor.CanShowDialogFragment(out var currentActivity))
@@ -253,12 +257,14 @@ namespace VelnoVel.Mobile.Core.Notifications
 				else
 				{
 					Mxp.Logger.Warn("Mxp: Activity suspended. Skip showing MxpConfirmationDialog.");
+					listener.OnNeutralButtonClick();
 				}
 			}, null);
 		}
 
 		private void ShowInput(string message, string hint, string title, string okButton, string cancelButton, string initialText)
 		{
+			var listener = _inputDialogListener;
 			Application.SynchronizationContext.Post(ignored =>
 			{
 				if (ActivityMonitor.CanShowDialogFragment(out var currentActivity))
@@ -270,6 +276,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				else
 				{
 					Mxp.Logger.Warn("Mxp: Activity suspended. Skip showing MxpInputDialog.");
+					listener.OnCancelClick();
 				}
 			}, null);
 		}
@@ -279,6 +286,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 			// Checked before posting, so a null list fails in the calling method and not later in
 			// the posted action.
 			Check.Assert(options != null, () => "Options must be specified");
+			var listener = _singleOptionDialogListener;
 
 			Application.SynchronizationContext.Post(ignored =>
 			{
@@ -291,6 +299,7 @@ namespace VelnoVel.Mobile.Core.Notifications
 				else
 				{
 					Mxp.Logger.Debug("Mxp: Activity suspended. Skip showing MxpSingleOptionPromptDialog.");
+					listener.OnItemClick(new SingleOptionPromptResult(null, true));
 				}
 			}, null);
 		}
