@@ -86,6 +86,7 @@ namespace WorkManagerTests
             CrossMedia.NextPhotoPath = TestSteps.Write("pump.jpg", "JPEG pump photo");
             await details.TakePhotoCommand.ExecuteAsync();
             Assert.Contains(TestUi.Instance.Toasts, x => x.StartsWith("WO1012_")); // saved before the command ends
+            await details.AttachDocumentCommand.ExecuteAsync(); // backed out of the picker: a cancelled pick, nothing attached
             TestDevice.Instance.NextPickedFile = TestSteps.Write("readings.txt", "Bearing temperature 71 C\n");
             await details.AttachDocumentCommand.ExecuteAsync();
 

@@ -131,6 +131,7 @@ namespace VelnoVel.Mobile.WorkManager.ViewModels
 				if(validated) {
 					validated = await ValidateFileAttachmentAsync(userProfileConnectionId, pickerResult.Extension, pickerResult.MimeType, pickerResult.Size, pickerResult.ResultReasons);
 				}
+				result = validated;
 				if(validated) {
 					// Additionally, check that the file exists if the picker result says it does
 					var stream = !await _fileRepository.ExistsAsync(pickerResult.Path);
