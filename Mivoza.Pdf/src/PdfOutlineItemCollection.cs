@@ -201,6 +201,16 @@ namespace Mivoza.Pdf
 
             newItem.Parent = parent;
 
+            // As in InsertItem, a top-level item points its Parent entry at the Outlines dictionary.
+            if (parent == null)
+            {
+                PdfCosDictionary outlinesDictionary = document.PdfFile.Catalog[PdfNames.Outlines] as PdfCosDictionary;
+
+                if (outlinesDictionary != null)
+
+                    newItem.Dictionary[PdfNames.Parent] = outlinesDictionary;
+            }
+
 
 
             // Count is left unchanged because replacing keeps the number of items the same.

@@ -222,6 +222,23 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void OutlineItemSetAtTopLevelPointsItsParentAtTheOutlines()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one", catalogEntries: "/Outlines 10 0 R ", moreObjects: new[] {
+                "<< /Type /Outlines /First 11 0 R /Last 12 0 R /Count 3 >>",
+                "<< /Title (Alpha) /Parent 10 0 R /Next 12 0 R /First 13 0 R /Last 13 0 R /Count 1 >>",
+                "<< /Title (Beta) /Parent 10 0 R /Prev 11 0 R >>",
+                "<< /Title (Gamma) /Parent 11 0 R >>" }));
+            PdfOutlineItem gamma = document.Outline[0].Items[0];
+            document.Outline[0].Items.RemoveAt(0);
+            document.Outline[1] = gamma;
+
+            string saved = Encoding.Latin1.GetString(Save(document).ToArray());
+            string outlines = Regex.Match(saved, @"(\d+) 0 obj\s*<</Type /Outlines").Groups[1].Value;
+            Assert.Matches(@"<</Title \(Gamma\)[^>]*/Parent " + outlines + " 0 R", saved);
+        }
+
+        [Fact]
         public void Aes256DocumentOpensOnlyWithItsPassword()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Secret"));
