@@ -10,6 +10,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics.Svg;
 using Xunit;
 
 namespace Pdf.Tests
@@ -236,6 +237,22 @@ namespace Pdf.Tests
             string saved = Encoding.Latin1.GetString(Save(document).ToArray());
             string outlines = Regex.Match(saved, @"(\d+) 0 obj\s*<</Type /Outlines").Groups[1].Value;
             Assert.Matches(@"<</Title \(Gamma\)[^>]*/Parent " + outlines + " 0 R", saved);
+        }
+
+        [Fact]
+        public void NestedSvgIsPlacedAtItsXYAndSizedFromItsPercentOrMissingSize()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
+            PdfSvgDrawing svg = new PdfSvgDrawing(new MemoryStream(Encoding.ASCII.GetBytes(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\">" +
+                "<svg x=\"50\" y=\"20\" width=\"50%\" height=\"50%\"><rect width=\"7\" height=\"7\"/></svg>" +
+                "<svg y=\"10%\"><rect width=\"9\" height=\"9\"/></svg></svg>")));
+            document.Pages[0].Graphics.DrawFormXObject(svg, 0, 0, 200, 100);
+
+            string saved = Encoding.Latin1.GetString(Save(document).ToArray());
+
+            Assert.Matches(@"1 0 0 1 50 20 cm\s+0 0 100 50 re\s+W", saved);
+            Assert.Matches(@"1 0 0 1 0 10 cm\s+0 0 200 100 re\s+W", saved);
         }
 
         [Fact]

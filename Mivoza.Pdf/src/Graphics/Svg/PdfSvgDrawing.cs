@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					DrawRectElement( graphics, node, referenceSize );
 					break;
 				case "svg":
-					referenceSize = DrawSvgElement( graphics, node );
+					referenceSize = DrawSvgElement( graphics, node, referenceSize );
 					break;
 			}
 			return referenceSize;
@@ -340,14 +340,38 @@ namespace Mivoza.Pdf.Graphics.Svg
 		}
 
 		/// <summary>
-		/// Clips to the nested svg's width and height, then maps its viewBox into that box
-		/// following preserveAspectRatio. It returns the width and height as the size its children
-		/// use for percentages.
+		/// Moves to the nested svg's x and y and clips to its width and height, then maps its
+		/// viewBox into that box following preserveAspectRatio. Percentages are resolved against
+		/// the reference size, and a missing width or height is 100% of it. It returns the width
+		/// and height as the size its children use for percentages.
 		/// </summary>
-		private PdfSize DrawSvgElement( PdfGraphics graphics, XmlNode node )
+		private PdfSize DrawSvgElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
-            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("width"), 0 );
-            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), 0 );
+			bool x_percents = false;
+            double x = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("x"), 0, out x_percents );
+			if ( x_percents )
+			{
+				x = x * referenceSize.Width / 100;
+			}
+			bool y_percents = false;
+            double y = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("y"), 0, out y_percents );
+			if ( y_percents )
+			{
+				y = y * referenceSize.Height / 100;
+			}
+			bool width_percents = false;
+            double boxWidth = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("width"), referenceSize.Width, out width_percents );
+			if ( width_percents )
+			{
+				boxWidth = boxWidth * referenceSize.Width / 100;
+			}
+			bool height_percents = false;
+            double boxHeight = Mivoza.Pdf.NetStandard.SvgAttributeHelper.GetLength( node, names.GetName("height"), referenceSize.Height, out height_percents );
+			if ( height_percents )
+			{
+				boxHeight = boxHeight * referenceSize.Height / 100;
+			}
+			graphics.TranslateTransform( x, y );
 			PdfPath pdfPath = new PdfPath();
 			pdfPath.AddRectangle( 0, 0, boxWidth, boxHeight );
 			graphics.SetClip( pdfPath );
