@@ -256,6 +256,22 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void NestedSvgViewBoxIsReadAndMappedLikeTheRootOne()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
+            PdfSvgDrawing svg = new PdfSvgDrawing(new MemoryStream(Encoding.ASCII.GetBytes(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"400\" height=\"400\">" +
+                "<svg width=\"200\" height=\"200\" viewBox=\"10, 10, 100, 50\" preserveAspectRatio=\"xMinYMin meet\"><rect width=\"50%\" height=\"10\"/></svg></svg>")));
+            document.Pages[0].Graphics.DrawFormXObject(svg, 0, 0, 400, 400);
+
+            string saved = Encoding.Latin1.GetString(Save(document).ToArray());
+
+            // Scaled by 2 to fit the 100-wide viewBox into 200, shifted by its 10, 10 origin, and the
+            // rect's 50% taken of the viewBox's 100.
+            Assert.Matches(@"0 0 200 200 re\s+W\s+n\s+2 0 0 2 0 0 cm\s+1 0 0 1 -10 -10 cm\s+(/DeviceRGB cs\s+0 0 0 sc\s+)?0 0 m\s+50 0 l", saved);
+        }
+
+        [Fact]
         public void Aes256DocumentOpensOnlyWithItsPassword()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Secret"));

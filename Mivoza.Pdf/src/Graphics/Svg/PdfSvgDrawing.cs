@@ -342,8 +342,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// <summary>
 		/// Moves to the nested svg's x and y and clips to its width and height, then maps its
 		/// viewBox into that box following preserveAspectRatio. Percentages are resolved against
-		/// the reference size, and a missing width or height is 100% of it. It returns the width
-		/// and height as the size its children use for percentages.
+		/// the reference size, and a missing width or height is 100% of it. It returns the viewBox
+		/// extent, or the width and height when there is none, as the size its children use for
+		/// percentages.
 		/// </summary>
 		private PdfSize DrawSvgElement( PdfGraphics graphics, XmlNode node, PdfSize referenceSize )
 		{
@@ -379,10 +380,10 @@ namespace Mivoza.Pdf.Graphics.Svg
             bool viewbox_exists = node.Attributes.TryGetValue(names.GetName("viewBox"), out viewbox_string);
 			if ( viewbox_string != null )
 			{
-				// This split does not drop empty entries, and indexes 0 to 3 are read without a
-				// length check, so the viewBox must contain exactly four numbers with single
-				// separators.
-				string[] strVectors = viewbox_string.Split( new char[]{' ', ','} );
+				// As for the root, empty entries are dropped, so "0, 0, 100, 50" yields four values;
+				// indexes 0 to 3 are read without a length check, so the viewBox must contain at
+				// least four numbers.
+				string[] strVectors = viewbox_string.Split( new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries );
 				double minX = 0;
                 bool x_converted = double.TryParse( strVectors[0], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out minX );
 				double minY = 0; 
@@ -391,10 +392,10 @@ namespace Mivoza.Pdf.Graphics.Svg
                 bool y_converted = double.TryParse( strVectors[2], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out width );
 				double height = 0;
 				bool height_converted = double.TryParse( strVectors[3], System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out height );
-				if ( width - minX > 0 && height - minY > 0)
+				if ( width > 0 && height > 0)
 				{
-					double contentWidth = width - minX;
-					double contentHeight = height - minY;
+					double contentWidth = width;
+					double contentHeight = height;
 					bool defaultPreserveAspectRatio = true;
 					string preserveAspectRatio = "";
 					bool preserveAspectRatio_exists = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out preserveAspectRatio);
@@ -518,8 +519,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 					// each axis to fill the box.
 					if ( defaultPreserveAspectRatio )
 					{
-						graphics.ScaleTransform( boxWidth / ( width - minX ), boxHeight / ( height - minY ) );
+						graphics.ScaleTransform( boxWidth / width, boxHeight / height );
 					}
+					// As for the root, the viewBox origin is moved to the box origin, and children
+					// resolve percentages against the viewBox extent.
+					graphics.TranslateTransform( -minX, -minY );
+					boxWidth = width;
+					boxHeight = height;
 				}
 			}
 			return new PdfSize( boxWidth, boxHeight );
