@@ -261,7 +261,8 @@ namespace Pdf.Tests
             PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
             PdfSvgDrawing svg = new PdfSvgDrawing(new MemoryStream(Encoding.ASCII.GetBytes(
                 "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"400\" height=\"400\">" +
-                "<svg width=\"200\" height=\"200\" viewBox=\"10, 10, 100, 50\" preserveAspectRatio=\"xMinYMin meet\"><rect width=\"50%\" height=\"10\"/></svg></svg>")));
+                "<svg width=\"200\" height=\"200\" viewBox=\"10, 10, 100, 50\" preserveAspectRatio=\"xMinYMin meet\"><rect width=\"50%\" height=\"10\"/></svg>" +
+                "<svg y=\"200\" width=\"200\" height=\"100\" viewBox=\"0 0 50 50\"><rect width=\"5\" height=\"5\"/></svg></svg>")));
             document.Pages[0].Graphics.DrawFormXObject(svg, 0, 0, 400, 400);
 
             string saved = Encoding.Latin1.GetString(Save(document).ToArray());
@@ -269,6 +270,8 @@ namespace Pdf.Tests
             // Scaled by 2 to fit the 100-wide viewBox into 200, shifted by its 10, 10 origin, and the
             // rect's 50% taken of the viewBox's 100.
             Assert.Matches(@"0 0 200 200 re\s+W\s+n\s+2 0 0 2 0 0 cm\s+1 0 0 1 -10 -10 cm\s+(/DeviceRGB cs\s+0 0 0 sc\s+)?0 0 m\s+50 0 l", saved);
+            // With no preserveAspectRatio, "xMidYMid meet": scaled evenly by 2 and centred across the 200 width.
+            Assert.Matches(@"0 0 200 100 re\s+W\s+n\s+1 0 0 1 50 0 cm\s+2 0 0 2 0 0 cm", saved);
         }
 
         [Fact]

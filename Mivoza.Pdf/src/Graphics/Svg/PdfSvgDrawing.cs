@@ -399,6 +399,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 					bool defaultPreserveAspectRatio = true;
 					string preserveAspectRatio = "";
 					bool preserveAspectRatio_exists = node.Attributes.TryGetValue(names.GetName("preserveAspectRatio"), out preserveAspectRatio);
+					// A missing attribute means the SVG default, "xMidYMid meet".
+					if ( !preserveAspectRatio_exists )
+					{
+						preserveAspectRatio = "xMidYMid";
+					}
 					if ( preserveAspectRatio != null )
 					{
 						// The value has the form "[defer] align [meetOrSlice]". With two tokens, a
@@ -515,8 +520,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 							}
 						}
 					}
-					// With no attribute, or with "none", the viewBox is stretched independently on
-					// each axis to fill the box.
+					// With "none", the viewBox is stretched independently on each axis to fill the
+					// box.
 					if ( defaultPreserveAspectRatio )
 					{
 						graphics.ScaleTransform( boxWidth / width, boxHeight / height );
