@@ -240,6 +240,22 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void AppendedFileBringsItsOutlineItems()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));
+            document.AppendFile(Template("Page two", catalogEntries: "/Outlines 10 0 R ", moreObjects: new[] {
+                "<< /Type /Outlines /First 11 0 R /Last 11 0 R /Count 2 >>",
+                "<< /Title (Chapter) /Parent 10 0 R /First 12 0 R /Last 12 0 R /Count 1 /Dest [0 /Fit] >>",
+                "<< /Title (Section) /Parent 11 0 R /Dest [0 /Fit] >>" }));
+
+            PdfFixedDocument reopened = new PdfFixedDocument(Save(document));
+
+            Assert.Equal(2, reopened.Pages.Count);
+            Assert.Equal("Chapter", Assert.Single(reopened.Outline).Title);
+            Assert.Equal("Section", Assert.Single(reopened.Outline[0].Items).Title);
+        }
+
+        [Fact]
         public void NestedSvgIsPlacedAtItsXYAndSizedFromItsPercentOrMissingSize()
         {
             PdfFixedDocument document = new PdfFixedDocument(Template("Page one"));

@@ -133,11 +133,13 @@ namespace Mivoza.Pdf.Core
         }
 
         /// <summary>
-        /// The outline items of the file.
+        /// The outline items of the file. They are read into the children of a placeholder item,
+        /// because a top-level collection links into its document's Outlines dictionary and this
+        /// one has no document; inserting them into a document's Outline relinks them there.
         /// </summary>
         internal PdfOutlineItemCollection ExtractOutlines()
         {
-            PdfOutlineItemCollection items = new PdfOutlineItemCollection(null);
+            PdfOutlineItemCollection items = new PdfOutlineItem(new PdfCosDictionary()).Items;
             PdfCosDictionary outlines = catalog[PdfNames.Outlines] as PdfCosDictionary;
             if (outlines != null)
             {
